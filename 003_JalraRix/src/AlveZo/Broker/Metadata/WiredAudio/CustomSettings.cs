@@ -1,0 +1,18 @@
+using System.Text.Json.Serialization;
+using PelneVio.Metadata.Webcam;
+using JalraRix.AlveZo.Broker.Metadata.Webcam;
+
+namespace JalraRix.AlveZo.Broker.Metadata.WiredAudio;
+
+public class CustomSettings
+{
+    /// <summary>
+    /// JSON keys say "profile" while the C# members say "preset"; renaming the keys breaks reading
+    /// saved settings.
+    /// </summary>
+    [JsonPropertyName("currentSelectedProfileId")]
+    public string CurrentSelectedPresetId { get; set; } = string.Empty;
+
+    [JsonPropertyName("customProfiles")] 
+    public IList<Preset> CustomPresets { get; set; } = new List<Preset>();
+}

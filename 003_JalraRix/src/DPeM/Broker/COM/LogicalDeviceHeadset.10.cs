@@ -1,0 +1,46 @@
+using JalraRix.DPeM.Broker.Com;
+using System;
+
+namespace JalraRix.DPeM.Broker.COM
+{
+    partial class LogicalDeviceHeadset : ILogicalDeviceHeadset
+    {
+        /// <summary>
+        /// Custom accessors keep no local handler list; every subscription lives only on
+        /// _comObject, resolved at runtime.
+        /// </summary>
+        public event Action<int> AncModeChanged
+        {
+            add
+            {
+                // Here we delegate the event subscription to the underlying COM object
+                var comEvent = _comObject as dynamic;
+                comEvent.ancModeChanged += value;
+            }
+            // Unsubscribing goes through the same dynamic member, so the COM object's
+            // ancModeChanged must accept removal of the very delegate instance that was added; a
+            // different but equal-looking lambda may not detach.
+            remove
+            {
+                var comEvent = _comObject as dynamic;
+                comEvent.ancModeChanged -= value;
+            }
+        }
+
+        public event Action<int> AncGainChanged
+        {
+            add
+            {
+                // Here we delegate the event subscription to the underlying COM object
+                var comEvent = _comObject as dynamic;
+                comEvent.ancGainChanged += value;
+            }
+            remove
+            {
+                var comEvent = _comObject as dynamic;
+                comEvent.ancGainChanged -= value;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+
+namespace JalraRix.DPeM.Broker.COM
+{
+    internal partial class LogicalDeviceHeadset : ILogicalDeviceHeadset
+    {
+        public event Action<bool> IsGestureControlDirtyChanged
+        {
+            // Subscription binds late through the dynamic runtime, so a misspelled or missing
+            // event name fails only at run time, not at compile time.
+            add{ dynamic obj = this._comObject;
+obj.isGestureControlDirtyChanged += value; }
+            remove{ dynamic obj = this._comObject;
+obj.isGestureControlDirtyChanged -= value; }
+        }
+        
+        /// <summary>
+        /// Reports unsaved gesture settings for the left side only, separately from the overall
+        /// flag above.
+        /// </summary>
+        public event Action<bool> IsGestureControlDirtyLeftChanged
+        {
+            add{ dynamic obj = this._comObject;
+obj.isGestureControlDirtyLeftChanged += value; }
+            remove{ dynamic obj = this._comObject;
+obj.isGestureControlDirtyLeftChanged -= value; }
+        }
+    }
+}

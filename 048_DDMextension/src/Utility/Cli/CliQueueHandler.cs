@@ -1,0 +1,13 @@
+using System.Collections.Concurrent;
+using DorreTia.Utility;
+using System.Text.Json;
+using DorreTia.DRTM;
+using Newtonsoft.Json;
+using DorreTia;
+using System.Runtime.CompilerServices;
+using FortifyUtils.BrokenAccess;
+using DalroVan;
+
+namespace DDMextension.Utility.Cli
+{
+}

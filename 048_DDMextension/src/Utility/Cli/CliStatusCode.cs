@@ -1,0 +1,24 @@
+using DorreTia.Utility;
+using System.Windows;
+
+namespace DDMextension.Utility.Cli
+{
+    public enum CliStatusCode
+    {
+        /// <summary>
+        /// None uses int.MinValue so it never collides with a real result code.
+        /// </summary>
+        None = int.MinValue,
+        UnknowFailure = -1,
+        /// <summary>
+        /// Zero means success, and negative or positive values are failures.
+        /// </summary>
+        Success = 0,
+        InvalidCommand = 1,
+        InvalidParameter = 2,
+        InvalidPreIndex = 3,
+        ExecuteFailure = 4,
+        OtherFailure = 5,
+        Failed = 6,
+    }
+}

@@ -1,0 +1,22 @@
+using SeamlessKVM.Common;
+using SeamlessKVM.Monitor;
+using App.Kvm;
+
+namespace AuthHandlers
+{
+    /// <summary>
+    /// Boundary that never reports a crossing, so the pointer stays on the local machine.
+    /// </summary>
+    internal class NullBoundary : ClusterHost.Boundary2
+    {
+        public bool IsCrossing(int x, int y) {
+            return false; 
+        }
+
+        public ClusterHost.CrossingResult ResolveNoCrossing(int x, int y) {
+            return new ClusterHost.CrossingResult() { Crossed = false };
+        }
+
+        public void Reset() { }
+    }
+}

@@ -1,0 +1,7 @@
+using SeamlessKVM.Common.Proto;
+using SeamlessKVM.Net.Connect;
+
+namespace SeamlessKVM.Net {
+    public partial class RemovingConnection : IRemoteConnection {
+    }
+}

@@ -1,0 +1,11 @@
+namespace SeamlessKVM;
+
+using SeamlessKVM.Common;
+using SeamlessKVM.Remote.Net;
+using SeamlessKVM.Utils;
+using System.Security.Policy;
+using System.Windows.Forms;
+
+public abstract class SKvmDisplayManager {
+    protected SKvmDisplayManager() { }
+}

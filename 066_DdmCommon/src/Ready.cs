@@ -1,0 +1,8 @@
+namespace DdmCommon;
+
+/// <summary>
+/// Keyboard-Video-Mouse Ready to use.
+/// </summary>
+public class Ready : IStateMachInput
+{
+}

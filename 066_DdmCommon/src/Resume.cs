@@ -1,0 +1,10 @@
+using DDMextension.SeamlessKVM;
+
+namespace DdmCommon;
+
+/// <summary>
+/// System resumed event
+/// </summary>
+public class Resume : ISystemEvent, IStateMachInput
+{
+}

@@ -1,0 +1,9 @@
+namespace NGA.ThickClient.AboutPlugin;
+
+/// <summary>
+/// Builds the product details for the About page.
+/// </summary>
+public interface IProductInfoService
+{
+    IProductInfo GetProductInfo();
+}
