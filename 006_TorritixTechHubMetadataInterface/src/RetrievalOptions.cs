@@ -41,4 +41,39 @@ public enum RetrievalOptions
   /// Retrieves the last sample for each day over the last N days.  In preview - not yet used.
   /// </summary>
   LastSampleLastNDays = 7,
+
+  /// <summary>
+  /// Retrieves the last sample.
+  /// </summary>
+  Last = 8,
+
+  /// <summary>
+  /// Retrieves the samples of the last calendar day.
+  /// </summary>
+  LastDay = 9,
+
+  /// <summary>
+  /// Retrieves the samples of the last 24 hours.
+  /// </summary>
+  Last24Hours = 10,
+
+  /// <summary>
+  /// Retrieves the samples of the last stored file.
+  /// </summary>
+  LastFile = 11,
+
+  /// <summary>
+  /// Retrieves the latest sample.
+  /// </summary>
+  Latest = 12,
+
+  /// <summary>
+  /// Retrieves every sample kept.
+  /// </summary>
+  AllTime = 13,
+
+  /// <summary>
+  /// Retrieves the samples stamped after a given age.
+  /// </summary>
+  TimeStampAfter = 14,
 }

@@ -1,0 +1,55 @@
+using Torritix.TechHub.Metadata.Interfaces;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+using Torritix.TechHub.Sdk.Metadata;
+
+namespace Torritix.TechHub.Metadata;
+
+/// <summary>
+/// The metadata fields that every kind of datatype shares.
+/// </summary>
+public abstract class DatatypeMetadata(DatatypeId datatypeId, string datatypeName, Version typeVersion,
+    CommodityType commodityType, DatatypeState datatypeState, string protoFileName) : IDatatypeMetadata
+{
+    public DatatypeId DatatypeId { get; } = datatypeId;
+
+    public string DatatypeName { get; } = datatypeName;
+
+    public Version TypeVersion { get; } = typeVersion;
+
+    public CommodityType CommodityType { get; } = commodityType;
+
+    public DatatypeState DatatypeState { get; } = datatypeState;
+
+    public string ProtoFileName { get; } = protoFileName;
+
+    public string Description { get; set; }
+
+    public override string ToString() => $"{DatatypeName} ({DatatypeId}) v{TypeVersion}";
+}
+
+/// <summary>
+/// Metadata of a collected datatype.
+/// </summary>
+public class CollectionDatatypeMetadata(DatatypeId datatypeId, string datatypeName, Version typeVersion,
+    CommodityType commodityType, string protoFileName, DatatypeState datatypeState, CollectionTrigger collectionTrigger,
+    Volatility volatility, TimeSpan retentionPeriod, TimeSpan minimumCollectionInterval)
+    : DatatypeMetadata(datatypeId, datatypeName, typeVersion, commodityType, datatypeState, protoFileName), ICollectionDatatypeMetadata
+{
+    public CollectionTrigger CollectionTrigger { get; } = collectionTrigger;
+
+    public Volatility Volatility { get; } = volatility;
+
+    public TimeSpan RetentionPeriod { get; } = retentionPeriod;
+
+    public TimeSpan MinimumCollectionInterval { get; } = minimumCollectionInterval;
+}
+
+/// <summary>
+/// Metadata of an analysis datatype, with the rules of the data it is computed from.
+/// </summary>
+public class AnalysisDatatypeMetadata(DatatypeId id, string name, Version version, CommodityType commodity,
+    DatatypeState state, string source, IEnumerable<DependencyRulesBase> dependencies)
+    : DatatypeMetadata(id, name, version, commodity, state, source), IAnalysisDatatypeMetadata
+{
+    public IEnumerable<DependencyRulesBase> DependencyRules { get; } = dependencies?.ToArray() ?? [];
+}
