@@ -43,7 +43,15 @@ public enum DeviceInterfaceType
     // Physical (hardware device)
     Physical,
     // Logical device (created by software)
-    Logical
+    Logical,
+    // Bus kinds that the broker reports for a device
+    USB,
+    Usb = USB,
+    UsbInterface,
+    HID,
+    Audio,
+    Software,
+    Any
 }
 
 public enum DeviceNameExpander
@@ -126,6 +134,38 @@ public enum DeviceType
     PhysicalWiredHub,
     // Logical: Hub
     LogicalHub,
+    // Logical: Smart card reader
+    LogicalDeviceSmartCard,
+    // Logical: Camera (IO)
+    LogicalDeviceCamera,
+    // Logical: Mouse used as a gamepad
+    MiceAsGamepad,
+    // Physical: Keyboard dongle
+    KeyboardDongle,
+
+    // The same kinds under the names that the broker and the plugins use
+    LogicalDeviceNone = Unknown,
+    Dongle = PhysicalDongle,
+    Audio = PhysicalAudioDongle,
+    AudioDongle = PhysicalAudioDongle,
+    Pen = PhysicalPen,
+    LogicalDeviceWebcam = LogicalWebcam,
+    Webcam = LogicalWebcam,
+    LogicalDeviceInputPen = LogicalPen,
+    Tablet = LogicalPen,
+    LogicalDeviceWiredAudio = LogicalWiredAudio,
+    Speakers = LogicalWiredAudio,
+    Mouse = LogicalMouse,
+    Keyboard = LogicalKeyboard,
+    LogicalDeviceNotSupported = LogicalNotSupported,
+    LogicalDeviceHeadset = LogicalHeadset,
+    Headset = LogicalHeadset,
+    LogicalDeviceDock = LogicalDock,
+    DockingStation = LogicalDock,
+    LogicalDeviceWirelessAudio = LogicalAirAudio,
+    SoftwareAirAudioAltadOohma = LogicalAirAudio,
+    LogicalDeviceUSBHub = LogicalHub,
+    RTKHUB = LogicalHub,
 }
 
 public enum BatteryStatus
@@ -140,6 +180,19 @@ public enum BatteryStatus
     FullyCharged,
     // Idle state
     Idle,
+    // Plugged in, not charging
+    Discharging,
+
+    // The same states under the names that the broker uses
+    BatteryStatus_Unknown = NotAvailable,
+    BatteryStatus_Bolt = CriticalLow,
+    Critical = CriticalLow,
+    BatteryStatus_Alert = Low,
+    BatteryStatus_Warning = Medium,
+    Normal = Medium,
+    BatteryStatus_Full = Full,
+    BatteryStatus_Charging = Charging,
+    BatteryStatus_PluggedIn = Discharging,
 }
 
 public enum HeadsetConnectionType
@@ -158,7 +211,13 @@ public enum SDKState
     SDK_STATE_SERVER_OFFLINE,
     SDK_STATE_CLIENT_BLOCKED,
     SDK_STATE_CLIENT_UNPAIRED,
-    SDK_STATE_CLIENT_PAIRED
+    SDK_STATE_CLIENT_PAIRED,
+    None = SDK_STATE_NOT_SUPPORTED,
+    SdkMissing = SDK_STATE_NOT_INSTALLED,
+    ServerOffline = SDK_STATE_SERVER_OFFLINE,
+    NotAllowed = SDK_STATE_CLIENT_BLOCKED,
+    NotPaired = SDK_STATE_CLIENT_UNPAIRED,
+    Available = SDK_STATE_CLIENT_PAIRED
 }
 
 [Flags]
@@ -172,7 +231,17 @@ public enum CollaborationMsg
     TeamsNotRunning = 0b00100000,
     ApplicationBlocked = 0b01000000,
     ApplicationUnpaired = 0b10000000,
-    ApplicationPaired = 0b100000000
+    ApplicationPaired = 0b100000000,
+    Unknown = 0b1000000000,
+    NoAction = None,
+    ZClientMissing = ZoomNotInstalled,
+    ZClientIncompatible = ZoomIncompatibleVersion,
+    ZClientAvailable = ZoomUpToDate,
+    TClientMissing = TeamsNotInstalled,
+    TServerOffline = TeamsNotRunning,
+    TClientBlocked = ApplicationBlocked,
+    TClientUnpaired = ApplicationUnpaired,
+    TClientPaired = ApplicationPaired
 }
 
 public enum DonglePairingStatus
@@ -196,7 +265,9 @@ public enum UpdateType
 {
     UpdateTypeFullInstaller = 0,
     UpdateTypeFirmware,
-    UpdateTypeUknown = 0XFF
+    UpdateTypeUknown = 0XFF,
+    Software = UpdateTypeFullInstaller,
+    Firmware = UpdateTypeFirmware
 };
 
 public enum UpdateSeverity
@@ -204,7 +275,8 @@ public enum UpdateSeverity
     UpdateSeverityCritical = 1,
     UpdateSeverityRecommended,
     UpdateSeverityOptional,
-    UpdateSeverityUnknown = 0xFF
+    UpdateSeverityUnknown = 0xFF,
+    Low = UpdateSeverityOptional
 };
 
 public enum ClientStatus
@@ -215,7 +287,12 @@ public enum ClientStatus
     ErrorDisconnected,
     ErrorUnknow,
     ErrorAccessDenied,
-    ErrorNotInstalled
+    ErrorNotInstalled,
+    Disconnected = ErrorDisconnected,
+    AccessDenied = ErrorAccessDenied,
+    Ready = Connected,
+    Running = Connected,
+    User_Connected = Connected
 };
 
 public enum AudioDongleDeviceType

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 
 using PelneVio.Common.Enums;
 
-namespace JalraRix.AlveZo.Broker
+namespace JalraRix.DPeM.Broker
 {
 	/// <summary>
 	/// Describes a logical device

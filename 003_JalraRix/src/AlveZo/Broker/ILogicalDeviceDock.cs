@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 
-namespace JalraRix.AlveZo.Broker
+namespace JalraRix.DPeM.Broker
 {
 	/// <summary>
 	/// Describes a device for getting GetRemoteManagementState

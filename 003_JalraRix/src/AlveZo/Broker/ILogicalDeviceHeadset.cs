@@ -2,7 +2,7 @@ using PelneVio.Common.Enums;
 
 using System;
 
-namespace JalraRix.AlveZo.Broker
+namespace JalraRix.DPeM.Broker
 {
 	/// <summary> 
 	/// Describes a logical device

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 
-namespace JalraRix.AlveZo.Broker
+namespace JalraRix.DPeM.Broker
 {
 	/// <summary>
 	/// Describes a device for Hub logical device

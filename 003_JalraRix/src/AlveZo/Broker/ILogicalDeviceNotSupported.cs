@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 
 using PelneVio.Common.Enums;
 
-namespace JalraRix.AlveZo.Broker
+namespace JalraRix.DPeM.Broker
 {
 	/// <summary>
 	/// Describes a Logical Device that is not supported by our solution

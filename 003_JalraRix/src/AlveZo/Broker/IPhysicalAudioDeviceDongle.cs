@@ -3,7 +3,7 @@ using PelneVio.Common.Enums;
 using System;
 using System.Diagnostics.CodeAnalysis;
 
-namespace JalraRix.AlveZo.Broker
+namespace JalraRix.DPeM.Broker
 {
 	/// <summary>
 	/// Describes represents a physical audio device dongle.

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Timers;
 using PelneVio.Common;
 using PelneVio.Common.Enums;
-using JalraRix.DPeM.Broker.RPC.Helper;
 
 namespace JalraRix.DPeM.Broker
 {

@@ -1,4 +1,3 @@
-using DPeMClientRpcHelper;
 using PelneVio.Common;
 using PelneVio.Common.Enums;
 using JalraRix.DPeM.Broker.COM;

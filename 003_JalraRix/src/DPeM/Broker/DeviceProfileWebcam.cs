@@ -1,5 +1,4 @@
 using PelneVio.Common;
-using JalraRix.DPeM.Broker.Command;
 using JalraRix.DPeM.Broker.Metadata.Webcam;
 using System;
 using System.Collections.Generic;

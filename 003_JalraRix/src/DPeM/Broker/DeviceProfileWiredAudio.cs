@@ -64,7 +64,7 @@ namespace JalraRix.DPeM.Broker
         /// </summary>
         public void ResetToDefault()
         {
-            Common.Logger.LogDebug();
+            Common.Logger.LogDebug(string.Empty);
 
             SetEqualizerProperties(new WiredAudioPresetEQArgs() 
             {
@@ -75,7 +75,7 @@ namespace JalraRix.DPeM.Broker
 
             SetCurrentSelectedPresetId(Preset.Default.Id);
 
-            Common.Logger.LogDebug();
+            Common.Logger.LogDebug(string.Empty);
         }
 
         public bool IsDirty { get; private set; }
@@ -83,7 +83,7 @@ namespace JalraRix.DPeM.Broker
 
         public DeviceProfileWiredAudio(AppProfile appProfile, object comObject)
         {
-            Common.Logger.LogDebug();
+            Common.Logger.LogDebug(string.Empty);
 
             _appProfile= appProfile;
             // The profile object is late-bound through dynamic, so member mismatches show up at
@@ -213,7 +213,7 @@ namespace JalraRix.DPeM.Broker
             // fires only if the result is true.
             UpdateIsDirty();
 
-            Common.Logger.LogDebug();
+            Common.Logger.LogDebug(string.Empty);
         }
 
         public void SetCurrentSelectedPresetId(string presetId)
@@ -238,7 +238,7 @@ namespace JalraRix.DPeM.Broker
                 }
             }
 
-            Common.Logger.LogDebug();
+            Common.Logger.LogDebug(string.Empty);
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace JalraRix.DPeM.Broker
         /// </summary>
         public void SetEqualizerProperties(WiredAudioPresetEQArgs newProperties)
         {
-            Common.Logger.LogDebug();
+            Common.Logger.LogDebug(string.Empty);
 
 
             lock (_customSettings)
@@ -353,7 +353,7 @@ namespace JalraRix.DPeM.Broker
                 }
             }
 
-            Common.Logger.LogDebug();
+            Common.Logger.LogDebug(string.Empty);
         }
 
 
@@ -363,7 +363,7 @@ namespace JalraRix.DPeM.Broker
         /// </summary>
         private void OnCustomSettingsChanged(byte[] data)
         {
-            Common.Logger.LogDebug();
+            Common.Logger.LogDebug(string.Empty);
 
             var newCustomSettings = Util.DeserializeJson<CustomSettings>(data);
             
@@ -398,7 +398,7 @@ namespace JalraRix.DPeM.Broker
 
             UpdateIsDirty();
 
-            Common.Logger.LogDebug();
+            Common.Logger.LogDebug(string.Empty);
         }
 
         /// <summary>

@@ -17,6 +17,7 @@ namespace JalraRix.DPeM.Broker
         ProductivityActions,
         MultimediaActions,
         OtherActions,
+        Application,
     }
 
     public interface IAssignedAction

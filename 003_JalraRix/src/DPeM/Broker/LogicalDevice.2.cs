@@ -1,4 +1,3 @@
-using DeviceConfigEvent;
 using System;
 using System.Runtime.InteropServices;
 using PelneVio.Common;

@@ -1,6 +1,5 @@
 using System;
 using PelneVio.Common;
-using JalraRix.DPeM.ClientRPCHelper;
 
 namespace JalraRix.DPeM.Broker;
 

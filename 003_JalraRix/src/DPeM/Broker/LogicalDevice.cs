@@ -1,5 +1,4 @@
 using PelneVio.Common.Enums;
-using PelneVio.Common.Interfaces;
 using System;
 
 // ReSharper disable once CheckNamespace

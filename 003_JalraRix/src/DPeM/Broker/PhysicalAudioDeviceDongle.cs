@@ -42,7 +42,7 @@ internal class PhysicalAudioDeviceDongle : PhysicalDevice, IPhysicalAudioDeviceD
     /// </summary>
     /// <param name="deviceManager">The device manager instance.</param>
     /// <param name="comObject">The COM object representing the physical device dongle.</param>
-    public PhysicalAudioDeviceDongle(DeviceManager deviceManager, dynamic comObject) : base(deviceManager, comObject)
+    public PhysicalAudioDeviceDongle(DeviceManager deviceManager, dynamic comObject) : base(deviceManager, (object)comObject)
     {
         Logger.LogDebug("Enter");
         try
@@ -140,7 +140,7 @@ internal class PhysicalAudioDeviceDongle : PhysicalDevice, IPhysicalAudioDeviceD
         // id that does not parse as a Guid is ignored, so ActiveDeviceId keeps its previous value
         // and no event is raised. Unlike the other handlers, there is no equality check, so an
         // unchanged id still raises ActiveDeviceIdChanged.
-        if (!_disposed && Guid.TryParse(_comObject.activeRemoteDeviceId, out Guid remoteDeviceId))
+        if (!_disposed && Guid.TryParse((string)_comObject.activeRemoteDeviceId, out Guid remoteDeviceId))
         {
             ActiveDeviceId = remoteDeviceId;
             ActiveDeviceIdChanged?.Invoke(this, remoteDeviceId);

@@ -1,4 +1,4 @@
-namespace JalraRix.AlveZo.Broker.COM
+namespace JalraRix.DPeM.Broker.COM
 {
     /// <summary>
     /// Adapter over a late-bound COM object: each method forwards to one COM member and hands back

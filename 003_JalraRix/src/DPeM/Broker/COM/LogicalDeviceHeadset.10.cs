@@ -1,4 +1,3 @@
-using JalraRix.DPeM.Broker.Com;
 using System;
 
 namespace JalraRix.DPeM.Broker.COM

@@ -1,5 +1,3 @@
-using JalraRix.DPeM.Broker.COM.OBJ;
-using JalraRix.DPeM.Helpers;
 using System;
 
 namespace JalraRix.DPeM.Broker.COM

@@ -1,6 +1,5 @@
 using System;
 using JalraRix.DPeM.Broker.COM;
-using JalraRix.DPeM.Broker.Interop;
 
 namespace JalraRix.DPeM.Broker.COM
 {

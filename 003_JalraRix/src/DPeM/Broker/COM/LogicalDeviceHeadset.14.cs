@@ -1,27 +1,12 @@
 using System;
-using JalraRix.DPeM.Common.Models;
-using static JalraRix.DPeM.Common.SysDevices;
-using static JalraRix.DPeM.Common.SysObjects;
-using static JalraRix.DPeM.Broker.Service.SysServices;
-using static JalraRix.DPeM.Broker.DevOpsProxies;
-using static DPeMClient.Reg;
 
 using static System.Threading.Tasks.Task;
-using static JalraRix.DPeM.Common.FUNCs;
-using static JalraRix.DPeM.Common.ConstVals;
-using static JalraRix.DPeM.Common.Structs;
 
-using JalraRix.DPeM.Broker.Logging;
-using static DPeMClient.MapArrays;
-using DPeMClientRpcHelper;
 using PelneVio.Common;
 
-using JalraRix.DPeM.Broker.WIN;
-using static JalraRix.DPeM.Broker.WIN.WinAPIs;
 
 using System.Security.Principal;
 using System.Runtime.InteropServices.Marshalling;
-using JalraRix.DPeM.Broker.Service;
 
 namespace JalraRix.DPeM.Broker.COM
 {

@@ -1,4 +1,3 @@
-using JalraRix.DPeM.Broker.Com.ClientBroker.WindowsCom;
 using System;
 
 namespace JalraRix.DPeM.Broker.COM

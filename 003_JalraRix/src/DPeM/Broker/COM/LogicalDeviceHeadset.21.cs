@@ -1,5 +1,4 @@
 using System;
-using JalraRix.DPeM.Headsets;
 
 namespace JalraRix.DPeM.Broker.COM
 {

@@ -1,11 +1,3 @@
-using JalraRix.DPeM.Common.Public;
-using JalraRix.DPeM.Common.Public.Devices;
-using JalraRix.DPeM.Common.Public.Devices.Headset;
-using JalraRix.DPeM.Common.Public.Mix;
-using JalraRix.DPeM.Common.Public.Play;
-using static JalraRix.DPeM.Common.Public.EnumMix;
-using static JalraRix.DPeM.Common.Public.EnumPlay;
-using static JalraRix.DPeM.Common.Public.EnumRec;
 
 namespace JalraRix.DPeM.Broker.COM
 {

@@ -1,5 +1,4 @@
 using System;
-using PelneVio.Device.LogicalDevice;
 
 namespace JalraRix.DPeM.Broker.COM
 {

@@ -1,5 +1,4 @@
 using System;
-using JalraRix.DPeM.Broker.Models;
 
 namespace JalraRix.DPeM.Broker.COM
 {

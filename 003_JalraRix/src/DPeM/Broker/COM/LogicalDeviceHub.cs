@@ -1,5 +1,4 @@
 using System;
-using DPeMClientRpcHelper;
 using PelneVio;
 
 namespace JalraRix.DPeM.Broker.COM;

@@ -1,4 +1,3 @@
-using JalraRix.DPeM.Public.Common;
 
 namespace JalraRix.DPeM.Broker.COM;
 

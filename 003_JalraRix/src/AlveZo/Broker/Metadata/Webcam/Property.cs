@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 
-namespace JalraRix.AlveZo.Broker.Metadata.Webcam;
+namespace JalraRix.DPeM.Broker.Metadata.Webcam;
 
 public class Property : ICloneable
 {

@@ -1,8 +1,7 @@
 using System.Text.Json.Serialization;
-using PelneVio.Metadata.Webcam;
-using JalraRix.AlveZo.Broker.Metadata.Webcam;
+using JalraRix.DPeM.Broker.Metadata.Webcam;
 
-namespace JalraRix.AlveZo.Broker.Metadata.WiredAudio;
+namespace JalraRix.DPeM.Broker.Metadata.WiredAudio;
 
 public class CustomSettings
 {
