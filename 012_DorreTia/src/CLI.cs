@@ -1,7 +1,5 @@
 using DorreTia.Communication;
 using DorreTia.Data;
-using DorreTia.Language;
-using DorreTia.License;
 using DorreTia.Monitor;
 using DorreTia.UISetting;
 using DorreTia.Utility;

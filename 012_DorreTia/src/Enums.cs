@@ -20,6 +20,12 @@ namespace DorreTia
         Debug = 0,
         Release = 1,
         Official = 2,
+        // The parts spell the same three levels in other ways.
+        DEBUG = Debug, DEBUG_INFORM = Debug, VERBATIM = Debug, Trace = Debug, Verbose = Debug,
+        INFO = Release, Info = Release, INFORM = Release, INFORMATION = Release, Normal = Release,
+        L_INFO = Release, LOG_LEVEL_INFO = Release, CALIBRATION = Release,
+        WARN = Official, Warn = Official, WARNING = Official, L_WARNING = Official,
+        ERROR = Official, Error = Official, LOG_LEVEL_ERRO = Official, Sys = Official,
     }
 
     public enum ReleaseType

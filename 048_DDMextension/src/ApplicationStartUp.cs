@@ -19,10 +19,9 @@ using DDMextension.SeamlessKVM;
 using DorreTia.Utility;
 using DorreTia.Communication;
 using FortifyUtils;
-using DorreTia.NativeStructures;
+using static DorreTia.Utility.NativeStructures;
 using DDMExtension;
 using DDMExtension.DDMHandler;
-using DDMExtension.FormUI;
 using static DorreTia.Monitor.ClassMonitorControllerBase;
 using DorreTia.UISetting;
 

@@ -19,7 +19,7 @@ namespace DDMExtension
     using DorreTia.Data;
     using DDMextension.BackGroundWorker ; 
     using static DDMExtension.Utility.APIEX ; 
-    using static DorreTia.NativeMethods ; 
+    using static DorreTia.Utility.NativeMethods ; 
     using static DDMExtension.Utility.MISCEX ; 
     using static DorreTia.Monitor.ClassVcpEngine ; 
 

@@ -1,6 +1,5 @@
 using DorreTia;
 using DorreTia.Communication;
-using DorreTia.DdmResearch;
 using System;
 using System.Collections.Generic;
 

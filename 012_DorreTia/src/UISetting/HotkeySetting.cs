@@ -1,8 +1,8 @@
 using DorreTia.Monitor;
 using DorreTia.Utility;
 using DorreTia.Utility.Hotkey;
-using DorreTia.Utility.GamingStructure;
-using DorreTia.Utility.OthersStructure;
+using static DorreTia.Utility.GamingStructure;
+using static DorreTia.Utility.OthersStructure;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using DorreTia.Applications;
 using DorreTia.Monitor;
 using System;
 using System.Collections.Generic;

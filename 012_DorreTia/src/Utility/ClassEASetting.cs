@@ -1,21 +1,15 @@
 using System.Runtime.CompilerServices;
-using DorreTia.FunctionItem;
 using DorreTia.Monitor;
-using DorreTia.Language;
 using System.Diagnostics;
 using System.Drawing;
 using System.Security.Principal;
 using System.Windows;
 using System.Windows.Interop;
 using Microsoft.Win32;
-using static DorreTia.HPIA.ClassHPIA;
-using DorreTia.UILanguage;
 using System.Text.RegularExpressions;
 using System;
 using System.Collections.Generic;
-using DorreTia.DeviceInfo;
 using System.Linq;
-using DorreTia.Response;
 using System.Windows.Controls;
 using System.Runtime;
 

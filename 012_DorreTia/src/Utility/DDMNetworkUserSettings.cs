@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using DorreTia;
-using DorreTia.Data.TelemEventData;
+using static DorreTia.Data.TelemEventData;
 using DorreTia.Communication;
 using NewtonsoftJson = Newtonsoft.Json;
 

@@ -1,6 +1,4 @@
 using DorreTia.Data;
-using DorreTia.Definitions.Monitor;
-using DorreTia.Extensions;
 using DorreTia.Monitor;
 using DorreTia.Utility.Securiry;
 using System;

@@ -1,11 +1,9 @@
-using DorreTia.Directors;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.Eventing.Reader;
 using System.Threading;
-using WinCopies.Util;
 
 #pragma warning disable CS0168 //不顯示 declared but not use的警告訊息
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using DorreTia.Source.Layout;
 using Newtonsoft.Json;
 namespace DorreTia.Utility
 {

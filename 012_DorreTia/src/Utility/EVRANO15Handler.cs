@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Security.AccessControl;
 using System.Security.Principal;
-using DorreTia.Extensions;
 using DorreTia.Monitor;
 
 

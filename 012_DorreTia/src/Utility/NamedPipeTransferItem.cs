@@ -1,4 +1,3 @@
-using DorreTia.Policy;
 using System.Collections.Generic;
 
 namespace DorreTia.Utility

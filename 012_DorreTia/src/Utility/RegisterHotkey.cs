@@ -6,10 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
-using User.UserExit.Result;
-using Win32LogTask;
 using static DorreTia.Utility.NativeMethods;
-using static KVM;
+using DorreTia.Utility.KVM;
 
 namespace DorreTia.Utility
 {

@@ -1,7 +1,5 @@
-using DDMextension.SeamlessKVM.Extensions;
 using DdmCommon;
 using DorreTia;
-using DorreTia.DllExports;
 using SoltarixJsonCommon.Inputs;
 using System.ServiceProcess;
 using FortifyUtils;

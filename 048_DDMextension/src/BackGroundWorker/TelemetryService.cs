@@ -1,9 +1,6 @@
 using DorreTia;
-using DorreTia.BatteryInfo;
 using DorreTia.Data;
-using DorreTia.Data.TelemEventData;
-using DorreTia.Loaders.BIOSUtility;
-using DorreTia.Loaders.DisplayBINs.WMI;
+using static DorreTia.Data.TelemEventData;
 using DorreTia.Monitor;
 using DorreTia.Utility;
 using Microsoft.Win32;

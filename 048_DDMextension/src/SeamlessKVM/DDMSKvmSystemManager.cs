@@ -37,12 +37,9 @@ using System.Text.Json;
 using System.Windows;
 using DalroVan;
 using DalroVan.StateMachine;
-using DdmCommon.Models;
 using DdmCommon.VCP;
 using static SeamlessKVM.SKvmControl;
-using DdmCommon.Interfaces;
 using DdmCommon.Utilities;
-using DdmCommon.Services.SystemEvents;
 
 
 namespace DDMextension.SeamlessKVM

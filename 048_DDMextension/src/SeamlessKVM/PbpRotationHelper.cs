@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
-using DorreTia.Utility.InputSelectStructure;
+using static DorreTia.Utility.InputSelectStructure;
 using MonitorRotation = SeamlessKVM.Common.Proto.MonitorRotation;
 
 namespace DDMextension.SeamlessKVM

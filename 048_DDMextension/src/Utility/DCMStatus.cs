@@ -1,7 +1,6 @@
 using DdmCommon;              using System;
 using System.Windows;
 using DorreTia.Utility;
-using KvmAdapter = DorreTia.AdapterWrapper.KvmAdapter;
 
 namespace DDMextension.Utility
 {

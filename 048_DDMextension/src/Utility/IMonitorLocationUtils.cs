@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Interop;
 using DdmCommon;
-using DorreTia.Wrappers;
 using Point = System.Windows.Point;
 
 namespace DDMextension.Utility

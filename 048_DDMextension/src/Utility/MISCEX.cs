@@ -13,8 +13,8 @@ using System.Windows.Forms;
 using DorreTia;
 using DorreTia.Monitor;
 using DorreTia.Utility;
-using static DorreTia.NativeStructures;
-using static DorreTia.NativeMethods;
+using static DorreTia.Utility.NativeStructures;
+using static DorreTia.Utility.NativeMethods;
 using DorreTia.Communication;
 using System.Reflection;
 using DorreTia.UISetting;
@@ -25,7 +25,7 @@ using System.Security.Cryptography;
 using System.Diagnostics.Eventing.Reader;
 using Microsoft.Win32;
 using DorreTia.Data;
-using DorreTia.Data.TelemEventData;
+using static DorreTia.Data.TelemEventData;
 
 namespace DDMExtension.Utility
 {

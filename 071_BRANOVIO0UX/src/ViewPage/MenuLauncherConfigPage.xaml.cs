@@ -14,7 +14,7 @@ using DorreTia.Utility;
 using System.Windows.Threading;
 using System;
 using DorreTia.Data;
-using DorreTia.Data.TelemEventData;
+using static DorreTia.Data.TelemEventData;
 
 using DDMExtension.DDMHandler;
 using static DorreTia.Utility.SeamlessKVMConfig.CECConfig;

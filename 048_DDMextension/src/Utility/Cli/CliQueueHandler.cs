@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using DorreTia.Utility;
 using System.Text.Json;
-using DorreTia.DRTM;
 using Newtonsoft.Json;
 using DorreTia;
 using System.Runtime.CompilerServices;

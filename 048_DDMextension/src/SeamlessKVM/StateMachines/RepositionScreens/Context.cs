@@ -1,8 +1,6 @@
-using ConsoleDdm;
 using DDMextension.SeamlessKVM.StateMachines.RepositionScreens.States;
 using DdmCommon;
 using DorreTia;
-using DorreTia.DllExports;
 using DorreTia.Utility;
 using SeamlessKVM;
 using SeamlessKVM.Common.Proto;

@@ -12,7 +12,7 @@ using System.Xml.Linq;
 using DDMExtension.Utility;
 using DorreTia;
 using DorreTia.Data;
-using DorreTia.Data.TelemEventData;
+using static DorreTia.Data.TelemEventData;
 using DorreTia.Monitor;
 using DorreTia.Utility;
 using DorreTia.Utility.Securiry;

@@ -1,0 +1,34 @@
+namespace DDMExtension.DDMHandler
+{
+    public partial class DDMHandler { }
+}
+namespace DDMExtension
+{
+    public partial class MouseEngine { }
+}
+namespace DDMExtension.Utility
+{
+    public partial class RegistryWatcher { }
+    public static partial class APIEX { }
+}
+namespace DDMextension.SeamlessKVM
+{
+    public partial interface ISystemEvent { }
+    public partial interface ISystemEventNotification { }
+    public partial interface ISKvmNetworkHelper { }
+    public partial class DDMSKvmDisplayManager { }
+    public enum GearPosition { }
+    public enum ConnectDisconnectIconPosition { }
+}
+namespace DDMextension.SeamlessKVM.StateMachines.RepositionScreens
+{
+    public partial interface IStateMachine { }
+    public partial interface IContext { }
+}
+namespace DDMextension.SeamlessKVM.StateMachines.RepositionScreens.States
+{
+    public partial interface IState { }
+}
+namespace DDMextension.SeamlessKVM.StateMachines.KvmusbSwitch { }
+namespace DDMextension.SeamlessKVM.StateMachines.KvmusbSwitch.States { }
+namespace DDMextension.SeamlessKVM.StateMachines.ForceHubUsbSwitch.States { }
