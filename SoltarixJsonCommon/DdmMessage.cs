@@ -70,3 +70,22 @@ namespace SoltarixJsonCommon
     public class DDM_RESPONSE : DDM_MESSAGE, IDDM_RESPONSE { }
     public class DDM_EVENT : DDM_MESSAGE, IDDM_EVENT { }
 }
+
+namespace SoltarixJsonCommon
+{
+    /// <summary>
+    /// One monitor as the host reports it in GET_MONITOR_INFO_RESPONSE.
+    /// </summary>
+    public class Monitor
+    {
+        public int Index { get; set; }
+        public string ModelName { get; set; } = "";
+        public string SerialNumber { get; set; } = "";
+        public string ServiceTag { get; set; } = "";
+        public string DeviceName { get; set; } = "";
+        public string CapabilityString { get; set; } = "";
+        public bool LimitedSW { get; set; }
+        public bool iMST { get; set; }
+        public bool HybridPBP { get; set; }
+    }
+}

@@ -43,8 +43,8 @@ namespace DDMExtension
         private IntPtr _MoveSizeEndHook;
         private const uint WINEVENT_OUTOFCONTEXT = 0;
         private const uint WINEVENT_SKIPOWNPROCESS = 2;
-        private DorreTia.NativeStructures.RECT DdmRECT;
-        public static DorreTia.NativeStructures.WINDOWINFO tempInfo;
+        private DorreTia.Utility.NativeStructures.RECT DdmRECT;
+        public static DorreTia.Utility.NativeStructures.WINDOWINFO tempInfo;
         private TimeSpan st;
         private TimeSpan ed;
         public static TelemetryService telemetryService;

@@ -1,6 +1,7 @@
 using DdmCommon.VCP;
 using DorreTia;
 using SoltarixJsonCommon;
+using Monitor = SoltarixJsonCommon.Monitor;
 using System;
 
 namespace DdmCommon

@@ -8,19 +8,13 @@ namespace DorreTia.Monitor
 {
     public partial class MonitorInfo { }
     public enum VcpTypes { None }
-    public partial class ClassMonitorControllerBase { }
     public partial class ClassMonitorInfo { }
     public partial class VCP { }
     public partial class VCPItem { }
     public partial class VCPValues { }
-    public partial struct DEVMODE { }
 }
 namespace DorreTia.Utility
 {
-    public static partial class NativeMethods { }
-    public static partial class NativeStructures { }
-    public static partial class DisplayConfigStructure { }
-    public static partial class InputSelectStructure { }
     public partial class PIPPBPStructure { }
     public partial interface IWindowWrapper { }
     public partial class VCPCacheHandler { }
@@ -30,8 +24,6 @@ namespace DorreTia.Utility
     public partial class DDMAppSettings { }
     public partial class DDMCameraSettings { }
     public partial class DDMSettingParams { }
-    public partial struct RECT { }
-    public partial struct DPI_AWARENESS_CONTEXT { }
     public partial class EARect { }
 }
 namespace DorreTia.Utility.Hotkey

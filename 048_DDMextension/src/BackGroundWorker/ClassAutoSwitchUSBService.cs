@@ -1,6 +1,5 @@
 using DdmCommon;
 using DorreTia;
-using SoltarixJsonCommon.Inputs;
 using System.ServiceProcess;
 using FortifyUtils;
 

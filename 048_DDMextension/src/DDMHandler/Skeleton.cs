@@ -2,9 +2,8 @@ namespace DDMExtension.DDMHandler
 {
     public partial class DDMHandler { }
 }
-namespace DDMExtension
+namespace DDMExtension_unused
 {
-    public partial class MouseEngine { }
 }
 namespace DDMExtension.Utility
 {
@@ -16,7 +15,6 @@ namespace DDMextension.SeamlessKVM
     public partial interface ISystemEvent { }
     public partial interface ISystemEventNotification { }
     public partial interface ISKvmNetworkHelper { }
-    public partial class DDMSKvmDisplayManager { }
     public enum GearPosition { }
     public enum ConnectDisconnectIconPosition { }
 }

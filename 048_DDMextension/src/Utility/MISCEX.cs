@@ -1,4 +1,3 @@
-using Platinum_DirectApi;
 using System;
 using System.Collections.Generic;
 using System.Linq;

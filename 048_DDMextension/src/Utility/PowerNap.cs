@@ -79,23 +79,23 @@ public class PowerNap
 
 	internal bool IsWorkstationLocked()
 	{
-		IntPtr hDesktop = DorreTia.NativeMethods.OpenInputDesktop(0u, bInherit: false, 256u);
+		IntPtr hDesktop = DorreTia.Utility.NativeMethods.OpenInputDesktop(0u, bInherit: false, 256u);
 		// Falls back to the "Default" desktop when the input desktop cannot be opened; if neither
 		// opens, the session is reported unlocked.
 		if (hDesktop == IntPtr.Zero)
 		{
-			hDesktop = DorreTia.NativeMethods.OpenDesktop("Default", 0u, bInherit: false, 256u);
+			hDesktop = DorreTia.Utility.NativeMethods.OpenDesktop("Default", 0u, bInherit: false, 256u);
 		}
 		if (hDesktop != IntPtr.Zero)
 		{
 			// A failed SwitchDesktop is taken as locked; the handle is closed on both paths.
-			if (DorreTia.NativeMethods.SwitchDesktop(hDesktop))
+			if (DorreTia.Utility.NativeMethods.SwitchDesktop(hDesktop))
 			{
-				DorreTia.NativeMethods.CloseDesktop(hDesktop);
+				DorreTia.Utility.NativeMethods.CloseDesktop(hDesktop);
 			}
 			else
 			{
-				DorreTia.NativeMethods.CloseDesktop(hDesktop);
+				DorreTia.Utility.NativeMethods.CloseDesktop(hDesktop);
 				return true;
 			}
 		}

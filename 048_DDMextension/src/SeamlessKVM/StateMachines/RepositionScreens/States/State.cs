@@ -1,7 +1,6 @@
 using DdmCommon;
 using DDMextension.SeamlessKVM.StateMachines.KvmusbSwitch;
 using DorreTia;
-using SoltarixJsonCommon.Inputs;
 using SeamlessKVM;
 using SeamlessKVM.Monitor;
 

@@ -1,7 +1,6 @@
 using DdmCommon;
 using DorreTia;
 using DDMextension.SeamlessKVM.StateMachines.KvmusbSwitch;
-using SoltarixJsonCommon.Inputs;
 using SeamlessKVM;
 using SeamlessKVM.Monitor;
 
