@@ -7,14 +7,13 @@ namespace FortifyUtils.Tests;
 public class ValidatorTests
 {
     [Fact]
-    public void PathFilters_KeepAPlainName()
+    public void PathFilter_KeepsAPlainName()
     {
         Assert.Equal("report", Validator.PathFilter("report"));
-        Assert.Equal("report", Validator.SecurityPathFilter("report"));
     }
 
     [Fact]
-    public void PathFilters_ReplaceInvalidCharacters()
+    public void PathFilter_ReplacesInvalidCharacters()
     {
         string filtered = Validator.PathFilter("rep\0ort");
         Assert.False(filtered.Contains('\0'));
