@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using DotNext.Threading;
+using Timeout = System.Threading.Timeout;
 
 namespace Torritix.TechHub.Common;
 

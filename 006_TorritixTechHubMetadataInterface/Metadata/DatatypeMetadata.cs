@@ -12,7 +12,7 @@ public abstract class DatatypeMetadata(DatatypeId datatypeId, string datatypeNam
 {
     public DatatypeId DatatypeId { get; } = datatypeId;
 
-    public string DatatypeName { get; } = datatypeName;
+    public string Name { get; } = datatypeName;
 
     public Version TypeVersion { get; } = typeVersion;
 
@@ -24,7 +24,7 @@ public abstract class DatatypeMetadata(DatatypeId datatypeId, string datatypeNam
 
     public string Description { get; set; }
 
-    public override string ToString() => $"{DatatypeName} ({DatatypeId}) v{TypeVersion}";
+    public override string ToString() => $"{Name} ({DatatypeId}) v{TypeVersion}";
 }
 
 /// <summary>
@@ -32,7 +32,7 @@ public abstract class DatatypeMetadata(DatatypeId datatypeId, string datatypeNam
 /// </summary>
 public class CollectionDatatypeMetadata(DatatypeId datatypeId, string datatypeName, Version typeVersion,
     CommodityType commodityType, string protoFileName, DatatypeState datatypeState, CollectionTrigger collectionTrigger,
-    Volatility volatility, TimeSpan retentionPeriod, TimeSpan minimumCollectionInterval)
+    Volatility volatility, TimeSpan retentionPeriod, TimeSpan defaultCollectionInterval)
     : DatatypeMetadata(datatypeId, datatypeName, typeVersion, commodityType, datatypeState, protoFileName), ICollectionDatatypeMetadata
 {
     public CollectionTrigger CollectionTrigger { get; } = collectionTrigger;
@@ -41,7 +41,7 @@ public class CollectionDatatypeMetadata(DatatypeId datatypeId, string datatypeNa
 
     public TimeSpan RetentionPeriod { get; } = retentionPeriod;
 
-    public TimeSpan MinimumCollectionInterval { get; } = minimumCollectionInterval;
+    public TimeSpan DefaultCollectionInterval { get; } = defaultCollectionInterval;
 }
 
 /// <summary>

@@ -18,7 +18,7 @@ public interface IDatatypeMetadata
 {
     DatatypeId DatatypeId { get; }
 
-    string DatatypeName { get; }
+    string Name { get; }
 
     Version TypeVersion { get; }
 
@@ -42,7 +42,7 @@ public interface ICollectionDatatypeMetadata : IDatatypeMetadata
 
     TimeSpan RetentionPeriod { get; }
 
-    TimeSpan MinimumCollectionInterval { get; }
+    TimeSpan DefaultCollectionInterval { get; }
 }
 
 public enum CommodityType

@@ -1,6 +1,3 @@
-using System.Security.Cryptography;
-using System.Text;
-
 namespace Torritix.TechHub.Sdk.Common.Identifiers;
 
 /// <summary>
@@ -20,7 +17,7 @@ public sealed class ItemId(string value) : Identifier(value)
 
 public sealed class DatatypeId(string value) : Identifier(value);
 
-public sealed class ClientAppId(string value) : Identifier(value);
+public sealed class ClientAppId(string value) : GuidIdentifier<ClientAppId>(value);
 
 public sealed class TransmissionId(string value) : GuidIdentifier<TransmissionId>(value);
 
@@ -43,17 +40,3 @@ public sealed class DatatypeStateChangeRequestId(string value) : GuidIdentifier<
 public sealed class CommodityEventSubscriptionId(string value) : GuidIdentifier<CommodityEventSubscriptionId>(value);
 
 public sealed class CommodityInterfaceId(string value) : Identifier(value);
-
-/// <summary>
-/// The id of a transmission that aggregates others: derived from the ids of its units, so the same units
-/// always give the same id whatever their order.
-/// </summary>
-public static class AggregateTransmissionId
-{
-    public static TransmissionId New(IEnumerable<TransmissionId> unitIds)
-    {
-        var joined = string.Join("|", unitIds.Select(x => x.Value.ToUpperInvariant()).Order(StringComparer.Ordinal));
-        var hash = SHA256.HashData(Encoding.UTF8.GetBytes(joined));
-        return new TransmissionId(new Guid(hash.AsSpan(0, 16)).ToString("B"));
-    }
-}

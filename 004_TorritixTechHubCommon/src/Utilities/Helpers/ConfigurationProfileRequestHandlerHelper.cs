@@ -79,7 +79,7 @@ public class ConfigurationProfileRequestHandlerHelper : DebugExProperty
         // A null profile list is an error here, whereas activation simply returns when there are
         // no profiles.
         var configurationProfiles = await LoadConfigurationProfilesAsync(ct)
-            ?? throw new ArgumentNullException(nameof(configurationProfiles), "No configuration profiles exist");
+            ?? throw new ArgumentNullException("configurationProfiles", "No configuration profiles exist");
 
         var registeredApps = await _registrationSupport.GetRegisteredAppsAsync(ct);
 

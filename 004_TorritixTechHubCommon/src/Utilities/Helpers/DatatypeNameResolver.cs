@@ -16,7 +16,7 @@ public static class DatatypeNameResolver
     {
         var names = new Dictionary<DatatypeId, string>();
 
-        var exportedTypes = typeof(Torritix.TechHub.Datatypes.CpuStaticInfo).Assembly.ExportedTypes.Concat(typeof(Torritix.TechHub.AnalyticsDatatypes.CpuAnalysis).Assembly.ExportedTypes);
+        var exportedTypes = typeof(Torritix.TechHub.Datatypes.CpuStaticInfo).Assembly.ExportedTypes.Concat(typeof(Torritix.TechHub.AnalyticsDatatypes.IAnalysisTarget).Assembly.ExportedTypes);
 
         // Each matching type needs a public parameterless constructor, or CreateInstance throws
         // and the lookup table is never built.

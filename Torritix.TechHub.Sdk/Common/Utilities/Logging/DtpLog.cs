@@ -1,4 +1,5 @@
-using System.Diagnostics;
+using Torritix.Client.Framework.Common;
+using Torritix.Client.Framework.Common.Logging;
 
 namespace Torritix.TechHub.Sdk.Common.Utilities.Logging;
 
@@ -18,6 +19,11 @@ public enum DtpLogLevel
 public interface IDtpLog
 {
     string Name { get; }
+
+    /// <summary>
+    /// The same log as the client framework's <see cref="ILog"/>, for framework classes that take one.
+    /// </summary>
+    ILog DcfLog { get; }
 
     IDtpLog Log(DtpLogLevel level, Exception exception, string message);
 
@@ -39,20 +45,37 @@ public interface IDtpLog
 }
 
 /// <summary>
-/// The log that <see cref="Create"/> hands out: it writes one line per entry to the process's trace listeners.
+/// The log that <see cref="Create"/> hands out: it writes through the client framework's log of the same name.
 /// </summary>
 public class DtpLog : IDtpLog
 {
-    protected DtpLog(string name) => Name = name;
+    protected DtpLog(string name)
+    {
+        Name = name;
+        DcfLog = new FrameworkLog(name);
+    }
 
     public string Name { get; }
+
+    public ILog DcfLog { get; }
 
     public static IDtpLog Create(string name) => new DtpLog(name);
 
     public virtual IDtpLog Log(DtpLogLevel level, Exception exception, string message)
     {
-        var text = exception is null ? message : message is null ? exception.ToString() : $"{message}: {exception}";
-        System.Diagnostics.Trace.WriteLine($"{DateTimeOffset.Now:O} [{level}] {Name}: {text}");
+        message ??= exception?.Message ?? string.Empty;
+        switch (level)
+        {
+            case DtpLogLevel.Error when exception is not null: DcfLog.Error(exception, message); break;
+            case DtpLogLevel.Error: DcfLog.Error(message); break;
+            case DtpLogLevel.Warning when exception is not null: DcfLog.Warning(exception, message); break;
+            case DtpLogLevel.Warning: DcfLog.Warning(message); break;
+            case DtpLogLevel.Info: DcfLog.Info(exception is null ? message : $"{message} {exception}"); break;
+            case DtpLogLevel.Debug when exception is not null: DcfLog.Debug(exception, message); break;
+            case DtpLogLevel.Debug: DcfLog.Debug(message); break;
+            default: DcfLog.Trace(exception is null ? message : $"{message} {exception}"); break;
+        }
+
         return this;
     }
 }
@@ -78,6 +101,8 @@ public class SwitchableLog(IDtpLog log, IDtpLog switchedLog, Func<bool> switchCo
 
     public string Name => log.Name;
 
+    public ILog DcfLog => log.DcfLog;
+
     public IDtpLog Log(DtpLogLevel level, Exception exception, string message)
     {
         (switchCondition() ? switchedLog : log).Log(level, exception, message);
@@ -91,6 +116,8 @@ public class SwitchableLog(IDtpLog log, IDtpLog switchedLog, Func<bool> switchCo
 public class PrivilegedLog(IDtpLog log) : IDtpLog
 {
     public string Name => log.Name;
+
+    public ILog DcfLog => log.DcfLog;
 
     public IDtpLog Log(DtpLogLevel level, Exception exception, string message)
     {

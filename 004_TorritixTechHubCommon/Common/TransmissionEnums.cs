@@ -1,0 +1,35 @@
+namespace Torritix.TechHub.Common;
+
+/// <summary>
+/// When a workflow's data is transmitted.
+/// </summary>
+public enum TransmissionScheduleTime
+{
+    Realtime,
+    Midnight,
+    OnWorkflowDatasetReady,
+}
+
+/// <summary>
+/// Why a scheduled transmission did not happen.
+/// </summary>
+public enum NonTransmissionReasonKind
+{
+    NoTelemetryConsent,
+    NoUploadableData,
+    DtpInternalError,
+    NotAttempted,
+    NightlyReportNotAvailable,
+}
+
+/// <summary>
+/// The kinds of bundles that the orchestrator transmits.
+/// </summary>
+public enum BundleType
+{
+    CollectionsAndAnalysesResults,
+    CollectionAnalysis,
+    Alert,
+    DTMStandardDaily,
+    DTMDUODaily,
+}
