@@ -87,9 +87,21 @@ namespace JalraRix.DPeM.Broker
                 Assembly.LoadFrom(assemblyPath);
             }
             Type? type = AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => a.GetTypes())
+                .SelectMany(LoadableTypes)
                 .FirstOrDefault(t => t.GetCustomAttribute<ProgIdAttribute>()?.Value == ProgId);
             return type == null ? null : Activator.CreateInstance(type);
+        }
+
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.Where(t => t != null)!;
+            }
         }
     }
 

@@ -1,0 +1,111 @@
+using DeviceService.Stub;
+using JalraRix.DPeM.Broker;
+using PelneVio.Common.Enums;
+using Torritix.TechHub.Common.Peripheral;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+using Torritix.TechHub.Sdk.Common.Utilities.Logging;
+
+namespace Peripheral.Tests;
+
+[Collection("device service")]
+public class BrokerTests(DeviceServiceFixture fixture)
+{
+    private static ILogicalDevice3 Find(IClient client, StandInObject device)
+    {
+        var id = Guid.Parse((string)device["id"]);
+        return client.DeviceManager.Devices.SelectMany(p => p.Devices).OfType<ILogicalDevice3>().FirstOrDefault(d => d.Id == id);
+    }
+
+    [Fact]
+    public void A_mouse_that_the_service_adds_reads_sets_and_reports_its_dpi()
+    {
+        var mouse = fixture.AddDevice(DeviceType.Dongle, DeviceType.Mouse, DeviceInterfaceType.USB, "Test Mouse", d =>
+        {
+            d["isDPILevelSupported"] = true;
+            d["dpiLevel"] = 2;
+        });
+        DeviceServiceFixture.WaitUntil(() => Find(fixture.Client, mouse) != null);
+        var device = Find(fixture.Client, mouse);
+        Assert.Equal(2, device.DpiLevel);
+        Assert.True(device.IsDPILevelSupported);
+
+        int reported = -1;
+        device.DpiLevelChanged += (_, level) => reported = level;
+        device.SetDPILevel(4);
+
+        Assert.Equal(4, mouse["dpiLevel"]);
+        Assert.Equal(4, reported);
+        Assert.Equal(4, device.DpiLevel);
+    }
+
+    [Fact]
+    public void A_global_switch_is_stored_by_the_service_and_reported_back()
+    {
+        var settings = fixture.Client.SettingsManager;
+        bool? reported = null;
+        settings.IsAnalyticsEnabledChanged += value => reported = value;
+
+        settings.SetIsAnalyticsEnabled(false);
+
+        Assert.False(settings.IsAnalyticsEnabled);
+        Assert.False(reported);
+        Assert.Equal("False", fixture.Service.Settings.getVolatileSetting(true, "IsAnalyticsEnabled"));
+    }
+
+    [Fact]
+    public void The_device_filter_keeps_only_its_kind_and_refuses_an_item_it_does_not_hold()
+    {
+        var filter = new DeviceFilterManager(DtpLog.Create("test"), fixture.Client.DeviceManager, DeviceInterfaceType.Audio, new List<DeviceType> { DeviceType.Speakers });
+        int before = filter.GetPeripheralList().Count;
+        var physical = BrokerService.NewDevice((int)DeviceType.PhysicalWiredAudio, (int)DeviceInterfaceType.Audio, "Speaker");
+        var keyboard = BrokerService.NewDevice((int)DeviceType.Keyboard, (int)DeviceInterfaceType.Audio, "Not a speaker");
+        var speaker = BrokerService.NewDevice((int)DeviceType.Speakers, (int)DeviceInterfaceType.Audio, "Speaker");
+        fixture.Service.AddPhysicalDevice(physical);
+        fixture.Service.AddLogicalDevice(physical, keyboard);
+        fixture.Service.AddLogicalDevice(physical, speaker);
+
+        Assert.Equal(before + 1, filter.GetPeripheralList().Count);
+        int index = filter.DeviceIndex(Guid.Parse((string)speaker["id"]));
+        Assert.IsAssignableFrom<ILogicalWiredAudio>(filter.DeviceAt<IDevice>(new ItemId("peripherals.speaker." + index)));
+        Assert.Throws<NotSupportedException>(() => filter.DeviceIndex(Guid.Parse((string)keyboard["id"])));
+        Assert.Throws<NotSupportedException>(() => filter.DeviceAt<IDevice>(new ItemId("peripherals.speaker." + (index + 1))));
+    }
+}
+
+public class PeripheralItemIdTests
+{
+    [Fact]
+    public void An_item_id_splits_into_base_name_and_slot_index()
+    {
+        var slotted = new PeripheralItemId(new ItemId("peripherals.mouse.2"));
+        Assert.Equal("peripherals.mouse", slotted.BaseName);
+        Assert.Equal(2, slotted.ItemIndex);
+        Assert.True(slotted.HasItemIndex);
+
+        var whole = new PeripheralItemId(new ItemId("peripherals.mouse"));
+        Assert.False(whole.HasItemIndex);
+        Assert.Equal("peripherals.mouse", whole.BaseName);
+
+        Assert.Equal("peripherals.mouse.3", new PeripheralItemId("peripherals.mouse", 3).ToItemId().ToString());
+        Assert.Equal("peripherals.mouse", new PeripheralItemId("peripherals.mouse", -1).ItemName);
+    }
+}
+
+public class EventHandlerIndexTests
+{
+    [Fact]
+    public async Task A_subscription_receives_its_item_events_until_removed()
+    {
+        var index = new EventHandlerIndex(DtpLog.Create("test"));
+        var item = new ItemId("peripherals.mouse.0");
+        var received = new TaskCompletionSource<EventArgs>();
+        var id = await index.AddEventAsync(item, "DpiLevelChanged", (_, e) => received.TrySetResult(e));
+
+        var args = new EventArgs();
+        index.InvokeEvent(item, "DpiLevelChanged", args);
+        Assert.Same(args, await received.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+
+        await index.RemoveEventAsync(id);
+        await Assert.ThrowsAsync<ArgumentException>(() => index.RemoveEventAsync(id));
+    }
+}
