@@ -1,0 +1,9 @@
+namespace NGA.ThickClient.Interfaces.Analytics
+{
+  /// <summary>
+  /// The console's telemetry for a plugin.
+  /// </summary>
+  public interface ITelemetryService : IDisposable
+  {
+  }
+}
