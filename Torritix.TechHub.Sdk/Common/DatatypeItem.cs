@@ -39,6 +39,11 @@ public class DatatypeItem : IDatatypeItem
     public string PluginId { get; set; }
 
     public string PluginVersion { get; set; }
+
+    /// <summary>
+    /// Whether the value has been stripped of personal data.
+    /// </summary>
+    public bool AnonymizedData { get; set; }
 }
 
 /// <summary>
@@ -77,6 +82,21 @@ public static class DatatypeItemExtensions
     {
         var value = new T();
         value.MergeFrom(blob ?? []);
+        return value;
+    }
+
+    /// <summary>
+    /// Parses an item's value as the protobuf datatype of the given type; null when the type is not one.
+    /// </summary>
+    public static IMessage Deserialize(this IDatatypeItem item, Type datatypeType)
+    {
+        if (datatypeType == null || !typeof(IMessage).IsAssignableFrom(datatypeType))
+        {
+            return null;
+        }
+
+        var value = (IMessage)Activator.CreateInstance(datatypeType);
+        value.MergeFrom(item.SerializedBlob ?? []);
         return value;
     }
 }
