@@ -2,15 +2,12 @@ using System.Diagnostics;
 using System.Text;
 using Torritix.DTM.ConfigurationManager;
 using Torritix.DTM.ConfigurationManager.AppProfiles;
-using Torritix.DTM.ConfigurationManager.AppProfiles.Models;
 using Torritix.DTM.ConfigurationManager.Interfaces;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
-using Torritix.TechHub.Configuration;
 using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
-using Torritix.TechHub.Sdk.Common.PluginInterfaces.Orchestrator;
 using Torritix.TechHub.Sdk.Common.Utilities.Extensions;
 using Torritix.TechHub.Sdk.Common.Utilities.Helpers;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
@@ -26,7 +23,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Win32;
 using NGA.Manager.Interfaces;
 using System.Linq;
-using Torritix.TechHub.Transmission.TransmissionManager.Interfaces;
 
 namespace Torritix.DTM.ConfigurationManager;
 

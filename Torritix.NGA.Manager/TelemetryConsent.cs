@@ -1,0 +1,70 @@
+using Microsoft.Win32;
+using NGA.Manager.Interfaces;
+using Torritix.Client.Framework.Common.Annotations;
+using Torritix.Client.Framework.Interfaces;
+
+namespace Torritix.NGA.Manager;
+
+/// <summary>
+/// Answers whether the user consented to telemetry: the value that the client's preferences store
+/// (HKLM\SOFTWARE\Torritix\DCFShared\Telemetry, TelemetryConsent). A change is noticed when the value is read again.
+/// </summary>
+[Plugin("{3B0E026C-40B7-4914-9067-42BEDCE5609F}", "Telemetry Consent Plugin", Version = "3.6.7.9056", Description = "Provides the user's telemetry consent")]
+[PublishedInterface(typeof(ITelemetryConsent))]
+public class TelemetryConsent : BaseAgentPlugin, ITelemetryConsent
+{
+    internal const string TelemetryKey = "SOFTWARE\\Torritix\\DCFShared\\Telemetry";
+    internal const string ConsentValue = "TelemetryConsent";
+
+    private readonly Func<bool> _readConsent;
+    private bool? _lastConsent;
+
+    public TelemetryConsent(IAgent agent)
+        : this(agent, ReadRegistryConsent)
+    {
+    }
+
+    internal TelemetryConsent(IAgent agent, Func<bool> readConsent)
+        : base(agent, "TelemetryConsent")
+    {
+        _readConsent = readConsent;
+    }
+
+    public event EventHandler TelemetryConsentChanged;
+
+    public Task<TelemetryConsentResult> GetTelemetryConsentAsync(CancellationToken ct = default)
+    {
+        ct.ThrowIfCancellationRequested();
+        bool consent;
+        try
+        {
+            consent = _readConsent();
+        }
+        catch (Exception e)
+        {
+            throw new GetTelemetryConsentException("The telemetry consent could not be read", e);
+        }
+
+        bool? previous = _lastConsent;
+        _lastConsent = consent;
+        if (previous.HasValue && previous != consent)
+        {
+            Log.Info("Telemetry consent changed to {0}", consent);
+            TelemetryConsentChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        return Task.FromResult(new TelemetryConsentResult(consent));
+    }
+
+    private static bool ReadRegistryConsent()
+    {
+        using RegistryKey key = Registry.LocalMachine.OpenSubKey(TelemetryKey);
+        return key?.GetValue(ConsentValue) switch
+        {
+            int number => number != 0,
+            string text when bool.TryParse(text, out bool flag) => flag,
+            string text when int.TryParse(text, out int number) => number != 0,
+            _ => false,
+        };
+    }
+}
