@@ -132,7 +132,5 @@ namespace NGA.ThickClient.ConsoleApp
         }
       }
     }
-
-    public void Invoke(Action action) => _window.Dispatcher.Invoke(action);
   }
 }

@@ -1,10 +1,9 @@
 namespace NGA.ThickClient.Interfaces
 {
   /// <summary>
-  /// Runs work on the console's UI thread.
+  /// The console's UI thread, handed to the page view models.
   /// </summary>
   public interface IDispatcherWrapper
   {
-    void Invoke(Action action);
   }
 }

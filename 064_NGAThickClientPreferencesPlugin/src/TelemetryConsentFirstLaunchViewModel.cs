@@ -1,6 +1,6 @@
-using Torritix.Client.Framework.Common;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
+using Torritix.Client.Framework.Common;
 using NGA.ThickClient.PreferencesPlugin.Interfaces;
 
 namespace NGA.ThickClient.PreferencesPlugin

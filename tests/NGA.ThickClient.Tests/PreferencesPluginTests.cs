@@ -1,6 +1,8 @@
 using System.Text.RegularExpressions;
 using NGA.ThickClient.Interfaces;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using NGA.ThickClient.PreferencesPlugin;
+using NGA.ThickClient.PreferencesPlugin.Interfaces;
 using NGA.ThickClient.PreferencesPlugin.Services;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.UX.WPF;
@@ -9,14 +11,14 @@ using Xunit;
 namespace NGA.ThickClient.Tests;
 
 /// <summary>
-/// The preferences plugin's start: the first-launch consent page is queued only while no consent
-/// has been confirmed.
+/// The preferences plugin: the first-launch consent page is queued at start only while no consent
+/// has been confirmed; its page reads and stores the user's choices.
 /// </summary>
-public sealed class FirstLaunchTests : IDisposable
+public sealed class PreferencesPluginTests : IDisposable
 {
     private readonly TestConsole _console = new TestConsole();
 
-    public FirstLaunchTests()
+    public PreferencesPluginTests()
     {
         RegistryWrapper.LocalMachine = new TestRegistry();
     }
@@ -44,7 +46,7 @@ public sealed class FirstLaunchTests : IDisposable
     public void Start_WithConsentConfirmedByTheConsentService_QueuesNothing()
     {
         _console.Plugins[new Guid("{9C0454AA-6B66-49A8-9AEE-33E8869923A2}")] = new TelemetryConsentFirstLaunchPlugin(_console);
-        new TelemetryConsentService(_console, _console.CreateLog("test")).SetTelemetryConsent(false);
+        new TelemetryConsentService(_console, _console).SetTelemetryConsent(false);
 
         using (var plugin = new NgaPreferencesPlugin(_console, _console, _console, _console))
         {
@@ -52,6 +54,26 @@ public sealed class FirstLaunchTests : IDisposable
         }
 
         Assert.Empty(_console.Queued);
+    }
+
+    [Fact]
+    public void PreferencesPage_ShowsTheStoredChoicesAndStoresTheChangedOnesWhenLeft()
+    {
+        new TelemetryConsentService(_console, _console).SetTelemetryConsent(true);
+        using var plugin = new NgaPreferencesPlugin(_console, _console, _console, _console);
+
+        plugin.OnShown();
+        plugin.OnActivated();
+        var page = (PreferencesViewModel)NgaPreferencesPlugin.PreferencesPluginIoc.GetService<IPreferencesViewModel>();
+        var consent = (TelemetryConsentViewModelBase)page.TelemetryConsent;
+        Assert.True(consent.IsTelemetryEnabled);
+        Assert.True(page.NotificationsEnabled);
+        consent.IsTelemetryEnabled = false;
+        page.NotificationsEnabled = false;
+        plugin.OnDeactivated();
+
+        Assert.False(plugin.TelemetryConsentService.GetTelemetryConsent());
+        Assert.False(new NotificationPreferenceService(_console, _console).GetNotificationPreference());
     }
 
     /// <summary>
@@ -89,7 +111,7 @@ public sealed class FirstLaunchTests : IDisposable
 
         public string ProductRegKey => "SOFTWARE\\Torritix\\NGA";
 
-        public string ConsoleDataDirectory { get; } = Path.Combine(Path.GetTempPath(), "nga-console-" + Guid.NewGuid().ToString("N"));
+        public string ConsoleDataDirectory { get; } = Directory.CreateTempSubdirectory("nga-console-").FullName;
 
         public ILog CreateLog(string logId) => this;
 
@@ -116,8 +138,6 @@ public sealed class FirstLaunchTests : IDisposable
         public void AddGearMenuItem(GearMenuItem item, int position) => GearMenuItems.Add(item);
 
         public void Enqueue(PrioritizedShowPlugin plugin, int priority) => Queued.Add((plugin, priority));
-
-        public void Invoke(Action action) => action();
 
         public void Trace(string message, params object[] args) { }
 
