@@ -28,11 +28,6 @@ public class CollectionDatatypeItem<T> : DatatypeItem<T>, ICollectionDatatypeIte
 }
 
 /// <summary>
-/// A collected value handed to an analysis: the value and when it was taken.
-/// </summary>
-public record CollectionSample<T>(T Data, DateTimeOffset Timestamp, ItemId ItemId) where T : class, IMessage<T>, new();
-
-/// <summary>
 /// Tells that a collector has a new value of a datatype for an item.
 /// </summary>
 public class DatatypeValueChangedArg(DateTimeOffset timestamp, DatatypeId datatypeId, ItemId itemId) : EventArgs

@@ -31,13 +31,3 @@ public class UnavailablePluginDependencyException : DtpException
 
     public UnavailablePluginDependencyException(string message, Exception innerException) : base(message, innerException) { }
 }
-
-/// <summary>
-/// An analysis lacks the collected data it depends on.
-/// </summary>
-public class InsufficientAnalyticsDependenciesException : DtpException
-{
-    public InsufficientAnalyticsDependenciesException(string message) : base(message) { }
-
-    public InsufficientAnalyticsDependenciesException(string message, Exception innerException) : base(message, innerException) { }
-}

@@ -1,4 +1,7 @@
 using System.Reflection;
+using Google.Protobuf;
+using Torritix.TechHub.Metadata;
+using Torritix.TechHub.Sdk.Metadata;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Common.PluginInterfaces.Analytics;
 using Torritix.TechHub.Sdk.Common;
@@ -9,9 +12,21 @@ using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 namespace Torritix.TechHub.Common.Utilities.BaseClasses;
 
 /// <summary>
+/// Base of the plugins whose methods compute datatypes of the metadata kind TMetadata from collected samples.
+/// </summary>
+public abstract class BaseAnalyticsMethodRegistration<TMetadata>(IAgent agent, string logId) : BaseAgentPlugin(agent, logId)
+    where TMetadata : IDatatypeMetadata
+{
+    /// <summary>
+    /// A collected value handed to an analytics method: the value and when it was taken.
+    /// </summary>
+    public record CollectionSample<T>(T Data, DateTimeOffset Timestamp, ItemId ItemId) where T : class, IMessage<T>, new();
+}
+
+/// <summary>
 /// Holds the attributes of analyzers, so an analyzer names them plainly or as <c>BaseAnalyzer.AnalysisMethod</c>.
 /// </summary>
-public abstract class BaseAnalyzer(IAgent agent, string logId) : BaseAgentPlugin(agent, logId)
+public abstract class BaseAnalyzer(IAgent agent, string logId) : BaseAnalyticsMethodRegistration<AnalysisDatatypeMetadata>(agent, logId)
 {
     /// <summary>
     /// Marks the method that computes an analysis datatype from its dependencies:
@@ -114,28 +129,21 @@ public abstract class BaseAnalyzerPlugin : BaseAnalyzer
 
         var arguments = constructor.GetParameters().Select(parameter =>
         {
-            var sampleType = PluginMethods.ItemDatatype(parameter.ParameterType, typeof(CollectionSample<>));
-            var datatypeId = PluginMethods.DatatypeIdOf(sampleType);
-            if (sampleType == null || datatypeId == null)
+            var sampleType = parameter.ParameterType.IsGenericType ? parameter.ParameterType.GetGenericArguments()[0] : null;
+            var datatype = sampleType != null ? PluginMethods.ItemDatatype(sampleType, typeof(CollectionSample<>)) : null;
+            var datatypeId = PluginMethods.DatatypeIdOf(datatype);
+            if (datatypeId == null)
             {
                 return null;
             }
 
-            var samples = collectedItems
-                .Where(item => item.DatatypeId == datatypeId)
-                .OrderBy(item => item.Timestamp)
-                .Select(item => Activator.CreateInstance(typeof(CollectionSample<>).MakeGenericType(sampleType),
-                    item.Deserialize(sampleType), item.Timestamp, item.ItemId))
-                .ToList();
-
-            if (samples.Count == 0)
+            var samples = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(sampleType));
+            foreach (var item in collectedItems.Where(item => item.DatatypeId == datatypeId).OrderBy(item => item.Timestamp))
             {
-                return null;
+                samples.Add(Activator.CreateInstance(sampleType, item.Deserialize(datatype), item.Timestamp, item.ItemId));
             }
 
-            var typed = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(CollectionSample<>).MakeGenericType(sampleType)));
-            samples.ForEach(s => typed.Add(s));
-            return (object)typed;
+            return samples.Count == 0 ? null : (object)samples;
         }).ToArray();
 
         return constructor.Invoke(arguments);

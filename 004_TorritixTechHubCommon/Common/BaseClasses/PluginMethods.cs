@@ -65,7 +65,7 @@ internal static class PluginMethods
     {
         if (returnType.IsGenericType && returnType.GetGenericTypeDefinition() == genericItemType)
         {
-            return returnType.GetGenericArguments()[0];
+            return returnType.GetGenericArguments()[^1];
         }
 
         return returnType.IsGenericType
