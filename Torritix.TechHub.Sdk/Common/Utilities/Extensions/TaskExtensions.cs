@@ -52,15 +52,6 @@ public static class TaskExtensions
             }
         }
     }
-
-    /// <summary>
-    /// Like <see cref="SafeInvoke{T}"/>, on the thread pool. A missing handler is an error.
-    /// </summary>
-    public static Task SafeInvokeAsync<T>(this Delegate handler, object sender, T args)
-    {
-        ArgumentNullException.ThrowIfNull(handler, nameof(handler));
-        return Task.Run(() => handler.SafeInvoke(sender, args));
-    }
 }
 
 /// <summary>
