@@ -1,33 +1,10 @@
-using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
-using Torritix.Client.Framework.Common.PluginConditions;
 using NGA.ThickClient.Interfaces;
 
 namespace NGA.ThickClient.ConsoleApp
 {
-  /// <summary>
-  /// The telemetry consent plugin that the preferences page requires: it reports itself running
-  /// once started, which the preferences page follows to check the first-launch consent.
-  /// </summary>
-  [Plugin("{3B0E026C-40B7-4914-9067-42BEDCE5609F}", "Telemetry consent plugin", Version = "1.0.0", Category = Category.Framework)]
-  public class TelemetryConsentPlugin : IThickClientPlugin, IFrameworkPluginConditionNotification
-  {
-    private PluginCondition _condition = new CreatedPluginCondition();
-
-    public event EventHandler PluginConditionChangeHandler;
-
-    public Task<PluginCondition> CurrentConditionAsync() => Task.FromResult(_condition);
-
-    public void OnStartPlugin() => SetCondition(new PluginRunningCondition());
-
-    public void OnStopPlugin() => SetCondition(new PluginStoppedCondition());
-
-    private void SetCondition(PluginCondition condition)
-    {
-      _condition = condition;
-      PluginConditionChangeHandler?.Invoke(this, EventArgs.Empty);
-    }
-  }
+  // The telemetry consent plugin {3B0E026C-...} that the preferences page also requires is the agent's
+  // (Torritix.NGA.Manager); the page resolves it dynamically, so the console runs without it.
 
   /// <summary>
   /// The console's local telemetry plugin that the preferences page requires; no part calls more of it.
