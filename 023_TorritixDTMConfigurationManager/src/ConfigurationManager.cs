@@ -540,8 +540,8 @@ public class ConfigurationManager : IAgentPlugin,
 
         try
         {
-            _isConsentGiven = await _telemetryConsent.GetTelemetryConsentAsync()
-                                                     .ConfigureAwait(false);
+            _isConsentGiven = (await _telemetryConsent.GetTelemetryConsentAsync()
+                                                     .ConfigureAwait(false)).TelemetryConsentValue;
         }
         catch (GetTelemetryConsentException)
         {

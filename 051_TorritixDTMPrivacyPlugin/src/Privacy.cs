@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Interfaces;
-using Torritix.DTM.PrivacyPlugin.Extensions;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces;
 using Torritix.DTM.PrivacyPlugin.Interfaces;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
@@ -377,7 +377,7 @@ namespace Torritix.DTM.PrivacyPlugin
 
             try
             {
-                _log.Trace((string)$"Anonymizing Payload Unit. Count: {payloadUnit.Content.Count}");
+                _log.Trace((string)$"Anonymizing Payload Unit. Count: {payloadUnit.Content.Count()}");
 
                 // Any item whose datatype kind does not match, or which fails to deserialize, is
                 // left out of the returned list. That item is dropped from the rebuilt payload

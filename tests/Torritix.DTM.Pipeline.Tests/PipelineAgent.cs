@@ -1,0 +1,48 @@
+using Torritix.Client.Framework.Agent;
+using Torritix.UnifiedAgent.Common;
+using Xunit;
+
+namespace Torritix.DTM.Pipeline.Tests;
+
+/// <summary>
+/// Runs the agent on the pipeline's plugin assemblies (from the test's folder) until it has started them; the
+/// persistent store goes to a folder of the test's own.
+/// </summary>
+public sealed class PipelineAgent : IDisposable
+{
+    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+    private readonly Thread _thread;
+
+    public PipelineAgent(params string[] pluginAssemblies)
+    {
+        DataFolder = Directory.CreateTempSubdirectory("pipeline-tests").FullName;
+        Environment.SetEnvironmentVariable("TORRITIX_TECHHUB_DATA", DataFolder);
+        Agent = new Agent(new UnifiedAgentConfig(Guid.NewGuid(), Guid.NewGuid())
+        {
+            ProductName = "Pipeline test agent",
+            PluginWildcards = pluginAssemblies,
+            AllowUnelevatedExecution = true,
+            MultiSessionAgent = true,
+            PluginsToPublish = new List<Guid>(),
+        });
+        using var started = new ManualResetEventSlim();
+        Agent.PluginsStarted += (_, _) => started.Set();
+        _thread = new Thread(Agent.RunAndBlock);
+        _thread.Start();
+        Assert.True(started.Wait(Timeout), "the agent did not start its plugins");
+    }
+
+    public Agent Agent { get; }
+
+    public string DataFolder { get; }
+
+    public T Plugin<T>() where T : class => Assert.IsAssignableFrom<T>(Agent.PluginManager.FindPluginByType<T>());
+
+    public void Dispose()
+    {
+        Agent.StopAgent();
+        _thread.Join(Timeout);
+        Agent.Dispose();
+        Directory.Delete(DataFolder, true);
+    }
+}
