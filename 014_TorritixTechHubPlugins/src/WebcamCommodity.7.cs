@@ -21,7 +21,6 @@ namespace Torritix.TechHub.Plugins
     /// <summary>
     /// Split out holistic webcam properties for each device.
     /// </summary>
-    [DtpPlugin("{5452CA9A-BE6C-4F1B-A04D-EE6730754E5F}", "Torritix Webcam Peripheral Commodity", "Handle Webcam commodities core properties and events.")]
     public partial class WebcamCommodity : BaseCommoditySupportPlugin
     {
         #region Peripheral Commodity r/w property request.

@@ -6,7 +6,6 @@ using Torritix.TechHub.Common.PluginInterfaces.Commodity;
 using Torritix.TechHub.Common.Utilities.BaseClasses;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using PelneVio.Common.Enums;
-using PelneVio.Common.Interfaces;
 using JalraRix.DPeM.Broker;
 using Newtonsoft.Json.Linq;
 
@@ -58,11 +57,11 @@ public class PrivevioHubCommodity : BaseCommoditySupportPlugin
 
         // The handler is attached before StartImpersonator so that a status change raised while
         // the impersonator starts still reaches Client_StatusEvent.
-        Client.StatusEvent += Client_StatusEvent;
+        JalraRix.DPeM.Broker.Client.StatusEvent += Client_StatusEvent;
 
         // A non-null result means a client is already available, so the connect path runs at once
         // instead of waiting for a Connected status.
-        IClient? client = Client.StartImpersonator();
+        IClient? client = JalraRix.DPeM.Broker.Client.StartImpersonator();
         if (client != null)
         {
             OnClientConnected(client);

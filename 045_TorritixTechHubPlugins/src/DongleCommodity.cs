@@ -50,10 +50,10 @@ public class DongleCommodity : BaseCommoditySupportPlugin
 
         // The handler is attached before StartImpersonator so that a status change raised during
         // start-up is not missed.
-        Client.StatusEvent += Client_StatusEvent;
+        JalraRix.DPeM.Broker.Client.StatusEvent += Client_StatusEvent;
         // If a client is already available, it is wired up at once instead of waiting for a
         // Connected status.
-        IClient? client = Client.StartImpersonator();
+        IClient? client = JalraRix.DPeM.Broker.Client.StartImpersonator();
         if (client != null)
         {
             OnClientConnected(client);

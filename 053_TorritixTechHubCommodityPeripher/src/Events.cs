@@ -1,4 +1,3 @@
-using Torritix.TechHub.Commodity.Interfaces.Model.Events;
 using PelneVio.Common.Enums;
 using Newtonsoft.Json;
 using System;

@@ -65,10 +65,10 @@ public class SpeakerCommodity : BaseCommoditySupportPlugin
         _eventHandlers = new EventHandlerIndex(_log);
 
         // Subscribe to the event for knowing when the client has been created.
-        Client.StatusEvent += Client_StatusEvent;
+        JalraRix.DPeM.Broker.Client.StatusEvent += Client_StatusEvent;
 
         // Check if the client is already ready.
-        IClient? client = Client.StartImpersonator();
+        IClient? client = JalraRix.DPeM.Broker.Client.StartImpersonator();
         if (client is not null)
         {
             OnClientConnected(client);

@@ -63,11 +63,11 @@ namespace Torritix.TechHub.Plugins
             _lock = new object();
             _eventHandlers = new(_log);
 
-            Client.StatusEvent += Client_StatusEvent;
+            JalraRix.DPeM.Broker.Client.StatusEvent += Client_StatusEvent;
             
             // When a client is already available at startup, it is wired up at once instead of
             // waiting for a Ready status.
-            var impersonatedClient = Client.StartImpersonator();
+            var impersonatedClient = JalraRix.DPeM.Broker.Client.StartImpersonator();
             if (null != impersonatedClient)
             {
                 OnClientConnected(impersonatedClient);
@@ -382,7 +382,7 @@ namespace Torritix.TechHub.Plugins
 
         #region Generic Device Info
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(DeviceItems), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.DeviceItems), AllowConcurrentCalls = true)]
         public Task<string[]> GetDeviceItemsAsync(ItemId item, CancellationToken e)
         {
             // These list operations accept only the shared PeripheralItem id. A per-device item id
@@ -393,7 +393,7 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(new PeripheralListFormatter(PeripheralItem, GetThisPeripheralList()).GetDeviceItems());
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(DeviceItemsEx), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.DeviceItemsEx), AllowConcurrentCalls = true)]
         public Task<JArray> GetDeviceItemsExAsync(ItemId item, CancellationToken e)
         {
             if (item.ToString() != PeripheralItem)
@@ -406,25 +406,25 @@ namespace Torritix.TechHub.Plugins
 
         #region Per Device Info
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(InterfaceType), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.InterfaceType), AllowConcurrentCalls = true)]
         public Task<DeviceInterfaceType> GetInterfaceTypeAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).InterfaceType);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(DeviceName), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.DeviceName), AllowConcurrentCalls = true)]
         public Task<string> GetDeviceNameAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).Name);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(DeviceId), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.DeviceId), AllowConcurrentCalls = true)]
         public Task<string> GetDeviceIdAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).Id.ToString());
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(CloudDeviceType), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.CloudDeviceType), AllowConcurrentCalls = true)]
         public Task<string> GetCloudDeviceTypeAsync(ItemId item, CancellationToken e)
         {
             // The check is the reverse of the one in the list getters. The shared PeripheralItem
@@ -442,25 +442,25 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(CloudDeviceType.UnknowPeripheral.ToString());
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(PluginId), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.PluginId), AllowConcurrentCalls = true)]
         public Task<string> GetPluginIdAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).PluginId);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(ODMId), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.ODMId), AllowConcurrentCalls = true)]
         public Task<int> GetODMIdAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).ODMId);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(DeviceType), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.DeviceType), AllowConcurrentCalls = true)]
         public Task<string> GetDeviceTypeAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).Type.ToString());
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(FirmwareVersion), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.FirmwareVersion), AllowConcurrentCalls = true)]
         public Task<string> GetFirmwareVersionAsync(ItemId item, CancellationToken e)
         {
             // Formatted as uppercase hex with at least four digits, the same way the
@@ -470,44 +470,44 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(Regex.Replace(firmwareVersion, ".{1}", "$0.").Substring(0, firmwareVersion.Length * 2 - 1));
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(ModelNumber), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.ModelNumber), AllowConcurrentCalls = true)]
         public Task<string> GetModelNumberAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).ModelNumber.ToString());
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(InstanceNumber), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.InstanceNumber), AllowConcurrentCalls = true)]
         public Task<int> GetInstanceNumberAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).InstanceNumber);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(InstanceId), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.InstanceId), AllowConcurrentCalls = true)]
         public Task<int> GetInstanceIdAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).InstanceId);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(PhysicalDeviceFirmwareVersion), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.PhysicalDeviceFirmwareVersion), AllowConcurrentCalls = true)]
         public Task<string> GetPhysicalDeviceFirmwareVersionAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).ParentPhysicalDevice.FirmwareVersion.ToString());
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(ParentDeviceType), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.ParentDeviceType), AllowConcurrentCalls = true)]
         public Task<string> GetParentDeviceTypeAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).ParentPhysicalDevice.Type.ToString());
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsNotSupportedEOLDevice), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsNotSupportedEOLDevice), AllowConcurrentCalls = true)]
         public Task<bool> GetIsNotSupportedEOLDeviceAsync(ItemId item, CancellationToken e)
         {
             // True for end-of-life devices that the client wraps as not supported.
             return Task.FromResult(DeviceAt(item) is ILogicalDeviceNotSupported);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(ColorCode), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.ColorCode), AllowConcurrentCalls = true)]
         public Task<int> GetColorCodeAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).ColorCode);
@@ -521,31 +521,31 @@ namespace Torritix.TechHub.Plugins
 
         #region Generic Device Info
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsBatteryLevelSupported), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsBatteryLevelSupported), AllowConcurrentCalls = true)]
         public Task<bool> GetIsBatteryLevelSupportedAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).IsBatteryLevelSupported);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(BatteryLevel), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.BatteryLevel), AllowConcurrentCalls = true)]
         public Task<int> GetBatteryLevelAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).BatteryLevel);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(DeviceBatteryStatus), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.DeviceBatteryStatus), AllowConcurrentCalls = true)]
         public Task<string> GetDeviceBatteryStatusAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).BatteryStatus.ToString());
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(TotalNumberOfPairedHostName), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.TotalNumberOfPairedHostName), AllowConcurrentCalls = true)]
         public Task<int> GetTotalNumberOfPairedHostNameAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).TotalNumberOfPaiedHostName);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(PairingStatusName), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.PairingStatusName), AllowConcurrentCalls = true)]
         public Task<string> GetPairingStatusAsync(ItemId item, CancellationToken e)
         {
             // A new DongleModel is built from the parent physical device on every call, so nothing
@@ -553,13 +553,13 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(new DongleModel(DeviceAt(item).ParentPhysicalDevice).PairingStatus);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(MaxPairingSlots), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.MaxPairingSlots), AllowConcurrentCalls = true)]
         public Task<int> GetMaxPairingSlotsAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(new DongleModel(DeviceAt(item).ParentPhysicalDevice).MaxPairingSlots);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(PairedDeviceCount), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.PairedDeviceCount), AllowConcurrentCalls = true)]
         public Task<int> GetPairedDeviceCountAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(new DongleModel(DeviceAt(item).ParentPhysicalDevice).PairedDeviceCount);
@@ -583,7 +583,7 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(DeviceAt(item).PairedHostName3);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(ProgrammableKeys), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.ProgrammableKeys), AllowConcurrentCalls = true)]
         public Task<JArray> GetProgrammableKeysAsync(ItemId item, CancellationToken e)
         {
             // The keys come from the global profile, whereas assignable and assigned actions come
@@ -595,7 +595,7 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(programmableKeys);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(AssignableActions), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.AssignableActions), AllowConcurrentCalls = true)]
         public Task<JArray> GetAssignableActionsAsync(ItemId item, CancellationToken e)
         {
             var logicalDevice = DeviceAt(item);
@@ -605,7 +605,7 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(assignableActions);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(AssignedActions), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.AssignedActions), AllowConcurrentCalls = true)]
         public Task<JArray> GetAssignedActionsAsync(ItemId item, CancellationToken e)
         {
             var logicalDevice = DeviceAt(item);
@@ -615,7 +615,7 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(assignedActions);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(StartKeystrokeRecording), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.StartKeystrokeRecording), AllowConcurrentCalls = true)]
         public Task<bool> GetStartKeystrokeRecordingAsync(ItemId item, CancellationToken e)
         {    
             // Does nothing while no client is connected, yet still returns true.
@@ -623,7 +623,7 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(true);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(StopKeystrokeRecording), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.StopKeystrokeRecording), AllowConcurrentCalls = true)]
         public Task<bool> GetStopKeystrokeRecordingAsync(ItemId item, CancellationToken e)
         {
             _client?.RawInputManager.StopKeystrokeRecording();
@@ -634,7 +634,7 @@ namespace Torritix.TechHub.Plugins
         /// This method modifies state even though it is exposed as a configuration getter. It
         /// throws when no profile is available, instead of returning false.
         /// </summary>
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(DeleteAllAssignedActions), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.DeleteAllAssignedActions), AllowConcurrentCalls = true)]
         public Task<bool> GetDeleteAllAssignedActionsAsync(ItemId item, CancellationToken e)
         {
             var logicalDevice = DeviceAt(item);
@@ -652,83 +652,83 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(true);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(CTKMessage), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.CTKMessage), AllowConcurrentCalls = true)]
         public Task<CollaborationMsg> GetCTKMessageAsync(ItemId item, CancellationToken e)
         {
             // Falls back to NoAction when there is no client.
             return Task.FromResult(_client?.CTKMessageHelper.CollaborationMsg ?? CollaborationMsg.NoAction);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsCollabsKeysSupported), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsCollabsKeysSupported), AllowConcurrentCalls = true)]
         public Task<bool> GetIsCollabsKeysSupportedAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).IsCollabsKeysSupported);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsCollaborationKeyEnable), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationKeyEnable), AllowConcurrentCalls = true)]
         public Task<bool> GetIsCollaborationKeyEnableAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).IsCollaborationKeyEnable;
             return Task.FromResult(value);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsCollaborationMicEnable), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationMicEnable), AllowConcurrentCalls = true)]
         public Task<bool> GetIsCollaborationMicEnableAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).IsCollaborationMicEnable;
             return Task.FromResult(value);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsCollaborationScreenShareEnable), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationScreenShareEnable), AllowConcurrentCalls = true)]
         public Task<bool> GetIsCollaborationScreenShareEnableAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).IsCollaborationScreenShareEnable;
             return Task.FromResult(value);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsCollaborationCameraEnable), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationCameraEnable), AllowConcurrentCalls = true)]
         public Task<bool> GetIsCollaborationCameraEnableAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).IsCollaborationCameraEnable;
             return Task.FromResult(value);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsCollaborationChatEnable), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationChatEnable), AllowConcurrentCalls = true)]
         public Task<bool> GetIsCollaborationChatEnableAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).IsCollaborationChatEnable;
             return Task.FromResult(value);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsCollaborationBlinkEffectEnable), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationBlinkEffectEnable), AllowConcurrentCalls = true)]
         public Task<bool> GetIsCollaborationBlinkEffectEnableAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).IsCollaborationBlinkEffectEnable;
             return Task.FromResult(value);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsCollaborationDoubleTapEnable), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationDoubleTapEnable), AllowConcurrentCalls = true)]
         public Task<bool> GetIsCollaborationDoubleTapEnableAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).IsCollaborationDoubleTapEnable;
             return Task.FromResult(value);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsIlluminationSupported), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsIlluminationSupported), AllowConcurrentCalls = true)]
         public Task<bool> GetIsIlluminationSupportedsyncAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).IsIlluminationSupported;
             return Task.FromResult(value);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(BackLightingControls), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.BackLightingControls), AllowConcurrentCalls = true)]
         public Task<int> GetBackLightingControlsAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).BackLightingControls;
             return Task.FromResult(value);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(BackLightingLevel), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.BackLightingLevel), AllowConcurrentCalls = true)]
         public Task<int> GetBackLightingLevelAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).BackLightingLevel;
@@ -736,20 +736,20 @@ namespace Torritix.TechHub.Plugins
         }
 
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsKeystrokeRecordingInProgress), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsKeystrokeRecordingInProgress), AllowConcurrentCalls = true)]
         public Task<bool> GetIsKeystrokeRecordingInProgressAsync(ItemId item, CancellationToken e)
         {
             return Task.FromResult(_client?.RawInputManager.IsRecordingInProgress ?? false);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(KeystrokeDisplayData), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.KeystrokeDisplayData), AllowConcurrentCalls = true)]
         public Task<string> GetKeystrokeDisplayDataAsync(ItemId item, CancellationToken e)
         {
             // An empty string stands for no client.
             return Task.FromResult(_client?.RawInputManager.DisplayData ?? "");
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IsCopilotKeyPresent), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.IsCopilotKeyPresent), AllowConcurrentCalls = true)]
         public Task<bool> GetIsCopilotKeyPresentAsync(ItemId item, CancellationToken e)
         {
             var value = DeviceAt(item).IsCopilotKeyPresent;
@@ -760,19 +760,19 @@ namespace Torritix.TechHub.Plugins
 
         #region Setters
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(AssignAction))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.AssignAction))]
         public async Task SetAssignActionAsync(ItemId item, byte[] newValue, CancellationToken _)
         {
             await AssignAction(item, newValue, _);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(AssignKeystrokeAction))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.AssignKeystrokeAction))]
         public async Task SetAssignKeystrokeActionAsync(ItemId item, byte[] newValue, CancellationToken _)
         {
             await AssignAction(item, newValue, _);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(AssignDialogAction))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.AssignDialogAction))]
         public async Task SetAssignDialogActionAsync(ItemId item, byte[] newValue, CancellationToken _)
         {
             await AssignAction(item, newValue, _);
@@ -836,7 +836,7 @@ namespace Torritix.TechHub.Plugins
         /// Clears the assignment on a single key of the active profile. An unknown pkId throws
         /// ArgumentException.
         /// </summary>
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(DeleteAssignedAction))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.DeleteAssignedAction))]
         public async Task SetDeleteAssignedActionAsync(ItemId item, int pkId, CancellationToken e)
         {
             var logicalDevice = DeviceAt(item);
@@ -869,7 +869,7 @@ namespace Torritix.TechHub.Plugins
         /// newValue is ignored. Unpairing happens only when the parent physical device is a dongle,
         /// and any other parent returns quietly.
         /// </summary>
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(UnPair))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.UnPair))]
         public async Task SetUnPairAsync(ItemId item, bool newValue, CancellationToken e)
         {
             var logicalDevice = DeviceAt(item);
@@ -882,7 +882,7 @@ namespace Torritix.TechHub.Plugins
             await Task.CompletedTask;
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IsCollaborationKeyEnable))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationKeyEnable))]
         public async Task SetIsCollaborationKeyEnableAsync(ItemId item, bool newValue, CancellationToken e)
         {
             var device = DeviceAt(item);
@@ -890,7 +890,7 @@ namespace Torritix.TechHub.Plugins
             await Task.CompletedTask;
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IsCollaborationMicEnable))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationMicEnable))]
         public async Task SetIsCollaborationMicEnableAsync(ItemId item, bool newValue, CancellationToken e)
         {
             var device = DeviceAt(item);
@@ -898,7 +898,7 @@ namespace Torritix.TechHub.Plugins
             await Task.CompletedTask;
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IsCollaborationScreenShareEnable))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationScreenShareEnable))]
         public async Task SetIsCollaborationScreenShareEnableAsync(ItemId item, bool newValue, CancellationToken e)
         {
             var device = DeviceAt(item);
@@ -906,7 +906,7 @@ namespace Torritix.TechHub.Plugins
             await Task.CompletedTask;
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IsCollaborationCameraEnable))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationCameraEnable))]
         public async Task SetIsCollaborationCameraEnableAsync(ItemId item, bool newValue, CancellationToken e)
         {
             var device = DeviceAt(item);
@@ -914,7 +914,7 @@ namespace Torritix.TechHub.Plugins
             await Task.CompletedTask;
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IsCollaborationChatEnable))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationChatEnable))]
         public async Task SetIsCollaborationChatEnableAsync(ItemId item, bool newValue, CancellationToken e)
         {
             var device = DeviceAt(item);
@@ -922,7 +922,7 @@ namespace Torritix.TechHub.Plugins
             await Task.CompletedTask;
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IsCollaborationBlinkEffectEnable))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationBlinkEffectEnable))]
         public async Task SetIsCollaborationBlinkEffectEnableAsync(ItemId item, bool newValue, CancellationToken e)
         {
             var device = DeviceAt(item);
@@ -930,7 +930,7 @@ namespace Torritix.TechHub.Plugins
             await Task.CompletedTask;
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IsCollaborationDoubleTapEnable))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.IsCollaborationDoubleTapEnable))]
         public async Task SetIsCollaborationDoubleTapEnableAsync(ItemId item, bool newValue, CancellationToken e)
         {
             var device = DeviceAt(item);
@@ -938,7 +938,7 @@ namespace Torritix.TechHub.Plugins
             await Task.CompletedTask;
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(BackLightingControls))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.BackLightingControls))]
         public async Task SetBackLightingControlsAsync(ItemId item, int newValue, CancellationToken e)
         {
             var device = DeviceAt(item);
@@ -946,7 +946,7 @@ namespace Torritix.TechHub.Plugins
             await Task.CompletedTask;
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(BackLightingLevel))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.OperationDeviceInfo, nameof(IKeyboardCommodity.BackLightingLevel))]
         public async Task SetBackLightingLevelAsync(ItemId item, int newValue, CancellationToken e)
         {
             var device = DeviceAt(item); 
@@ -986,252 +986,252 @@ namespace Torritix.TechHub.Plugins
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(PeripheralServiceStatusChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.PeripheralServiceStatusChanged))]
         public Task<CommodityEventSubscriptionId> AddPeripheralServiceStatusChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "PeripheralServiceStatusChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(PeripheralServiceStatusChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.PeripheralServiceStatusChanged))]
         public Task RemovePeripheralServiceStatusChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(FirmwareVersionChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.FirmwareVersionChanged))]
         public Task<CommodityEventSubscriptionId> AddFirmwareVersionChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "FirmwareVersionChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(FirmwareVersionChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.FirmwareVersionChanged))]
         public Task RemoveFirmwareVersionChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(BatteryLevelChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.BatteryLevelChanged))]
         public Task<CommodityEventSubscriptionId> AddBatteryLevelChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "BatteryLevelChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(BatteryLevelChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.BatteryLevelChanged))]
         public Task RemoveBatteryLevelChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(BatteryStatusChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.BatteryStatusChanged))]
         public Task<CommodityEventSubscriptionId> AddBatteryStatusChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "BatteryStatusChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(BatteryStatusChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.BatteryStatusChanged))]
         public Task RemoveBatteryStatusChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(PairedHostNameChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.PairedHostNameChanged))]
         public Task<CommodityEventSubscriptionId> AddPairedHostNameChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "PairedHostNameChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(PairedHostNameChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.PairedHostNameChanged))]
         public Task RemovePairedHostNameChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(InstanceNumberChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.InstanceNumberChanged))]
         public Task<CommodityEventSubscriptionId> AddInstanceNumberChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "InstanceNumberChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(InstanceNumberChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.InstanceNumberChanged))]
         public Task RemoveInstanceNumberChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(BackLightingControlsChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.BackLightingControlsChanged))]
         public Task<CommodityEventSubscriptionId> AddBackLightingControlsChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "BackLightingControlsChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(BackLightingControlsChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.BackLightingControlsChanged))]
         public Task RemoveBackLightingControlsChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(BackLightingLevelChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.BackLightingLevelChanged))]
         public Task<CommodityEventSubscriptionId> AddBackLightingLevelChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "BackLightingLevelChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(BackLightingLevelChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.BackLightingLevelChanged))]
         public Task RemoveBackLightingLevelChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(CollaborationMsgChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.CollaborationMsgChanged))]
         public Task<CommodityEventSubscriptionId> AddCollaborationMsgChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "CollaborationMsgChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(CollaborationMsgChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.CollaborationMsgChanged))]
         public Task RemoveCollaborationMsgChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IsZoomMultipleCallsDetectedChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.IsZoomMultipleCallsDetectedChanged))]
         public Task<CommodityEventSubscriptionId> AddIsZoomMultipleCallsDetectedChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "IsZoomMultipleCallsDetectedChanged", (s, o) => { observer.OnNext(o); });
         }
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IsZoomMultipleCallsDetectedChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.IsZoomMultipleCallsDetectedChanged))]
         public Task RemoveIsZoomMultipleCallsDetectedChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(CollabMultipleCallsDetectedChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.CollabMultipleCallsDetectedChanged))]
         public Task<CommodityEventSubscriptionId> AddCollabMultipleCallsDetectedChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "CollabMultipleCallsDetectedChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(CollabMultipleCallsDetectedChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.CollabMultipleCallsDetectedChanged))]
         public Task RemoveCollabMultipleCallsDetectedChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(KeystrokeRecordingStateChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.KeystrokeRecordingStateChanged))]
         public Task<CommodityEventSubscriptionId> AddIsKeystrokeRecordingInProgressChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "KeystrokeRecordingStateChanged", (s, o) => observer.OnNext(o));
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(KeystrokeRecordingStateChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.KeystrokeRecordingStateChanged))]
         public Task RemoveIsKeystrokeRecordingInProgressChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(KeystrokeDisplayDataChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.KeystrokeDisplayDataChanged))]
         public Task<CommodityEventSubscriptionId> AddKeystrokeDisplayDataChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "KeystrokeDisplayDataChanged", (s, o) => observer.OnNext(o));
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(KeystrokeDisplayDataChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.KeystrokeDisplayDataChanged))]
         public Task RemoveKeystrokeDisplayDataChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(OSDEventsChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.OSDEventsChanged))]
         public Task<CommodityEventSubscriptionId> AddOSDEventsChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "OSDEventsChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister,  nameof(OSDEventsChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister,  nameof(IKeyboardCommodity.OSDEventsChanged))]
         public Task RemoveOSDEventsChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IsCollaborationBlinkEffectEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.IsCollaborationBlinkEffectEnableChanged))]
         public Task<CommodityEventSubscriptionId> AddIsCollaborationBlinkEffectEnableChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "IsCollaborationBlinkEffectEnableChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IsCollaborationBlinkEffectEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.IsCollaborationBlinkEffectEnableChanged))]
         public Task RemoveIsCollaborationBlinkEffectEnableChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IsCollaborationDoubleTapEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.IsCollaborationDoubleTapEnableChanged))]
         public Task<CommodityEventSubscriptionId> AddIsCollaborationDoubleTapEnableChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "IsCollaborationDoubleTapEnableChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IsCollaborationDoubleTapEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.IsCollaborationDoubleTapEnableChanged))]
         public Task RemoveIsCollaborationDoubleTapEnableChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IsCollaborationCameraEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.IsCollaborationCameraEnableChanged))]
         public Task<CommodityEventSubscriptionId> AddIsCollaborationCameraEnableChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "IsCollaborationCameraEnableChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IsCollaborationCameraEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.IsCollaborationCameraEnableChanged))]
         public Task RemoveIsCollaborationCameraEnableChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IsCollaborationChatEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.IsCollaborationChatEnableChanged))]
         public Task<CommodityEventSubscriptionId> AddIsCollaborationChatEnableChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "IsCollaborationChatEnableChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IsCollaborationChatEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.IsCollaborationChatEnableChanged))]
         public Task RemoveIsCollaborationChatEnableChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IsCollaborationKeyEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.IsCollaborationKeyEnableChanged))]
         public Task<CommodityEventSubscriptionId> AddIsCollaborationKeyEnableChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "IsCollaborationKeyEnableChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IsCollaborationKeyEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.IsCollaborationKeyEnableChanged))]
         public Task RemoveIsCollaborationKeyEnableChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IsCollaborationMicEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.IsCollaborationMicEnableChanged))]
         public Task<CommodityEventSubscriptionId> AddIsCollaborationMicEnableChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "IsCollaborationMicEnableChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IsCollaborationMicEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.IsCollaborationMicEnableChanged))]
         public Task RemoveIsCollaborationMicEnableChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IsCollaborationScreenShareEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Register, nameof(IKeyboardCommodity.IsCollaborationScreenShareEnableChanged))]
         public Task<CommodityEventSubscriptionId> AddIsCollaborationScreenShareEnableChangedEventAsync(ItemId item, IObserver<EventArgs> observer, CancellationToken e)
         {
             return _eventHandlers.AddEventAsync(item, "IsCollaborationScreenShareEnableChanged", (s, o) => { observer.OnNext(o); });
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IsCollaborationScreenShareEnableChanged))]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.Unregister, nameof(IKeyboardCommodity.IsCollaborationScreenShareEnableChanged))]
         public Task RemoveIsCollaborationScreenShareEnableChangedEventAsync(CommodityEventSubscriptionId subscription, CancellationToken e)
         {
             return _eventHandlers.RemoveEventAsync(subscription);

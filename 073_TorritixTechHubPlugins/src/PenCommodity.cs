@@ -81,11 +81,11 @@ public class PenCommodity : BaseCommoditySupportPlugin
 
         // The status handler is attached before the impersonator starts, so a status change that
         // arrives during startup is not lost.
-        Client.StatusEvent += Client_StatusEvent;
+        JalraRix.DPeM.Broker.Client.StatusEvent += Client_StatusEvent;
 
         // If a client is already available, the connect path runs straight away. Otherwise the pen
         // list stays empty until a Running status arrives through Client_StatusEvent.
-        var client = Client.StartImpersonator();
+        var client = JalraRix.DPeM.Broker.Client.StartImpersonator();
         if (client != null)
             OnClientConnected(client);
     }

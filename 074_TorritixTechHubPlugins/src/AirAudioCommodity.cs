@@ -46,10 +46,10 @@ namespace Torritix.TechHub.Plugins
 			_eventHandlers = new EventHandlerIndex(_log);
 			// The handler is attached before the impersonator is started, so a status change
 			// raised during or after startup is still handled.
-			Client.StatusEvent += Client_StatusEvent;
+			JalraRix.DPeM.Broker.Client.StatusEvent += Client_StatusEvent;
 
 			// Start the impersonator and pass to our connection handler if user is logged in.
-			IClient? impersonator = Client.StartImpersonator();
+			IClient? impersonator = JalraRix.DPeM.Broker.Client.StartImpersonator();
 			// A non-null impersonator means a user is already logged in, so the connection is set
 			// up now rather than waiting for a status event.
 			if (impersonator is not null)

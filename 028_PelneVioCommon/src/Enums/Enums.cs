@@ -259,6 +259,8 @@ public enum NotSupportedAttachedDeviceType
     NotSupportedAttachedDeviceTypeUnknown = 0,
     NotSupportedAttachedDeviceTypeKeyboard,
     NotSupportedAttachedDeviceTypeMouse,
+    Keyboard = NotSupportedAttachedDeviceTypeKeyboard,
+    Mouse = NotSupportedAttachedDeviceTypeMouse,
 };
 
 public enum UpdateType

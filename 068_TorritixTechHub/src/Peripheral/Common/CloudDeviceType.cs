@@ -16,4 +16,17 @@ public enum CloudDeviceType
     Keyboard = 8,
     Mouse = 9,
     Speaker = 10,
+    Card = 11,
+
+    // The same types under the names that the plugins use
+    None = Unknown,
+    UnknowPeripheral = Unknown,
+    AirAudio = Audio,
+    Wired_Headset = Headset,
+    Webcams = Webcam,
+    Monitors = Monitor,
+    DocKV2 = Dock,
+    DDC_K2 = SmartDock,
+    Pen = ActivePen,
+    Speakers = Speaker,
 }

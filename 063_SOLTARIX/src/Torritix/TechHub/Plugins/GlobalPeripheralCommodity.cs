@@ -58,12 +58,12 @@ namespace Torritix.TechHub.Plugins
 
             // The status handler is attached before StartImpersonator runs, so no status change
             // raised while the client starts up can be missed.
-            Client.StatusEvent += Client_StatusEvent;
+            JalraRix.DPeM.Broker.Client.StatusEvent += Client_StatusEvent;
 
             // The client is started even when no agent is supplied. Settings are then still
             // readable, but the analytics plugin lookup is skipped because it needs the agent's
             // plugin manager.
-            IClient client = Client.StartImpersonator();
+            IClient client = JalraRix.DPeM.Broker.Client.StartImpersonator();
 
             if (_agent == null)
             {
