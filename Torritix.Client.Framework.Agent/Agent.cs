@@ -2,10 +2,11 @@ using System.Collections.Concurrent;
 using System.Reflection;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
-using Torritix.Client.Framework.Common.Logging;
 using Torritix.Client.Framework.Common.PluginSource;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.Client.Framework.Security;
+using Torritix.TechHub.Common;
+using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.UnifiedAgent.Common;
 
 namespace Torritix.Client.Framework.Agent;
@@ -23,6 +24,7 @@ public sealed class Agent : IAgent, IPluginManager, IDisposable
     private static readonly List<(Type Interface, Agent Agent, object Plugin)> Published = new();
 
     private readonly UnifiedAgentConfig _config;
+    private readonly IDtpLog _dtpLog;
     private readonly ILog _log;
     private readonly ManualResetEventSlim _stopRequested = new ManualResetEventSlim(false);
     private readonly ConcurrentDictionary<string, object> _dynamicValues = new ConcurrentDictionary<string, object>();
@@ -34,7 +36,8 @@ public sealed class Agent : IAgent, IPluginManager, IDisposable
     public Agent(UnifiedAgentConfig config)
     {
         _config = config ?? throw new ArgumentNullException(nameof(config));
-        _log = new FrameworkLog(string.IsNullOrEmpty(config.LogPrefixName) ? "Agent" : config.LogPrefixName);
+        _dtpLog = DtpLog.Create(string.IsNullOrEmpty(config.LogPrefixName) ? "Agent" : config.LogPrefixName);
+        _log = _dtpLog.DcfLog;
         AgentInstance.Current = this;
     }
 
@@ -129,7 +132,7 @@ public sealed class Agent : IAgent, IPluginManager, IDisposable
         var found = new List<LoadedPlugin>();
         foreach (string wildcard in _config.PluginWildcards ?? Array.Empty<string>())
         {
-            PluginSource<IAgentPlugin> source = new WildcardPluginSource(_log, Path.Combine(PluginDirectory, wildcard));
+            PluginSource<IAgentPlugin> source = new AgentPluginSourceHelper(_dtpLog, Path.Combine(PluginDirectory, wildcard));
             foreach (Type type in source.LoadPluginTypes(IsAssemblyAccepted))
             {
                 LoadedPlugin plugin = LoadedPlugin.FromType(type);

@@ -1,5 +1,7 @@
 using Torritix.Client.Framework.Common;
 using Torritix.LORVENIA.UA.Bradbury.API.SubAgent;
+using Torritix.TechHub.Common.PluginInterfaces.Transmission.Interfaces;
+using Torritix.TechHub.Plugins.AstraPreProd.Config;
 using Torritix.UnifiedAgent.Common;
 using Xunit;
 
@@ -53,6 +55,19 @@ public class AgentTests
         Assert.Equal(new[] { nameof(NeededPlugin), nameof(DependentPlugin) }, StartLog.Started);
         Assert.DoesNotContain(started, p => p is OrphanPlugin);
         Assert.Equal(2, started.Count);
+    }
+
+    [Fact]
+    public void AgentLoadsAstraPreProdConfigPluginWhichAnswersItsServers()
+    {
+        using var agent = new Agent(Config("Torritix.TechHub.Plugins.AstraPreProd.Config.dll"));
+
+        IReadOnlyList<object> started = RunUntilStarted(agent);
+
+        Assert.IsType<AstraPreProdConfigPlugin>(Assert.Single(started));
+        (Uri astra, Uri coreServices) = agent.PluginManager.FindPluginByType<IAstraServerConfig>().GetServerUri();
+        Assert.Equal("https://agent.astra-stage.example/", astra.ToString());
+        Assert.Equal("https://core-services.example", coreServices.ToString());
     }
 
     [Fact]
