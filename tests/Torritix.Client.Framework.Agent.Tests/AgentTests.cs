@@ -75,12 +75,22 @@ public class AgentTests
     {
         var output = new StringWriter();
         TextWriter original = Console.Out;
-        Console.SetOut(TextWriter.Synchronized(output));
+        // The synchronized writer locks on itself, so the text is read under the same lock.
+        TextWriter synchronizedOutput = TextWriter.Synchronized(output);
+        string Text()
+        {
+            lock (synchronizedOutput)
+            {
+                return output.ToString();
+            }
+        }
+
+        Console.SetOut(synchronizedOutput);
         try
         {
             var thread = new Thread(BradburyAPISubAgent.StartSubAgent);
             thread.Start();
-            Assert.True(SpinWait.SpinUntil(() => output.ToString().Contains("plugin(s) started") || !thread.IsAlive, Timeout));
+            Assert.True(SpinWait.SpinUntil(() => Text().Contains("plugin(s) started") || !thread.IsAlive, Timeout));
             BradburyAPISubAgent.StoptSubAgent();
             Assert.True(thread.Join(Timeout));
         }
@@ -89,7 +99,7 @@ public class AgentTests
             Console.SetOut(original);
         }
 
-        string log = output.ToString();
+        string log = Text();
         if (Environment.IsPrivilegedProcess)
         {
             Assert.Contains("Torritix.Client.Framework.Agent.Tests.dll refused: not signed by a valid certificate", log);
