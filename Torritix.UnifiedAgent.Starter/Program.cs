@@ -34,7 +34,8 @@ internal static class Program
             PluginWildcards = new[] { "Torritix.*.dll" },
             AllowUnelevatedExecution = true,
             MultiSessionAgent = true,
-            PluginsToPublish = new List<Guid>(),
+            // The device manager plugin (081).
+            PluginsToPublish = new List<Guid>() { new Guid("{2E6DC8A0-2976-4FB1-8EC2-53FCF5C56916}") },
             LogPrefixName = ServiceName
         };
 

@@ -12,6 +12,7 @@ using Torritix.Client.Framework.Common.PluginConditions;
 using Torritix.Client.Framework.Plugin.DeviceManager.Common;
 using Torritix.Client.Framework.Plugin.DeviceManager.Common.Helpers;
 using ICommunicationProvider = Torritix.Client.Framework.Plugin.Communication.Interfaces.ICommunicationProvider;
+using Torritix.Client.Framework.Plugin.DeviceManager.Common.Discovery;
 using Torritix.Client.Framework.Plugin.DeviceManager.Common.Discovery.Interfaces;
 using Torritix.Client.Framework.Plugin.DeviceManager.Interfaces;
 using Torritix.Client.Framework.Plugin.DeviceManager.Helpers;

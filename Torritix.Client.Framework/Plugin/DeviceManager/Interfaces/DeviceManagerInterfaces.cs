@@ -1,5 +1,7 @@
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
+using Torritix.Client.Framework.Common;
+using Torritix.Client.Framework.Interfaces;
 
 namespace Torritix.Client.Framework.Plugin.DeviceManager.Interfaces;
 
@@ -114,9 +116,9 @@ public interface IDurableUniqueIdentifier : IUniqueIdentifier
 }
 
 /// <summary>
-/// Device manager of the built-in device management service.
+/// Device manager of the built-in device management service; an agent plugin.
 /// </summary>
-public interface IEnhancedDeviceManagerSimple
+public interface IEnhancedDeviceManagerSimple : IAgentPlugin, IFrameworkPlugin, IDisposable
 {
     event EventHandler<ResponseEventArgs> RegistrationResponse;
 
