@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DCF.Common;
 using SOLTARIX.SA.Common.Settings;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -2,20 +2,14 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json;
 using Torritix.Client.Framework.Common;
-using Microsoft.VisualStudio.Validation;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Interfaces;
-using Torritix.Client.Framework.Resolver.Default;
 using VcpCore.Common;
 using VcpCore.Interfaces;
 using SOLTARIX.SA.Common;
 using Microsoft.Win32;
 using System.Globalization;
-using VcpCore.Common.BriSync;
-using Torritix.Client.Framework.Common.Durable;
 using System.Runtime.CompilerServices;
-using SOLTARIX.SA.Obfuscation;
-using static Torritix.Client.Framework.Common.Managed.Kernel32;
 
 namespace SOLTARIX.SA.Plugins.User.DisplayManager
 {

@@ -10,14 +10,10 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
     using VcpCore.Interfaces;
     using System.Reflection;
     using System.Dynamic;
-    using System.Windows.Interop;
     using System.Text.Json;
-    using VcpCore.Exceptions;
-    using SOLTARIX.SA.Obfuscation;
     using SOLTARIX.SA.Common.Method;
     using SOLTARIX.SA.Common.Settings;
     using System.Text.Json.Serialization;
-    using MECore.Common;
     using SOLTARIX.SA.Common.MonitorAudio;
 
     public partial class DisplayMangerPlugin : BaseAgentPlugin, IDisplayService, IInputSource

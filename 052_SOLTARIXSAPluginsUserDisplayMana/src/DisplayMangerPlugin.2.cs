@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
-using Torritix.Client.Framework.Common.Plugins;
 using Torritix.Client.Framework.Interfaces;
-using Torritix.Client.Framework.Common.Device.GeneralDevice;
 using System;
 using System.Linq;
 using System.Diagnostics;
@@ -12,6 +10,7 @@ using System.Diagnostics.Tracing;
 using VcpCore.Common;
 using SOLTARIX.SA.Common;
 using SOLTARIX.SA.Common.Method;
+using Display = SOLTARIX.SA.Common.Display;
 using VcpCore.Interfaces;
 using Newtonsoft.Json.Linq;
 

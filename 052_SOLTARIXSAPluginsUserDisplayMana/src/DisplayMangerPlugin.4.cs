@@ -9,7 +9,6 @@ using SOLTARIX.SA.Common;
 using System.Threading;
 using System.Linq;
 using System.Collections.Generic;
-using Microsoft.VisualStudio.Validation;
 
 namespace SOLTARIX.SA.Plugins.User.DisplayManager
 {

@@ -12,7 +12,6 @@ using Torritix.Client.Framework.Common.Logging;
 using Torritix.Client.Framework.Interfaces;
 using VcpCore.Common;
 using VcpCore.Interfaces;
-using SOLTARIX.SA.Obfuscation;
 
 
 using SOLTARIX.SA.Common;

@@ -11,8 +11,8 @@ using System.Linq;
 using System.Numerics;
 using System.Text.Json;
 using System.Threading.Tasks;
+using SOLTARIX.SA.Common;
 using VcpCore.Common;
-using VcpCore.DisplayMode;
 using VcpCore.Interfaces;
 using static System.Net.Mime.MediaTypeNames;
 
@@ -694,7 +694,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     WriteLog("[PeocessALSTriggerEvent] Target monitor is " + targetMonitor.modelName + " | HASH:" + SOLTARIX.SA.Common.CommonFunctions.SensitiveDataStringHash(targetMonitor.edid.ServiceTag));
                     // 觸發sync 
                     Task.Run(async () => {
-                        await GetMonitorsSync_temp(targetMonitor);
+                        await PeocessALSTriggerEvent(e, targetMonitor);
                     });
                 }
             }

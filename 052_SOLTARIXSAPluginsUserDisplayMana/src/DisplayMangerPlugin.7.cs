@@ -7,7 +7,6 @@ using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Common.Extensions;
 using Torritix.Client.Framework.Interfaces;
-using Microsoft.VisualStudio.Validation;
 using SOLTARIX.SA.Common;
 using VcpCore.Common;
 using VcpCore.Interfaces;

@@ -5,7 +5,6 @@ using Torritix.Client.Framework.Common;
 using SOLTARIX.SA.Common;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.Client.Framework.Common.Extensions;
-using SOLTARIX.SA.Common.Utility;
 using SOLTARIX.SA.Common.Settings;
 using System.Text.Json;
 using VcpCore.Common;
@@ -15,7 +14,6 @@ using System.Threading.Tasks;
 using System.Globalization;
 using Microsoft.Win32;
 using System.Threading;
-using SOLTARIX.SA.Plugins.Common;
 namespace SOLTARIX.SA.Plugins.User.DisplayManager
 {
     public partial class DisplayMangerPlugin : BaseAgentPlugin, IDisplayService

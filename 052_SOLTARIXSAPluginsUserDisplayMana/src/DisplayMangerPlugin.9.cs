@@ -10,8 +10,6 @@ using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Common.PluginConditions;
 using Torritix.Client.Framework.Interfaces;
 using VcpCore.Common;
-using DCF.Interfaces.Logs;
-using VcpCore.Interfaces.Helper;
 using VcpCore.Interfaces;
 using SOLTARIX.SA.Common.Interfaces;
 using SOLTARIX.SA.Common.Method;

@@ -6,6 +6,7 @@ using SOLTARIX.SA.Common;
 using SOLTARIX.SA.Common.Interfaces;
 using SOLTARIX.SA.Common.Method;
 using SOLTARIX.SA.Common.MonitorAudio;
+using MonitorAudio = SOLTARIX.SA.Common.MonitorAudio;
 using SOLTARIX.SA.Common.Settings;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,120 @@
+using MonitorStandIn;
+using SOLTARIX.SA.Common;
+using SOLTARIX.SA.Plugins.User.DisplayManager;
+using VcpCore.Common;
+using VcpCore.Plugins;
+using Xunit;
+
+namespace SOLTARIX.SA.Plugins.Tests;
+
+public class DisplayManagerTests : IDisposable
+{
+    private readonly MonitorBus _bus = new MonitorBus();
+    private readonly IDisplayService _display;
+    private readonly VcpCorePlugin _core;
+
+    public DisplayManagerTests()
+    {
+        var host = new PluginHost();
+        host.Start(agent => new VcpCorePlugin(agent) { Bus = _bus }, agent => new DisplayMangerPlugin(agent));
+        _display = host.FindPlugin<IDisplayService>();
+        _core = host.FindPlugin<VcpCorePlugin>();
+        // Once the core has started, the display manager subscribes to its events and then reads
+        // both monitors' light sensor settings in the background (into a list all instances share).
+        var monitors = _core.GetMonitors().Result;
+        Assert.True(SpinWait.SpinUntil(() => DisplayMangerPlugin.AllALSConfig.ToList().Count(c => monitors.Any(m => ReferenceEquals(m, c?.MoInfo))) == 2, 10000));
+    }
+
+    public void Dispose()
+    {
+        _core.OnStopPlugin();
+        ((IDisposable)_display).Dispose();
+    }
+
+    private MonitorInfo Monitor(int index) => _display.GetMonitors().Result[index];
+
+    [Fact]
+    public void Monitors_are_listed_with_edid_and_capabilities()
+    {
+        var monitors = _display.GetMonitors().Result;
+
+        Assert.Equal(new[] { @"\\.\DISPLAY1", @"\\.\DISPLAY2" }, monitors.Select(m => m.DisplayName));
+        Assert.Equal("ST0001A", monitors[0].edid.ServiceTag);
+        Assert.Equal("U2725QE", monitors[0].modelName);
+        Assert.Equal(new[] { "0F", "10", "11", "12", "1B" }, monitors[0].CapabilityDic["60"]);
+    }
+
+    [Fact]
+    public void Vcp_value_set_is_read_back_and_named_input_resolves()
+    {
+        Assert.True(_display.SetVCPCapability(Monitor(0), 0x10, 40u).Result);
+
+        Assert.Equal(40u, _display.GetVCPCapability(Monitor(0), (byte)0x10).Result.value);
+        Assert.Equal(40u, _bus.Monitors[0].Features[0x10].Value);
+        Assert.Equal("DP1", _display.GetCurrentInput(Monitor(0)).Result);
+        Assert.Equal(new[] { "DP1", "DP2", "HDMI1", "HDMI2", "USB-C" }, _display.GetInputSourcelist(Monitor(0)).Result.Keys);
+    }
+
+    [Fact]
+    public void Vcp_write_beyond_the_maximum_is_refused()
+    {
+        Assert.False(_display.SetVCPCapability(Monitor(0), 0x10, 101u).Result);
+        Assert.Equal(75u, _bus.Monitors[0].Features[0x10].Value);
+    }
+
+    [Fact]
+    public void Model_cache_keeps_capabilities_per_model_and_firmware()
+    {
+        string home = Path.Combine(Path.GetTempPath(), "sa-cache-" + Guid.NewGuid().ToString("N"));
+        string oldHome = Environment.GetEnvironmentVariable("HOME");
+        Environment.SetEnvironmentVariable("HOME", home);
+        try
+        {
+            var cache = new DisplayModelCache(null);
+            string caps = _display.GetCapabilitiesString(Monitor(0)).Result;
+
+            Assert.True(cache.WriteSpecificTypeToCache(Monitor(0), ModelCacheType.Capabilities, caps));
+            Assert.Equal(caps, cache.ReadSpecificTypeFromCache(Monitor(1), ModelCacheType.Capabilities));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("HOME", oldHome);
+            if (Directory.Exists(home))
+            {
+                Directory.Delete(home, true);
+            }
+        }
+    }
+
+    [Fact]
+    public void Osd_orientation_change_writes_vcp_AA()
+    {
+        Assert.True(_display.SetOSDOrientation(Monitor(0), "Portrait").Result);
+
+        Assert.Equal(2u, _bus.Monitors[0].Features[0xAA].Value);
+        Assert.Equal("Portrait", _display.GetOSDOrientation(Monitor(0)).Result);
+    }
+
+    [Fact]
+    public void Primary_monitor_brightness_is_synced_to_second_monitor()
+    {
+
+        Assert.True(_display.SyncPrimaryMonitorBrightnessAndColorTemp(Monitor(0), Monitor(1), "67", "30").Result);
+
+        Assert.Equal(30u, _bus.Monitors[1].Features[0x67].Value);
+        Assert.Equal(0u, _bus.Monitors[0].Features[0x67].Value);
+    }
+
+    [Fact]
+    public void Change_made_on_the_monitor_is_reported_through_vcp_52()
+    {
+        var events = new List<VCPchangedEventArgs>();
+        _display.VCPchanged += (_, e) => events.Add(e);
+
+        _bus.ChangeOnMonitor(@"\\.\DISPLAY2", 0x12, 60);
+        _core.Poll52();
+
+        // The display manager passes the event on to its listeners on the thread pool.
+        Assert.True(SpinWait.SpinUntil(() => events.ToList().Any(e => e.vcpcode == "12" && e.value == "60" && e.monitor.DisplayName == @"\\.\DISPLAY2"), 5000));
+    }
+}
