@@ -1,6 +1,7 @@
 using System.Reflection;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
+using Torritix.TechHub.Common.Attributes;
 
 namespace Torritix.Client.Framework.Agent;
 
@@ -33,30 +34,19 @@ internal sealed class LoadedPlugin
     public bool Started { get; set; }
 
     /// <summary>
-    /// Reads the plugin's identity from its [Plugin] attribute, or from an attribute named
-    /// DtpPluginAttribute (the TechHub plugins' own) with Id and Name properties.
+    /// Reads the plugin's identity from its [Plugin] attribute, or from [DtpPlugin] (the TechHub plugins' own).
     /// Returns null for a class that has neither or whose id is not a GUID.
     /// </summary>
     public static LoadedPlugin FromType(Type type)
     {
-        foreach (Attribute attribute in type.GetCustomAttributes(false))
+        if (type.GetCustomAttribute<PluginAttribute>(false) is PluginAttribute plugin)
         {
-            if (attribute is PluginAttribute plugin)
-            {
-                return Create(type, plugin.Id, plugin.Name, (int)plugin.OrderGroup);
-            }
-
-            if (attribute.GetType().Name == "DtpPluginAttribute")
-            {
-                Type attributeType = attribute.GetType();
-                return Create(type,
-                    attributeType.GetProperty("Id")?.GetValue(attribute) as string,
-                    attributeType.GetProperty("Name")?.GetValue(attribute) as string,
-                    0);
-            }
+            return Create(type, plugin.Id, plugin.Name, (int)plugin.OrderGroup);
         }
 
-        return null;
+        return type.GetCustomAttribute<DtpPluginAttribute>(false) is DtpPluginAttribute dtpPlugin
+            ? Create(type, dtpPlugin.Id, dtpPlugin.Name, 0)
+            : null;
     }
 
     private static LoadedPlugin Create(Type type, string id, string name, int orderGroup)
