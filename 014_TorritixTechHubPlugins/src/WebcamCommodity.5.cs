@@ -9,7 +9,6 @@ namespace Torritix.TechHub.Plugins
     using Torritix.TechHub.Commodity.Peripheral;
     using Torritix.TechHub.Common.PluginInterfaces.Commodity;
     using Torritix.TechHub.Common.Attributes;
-    using Torritix.TechHub.Common.Logger;
     using Torritix.TechHub.Common.Utilities;
     using Torritix.TechHub.Common.Utilities.BaseClasses;
     using Torritix.TechHub.Sdk.Common.Identifiers;

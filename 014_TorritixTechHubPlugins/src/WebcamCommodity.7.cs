@@ -8,9 +8,7 @@ namespace Torritix.TechHub.Plugins
     using Torritix.TechHub.Common;
     using Torritix.TechHub.Common.Attributes;
     using Torritix.TechHub.Common.Peripheral;
-    using Torritix.TechHub.Common.Peripheral.Filter;
     using Torritix.TechHub.Common.PluginInterfaces.Commodity;
-    using Torritix.TechHub.Common.PluginInterfaces.Peripheral;
     using Torritix.TechHub.Common.Utilities.BaseClasses;
     using Torritix.TechHub.Sdk.Common;
     using Torritix.TechHub.Sdk.Common.Identifiers;

@@ -63,7 +63,7 @@ namespace Torritix.TechHub.Plugins
             // Raised after the connect or disconnect work, so the host gets per-device Connected
             // or Disconnected events before the service status change. This call sits outside the
             // lock.
-            InvokeEvent(PeripheralItem, DtpCommodity.Peripheral.EventName.PeripheralServiceStatusChanged, new PeripheralServiceStatusChangedArgs(status.ToString()));
+            InvokeEvent(new ItemId(PeripheralItem), DtpCommodity.Peripheral.EventName.PeripheralServiceStatusChanged, new PeripheralServiceStatusChangedArgs(status.ToString()));
         }
 
         private void OnClientConnected(IClient client)
@@ -204,7 +204,7 @@ namespace Torritix.TechHub.Plugins
 
                     // Raised after all subscriptions, so changes that follow the host learning of
                     // the device are forwarded.
-                    InvokeEvent<ConnectedArgs>(PeripheralItem, DtpCommodity.Peripheral.EventName.Connected, new ConnectedArgs(device.Id.ToString()));
+                    InvokeEvent<ConnectedArgs>(new ItemId(PeripheralItem), DtpCommodity.Peripheral.EventName.Connected, new ConnectedArgs(device.Id.ToString()));
                 }
             }
         }
@@ -219,7 +219,7 @@ namespace Torritix.TechHub.Plugins
             {
                 if (_client != null)
                 {
-                    InvokeEvent<DisconnectedArgs>(PeripheralItem, DtpCommodity.Peripheral.EventName.Disconnected, new DisconnectedArgs(guid.ToString()));
+                    InvokeEvent<DisconnectedArgs>(new ItemId(PeripheralItem), DtpCommodity.Peripheral.EventName.Disconnected, new DisconnectedArgs(guid.ToString()));
                 }
             }
         }

@@ -565,19 +565,19 @@ namespace Torritix.TechHub.Plugins
             return Task.FromResult(new DongleModel(DeviceAt(item).ParentPhysicalDevice).PairedDeviceCount);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(PairedHostName1), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.PairedHostName1), AllowConcurrentCalls = true)]
         public Task<string> GetPairedHostName1Async(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).PairedHostName1);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(PairedHostName2), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.PairedHostName2), AllowConcurrentCalls = true)]
         public Task<string> GetPairedHostName2Async(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).PairedHostName2);
         }
 
-        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(PairedHostName3), AllowConcurrentCalls = true)]
+        [CommoditySupport(typeof(IKeyboardCommodity), CommodityOperation.ConfigurationDeviceInfo, nameof(IKeyboardCommodity.PairedHostName3), AllowConcurrentCalls = true)]
         public Task<string> GetPairedHostName3Async(ItemId item, CancellationToken e)
         {
             return Task.FromResult(DeviceAt(item).PairedHostName3);

@@ -1,5 +1,4 @@
 using Torritix.Client.Framework.Interfaces;
-using Torritix.TechHub.Api.Client.Helpers;
 using Torritix.TechHub.Commodity.Peripheral;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Common.PluginInterfaces.Commodity;
@@ -19,7 +18,6 @@ using PelneVio.Common.Enums;
 using PenDevice = JalraRix.DPeM.Broker.ILogicalDevicePen;
 using PhyPenDevice = JalraRix.DPeM.Broker.IPhysicalPenDevice;
 using Torritix.TechHub.Common.Peripheral;
-using Torritix.TechHub.Plugins.PeripheralHelpers;
 
 namespace Torritix.TechHub.Plugins;
 

@@ -1,12 +1,9 @@
-using AirAudioPeripheralSupport;
 using Torritix.TechHub.Commodity.Peripheral;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Common.Peripheral;
 using Torritix.TechHub.Common.PluginInterfaces.Commodity;
-using Torritix.TechHub.Common.Settings;
 using Torritix.TechHub.Common.Utilities.BaseClasses;
-using Torritix.TechHub.Common.Utilities.Telemetry;
 using Torritix.TechHub.Peripheral.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using System.Timers;

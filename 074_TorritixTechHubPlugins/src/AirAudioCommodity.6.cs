@@ -1,12 +1,10 @@
 using System.Threading;
 using System.Threading.Tasks;
 
-using DCF.Common;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Common.PluginInterfaces;
 using Torritix.TechHub.Common.Utilities.BaseClasses;
 using Torritix.TechHub.Sdk.Common.Identifiers;
-using Torritix.TechHub.Sdk.Common.PluginUtilities;
 using Torritix.TechHub.Common.PluginInterfaces.Commodity;
 using JalraRix.DPeM.Broker;
 

@@ -4,14 +4,11 @@ using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Common.Peripheral;
 using Torritix.TechHub.Common.Utilities.BaseClasses;
-using Torritix.TechHub.Common.Utilities.Events;
-using Torritix.TechHub.Common.Utilities.Paths;
 using Torritix.TechHub.Commodity.Peripheral;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using PelneVio.Common.Enums;
 using JalraRix.DPeM.Broker;
-using static PelneVio.Common.HighSpeedDataTypes;
 
 namespace Torritix.TechHub.Plugins
 {

@@ -53,7 +53,7 @@ public class HeadsetCommodity : BaseCommoditySupportPlugin
         {
             OnClientDisconnected();
         }
-        InvokeEvent(new("TorritixPeripheral.Headset"), "PeripheralServiceStatusChanged", new PeripheralServiceStatusChangedArgs(status.ToString()));
+        InvokeEvent(new ItemId("TorritixPeripheral.Headset"), "PeripheralServiceStatusChanged", new PeripheralServiceStatusChangedArgs(status.ToString()));
 
     }
 
@@ -117,7 +117,7 @@ public class HeadsetCommodity : BaseCommoditySupportPlugin
             {
                 AddPeripheralListeners(device);
                 // Invoke "Connected" event
-                InvokeEvent(new(PeripheralItem), "Connected", new ConnectedArgs(device.Id.ToString()));
+                InvokeEvent(new ItemId(PeripheralItem), "Connected", new ConnectedArgs(device.Id.ToString()));
             }
         }
     }
@@ -133,7 +133,7 @@ public class HeadsetCommodity : BaseCommoditySupportPlugin
             // Invoke "Disconnnected" event
             if (_deviceFilterManager != null)
             {
-                InvokeEvent(new(PeripheralItem), "Disconnected", new DisconnectedArgs(guid.ToString()));
+                InvokeEvent(new ItemId(PeripheralItem), "Disconnected", new DisconnectedArgs(guid.ToString()));
             }
         }
     }
