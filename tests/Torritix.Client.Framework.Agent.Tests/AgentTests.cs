@@ -1,4 +1,5 @@
 using Torritix.Client.Framework.Common;
+using Torritix.Client.Framework.Security;
 using Torritix.LORVENIA.UA.Bradbury.API.SubAgent;
 using Torritix.TechHub.Common.PluginInterfaces.Transmission.Interfaces;
 using Torritix.TechHub.Plugins.AstraPreProd.Config;
@@ -70,8 +71,11 @@ public class AgentTests
         Assert.Equal("https://core-services.example", coreServices.ToString());
     }
 
-    [Fact]
-    public void BradburySubAgentRefusesUnsignedPluginAssemblies()
+    /// <summary>
+    /// Runs the action with the console captured and returns what was written; the action can
+    /// read what is written so far.
+    /// </summary>
+    private static string CaptureLog(Action<Func<string>> action)
     {
         var output = new StringWriter();
         TextWriter original = Console.Out;
@@ -88,18 +92,28 @@ public class AgentTests
         Console.SetOut(synchronizedOutput);
         try
         {
-            var thread = new Thread(BradburyAPISubAgent.StartSubAgent);
-            thread.Start();
-            Assert.True(SpinWait.SpinUntil(() => Text().Contains("plugin(s) started") || !thread.IsAlive, Timeout));
-            BradburyAPISubAgent.StoptSubAgent();
-            Assert.True(thread.Join(Timeout));
+            action(Text);
         }
         finally
         {
             Console.SetOut(original);
         }
 
-        string log = Text();
+        return Text();
+    }
+
+    [Fact]
+    public void BradburySubAgentRefusesUnsignedPluginAssemblies()
+    {
+        string log = CaptureLog(text =>
+        {
+            var thread = new Thread(BradburyAPISubAgent.StartSubAgent);
+            thread.Start();
+            Assert.True(SpinWait.SpinUntil(() => text().Contains("plugin(s) started") || !thread.IsAlive, Timeout));
+            BradburyAPISubAgent.StoptSubAgent();
+            Assert.True(thread.Join(Timeout));
+        });
+
         if (Environment.IsPrivilegedProcess)
         {
             Assert.Contains("Torritix.Client.Framework.Agent.Tests.dll refused: not signed by a valid certificate", log);
@@ -110,5 +124,37 @@ public class AgentTests
             // 025 does not allow unelevated execution.
             Assert.Contains("must run with administrator rights", log);
         }
+    }
+
+    [Fact]
+    public void AgentRefusesSignedAssemblyWhoseContentChanged()
+    {
+        // The runtime's own assemblies carry an Authenticode signature in Microsoft's builds of .NET.
+        string signed = Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "System.Runtime.dll");
+        var verifier = new PeAuthenticodeVerifier();
+        using (var fileLock = new FileLock(signed))
+        {
+            if (verifier.Verify(fileLock, false) != PeAuthenticodeVerifier.Valid)
+            {
+                return; // a runtime built without signatures: nothing signed to check against
+            }
+        }
+
+        string folder = Directory.CreateTempSubdirectory().FullName;
+        File.Copy(signed, Path.Combine(folder, "Torritix.Signed.dll"));
+        byte[] changed = File.ReadAllBytes(signed);
+        changed[changed.Length / 3] ^= 0xFF;
+        File.WriteAllBytes(Path.Combine(folder, "Torritix.Changed.dll"), changed);
+        UnifiedAgentConfig config = Config("Torritix.*.dll");
+        config.ValidCertificateHashes = new[] { verifier.SignerCertificate.GetCertHash() };
+
+        string log = CaptureLog(_ =>
+        {
+            using var agent = new Agent(config) { PluginDirectory = folder };
+            RunUntilStarted(agent);
+        });
+
+        Assert.Contains($"Torritix.Changed.dll refused: not signed by a valid certificate (verification result {PeAuthenticodeVerifier.DigestMismatch})", log);
+        Assert.DoesNotContain("Torritix.Signed.dll refused", log);
     }
 }
