@@ -503,9 +503,18 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             _logs.DebugMsg("[DisplayMangerPlugin] TargetMonitor DisplayName is " + monitorInfo.DisplayName);
             _logs.DebugMsg("[DisplayMangerPlugin] TargetMonitor AliasDeviceName is " + monitorInfo.AliasDeviceName);
             string result_getvcp = string.Empty;
+            // A model's capabilities are read over DDC/CI once and then kept in the model cache.
+            if (_displayModelCache?.ReadSpecificTypeFromCache(monitorInfo, ModelCacheType.Capabilities) is string cached && cached.Length > 0)
+            {
+                return Task.FromResult(cached);
+            }
             if (_VcpCorePlugin != null)
             {
                 result_getvcp = _VcpCorePlugin.GetCapabilitiesString(monitorInfo, guid, priority).Result;
+                if (!string.IsNullOrEmpty(result_getvcp))
+                {
+                    _displayModelCache?.WriteSpecificTypeToCache(monitorInfo, ModelCacheType.Capabilities, result_getvcp);
+                }
             }
             else
             {

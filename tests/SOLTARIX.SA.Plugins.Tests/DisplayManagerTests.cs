@@ -63,18 +63,19 @@ public class DisplayManagerTests : IDisposable
     }
 
     [Fact]
-    public void Model_cache_keeps_capabilities_per_model_and_firmware()
+    public void Capabilities_are_kept_in_the_model_cache_per_model_and_firmware()
     {
         string home = Path.Combine(Path.GetTempPath(), "sa-cache-" + Guid.NewGuid().ToString("N"));
         string oldHome = Environment.GetEnvironmentVariable("HOME");
         Environment.SetEnvironmentVariable("HOME", home);
         try
         {
-            var cache = new DisplayModelCache(null);
             string caps = _display.GetCapabilitiesString(Monitor(0)).Result;
+            Monitor(1).CapabilityString = "(vcp(10))";
 
-            Assert.True(cache.WriteSpecificTypeToCache(Monitor(0), ModelCacheType.Capabilities, caps));
-            Assert.Equal(caps, cache.ReadSpecificTypeFromCache(Monitor(1), ModelCacheType.Capabilities));
+            // The second monitor is of the same model and firmware, so its capabilities come from the cache.
+            Assert.Equal(caps, _display.GetCapabilitiesString(Monitor(1)).Result);
+            Assert.Single(Directory.GetFiles(home, "U2725QE_0101.json", SearchOption.AllDirectories));
         }
         finally
         {
