@@ -25,11 +25,11 @@ namespace SoltarixJsonCommon
     }
     [JsonTypeIdentifier] public partial class SET_HOTKEY : DDM_COMMAND 
     {
-        public HotkeyWinform Hotkey { get; set; }
+        public HotkeyData Hotkey { get; set; }
     }
     [JsonTypeIdentifier] public partial class IS_HOTKEY_AVAILABLE : DDM_COMMAND 
     {
-        public HotkeyWinform Hotkey { get; set; }
+        public HotkeyData Hotkey { get; set; }
     }
     [JsonTypeIdentifier] public partial class GET_NKVM_STATUS : DDM_COMMAND { }
     [JsonTypeIdentifier] public partial class GET_NKVM_AUTO_CONNECT : DDM_COMMAND { }
@@ -131,19 +131,22 @@ namespace SoltarixJsonCommon
     /// <summary>
     /// A hotkey as the host application registers it.
     /// </summary>
-    public class HotkeyWinform
+    public class HotkeyData
     {
-        public enum HotkeyId
-        {
-            HOTKEY_ID_UNKNOWN = 0,
-            SWITCH_INPUT_SOURCE = 1,
-            RESET_POINTER_POS = 2,
-        }
-
-        public HotkeyId Id { get; set; }
+        public HotkeyWinform.HotkeyId Id { get; set; }
         public bool Control { get; set; }
         public bool Alt { get; set; }
         public bool Shift { get; set; }
         public int Key { get; set; }
+    }
+}
+
+namespace SoltarixJsonCommon.HotkeyWinform
+{
+    public enum HotkeyId
+    {
+        HOTKEY_ID_UNKNOWN = 0,
+        SWITCH_INPUT_SOURCE = 1,
+        RESET_POINTER_POS = 2,
     }
 }

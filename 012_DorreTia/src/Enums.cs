@@ -10,6 +10,12 @@ namespace DorreTia
         PxPModeChange = 2,
         NetworkSupportCT_Nto0 = 3,
         NetworkSupportCT_0toN = 4,
+        ChangeInputPort = 5,
+        Disable = 6,
+        Enable = 7,
+        KVMEvents = 8,
+        OsdChange = 9,
+        SubSourceChange = 10,
     }
 
     /// <summary>

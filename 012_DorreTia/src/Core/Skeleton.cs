@@ -1,17 +1,10 @@
-namespace DorreTia
+namespace DorreTia.Utility
 {
-    public static partial class TryCacheLogger { }
     public static partial class MISCLibrary { }
     public static partial class LanguageLibrary { }
 }
 namespace DorreTia.Monitor
 {
-    public partial class MonitorInfo { }
-    public enum VcpTypes { None }
-    public partial class ClassMonitorInfo { }
-    public partial class VCP { }
-    public partial class VCPItem { }
-    public partial class VCPValues { }
 }
 namespace DorreTia.Utility
 {
@@ -19,16 +12,9 @@ namespace DorreTia.Utility
     public partial interface IWindowWrapper { }
     public partial class VCPCacheHandler { }
     public partial class KeyboardHook { }
-    public partial class DDMUserSettings { }
-    public partial class DDMMonitorSettings { }
     public partial class DDMAppSettings { }
     public partial class DDMCameraSettings { }
-    public partial class DDMSettingParams { }
-    public partial class EARect { }
-}
-namespace DorreTia.Utility.Hotkey
-{
-    public enum HotkeyFun { }
+    public class DDMSettingParams { public string model { get; set; } public string serviceTag { get; set; } }
 }
 namespace DorreTia.Utility.KVM
 {

@@ -89,7 +89,11 @@ namespace DorreTia.Monitor
         CapStringNull = 1,
         DDMNotSupport = 2,
         FullAccess = 3,
-        iMST = 4
+        iMST = 4,
+        fullaccess = FullAccess,
+        Instance_DDMGen3 = 5,
+        none = 6,
+        vcpinputselect = 7,
     };
     public enum MonitorHDRType
     {

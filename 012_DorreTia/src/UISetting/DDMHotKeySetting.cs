@@ -1,6 +1,6 @@
 using DorreTia.Monitor;
 using DorreTia.Utility;
-using DorreTia.Utility.Hotkey;
+using static DorreTia.Utility.Hotkey;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -1,6 +1,6 @@
 using DorreTia.Monitor;
 using DorreTia.Utility;
-using DorreTia.Utility.Hotkey;
+using static DorreTia.Utility.Hotkey;
 using static DorreTia.Utility.GamingStructure;
 using static DorreTia.Utility.OthersStructure;
 using System;

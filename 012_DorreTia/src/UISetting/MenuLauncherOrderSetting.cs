@@ -1,5 +1,5 @@
 using DorreTia.Utility;
-using DorreTia.Utility.Hotkey;
+using static DorreTia.Utility.Hotkey;
 using System;
 using System.Collections.Generic;
 

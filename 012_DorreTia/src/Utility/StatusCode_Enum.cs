@@ -262,6 +262,12 @@ namespace DorreTia.Utility
         BCContrast2 = 0x12,
         KVMRestoreMouseCursor = 0x13,
 
-        None = 0xFFFFFF
+        None = 0xFFFFFF,
+        DDMHotkeyW = 0x14,
+        HOT_LOCK_UNLOCK_KVC_INPUT = 0x15,
+        HOT_NONE = 0x16,
+        HOT_USERSET_REVERT_CURSOR = 0x17,
+        SwitchNextSourceInput = 0x18,
+        switchSOLTARIXHotkeyW = 0x19,
     }
 }

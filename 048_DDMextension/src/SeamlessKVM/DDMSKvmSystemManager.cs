@@ -7,7 +7,7 @@ using DDMExtension.DDMHandler;
 using DorreTia.Monitor;
 using DorreTia.Utility;
 using DorreTia.UISetting;
-using DorreTia.Utility.Hotkey;
+using static DorreTia.Utility.Hotkey;
 using SoltarixJsonCommon;
 using Newtonsoft.Json;
 using SeamlessKVM;

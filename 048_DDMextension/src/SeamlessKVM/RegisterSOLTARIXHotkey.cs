@@ -10,7 +10,7 @@ using DdmCommon;
 using DDMextension.SeamlessKVM.Wrappers;
 using SoltarixJsonCommon;
 using static DorreTia.UISetting.DDMKVMMenu;
-using DorreTia.Utility.Hotkey;
+using static DorreTia.Utility.Hotkey;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Collections.Generic;
