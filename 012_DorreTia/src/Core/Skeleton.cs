@@ -1,6 +1,5 @@
 namespace DorreTia.Utility
 {
-    public static partial class MISCLibrary { }
     public static partial class LanguageLibrary { }
 }
 namespace DorreTia.Monitor
@@ -32,5 +31,4 @@ namespace DorreTia.Profiles
 }
 namespace DorreTia.Data
 {
-    public partial class Resolution { }
 }
