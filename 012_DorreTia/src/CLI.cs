@@ -4709,12 +4709,12 @@ namespace DorreTia
             if (activeLayout >= minLayout && activeLayout <= maxLayout)
             {
                 // Modify the data of the database
-                checkDBLayout = DDMMonitorSettings.setActiveLayout(modelname, deviceId, (int)ClassEASetting.getVirtualDesktopID(monitorinfo.iMST, monitorIndex), activeLayout);
+                checkDBLayout = DDMMonitorSettings.setActiveLayout(modelname, deviceId, ClassEASetting.getVirtualDesktopID(monitorinfo.iMST, monitorIndex), activeLayout);
 
                 // Make sure Layout is not Empty
                 if (activeLayout != (int)EasyArrangementStyleTableXML.DesktopLayoutTemplate.Empty)
                 {
-                    DDMMonitorSettings.addtoLayoutMRU(modelname, deviceId, (int)ClassEASetting.getVirtualDesktopID(monitorinfo.iMST, monitorIndex), activeLayout);
+                    DDMMonitorSettings.addtoLayoutMRU(modelname, deviceId, ClassEASetting.getVirtualDesktopID(monitorinfo.iMST, monitorIndex), activeLayout);
                 }
             }
 

@@ -56,5 +56,7 @@ namespace DorreTia
         public static void SetLogLevel(LogLevel level) => _level = level;
 
         public static void LogLine(LogLevel level, string message) => Logger.Write("Telemetry.log", _level, level, message);
+
+        public static void LogLine(string message) => LogLine(LogLevel.Official, message);
     }
 }

@@ -1331,7 +1331,7 @@ namespace DDMExtension
                         string name = ClassVcpEngine.GetWindowTitle((IntPtr)h);
                         if (name == Logger.Assemblytitle + "_Basic" || name == Logger.Assemblytitle + "_Full")
                         {
-                            NativeMethods.GetWindowRect((IntPtr)h, ref DdmRECT);
+                            NativeMethods.GetWindowRect((IntPtr)h, out DdmRECT);
                         }
 
                         bDDMforegroundApp = true;

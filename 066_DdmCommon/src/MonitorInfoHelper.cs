@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Monitor = SoltarixJsonCommon.Monitor;
+using DdmCommon.VCP;
 
 namespace DdmCommon
 {

@@ -1,3 +1,5 @@
+using System.Drawing;
+using System.Windows.Forms;
 using DdmCommon.VCP;
 using DDMextension.SeamlessKVM;
 using SoltarixJsonCommon;

@@ -1,13 +1,11 @@
 namespace DorreTia.Utility
 {
-    public static partial class LanguageLibrary { }
 }
 namespace DorreTia.Monitor
 {
 }
 namespace DorreTia.Utility
 {
-    public partial class PIPPBPStructure { }
     public partial interface IWindowWrapper { }
     public partial class VCPCacheHandler { }
     public partial class KeyboardHook { }

@@ -210,7 +210,7 @@ namespace DorreTia.Monitor
             var mode = new DEVMODE { dmSize = (short)Marshal.SizeOf(typeof(DEVMODE)) };
             if (!NativeMethods.EnumDisplaySettings(devName, modeNum, ref mode))
                 return DisplayConfigStructure.StatusCode.InvalidParameter;
-            return (DisplayConfigStructure.StatusCode)NativeMethods.ChangeDisplaySettingsEx(devName, ref mode, IntPtr.Zero, 0, IntPtr.Zero);
+            return NativeMethods.ChangeDisplaySettingsEx(devName, ref mode, IntPtr.Zero, 0, IntPtr.Zero);
         }
 
         public bool ChangeMonitorDpi(string devName, int monitorID, uint dpiValue)
@@ -294,6 +294,17 @@ namespace DorreTia.Monitor
             ComposeUpdateUI,
         }
 
+        /// <summary>
+        /// A rectangle by its edges, in the monitor controller's coordinates.
+        /// </summary>
+        public struct Rect
+        {
+            public int left;
+            public int top;
+            public int right;
+            public int bottom;
+        }
+
         [StructLayout(LayoutKind.Sequential)]
         public struct RectL
         {
@@ -358,7 +369,7 @@ namespace DorreTia.Monitor
             for (int i = 0; DorreTia.Utility.NativeMethods.EnumDisplaySettings(devName, i, ref mode); i++)
             {
                 if (!result.allSuportedResolution.Any(r => r.width == mode.dmPelsWidth && r.height == mode.dmPelsHeight))
-                    result.allSuportedResolution.Add(new Resolution { width = mode.dmPelsWidth, height = mode.dmPelsHeight });
+                    result.allSuportedResolution.Add(new Resolution { modeNum = i, frequency = mode.dmDisplayFrequency, width = mode.dmPelsWidth, height = mode.dmPelsHeight });
             }
             return result;
         }
@@ -366,6 +377,11 @@ namespace DorreTia.Monitor
 
     public class Resolution
     {
+        /// <summary>
+        /// The mode's number in EnumDisplaySettings, or -1 for the current mode.
+        /// </summary>
+        public int modeNum { get; set; }
+        public int frequency { get; set; }
         public int width { get; set; }
         public int height { get; set; }
 

@@ -40,3 +40,27 @@ namespace DorreTia.Monitor
         public int dmPanningHeight;
     }
 }
+
+namespace DorreTia.Monitor
+{
+    /// <summary>
+    /// DEVMODE.dmFields flags.
+    /// </summary>
+    public static class DM
+    {
+        public const int BitsPerPixel = 0x40000;
+        public const int PelsWidth = 0x80000;
+        public const int PelsHeight = 0x100000;
+        public const int DisplayFlags = 0x200000;
+        public const int DisplayFrequency = 0x400000;
+    }
+
+    /// <summary>
+    /// DEVMODE.dmDisplayFlags flags.
+    /// </summary>
+    public static class DmDisplayFlags
+    {
+        public const int DM_GRAYSCALE = 0x1;
+        public const int DM_INTERLACED = 0x2;
+    }
+}

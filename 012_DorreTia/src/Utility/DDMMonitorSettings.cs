@@ -174,16 +174,16 @@ namespace DorreTia.Utility
         public static bool setMenuLauncherItem(string model, string serviceTag, List<int> items) => Set(model, serviceTag, e => e.MenuLauncherItems = items?.ToList());
         public static BriConSchedule getBriConSchedule(string model, string serviceTag) => Get(model, serviceTag, e => e.BriConSchedule, null);
         public static int getActiveLayout(string model, string serviceTag, string desktopId) => Get(model, serviceTag, e => e.ActiveLayouts.TryGetValue(desktopId ?? "", out var v) ? v : 0, 0);
-        public static bool setActiveLayout(string model, string serviceTag, int desktopId, int layout) => Set(model, serviceTag, e => e.ActiveLayouts[desktopId.ToString()] = layout);
+        public static bool setActiveLayout(string model, string serviceTag, string desktopId, int layout) => Set(model, serviceTag, e => e.ActiveLayouts[desktopId ?? ""] = layout);
         public static List<int> getLayoutMRU(string model, string serviceTag, string desktopId) => Get(model, serviceTag, e => e.LayoutMRU.TryGetValue(desktopId ?? "", out var v) ? v.ToList() : new List<int>(), new List<int>());
 
         /// <summary>
         /// Puts the layout first in the desktop's most-recently-used list, which keeps
         /// LayoutMRUCount entries.
         /// </summary>
-        public static bool addtoLayoutMRU(string model, string serviceTag, int desktopId, int layout) => Set(model, serviceTag, e =>
+        public static bool addtoLayoutMRU(string model, string serviceTag, string desktopId, int layout) => Set(model, serviceTag, e =>
         {
-            var key = desktopId.ToString();
+            var key = desktopId ?? "";
             if (!e.LayoutMRU.TryGetValue(key, out var list))
                 e.LayoutMRU[key] = list = new List<int>();
             list.Remove(layout);

@@ -1,7 +1,82 @@
+using DorreTia.Monitor;
+using VcpEnums = DdmCommon.VCP.Enums;
+
 namespace DorreTia.Utility
 {
+    /// <summary>
+    /// A PIP/PBP mode (VCP 0xE9 value) and the number of windows it shows.
+    /// </summary>
+    public class PIPPBPStructure
+    {
+        public int mode { get; set; }
+        public int windowCount { get; set; }
+        public string name { get; set; }
+    }
+
+    /// <summary>
+    /// Default names of the input sources (VCP 0x60 values) and the PIP/PBP modes (0xE9), built
+    /// from the VCP model's enums.
+    /// </summary>
     public static partial class InputSelectStructure
     {
+        public static readonly Dictionary<int, string> InputSelectNameDefault =
+            Enum.GetValues(typeof(VcpEnums.InputSelectName)).Cast<VcpEnums.InputSelectName>()
+                .GroupBy(v => (int)v).ToDictionary(g => g.Key, g => g.First().ToString());
+
+        public static readonly Dictionary<int, PIPPBPStructure> PIPPBPMode =
+            Enum.GetValues(typeof(VcpEnums.PxPModeNames)).Cast<VcpEnums.PxPModeNames>()
+                .GroupBy(v => (int)v).ToDictionary(g => g.Key, g => new PIPPBPStructure
+                {
+                    mode = g.Key,
+                    name = g.First().ToString(),
+                    windowCount = g.Key == 0x21 || g.Key == 0x22 ? 2 : g.Key < 0x21 ? 0 : DdmCommon.VCP.VcpHelperMethods.PbpWindowCount(g.First()),
+                });
+
+        /// <summary>
+        /// The order of the input groups: DisplayPort, mini DisplayPort, HDMI, Thunderbolt, USB-C.
+        /// </summary>
+        private static readonly int[][] InputGroups =
+        {
+            new[] { 0x0F, 0x13, 0x17 },
+            new[] { 0x10, 0x14, 0x18 },
+            new[] { 0x11, 0x12, 0x15, 0x16 },
+            new[] { 0x19, 0x1A },
+            new[] { 0x1B, 0x1C, 0x1D, 0x1E },
+        };
+
+        public static List<int> parseSupportInputList(MonitorInfo info) => MISCLibrary.parseSupportInputList(info);
+
+        /// <summary>
+        /// The monitor's inputs with their default names.
+        /// </summary>
+        public static Dictionary<int, string> GetInputSourceNameDefault(MonitorInfo info)
+        {
+            var result = new Dictionary<int, string>();
+            foreach (var id in parseSupportInputList(info))
+                result[id] = InputSelectNameDefault.TryGetValue(id, out var name) ? name : $"0x{id:X2}";
+            return result;
+        }
+
+        /// <summary>
+        /// The inputs ordered by group, then by their order inside the group; unknown inputs last.
+        /// </summary>
+        public static List<int> getSupportInputListSortedByGroup(List<int> inputs)
+        {
+            if (inputs == null)
+                return null;
+            int Rank(int id)
+            {
+                for (int g = 0; g < InputGroups.Length; g++)
+                {
+                    int i = Array.IndexOf(InputGroups[g], id);
+                    if (i >= 0)
+                        return g * 16 + i;
+                }
+                return int.MaxValue;
+            }
+            return inputs.OrderBy(Rank).ThenBy(i => i).ToList();
+        }
+
         /// <summary>
         /// The PIP/PBP layouts by name; the values with a VCP 0xE9 counterpart keep that value.
         /// </summary>

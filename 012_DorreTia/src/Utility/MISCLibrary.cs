@@ -439,7 +439,7 @@ namespace DorreTia.Utility
         {
             paths = null;
             modes = null;
-            if (NativeMethods.GetDisplayConfigBufferSizes(DisplayConfigStructure.QueryDisplayFlags.OnlyActivePaths, out uint numPaths, out uint numModes) != DisplayConfigStructure.StatusCode.Success)
+            if (NativeMethods.GetDisplayConfigBufferSizes(DisplayConfigStructure.QueryDisplayFlags.OnlyActivePaths, out int numPaths, out int numModes) != DisplayConfigStructure.StatusCode.Success)
                 return false;
             paths = new DisplayConfigStructure.DisplayConfigPathInfo[numPaths];
             modes = new DisplayConfigStructure.DisplayConfigModeInfo[numModes];
@@ -451,7 +451,7 @@ namespace DorreTia.Utility
             deviceName = "";
             var source = new NativeStructures.DISPLAYCONFIG_SOURCE_DEVICE_NAME();
             source.header.type = NativeStructures.DISPLAYCONFIG_DEVICE_INFO_TYPE.DISPLAYCONFIG_DEVICE_INFO_GET_SOURCE_NAME;
-            source.header.size = Marshal.SizeOf(source);
+            source.header.size = (uint)Marshal.SizeOf(source);
             source.header.adapterId = path.sourceInfo.adapterId;
             source.header.id = path.sourceInfo.id;
             if (NativeMethods.DisplayConfigGetDeviceInfo(ref source) != DisplayConfigStructure.StatusCode.Success)
@@ -482,7 +482,7 @@ namespace DorreTia.Utility
             if (!getDisplayConfigPathInfo(info, ref path))
                 return false;
             colorInfo.header.type = NativeStructures.DISPLAYCONFIG_DEVICE_INFO_TYPE.DISPLAYCONFIG_DEVICE_INFO_GET_ADVANCED_COLOR_INFO;
-            colorInfo.header.size = Marshal.SizeOf(colorInfo);
+            colorInfo.header.size = (uint)Marshal.SizeOf(colorInfo);
             colorInfo.header.adapterId = path.targetInfo.adapterId;
             colorInfo.header.id = path.targetInfo.id;
             return NativeMethods.DisplayConfigGetDeviceInfo(ref colorInfo) == DisplayConfigStructure.StatusCode.Success;
@@ -500,7 +500,7 @@ namespace DorreTia.Utility
                 return false;
             var get = new NativeStructures.DISPLAYCONFIG_SOURCE_DPI_SCALE_GET();
             get.header.type = NativeStructures.DISPLAYCONFIG_DEVICE_INFO_TYPE.DISPLAYCONFIG_DEVICE_INFO_GET_DPI_SCALE;
-            get.header.size = Marshal.SizeOf(get);
+            get.header.size = (uint)Marshal.SizeOf(get);
             get.header.adapterId = path.sourceInfo.adapterId;
             get.header.id = path.sourceInfo.id;
             if (NativeMethods.DisplayConfigGetDeviceInfo(ref get) != DisplayConfigStructure.StatusCode.Success)
@@ -522,7 +522,7 @@ namespace DorreTia.Utility
                 return false;
             var get = new NativeStructures.DISPLAYCONFIG_SOURCE_DPI_SCALE_GET();
             get.header.type = NativeStructures.DISPLAYCONFIG_DEVICE_INFO_TYPE.DISPLAYCONFIG_DEVICE_INFO_GET_DPI_SCALE;
-            get.header.size = Marshal.SizeOf(get);
+            get.header.size = (uint)Marshal.SizeOf(get);
             get.header.adapterId = path.sourceInfo.adapterId;
             get.header.id = path.sourceInfo.id;
             if (NativeMethods.DisplayConfigGetDeviceInfo(ref get) != DisplayConfigStructure.StatusCode.Success)
@@ -533,7 +533,7 @@ namespace DorreTia.Utility
             var set = new NativeStructures.DISPLAYCONFIG_SOURCE_DPI_SCALE_SET();
             set.header = get.header;
             set.header.type = NativeStructures.DISPLAYCONFIG_DEVICE_INFO_TYPE.DISPLAYCONFIG_DEVICE_INFO_SET_DPI_SCALE;
-            set.header.size = Marshal.SizeOf(set);
+            set.header.size = (uint)Marshal.SizeOf(set);
             set.scaleRel = target - Math.Abs(get.minScaleRel);
             return NativeMethods.DisplayConfigSetDeviceInfo(ref set) == DisplayConfigStructure.StatusCode.Success;
         }
@@ -577,18 +577,17 @@ namespace DorreTia.Utility
         /// <summary>
         /// The largest mode the adapter offers, with its highest refresh rate.
         /// </summary>
-        public static void GetOptimalScreenResolution(MonitorInfo info, out System.Drawing.Size size, out double hz)
+        public static void GetOptimalScreenResolution(MonitorInfo info, out System.Windows.Size size, out double hz)
         {
             var best = GetResolutionAndRefreshRates(info)
                 .OrderByDescending(m => (long)m.dm.dmPelsWidth * m.dm.dmPelsHeight)
                 .ThenByDescending(m => m.dm.dmDisplayFrequency)
                 .FirstOrDefault();
-            size = best == null ? System.Drawing.Size.Empty : new System.Drawing.Size(best.dm.dmPelsWidth, best.dm.dmPelsHeight);
+            size = best == null ? System.Windows.Size.Empty : new System.Windows.Size(best.dm.dmPelsWidth, best.dm.dmPelsHeight);
             hz = best?.dm.dmDisplayFrequency ?? 0;
         }
 
-        private const int DM_PELSWIDTH = 0x80000, DM_PELSHEIGHT = 0x100000, DM_DISPLAYFREQUENCY = 0x400000;
-
+        
         public static bool WriteResolution(MonitorInfo info, List<int> widthHeight)
         {
             if (widthHeight == null || widthHeight.Count < 2)
@@ -596,8 +595,8 @@ namespace DorreTia.Utility
             var mode = GetDEVMODE(info);
             mode.dmPelsWidth = widthHeight[0];
             mode.dmPelsHeight = widthHeight[1];
-            mode.dmFields = DM_PELSWIDTH | DM_PELSHEIGHT;
-            return NativeMethods.ChangeDisplaySettingsEx(GdiName(info), ref mode, IntPtr.Zero, 0, IntPtr.Zero) == 0;
+            mode.dmFields = DM.PelsWidth | DM.PelsHeight;
+            return NativeMethods.ChangeDisplaySettingsEx(GdiName(info), ref mode, IntPtr.Zero, 0, IntPtr.Zero) == DisplayConfigStructure.StatusCode.Success;
         }
 
         public static bool WriteRefreshRate(MonitorInfo info, List<int> refreshRate)
@@ -606,8 +605,8 @@ namespace DorreTia.Utility
                 return false;
             var mode = GetDEVMODE(info);
             mode.dmDisplayFrequency = refreshRate[0];
-            mode.dmFields = DM_DISPLAYFREQUENCY;
-            return NativeMethods.ChangeDisplaySettingsEx(GdiName(info), ref mode, IntPtr.Zero, 0, IntPtr.Zero) == 0;
+            mode.dmFields = DM.DisplayFrequency;
+            return NativeMethods.ChangeDisplaySettingsEx(GdiName(info), ref mode, IntPtr.Zero, 0, IntPtr.Zero) == DisplayConfigStructure.StatusCode.Success;
         }
         #endregion
     }

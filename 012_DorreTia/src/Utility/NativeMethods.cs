@@ -30,19 +30,16 @@ namespace DorreTia.Utility
         }
 
         [DllImport("user32.dll")]
-        public static extern DisplayConfigStructure.StatusCode GetDisplayConfigBufferSizes(DisplayConfigStructure.QueryDisplayFlags flags, out uint numPathArrayElements, out uint numModeInfoArrayElements);
+        public static extern DisplayConfigStructure.StatusCode GetDisplayConfigBufferSizes(DisplayConfigStructure.QueryDisplayFlags flags, out int numPathArrayElements, out int numModeInfoArrayElements);
 
         [DllImport("user32.dll")]
-        public static extern DisplayConfigStructure.StatusCode QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags flags, ref uint numPathArrayElements, [Out] DisplayConfigStructure.DisplayConfigPathInfo[] pathInfoArray, ref uint numModeInfoArrayElements, [Out] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, IntPtr currentTopologyId);
+        public static extern DisplayConfigStructure.StatusCode QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags flags, ref int numPathArrayElements, [Out] DisplayConfigStructure.DisplayConfigPathInfo[] pathInfoArray, ref int numModeInfoArrayElements, [Out] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, IntPtr currentTopologyId);
 
         [DllImport("user32.dll")]
-        public static extern DisplayConfigStructure.StatusCode QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags flags, ref uint numPathArrayElements, [Out] DisplayConfigStructure.DisplayConfigPathInfo[] pathInfoArray, ref uint numModeInfoArrayElements, [Out] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, out DisplayConfigStructure.DisplayConfigTopologyId currentTopologyId);
+        public static extern DisplayConfigStructure.StatusCode QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags flags, ref int numPathArrayElements, [Out] DisplayConfigStructure.DisplayConfigPathInfo[] pathInfoArray, ref int numModeInfoArrayElements, [Out] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, ref DisplayConfigStructure.DisplayConfigTopologyId currentTopologyId);
 
         [DllImport("user32.dll")]
-        public static extern DisplayConfigStructure.StatusCode SetDisplayConfig(uint numPathArrayElements, [In] DisplayConfigStructure.DisplayConfigPathInfo[] pathArray, uint numModeInfoArrayElements, [In] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, DisplayConfigStructure.SdcFlags flags);
-
-        public static DisplayConfigStructure.StatusCode SetDisplayConfig(int numPathArrayElements, DisplayConfigStructure.DisplayConfigPathInfo[] pathArray, int numModeInfoArrayElements, DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, DisplayConfigStructure.SdcFlags flags)
-            => SetDisplayConfig((uint)numPathArrayElements, pathArray, (uint)numModeInfoArrayElements, modeInfoArray, flags);
+        public static extern DisplayConfigStructure.StatusCode SetDisplayConfig(int numPathArrayElements, [In] DisplayConfigStructure.DisplayConfigPathInfo[] pathArray, int numModeInfoArrayElements, [In] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, DisplayConfigStructure.SdcFlags flags);
 
         [DllImport("user32.dll")]
         public static extern DisplayConfigStructure.StatusCode DisplayConfigGetDeviceInfo(ref DISPLAYCONFIG_TARGET_DEVICE_NAME deviceName);
@@ -66,10 +63,13 @@ namespace DorreTia.Utility
         public static extern bool EnumDisplaySettings(string deviceName, int modeNum, ref DEVMODE devMode);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        public static extern int ChangeDisplaySettingsEx(string lpszDeviceName, ref DEVMODE lpDevMode, IntPtr hwnd, DisplayConfigStructure.ChangeDisplaySettings dwflags, IntPtr lParam);
+        public static extern DisplayConfigStructure.StatusCode ChangeDisplaySettingsEx(string lpszDeviceName, ref DEVMODE lpDevMode, IntPtr hwnd, DisplayConfigStructure.ChangeDisplaySettings dwflags, IntPtr lParam);
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        public static extern DisplayConfigStructure.StatusCode ChangeDisplaySettingsEx(string lpszDeviceName, ref DEVMODE lpDevMode, IntPtr hwnd, int dwflags, IntPtr lParam);
 
         [DllImport("dxva2.dll", SetLastError = true)]
-        public static extern bool GetVCPFeatureAndVCPFeatureReply(IntPtr hMonitor, byte bVCPCode, ref MC_VCP_CODE_TYPE pvct, ref uint pdwCurrentValue, ref uint pdwMaximumValue);
+        public static extern bool GetVCPFeatureAndVCPFeatureReply(IntPtr hMonitor, byte bVCPCode, ref MC_VCP_CODE_TYPE pvct, ref int pdwCurrentValue, ref int pdwMaximumValue);
 
         [DllImport("dxva2.dll", SetLastError = true)]
         public static extern bool SetVCPFeature(IntPtr hMonitor, byte bVCPCode, uint dwNewValue);
@@ -93,10 +93,55 @@ namespace DorreTia.Utility
         public static extern bool PostMessage(int hWnd, uint msg, int wParam, int lParam);
 
         [DllImport("user32.dll")]
-        public static extern bool GetCursorPos(ref System.Drawing.Point lpPoint);
+        public static extern bool GetCursorPos(ref Win32Point lpPoint);
 
         [DllImport("user32.dll")]
-        public static extern bool GetWindowRect(IntPtr hWnd, ref RECT lpRect);
+        public static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetDesktopWindow();
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetShellWindow();
+
+        [DllImport("user32.dll")]
+        public static extern bool GetWindowPlacement(IntPtr hWnd, ref WINDOWPLACEMENT lpwndpl);
+
+        [DllImport("user32.dll")]
+        public static extern bool SetWindowPlacement(IntPtr hWnd, [In] ref WINDOWPLACEMENT lpwndpl);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr MonitorFromRect([In] ref RECT lprc, uint dwFlags);
+
+        [DllImport("user32.dll")]
+        public static extern DPI_AWARENESS_CONTEXT GetWindowDpiAwarenessContext(IntPtr hwnd);
+
+        [DllImport("user32.dll")]
+        public static extern bool AreDpiAwarenessContextsEqual(DPI_AWARENESS_CONTEXT dpiContextA, DPI_AWARENESS_CONTEXT dpiContextB);
+
+        [DllImport("user32.dll", EntryPoint = "GetWindowLong")]
+        public static extern int GetWindowLong(IntPtr hWnd, WindowLongFlags nIndex);
+
+        [DllImport("user32.dll")]
+        public static extern int MapWindowPoints(IntPtr hWndFrom, IntPtr hWndTo, ref RECT lpPoints, uint cPoints);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetWindow(IntPtr hWnd, GetWindowCmd uCmd);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetAncestor(IntPtr hwnd, GetAncestorFlags flags);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        public static extern int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount);
+
+        [DllImport("user32.dll")]
+        public static extern bool IsIconic(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        public static extern bool GetCursorInfo(ref CURSORINFO pci);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr LoadCursor(IntPtr hInstance, int lpCursorName);
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         public static extern int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount);

@@ -33,7 +33,7 @@ namespace DorreTia.Utility
         public struct DISPLAYCONFIG_DEVICE_INFO_HEADER
         {
             public DISPLAYCONFIG_DEVICE_INFO_TYPE type;
-            public int size;
+            public uint size;
             public DisplayConfigStructure.LUID adapterId;
             public uint id;
         }
@@ -110,6 +110,80 @@ namespace DorreTia.Utility
             public int Top;
             public int Right;
             public int Bottom;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct WINDOWPLACEMENT
+        {
+            public int Length;
+            public int Flags;
+            public int ShowCmd;
+            public POINT MinPosition;
+            public POINT MaxPosition;
+            public RECT NormalPosition;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct CURSORINFO
+        {
+            public int cbSize;
+            public int flags;
+            public IntPtr hCursor;
+            public POINT ptScreenPos;
+        }
+
+        public enum ShowWindowCmd
+        {
+            SW_HIDE = 0, SW_SHOWNORMAL = 1, SW_SHOWMINIMIZED = 2, SW_SHOWMAXIMIZED = 3, SW_SHOWNOACTIVATE = 4,
+            SW_SHOW = 5, SW_MINIMIZE = 6, SW_SHOWMINNOACTIVE = 7, SW_SHOWNA = 8, SW_RESTORE = 9,
+        }
+
+        [Flags]
+        public enum WindowPlacementFlags
+        {
+            WPF_SETMINPOSITION = 0x1,
+            WPF_RESTORETOMAXIMIZED = 0x2,
+            WPF_ASYNCWINDOWPLACEMENT = 0x4,
+        }
+
+        public enum WindowLongFlags
+        {
+            GWL_EXSTYLE = -20,
+            GWL_STYLE = -16,
+        }
+
+        [Flags]
+        public enum WindowStyles : uint
+        {
+            WS_MAXIMIZEBOX = 0x00010000,
+            WS_MINIMIZEBOX = 0x00020000,
+            WS_SIZEBOX = 0x00040000,
+            WS_POPUP = 0x80000000,
+        }
+
+        [Flags]
+        public enum WindowStylesEx : uint
+        {
+            WS_EX_TOOLWINDOW = 0x00000080,
+        }
+
+        public enum GetWindowCmd : uint
+        {
+            GW_OWNER = 4,
+        }
+
+        public enum GetAncestorFlags
+        {
+            GA_PARENT = 1,
+            GA_ROOT = 2,
+            GA_ROOTOWNER = 3,
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct Win32Point
+        {
+            public int X;
+            public int Y;
         }
 
         [StructLayout(LayoutKind.Sequential)]

@@ -61,8 +61,8 @@ namespace DDMextension.Utility
         /// </summary>
         public Point GetMousePosition()
         {
-            UtilityNativeMethods.Win32Point w32Mouse = new UtilityNativeMethods.Win32Point();
-            UtilityNativeMethods.GetCursorPos(ref w32Mouse);
+            NativeStructures.Win32Point w32Mouse = new NativeStructures.Win32Point();
+            NativeMethods.GetCursorPos(ref w32Mouse);
 
             var MouseWorkingXY = System.Windows.Forms.Cursor.Position;
 

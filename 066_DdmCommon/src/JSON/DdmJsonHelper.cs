@@ -31,7 +31,7 @@ namespace DdmCommon.JSON
             throw new Exceptions.InvalidJsonContent();
         }
 
-        public static IDdmNotification? GetDdmNotification(IDDM_EVENT? ddmEvent)
+        public static IDdmNotification? GetDdmNotification(this IDDM_EVENT? ddmEvent)
         {
             if (ddmEvent == null)
             {
