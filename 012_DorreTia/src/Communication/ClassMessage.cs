@@ -13,6 +13,14 @@ namespace DorreTia.Communication
     public class ClassMessage
     {
         /// <summary>
+        /// Telemetry event numbers that the UI sends on.
+        /// </summary>
+        public static class WPFTelemetryEventIndex
+        {
+            public const int TIDNetworkKVM = 1;
+        }
+
+        /// <summary>
         /// Values that go into param1 to pick which message the UI shows.
         /// </summary>
         public enum param1Type

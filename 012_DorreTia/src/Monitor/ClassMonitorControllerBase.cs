@@ -297,16 +297,8 @@ namespace DorreTia.Monitor
         /// <summary>
         /// A rectangle by its edges, in the monitor controller's coordinates.
         /// </summary>
-        public struct Rect
-        {
-            public int left;
-            public int top;
-            public int right;
-            public int bottom;
-        }
-
         [StructLayout(LayoutKind.Sequential)]
-        public struct RectL
+        public struct Rect
         {
             public int left;
             public int top;
@@ -321,8 +313,8 @@ namespace DorreTia.Monitor
         public class MonitorInfoEx
         {
             public int cbSize = Marshal.SizeOf(typeof(MonitorInfoEx));
-            public RectL rcMonitor;
-            public RectL rcWork;
+            public Rect rcMonitor;
+            public Rect rcWork;
             public int dwFlags;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
             public char[] szDevice = new char[32];

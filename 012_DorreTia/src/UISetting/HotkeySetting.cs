@@ -304,6 +304,20 @@ namespace DorreTia.UISetting
             return bIsSave;
         }
 
+        /// <summary>
+        /// Puts the hotkeys of one settings page back to their defaults; SavePreference stores them.
+        /// </summary>
+        public void SetDefaultSetting(string page)
+        {
+            if (page == "GamingSetting")
+            {
+                hkToggleGameEye = new HotkeyWinform();
+                hkToggleDarkStabilizer = new HotkeyWinform();
+                currentGameEyeMode = GameEyeMode.Off;
+                dicToggleGameEyeEnable = new Dictionary<GameEyeMode, bool>();
+            }
+        }
+
         public bool SavePreference()
         {
             return true;

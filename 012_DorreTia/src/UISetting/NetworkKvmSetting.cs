@@ -27,6 +27,15 @@ namespace DorreTia.UISetting
         internal void Refresh()
         {
         }
+
+        /// <summary>
+        /// Back to a monitor on which the network KVM was never set up.
+        /// </summary>
+        public void Reset()
+        {
+            IsWizardRuned = false;
+            LastSetup = 0;
+        }
         /// <summary>
         /// Stored under a fixed registry key with no monitor part, so every monitor's setting
         /// shares one value; a missing or non-string value reads as empty.

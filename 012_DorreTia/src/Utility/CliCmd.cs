@@ -12,6 +12,13 @@ namespace DorreTia.Utility
     /// </summary>
     public class CliCmd
     {
+        public const string NETWORK_KVM = "NetworkKVM";
+        public const string NETWORK_KVM_AUTO_CONNECT = "NetworkKVMAutoConnect";
+        public const string NETWORK_KVM_CONTENT_TRANSFER = "NetworkKVMContentTransfer";
+        public const string NETWORK_KVM_INCOMING_PORT = "NetworkKVMIncomingPort";
+        public const string NETWORK_KVM_OUTGOING_PORT = "NetworkKVMOutgoingPort";
+        public const string NETWORK_KVM_CONTENT_TRANSFER_PORT = "NetworkKVMContentTransferPort";
+
         /// <summary>
         /// n-th monitor index
         /// </summary>

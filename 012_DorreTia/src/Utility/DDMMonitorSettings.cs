@@ -215,7 +215,19 @@ namespace DorreTia.Utility
     public class EADesktopSettings
     {
         public string DesktopID { get; set; }
-        public List<EAProfile> ProfileSettings { get; set; } = new List<EAProfile>();
+        public List<int> ProfileMRU { get; set; } = new List<int>();
+        public List<EAProfile> Profiles { get; set; } = new List<EAProfile>();
+        public List<ProfileSetting> ProfileSettings { get; set; } = new List<ProfileSetting>();
+    }
+
+    /// <summary>
+    /// The layout an Easy Arrange profile applies to one application.
+    /// </summary>
+    public class ProfileSetting
+    {
+        public string Application { get; set; }
+        public int LayoutID { get; set; }
+        public int Zone { get; set; }
     }
 
     /// <summary>

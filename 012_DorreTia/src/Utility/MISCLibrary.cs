@@ -220,13 +220,10 @@ namespace DorreTia.Utility
         #region monitors
         private static MonitorInfo[] Infos => ClassMonitorControllerBase.GetInstance()?.MonitorInfos ?? new MonitorInfo[0];
 
-        public static MonitorInfo GetMonitorInfo(int monitorID, string modelName)
-        {
-            var infos = Infos;
-            if (monitorID >= 0 && monitorID < infos.Length && infos[monitorID]?.name == modelName)
-                return infos[monitorID];
-            return infos.FirstOrDefault(i => i?.name == modelName);
-        }
+        /// <summary>
+        /// The monitor with the id (its DeviceID) and model name.
+        /// </summary>
+        public static MonitorInfo GetMonitorInfo(string monitorID, string modelName) => Infos.FirstOrDefault(i => i != null && i.DeviceID == monitorID && i.name == modelName);
 
         public static MonitorInfo GetMonitorInfoByServiceTag(string serviceTag) => Infos.FirstOrDefault(i => i != null && i.ServiceTag == serviceTag);
 

@@ -1,3 +1,4 @@
+using System.IO;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
