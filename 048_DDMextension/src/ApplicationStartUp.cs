@@ -664,7 +664,7 @@ namespace DDMExtension
                     case TargetJob.MessageObject:
                         {
                             MessageObject recvObj = new MessageObject();
-                            if(MessageObject.parseMessage(args, ref recvObj))
+                            if(MessageObject.parseMessage(args, out recvObj))
                             {
                                 TargetJob targetJob = recvObj.job;
                                 switch (targetJob)

@@ -514,7 +514,7 @@ namespace DDMExtension
             return "";
         }
 
-        public void OnVcpStatusChange(int monitorIndex, TargetJob job, VcpTypes vcptype, Int32 val, Int32 max)
+        public void OnVcpStatusChange(int monitorIndex, TargetJob job, VcpTypes vcptype, Int32 val, Int32 max = 0)
         {
             vcpHandler?.OnVcpStatusChange(monitorIndex, job, vcptype, val, max);
         }

@@ -86,7 +86,7 @@ namespace DDMExtension
             }
         }
 
-        public void UnregisterCallback(CallbackType type, Action<MSLLHOOKSTRUCT> callback)
+        public Task UnregisterCallback(CallbackType type, Action<MSLLHOOKSTRUCT> callback)
         {
             lock (_lock)
             {
@@ -95,6 +95,17 @@ namespace DDMExtension
                 if (_callbacks.Values.All(l => l.Count == 0))
                     Unhook();
             }
+            return Task.CompletedTask;
+        }
+
+        public Task UnHookAsync()
+        {
+            lock (_lock)
+            {
+                _callbacks.Clear();
+                Unhook();
+            }
+            return Task.CompletedTask;
         }
 
         private IntPtr HookCallback(int nCode, IntPtr wParam, IntPtr lParam)

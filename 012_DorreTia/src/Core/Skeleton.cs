@@ -6,7 +6,6 @@ namespace DorreTia.Monitor
 }
 namespace DorreTia.Utility
 {
-    public partial class KeyboardHook { }
     public partial class DDMCameraSettings { }
     public class DDMSettingParams { public string model { get; set; } public string serviceTag { get; set; } }
 }

@@ -278,6 +278,12 @@ namespace DorreTia.Data
             public string ScaleFactor { get; private set; }
             private bool isDataReady = false;
 
+            public DisplayFeatures(MonitorInfo info) : base(info)
+            {
+                ScaleFactor = GetStringScaleFactor(info);
+                isDataReady = true;
+            }
+
             public DisplayFeatures() : base()
             {
                 // Every value set inside this thread is null until it finishes. Anything
@@ -714,7 +720,9 @@ namespace DorreTia.Data
         public enum AppTelemetry
         {
             Enabled,
-            Disabled
+            Disabled,
+            ON = Enabled,
+            OFF = Disabled,
         }
         #endregion
 

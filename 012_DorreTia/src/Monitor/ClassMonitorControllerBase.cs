@@ -213,19 +213,19 @@ namespace DorreTia.Monitor
             return NativeMethods.ChangeDisplaySettingsEx(devName, ref mode, IntPtr.Zero, 0, IntPtr.Zero);
         }
 
-        public bool ChangeMonitorDpi(string devName, int monitorID, uint dpiValue)
+        public bool ChangeMonitorDpi(string devName, string monitorID, int dpiValue)
         {
-            var info = monitorID >= 0 && monitorID < MonitorInfos.Length ? MonitorInfos[monitorID] : MonitorInfos.FirstOrDefault(i => i?.deviceName == devName);
+            var info = MonitorInfos.FirstOrDefault(i => i != null && i.DeviceID == monitorID) ?? MonitorInfos.FirstOrDefault(i => i?.deviceName == devName);
             return info != null && MISCLibrary.SetDisplayConfigSourceDpiScale(info, dpiValue);
         }
 
-        public bool ChangeProjectionMode(int value)
+        public bool ChangeProjectionMode(DisplayConfigStructure.DisplayConfigTopologyId value)
         {
             var flags = value switch
             {
-                1 => DisplayConfigStructure.SdcFlags.TopologyInternal,
-                2 => DisplayConfigStructure.SdcFlags.TopologyClone,
-                8 => DisplayConfigStructure.SdcFlags.TopologyExternal,
+                DisplayConfigStructure.DisplayConfigTopologyId.DISPLAYCONFIG_TOPOLOGY_INTERNAL => DisplayConfigStructure.SdcFlags.TopologyInternal,
+                DisplayConfigStructure.DisplayConfigTopologyId.DISPLAYCONFIG_TOPOLOGY_CLONE => DisplayConfigStructure.SdcFlags.TopologyClone,
+                DisplayConfigStructure.DisplayConfigTopologyId.DISPLAYCONFIG_TOPOLOGY_EXTERNAL => DisplayConfigStructure.SdcFlags.TopologyExternal,
                 _ => DisplayConfigStructure.SdcFlags.TopologyExtend,
             };
             return NativeMethods.SetDisplayConfig(0, null, 0, null, flags | DisplayConfigStructure.SdcFlags.Apply) == DisplayConfigStructure.StatusCode.Success;
@@ -378,6 +378,8 @@ namespace DorreTia.Monitor
         public int height { get; set; }
 
         public string ToResolutionString() => $"{width}x{height}";
+
+        public string ToFrequencyString() => $"{frequency}Hz";
     }
 
 }
@@ -391,6 +393,11 @@ namespace DorreTia.Utility
     public class DDMConfig
     {
         public const string PREFERENCE_VERSION = "1";
+
+        /// <summary>
+        /// The monitor index that the last UI resize was for.
+        /// </summary>
+        public static int lasterMonitorIndex;
 
         public bool bTestMode { get; set; }
     }

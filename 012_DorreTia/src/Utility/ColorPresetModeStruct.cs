@@ -533,6 +533,7 @@ namespace DorreTia.Utility
             UnKnow = 0x00FF,
             Low = 0,
             Mid = 1,
+            Med = Mid,
             High = 2
         }
     }

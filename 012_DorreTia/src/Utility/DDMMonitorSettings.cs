@@ -37,7 +37,7 @@ namespace DorreTia.Utility
         public BriConSchedule BriConSchedule { get; set; }
         public Dictionary<string, int> ActiveLayouts { get; set; } = new Dictionary<string, int>();
         public Dictionary<string, List<int>> LayoutMRU { get; set; } = new Dictionary<string, List<int>>();
-        public DisplaySettings Display { get; set; } = new DisplaySettings();
+        public MonitorDisplaySettings Display { get; set; } = new MonitorDisplaySettings();
         public EasyArrangementSettings EasyArrangement { get; set; } = new EasyArrangementSettings();
         public List<VCP> VCPs { get; set; } = new List<VCP>();
 
@@ -196,7 +196,7 @@ namespace DorreTia.Utility
     /// <summary>
     /// A monitor's display mode in the settings export.
     /// </summary>
-    public class DisplaySettings
+    public class MonitorDisplaySettings
     {
         public DEVMODE devmode { get; set; }
         public uint scale { get; set; }

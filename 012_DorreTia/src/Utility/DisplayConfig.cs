@@ -47,7 +47,7 @@ namespace DorreTia.Utility
                                                     pathInfo,
                                                     ref numModeInfoArrayElements,
                                                     modeInfo,
-                                                    out currentTopologyId);               
+                                                    ref currentTopologyId);               
             }          
         }
         #endregion

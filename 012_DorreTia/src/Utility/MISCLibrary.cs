@@ -125,7 +125,7 @@ namespace DorreTia.Utility
         #endregion
 
         #region process, input, misc
-        public static RunProcessReturnCode RunProcess(Process process, bool waitForInput, bool waitForExit)
+        public static RunProcessReturnCode RunProcess(this Process process, bool waitForInput, bool waitForExit)
         {
             try
             {
@@ -213,6 +213,8 @@ namespace DorreTia.Utility
         public static void SendColorPresetChangeEventToPage() => SendTargetJobEvent(TargetJob.PresetMode_Updated);
 
         public static void SendAdjustedByManualEvent(MonitorInfo info) => SendTargetJobEvent(TargetJob.PresetMode_Updated, info?.Index ?? -1);
+
+        public static void SendAdjustedByManualEvent(int monitorIndex) => SendTargetJobEvent(TargetJob.PresetMode_Updated, monitorIndex);
 
         public static bool NetworkKVMDetectionLogic(string modelName, int miscBitSupport1) => !string.IsNullOrEmpty(modelName) && (miscBitSupport1 & 0x01) != 0;
         #endregion
@@ -373,9 +375,9 @@ namespace DorreTia.Utility
             return ok;
         }
 
-        public static bool SetAutoBrightnessRange(MonitorInfo info, int level, bool setPrimaryForSync)
+        public static bool SetAutoBrightnessRange(MonitorInfo info, ALSStructure.AutoBrightnessRange level, bool setPrimaryForSync)
         {
-            var ok = CLI.SetVCP(info, VcpTypes.ALS_NITS, level);
+            var ok = CLI.SetVCP(info, VcpTypes.ALS_NITS, (int)level);
             if (ok && setPrimaryForSync)
                 SetPrimaryMonitorForSync(info, true);
             return ok;
@@ -512,7 +514,7 @@ namespace DorreTia.Utility
             return true;
         }
 
-        public static bool SetDisplayConfigSourceDpiScale(MonitorInfo info, uint dpiPercent)
+        public static bool SetDisplayConfigSourceDpiScale(MonitorInfo info, int dpiPercent)
         {
             var path = new DisplayConfigStructure.DisplayConfigPathInfo();
             if (!getDisplayConfigPathInfo(info, ref path))
@@ -524,7 +526,7 @@ namespace DorreTia.Utility
             get.header.id = path.sourceInfo.id;
             if (NativeMethods.DisplayConfigGetDeviceInfo(ref get) != DisplayConfigStructure.StatusCode.Success)
                 return false;
-            int target = Array.IndexOf(DpiValues, dpiPercent);
+            int target = Array.IndexOf(DpiValues, (uint)dpiPercent);
             if (target < 0)
                 return false;
             var set = new NativeStructures.DISPLAYCONFIG_SOURCE_DPI_SCALE_SET();
@@ -585,23 +587,23 @@ namespace DorreTia.Utility
         }
 
         
-        public static bool WriteResolution(MonitorInfo info, List<int> widthHeight)
+        public static bool WriteResolution(MonitorInfo info, List<string> widthHeight)
         {
-            if (widthHeight == null || widthHeight.Count < 2)
+            if (widthHeight == null || widthHeight.Count < 2 || !int.TryParse(widthHeight[0], out var width) || !int.TryParse(widthHeight[1], out var height))
                 return false;
             var mode = GetDEVMODE(info);
-            mode.dmPelsWidth = widthHeight[0];
-            mode.dmPelsHeight = widthHeight[1];
+            mode.dmPelsWidth = width;
+            mode.dmPelsHeight = height;
             mode.dmFields = DM.PelsWidth | DM.PelsHeight;
             return NativeMethods.ChangeDisplaySettingsEx(GdiName(info), ref mode, IntPtr.Zero, 0, IntPtr.Zero) == DisplayConfigStructure.StatusCode.Success;
         }
 
-        public static bool WriteRefreshRate(MonitorInfo info, List<int> refreshRate)
+        public static bool WriteRefreshRate(MonitorInfo info, List<string> refreshRate)
         {
-            if (refreshRate == null || refreshRate.Count < 1)
+            if (refreshRate == null || refreshRate.Count < 1 || !int.TryParse(refreshRate[0], out var hz))
                 return false;
             var mode = GetDEVMODE(info);
-            mode.dmDisplayFrequency = refreshRate[0];
+            mode.dmDisplayFrequency = hz;
             mode.dmFields = DM.DisplayFrequency;
             return NativeMethods.ChangeDisplaySettingsEx(GdiName(info), ref mode, IntPtr.Zero, 0, IntPtr.Zero) == DisplayConfigStructure.StatusCode.Success;
         }

@@ -36,7 +36,7 @@ namespace DorreTia.Utility
         public static extern DisplayConfigStructure.StatusCode QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags flags, ref int numPathArrayElements, [Out] DisplayConfigStructure.DisplayConfigPathInfo[] pathInfoArray, ref int numModeInfoArrayElements, [Out] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, IntPtr currentTopologyId);
 
         [DllImport("user32.dll")]
-        public static extern DisplayConfigStructure.StatusCode QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags flags, ref int numPathArrayElements, [Out] DisplayConfigStructure.DisplayConfigPathInfo[] pathInfoArray, ref int numModeInfoArrayElements, [Out] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, out DisplayConfigStructure.DisplayConfigTopologyId currentTopologyId);
+        public static extern DisplayConfigStructure.StatusCode QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags flags, ref int numPathArrayElements, [Out] DisplayConfigStructure.DisplayConfigPathInfo[] pathInfoArray, ref int numModeInfoArrayElements, [Out] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, ref DisplayConfigStructure.DisplayConfigTopologyId currentTopologyId);
 
         [DllImport("user32.dll")]
         public static extern DisplayConfigStructure.StatusCode SetDisplayConfig(int numPathArrayElements, [In] DisplayConfigStructure.DisplayConfigPathInfo[] pathArray, int numModeInfoArrayElements, [In] DisplayConfigStructure.DisplayConfigModeInfo[] modeInfoArray, DisplayConfigStructure.SdcFlags flags);

@@ -218,6 +218,12 @@ namespace DorreTia.Utility
         public const uint EVENT_SYSTEM_FOREGROUND = 0x0003;
         public const uint EVENT_SYSTEM_MOVESIZESTART = 0x000A;
         public const uint EVENT_SYSTEM_MOVESIZEEND = 0x000B;
+        public const int WM_SETTINGCHANGE = 0x001A;
+        public const int WM_HOTKEY = 0x0312;
+        public const int WM_DEVICECHANGE = 0x0219;
+        public const int DBT_DEVICEARRIVAL = 0x8000;
+        public const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
+        public const int SPI_SETWORKAREA = 0x002F;
     }
 }
 

@@ -8,7 +8,9 @@ namespace DorreTia.Utility
         public enum PowerNapMode
         {
             ReduceBrightness,
-            PutDisplaySleep
+            PutDisplaySleep,
+            BACKLIGHTOFF = ReduceBrightness,
+            DISPLAYSLEEP = PutDisplaySleep,
         }
     }
 }

@@ -192,7 +192,7 @@ namespace DorreTia.Utility
         /// dispatches on HkType. Any exception is caught and logged, so a single failed command
         /// never reaches the message loop.
         /// </summary>
-        public void WndProc(int id, HotkeyFunTable HkType, HotkeyWinform hk, KVMType kVMType)
+        public void WndProc(int id, HotkeyFunTable HkType, HotkeyWinform hk, KVMType kVMType = KVMType.USB)
         {
             Logger.LogLine(LogLevel.Debug, $"RegisterHotkey WndProc IN, id = {id}");
             try

@@ -7,8 +7,6 @@ namespace DDMExtension_unused
 }
 namespace DDMExtension.Utility
 {
-    public partial class RegistryWatcher { }
-    public static partial class APIEX { }
 }
 namespace DDMextension.SeamlessKVM
 {

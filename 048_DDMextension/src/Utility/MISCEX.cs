@@ -57,7 +57,7 @@ namespace DDMExtension.Utility
 				// The buffer sizes come from a query of active paths only, while this call passes
 				// a different flag. If the path count changes between the two calls, the query can
 				// fail and the method falls back to the internal topology.
-				DisplayConfigStructure.StatusCode scode = NativeMethods.QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags.QDC_INCLUDE_HMD, ref pathArrayCount, pathInfos, ref modeInfoArrayCount, modeInfos, out currentTopologyId);
+				DisplayConfigStructure.StatusCode scode = NativeMethods.QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags.QDC_INCLUDE_HMD, ref pathArrayCount, pathInfos, ref modeInfoArrayCount, modeInfos, ref currentTopologyId);
 				if (scode == DisplayConfigStructure.StatusCode.ERROR_SUCCESS)
 				{
 					// targetIdx is kept after the loop: on a match the break leaves it pointing at
