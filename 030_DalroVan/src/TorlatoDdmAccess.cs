@@ -339,19 +339,19 @@ namespace DalroVan
                     }
                     else
                     {
-                        IVCP vcpCache = null;
+                        IVCP newVcp = null;
                         // Models with the newer PBP mode get a VcpCache_CY26_Pbp. Every other
                         // monitor gets a plain VcpCache.
                         if (_monitorInfoHelper?.IsNewPBPModeSupportedModel(clone.ModelName) ?? false)
                         {
                             Logger.LogLine(LogLevel.Debug, $"[SKVM][VCSM] {clone.ModelName} uses VcpCache_CY26_Pbp");
-                            vcpCache = new VcpCache_CY26_Pbp(mi.VCP);
+                            newVcp = new VcpCache_CY26_Pbp(mi.VCP);
                         }
                         else
                         {
-                            vcpCache = new VcpCache(mi.VCP);
+                            newVcp = new VcpCache(mi.VCP);
                         }
-                        clone.VCP = vcpCache;
+                        clone.VCP = newVcp;
                     }
 
                     allMonitorInfos.Add(clone);

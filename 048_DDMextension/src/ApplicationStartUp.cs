@@ -22,6 +22,7 @@ using FortifyUtils;
 using static DorreTia.Utility.NativeStructures;
 using DDMExtension;
 using DDMExtension.DDMHandler;
+using DDMExtension.FormUI;
 using static DorreTia.Monitor.ClassMonitorControllerBase;
 using DorreTia.UISetting;
 
@@ -989,9 +990,9 @@ namespace DDMExtension
                                 {
                                     Logger.LogLine(LogLevel.Info, $"Invalid source({nextInput})");
                                 }
-                                else if (Enum.IsDefined(typeof(InputSelectStructure.InputSelectName), nextInput))
+                                else if (Enum.IsDefined(typeof(InputSelectName), nextInput))
                                 {
-                                    InputSelectStructure.InputSelectName inputName = (InputSelectStructure.InputSelectName)nextInput;
+                                    InputSelectName inputName = (InputSelectName)nextInput;
                                     Logger.LogLine(LogLevel.Info, $"Press ShortCutKey to toggle NetworkKVM input source({inputName})");
                                     DDMSKvmSystemManager.GetInstance().SetMainSource(nextInput);
                                 }

@@ -70,7 +70,7 @@ namespace DDMExtension
             return new System.Windows.Point(p.x, p.y);
         }
 
-        public void RegisterCallback(CallbackType type, Action<MSLLHOOKSTRUCT> callback)
+        public Task RegisterCallback(CallbackType type, Action<MSLLHOOKSTRUCT> callback)
         {
             lock (_lock)
             {
@@ -84,6 +84,7 @@ namespace DDMExtension
                     _hook = SetWindowsHookEx(WH_MOUSE_LL, _proc, GetModuleHandle(module.ModuleName), 0);
                 }
             }
+            return Task.CompletedTask;
         }
 
         public Task UnregisterCallback(CallbackType type, Action<MSLLHOOKSTRUCT> callback)

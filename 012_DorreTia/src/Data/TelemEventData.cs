@@ -378,6 +378,13 @@ namespace DorreTia.Data
         /// The parameterless constructor describes the current monitor through the base class. The
         /// overload describes the given monitor and never changes isDataValid itself.
         /// </summary>
+        /// <summary>
+        /// Monitor settings telemetry: the display's identity.
+        /// </summary>
+        public class MonitorSettings : DisplayInfoBase
+        {
+        }
+
         public class DisplaySettings : DisplayInfoBase
         {
             public string Brightness { get; set; }

@@ -102,6 +102,12 @@ namespace DorreTia.Monitor
                 return _values.TryGetValue(type, out var v) ? v : new VCPValue();
         }
 
+        /// <summary>
+        /// The gaming widgets value (0xEB); the sub-selector names the widget that was asked for
+        /// when the value was read.
+        /// </summary>
+        public VCPValue GetGamingWidgetsControls(int subSelector) => GetVCPValue(VcpTypes.GamingWidgetsControls);
+
         public void SetVCPValue(VcpTypes type, int now, int max)
         {
             lock (_lock)

@@ -1,13 +1,3 @@
-namespace DDMExtension.DDMHandler
-{
-    public partial class DDMHandler { }
-}
-namespace DDMExtension_unused
-{
-}
-namespace DDMExtension.Utility
-{
-}
 namespace DDMextension.SeamlessKVM
 {
     public partial interface ISystemEvent { }

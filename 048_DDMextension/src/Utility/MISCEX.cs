@@ -85,7 +85,7 @@ namespace DDMExtension.Utility
 								edidProductCodeId == iproductcode)
 							{
 								string sourceDeviceName = "";
-								if (MISCLibrary.getDisplayConfigSourceDeviceName(pathInfos[targetIdx], ref sourceDeviceName) &&
+								if (MISCLibrary.getDisplayConfigSourceDeviceName(pathInfos[targetIdx], out sourceDeviceName) &&
                                     sourceDeviceName.Equals(info.deviceName, StringComparison.OrdinalIgnoreCase))
 								{
 									break;

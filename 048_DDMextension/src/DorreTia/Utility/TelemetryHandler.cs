@@ -148,7 +148,7 @@ namespace DorreTia.Utility
         /// <summary>
         /// Send HTTP POST request for Telemetry
         /// </summary>
-        public void Send(EventTag _tag, object _eValue)
+        public void Send(EventTag _tag, object _eValue = null)
         {               
             // Each call starts a new thread and returns at once. Exceptions thrown inside never
             // reach the caller.

@@ -1461,7 +1461,7 @@ namespace DDMextension.Utility.Cli
             output = "";
             if (info != null)
             {
-                retCode = CLI.ReadUsbCPrioritization(info, ref output) ? CliStatusCode.Success : CliStatusCode.ExecuteFailure;
+                retCode = CLI.ReadUsbCPrioritization(info, out output) ? CliStatusCode.Success : CliStatusCode.ExecuteFailure;
             }
             return retCode;
         }
@@ -1550,7 +1550,7 @@ namespace DDMextension.Utility.Cli
             output = "";
             if (info != null)
             {
-                retCode = CLI.ReadAudioProfiles(info, ref output) ? CliStatusCode.Success : CliStatusCode.ExecuteFailure;
+                retCode = CLI.ReadAudioProfiles(info, out output) ? CliStatusCode.Success : CliStatusCode.ExecuteFailure;
             }
             return retCode;
         }
