@@ -78,18 +78,20 @@ namespace DorreTia.Utility
         }
 
         /// <summary>
-        /// The PIP/PBP layouts by name; the values with a VCP 0xE9 counterpart keep that value.
+        /// The PIP/PBP layouts (VCP 0xE9 values) by their layout names: two windows side by side
+        /// (0x23..0x2E), two stacked (0x2F, 0x51), three (0x31..0x36, 0x132, 0x135) and four
+        /// (0x41, 0x42).
         /// </summary>
         public enum PxPModeNames
         {
             PxPOFF = 0x00, OFF = 0x00,
-            P2H_50_50_LMR_L = 0x100, P2H_25_75_LMR_L, P2H_75_25_LMR_L, P2H_1_0_LMR_L, P2H_0_1_LMR_L,
-            P2H_50_50_LMR_R, P2H_75_25_LMR_R, P2H_25_75_LMR_R, P2H_12_88_LMR_R,
-            P2H_50_50_LM_R, P2H_75_25_LM_R, P2H_25_75_LM_R,
-            P2V_50_50, P2V_75_25,
-            P3_3_3_3A, P3_3_3_3H, P3_3_3_6A, P3_3_3_6B, NEW_P3_3_3_6A,
-            P3_L1C_R2R_50_50_25, P3_L2C_R1L_25_50_50, NEW_P3_L2C_R1L_40_20_40,
-            P4_L2C_R1R_20_40_20_20, P4_L4R1_R2R3R4R_40_20_20_20,
+            P2H_50_50_LMR_L = 0x23, P2H_50_50_LMR_R = 0x24, P2H_25_75_LMR_L = 0x25, P2H_75_25_LMR_L = 0x26,
+            P2H_12_88_LMR_R = 0x27, P2H_1_0_LMR_L = 0x28, P2H_25_75_LMR_R = 0x29, P2H_75_25_LMR_R = 0x2A,
+            P2H_0_1_LMR_L = 0x2B, P2H_50_50_LM_R = 0x2C, P2H_25_75_LM_R = 0x2D, P2H_75_25_LM_R = 0x2E,
+            P2V_50_50 = 0x2F, P2V_75_25 = 0x51,
+            P3_L1C_R2R_50_50_25 = 0x31, P3_L2C_R1L_25_50_50 = 0x32, NEW_P3_L2C_R1L_40_20_40 = 0x132,
+            P3_3_3_6B = 0x33, P3_3_3_3A = 0x34, P3_3_3_6A = 0x35, NEW_P3_3_3_6A = 0x135, P3_3_3_3H = 0x36,
+            P4_L4R1_R2R3R4R_40_20_20_20 = 0x41, P4_L2C_R1R_20_40_20_20 = 0x42,
         }
     }
 }

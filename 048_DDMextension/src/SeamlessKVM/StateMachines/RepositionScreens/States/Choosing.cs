@@ -1,6 +1,5 @@
 using DdmCommon;
 using DorreTia;
-using DDMextension.SeamlessKVM.StateMachines.ForceHubUsbSwitch.States;
 using SeamlessKVM.Common.Proto;
 
 namespace DDMextension.SeamlessKVM.StateMachines.RepositionScreens.States

@@ -1,6 +1,4 @@
 using DdmCommon;
-using DDMextension.SeamlessKVM.StateMachines.KvmusbSwitch;
-using DDMextension.SeamlessKVM.StateMachines.KvmusbSwitch.States;
 
 namespace DDMextension.SeamlessKVM.StateMachines.RepositionScreens.States
 {

@@ -1,5 +1,4 @@
 using DdmCommon;
-using DDMextension.SeamlessKVM.StateMachines.KvmusbSwitch;
 using DorreTia;
 using SeamlessKVM;
 using SeamlessKVM.Monitor;

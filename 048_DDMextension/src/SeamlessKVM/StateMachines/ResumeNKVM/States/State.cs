@@ -1,6 +1,5 @@
 using DdmCommon;
 using DorreTia;
-using DDMextension.SeamlessKVM.StateMachines.KvmusbSwitch;
 using SeamlessKVM;
 using SeamlessKVM.Monitor;
 

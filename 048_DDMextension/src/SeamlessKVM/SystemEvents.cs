@@ -1,0 +1,49 @@
+using System.Net.NetworkInformation;
+using SeamlessKVM.Utils;
+
+namespace DDMextension.SeamlessKVM
+{
+    /// <summary>
+    /// A power or session event of this PC (suspend, resume, lock, display change, ...).
+    /// </summary>
+    public interface ISystemEvent
+    {
+    }
+
+    public interface ISystemEventNotification
+    {
+        EventHandler<ISystemEvent> Notification { get; set; }
+    }
+
+    public interface ISKvmNetworkHelper
+    {
+        event EventHandler<NetworkItem> NetworkChanged;
+        event EventHandler<NetworkAvailabilityEventArgs> NetworkAvailabilityChanged;
+
+        void Register();
+        void Unregister();
+    }
+
+    /// <summary>
+    /// Corner of a PBP window where its settings gear is drawn.
+    /// </summary>
+    public enum GearPosition
+    {
+        LeftTop,
+        RightTop,
+        LeftBottom,
+        RightBottom,
+        Center,
+    }
+
+    /// <summary>
+    /// Corner of a PBP window where its connect/disconnect icon is drawn.
+    /// </summary>
+    public enum ConnectDisconnectIconPosition
+    {
+        LeftTop,
+        RightTop,
+        LeftBottom,
+        RightBottom,
+    }
+}
