@@ -14,7 +14,7 @@ namespace DorreTia.Utility
         public const int STD_INPUT_HANDLE = -10;
 
         public delegate void WinEventDelegate(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject, int idChild, uint dwEventThread, uint dwmsEventTime);
-        public delegate bool EnumDesktopWindowsDelegate(IntPtr hWnd, IntPtr lParam);
+        public delegate bool EnumDesktopWindowsDelegate(IntPtr hWnd, int lParam);
 
         [Flags]
         public enum ConsoleMode : uint

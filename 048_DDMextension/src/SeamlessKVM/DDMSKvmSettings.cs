@@ -6,7 +6,6 @@ using SeamlessKVM;
 using DorreTia.Utility;
 using DorreTia;
 using System.IO;
-using SeamlessKVM.Input;
 using System.Security.Cryptography;
 using SeamlessKVM.Common;
 using DorreTia.Monitor;

@@ -18,7 +18,6 @@ using SeamlessKVM.Monitor;
 using SeamlessKVM.Net;
 using SeamlessKVM.Timestamp;
 using SeamlessKVM.Utils;
-using SeamlessKVM.VCP;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -38,6 +37,9 @@ using System.Windows;
 using DalroVan;
 using DalroVan.StateMachine;
 using DdmCommon.VCP;
+using InputSelectName = DdmCommon.VCP.Enums.InputSelectName;
+using PxPModeNames = DdmCommon.VCP.Enums.PxPModeNames;
+using VcpCode = DdmCommon.VCP.Enums.VcpCode;
 using static SeamlessKVM.SKvmControl;
 using DdmCommon.Utilities;
 
@@ -225,7 +227,7 @@ namespace DDMextension.SeamlessKVM
 
             public override int NetworkKvmSupportedMonitorCount => _skvmSystemManager?.NetworkKvmSupportedMonitorCount ?? 0;
 
-            public override bool IsSingleDisplay => SKvmControl.GetInstance().GetSetup() == SKvmSetup.PIP_PBP;
+            public override bool IsSingleDisplay => SKvmControl.GetInstance().GetSetup() == SKvmSetup.SingleDisplay;
 
             public SkvmStateMach(DDMSKvmSystemManager skvmSystemManager)
             {
@@ -496,7 +498,7 @@ namespace DDMextension.SeamlessKVM
                 return Array.Empty<int>();
             }
 
-            List<int>? result = CurrentMonitorInfo.Capability.GetSupportedValues((int)VcpCode.PIP_PBP_Mode);
+            List<int>? result = CurrentMonitorInfo.Capability.GetSupportedValues((int)VcpCode.PIPPBPMode);
             if (result == null
                 || result.Count <= 0)
                 return Array.Empty<int>();
@@ -767,7 +769,7 @@ namespace DDMextension.SeamlessKVM
                 // The same notify object is refilled for the second write only after the first
                 // Handle call has returned.
                 notify.MonitorIndex = monitorIndex;
-                notify.VcpCode = (byte)VcpCode.PIP_PBP_Input;
+                notify.VcpCode = (byte)VcpCode.PIPPBPInput;
                 notify.Value = VcpHelperMethods.CombinePipPbpInput(pipPbpSources[1], pipPbpSources[2], pipPbpSources[3]);
                 wda.Handle(notify);
             }
@@ -782,7 +784,7 @@ namespace DDMextension.SeamlessKVM
                 wda.Handle(new SetVcpNotify()
                 {
                     MonitorIndex = CurrentMonitorInfo?.Index ?? -1,
-                    VcpCode = (byte)VcpCode.PIP_PBP_Mode,
+                    VcpCode = (byte)VcpCode.PIPPBPMode,
                     Value = pipPbpMode,
                 });
             }
@@ -1073,7 +1075,7 @@ namespace DDMextension.SeamlessKVM
             _skvmStateMach = new SkvmStateMach(this);
             _resumeStateMach = new ResumeStateMach(this);
             SkvmIsRunning = false;
-            SkvmSetupType = SetupType.STP_UNKNOWN;
+            SkvmSetupType = SetupType.Invalid;
             _monitorUtilities = new MonitorUtilities();
             DDMSKvmDisplayManager.Initialize(_monitorUtilities);
             _displayManager = DDMSKvmDisplayManager.GetInstance();
@@ -1469,7 +1471,7 @@ namespace DDMextension.SeamlessKVM
 
             try
             {
-                SKvmControl.GetInstance().ResumeAllRecentClustersWithInterface(networkInterface, default, Transition.Auto);
+                SKvmControl.GetInstance().ResumeAllRecentClustersWithInterface(networkInterface, default, Transition.NetworkChange);
             }
             catch (Exception e)
             {
@@ -1691,10 +1693,10 @@ namespace DDMextension.SeamlessKVM
                 switch (hotkey)
                 {
                     case HotkeyFun.ExchangeVideoInCrossKVM_ForNetworkKVM:
-                        skvmFunc = HotkeyInfo.Types.HotkeyFuncTable.ExchangeVideoInCrosskvm;
+                        skvmFunc = (HotkeyInfo.Types.HotkeyFuncTable)HotkeyFun.ExchangeVideoInCrossKVM_ForNetworkKVM;
                         break;
                     case HotkeyFun.SwitchPIP_PBP:
-                        skvmFunc = HotkeyInfo.Types.HotkeyFuncTable.SwitchPipPbp;
+                        skvmFunc = (HotkeyInfo.Types.HotkeyFuncTable)HotkeyFun.SwitchPIP_PBP;
                         break;
                     default:
                         break;
@@ -1707,10 +1709,10 @@ namespace DDMextension.SeamlessKVM
                     continue;
 
                 List<System.Windows.Forms.Keys> keyList = new List<System.Windows.Forms.Keys>();
-                HotkeyFormatUtils.ToKeyList(list, ref keyList);
+                HotkeyFormatUtils.ToKeyList(list, out keyList);
 
                 HotkeyInfo hotkeyInfo = new HotkeyInfo();
-                if (HotkeyFormatUtils.ToHotkeyInfo(keyList, skvmFunc, WindowsTimestamp.GetInstance().Get(), ref hotkeyInfo))
+                if (HotkeyFormatUtils.ToHotkeyInfo(keyList, skvmFunc, WindowsTimestamp.GetInstance().Get(), out hotkeyInfo))
                     hotkeyInfos.Add(hotkeyInfo);
             }
             SKvmControl.GetInstance().RegisterLocalHotkeys(hotkeyInfos);
@@ -1877,7 +1879,7 @@ namespace DDMextension.SeamlessKVM
             {
                 int funcId = 0;
                 List<int> keys = new List<int>();
-                HotkeyFormatUtils.ToKeyList(hotkeyInfo, ref funcId, ref keys);
+                HotkeyFormatUtils.ToKeyList(hotkeyInfo, out funcId, out keys);
 
                 bool foundOccupied = false;
                 foreach (var savedHotkey in currHotkeys)
@@ -1926,7 +1928,7 @@ namespace DDMextension.SeamlessKVM
             {
                 // An empty hotkey (no modifiers and VK_NONE) clears a binding. It is kept without
                 // an availability check.
-                if (!hotkeyInfo.IsControl && !hotkeyInfo.IsAlt && !hotkeyInfo.IsShift && hotkeyInfo.VkCode == VirtualKey.VK_NONE)
+                if (!hotkeyInfo.IsControl && !hotkeyInfo.IsAlt && !hotkeyInfo.IsShift && hotkeyInfo.VkCode == VirtualKey.InvalidKey)
                 {
                     newHotkeyInfos.Add(hotkeyInfo);
                     continue;
@@ -1934,7 +1936,7 @@ namespace DDMextension.SeamlessKVM
 
                 int funcId = 0;
                 List<int> keys = new List<int>();
-                HotkeyFormatUtils.ToKeyList(hotkeyInfo, ref funcId, ref keys);
+                HotkeyFormatUtils.ToKeyList(hotkeyInfo, out funcId, out keys);
 
                 if (currHotkeys.TryGetValue((HotkeyFun)funcId, out var savedKeys))
                 {
@@ -1950,7 +1952,7 @@ namespace DDMextension.SeamlessKVM
                 var keyValue = new HotkeyWinform();
                 var keyList = new List<int>();
                 int cavity = 0;
-                HotkeyFormatUtils.ToKeyList(hotkeyInfo, ref cavity, ref keyList);
+                HotkeyFormatUtils.ToKeyList(hotkeyInfo, out cavity, out keyList);
                 keyValue.setHotkeyBykeyList(keyList);
                 keyValue.setKeyExclusiveSpecial(keyValue.key);
                 if (regiSOLTARIX.IsHotkeyAvailable(keyValue))
@@ -1975,7 +1977,7 @@ namespace DDMextension.SeamlessKVM
         /// <summary>
         /// False when no monitor is selected or reading fails.
         /// </summary>
-        public override bool IsiMSTOn()
+        public override bool IsMstOn()
         {
             try
             {
@@ -2019,9 +2021,9 @@ namespace DDMextension.SeamlessKVM
         {
             switch (hotkeyFunc)
             {
-                case HotkeyInfo.Types.HotkeyFuncTable.SwitchPipPbp:
+                case (HotkeyInfo.Types.HotkeyFuncTable)HotkeyFun.SwitchPIP_PBP:
                     return HotkeyFun.SwitchPIP_PBP;
-                case HotkeyInfo.Types.HotkeyFuncTable.ExchangeVideoInCrosskvm:
+                case (HotkeyInfo.Types.HotkeyFuncTable)HotkeyFun.ExchangeVideoInCrossKVM_ForNetworkKVM:
                     return HotkeyFun.ExchangeVideoInCrossKVM_ForNetworkKVM;
             }
             return default;

@@ -172,21 +172,21 @@ namespace DDMextension.SeamlessKVM
             {
                 // Bottom is position 0 and top is position 1. Each arrow points at the other
                 // window.
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     _botB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 1 });
                     _topB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 0 });
                     _borders.Add(_botB);
                     _borders.Add(_topB);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     _rightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 1 });
                     _leftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 0 });
                     _borders.Add(_rightB);
                     _borders.Add(_leftB);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     _topB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 1 });
                     _botB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 0 });
                     _borders.Add(_topB);
@@ -213,21 +213,21 @@ namespace DDMextension.SeamlessKVM
         {
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     _leftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 1 });
                     _rightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 0 });
                     _borders.Add(_leftB);
                     _borders.Add(_rightB);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     _botB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 1 });
                     _topB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 0 });
                     _borders.Add(_botB);
                     _borders.Add(_topB);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     _rightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 1 });
                     _leftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 0 });
                     _borders.Add(_rightB);
@@ -252,7 +252,7 @@ namespace DDMextension.SeamlessKVM
         {
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     // Under 90 degrees the full window is the bottom row, and the two halves sit
                     // above it in left-then-right order.
                     _rowBotB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up1, SwappedPosition = 1 });
@@ -266,7 +266,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_topRightB);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     _colRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left1, SwappedPosition = 2 });
                     _colRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left3, SwappedPosition = 1 });
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 0 });
@@ -278,7 +278,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_topLeftB);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down1, SwappedPosition = 2 });
                     _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down3, SwappedPosition = 1 });
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 0 });
@@ -315,7 +315,7 @@ namespace DDMextension.SeamlessKVM
         {
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 1 });
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 2 });
                     // The full row is position 1, so its two arrows reach positions 0 and 2.
@@ -328,7 +328,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_botRightB);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 1 });
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 2 });
                     _colLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right1, SwappedPosition = 2 });
@@ -340,7 +340,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_topRightB);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     _topRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 1 });
                     _topRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 2 });
                     _rowBotB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up1, SwappedPosition = 2 });
@@ -377,7 +377,7 @@ namespace DDMextension.SeamlessKVM
         {
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down1, SwappedPosition = 2 });
                     _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down3, SwappedPosition = 1 });
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 0 });
@@ -389,7 +389,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_botLeftB);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     _colLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right1, SwappedPosition = 1 });
                     _colLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right3, SwappedPosition = 2 });
                     _topRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 0 });
@@ -401,7 +401,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_botRightB);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     _rowBotB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up1, SwappedPosition = 1 });
                     _rowBotB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up3, SwappedPosition = 2 });
                     _topLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 0 });
@@ -438,7 +438,7 @@ namespace DDMextension.SeamlessKVM
         {
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     _colLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right1, SwappedPosition = 1 });
                     _colLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right3, SwappedPosition = 2 });
                     _topRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 0 });
@@ -450,7 +450,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_botRightB);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     _rowBotB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up1, SwappedPosition = 1 });
                     _rowBotB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up3, SwappedPosition = 2 });
                     _topLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 0 });
@@ -462,7 +462,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_topRightB);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     _colRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left1, SwappedPosition = 2 });
                     _colRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left3, SwappedPosition = 1 });
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 0 });
@@ -499,7 +499,7 @@ namespace DDMextension.SeamlessKVM
             var cols = Columns(3);
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     // Under 90 degrees the rows are added bottom first, so rows[2] is position 0
                     // and rows[0] is position 2. Each arrow's SwappedPosition is the list index of
                     // the neighbouring row, not the row number.
@@ -512,7 +512,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(rows[0]);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     // Under 180 degrees the columns are added right first. That makes cols[2]
                     // position 0, and the arrows point at list indices worked out the same way.
                     cols[0].ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 1 });
@@ -524,7 +524,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(cols[0]);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     // Under 270 degrees the rows are added top first, so a row's number equals its
                     // position.
                     rows[0].ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 1 });
@@ -558,7 +558,7 @@ namespace DDMextension.SeamlessKVM
         {
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     _colRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left1, SwappedPosition = 2 });
                     _colRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left3, SwappedPosition = 1 });
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 0 });
@@ -570,7 +570,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_topLeftB);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down1, SwappedPosition = 2 });
                     _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down3, SwappedPosition = 1 });
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 0 });
@@ -582,7 +582,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_botLeftB);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     _colLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right1, SwappedPosition = 1 });
                     _colLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right3, SwappedPosition = 2 });
                     _topRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 0 });
@@ -616,7 +616,7 @@ namespace DDMextension.SeamlessKVM
         {
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     // Under 90 degrees the bottom-left half is position 0, the top-left half is
                     // position 1 and the right column is position 2.
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 1 });
@@ -630,7 +630,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_colRightB);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 2 });
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 1 });
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 2 });
@@ -642,7 +642,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_rowTopB);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     _topRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 1 });
                     _topRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 2 });
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 0 });
@@ -679,7 +679,7 @@ namespace DDMextension.SeamlessKVM
         {
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     // Under 90 degrees the positions are bottom-left 0, top-left 1, top-right 2
                     // and bottom-right 3.
                     _topLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 2 });
@@ -704,7 +704,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_botRightB);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     _topLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 3 });
                     _topLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 1 });
                     _topLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.RightDown, SwappedPosition = 0 });
@@ -727,7 +727,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(_topRightB);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     _topLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 0 });
                     _topLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 2 });
                     _topLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.RightDown, SwappedPosition = 1 });
@@ -787,7 +787,7 @@ namespace DDMextension.SeamlessKVM
             var cols = Columns(4);
             switch (rotation)
             {
-                case MonitorRotation.Degree90:
+                case MonitorRotation.Rotate90:
                     // rows[0] is position 3 here, and its Down2 arrow goes to rows[1], which is
                     // position 2.
                     rows[0].ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 2 });
@@ -802,7 +802,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(rows[0]);
                     break;
 
-                case MonitorRotation.Degree180:
+                case MonitorRotation.Rotate180:
                     cols[0].ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 2 });
                     cols[1].ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 3 });
                     cols[1].ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 1 });
@@ -815,7 +815,7 @@ namespace DDMextension.SeamlessKVM
                     _borders.Add(cols[0]);
                     break;
 
-                case MonitorRotation.Degree270:
+                case MonitorRotation.Rotate270:
                     rows[0].ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 1 });
                     rows[1].ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 0 });
                     rows[1].ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 2 });

@@ -147,7 +147,7 @@ namespace DDMextension.SeamlessKVM
                 if (hk.key != -1)
                 {
                     DDMHotkey hotkey = new();
-                    if (_systemManager?.HotkeyWinformToDDMHotkey(hk, type, ref hotkey) ?? false)
+                    if (_systemManager?.HotkeyWinformToDDMHotkey(hk, type, out hotkey) ?? false)
                     {
                         // before assign hotkey to usbkvm dll, we must verify this hotkey first
                         bool available = false;
@@ -264,7 +264,7 @@ namespace DDMextension.SeamlessKVM
                 if (!hkBackList.SequenceEqual(hk.getKeyList()))
                 {
                     DDMHotkey dDMHotkey = new();
-                    if (_systemManager?.HotkeyWinformToDDMHotkey(hk, functionType, ref dDMHotkey) ?? false)
+                    if (_systemManager?.HotkeyWinformToDDMHotkey(hk, functionType, out dDMHotkey) ?? false)
                     {
                         ret = _skvmControl?.RegisterLocalDDMHotkey((HotkeyInfo.Types.HotkeyFuncTable)functionType, dDMHotkey) ?? false;
                         if (ret && withSyncHotkey)
@@ -341,7 +341,7 @@ namespace DDMextension.SeamlessKVM
 
             _ddmUserSettings?.setHotKey(Func, hk.getKeyList());
             DDMHotkey ddHotkey = new();
-            if (_systemManager?.HotkeyWinformToDDMHotkey(hk, Func, ref ddHotkey) ?? false)
+            if (_systemManager?.HotkeyWinformToDDMHotkey(hk, Func, out ddHotkey) ?? false)
             {
                 bool ret = _skvmControl?.RegisterLocalDDMHotkey((HotkeyInfo.Types.HotkeyFuncTable)Func, ddHotkey) ?? false;
                 if (ret)
@@ -382,8 +382,8 @@ namespace DDMextension.SeamlessKVM
                         HotkeyFunTable hk = HotkeyFunTable.HOT_NONE;
                         switch (hotkeyFunc)
                         {
-                            case HotkeyFuncTable.USBKVMToggleInputSource: hk = HotkeyFunTable.HOT_LOCK_UNLOCK_KVC_INPUT; break;
-                            case HotkeyFuncTable.KVMRestoreMouseCursor: hk = HotkeyFunTable.HOT_USERSET_REVERT_CURSOR; break;
+                            case HotkeyFuncTable.UsbkvmtoggleInputSource: hk = HotkeyFunTable.HOT_LOCK_UNLOCK_KVC_INPUT; break;
+                            case HotkeyFuncTable.KvmrestoreMouseCursor: hk = HotkeyFunTable.HOT_USERSET_REVERT_CURSOR; break;
                             default: return; // if only these two textboxex can be focus
                         }
                         // A press of the shortcut already bound to the focused field needs no

@@ -40,8 +40,8 @@ namespace DDMextension.SeamlessKVM
         private static SshKeyParameters[] MachineLevelKeyParameters
         {
             get => new SshKeyParameters[] {
-                new SshKeyParameters(RSA_KEY_TYPE, RSA_KEY_LENGTH, HostGuid, isMachineLevel: true),
-                new SshKeyParameters(RSA_KEY_TYPE, RSA_KEY_LENGTH, IdentityGuid, isMachineLevel: true),
+                new SshKeyParameters(RSA_KEY_TYPE, RSA_KEY_LENGTH, HostGuid, machineKeyStore: true),
+                new SshKeyParameters(RSA_KEY_TYPE, RSA_KEY_LENGTH, IdentityGuid, machineKeyStore: true),
             };
         }
 

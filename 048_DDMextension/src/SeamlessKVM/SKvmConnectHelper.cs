@@ -1,7 +1,7 @@
 using DorreTia;
 using SeamlessKVM;
 using SeamlessKVM.Common;
-using SeamlessKVM.Common.SKvmException;
+using static SeamlessKVM.Common.SKvmException;
 using SeamlessKVM.Utils;
 using System;
 using System.Collections.Generic;
@@ -102,7 +102,7 @@ namespace DDMextension.SeamlessKVM
                 // An auth failure while this side is not the client becomes NeedAuth with no
                 // notification, so the caller can ask for a PIN. On the client side the failure is
                 // reported as an error.
-                if (result == ConnectResult.ConnectAuthFailed && setup != SKvmSetup.Client)
+                if (result == ConnectResult.ConnectAuthFailed && setup.ToString() != "Client")
                 {
                     result = ConnectResult.NeedAuth;
                 }

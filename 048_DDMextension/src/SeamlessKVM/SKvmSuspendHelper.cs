@@ -19,7 +19,7 @@ namespace DDMextension.SeamlessKVM
         /// On a session switch the service connection is stopped as well as the listener. On sleep
         /// only the listener is stopped. Failures are logged and never thrown.
         /// </summary>
-        public static void DisconnectAll(bool senssionSwitched)
+        public static void DisconnectAll(bool senssionSwitched = false)
         {
             try
             {
@@ -56,7 +56,7 @@ namespace DDMextension.SeamlessKVM
         /// This is async void, so callers cannot await it or see its exceptions. Every failure
         /// therefore has to be caught and logged here.
         /// </summary>
-        public static async void ReconnectAll(bool senssionSwitched)
+        public static async void ReconnectAll(bool senssionSwitched = false)
         {
             SKvmControl control = null;
             try
@@ -86,10 +86,10 @@ namespace DDMextension.SeamlessKVM
                     return;
                 }
 
-                var result = await control.ResumeAllRecentClustersWithInterface(networkName);
+                var result = await control.ResumeAllRecentClustersWithInterface(networkName, default);
                 if (result != null)
                 {
-                    Logger.LogLine(LogLevel.LOG_LEVEL_ERRO, $"[SKVM] Resume {result.ConnectedClientCount} clients in {result.ClusterName}");
+                    Logger.LogLine(LogLevel.LOG_LEVEL_ERRO, $"[SKVM] Resume {result.ConnectedCount} clients in {result.ClusterName}");
                 }
             }
             catch (SKvmException.BindPortFailedException ex) {

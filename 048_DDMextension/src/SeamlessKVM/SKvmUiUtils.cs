@@ -4,6 +4,7 @@ using DorreTia.Monitor;
 using DorreTia.Utility;
 using DorreTia.UISetting;
 using DdmCommon;
+using MonitorInfo = DorreTia.Monitor.MonitorInfo;
 using SeamlessKVM;
 using System.Net.NetworkInformation;
 using SeamlessKVM.Utils;

@@ -47,3 +47,19 @@ namespace DDMextension.SeamlessKVM
         RightBottom,
     }
 }
+
+namespace DDMextension.SeamlessKVM
+{
+    /// <summary>
+    /// What changed on the display, in the bits of the KVM engine's DisplayChangedItem.
+    /// </summary>
+    [Flags]
+    public enum DisplayChangedFlags : uint
+    {
+        SingleDisplayMainSource = 1,
+        SingleDisplayPipPbpMode = 2,
+        SingleDisplayPipAndPbp = 4,
+        BoundarySettings = 8,
+        All = 15,
+    }
+}

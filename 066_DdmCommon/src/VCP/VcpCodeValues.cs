@@ -28,6 +28,9 @@ public class PipPbpInput : IVcpCodeValue
             return VcpHelperMethods.ValidInputSourceOrZero(s1) && VcpHelperMethods.ValidInputSourceOrZero(s2) && VcpHelperMethods.ValidInputSourceOrZero(s3);
         }
     }
+    public Enums.InputSelectName Source_1 => (Enums.InputSelectName)VcpHelperMethods.DividePipPbpInput(Value).Item1;
+    public Enums.InputSelectName Source_2 => (Enums.InputSelectName)VcpHelperMethods.DividePipPbpInput(Value).Item2;
+    public Enums.InputSelectName Source_3 => (Enums.InputSelectName)VcpHelperMethods.DividePipPbpInput(Value).Item3;
     public override string ToString() => $"[SKVM]PipPbpInput: Code=0x{Code:X} Value=0x{Value:X} Valid:{Valid}\n";
 }
 
@@ -39,6 +42,7 @@ public class PipPbpMode : IVcpCodeValue
     public Enums.VcpCode Code => Enums.VcpCode.PIPPBPMode;
     public int Value { get; set; }
     public bool Valid => VcpHelperMethods.ValidPipPbpModeOrZero(Value);
+    public Enums.PxPModeNames Mode => (Enums.PxPModeNames)Value;
     public override string ToString() => $"[SKVM]PipPbpMode: Code=0x{Code:X} Value=0x{Value:X} Valid:{Valid}\n";
 }
 
@@ -59,5 +63,7 @@ public class PipPbpVideoSwap : IVcpCodeValue
             return VcpHelperMethods.ValidPbpPosition(x) && VcpHelperMethods.ValidPbpPosition(y);
         }
     }
+    public int X => VcpHelperMethods.GetSwapPositions(Value).x;
+    public int Y => VcpHelperMethods.GetSwapPositions(Value).y;
     public override string ToString() => $"[SKVM]PipPbpVideoSwap: Code=0x{Code:X} Value=0x{Value:X} Valid:{Valid}\n";
 }

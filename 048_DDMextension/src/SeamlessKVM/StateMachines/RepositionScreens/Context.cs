@@ -6,7 +6,6 @@ using SeamlessKVM;
 using SeamlessKVM.Common.Proto;
 using SeamlessKVM.Monitor;
 using SeamlessKVM.Service;
-using SeamlessKVM.Utility;
 using System;
 using System.Management;
 using System.Security.Cryptography;

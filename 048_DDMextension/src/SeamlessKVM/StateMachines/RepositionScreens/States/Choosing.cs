@@ -23,18 +23,13 @@ namespace DDMextension.SeamlessKVM.StateMachines.RepositionScreens.States
         private IState GetNextState()
         {
             Logger.LogLine(LogLevel.DEBUG, $"[SKVM]RS {Name} GetNextState isSkvmRunning={Context.IsSkvmRunning}, setupType={Context.SkvmSetupType}");
-            // Repositioning is on only when SKVM is running with the VideoNUsbSetup setup. Every
+            // Repositioning is on only when SKVM is running with the Pbp setup. Every
             // other setup type, including unknown ones, leads to Off.
             if (!Context.IsSkvmRunning) return new Off(Context);
 
             switch (Context.SkvmSetupType)
             {
-                case SetupType.CommunicationSetup:
-                case SetupType.VideoOnlySetup:
-                case SetupType.UsbOnlySetup:
-                case SetupType.UsbCForwarding:
-                    return new Off(Context);
-                case SetupType.VideoNUsbSetup:
+                case SetupType.Pbp:
                     return new On(Context);
                 default:
                     return new Off(Context);
