@@ -990,9 +990,9 @@ namespace DDMExtension
                                 {
                                     Logger.LogLine(LogLevel.Info, $"Invalid source({nextInput})");
                                 }
-                                else if (Enum.IsDefined(typeof(InputSelectName), nextInput))
+                                else if (Enum.IsDefined(typeof(DdmCommon.VCP.Enums.InputSelectName), nextInput))
                                 {
-                                    InputSelectName inputName = (InputSelectName)nextInput;
+                                    DdmCommon.VCP.Enums.InputSelectName inputName = (DdmCommon.VCP.Enums.InputSelectName)nextInput;
                                     Logger.LogLine(LogLevel.Info, $"Press ShortCutKey to toggle NetworkKVM input source({inputName})");
                                     DDMSKvmSystemManager.GetInstance().SetMainSource(nextInput);
                                 }

@@ -79,6 +79,15 @@ namespace DorreTia.Monitor
     }
 
     /// <summary>
+    /// The model name and service tag under which a monitor's settings are kept.
+    /// </summary>
+    public class DDMSettingParams
+    {
+        public string model { get; set; }
+        public string serviceTag { get; set; }
+    }
+
+    /// <summary>
     /// The colour state of a monitor that the pages show.
     /// </summary>
     public class MonitorColorInfo

@@ -46,3 +46,14 @@ namespace DorreTia.Utility
         }
     }
 }
+
+namespace DorreTia.Utility
+{
+    /// <summary>
+    /// The camera presets in the settings export, one entry for each camera.
+    /// </summary>
+    public class DDMCameraSettings
+    {
+        public List<EVRANOCameraSettings> Cameras { get; set; } = new List<EVRANOCameraSettings>();
+    }
+}

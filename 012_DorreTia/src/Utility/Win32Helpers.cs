@@ -144,8 +144,8 @@ namespace DorreTia.Utility
     /// </summary>
     public enum InputName
     {
-        Thunderbolt = InputSelectName.Thunderbolt1,
-        Thunderbolt2 = InputSelectName.Thunderbolt2,
+        Thunderbolt = DdmCommon.VCP.Enums.InputSelectName.Thunderbolt1,
+        Thunderbolt2 = DdmCommon.VCP.Enums.InputSelectName.Thunderbolt2,
     }
 }
 

@@ -9,7 +9,6 @@ using DorreTia.Communication;
 using DdmCommon;
 using DDMextension.SeamlessKVM.Wrappers;
 using SoltarixJsonCommon;
-using static DorreTia.UISetting.DDMKVMMenu;
 using static DorreTia.Utility.Hotkey;
 using System.Collections.Concurrent;
 using System.Linq;

@@ -54,9 +54,9 @@ namespace DorreTia.Utility
         /// is passed to RequestHelper on each token request and each send.
         /// </summary>
         private static readonly Dictionary<string, string> PlatinumCommInfo = new Dictionary<string, string>() {
-                    { "WebSvcEndPoint", "https://telemetry-qa.example/" },
-                    { "WebSvcApiKey", "" },
-                    { "WebSvcSecretKey", "" },    // used for signing the hmac message only
+                    { "WebSvcBaseUrl", "https://telemetry-qa.example/" },
+                    { "DirectApiKey", "" },
+                    { "EncApiSecretKey", "" },    // used for signing the hmac message only
                     { "AppVersion", Logger.version }
                 };
         private Dictionary<string, string> endPoint;
@@ -91,7 +91,7 @@ namespace DorreTia.Utility
                 {
                     try
                     {
-                        _deviceProfile = ProfileHelper.GenerateProfile(PlatinumCommInfo["WebSvcApiKey"],
+                        _deviceProfile = ProfileHelper.GenerateProfile(PlatinumCommInfo["DirectApiKey"],
                                                                             PlatinumCommInfo["AppVersion"],
                                                                             ProgramDataHandler.UserProfilePth);
                         DorreTia.Logger.LogLine(LogLevel.Sys, "[Telemetry] Successfully Generate Profile. ");
@@ -139,8 +139,8 @@ namespace DorreTia.Utility
             // Telemetry counts as disabled whenever the telemetry UI is not shown.
             _IsTelemetryDisable = !personalizeSetting.bShowTelemetryUI;
 
-            PlatinumCommInfo["WebSvcApiKey"] = "<API_KEY>";
-            PlatinumCommInfo["WebSvcSecretKey"] = "<SECRET_KEY>";
+            PlatinumCommInfo["DirectApiKey"] = "<API_KEY>";
+            PlatinumCommInfo["EncApiSecretKey"] = "<SECRET_KEY>";
 
             Logger.LogLine(LogLevel.Sys, "[Telemetry] Get API key and secret key success.");
         }

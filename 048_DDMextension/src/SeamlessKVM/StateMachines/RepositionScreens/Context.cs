@@ -114,7 +114,7 @@ namespace DDMextension.SeamlessKVM.StateMachines.RepositionScreens
                         Logger.LogLine(LogLevel.DEBUG, "[SKVM] hybrid PBP mode detected. Not DoRepositionScreens");
                         return;
                     }
-                    else if (!Enum.IsDefined(typeof(InputSelectName), _systemManager.PcInputSource))
+                    else if (!Enum.IsDefined(typeof(DdmCommon.VCP.Enums.InputSelectName), _systemManager.PcInputSource))
                     {
                         Logger.LogLine(LogLevel.DEBUG, $"[SKVM] invalid source(0x{_systemManager.PcInputSource:X})");
                         return;
