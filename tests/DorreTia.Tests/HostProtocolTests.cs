@@ -1,3 +1,4 @@
+using DalroVan;
 using DdmCommon.CommunicationStream;
 using DdmCommon.JsonCommunicationStream;
 using HostDisplayApp;
@@ -65,6 +66,27 @@ namespace DorreTia.Tests
                 var response = access.SendCommandAndWaitForResponse<DISPLAY_FEATURES_KVMPCS, DISPLAY_FEATURES_RESPONSE>(new DISPLAY_FEATURES_KVMPCS { KVMPCs = "2" }, 3000);
                 Assert.True(response?.Success);
                 Assert.Equal("2", host.Telemetry["KVMPCs"]);
+            }
+            finally
+            {
+                access.Stop();
+            }
+        }
+    
+        [Fact]
+        public void The_client_over_the_host_library_reaches_the_stand_in_host()
+        {
+            var name = "ddmtest" + Guid.NewGuid().ToString("N");
+            using var host = new HostDisplayServer(name, Monitors());
+            var serving = Task.Run(host.WaitForClient);
+            var library = new DynamicVCPSDKWrapper(Path.Combine(AppContext.BaseDirectory, "VCPSDK.dll"));
+            var access = new DdmAccess(new ClientServerCommon(new ClientCommunicationStream(library)) { NamedPipeName = name });
+            try
+            {
+                Assert.True(access.Start());
+                Assert.True(serving.Wait(10000) && serving.Result);
+                Assert.Equal(1, access.CurrentMonitorIndex);
+                Assert.Equal((true, 75), Assert.Single(access.MonitorInfos).VCP.GetValue(0x10));
             }
             finally
             {
