@@ -134,10 +134,6 @@ public enum DeviceType
     PhysicalWiredHub,
     // Logical: Hub
     LogicalHub,
-    // Logical: Smart card reader
-    LogicalDeviceSmartCard,
-    // Logical: Camera (IO)
-    LogicalDeviceCamera,
     // Logical: Mouse used as a gamepad
     MiceAsGamepad,
     // Physical: Keyboard dongle
@@ -157,6 +153,9 @@ public enum DeviceType
     Speakers = LogicalWiredAudio,
     Mouse = LogicalMouse,
     Keyboard = LogicalKeyboard,
+    // The broker wraps both input kinds as IO devices (programmable keys and buttons)
+    LogicalDeviceSmartCard = LogicalKeyboard,
+    LogicalDeviceCamera = LogicalMouse,
     LogicalDeviceNotSupported = LogicalNotSupported,
     LogicalDeviceHeadset = LogicalHeadset,
     Headset = LogicalHeadset,
