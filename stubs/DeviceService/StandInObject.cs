@@ -120,7 +120,8 @@ public class StandInObject : DynamicObject
             result = null;
             return true;
         }
-        result = null;
+        // An unregistered call answers like a member never set: the default of what it is read as.
+        result = new EventSlot();
         return true;
     }
 }

@@ -33,3 +33,44 @@ public class PluginTests(DeviceServiceFixture fixture)
         Assert.Equal(1600, Await(reported));
     }
 }
+
+[Collection("device service")]
+public class GlobalAndHeadsetPluginTests(DeviceServiceFixture fixture)
+{
+    private static T Await<T>(TaskCompletionSource<T> source) => source.Task.WaitAsync(TimeSpan.FromSeconds(10)).GetAwaiter().GetResult();
+
+    [Fact]
+    public void Global_switch_reads_sets_and_reports_through_the_client_sdk()
+    {
+        var commodity = fixture.Sdk.GetCommodityAsync<IGlobalPeripheralCommodity>(new Torritix.TechHub.Sdk.Common.Identifiers.ItemId("TorritixPeripheral.GlobalPeripheral"), CancellationToken.None).GetAwaiter().GetResult();
+        var reported = new TaskCompletionSource<bool>();
+        commodity.IsQuickAccessMenuEnabledChanged += (_, e) => reported.TrySetResult(e.IsQuickAccessMenuEnabled);
+
+        Assert.True(commodity.IsQuickAccessMenuEnabled);
+        commodity.IsQuickAccessMenuEnabled = false;
+
+        Assert.Equal("False", fixture.Service.Settings.getVolatileSetting(true, "IsQuickAccessMenuEnabled"));
+        Assert.False(Await(reported));
+        Assert.False(commodity.IsQuickAccessMenuEnabled);
+    }
+
+    [Fact]
+    public void Headset_busy_light_reads_sets_and_reports_through_the_client_sdk()
+    {
+        StandInObject headset = null;
+        var commodity = fixture.AddAndFind<IHeadsetCommodity>("TorritixPeripheral.Headset", () =>
+            headset = fixture.AddDevice(DeviceType.PhysicalWired, DeviceType.Headset, DeviceInterfaceType.Usb, "Made-up headset", d =>
+            {
+                d["isBusyLightSupported"] = true;
+                d["busyLight"] = false;
+            }));
+        var reported = new TaskCompletionSource<bool>();
+        commodity.BusyLightChanged += (_, e) => reported.TrySetResult(e.BusyLight);
+
+        Assert.False(commodity.BusyLight);
+        commodity.BusyLight = true;
+
+        Assert.Equal(true, headset["busyLight"]);
+        Assert.True(Await(reported));
+    }
+}
