@@ -23,20 +23,12 @@ namespace Torritix.TechHub.Transmission
     using Client.Framework.Common.Annotations;
     using Common.PluginInformation;
 
-    using DCF;
-    using DCF.Common;
-    using DCF.Manager.Client.CollectionInterface;
-    using DCF.Manager.ConfigurationInterface;
-    using DCF.Manager.TransmissionInterface;
-    using DCF.Manager.UcaInterface;
-    using PluginInterfaces;
     using Sdk.Common.Identifiers;
     using Sdk.Common.Utilities.Extensions;
     using DataManager;
     using Torritix.TechHub.Metadata;
     using Client.Framework.Interfaces;
     using Exceptions;
-    using Identifiers;
     using Torritix.TechHub.Common.Utilities.Extensions;
     using Torritix.TechHub.Sdk.Common;
     using Torritix.TechHub.Sdk.Common.PluginInterfaces;

@@ -1,0 +1,20 @@
+using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+
+namespace Torritix.TechHub.Instrumentation.Interfaces;
+
+/// <summary>
+/// Collects datatypes for the client applications, through the collector plugins that support them.
+/// </summary>
+public interface ICollectionManager
+{
+    /// <summary>
+    /// Collects the datatype now and stores the items for the client.
+    /// </summary>
+    Task<IEnumerable<ICollectionDatatypeItem>> CollectDatatypeAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeSpan maximumAge, CancellationToken ct);
+
+    /// <summary>
+    /// Collects the datatype, accepting stored items no older than the datatype's default collection interval.
+    /// </summary>
+    Task<IEnumerable<ICollectionDatatypeItem>> CollectDatatypeUsingDefaultAgeAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, CancellationToken ct);
+}
