@@ -32,6 +32,21 @@ public class PluginTests(DeviceServiceFixture fixture)
         Assert.Equal(1600, mouse["dpiValue"]);
         Assert.Equal(1600, Await(reported));
     }
+
+    [Fact]
+    public void The_client_sdk_converts_values_refuses_unknown_members_and_items_gone()
+    {
+        var commodity = fixture.AddAndFind<IMouseCommodity>("TorritixPeripheral.Mouse", () =>
+            fixture.AddDevice(DeviceType.Dongle, DeviceType.Mouse, DeviceInterfaceType.USB, "Second mouse"));
+
+        Assert.Equal(DeviceInterfaceType.USB, commodity.InterfaceType);
+        var support = (Torritix.TechHub.Commodity.ICommodityMemberSupport)commodity;
+        Assert.True(support.IsPropertySupportedAsync(nameof(IMouseCommodity.DpiValue)).GetAwaiter().GetResult());
+        Assert.False(support.IsPropertySupportedAsync("NoSuchMember").GetAwaiter().GetResult());
+
+        var gone = fixture.Sdk.GetCommodityAsync<IMouseCommodity>(new Torritix.TechHub.Sdk.Common.Identifiers.ItemId("TorritixPeripheral.Mouse.99"), CancellationToken.None).GetAwaiter().GetResult();
+        Assert.Throws<Torritix.TechHub.Sdk.Exceptions.DtpException>(() => gone.DpiValue);
+    }
 }
 
 [Collection("device service")]
