@@ -89,3 +89,27 @@ public class GlobalAndHeadsetPluginTests(DeviceServiceFixture fixture)
         Assert.True(Await(reported));
     }
 }
+
+[Collection("device service")]
+public class KeyboardPluginTests(DeviceServiceFixture fixture)
+{
+    [Fact]
+    public void Keyboard_backlight_reads_sets_and_reports_through_the_client_sdk()
+    {
+        StandInObject keyboard = null;
+        var commodity = fixture.AddAndFind<IKeyboardCommodity>("TorritixPeripheral.Keyboard", () =>
+            keyboard = fixture.AddDevice(DeviceType.Dongle, DeviceType.Keyboard, DeviceInterfaceType.USB, "Made-up keyboard", d =>
+            {
+                d["isIlluminationSupported"] = true;
+                d["backLightingLevel"] = 1;
+            }));
+        var reported = new TaskCompletionSource<int>();
+        commodity.BackLightingLevelChanged += (_, e) => reported.TrySetResult(e.BackLightingLevel);
+
+        Assert.Equal(1, commodity.BackLightingLevel);
+        commodity.BackLightingLevel = 2;
+
+        Assert.Equal(2, keyboard["backLightingLevel"]);
+        Assert.Equal(2, reported.Task.WaitAsync(TimeSpan.FromSeconds(10)).GetAwaiter().GetResult());
+    }
+}
