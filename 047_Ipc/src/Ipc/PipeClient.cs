@@ -5,6 +5,7 @@ using System.Security.Principal;
 using System.Text;
 using System.Threading.Tasks;
 using Serilog;
+using ShareMouseUtility;
 using ShareMouseUtility.Pipe;
 
 namespace Ipc

@@ -4,7 +4,7 @@ using System.IO.Pipes;
 using System.Security.Principal;
 using System.Text;
 using System.Threading.Tasks;
-using App.Strings;
+using Strings;
 using Serilog;
 using ShareMouseUtility.Pipe;
 

@@ -7,7 +7,7 @@ using Serilog;
 using Microsoft.Win32.SafeHandles;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
-using App.Strings;
+using Strings;
 
 namespace Ipc
 {

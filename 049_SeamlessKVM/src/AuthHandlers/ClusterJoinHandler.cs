@@ -28,7 +28,7 @@ internal class ClusterJoinHandler : JoinHandler
     /// The remote endpoint address replaces the client's own IP in the join payload; a monitor id
     /// is sent only for single-monitor clients.
     /// </summary>
-    public BaseClusterCommand BuildJoinCommand(IAppController core, IPEndPoint remoteEp, SetupType type, bool useRemoteBitmap, string clusterId)
+    public BaseClusterCommand CreateJoinCommand(IAppController core, IPEndPoint remoteEp, SetupType type, bool useRemoteBitmap, string clusterId)
     {
         lock (SyncLocks.CLUSTER)
         {
@@ -216,7 +216,7 @@ internal class ClusterJoinHandler : JoinHandler
     {
         if (response.Type == BaseClusterCommand.Types.Type.JoinResponse)
             ProcessJoinResponse(response.JoinResponse, core, remoteUdpEp, remoteEp, streamRead, streamWrite);
-        else if (response.Type == BaseClusterCommand.Types.Type.Error) throw ErrorMapper.A(response.Error);
+        else if (response.Type == BaseClusterCommand.Types.Type.Error) throw ErrorMapper.ToException(response.Error);
         else throw new SKvmException.BadProtocolException();
     }
 

@@ -9,7 +9,7 @@ using ClusterHost;
 using SeamlessKVM;
 using SeamlessKVM.Common;
 using SeamlessKVM.Common.Proto;
-using SeamlessKVM.Common.SKvmException;
+using static SeamlessKVM.Common.SKvmException;
 using SeamlessKVM.Net;
 using SeamlessKVM.Net.Discovery;
 
@@ -519,7 +519,7 @@ namespace AuthHandlers
                     try
                     {
                         // onresume 시 incomingrequestclientstate을 초기화
-                        _core.GetSessionState().Setstateasincomingrequestclientonconnecting(
+                        _core.GetSessionState().ApplySetup(
                             SetupType.MultipleDisplays);
 
                         // StartSetup returns an exception instead of throwing it; it is rethrown
@@ -618,7 +618,7 @@ namespace AuthHandlers
 
             try
             {
-                _core.GetSessionState().Setstateasincomingrequestclientonconnecting(
+                _core.GetSessionState().ApplySetup(
                             SetupType.MultipleDisplays);
                 // A member that already has a remote connection counts as connected, and no setup
                 // is started for it.

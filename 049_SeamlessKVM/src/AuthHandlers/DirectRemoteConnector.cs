@@ -2,7 +2,7 @@ using System;
 using App.Kvm;
 using ClusterHost;
 using SeamlessKVM.Common.Proto;
-using SeamlessKVM.Common.SKvmException;
+using static SeamlessKVM.Common.SKvmException;
 using SeamlessKVM.Net;
 using SeamlessKVM.Net.Ssh;
 using System.IO;

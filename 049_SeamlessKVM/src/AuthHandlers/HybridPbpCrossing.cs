@@ -57,10 +57,10 @@ internal class HybridPbpCrossing : Boundary2
   }
 
   /// <summary>
-  /// Must run before ResolveCrossing for the same point, because the crossing checks use the
+  /// Must run before GetCrossing for the same point, because the crossing checks use the
   /// _lastScreenRect recorded here.
   /// </summary>
-  public bool IsOutsideScreens(int screenX, int screenY)
+  public bool IsInBoundary(int screenX, int screenY)
   {
     SetLastScreen(screenX, screenY);
     
@@ -70,7 +70,7 @@ internal class HybridPbpCrossing : Boundary2
     return ret;
   }
   
-  public CrossingResult ResolveCrossing(int screenX, int screenY)
+  public CrossingResult GetCrossing(int screenX, int screenY)
   {
     if (_posToClientId.Count <= 0)
     {

@@ -30,7 +30,7 @@ namespace AuthHandlers {
             // The cross rule is a shared instance, so this call replaces whatever bounds an
             // earlier boundary gave it.
             _crossRule?.CalculateBound(_screenBounds);
-            // An empty rect makes ResolveCrossing report no crossing until IsCrossingAllowed has
+            // An empty rect makes GetCrossing report no crossing until IsInBoundary has
             // seen the pointer inside a screen.
             _lastScreenRect = new Rectangle();
             Logger2.Debug($"{_screenBounds.Count} screens: ");
@@ -95,7 +95,7 @@ namespace AuthHandlers {
             Logger2.Debug($"Generated multiple displays map [{_localItem.Left?.Position}]-[{_localItem.Position}]-[{_localItem.Right?.Position}]");
         }
 
-        public bool IsCrossingAllowed(int x, int y) {
+        public bool IsInBoundary(int x, int y) {
             // With no known screens every position counts as a crossing candidate.
             if (_screenBounds.Count <= 0) return true;
             UpdateLastScreenRect(x, y);
@@ -120,7 +120,7 @@ namespace AuthHandlers {
             return _crossRule?.CrossRight(x, y) ?? false;
         }
 
-        public ClusterHost.CrossingResult ResolveCrossing(int x, int y) {
+        public ClusterHost.CrossingResult GetCrossing(int x, int y) {
             // With no screen bounds the side is not tested: the left neighbour wins whenever one
             // exists, then the right.
             if (_screenBounds.Count <= 0) {

@@ -9,11 +9,11 @@ namespace AuthHandlers
     /// </summary>
     internal class NullBoundary : ClusterHost.Boundary2
     {
-        public bool IsCrossing(int x, int y) {
+        public bool IsInBoundary(int x, int y) {
             return false; 
         }
 
-        public ClusterHost.CrossingResult ResolveNoCrossing(int x, int y) {
+        public ClusterHost.CrossingResult GetCrossing(int x, int y) {
             return new ClusterHost.CrossingResult() { Crossed = false };
         }
 

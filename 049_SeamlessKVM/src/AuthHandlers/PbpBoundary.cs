@@ -122,11 +122,11 @@ namespace AuthHandlers
             _posToClientId.Clear();
         }
 
-        public bool IsOutsideLocal(int x, int y) {
+        public bool IsInBoundary(int x, int y) {
             return !_localScreenRect.Contains(x, y);
         }
 
-        public ClusterHost.CrossingResult ResolveCrossing(int x, int y) {
+        public ClusterHost.CrossingResult GetCrossing(int x, int y) {
             // An empty local rect would make the ratio below divide by zero.
             if (_localScreenRect.Width <= 0 || _localScreenRect.Height <= 0)
                 return NotCrossed();

@@ -14,7 +14,6 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using static App.Kvm.Logger2;
-using static SeamlessKVM.Common.IConstant;
 using static SeamlessKVM.Common.Proto.BaseClusterCommand.Types;
 using static SeamlessKVM.Common.SKvmException;
 
@@ -298,7 +297,7 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
 
             }
             else if (response.Type == BaseClusterCommand.Types.Type.Error) {
-                return response.Error.ToException();
+                return ErrorMapper.ToException(response.Error);
             }
             else {
                 return new BadProtocolException();

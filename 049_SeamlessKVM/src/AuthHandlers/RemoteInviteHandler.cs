@@ -3,7 +3,7 @@ using ClusterHost;
 using SeamlessKVM;
 using SeamlessKVM.Common;
 using SeamlessKVM.Common.Proto;
-using SeamlessKVM.Common.SKvmException;
+using static SeamlessKVM.Common.SKvmException;
 using SeamlessKVM.Net.Connect;
 using SeamlessKVM.Net.Ssh;
 using System.Net;
@@ -100,7 +100,7 @@ internal class RemoteInviteHandler : RemoteEndpointInfo, IConnectionHandler
         else
         {
             Logger2.Debug($"RemoteInvite receive Invite invalid {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, clientRead) })} CmdType={Response.Type}");
-            throw ErrorMapper.TranslateErrorToException(this.Response.Error);
+            throw ErrorMapper.ToException(this.Response.Error);
         }
     }
 
@@ -112,7 +112,7 @@ internal class RemoteInviteHandler : RemoteEndpointInfo, IConnectionHandler
     void _proccessInviteError(CommandError error)
     {
         Logger2.Debug($"RemoteInvite receive Invite Error {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })} error={error.Error}");
-        throw ErrorMapper.TranslateErrorToException(error);
+        throw ErrorMapper.ToException(error);
     }
 
     private void _readAndHandleRemoteReplyAsync(Stream? clientRead, Stream? serverRead)

@@ -1,7 +1,7 @@
 using App.Kvm;
 using ClusterHost;
 using SeamlessKVM.Common.Proto;
-using SeamlessKVM.Common.SKvmException;
+using static SeamlessKVM.Common.SKvmException;
 using SeamlessKVM.Net.Connect;
 using SeamlessKVM.Net.Ssh;
 using System.Net;

@@ -48,7 +48,7 @@ namespace AuthHandlers {
             _lastScreenRect = new Rectangle();
         }
 
-        public bool IsCrossingAllowed(int x, int y) {
+        public bool IsInBoundary(int x, int y) {
             // With no known screens every position counts as a crossing candidate.
             if (_screenBounds.Count <= 0) return true;
             UpdateLastScreenRect(x, y);
@@ -72,7 +72,7 @@ namespace AuthHandlers {
             return _crossRule?.CrossRight(x, y) ?? false;
         }
 
-        public ClusterHost.CrossingResult ResolveCrossing(int x, int y) {
+        public ClusterHost.CrossingResult GetCrossing(int x, int y) {
             // With no screen bounds the left neighbour wins whenever one exists, and _localItem is
             // dereferenced before the null check below.
             if (_screenBounds.Count <= 0) {
@@ -80,7 +80,7 @@ namespace AuthHandlers {
                 if (_localItem.Right != null) return CreateCrossing(_localItem.Right, false, y);
             }
 
-            // The last rect stays empty until IsCrossingAllowed has seen the pointer on a screen.
+            // The last rect stays empty until IsInBoundary has seen the pointer on a screen.
             if (_localItem == null
                 || _lastScreenRect.Width == 0
                 || _lastScreenRect.Height == 0)

@@ -5,6 +5,7 @@ using SeamlessKVM.DragDrop;
 using SeamlessKVM.Net;
 using SeamlessKVM.Utils;
 using ShareMouseUtility;
+using ShareMouseUtility.KVM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -519,8 +520,8 @@ namespace AuthHandlers
         {
             lock (SyncLocks.CLUSTER)
             {
-                VirtualKey kvmKey = _keyMapper.ToVirtualKey(key);
-                if (kvmKey != VirtualKey.Unknown)
+                VirtualKey kvmKey = _keyMapper.GetVirtualKey(key);
+                if (kvmKey != VirtualKey.InvalidKey)
                 {
                     BaseClusterCommand cmd = CommandFactory.CreateKeyboard(_cluster.ClusterId, subType, kvmKey);
                     _remoteConnectionManager.Send(_cluster.ActiveClientId, cmd);
@@ -1070,9 +1071,9 @@ namespace AuthHandlers
 
         public void ClearErrors()
         {
-            // Unspecified and Offline setups are left as they are. Every other setup is forced to
+            // Invalid and Offline setups are left as they are. Every other setup is forced to
             // MultipleDisplays. The first read happens outside the lock.
-            if (_cluster.Setup == SetupType.Unspecified || _cluster.Setup == SetupType.Offline)
+            if (_cluster.Setup == SetupType.Invalid || _cluster.Setup == SetupType.Offline)
                 return;
 
             lock(SyncLocks.CLUSTER)

@@ -9,7 +9,7 @@ namespace AuthHandlers
     /// SSH key based security. Username and password login is always refused, and trust rests only
     /// on authorized client keys and known host keys.
     /// </summary>
-    class SshKeyAuthHandler : SecurityControllerBase
+    partial class SshKeyAuthHandler : SecurityControllerBase
     {
         readonly IAppController _core;
         private Tuple<string, string> _userAuthAccount;
@@ -17,7 +17,7 @@ namespace AuthHandlers
 
         private AuthorizedKeyStore _authorizedKeysStore = new AuthorizedKeyStore();
         private KnownHostsStore _knownHostsStore = new KnownHostsStore();
-        public SshKeyAuthHandler(IAppController core, SeamlessKVM.SKvmSystemManager sKvmSystemManager, SeamlessKVM.ISKvmSettings sKvmSettings) : base(core, sKvmSystemManager, sKvmSettings, KeyDefaults.MachineLevelKeyParameters)
+        public SshKeyAuthHandler(IAppController core, SeamlessKVM.ISKvmSystemManager sKvmSystemManager, SeamlessKVM.ISKvmSettings sKvmSettings) : base(core, sKvmSystemManager, sKvmSettings, KeyDefaults.MachineLevelKeyParameters)
         {
             _core = core;
         }

@@ -1,3 +1,4 @@
+using ShareMouseUtility;
 using App.Kvm;
 using SeamlessKVM.Security;
 using System;

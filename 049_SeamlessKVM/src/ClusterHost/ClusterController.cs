@@ -27,7 +27,8 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using ShareMouseUtility;
-using SeamlessKVM.Common.SKvmException;
+using ShareMouseUtility.KVM;
+using static SeamlessKVM.Common.SKvmException;
 using WindowsClipboard = AuthHandlers.WindowsClipboard;
 
 /// <summary>
@@ -168,7 +169,7 @@ internal class ClusterController : IAppController
     /// <summary>
     /// Security manager.
     /// </summary>
-    private readonly AuthHandlers.SecurityManager _securityManager;
+    private readonly AuthHandlers.SshKeyAuthHandler _securityManager;
 
     /// <summary>
     /// SKVM core do update ui task.
@@ -206,7 +207,7 @@ internal class ClusterController : IAppController
         this.LoadSettings(settings);
         _settings = settings;
         _systemManager = systemManager;
-        _securityManager = new AuthHandlers.SecurityManager(this, _systemManager, _settings);
+        _securityManager = new AuthHandlers.SshKeyAuthHandler(this, _systemManager, _settings);
         _joinHandler = new ClusterJoinHandler();
         _remoteConnectionManager = new AuthHandlers.RemoteConnectionManager(this, new AuthHandlers.RemoteConnectionManager.SshStreamConnector(), _joinHandler);
         _downloadManager = new SshDownloadManager();
@@ -300,7 +301,7 @@ internal class ClusterController : IAppController
     {
         if (_scantask != null && !_scantask.IsCanceled && !_scantask.IsCompleted)
         {
-            int waittime = DiscoveryConstants.REPORT_TIMEOUT;
+            TimeSpan waittime = DiscoveryConstants.REPORT_TIMEOUT;
             _scantask.Wait(waittime);
         }
     }
@@ -1306,8 +1307,8 @@ internal class ClusterController : IAppController
     {
         lock (SyncLocks.CLUSTER)
         {
-            VirtualKey virtualKey = _keyMapper.MapKey(key);
-            if (virtualKey != VirtualKey.NoVirtualKey)
+            VirtualKey virtualKey = _keyMapper.GetVirtualKey(key);
+            if (virtualKey != VirtualKey.InvalidKey)
             {
                 BaseClusterCommand cmd = CommandFactory.CreateKeyboard(_cluster.ClusterId, type, virtualKey);
                 _remoteConnectionManager.Send(_cluster.ActiveClientId, cmd);

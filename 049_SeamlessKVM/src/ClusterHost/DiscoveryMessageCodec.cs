@@ -1,7 +1,7 @@
 using App.Kvm;
 using Google.Protobuf;
 using SeamlessKVM.Common.Proto;
-using SeamlessKVM.Common.SKvmException;
+using static SeamlessKVM.Common.SKvmException;
 using System;
 using System.IO;
 

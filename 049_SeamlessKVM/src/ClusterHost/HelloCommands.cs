@@ -75,7 +75,7 @@ internal class HelloCommands
         if (response.Type == BaseClusterCommand.Types.Type.HelloResponse)
             return ProcessHelloResponse(response.HelloResponse);
         // An Error reply becomes the mapped exception; any other type is a protocol violation.
-        if (response.Type == BaseClusterCommand.Types.Type.Error) throw ErrorMapper.A(response.Error);
+        if (response.Type == BaseClusterCommand.Types.Type.Error) throw ErrorMapper.ToException(response.Error);
         throw new SKvmException.BadProtocolException();
     }
 

@@ -18,8 +18,8 @@ namespace ClusterHost {
         /// the handle exists.
         /// </summary>
         private void SystemMouseKeyboardHooker_Load(object sender, EventArgs e) {
-            _keyboardHooker.Start();
-            _mouseHooker.Start();
+            _keyboardHooker.Hook();
+            _mouseHooker.Hook();
             _rawMouseHooker.SetHook(this.Handle);
 
             // Other code can use these to marshal back to the thread that owns the hooks.
@@ -38,8 +38,8 @@ namespace ClusterHost {
             // Unhooks in reverse order of Load. The CursorTracker references are cleared so no
             // callback targets a closed form.
             _rawMouseHooker.UnHook();
-            _mouseHooker.Stop();
-            _keyboardHooker.Stop();
+            _mouseHooker.Unhook();
+            _keyboardHooker.Unhook();
 
             CursorTracker.InputCallbackForm = null;
             CursorTracker.InputCallbackThreadID = -1;

@@ -71,7 +71,8 @@ namespace ClusterHost
                     {
                         Renci.SshNet.Security.RsaKey rsaKey = new Renci.SshNet.Security.RsaKey(rSACryptoServiceProvider.ExportRSAPrivateKey());
                         Renci.SshNet.Security.Cryptography.RsaDigitalSignature digitalSignature = new Renci.SshNet.Security.Cryptography.RsaDigitalSignature(rsaKey, System.Security.Cryptography.HashAlgorithmName.SHA256);
-                        result = new Renci.SshNet.PrivateKeyFile(rsaKey, "rsa-sha2-256", digitalSignature);
+                        // The package offers the RSA key with its rsa-sha2-256 signature among its host algorithms.
+                        result = new Renci.SshNet.PrivateKeyFile(rsaKey);
                     }
                 }
             }

@@ -1,3 +1,4 @@
+using ShareMouseUtility;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,9 +61,9 @@ namespace ClusterHost
                             }
                         }
                     }
-                    // The backup is passed to FileHelper.C after a good import, even when the
+                    // The backup is passed to FileHelper.DeleteFile after a good import, even when the
                     // import itself read from the backup.
-                    FileHelper.C(text);
+                    FileHelper.DeleteFile(text);
                 }
                 catch (System.Exception ex)
                 {
@@ -215,7 +216,7 @@ namespace ClusterHost
 
         /// <summary>
         /// The current file is copied to .bak before being overwritten, and the backup is passed to
-        /// FileHelper.C only after WriteFile succeeds. If the write fails, the .bak survives for
+        /// FileHelper.DeleteFile only after WriteFile succeeds. If the write fails, the .bak survives for
         /// ImportFile to fall back on. Errors are logged, not thrown.
         /// </summary>
         public void ExportToFile(string path)
@@ -229,11 +230,11 @@ namespace ClusterHost
                         Logger2.Debug(path + " not exist, create it");
                     }
 
-                    FileHelper.b(path);
+                    FileHelper.CheckDirectoryOrCreate(path);
                     string backupPath = path + ".bak";
-                    FileHelper.A(path, backupPath, true);
+                    FileHelper.MoveFile(path, backupPath, true);
                     WriteFile(path);
-                    FileHelper.C(backupPath);
+                    FileHelper.DeleteFile(backupPath);
                 }
                 catch (System.Exception ex)
                 {
@@ -257,11 +258,11 @@ namespace ClusterHost
             }
             catch (System.Exception ex)
             {
-                // The partial file is passed to FileHelper.C and the error is rethrown, so
+                // The partial file is passed to FileHelper.DeleteFile and the error is rethrown, so
                 // ExportToFile skips the backup removal and the .bak stays as the copy to recover
                 // from.
                 Logger2.Error(ex, "Write known hosts failed.");
-                FileHelper.C(path);
+                FileHelper.DeleteFile(path);
                 throw;
             }
         }

@@ -1,3 +1,4 @@
+using ShareMouseUtility.KVM;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using App.Kvm;

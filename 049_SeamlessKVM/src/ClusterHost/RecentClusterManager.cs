@@ -65,10 +65,10 @@ namespace ClusterHost
 
                     recentClusters.Insert(0, rc);
                     _settingsSource.setRecentClusters(recentClusters);
-                    // Hotkeys are registered again for the clients of the entry that was replaced,
-                    // then for the whole list by RecClusterUpdateUI.
+                    // Access keys of the replaced entry's clients are cleaned, then the whole list
+                    // is pushed to the UI by RecClusterUpdateUI.
                     if (found != null)
-                        _core.RegisterHotkeys(found.RecentClusterClients.ConvertAll(b => new string(b.ClientId)).ToList());
+                        _core.ClusterClean(found.RecentClusterClients.ConvertAll(b => new string(b.ClientId)).ToList());
 
                     RecClusterUpdateUI();
                 }
@@ -108,7 +108,7 @@ namespace ClusterHost
                 return;
             }
 
-            _core.RegisterHotkeys(recentClusters);
+            _core.DispatchRecentClusters(recentClusters);
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace ClusterHost
                     _settingsSource.setRecentClusters(recentClusters);
                     // Registers hotkeys again for the clients of the removed entry before the
                     // whole list is registered again.
-                    _core.RegisterHotkeys(rcToRemove.RecentClusterClients.ConvertAll(b => new string(b.ClientId)).ToList());
+                    _core.ClusterClean(rcToRemove.RecentClusterClients.ConvertAll(b => new string(b.ClientId)).ToList());
                     RecClusterUpdateUI();
                 }
             }

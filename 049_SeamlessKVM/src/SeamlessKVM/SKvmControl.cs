@@ -18,7 +18,7 @@ using SeamlessKVM.Common;
 using SeamlessKVM.FileTransfer;
 using SeamlessKVM.Net;
 using SeamlessKVM.Common.Proto;
-using SeamlessKVM.Common.SKvmException;
+using static SeamlessKVM.Common.SKvmException;
 using System.Linq;
 using Microsoft.Win32;
 using System.Diagnostics.CodeAnalysis;

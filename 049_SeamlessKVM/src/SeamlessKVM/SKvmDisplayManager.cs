@@ -1,7 +1,6 @@
 namespace SeamlessKVM;
 
 using SeamlessKVM.Common;
-using SeamlessKVM.Remote.Net;
 using SeamlessKVM.Utils;
 using System.Security.Policy;
 using System.Windows.Forms;

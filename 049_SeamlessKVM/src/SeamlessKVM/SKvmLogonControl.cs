@@ -3,7 +3,6 @@ namespace SeamlessKVM;
 using System;
 using AuthHandlers;
 using SeamlessKVM.Common;
-using SeamlessKVM.Remote.Net;
 
 /// <summary>
 /// Process-wide facade over SkvmManager: Initialize must be called exactly once before GetInstance,

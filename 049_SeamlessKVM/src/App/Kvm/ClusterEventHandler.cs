@@ -11,6 +11,8 @@ using SeamlessKVM.Common.Proto;
 using SeamlessKVM.Net;
 using SeamlessKVM.DragDrop;
 using ClusterHost;
+using SeamlessKVM.Mouse.Boundary;
+using Timer = System.Timers.Timer;
 
 namespace App.Kvm
 {

@@ -115,7 +115,6 @@ namespace App.Kvm
         void ResumeNetwork();
         BaseClusterCommand BuildClusterCommand(string clientId);
         void AddRecentCluster(SkvmRecentCluster recentCluster);
-        void RefreshState();
         bool IsSetupComplete();
         /// <summary>
         /// Returns an Exception describing the failure instead of throwing it. The optional token

@@ -1,3 +1,4 @@
+using ShareMouseUtility;
 using System;
 using System.IO;
 using Serilog;

@@ -1,3 +1,4 @@
+using ShareMouseUtility.KVM;
 using SeamlessKVM;
 using SeamlessKVM.Common;
 using SeamlessKVM.Common.Proto;
@@ -25,7 +26,7 @@ namespace App.Kvm
     internal class RemoteCommandHandler
     {
         private IAppController _core;
-        private Common.Cluster _cluster;
+        private Cluster _cluster;
         private IRemoteConnectionManager _remoteConnectionManager;
         private readonly KeyMapper _keyMapper = new KeyMapper();
         private readonly FakeDragIndicator _dragHandler;
@@ -34,7 +35,7 @@ namespace App.Kvm
         private readonly SecurityControllerBase _securityManager;
         private readonly IShareMouseServiceConnection _shareMouseServiceConnection;
         private readonly ISKvmSystemManager _systemManager;
-        public RemoteCommandHandler(IAppController core, Common.Cluster cluster, IRemoteConnectionManager remoteConnectionManager,
+        public RemoteCommandHandler(IAppController core, Cluster cluster, IRemoteConnectionManager remoteConnectionManager,
             FakeDragIndicator dragHandler,
             SeamlessKVM.FileTransfer.IDownloadManager downloadManager,
             SeamlessKVM.FileTransfer.IDownloadServer downloadServer,
@@ -249,7 +250,7 @@ namespace App.Kvm
         {
             if (_cluster.IsActive() == false)
                 return;
-            var winKey = _keyMapper.ToWinKey(keyboardCmd.VkCode);
+            var winKey = _keyMapper.GetKeys(keyboardCmd.VkCode);
             if (winKey == Keys.None)
             {
                 Logger2.Error($"Failed to map kvm key to win key kvmKey={keyboardCmd.VkCode}");
@@ -267,7 +268,7 @@ namespace App.Kvm
         {
             if (_cluster.IsActive() == false)
                 return;
-            var winKey = _keyMapper.ToWinKey(keyboardCmd.VkCode);
+            var winKey = _keyMapper.GetKeys(keyboardCmd.VkCode);
             if (winKey == Keys.None)
             {
                 Logger2.Error($"Failed to map kvm key to win key kvmKey={keyboardCmd.VkCode}");
@@ -286,21 +287,21 @@ namespace App.Kvm
                     NativeMouse.MoveBy(mouseCmd.Dx, mouseCmd.Dy);
                     break;
                 case CommandMouse.Types.SubType.LeftDown:
-                    MousePoint leftDownPosition = NativeMouse.GetCursorPosition();
+                    NativePoint leftDownPosition = NativeMouse.GetCursorPosition();
                     NativeMouse.LeftDown(leftDownPosition.x, leftDownPosition.y);
                     break;
                 case CommandMouse.Types.SubType.LeftUp:
                     NativeMouse.LeftUp();
                     break;
                 case CommandMouse.Types.SubType.RightDown:
-                    MousePoint rightDownPosition = NativeMouse.GetCursorPosition();
+                    NativePoint rightDownPosition = NativeMouse.GetCursorPosition();
                     NativeMouse.RightDown(rightDownPosition.x, rightDownPosition.y);
                     break;
                 case CommandMouse.Types.SubType.RightUp:
                     NativeMouse.RightUp();
                     break;
                 case CommandMouse.Types.SubType.MiddleDown:
-                    MousePoint middleDownPosition = NativeMouse.GetCursorPosition();
+                    NativePoint middleDownPosition = NativeMouse.GetCursorPosition();
                     NativeMouse.MiddleDown(middleDownPosition.x, middleDownPosition.y);
                     break;
                 case CommandMouse.Types.SubType.MiddleUp:

@@ -6,6 +6,6 @@ namespace App.Kvm
     internal class ServiceNames
     {
         public const string SSH_AGENT = "ssh-agent";
-        public const string SHARE_MOUSE_SERVICE = "SOLTARIXNetworkKVMService";
+        public const string SHARE_MOUSE_SERVICE = "ShareMousesService";
     }
 }

@@ -1,4 +1,5 @@
 using ClusterHost;
+using Ipc;
 using ShareMouseUtility;
 using System;
 using System.Collections.Concurrent;

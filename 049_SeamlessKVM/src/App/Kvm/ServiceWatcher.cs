@@ -82,7 +82,7 @@ namespace App.Kvm {
             try {
                 // Any failure to query the service, such as when it is not installed, maps to
                 // Unknown rather than throwing.
-                var service = new ServiceControlUtils("SOLTARIXNetworkKVMService");
+                var service = new ServiceControlUtils(ServiceNames.SHARE_MOUSE_SERVICE);
                 if (service.Status == ServiceControllerStatus.Running) {
                     return new SKvmServiceStatusForUi(SKvmServiceStatusForUi.ServiceStatus.Running);
                 } else {

@@ -1,3 +1,4 @@
+using ShareMouseUtility.KVM;
 using System;
 using System.Windows.Forms;
 using App.Kvm;

@@ -387,9 +387,9 @@ public class Cluster
     /// </summary>
     public void InitCluster(string clusterId, string clusterName, SetupType setup, System.Net.IPEndPoint preferredLocalEp)
     {
-        // Unknown and Offline are rejected because a new group needs a real layout mode.
+        // Invalid and Offline are rejected because a new group needs a real layout mode.
         if (string.IsNullOrWhiteSpace(clusterId)
-            || setup == SetupType.Unknown || setup == SetupType.Offline
+            || setup == SetupType.Invalid || setup == SetupType.Offline
             || preferredLocalEp == null)
             throw new ArgumentException();
 

@@ -1,5 +1,3 @@
-using SeamlessKVM.Core;
-using SeamlessKVM.Core.SKvmMonitor;
 using SeamlessKVM.Monitor;
 using System.Net;
 using SeamlessKVM.Common.Proto;

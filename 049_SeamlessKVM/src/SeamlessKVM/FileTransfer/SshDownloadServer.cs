@@ -1,3 +1,4 @@
+using ShareMouseUtility;
 using SeamlessKVM.Common.Proto;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using App.Kvm;
 using ClusterHost;
 using Microsoft.DevTunnels.Ssh;
 using Microsoft.DevTunnels.Ssh.Algorithms;
-using Microsoft.DevTunnels.Ssh.Algorithms.Rsa;
+using static Microsoft.DevTunnels.Ssh.Algorithms.Rsa;
 using Microsoft.DevTunnels.Ssh.Events;
 using System;
 using System.Collections.Generic;

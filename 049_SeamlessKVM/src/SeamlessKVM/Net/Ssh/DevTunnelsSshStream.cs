@@ -1,7 +1,7 @@
 using App.Kvm;
 using Microsoft.DevTunnels.Ssh;
 using Microsoft.DevTunnels.Ssh.Algorithms;
-using Microsoft.DevTunnels.Ssh.Algorithms.Rsa;
+using static Microsoft.DevTunnels.Ssh.Algorithms.Rsa;
 using Microsoft.DevTunnels.Ssh.Events;
 using System;
 using System.IO;
@@ -27,7 +27,9 @@ namespace SeamlessKVM.Net.Ssh
             LocalEp = transportStream.Socket.LocalEndPoint as IPEndPoint;
             RemoteEp = transportStream.Socket.RemoteEndPoint as IPEndPoint;
 
-            _stream = new SecureStream(transportStream, serverCredentials, disablePasswordAuth, traceSource);
+            // The listener refuses password sign-in through its security manager, so the package's stream
+            // needs no flag for it.
+            _stream = new SecureStream(transportStream, serverCredentials, null, traceSource);
 
             _stream.Authenticating += OnAuthenticating;
             _stream.Closed += OnCloseReceived;

@@ -3,7 +3,7 @@ using ClusterHost;
 using Renci.SshNet;
 using Renci.SshNet.Common;
 using SeamlessKVM.Common;
-using SeamlessKVM.Common.SKvmException;
+using static SeamlessKVM.Common.SKvmException;
 using SeamlessKVM.Utils;
 using System;
 using System.Diagnostics;
@@ -152,7 +152,8 @@ namespace SeamlessKVM.Net.Ssh
             // try to auth with client private key of security manager
             var pkfKey = _securityManager.FileUtility();
 
-            var client = new SshClient(_remoteEp.Address.ToString(), _remoteEp.Port, timeout, _username, pkfKey);
+            var client = new SshClient(_remoteEp.Address.ToString(), _remoteEp.Port, _username, pkfKey);
+            client.ConnectionInfo.Timeout = timeout;
             client.KeepAliveInterval = _interval;
             // The security controller decides host key trust. If it returns false, Connect fails
             // with an SSH exception.

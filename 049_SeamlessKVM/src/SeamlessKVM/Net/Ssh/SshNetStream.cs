@@ -42,8 +42,8 @@ namespace SeamlessKVM.Net.Ssh
             _stream = client.CreateShellStream();
             _stream.ErrorOccurred += OnErrorReceived;
             _stream.DataReceived += OnDataReceived;
-            _stream.Disconnected += OnDisconnected;
-            _stream.ChannelClosed += OnChannelClosed;
+            _stream.Closed += OnDisconnected;
+            _stream.Closed += OnChannelClosed;
 
             _toString = _client.ToString();
         }
@@ -141,8 +141,8 @@ namespace SeamlessKVM.Net.Ssh
             // wait handle being disposed.
             _stream!.ErrorOccurred -= OnErrorReceived;
             _stream.DataReceived -= OnDataReceived;
-            _stream!.Disconnected -= OnDisconnected;
-            _stream.ChannelClosed -= OnChannelClosed;
+            _stream!.Closed -= OnDisconnected;
+            _stream.Closed -= OnChannelClosed;
             _dataReceived?.Close();
             _dataReceived = null;
             _stream!.Close();

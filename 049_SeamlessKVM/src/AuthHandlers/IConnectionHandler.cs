@@ -1,0 +1,6 @@
+namespace AuthHandlers
+{
+    internal interface IConnectionHandler
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ClusterHost
+{
+    internal interface ICommandUtils
+    {
+    }
+}

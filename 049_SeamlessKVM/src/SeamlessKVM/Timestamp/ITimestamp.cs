@@ -1,0 +1,10 @@
+namespace SeamlessKVM.Timestamp
+{
+    /// <summary>
+    /// A millisecond tick source.
+    /// </summary>
+    public interface ITimestamp
+    {
+        int Get();
+    }
+}

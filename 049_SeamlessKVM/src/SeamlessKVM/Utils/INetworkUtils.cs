@@ -1,0 +1,6 @@
+namespace SeamlessKVM.Utils
+{
+    public interface INetworkUtils
+    {
+    }
+}
