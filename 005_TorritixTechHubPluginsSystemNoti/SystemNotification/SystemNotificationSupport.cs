@@ -63,14 +63,15 @@ public class SystemNotificationSupport : BaseAgentPlugin, ISystemNotificationSup
     {
         lock (_sync)
         {
-            _listeners.Add(listener);
             if (!_activeProviders.ContainsKey(listener.EventType))
             {
                 var provider = _providerFactories[listener.EventType]();
                 provider.EventDelivered += Deliver;
-                _activeProviders[listener.EventType] = provider;
                 provider.Activate();
+                _activeProviders[listener.EventType] = provider;
             }
+
+            _listeners.Add(listener);
         }
     }
 

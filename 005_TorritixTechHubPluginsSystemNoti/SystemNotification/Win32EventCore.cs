@@ -96,18 +96,31 @@ public sealed class Win32EventCore
             }
 
             using var created = new ManualResetEventSlim();
+            Exception failure = null;
             _thread = new Thread(() =>
             {
-                var windowClass = new WNDCLASSEX
+                try
                 {
-                    cbSize = (uint)Marshal.SizeOf<WNDCLASSEX>(),
-                    lpfnWndProc = Marshal.GetFunctionPointerForDelegate(_wndProc),
-                    hInstance = Marshal.GetHINSTANCE(typeof(Win32EventCore).Module),
-                    lpszClassName = "TorritixSystemNotification" + Environment.ProcessId,
-                };
-                RegisterClassEx(ref windowClass);
-                _window = CreateWindowEx(0, windowClass.lpszClassName, string.Empty, 0, 0, 0, 0, 0, HWND_MESSAGE, IntPtr.Zero, windowClass.hInstance, IntPtr.Zero);
-                created.Set();
+                    var windowClass = new WNDCLASSEX
+                    {
+                        cbSize = (uint)Marshal.SizeOf<WNDCLASSEX>(),
+                        lpfnWndProc = Marshal.GetFunctionPointerForDelegate(_wndProc),
+                        hInstance = Marshal.GetHINSTANCE(typeof(Win32EventCore).Module),
+                        lpszClassName = "TorritixSystemNotification" + Environment.ProcessId,
+                    };
+                    RegisterClassEx(ref windowClass);
+                    _window = CreateWindowEx(0, windowClass.lpszClassName, string.Empty, 0, 0, 0, 0, 0, HWND_MESSAGE, IntPtr.Zero, windowClass.hInstance, IntPtr.Zero);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                    return;
+                }
+                finally
+                {
+                    created.Set();
+                }
+
                 while (GetMessage(out MSG msg, IntPtr.Zero, 0, 0) > 0)
                 {
                     TranslateMessage(ref msg);
@@ -116,6 +129,12 @@ public sealed class Win32EventCore
             }) { IsBackground = true, Name = nameof(Win32EventCore) };
             _thread.Start();
             created.Wait();
+            if (failure != null)
+            {
+                _thread = null;
+                throw failure;
+            }
+
             return _window;
         }
     }

@@ -2,19 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using DCF.Interfaces;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Common.Utilities.BaseClasses;
-using Torritix.TechHub.Common.Utilities.Exceptions;
-using Torritix.TechHub.Common.Utilities.Logging;
+using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Metadata;
 using Torritix.TechHub.Plugins.SystemNotification;
 using Torritix.TechHub.Plugins.SystemNotification.Events;
-using Torritix.TechHub.Sdk.ClientCoreExtensions;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.Utilities.Extensions;
 using Torritix.TechHub.Sdk.Metadata;
@@ -35,6 +32,7 @@ namespace Torritix.TechHub.Plugins
         private readonly DatatypeId _datatypeId = (new RawInputUsageInfo()).Metadata.DatatypeId;
         private readonly ItemId _rawInputItemId = new ItemId(LogId);
         private ISystemNotificationSupport _sns = null;
+        private readonly IAgent _agent;
 
         private IEventListener _rawInputEventListener = null;
 
@@ -46,6 +44,7 @@ namespace Torritix.TechHub.Plugins
         public RawInputUsageCollector(IAgent agent)
             : base(LogId)
         {
+            _agent = agent;
             string[] args = agent.DynamicValueGet("args") as string[];
             // The switchable logger is used only when the agent's args contain "UseSwitchLogger".
             if (args is not null && args.Contains("UseSwitchLogger"))
