@@ -11,11 +11,9 @@ using Torritix.TechHub.Common.Utilities.BaseClasses;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Plugins.SystemNotification;
 using Torritix.TechHub.Plugins.SystemNotification.Events;
-using Torritix.TechHub.Sdk.ClientCoreExtensions;
 using Torritix.TechHub.Sdk.Exceptions;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
-using Log = Torritix.TechHub.Common.Logging.Log;
 using ItemId = Torritix.TechHub.Sdk.Common.Identifiers.ItemId;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using static Torritix.TechHub.Datatypes.BiosEventData.Types;
@@ -54,6 +52,8 @@ public class BiosEventCollector : BaseCollectorPlugin
     /// Event Listener to receive BIOS event
     /// </summary>
     private IEventListener? _eventListener;
+
+    private readonly IAgent _agent;
 
     /// <summary>
     /// Error message is for the event listener
@@ -141,6 +141,7 @@ public class BiosEventCollector : BaseCollectorPlugin
     public BiosEventCollector(IAgent agent)
         : base(LogId)
     {
+        _agent = agent;
     }
 
     /// <summary>

@@ -108,6 +108,11 @@ namespace Torritix.TechHub.Datatypes {
     [pbr::OriginalName("SystemThrottled")] SystemThrottled = 3,
     [pbr::OriginalName("BatteryChargeSlow")] BatteryChargeSlow = 4,
     [pbr::OriginalName("NoExpressCharge")] NoExpressCharge = 5,
+    NoPower = NotEnoughPowerToRun,
+    BattNocharge = BatteryNoCharge,
+    SlowSysfs = SystemThrottled,
+    SlowBatCharge = BatteryChargeSlow,
+    NoExpCharge = NoExpressCharge,
   }
 
   /// <summary>
