@@ -76,9 +76,9 @@ public class BiosAttributesRetriever : DebugExProperty, IBiosAttributesRetriever
       CollectionTime = DateTimeOffset.Now,
       Data = new BiosAttributes()
       {
-        EnumerationAttributes = enumerationAttributes,
-        IntegerAttributes = integerAttributes,
-        StringAttributes = stringAttributes
+        EnumerationAttributes = { enumerationAttributes },
+        IntegerAttributes = { integerAttributes },
+        StringAttributes = { stringAttributes }
       }
     };
   }

@@ -1,0 +1,18 @@
+using System.Linq;
+using System.Management;
+
+// Kept in the Sdk.Common namespace its callers use; it lives here because the SDK project takes no System.Management.
+namespace Torritix.TechHub.Sdk.Common;
+
+/// <summary>Queries every instance of one WMI class; the caller disposes the result.</summary>
+public class SmarterWmiHelper(string wmiNamespace, string className)
+{
+    public DisposableEnumerable<ManagementObject> Get()
+    {
+        using var searcher = new ManagementObjectSearcher(new ManagementScope(wmiNamespace), new SelectQuery(className));
+        return new DisposableEnumerable<ManagementObject>(searcher.Get().OfType<ManagementObject>());
+    }
+}
+
+/// <summary>The same query under the name some callers use.</summary>
+public class SmarterWmiHelper2(string wmiNamespace, string className) : SmarterWmiHelper(wmiNamespace, className);
