@@ -32,6 +32,11 @@ public abstract class BaseCollectorPlugin : BaseCollector, ICollector
 
     protected IDtpLog _log;
 
+    /// <summary>
+    /// The agent that created the collector; its constructor keeps it here.
+    /// </summary>
+    protected IAgent _agent;
+
     protected BaseCollectorPlugin(string logId) : base(null, logId)
     {
         _log = DtpLog.Create(logId);
