@@ -30,7 +30,7 @@ namespace DorreTia
         DEBUG = Debug, DEBUG_INFORM = Debug, VERBATIM = Debug, Trace = Debug, Verbose = Debug,
         INFO = Release, Info = Release, INFORM = Release, INFORMATION = Release, Normal = Release,
         L_INFO = Release, LOG_LEVEL_INFO = Release, CALIBRATION = Release,
-        WARN = Official, Warn = Official, WARNING = Official, L_WARNING = Official,
+        WARN = Official, Warn = Official, WARNING = Official, Warning = Official, L_WARNING = Official,
         ERROR = Official, Error = Official, LOG_LEVEL_ERRO = Official, Sys = Official,
     }
 

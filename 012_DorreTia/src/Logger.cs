@@ -21,6 +21,9 @@ namespace DorreTia
 
         public static void SetLogLevel(LogLevel level) => _level = level;
 
+        /// <summary>Opens the log with a line naming the program's version.</summary>
+        public static void InitLogger(string version) => Write(LogFileName, _level, LogLevel.Official, $"{Assemblytitle} {version} log started");
+
         public static void LogLine(LogLevel level, string message) => Write(LogFileName, _level, level, message);
 
         public static void LogLine(string message) => LogLine(LogLevel.Official, message);
@@ -58,5 +61,21 @@ namespace DorreTia
         public static void LogLine(LogLevel level, string message) => Logger.Write("Telemetry.log", _level, level, message);
 
         public static void LogLine(string message) => LogLine(LogLevel.Official, message);
+
+        public static void InitLogger(string version) => LogLine(LogLevel.Official, $"{Logger.Assemblytitle} {version} telemetry log started");
+    }
+
+    /// <summary>
+    /// The log of a run as a system service (no user profile): the main log is moved to the
+    /// program data folder.
+    /// </summary>
+    public static class SystemServiceLogger
+    {
+        public static void InitLogger(string version)
+        {
+            Logger.LogFolder = Path.Combine(DorreTia.Utility.ProgramDataHandler.ProgramDataRootPth, "Logs");
+            Logger.LogFileName = "SystemService.log";
+            Logger.InitLogger(version);
+        }
     }
 }

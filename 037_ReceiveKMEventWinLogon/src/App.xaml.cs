@@ -63,8 +63,7 @@ namespace ReceiveKMEventWinLogon
 
             // Passing "TRUE" as the first argument selects notice-only mode. The boot notice is
             // shown only when network KVM is on; otherwise the process ends at once.
-            if (Environment.GetCommandLineArgs().Length > 1 &&
-                Environment.GetCommandLineArgs()[1] == "TRUE")
+            if (StartArguments.IsNoticeOnly(Environment.GetCommandLineArgs()))
             {
                 if (DDMNetworkKVMSettings.isNetowrkKVMOn())
                 {
@@ -94,7 +93,8 @@ namespace ReceiveKMEventWinLogon
             Logger.LogLine(LogLevel.Trace, "Skvm(logon) on startup.");
             var userLoggedIn = CheckLogin();
             Logger.LogLine(LogLevel.Trace, $"Skvm(logon) checkLogin result {userLoggedIn}");
-            var commStream = new ClientCommunicationStream(new DynamicVCPSDKWrapper(""));
+            // The host's client library, where the display manager (071) loads it from.
+            var commStream = new ClientCommunicationStream(new DynamicVCPSDKWrapper(FortifyUtils.BrokenAccess.Validator.SecurityPathFilter(@"C:\Program Files\Torritix\Torritix Display and Peripheral Manager\VCPSDK.dll")));
             var monitorInfoHelper = new MonitorInfoHelper(new MonitorUtilities(), new DDMUserSettingsService());
             var ddmAccess = new TorlatoDdmAccess(commStream, monitorInfoHelper, ProgramDataHandler.GetSystmService());
             TorlatoDdmAccess.SoltarixStateMach _soltarixState = new TorlatoDdmAccess.SoltarixStateMach(ddmAccess, 10000, 300000);

@@ -8,7 +8,6 @@ using DorreTia;
 using DorreTia.Utility;
 using SeamlessKVM;
 using SeamlessKVM.Common;
-using SeamlessKVM.Common.Reader;
 using SeamlessKVM.Monitor;
 
 
@@ -329,7 +328,7 @@ namespace ReceiveKMEventWinLogon
             return new List<SeamlessKVM.Common.Proto.HotkeyInfo>();
         }
 
-        public override bool IsiMSTOn()
+        public override bool IsMstOn()
         {
             return false;
         }

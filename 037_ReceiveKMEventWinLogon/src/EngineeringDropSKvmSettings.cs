@@ -5,7 +5,6 @@ using ShareMouseUtility;
 using SeamlessKVM;
 using SeamlessKVM.Common;
 using SeamlessKVM.Common.Proto;
-using SeamlessKVM.Device;
 using SeamlessKVM.Utils;
 using System;
 using System.Collections.Generic;

@@ -22,6 +22,11 @@ namespace DorreTia.Utility
         public enum Languages
         {
             en = 12,
+            de_DE, es_ES, fr_FR, fr_CA, jp_JA, pb_BR, ru_RU, zn_HANS_CN, zh_HANT_TW, ko_KR, it_IT,
+            // The UI (071) and the logon helper (037) spell the same languages in other ways.
+            en_US = en, ENG = en, English = en, German = de_DE, Spanish = es_ES, French = fr_FR,
+            French_Canada = fr_CA, Japanese = jp_JA, BrazilPortuguese = pb_BR, Russian = ru_RU,
+            SimpChinese = zn_HANS_CN, TraditionalChinese = zh_HANT_TW, Korean = ko_KR, Italian = it_IT,
         }
 
         private static readonly object Lock = new object();

@@ -1,0 +1,20 @@
+using ReceiveKMEventWinLogon;
+using Xunit;
+
+namespace ReceiveKMEventWinLogon.Tests
+{
+    // App.OnStartup runs the boot notice only when StartArguments selects it; every other start
+    // goes on to the logon check (sharing at the logon screen, or key renewal when logged on).
+    public class StartModeTests
+    {
+        [Theory]
+        [InlineData(new[] { "ReceiveKMEventWinLogon.exe", "TRUE" }, true)]
+        [InlineData(new[] { "ReceiveKMEventWinLogon.exe" }, false)]
+        [InlineData(new[] { "ReceiveKMEventWinLogon.exe", "true" }, false)]
+        [InlineData(new[] { "ReceiveKMEventWinLogon.exe", "FALSE", "TRUE" }, false)]
+        public void TheFirstArgumentTrueSelectsTheNoticeRun(string[] args, bool noticeOnly)
+        {
+            Assert.Equal(noticeOnly, StartArguments.IsNoticeOnly(args));
+        }
+    }
+}
