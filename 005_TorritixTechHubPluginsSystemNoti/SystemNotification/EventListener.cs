@@ -25,7 +25,17 @@ internal sealed class EventListener<TEvent>(SystemNotificationSupport support, A
         if (!_running)
         {
             _running = true;
-            support.Start(this);
+            try
+            {
+                support.Start(this);
+            }
+            catch (Exception ex)
+            {
+                // A provider that can't start (no Windows message window, no event log) fails this listener only.
+                _running = false;
+                Shared.Log.Error($"{typeof(TEvent).Name}: the provider did not start: {ex.Message}").Debug(ex);
+                return Task.FromException(ex);
+            }
         }
 
         return Task.CompletedTask;

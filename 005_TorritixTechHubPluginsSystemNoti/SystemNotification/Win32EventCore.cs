@@ -51,6 +51,11 @@ public sealed class Win32EventCore
 
     public event EventHandler<Win32MessageArgument> OnWin32MessagesReceived;
 
+    /// <summary>
+    /// The message window (created on first use), which device notifications are registered to.
+    /// </summary>
+    public IntPtr Handle => EnsureWindow();
+
     public void RegisterRawInput(RawInputListenTypes types) => Register(types, RawInputDeviceFlags.RIDEV_INPUTSINK, EnsureWindow());
 
     public void UnRegisterRawInput(RawInputListenTypes types) => Register(types, RawInputDeviceFlags.RIDEV_REMOVE, IntPtr.Zero);

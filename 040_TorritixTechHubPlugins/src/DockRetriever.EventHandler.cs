@@ -1,7 +1,6 @@
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Plugins.SystemNotification;
 using Torritix.TechHub.Plugins.SystemNotification.Events;
-using Torritix.TechHub.Sdk.ClientCoreExtensions;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Exceptions;
 using Google.Protobuf.WellKnownTypes;

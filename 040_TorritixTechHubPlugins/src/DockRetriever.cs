@@ -1,4 +1,3 @@
-using Torritix.Client.Framework.Base.Logging;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Plugins.DockInfoRetriever;

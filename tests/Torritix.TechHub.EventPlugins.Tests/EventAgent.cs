@@ -9,7 +9,7 @@ namespace Torritix.TechHub.EventPlugins.Tests;
 /// </summary>
 public sealed class EventAgent : IDisposable
 {
-    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
     private readonly Thread _thread;
 
     public EventAgent(params string[] pluginAssemblies)

@@ -36,6 +36,8 @@ public interface IDtpLog
     IDtpLog Info(string message) => Log(DtpLogLevel.Info, null, message);
     IDtpLog Info(Exception exception) => Log(DtpLogLevel.Info, exception, null);
     IDtpLog Info(Exception exception, string message) => Log(DtpLogLevel.Info, exception, message);
+    /// <summary>Ends a chain whose message was written at the level before: <c>log.Trace("...").Debug()</c>.</summary>
+    IDtpLog Debug() => this;
     IDtpLog Debug(string message) => Log(DtpLogLevel.Debug, null, message);
     IDtpLog Debug(Exception exception) => Log(DtpLogLevel.Debug, exception, null);
     IDtpLog Debug(Exception exception, string message) => Log(DtpLogLevel.Debug, exception, message);

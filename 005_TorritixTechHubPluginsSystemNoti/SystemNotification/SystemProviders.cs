@@ -1,0 +1,183 @@
+using System.Diagnostics.Eventing.Reader;
+using System.Runtime.InteropServices;
+using Microsoft.Win32;
+using Torritix.TechHub.Plugins.SystemNotification.Events;
+using Torritix.TechHub.Sdk.Common.Utilities.Logging;
+
+namespace Torritix.TechHub.Plugins.SystemNotification.Providers;
+
+/// <summary>
+/// Device interfaces that arrive or leave: WM_DEVICECHANGE on the shared message window, registered for every
+/// device interface class; the listeners' user arguments pick the classes and names they want.
+/// </summary>
+[DefaultProvider]
+internal class DeviceChangeProvider : BaseEventNotificationProvider<DeviceChangeEvent>
+{
+    private const uint WM_DEVICECHANGE = 0x0219;
+    private const uint DBT_DEVICEARRIVAL = 0x8000;
+    private const uint DBT_DEVICEREMOVECOMPLETE = 0x8004;
+    private const int DBT_DEVTYP_DEVICEINTERFACE = 5;
+    private const uint DEVICE_NOTIFY_ALL_INTERFACE_CLASSES = 4;
+
+    /// <summary>
+    /// DEV_BROADCAST_DEVICEINTERFACE: size, device type, reserved, class GUID, then the name in place.
+    /// </summary>
+    private const int ClassGuidOffset = 12;
+    private const int NameOffset = 28;
+    private const int FilterSize = 32;
+
+    private IntPtr _notification;
+
+    public override void Activate()
+    {
+        lock (Win32EventCore.Instance.Sync)
+        {
+            IntPtr window = Win32EventCore.Instance.Handle;
+            Win32EventCore.Instance.OnWin32MessagesReceived += OnMessageReceived;
+            IntPtr filter = Marshal.AllocHGlobal(FilterSize);
+            try
+            {
+                Marshal.Copy(new byte[FilterSize], 0, filter, FilterSize);
+                Marshal.WriteInt32(filter, 0, FilterSize);
+                Marshal.WriteInt32(filter, 4, DBT_DEVTYP_DEVICEINTERFACE);
+                _notification = RegisterDeviceNotification(window, filter, DEVICE_NOTIFY_ALL_INTERFACE_CLASSES);
+                if (_notification == IntPtr.Zero)
+                {
+                    Shared.Log.Error($"{nameof(DeviceChangeProvider)}: device notification registration failed, error {Marshal.GetLastPInvokeError()}");
+                }
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(filter);
+            }
+        }
+    }
+
+    public override void Deactivate()
+    {
+        lock (Win32EventCore.Instance.Sync)
+        {
+            Win32EventCore.Instance.OnWin32MessagesReceived -= OnMessageReceived;
+            if (_notification != IntPtr.Zero)
+            {
+                UnregisterDeviceNotification(_notification);
+                _notification = IntPtr.Zero;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Turns the arrival or removal of a device interface into an event; other device messages are ignored.
+    /// </summary>
+    internal void OnMessageReceived(object sender, Win32MessageArgument msg)
+    {
+        DeviceChangeEvent.EventType type = msg.WParam switch
+        {
+            DBT_DEVICEARRIVAL => DeviceChangeEvent.EventType.Insertion,
+            DBT_DEVICEREMOVECOMPLETE => DeviceChangeEvent.EventType.Removal,
+            _ => DeviceChangeEvent.EventType.Unknown,
+        };
+        IntPtr header = (IntPtr)msg.LParam;
+        if (msg.Message != WM_DEVICECHANGE || type == DeviceChangeEvent.EventType.Unknown || header == IntPtr.Zero
+            || Marshal.ReadInt32(header, 4) != DBT_DEVTYP_DEVICEINTERFACE)
+        {
+            return;
+        }
+
+        var classId = new byte[16];
+        Marshal.Copy(header + ClassGuidOffset, classId, 0, classId.Length);
+        DeliverEvent(new DeviceChangeEvent
+        {
+            Type = type,
+            ClassId = new Guid(classId),
+            DeviceName = Marshal.PtrToStringUni(header + NameOffset),
+        });
+    }
+
+    [DllImport("user32.dll", SetLastError = true)]
+    private static extern IntPtr RegisterDeviceNotification(IntPtr recipient, IntPtr filter, uint flags);
+
+    [DllImport("user32.dll")]
+    private static extern bool UnregisterDeviceNotification(IntPtr handle);
+}
+
+/// <summary>
+/// Suspend and resume of the system, from the system's power-mode notifications.
+/// </summary>
+[DefaultProvider]
+internal class SuspendResumeNotificationProvider : BaseEventNotificationProvider<SuspendResumeNotificationEvent>
+{
+    public override void Activate() => SystemEvents.PowerModeChanged += OnPowerModeChanged;
+
+    public override void Deactivate() => SystemEvents.PowerModeChanged -= OnPowerModeChanged;
+
+    private void OnPowerModeChanged(object sender, PowerModeChangedEventArgs e)
+    {
+        if (e.Mode is PowerModes.Suspend or PowerModes.Resume)
+        {
+            DeliverEvent(new SuspendResumeNotificationEvent
+            {
+                Type = e.Mode == PowerModes.Suspend ? SuspendResumeNotificationEvent.SuspendResumeType.Suspend : SuspendResumeNotificationEvent.SuspendResumeType.Resume,
+            });
+        }
+    }
+}
+
+/// <summary>
+/// Every change of the system's power mode (resume, status change, suspend).
+/// </summary>
+[DefaultProvider]
+internal class PowerModeChangedProvider : BaseEventNotificationProvider<PowerModeChangedEvent>
+{
+    public override void Activate() => SystemEvents.PowerModeChanged += OnPowerModeChanged;
+
+    public override void Deactivate() => SystemEvents.PowerModeChanged -= OnPowerModeChanged;
+
+    private void OnPowerModeChanged(object sender, PowerModeChangedEventArgs e) =>
+        DeliverEvent(new PowerModeChangedEvent { Mode = (PowerModeChangedEvent.PowerMode)e.Mode });
+}
+
+/// <summary>
+/// Entries written to the Application event log, watched as they arrive.
+/// </summary>
+[DefaultProvider]
+internal class EventLogChangedProvider : BaseEventNotificationProvider<EventLogChangedEvent>
+{
+    private const string LogName = "Application";
+    private EventLogWatcher _watcher;
+
+    public override void Activate()
+    {
+        _watcher = new EventLogWatcher(new EventLogQuery(LogName, PathType.LogName));
+        _watcher.EventRecordWritten += OnEventRecordWritten;
+        _watcher.Enabled = true;
+    }
+
+    public override void Deactivate()
+    {
+        if (_watcher != null)
+        {
+            _watcher.Enabled = false;
+            _watcher.EventRecordWritten -= OnEventRecordWritten;
+            _watcher.Dispose();
+            _watcher = null;
+        }
+    }
+
+    private void OnEventRecordWritten(object sender, EventRecordWrittenEventArgs e)
+    {
+        using EventRecord record = e.EventRecord;
+        if (record == null)
+        {
+            Shared.Log.Error($"{nameof(EventLogChangedProvider)}: reading an event failed").Debug(e.EventException);
+            return;
+        }
+
+        DeliverEvent(new EventLogChangedEvent
+        {
+            EventId = record.Id,
+            LogName = record.LogName,
+            OccurrenceTime = record.TimeCreated?.ToUniversalTime() ?? DateTime.UtcNow,
+        });
+    }
+}
