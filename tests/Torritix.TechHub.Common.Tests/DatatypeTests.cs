@@ -1,6 +1,7 @@
 using Google.Protobuf;
 using Newtonsoft.Json;
 using Torritix.TechHub.Analytics.Common;
+using Torritix.TechHub.AnalyticsDatatypes;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Xunit;
@@ -30,6 +31,20 @@ public class DatatypeTests
         Assert.Equal(data, parsed);
         Assert.Equal("PackagePowerLimit1", CpuStaticPowerData.Descriptor.Fields[1].PropertyName);
         Assert.Contains("\"PackagePowerLimit1\": 28", JsonFormatter.Default.Format(parsed));
+    }
+
+    [Fact]
+    public void An_analysis_message_round_trips_through_the_descriptors_it_imports()
+    {
+        var analysis = new NetworkAnalysis { MACAddress = "00-11-22-33-44-55", SentPacketCount = 7, TotalBytesReceived = 4096 };
+        analysis.AppsDataUsage.Add(new ApplicationInfoWithNetworkUsage { ModulePath = @"C:\Apps\browser.exe" });
+
+        var parsed = NetworkAnalysis.Parser.ParseFrom(analysis.ToByteArray());
+
+        Assert.Equal(analysis, parsed);
+        var appsDataUsage = NetworkAnalysis.Descriptor.FindFieldByName("AppsDataUsage");
+        Assert.Same(NetworkDataUsageInfoReflection.Descriptor, appsDataUsage.MessageType.File);
+        Assert.Contains("\"ModulePath\": \"C:\\\\Apps\\\\browser.exe\"", JsonFormatter.Default.Format(parsed));
     }
 
     [Fact]
