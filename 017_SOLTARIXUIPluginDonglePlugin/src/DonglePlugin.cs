@@ -8,10 +8,7 @@ using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Common.PluginConditions;
 using Torritix.Client.Framework.UX.WPF;
-using SOLTARIX.UI.ViewModels;
-using SOLTARIX.UI.Common.Defines;
 using SOLTARIX.UI.Interfaces;
-using SOLTARIX.UI.Utilities;
 using SOLTARIX.UI.Plugin.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 using SOLTARIX.SA.Common;
@@ -21,7 +18,7 @@ using System.Security.Cryptography;
 
 namespace SOLTARIX.UI.Plugin.DonglePlugin
 {
-    [Plugin(PluginId, PluginName, Version = PluginVersion, Category = Category.Peripherals)]
+    [PluginAttribute(PluginId, PluginName, Version = PluginVersion, Category = Category.Peripherals)]
     [Descriptor(Description = Description)]
     [Publisher(Name = "SOLTARIX DonglePlugin", Support = "Torlato SOLTARIX Team")]
     [ExcludeFromCodeCoverage]
