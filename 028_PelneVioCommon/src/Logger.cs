@@ -22,7 +22,9 @@ public class Logger
 
     public static void Initialize(string userSid)
     {
-        LoadSettings(userSid);
+        // The settings live in the Windows registry; where there is none, the defaults stand (no file log).
+        if (OperatingSystem.IsWindows())
+            LoadSettings(userSid);
         ConfigureLogger();
     }
 

@@ -94,7 +94,7 @@ public class BrokerService : StandInObject
 
 /// <summary>
 /// The service's application settings: volatile settings (global or per user) and per-plugin
-/// device settings, each store raising its change event on a write.
+/// device settings (not global), each store raising its change event on a write.
 /// </summary>
 public class AppSettings
 {
@@ -142,7 +142,7 @@ public class AppSettings
         {
             _pluginSettings[(pluginId, key)] = value;
         }
-        devicePluginSettingsChanged?.Invoke(true, pluginId, key, value);
+        devicePluginSettingsChanged?.Invoke(false, pluginId, key, value);
     }
 
     private readonly Dictionary<string, byte[]> _resolutions = new();

@@ -1,5 +1,4 @@
 global using Xunit;
-using System.Reflection;
 using DeviceService.Stub;
 using JalraRix.DPeM.Broker;
 using PelneVio.Common.Enums;
@@ -12,8 +11,6 @@ namespace Peripheral.Tests;
 
 /// <summary>
 /// Starts the broker client once against the stand-in device service, as the plugins start it.
-/// The broker's log reads its settings from the Windows registry, so it is marked initialized
-/// here; everything after that runs as in the program.
 /// </summary>
 public sealed class DeviceServiceFixture
 {
@@ -32,7 +29,6 @@ public sealed class DeviceServiceFixture
 
     private static (IClient, BrokerService) Start()
     {
-        typeof(Client).GetField("_isLogInitialized", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, true);
         RuntimeHelpers.EnsureLoaded();
         var connected = new TaskCompletionSource<IClient>();
         JalraRix.DPeM.Broker.Client.StatusEvent += (status, client) =>

@@ -160,7 +160,7 @@ internal class AppProfile : IDisposable
             if (!_deviceProfilesCom.TryAdd(pluginId, comObject))
             {
                 Logger.LogWarning($"Failed to add device profile COM for pluginId : {pluginId}");
-                Marshal.ReleaseComObject(comObject);
+                if (Marshal.IsComObject(comObject)) Marshal.ReleaseComObject(comObject);
             }
             else
             {
@@ -192,11 +192,11 @@ internal class AppProfile : IDisposable
                 {
                     foreach (var comObj in _deviceProfilesCom.Values)
                     {
-                        Marshal.ReleaseComObject(comObj);
+                        if (Marshal.IsComObject(comObj)) Marshal.ReleaseComObject(comObj);
                     }
                 }
                 // The root profile object is released after its device profiles.
-                Marshal.ReleaseComObject(_comObject);
+                if (Marshal.IsComObject(_comObject)) Marshal.ReleaseComObject(_comObject);
             }
 
             _disposed = true;

@@ -360,7 +360,7 @@ namespace JalraRix.DPeM.Broker
                 _settingsManager.Dispose();
                 this.ProfileManager.Dispose();
 
-                Marshal.ReleaseComObject(_comObject);
+                if (Marshal.IsComObject(_comObject)) Marshal.ReleaseComObject(_comObject);
             }
         }
     }

@@ -34,7 +34,7 @@ namespace JalraRix.DPeM.Broker
                 _index.Add(buttonOrKeyId, id);
 
                 // Both values are read through the proxy before the COM object is released.
-                Marshal.ReleaseComObject(defaultActionIndex);
+                if (Marshal.IsComObject(defaultActionIndex)) Marshal.ReleaseComObject(defaultActionIndex);
             }
         }
 

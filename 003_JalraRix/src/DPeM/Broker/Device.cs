@@ -106,7 +106,7 @@ namespace JalraRix.DPeM.Broker
             // The COM object is released only on an explicit Dispose, not from the finalizer.
             if (disposing)
             {
-                Marshal.ReleaseComObject(_comObject);
+                if (Marshal.IsComObject(_comObject)) Marshal.ReleaseComObject(_comObject);
             }
        }
 

@@ -127,19 +127,19 @@ namespace JalraRix.DPeM.Broker
                         else
                         {
                             Logger.LogWarning($"Device already exists with guid: {id}");
-                            Marshal.ReleaseComObject(comObject);
+                            if (Marshal.IsComObject(comObject)) Marshal.ReleaseComObject(comObject);
                         }
                     }
                     else
                     {
                         Logger.LogError("Device id is empty");
-                        Marshal.ReleaseComObject(comObject);
+                        if (Marshal.IsComObject(comObject)) Marshal.ReleaseComObject(comObject);
                     }
                 }
                 else
                 {
                     Logger.LogWarning("Cannot create physical device - DeviceManager is disposed");
-                    Marshal.ReleaseComObject(comObject);
+                    if (Marshal.IsComObject(comObject)) Marshal.ReleaseComObject(comObject);
                 }
             }
         }
@@ -255,7 +255,7 @@ namespace JalraRix.DPeM.Broker
                             DeleteDevice(physicalDevice.Id.ToString());
                         }
 
-                        Marshal.ReleaseComObject(_comObject);
+                        if (Marshal.IsComObject(_comObject)) Marshal.ReleaseComObject(_comObject);
                     }
 
                     _disposed = true;

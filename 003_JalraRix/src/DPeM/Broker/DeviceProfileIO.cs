@@ -296,7 +296,7 @@ namespace JalraRix.DPeM.Broker
             AssignedAction assignedAction = new AssignedAction(comObject);
 
             // dispose comObj
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(comObject);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(comObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(comObject);
 
             try
             {

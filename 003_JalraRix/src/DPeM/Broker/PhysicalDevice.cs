@@ -93,14 +93,14 @@ namespace JalraRix.DPeM.Broker
                                 Logger.LogWarning($"Device already exists with guid: {id}");
                                 // The map already owns a wrapper for this id, so the extra COM
                                 // reference is released here rather than kept.
-                                Marshal.ReleaseComObject(comObject);
+                                if (Marshal.IsComObject(comObject)) Marshal.ReleaseComObject(comObject);
                             }
                         }
                     }
                     else
                     {
                         Logger.LogError("Device id is empty");
-                        Marshal.ReleaseComObject(comObject);
+                        if (Marshal.IsComObject(comObject)) Marshal.ReleaseComObject(comObject);
                     }
                 }
                 else
@@ -109,7 +109,7 @@ namespace JalraRix.DPeM.Broker
                     Logger.LogWarning("Cannot create logical device - PhysicalDevice is disposed");
                     // Once disposed, a late add from the service is refused, and its COM reference
                     // is released so it is not held.
-                    Marshal.ReleaseComObject(comObject);
+                    if (Marshal.IsComObject(comObject)) Marshal.ReleaseComObject(comObject);
                 }
             }
         }

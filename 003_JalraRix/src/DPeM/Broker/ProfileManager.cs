@@ -118,7 +118,7 @@ namespace JalraRix.DPeM.Broker
 					}
 					// Only runs on explicit Dispose; the finalizer path releases no profiles and
 					// no COM object.
-					Marshal.ReleaseComObject(_comObject);
+					if (Marshal.IsComObject(_comObject)) Marshal.ReleaseComObject(_comObject);
 				}
 				_disposed = true;
 			}

@@ -122,7 +122,7 @@ namespace JalraRix.DPeM.Broker
             if ( disposing )
             {
                 // Release COM object
-                Marshal.ReleaseComObject ( _comObject );
+                if ( Marshal.IsComObject ( _comObject ) ) Marshal.ReleaseComObject ( _comObject );
             }
 
             _disposed = true;
