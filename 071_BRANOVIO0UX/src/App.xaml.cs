@@ -503,6 +503,7 @@ namespace BRANOVIO._0_UX
                             var soltarixStateMach = new DalroVan.TorlatoDdmAccess.SoltarixStateMach(torlatoDdmAccess, defaultPollingQueryInMs, maxTimeToCheckTimeoutInMs);
                             torlatoDdmAccess.Initialization(soltarixStateMach);
                             DDMextension.SeamlessKVM.DDMSKvmSystemManager.Initialization(torlatoDdmAccess, ProgramDataHandler.GetSystmService(), isLaunchedFromServiceLaunch);
+                            SKvmControl.Initialize(new DDMextension.SeamlessKVM.DDMSKvmSettings(), DDMextension.SeamlessKVM.DDMSKvmSystemManager.GetInstance());
 
                             SKvmControlHandler.GetInstance();
 

@@ -78,6 +78,18 @@ public class CodecTests
     }
 
     [Fact]
+    public void TrimmedMoveIsReadBackByTheSingleCommandReader()
+    {
+        var stream = new MemoryStream();
+        MessageFramer.WriteCommandWithMouseOption(stream, CommandFactory.CreateMouse("c", CommandMouse.Types.SubType.Move, -5, 7, 0), true);
+        stream.Position = 0;
+
+        var move = MessageFramer.ReadCommandWithMouseOption(stream, true);
+
+        Assert.Equal((CommandMouse.Types.SubType.Move, -5, 7), (move.Mouse.Type, move.Mouse.Dx, move.Mouse.Dy));
+    }
+
+    [Fact]
     public void OversizedFrameLengthIsRefused()
     {
         var stream = new MemoryStream(BitConverter.GetBytes(26214401));

@@ -4,7 +4,7 @@ namespace SeamlessKVM.Tests;
 
 /// <summary>
 /// An interface implemented on the fly: members named in Answers return what they say, the rest
-/// return their type's default. Stands in for the display manager objects the KVM classes talk to.
+/// return their type's default; a property that is set answers the value set. Stands in for the display manager objects the KVM classes talk to.
 /// </summary>
 public class Fake : DispatchProxy
 {
@@ -19,6 +19,12 @@ public class Fake : DispatchProxy
 
     protected override object Invoke(MethodInfo targetMethod, object[] args)
     {
+        if (targetMethod.Name.StartsWith("set_"))
+        {
+            var value = args[0];
+            Answers[targetMethod.Name[4..]] = _ => value;
+            return null;
+        }
         var name = targetMethod.Name.StartsWith("get_") ? targetMethod.Name[4..] : targetMethod.Name;
         if (Answers.TryGetValue(name, out var answer)) return answer(args);
         var type = targetMethod.ReturnType;

@@ -20,10 +20,12 @@ static class WinFormsTypes
             if (name.Name != "System.Windows.Forms") return null;
             var assembly = new PersistedAssemblyBuilder(new AssemblyName("System.Windows.Forms") { Version = name.Version }, typeof(object).Assembly);
             var module = assembly.DefineDynamicModule("System.Windows.Forms");
-            var keys = module.DefineEnum("System.Windows.Forms.Keys", TypeAttributes.Public, typeof(int));
-            keys.CreateType();
-            var buttons = module.DefineEnum("System.Windows.Forms.MouseButtons", TypeAttributes.Public, typeof(int));
-            buttons.CreateType();
+            foreach (var type in new[] { "Keys", "MouseButtons" })
+                module.DefineEnum("System.Windows.Forms." + type, TypeAttributes.Public, typeof(int)).CreateType();
+            foreach (var type in new[] { "IDataObject" })
+                module.DefineType("System.Windows.Forms." + type, TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
+            foreach (var type in new[] { "Form" })
+                module.DefineType("System.Windows.Forms." + type, TypeAttributes.Public).CreateType();
             var image = new MemoryStream();
             assembly.Save(image);
             image.Position = 0;

@@ -95,7 +95,7 @@ internal class ClusterController : IAppController
     /// </summary>
     public event System.EventHandler<List<HotkeyInfo>> HotkeyChangedWithoutSyncHotkey;
 
-    private SeamlessKVM.Mouse.LocalRawMouseListenerHandle _localMouseRawListenerHandle = new SeamlessKVM.Mouse.LocalRawMouseListenerHandle();
+    private SeamlessKVM.Mouse.LocalRawMouseListenerHandle _localMouseRawListenerHandle;
 
     /// <summary>
     /// Mouse movement handler local in client.
@@ -657,9 +657,9 @@ internal class ClusterController : IAppController
     private void StartMouseHooker()
     {
         _localMouseHooker.Hook();
-        // The raw listener handle is disposed by Close in StopMouseHooker, so after a stop it must
-        // be rebuilt here before Show is called.
-        if (_localMouseRawListenerHandle.IsDisposed) _localMouseRawListenerHandle = new SeamlessKVM.Mouse.LocalRawMouseListenerHandle();
+        // The raw listener handle is made on the first start, and disposed by Close in
+        // StopMouseHooker, so after a stop it must be rebuilt here before Show is called.
+        if (_localMouseRawListenerHandle == null || _localMouseRawListenerHandle.IsDisposed) _localMouseRawListenerHandle = new SeamlessKVM.Mouse.LocalRawMouseListenerHandle();
         _localMouseRawListenerHandle.Show();
         _localMouseRawListenerHandle.RawMouseMove += _localMouseHandler.OnRawMouseMove;
         _localKeyboardHooker.Hook();

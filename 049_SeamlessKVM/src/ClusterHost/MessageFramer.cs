@@ -171,9 +171,7 @@ namespace ClusterHost {
             byte[] bytes = ReadBytes(stream, 4);
 
             BaseClusterCommand res = null;
-            // This reader expects the marker as byte 3 equal to 0x01, while
-            // WriteCommandWithMouseOption sets bit 0x40.
-            if (trimMouseMove && bytes[3] == 0x01) {
+            if (trimMouseMove && (bytes[3] & 0x40) == 0x40) { //bit 6
                 bytes[3] = 0;
                 int len = BitConverter.ToInt32(bytes, 0);
                 byte[] cmdBytes = ReadBytes(stream, len);

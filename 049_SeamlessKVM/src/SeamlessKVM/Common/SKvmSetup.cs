@@ -22,5 +22,9 @@ namespace SeamlessKVM.Common
         None = 0,
         SingleDisplay,
         MultipleDisplays,
+        /// <summary>
+        /// The name the PIN page joins a multi-display cluster under.
+        /// </summary>
+        Client = MultipleDisplays,
     };
 }
