@@ -29,5 +29,48 @@ namespace ClusterHost
                 Flags = CspProviderFlags.UseMachineKeyStore,
             };
         }
+
+        /// <summary>
+        /// Where there is no machine key store (CSP is Windows-only), the container is a file of that
+        /// name in the machine's application data, holding the key as a CSP blob.
+        /// </summary>
+        private string ContainerFile => Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SeamlessKVM", "MachineKeys", ContainerName);
+
+        /// <summary>Opens the container, creating the key when it does not exist.</summary>
+        public RSACryptoServiceProvider Open()
+        {
+            if (OperatingSystem.IsWindows()) return new RSACryptoServiceProvider(Bits, A());
+
+            var rsa = new RSACryptoServiceProvider(Bits);
+            if (File.Exists(ContainerFile))
+            {
+                rsa.ImportCspBlob(File.ReadAllBytes(ContainerFile));
+            }
+            else
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(ContainerFile));
+                File.WriteAllBytes(ContainerFile, rsa.ExportCspBlob(true));
+            }
+
+            return rsa;
+        }
+
+        /// <summary>Removes the container and its key.</summary>
+        public void Delete()
+        {
+            if (!OperatingSystem.IsWindows())
+            {
+                File.Delete(ContainerFile);
+                return;
+            }
+
+            // With PersistKeyInCsp false, Clear() removes the container from the CSP instead of only
+            // releasing the handle.
+            using (var rsa = new RSACryptoServiceProvider(Bits, A()) { PersistKeyInCsp = false })
+            {
+                rsa.Clear();
+            }
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace ClusterHost
             {
                 if (key.Type.Contains("rsa", StringComparison.OrdinalIgnoreCase))
                 {
-                    using (System.Security.Cryptography.RSACryptoServiceProvider rSACryptoServiceProvider = new System.Security.Cryptography.RSACryptoServiceProvider(key.Bits, key.A()))
+                    using (System.Security.Cryptography.RSACryptoServiceProvider rSACryptoServiceProvider = key.Open())
                     {
                         Microsoft.DevTunnels.Ssh.Algorithms.Rsa.KeyPair keyPair = new Microsoft.DevTunnels.Ssh.Algorithms.Rsa.KeyPair(key.Bits);
                         // Only the public parameters are exported, so private material never
@@ -67,12 +67,11 @@ namespace ClusterHost
             {
                 if (key.Type.Contains("rsa", StringComparison.OrdinalIgnoreCase))
                 {
-                    using (System.Security.Cryptography.RSACryptoServiceProvider rSACryptoServiceProvider = new System.Security.Cryptography.RSACryptoServiceProvider(key.Bits, key.A()))
+                    using (System.Security.Cryptography.RSACryptoServiceProvider rSACryptoServiceProvider = key.Open())
                     {
                         Renci.SshNet.Security.RsaKey rsaKey = new Renci.SshNet.Security.RsaKey(rSACryptoServiceProvider.ExportRSAPrivateKey());
                         Renci.SshNet.Security.Cryptography.RsaDigitalSignature digitalSignature = new Renci.SshNet.Security.Cryptography.RsaDigitalSignature(rsaKey, System.Security.Cryptography.HashAlgorithmName.SHA256);
-                        // The package offers the RSA key with its rsa-sha2-256 signature among its host algorithms.
-                        result = new Renci.SshNet.PrivateKeyFile(rsaKey);
+                        result = new SeamlessKVM.Net.Ssh.PrivateKeySource(rsaKey, "rsa-sha2-256", digitalSignature);
                     }
                 }
             }
@@ -91,7 +90,7 @@ namespace ClusterHost
             {
                 if (key.Type.Contains("rsa", StringComparison.OrdinalIgnoreCase))
                 {
-                    using (System.Security.Cryptography.RSACryptoServiceProvider rSACryptoServiceProvider = new System.Security.Cryptography.RSACryptoServiceProvider(key.Bits, key.A()))
+                    using (System.Security.Cryptography.RSACryptoServiceProvider rSACryptoServiceProvider = key.Open())
                     {
                         // The argument true includes the private key in the exported blob.
                         result = Convert.ToBase64String(rSACryptoServiceProvider.ExportCspBlob(true));
@@ -114,7 +113,7 @@ namespace ClusterHost
             {
                 if (key.Type.Contains("rsa", StringComparison.OrdinalIgnoreCase))
                 {
-                    using (System.Security.Cryptography.RSACryptoServiceProvider rSACryptoServiceProvider = new System.Security.Cryptography.RSACryptoServiceProvider(key.Bits, key.A()))
+                    using (System.Security.Cryptography.RSACryptoServiceProvider rSACryptoServiceProvider = key.Open())
                     {
                         result = rSACryptoServiceProvider.ExportParameters(true);
                     }
@@ -129,8 +128,7 @@ namespace ClusterHost
         }
 
         /// <summary>
-        /// With PersistKeyInCsp false, Clear() removes the container from the CSP instead of only
-        /// releasing the handle. A failure on one key is logged and the loop goes on to the next.
+        /// A failure on one key is logged and the loop goes on to the next.
         /// </summary>
         public static void DeleteKeys(KeyDescriptor[] keys)
         {
@@ -140,13 +138,7 @@ namespace ClusterHost
                 {
                     if (key.Type.Contains("rsa", StringComparison.OrdinalIgnoreCase))
                     {
-                        using (System.Security.Cryptography.RSACryptoServiceProvider rSACryptoServiceProvider = new System.Security.Cryptography.RSACryptoServiceProvider(key.Bits, key.A())
-                        {
-                            PersistKeyInCsp = false
-                        })
-                        {
-                            rSACryptoServiceProvider.Clear();
-                        }
+                        key.Delete();
                     }
                 }
                 catch (Exception ex)

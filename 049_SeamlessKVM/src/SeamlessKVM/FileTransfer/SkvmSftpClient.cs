@@ -1,3 +1,4 @@
+using SeamlessKVM.Net.Ssh;
 using ShareMouseUtility;
 using System;
 using System.IO;
@@ -62,6 +63,7 @@ namespace SeamlessKVM.FileTransfer
 
             // The client signs in with the machine's stored RSA key; no password is used.
             _client = new SftpClient(host, port, username, new IPrivateKeySource[] { GetPrivateKey() });
+            _client.ConnectionInfo.AcceptRsaHostKeysNamedBySignature();
             // A fresh identifier per client is sent with every report so the UI can tell this
             // client's reports apart.
             _keyId = Guid.NewGuid().ToString();

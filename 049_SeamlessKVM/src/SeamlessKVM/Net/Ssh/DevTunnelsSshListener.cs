@@ -55,8 +55,8 @@ namespace SeamlessKVM.Net.Ssh
             Logger2.Debug($"Accepting {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ep) })}");
             SocketExtensions.ConfigureSocketOptionsForSsh(socket);
             // Keep-alive is on, with a 1000 ms idle time and a 1000 ms probe interval, so a silent
-            // peer is found within seconds.
-            socket.IOControl(IOControlCode.KeepAliveValues, KeepAlive(1, 1000, 1000), null);
+            // peer is found within seconds. The control code exists on Windows only.
+            if (OperatingSystem.IsWindows()) socket.IOControl(IOControlCode.KeepAliveValues, KeepAlive(1, 1000, 1000), null);
             // Blocks the accepting thread until the SSH handshake and authentication finish, or
             // until Stop cancels _cts. A failed handshake surfaces here as an AggregateException.
             return AcceptStreamTask(new NetworkStream(socket, true)).Result;

@@ -116,6 +116,7 @@ namespace SeamlessKVM.Net.Ssh
             ConnectionInfo conInfo = new(_remoteEp.Address.ToString(), _remoteEp.Port, _username,
                 new NoneAuthenticationMethod(_username));
             SshClient client = new(conInfo);
+            conInfo.AcceptRsaHostKeysNamedBySignature();
             // Set before Connect so this attempt uses it.
             conInfo.Timeout = ConnectionConstants.CONNECT_TIMEOUT;
             client.KeepAliveInterval = _interval;
@@ -140,6 +141,7 @@ namespace SeamlessKVM.Net.Ssh
                     new PasswordAuthenticationMethod(_username, _password));
             }
             SshClient client = new(conInfo);
+            conInfo.AcceptRsaHostKeysNamedBySignature();
             conInfo.Timeout = ConnectionConstants.CONNECT_TIMEOUT;
             client.KeepAliveInterval = _interval;
             client.Connect();
@@ -154,6 +156,7 @@ namespace SeamlessKVM.Net.Ssh
 
             var client = new SshClient(_remoteEp.Address.ToString(), _remoteEp.Port, _username, pkfKey);
             client.ConnectionInfo.Timeout = timeout;
+            client.ConnectionInfo.AcceptRsaHostKeysNamedBySignature();
             client.KeepAliveInterval = _interval;
             // The security controller decides host key trust. If it returns false, Connect fails
             // with an SSH exception.
