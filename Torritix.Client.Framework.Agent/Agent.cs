@@ -16,7 +16,7 @@ namespace Torritix.Client.Framework.Agent;
 /// those that pass the signature check, creates the plugin classes, orders them by
 /// [PluginRequires], starts them, publishes the configured ones and stops them again.
 /// </summary>
-public sealed class Agent : IAgent, IPluginManager, IDisposable
+public sealed class Agent : IAgent, IAgentConfigExposer, IPluginManager, IDisposable
 {
     /// <summary>
     /// Interfaces that the agents of this process publish, with the plugin behind each.
@@ -57,6 +57,8 @@ public sealed class Agent : IAgent, IPluginManager, IDisposable
     public string ProductVersion => _config.ProductVersion;
 
     public IPluginManager PluginManager => this;
+
+    public UnifiedAgentConfig AgentConfig => _config;
 
     /// <summary>
     /// The plugins that are running.

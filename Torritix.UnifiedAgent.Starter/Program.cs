@@ -28,6 +28,7 @@ internal static class Program
     {
         var agentConfig = new UnifiedAgentConfig(UniqueAgentGuid, UserProcessMutexGuid)
         {
+            CompanyName = "Torritix",
             ProductName = ProductName,
             ProductVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion,
             ServiceName = ServiceName,

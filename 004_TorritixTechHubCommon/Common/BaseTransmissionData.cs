@@ -27,7 +27,7 @@ public abstract class BaseTransmissionData
     /// <summary>
     /// When the data was created, where known.
     /// </summary>
-    public DateTimeOffset? CreationTime { get; init; }
+    public DateTimeOffset? CreationTime { get; set; }
 
     public ClientInformation ClientInfo { get; }
 

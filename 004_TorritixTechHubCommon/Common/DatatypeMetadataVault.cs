@@ -25,10 +25,11 @@ public static class DatatypeMetadataVault
     public static MetadataVault<IAlertDatatypeMetadata> Alert { get; } = new(() => Datatypes.Value);
 
     /// <summary>
-    /// The id of the datatype of that name, of whatever kind; null when no datatype has the name.
+    /// The id of the datatype of that name, of whatever kind. A name that no datatype of this build carries gets an id
+    /// of that name, which no item carries.
     /// </summary>
     public static DatatypeId GetDatatypeId(string name) =>
-        Collection.GetDatatypeId(name) ?? Analysis.GetDatatypeId(name) ?? Alert.GetDatatypeId(name);
+        Collection.GetDatatypeId(name) ?? Analysis.GetDatatypeId(name) ?? Alert.GetDatatypeId(name) ?? new DatatypeId(name);
 
     public static bool IsCollectionDatatype(DatatypeId datatypeId) => Collection.GetMetadata(datatypeId) != null;
 

@@ -11,7 +11,6 @@ namespace Torritix.TechHub.Transmission
     using NGA.Manager.Interfaces;
     using Common;
     using Common.Attributes;
-    using Common.Exceptions;
     using Common.PluginInterfaces.Instrumentation;
     using Common.PluginInterfaces.Transmission;
     using Datatypes;
@@ -25,7 +24,6 @@ namespace Torritix.TechHub.Transmission
 
     using Sdk.Common.Identifiers;
     using Sdk.Common.Utilities.Extensions;
-    using DataManager;
     using Torritix.TechHub.Metadata;
     using Client.Framework.Interfaces;
     using Exceptions;
@@ -104,7 +102,7 @@ namespace Torritix.TechHub.Transmission
         private readonly AgentPluginInfo AgentPluginInfo = new AgentPluginInfo()
         {
             PluginName = Name,
-            PluginGuid = PluginInformation.Transmission.TransmissionManager.Guid,
+            PluginGuid = Common.PluginInformation.Transmission.TransmissionManager.Guid,
             PluginVersion = "3.6.7.9056",
             PluginDescription = Description,
             PluginApiVersion = "3.6.7.9056",
@@ -168,7 +166,7 @@ namespace Torritix.TechHub.Transmission
             _notificationSupport.InitializationStateNotification += ((s, e) => InitializationStateNotification.SafeInvoke(s, e));
 
             _dataQueue.QueueItemAvailable += OnQueueItemAvailableAsync;
-            _pluginManager.PluginsStarted += (s, e) => FindTransmitters(e.ChangedPlugins);
+            _pluginManager.PluginsStarted += (s, e) => FindTransmitters(e.ChangedPlugins.OfType<IFrameworkPlugin>().ToList());
         }
 
         internal void ConditionedSignalInitialization()
@@ -346,7 +344,7 @@ namespace Torritix.TechHub.Transmission
             await SimulateIncomingDataWait(data);
             // The unit is always either anonymized or masked before it is audited or queued. Only
             // the Enabled privacy mode selects anonymizing.
-            if (await _configurationRequestHandler.GetTransmissionPrivacyModeAsync(ct) == TransmissionPrivacyMode.Enabled)
+            if (await GetTransmissionPrivacyModeAsync(ct) == TransmissionPrivacyMode.Enabled)
             {
                 _log.Trace("Transmission privacy mode is enabled. Anonymizing data...");
                 dataUnit = await _privacy.AnonymizeAsync(dataUnit).ConfigureAwait(false);

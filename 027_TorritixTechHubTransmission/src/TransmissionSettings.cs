@@ -1,7 +1,6 @@
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
-using DotnetInstrumentation.Logging;
 using System.Collections.Generic;
 using System.IO;
 using Torritix.TechHub.Sdk.Common.Utilities.Helpers;

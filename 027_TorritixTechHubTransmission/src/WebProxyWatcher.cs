@@ -5,7 +5,6 @@ using Torritix.Client.Framework.Interfaces.AgentEvents;
 using Torritix.Client.Framework.Common;
 using Torritix.TechHub.Common;
 using System.Security.Principal;
-using DotnetInstrumentation.Logging;
 using Torritix.TechHub.Sdk.Common.Utilities.Helpers;
 using System.Linq;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;

@@ -18,6 +18,8 @@ public class UnifiedAgentConfig
     /// </summary>
     public Guid UserProcessMutexGuid { get; set; }
 
+    public string CompanyName { get; set; }
+
     public string ProductName { get; set; }
 
     public string ProductVersion { get; set; }

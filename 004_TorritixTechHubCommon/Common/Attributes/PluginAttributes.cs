@@ -6,13 +6,13 @@ namespace Torritix.TechHub.Common.Attributes;
 /// Marks a class as an agent plugin of the TechHub family; the agent reads its id and name.
 /// </summary>
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-public class DtpPluginAttribute(string id, string name, string description) : Attribute
+public class DtpPluginAttribute : PluginAttribute
 {
-    public string Id { get; } = id;
-
-    public string Name { get; } = name;
-
-    public string Description { get; } = description;
+    public DtpPluginAttribute(string id, string name, string description)
+        : base(id, name)
+    {
+        Description = description;
+    }
 }
 
 /// <summary>

@@ -5,12 +5,7 @@ namespace Torritix.TechHub.Common.PluginInterfaces.Transmission;
 /// <summary>
 /// Where a transmission stands, as told to the client that asked for it.
 /// </summary>
-public record TransmissionStatus(TransmissionId Id, Transmitter Transmitter, TransmissionState State, string Message);
-
-public enum Transmitter
-{
-    Astra,
-}
+public record TransmissionStatus(TransmissionId Id, Transmitter Transmitter, TransmissionState State, string Message = null, DateTimeOffset? NotificationTime = null);
 
 public enum TransmissionState
 {

@@ -21,6 +21,12 @@ public static class TaskExtensions
     public static Disposable DisposableWait(this SemaphoreSlim semaphore, CancellationToken ct) =>
         semaphore.DisposableWait(Timeout.InfiniteTimeSpan, ct);
 
+    public static async Task<Disposable> DisposableWaitAsync(this SemaphoreSlim semaphore, CancellationToken ct)
+    {
+        await semaphore.WaitAsync(ct).ConfigureAwait(false);
+        return new Disposable(() => semaphore.Release());
+    }
+
     /// <summary>
     /// Enters the semaphore within the timeout, else throws <see cref="TimeoutException"/>.
     /// </summary>

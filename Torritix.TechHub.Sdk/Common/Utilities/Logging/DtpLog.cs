@@ -27,6 +27,7 @@ public interface IDtpLog
 
     IDtpLog Log(DtpLogLevel level, Exception exception, string message);
 
+    IDtpLog Fatal(string message) => Log(DtpLogLevel.Error, null, message);
     IDtpLog Error(string message) => Log(DtpLogLevel.Error, null, message);
     IDtpLog Error(Exception exception) => Log(DtpLogLevel.Error, exception, null);
     IDtpLog Error(Exception exception, string message) => Log(DtpLogLevel.Error, exception, message);

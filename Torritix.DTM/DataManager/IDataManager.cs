@@ -1,0 +1,41 @@
+using Torritix.Client.Framework.Interfaces;
+using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.PluginInterfaces.Transmission;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+
+namespace Torritix.TechHub.Sdk.Common.PluginInterfaces;
+
+/// <summary>
+/// The data manager plugin: keeps what the pipeline plugins store, such as the transmission queue, its subscribers
+/// and the notification states.
+/// </summary>
+public interface IDataManager : IAgentPlugin
+{
+    Task PersistQueueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct);
+
+    Task RequeueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct);
+
+    Task RemoveQueueItemAsync(TransmissionId transmissionId, CancellationToken ct);
+
+    Task<IEnumerable<(DateTimeOffset ActionTime, TransmissionDataUnit DataUnit)>> ReadPersistedQueueAsync(CancellationToken ct);
+
+    Task PersistSubscriberAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct);
+
+    Task RemoveSubscriberAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct);
+
+    Task<IReadOnlyCollection<(ClientAppId ClientAppId, TransmissionId TransmissionId)>> GetSubscribersAsync(CancellationToken ct);
+
+    /// <summary>
+    /// The last state of the transmission that was persisted for the client, whether it was notified or not.
+    /// </summary>
+    Task<(TransmissionState? State, string Message, DateTimeOffset? NotificationTime)> GetCurrentNotificationStateAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct);
+
+    Task PersistCurrentNotificationStateAsync(ClientAppId clientAppId, TransmissionStatus transmissionStatus, CancellationToken ct);
+
+    /// <summary>
+    /// The last state of the transmission that the client was notified of.
+    /// </summary>
+    Task<TransmissionState?> GetNotifiedStateAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct);
+
+    Task PersistNotifiedStateAsync(ClientAppId clientAppId, TransmissionStatus transmissionStatus, CancellationToken ct);
+}

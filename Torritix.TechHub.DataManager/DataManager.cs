@@ -1,0 +1,99 @@
+using System.Collections.Concurrent;
+using Torritix.Client.Framework.Common.Annotations;
+using Torritix.Client.Framework.Interfaces;
+using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.PluginInterfaces.Transmission;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces;
+
+namespace Torritix.TechHub.DataManager;
+
+/// <summary>
+/// Keeps what the pipeline plugins store: the transmission queue, its subscribers and the notification states. It
+/// holds them in memory for as long as the agent runs.
+/// </summary>
+[Plugin("{3C9306B7-CFBE-4936-8B45-B60C8ACA7EDC}", "Data Manager Plugin", Version = "3.6.7.9056", Description = "Stores the data of the telemetry pipeline")]
+[PublishedInterface(typeof(IDataManager))]
+public class DataManager : BaseAgentPlugin, IDataManager
+{
+    private readonly ConcurrentDictionary<TransmissionId, (DateTimeOffset ActionTime, TransmissionDataUnit DataUnit)> _queue = new();
+    private readonly ConcurrentDictionary<(ClientAppId, TransmissionId), byte> _subscribers = new();
+    private readonly ConcurrentDictionary<(ClientAppId, TransmissionId), TransmissionStatus> _currentStates = new();
+    private readonly ConcurrentDictionary<(ClientAppId, TransmissionId), TransmissionState> _notifiedStates = new();
+
+    public DataManager(IAgent agent)
+        : base(agent, "DataManager")
+    {
+    }
+
+    public Task PersistQueueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        _queue[dataUnit.Id] = (actionTime, dataUnit);
+        return Task.CompletedTask;
+    }
+
+    public Task RequeueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct) =>
+        PersistQueueItemAsync(actionTime, dataUnit, ct);
+
+    public Task RemoveQueueItemAsync(TransmissionId transmissionId, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        _queue.TryRemove(transmissionId, out _);
+        return Task.CompletedTask;
+    }
+
+    public Task<IEnumerable<(DateTimeOffset ActionTime, TransmissionDataUnit DataUnit)>> ReadPersistedQueueAsync(CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        return Task.FromResult<IEnumerable<(DateTimeOffset, TransmissionDataUnit)>>(_queue.Values.OrderBy(item => item.ActionTime).ToList());
+    }
+
+    public Task PersistSubscriberAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        _subscribers[(clientAppId, transmissionId)] = 0;
+        return Task.CompletedTask;
+    }
+
+    public Task RemoveSubscriberAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        _subscribers.TryRemove((clientAppId, transmissionId), out _);
+        return Task.CompletedTask;
+    }
+
+    public Task<IReadOnlyCollection<(ClientAppId ClientAppId, TransmissionId TransmissionId)>> GetSubscribersAsync(CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        return Task.FromResult<IReadOnlyCollection<(ClientAppId, TransmissionId)>>(_subscribers.Keys.ToList());
+    }
+
+    public Task<(TransmissionState? State, string Message, DateTimeOffset? NotificationTime)> GetCurrentNotificationStateAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        return Task.FromResult(_currentStates.TryGetValue((clientAppId, transmissionId), out var status)
+            ? ((TransmissionState?)status.State, status.Message, status.NotificationTime)
+            : (null, null, null));
+    }
+
+    public Task PersistCurrentNotificationStateAsync(ClientAppId clientAppId, TransmissionStatus transmissionStatus, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        _currentStates[(clientAppId, transmissionStatus.Id)] = transmissionStatus with { NotificationTime = transmissionStatus.NotificationTime ?? DateTimeOffset.UtcNow };
+        return Task.CompletedTask;
+    }
+
+    public Task<TransmissionState?> GetNotifiedStateAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        return Task.FromResult(_notifiedStates.TryGetValue((clientAppId, transmissionId), out var state) ? state : (TransmissionState?)null);
+    }
+
+    public Task PersistNotifiedStateAsync(ClientAppId clientAppId, TransmissionStatus transmissionStatus, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        _notifiedStates[(clientAppId, transmissionStatus.Id)] = transmissionStatus.State;
+        return Task.CompletedTask;
+    }
+}

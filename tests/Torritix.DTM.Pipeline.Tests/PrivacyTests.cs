@@ -1,0 +1,49 @@
+using Google.Protobuf;
+using Torritix.DTM.PrivacyPlugin;
+using Torritix.DTM.Common;
+using Torritix.DTM.PrivacyPlugin.Interfaces;
+using Torritix.TechHub.Common;
+using Torritix.TechHub.Datatypes;
+using Torritix.TechHub.Sdk.Common;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces;
+using Xunit;
+
+namespace Torritix.DTM.Pipeline.Tests;
+
+[Collection("agent")]
+public class PrivacyTests
+{
+    private static TransmissionDataUnit DataUnit(IMessage message, DatatypeId datatypeId)
+    {
+        var item = new CollectionDatatypeItem { DatatypeId = datatypeId, ItemId = ItemId.System, Timestamp = DateTimeOffset.UtcNow,
+            SerializedBlob = message.ToByteArray() };
+        var data = new TransmissionData(new ClientInformation(ApplicationContracts.ApplicationGuid("DDVLite"), "DDVLite", "1.0"),
+            new TransmissionConfiguration(7, "1.0", DataClassificationId.Pseudo, Priority.Normal, null, TransmissionOptions.None),
+            [new PayloadUnit(datatypeId, [item]) { Status = new PayloadUnit.Success() }]);
+        return TransmissionDataUnit.Create(data, DateTimeOffset.UtcNow);
+    }
+
+    private static T Single<T>(TransmissionDataUnit unit) where T : class, IMessage<T>, new()
+    {
+        var item = Assert.Single(Assert.Single(((TransmissionData)unit.Data).PayloadUnits).Content);
+        return item.SerializedBlob.Deserialize<T>();
+    }
+
+    [Fact]
+    public async Task ListedFieldsAreHashedOnlyWhenAnonymizing()
+    {
+        using var agent = new PipelineAgent("Torritix.DTM.PrivacyPlugin.dll");
+        var privacy = agent.Plugin<IPrivacy>();
+        var id = new SystemInformation().Metadata.DatatypeId;
+        var unit = DataUnit(new SystemInformation { Hostname = "alice-laptop", AssetTag = "" }, id);
+
+        var anonymized = Single<SystemInformation>(await privacy.AnonymizeAsync(unit));
+        var masked = Single<SystemInformation>(await privacy.MaskAsync(unit));
+
+        Assert.Matches("^[0-9a-f]{64}$", anonymized.Hostname);
+        Assert.Equal(anonymized.Hostname, Single<SystemInformation>(await privacy.AnonymizeAsync(unit)).Hostname);
+        Assert.Equal("", anonymized.AssetTag);
+        Assert.Equal("alice-laptop", masked.Hostname);
+    }
+}
