@@ -23,7 +23,6 @@ using System.Diagnostics;
 using DorreTia;
 using static DorreTia.Utility.DDMNetworkAppSettings;
 
-using RalrivoSDK.Security.Certificate;
 using DalroVan;
 using DalroVan.DdmSkvm;
 using DorreTia.UISetting;
@@ -32,7 +31,6 @@ using DdmCommon.Utilities;
 using DdmCommon.CommunicationStream;
 using DalroVan.StateMachine.SOLTARIX;
 using BRANOVIO._0_UX.DorreTia.Utility;
-using DorreTia.DebugModeHandler;
 using FortifyUtils.BrokenAccess;
 using SeamlessKVM;
 
@@ -505,7 +503,7 @@ namespace BRANOVIO._0_UX
                             DDMextension.SeamlessKVM.DDMSKvmSystemManager.Initialization(torlatoDdmAccess, ProgramDataHandler.GetSystmService(), isLaunchedFromServiceLaunch);
                             SKvmControl.Initialize(new DDMextension.SeamlessKVM.DDMSKvmSettings(), DDMextension.SeamlessKVM.DDMSKvmSystemManager.GetInstance());
 
-                            SKvmControlHandler.GetInstance();
+                            SKvmUIControlHandler.GetInstance();
 
                             isVCPSDKLoaded = true;
                             if (isLaunchedFromServiceLaunch || isOTAInstallation)

@@ -265,12 +265,15 @@ namespace BRANOVIO._0_UX
                 sendData.AddVal("MonitorID", MonitorIndex);
                 UI2WinformCommunication.GetInstance().Send(sendData);
             }
+            // The open pages follow the newly selected monitor.
+            OnMonitorChangeEvent?.Invoke();
         }       
 
         public static void Publish_SetMonitorIndex(int MonitorIndex)
         {
             DDMExtension.DDMHandler.DDMHandler.GetInstance().iCurrMonitorIndex = ClassMonitorInfo.GetInstance().iCurrentMonitorSelectIndex = MonitorIndex;
             DDMExtension.DDMHandler.DDMHandler.GetInstance().sCurrMonitorKey = ClassMonitorInfo.GetInstance().monitorInfos[MonitorIndex].DeviceID;
+            OnMonitorChangeEvent?.Invoke();
         }
 
 
@@ -326,7 +329,7 @@ namespace BRANOVIO._0_UX
         /// The local handler receives the menu target and the mouse-position flag. The service only
         /// receives the ShowMenu job.
         /// </summary>
-        public static void TargetUIShow(DorreTia.Utility.HotkeyFunTable ui, bool onMousePosition)
+        public static void TargetUIShow(global::DorreTia.Utility.HotkeyFunTable ui, bool onMousePosition)
         {
             CommunityDataStruct sendData = new CommunityDataStruct();
             sendData.AddVal("Job", (byte)TargetJob.ShowMenu);

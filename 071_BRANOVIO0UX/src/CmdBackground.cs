@@ -13,7 +13,7 @@ using DorreTia.Monitor;
 using DorreTia.Communication;
 using BRANOVIO._0_UX.DorreTia.Utility.MMS;
 using BRANOVIO._0_UX.DorreTia.Utility;
-using BRANOVIO._0_UX.DorreTia.Monitor;
+using DorreTia.Monitor;
 using DDMextension.Utility.Cli;
 using DDMExtension.DDMHandler;
 using DDMextension.SeamlessKVM;

@@ -5,7 +5,6 @@ using BRANOVIO._0_UX.ViewPage;
 using BRANOVIO._0_UX.ViewPage.NetworkKVM;
 using DDMextension.Utility;
 using DorreTia;
-using DorreTia.Utility.MonitorPosition;
 using DorreTia.Utility;
 using DorreTia.Communication;
 

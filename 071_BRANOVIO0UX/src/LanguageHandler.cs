@@ -1,11 +1,8 @@
 using DorreTia;
 using DorreTia.Communication;
 using DorreTia.Utility;
-using DorreTia.Utility.MonitorPosition;
 using DDMextension.Utility;
 using BRANOVIO._0_UX.ViewPage;
-using DDMextension.DDMHandler.ClientModule;
-using DDMextension.Utility.HotKeyLib;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -13,7 +10,6 @@ using System.Windows.Controls;
 using System.Globalization;
 using static DorreTia.Utility.DDMUserSettings;
 using ModernWpf.Controls;
-using DorreTia.Utility.Usb;
 
 namespace BRANOVIO._0_UX
 {

@@ -18,6 +18,7 @@ using ModernWpf.SampleApp.ControlPages;
 using Newtonsoft.Json;
 using BRANOVIO._0_UX.UI;
 using DDMExtension.Utility;
+using DDMextension.Utility;
 using DorreTia.Utility;
 using BRANOVIO._0_UX.DorreTia.Utility;
 using BRANOVIO._0_UX.UIComponent;
@@ -25,20 +26,14 @@ using DDMExtension.DDMHandler;
 using System.Threading;
 using DorreTia;
 using BRANOVIO._0_UX.ViewPage;
-using DorreTia.KVM.Gen1KVM;
 using DalroVan;
-using DalroVan.SeamlessKVM;
-using DorreTia.KVM;
 using BRANOVIO._0_UX.ViewPage.NetworkKVM;
 using System.Windows.Threading;
 using DorreTia.Communication;
 using DDMextension;
-using ModernWpf.SampleApp.ControlPages.SettingUpdate;
-using DorreTia.OSDSetting.DataModel;
 using DorreTia.Monitor;
 using DorreTia.UISetting;
 using System.Windows.Automation;
-using BRANOVIO._0_UX.ViewPage.Billboard;
 
 namespace BRANOVIO._0_UX
 {
@@ -781,6 +776,25 @@ namespace BRANOVIO._0_UX
             {
                 case "KVM":
                     page = new KVMPage(this.ContentFrame);
+                    break;
+                case "Display":
+                    page = new DisplayPage();
+                    break;
+                case "Personalize":
+                    page = new PersonalizePage();
+                    break;
+                // Pages are hosted in a frame, since a page's parent must be a window or a frame.
+                case "VideoSwap":
+                    page = new Frame { Content = new VideoSwapPage() };
+                    break;
+                case "HotkeyBri":
+                    page = new Frame { Content = new HotkeyBriPage() };
+                    break;
+                case "MenuLauncher":
+                    page = new Frame { Content = new MenuLauncherConfigPage() };
+                    break;
+                case "Help":
+                    page = new Frame { Content = new HelpPage() };
                     break;
             }
             if (page != null)

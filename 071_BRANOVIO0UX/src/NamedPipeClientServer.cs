@@ -1,8 +1,6 @@
 using DDMextension.Utility.Cli;
 using DorreTia;
 using DorreTia.Utility;
-using DorreTia.Utility.TaskMonitor;
-using DDMServices;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;

@@ -7,21 +7,15 @@ using BRANOVIO._0_UX.UIComponent;
 using DorreTia;
 using Microsoft.Win32;
 using ModernWpf.Controls;
-using static DorreTia.Utility;
+using DorreTia.Utility;
 using DDMextension;
 using DDMextension.Utility;
 using System.Windows.Forms;
-using BRANOVIO._0_UX.IPCclient;
 using System.Runtime.InteropServices.JavaScript;
 using System.Runtime.Versioning;
-using DDMextension.Platinum_DirectApi;
-using UX;
 using BRANOVIO._0_UX.UI;
 using System.Windows.Threading;
 using Microsoft.Toolkit.Uwp.Notifications;
-using static Platinum_DirectApi_C_Sharp_2211.MeCIOAccess;
-using BRANOVIO._0_UX.IPC.Command;
-using Platinum_DirectApi_C_Sharp_2211;
 
 namespace BRANOVIO._0_UX
 {

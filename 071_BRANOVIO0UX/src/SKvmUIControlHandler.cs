@@ -1,4 +1,4 @@
-using BRANOVIO._0_UX.DorreTia.Communication;
+using DorreTia.Communication;
 using BRANOVIO._0_UX.DorreTia.Utility;
 using BRANOVIO._0_UX.UI.UIComponent.NetworkKVM;
 using BRANOVIO._0_UX.UIComponent;
@@ -17,7 +17,6 @@ using Microsoft.Win32;
 using SeamlessKVM;
 using SeamlessKVM.Common;
 using SeamlessKVM.Common.Proto;
-using SeamlessKVM.Common.Utils;
 using SeamlessKVM.Utils;
 using System;
 using System.Collections.Generic;

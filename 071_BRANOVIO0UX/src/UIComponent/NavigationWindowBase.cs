@@ -9,15 +9,10 @@ using System.Windows.Navigation;
 using DDMextension.Utility;
 using DorreTia;
 using DorreTia.Communication;
-using DorreTia.UI.Controls;
 using DorreTia.Utility;
 
 using ModernWpf.SampleApp.ControlPages;
 
-using SetupAPIAdapter;
-using DorreTia.ExecuteProccessKit;
-using DorreTia.ExcommandKit;
-using KeyboardKit;
 using SeamlessKVM;
 
 namespace BRANOVIO._0_UX.UIComponent

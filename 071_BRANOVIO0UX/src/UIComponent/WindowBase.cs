@@ -11,22 +11,15 @@ using System.Windows.Threading;
 using DDMextension.Utility;
 using DorreTia;
 using DorreTia.Communication;
-using DorreTia.UI.Controls;
 using DorreTia.Utility;
 using BRANOVIO._0_UX.UI;
 
 using ModernWpf.SampleApp.ControlPages;
-using DDMextension.Utility.Models;
 
-using SetupAPIAdapter;
-using DorreTia.ExecuteProccessKit;
-using DorreTia.ExcommandKit;
-using KeyboardKit;
 using SeamlessKVM;
 using System.Runtime.InteropServices;
 using System.Windows.Interop;
 using System.Collections.Generic;
-using DorreTia.NativeStructures;
 
 namespace BRANOVIO._0_UX.UIComponent
 {

@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using DDMExtension.DDMHandler;
 using DDMExtension.Utility;
 using BRANOVIO._0_UX.UIComponent;
-using BRANOVIO._0_UX.Utility;
 using System.Reflection;
 using System.Windows.Documents;
 using System.Windows.Automation;

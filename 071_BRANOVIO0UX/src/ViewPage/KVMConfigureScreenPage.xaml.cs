@@ -4,7 +4,6 @@ using BRANOVIO._0_UX.ViewPage.KVM;
 using DDMExtension.Utility;
 using DorreTia;
 using DorreTia.Communication;
-using DorreTia.Language;
 using DorreTia.Monitor;
 using DorreTia.UISetting;
 using DorreTia.Utility;

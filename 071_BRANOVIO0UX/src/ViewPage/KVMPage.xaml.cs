@@ -1,7 +1,5 @@
-using BRANOVIO._0_UX.Config;
 using BRANOVIO._0_UX.DorreTia.Utility;
 using BRANOVIO._0_UX.UIComponent;
-using BRANOVIO._0_UX.UIUtility;
 using BRANOVIO._0_UX.ViewPage.KVM;
 using DDMextension.Utility;
 using DDMExtension.Utility;
@@ -15,21 +13,16 @@ using System.Windows.Interop;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Reflection;
-using ClassUwpVcpEngine = BRANOVIO._0_UX.UIComponent.ClassUwpVcpEngine;
 using KVMType = DorreTia.Utility.KVM.KVMType;
 using DorreTia.Utility;
 using DorreTia.Data;
-using DorreTia.TelemetrySender;
-using DDMextension.Utility.DeviceInfo;
 using ModernWpf.SampleApp.ControlPages;
 using DorreTia;
 using DDMExtension.DDMHandler;
 using DorreTia.Communication;
 using DorreTia.Monitor;
 using DorreTia.UISetting;
-using kernel32;
 using System.Diagnostics;
-using DorreTia.ModelPara;
 using System.Resources;
 using BRANOVIO._0_UX.DorreTia.Utility;
 using System.Collections.Concurrent;
@@ -37,7 +30,6 @@ using System.Threading;
 using Newtonsoft.Json;
 using DalroVan;
 using BRANOVIO._0_UX.ViewPage.NetworkKVM;
-using DDM.WUA.Utitlity;
 using static DorreTia.Utility.DDMNetworkKVMSettings;
 
 namespace BRANOVIO._0_UX.ViewPage

@@ -17,7 +17,6 @@ using DorreTia.Data;
 using static DorreTia.Data.TelemEventData;
 
 using DDMExtension.DDMHandler;
-using static DorreTia.Utility.SeamlessKVMConfig.CECConfig;
 
 namespace BRANOVIO._0_UX.ViewPage
 {
@@ -38,8 +37,7 @@ namespace BRANOVIO._0_UX.ViewPage
 	using BRANOVIO._0_UX.DorreTia.Utility;
 	using static DDMExtension.Utility.MISCEX;
 	using global::DorreTia.Data;
-	using global::DorreTia.Data.TelemEventData;
-	using Menu = global::DorreTia.Utility.Personalize.Menu;
+	using static global::DorreTia.Data.TelemEventData;
 
 	public partial class MenuLauncherConfigPage : Page
 	{

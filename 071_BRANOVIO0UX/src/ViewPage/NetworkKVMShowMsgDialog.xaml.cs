@@ -1,11 +1,9 @@
 using DorreTia;
 using DorreTia.Communication;
 using DorreTia.UISetting;
-using DDMextension.CommunityInfo;
 using DDMextension.SeamlessKVM;
 using BRANOVIO._0_UX.DorreTia.Utility;
 using DorreTia.Utility;
-using DorreTia.DataUtility;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using DDMExtension.DDMHandler;
 
 using BRANOVIO._0_UX.UIComponent;
-using BRANOVIO._0_UX.UI.ViewPage;
 using BRANOVIO._0_UX.DorreTia.Utility;
 
 using DorreTia;
@@ -18,7 +17,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using BRANOVIO._0_UX.UI.UIComponent;
-using BRANOVIO._0_UX.UIConstant;
 
 namespace BRANOVIO._0_UX.ViewPage
 {

@@ -1,8 +1,5 @@
 using DorreTia;
 using DorreTia.Utility;
-using DorreTia.Utility.DisplayOSD;
-using DorreTia.Utility.Localization;
-using DorreTia.Utility.SeamlessKVMConfig;
 using System.Linq.Expressions;
 using System.Text.Json;
 using System.Windows;

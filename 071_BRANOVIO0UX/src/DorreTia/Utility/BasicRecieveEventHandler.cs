@@ -4,15 +4,12 @@ using System.Windows;
 using DorreTia;
 using DorreTia.Communication;
 using DorreTia.Monitor;
-using DorreTia.Osd;
 using DorreTia.Utility;
 using DorreTia.Profiles;
 using SeamlessKVM;
-using DDMComponents;
-using BRANOVIO._0_UX.DorreTia.Profiles;
+using DorreTia.Profiles;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static DorreTia.EnumList;
 
 namespace BRANOVIO._0_UX.DorreTia.Utility
 {

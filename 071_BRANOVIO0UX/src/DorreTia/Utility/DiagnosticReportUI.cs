@@ -6,7 +6,6 @@ using DorreTia.Monitor;
 using DorreTia.Utility;
 using System.Threading;
 using System.Windows;
-using BRANOVIO._0_UX.lang;
 using System.Windows.Forms;
 
 namespace BRANOVIO._0_UX.DorreTia.Utility

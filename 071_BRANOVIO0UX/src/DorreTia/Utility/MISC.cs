@@ -1,3 +1,5 @@
+using DorreTia.Communication;
+using DDMExtension.DDMHandler;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,40 +16,28 @@ using System.Windows.Media;
 using System.Windows.Shell;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using BRANOVIO._0_UX.Resources.Languages;
 using BRANOVIO._0_UX.UI;
 using BRANOVIO._0_UX.UI.UIComponent;
 using BRANOVIO._0_UX.UIComponent;
-using BRANOVIO._0_UX.ViewModel.MenuLauncherConfigViewModel;
 using BRANOVIO._0_UX.ViewPage;
-using BRANOVIO._0_UX.DorreTia.Communication;
-using DDMextension.Analytics;
-using DDMextension.DDMHandler;
+using DorreTia.Communication;
 using DDMextension.Utility;
 using DorreTia;
-using ddmResource;
 using System.Diagnostics;
-using BRANOVIO._0_UX.DDMHandler;
 using DDMExtension.DDMHandler;
 using DDMExtension.Utility;
-using DorreTia.DDC;
-using DorreTia.DQCommand;
 using DorreTia.Monitor;
 using DorreTia.Communication;
 using DorreTia.UISetting;
 using DorreTia.Utility;
 using DdmCommon;
-using ErrorEventHandler = DorreTia.Utility.ErrorEventHandler;
 using MessageBox = System.Windows.MessageBox;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Path = System.IO.Path;
 using ModernWpf;
 using ModernWpf.Controls;
-using DorreTia.DDC.Pip;
-using DDMextension.A2LMgr;
 using DDMextension.SeamlessKVM;
 
-using DorreTia.ProductCategory;
 
 namespace BRANOVIO._0_UX.DorreTia.Utility
 {

@@ -1,4 +1,4 @@
-using BRANOVIO._0_UX.DorreTia.Communication;
+using DorreTia.Communication;
 using BRANOVIO._0_UX.DorreTia.Utility;
 using BRANOVIO._0_UX.ViewPage;
 using DorreTia;

@@ -62,7 +62,7 @@ public class KVMPageBase : UserControl
     /// Null means the current monitor could not be resolved or the lookup threw; the cause is only
     /// logged.
     /// </summary>
-    protected DorreTia.UISetting.KVMSetting GetSetting()
+    protected global::DorreTia.UISetting.KVMSetting GetSetting()
     {
         try
         {

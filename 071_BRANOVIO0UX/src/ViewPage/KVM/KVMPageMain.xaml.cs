@@ -4,7 +4,6 @@ using DorreTia;
 using DorreTia.Communication;
 using DorreTia.Utility;
 using DorreTia.Utility.KVM;
-using DDMextension.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

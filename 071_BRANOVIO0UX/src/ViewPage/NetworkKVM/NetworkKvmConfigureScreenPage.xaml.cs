@@ -1,15 +1,11 @@
 #nullable disable
 
 using DorreTia;
-using DorreTia.CC;
 using BRANOVIO._0_UX.DorreTia.Utility;
-using BRANOVIO._0_UX.UI.Windows.Launcher;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using BRANOVIO._0_UX.UI.UIComponent;
-using Torlato.WDM.Adapter.DllImportWrapper;
-using BRANOVIO._0_UX.UI.Windows;
 
 namespace BRANOVIO._0_UX.ViewPage.NetworkKVM {
     /// <summary>

@@ -1,6 +1,3 @@
-using Accessibility;
-using BRANOVIO._0_UX.UI.Windows.Launcher;
-using DorreTia.CC;
 using DorreTia;
 using BRANOVIO._0_UX.UI.UIComponent;
 using BRANOVIO._0_UX.DorreTia.Utility;
@@ -15,11 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Torlato.WDM.Adapter.DllImportWrapper;
-using BRANOVIO._0_UX.UI.Windows;
 using static BRANOVIO._0_UX.UI.Windows.ShowMsgDialog;
-using static Torlato.WDM.Adater.BllReader.DeviceParament;
-using BRANOVIO._0_UX.UI.Windows.NetworkKvm;
 using System.Windows.Threading;
 
 namespace BRANOVIO._0_UX.ViewPage.NetworkKVM

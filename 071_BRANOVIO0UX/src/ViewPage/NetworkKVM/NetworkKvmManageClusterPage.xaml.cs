@@ -1,13 +1,8 @@
-using BRANOVIO._0_UX.UI.UIComponent.Network;
 using BRANOVIO._0_UX.UI.UIComponent.NetworkKVM;
-using DDMextension.Common;
-using DDMextension.Data;
 using DDMextension.SeamlessKVM;
 using DDMextension.Utility;
-using DDMextension.Utility.Const;
 using DorreTia;
 using DorreTia.Monitor;
-using DorreTia.Profile;
 using DorreTia.UISetting;
 using DorreTia.Utility;
 using SeamlessKVM;

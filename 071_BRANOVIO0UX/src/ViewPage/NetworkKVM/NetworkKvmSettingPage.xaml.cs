@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using BRANOVIO._0_UX.UI.UIComponent;
-using BRANOVIO._0_UX.UI.UIComponent.display;
 using BRANOVIO._0_UX.UI.UIComponent.NetworkKVM;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,12 +29,9 @@ using System.Text.RegularExpressions;
 using System.ComponentModel;
 using ModernWpf.SampleApp.ControlPages;
 using System.Windows.Documents;
-using DDM.Utility;
 using static DorreTia.Utility.LanguageLibrary;
-using BRANOVIO._0_UX.updater;
 using System.Reflection;
 using ModernWpf.SampleApp;
-using static SeamlessKVM.SKvmSubscriptionList;
 using SeamlessKVM;
 
 namespace BRANOVIO._0_UX.ViewPage.NetworkKVM

@@ -9,7 +9,7 @@ namespace BRANOVIO._0_UX.ViewPage.NetworkKVM
     /// </summary>
     public class NetworkKvmWizardBase
     {
-        public delegate object onDelegateHandler(DorreTia.Communication.MessageObject mo);
+        public delegate object onDelegateHandler(global::DorreTia.Communication.MessageObject mo);
         public event onDelegateHandler OnDelegate; 
         private readonly SKvmControl _skvmControl = SKvmControl.GetInstance();
 
@@ -41,7 +41,7 @@ namespace BRANOVIO._0_UX.ViewPage.NetworkKVM
             DoDelegate(DorreTia.Communication.TargetJob.ReLanguage, 0, 0, this);
         }
 
-        protected object DoDelegate(DorreTia.Communication.TargetJob job, int param1, int param2, object obj)
+        protected object DoDelegate(global::DorreTia.Communication.TargetJob job, int param1, int param2, object obj)
         {
             var mo = new DorreTia.Communication.MessageObject();
             mo.job = job;

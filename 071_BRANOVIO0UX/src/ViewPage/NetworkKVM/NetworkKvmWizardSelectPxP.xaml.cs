@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using DDMextension.DDMSavedSettings;
 using DDMextension.SeamlessKVM;
 using DorreTia;
 using DorreTia.Communication;

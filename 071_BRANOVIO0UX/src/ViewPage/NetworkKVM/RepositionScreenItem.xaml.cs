@@ -16,13 +16,9 @@ using SeamlessKVM.Common;
 using System.IO;
 using System.Windows.Threading;
 using DorreTia.Communication;
-using DorreTia.Setting;
 using BRANOVIO._0_UX.UI.UIComponent.NetworkKVM;
-using NKVM_Core;
 using ModernWpf.Controls;
-using ModernWpf.Animation;
 using DorreTia;
-using DorreTia.Notification;
 
 namespace BRANOVIO._0_UX.ViewPage.NetworkKVM;
 /// <summary>

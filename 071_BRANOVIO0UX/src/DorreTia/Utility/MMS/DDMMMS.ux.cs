@@ -1,4 +1,3 @@
-using BRANOVIO._0_UX.DorreTia.Utility.ToastNotification.V2;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,6 +1,5 @@
 using BRANOVIO._0_UX.DorreTia.Utility;
 using BRANOVIO._0_UX.UI;
-using BRANOVIO._0_UX.ViewModel;
 using DDMExtension.DDMHandler;
 using ModernWpf.Controls;
 using System;
@@ -11,8 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
-using static DorreTia.Communication.PipeDataStruct;
-using static DorreTia.MISC;
 using MessageBox = ModernWpf.MessageBox;
 using Timer = System.Windows.Forms.Timer;
 

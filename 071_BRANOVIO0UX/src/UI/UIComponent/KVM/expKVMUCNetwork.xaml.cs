@@ -18,7 +18,6 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using DorreTia;
 using Windows.ApplicationModel.Core;
-using static BRANOVIO._0_UX.UI.UIComponent.NetworkKVM.NetworkKvmPxPWindowView.ArrowInfo;
 
 namespace BRANOVIO._0_UX.UI.UIComponent.KVM
 {

@@ -1,10 +1,8 @@
 using DorreTia;
 using DorreTia.Communication;
 using DorreTia.UISetting;
-using DDMextension.CommunityInfo;
 using BRANOVIO._0_UX.UI.UIComponent.NetworkKVM;
 using DorreTia.Utility;
-using DorreTia.DataUtility;
 using SeamlessKVM;
 using SeamlessKVM.Common;
 using SeamlessKVM.Utils;

@@ -13,7 +13,6 @@ using System.Windows.Threading;
 using DorreTia;
 using SeamlessKVM;
 using SeamlessKVM.Common;
-using SeamlessKVM.DeviceBiz;
 
 namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
 {

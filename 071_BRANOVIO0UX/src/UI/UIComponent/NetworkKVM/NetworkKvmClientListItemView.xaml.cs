@@ -4,7 +4,6 @@ using DorreTia.Monitor;
 using DorreTia.Utility;
 using BRANOVIO._0_UX.DorreTia.Utility;
 using BRANOVIO._0_UX.UIComponent;
-using BRANOVIO._0_UX.UIComponent.ExtendUIComponent.UIElement;
 using BRANOVIO._0_UX.ViewPage;
 using BRANOVIO._0_UX.ViewPage.NetworkKVM;
 using ModernWpf.SampleApp.ControlPages;

@@ -1,19 +1,14 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
-using DorreTia.DDMCenter;
-using DorreTia.DDMUnits;
-using SeamlessKVM.DeviceBiz;
 using SeamlessKVM.Common;
-using static SeamlessKVM.SKvmConstant;
 using DorreTia;
-using static DorreTia.Utility;
+using DorreTia.Utility;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using Windows.UI.Popups;
 using System.Net.Sockets;
 using SeamlessKVM;
-using static DorreTia.DDMCenter.DDMCenterConstant;
 
 namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
 {
