@@ -269,5 +269,8 @@ namespace DorreTia.Utility
         HOT_USERSET_REVERT_CURSOR = 0x17,
         SwitchNextSourceInput = 0x18,
         switchSOLTARIXHotkeyW = 0x19,
+        // The UI's names: no table given, and "keep the current table" in a hotkey box.
+        Default = None,
+        FN_Switch_ToShortcuMenu = 0x1A,
     }
 }

@@ -1,3 +1,4 @@
+using MonitorInfo = DorreTia.Monitor.MonitorInfo;
 using DorreTia.Communication;
 using DDMExtension.DDMHandler;
 using System;

@@ -1,3 +1,4 @@
+using PbpRotationHelper = DDMextension.SeamlessKVM.PbpRotationHelper;
 using DorreTia.Utility;
 using System.Collections.Generic;
 using System.Windows;

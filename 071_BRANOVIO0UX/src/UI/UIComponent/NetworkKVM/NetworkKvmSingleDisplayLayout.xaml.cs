@@ -1,3 +1,4 @@
+using PbpRotationHelper = DDMextension.SeamlessKVM.PbpRotationHelper;
 using static SeamlessKVM.Common.SKvmStatusForUi;
 using BRANOVIO._0_UX.UIComponent;
 using DDMextension.SeamlessKVM;
