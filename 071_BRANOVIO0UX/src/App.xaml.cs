@@ -818,7 +818,7 @@ namespace BRANOVIO._0_UX
 
         protected override void OnSessionEnding(SessionEndingCancelEventArgs e)
         {
-            if (SKvmControlHandler.GetInstance().IsSessionOnline() && !SKvmControlHandler.GetInstance().IsRebootRequired())
+            if (SKvmUIControlHandler.GetInstance().IsSessionOnline() && !SKvmUIControlHandler.GetInstance().IsRebootRequired())
             {
                 Logger.LogLine(LogLevel.Warn, $"[SKVM ] Cancel session ending as SKVM is still online");
                 e.Cancel = true; // Prevent Windows from shutting down while BRANOVIO.0 SKVM is online
