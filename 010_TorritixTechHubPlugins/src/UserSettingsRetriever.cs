@@ -206,9 +206,9 @@ public class UserSettingsRetriever : DebugExProperty, IUserSettingsRetriever
                 
                 // AAP Threshold - Read as uint then convert to TouchpadSensitivity
                 uint? aapValue = ReadUIntValue(key, AAPThreshold);
-                // A missing threshold gives Unspecified, the same result as an unrecognised
+                // A missing threshold gives Unknown, the same result as an unrecognised
                 // number.
-                touchpadSettings.Sensitivity = aapValue.HasValue ? ToTouchpadSensitivity(aapValue.Value) : TouchpadSensitivity.Unspecified;
+                touchpadSettings.Sensitivity = aapValue.HasValue ? ToTouchpadSensitivity(aapValue.Value) : TouchpadSensitivity.Unknown;
             }
             else
             {
@@ -355,13 +355,13 @@ public class UserSettingsRetriever : DebugExProperty, IUserSettingsRetriever
     private TouchpadSensitivity ToTouchpadSensitivity(uint sensitivity)
     {
         // The raw number must match a defined enum member; any other value is logged and mapped to
-        // Unspecified.
+        // Unknown.
         if (Enum.IsDefined(typeof(TouchpadSensitivity), (int)sensitivity))
         {
             return (TouchpadSensitivity)(int)sensitivity;
         }
 
         _log.Warning($"Unknown touchpad sensitivity value: {sensitivity}");
-        return TouchpadSensitivity.Unspecified;
+        return TouchpadSensitivity.Unknown;
     }
 }
