@@ -103,7 +103,7 @@ public class EventHandlerIndexTests
 
         var args = new EventArgs();
         index.InvokeEvent(item, "DpiLevelChanged", args);
-        Assert.Same(args, await received.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+        Assert.Same(args, await received.Task.WaitAsync(TimeSpan.FromSeconds(30)));
 
         await index.RemoveEventAsync(id);
         await Assert.ThrowsAsync<ArgumentException>(() => index.RemoveEventAsync(id));

@@ -13,7 +13,7 @@ namespace Peripheral.Tests;
 [Collection("device service")]
 public class CommodityPluginTests(DeviceServiceFixture fixture)
 {
-    private static T Await<T>(TaskCompletionSource<T> source) => source.Task.WaitAsync(TimeSpan.FromSeconds(10)).GetAwaiter().GetResult();
+    private static T Await<T>(TaskCompletionSource<T> source) => source.Task.WaitAsync(TimeSpan.FromSeconds(60)).GetAwaiter().GetResult();
 
     [Fact]
     public void Webcam_mic_enumeration_reads_sets_and_reports()

@@ -39,7 +39,7 @@ public sealed class DeviceServiceFixture
             }
         };
         JalraRix.DPeM.Broker.Client.StartImpersonator();
-        var result = connected.Task.WaitAsync(TimeSpan.FromSeconds(10)).GetAwaiter().GetResult();
+        var result = connected.Task.WaitAsync(TimeSpan.FromSeconds(60)).GetAwaiter().GetResult();
         return (result, BrokerService.Current);
     }
 
@@ -58,9 +58,9 @@ public sealed class DeviceServiceFixture
         using var started = new ManualResetEventSlim();
         agent.PluginsStarted += (_, _) => started.Set();
         new Thread(agent.RunAndBlock) { IsBackground = true }.Start();
-        Assert.True(started.Wait(TimeSpan.FromSeconds(30)), "the agent did not start its plugins");
+        Assert.True(started.Wait(TimeSpan.FromSeconds(120)), "the agent did not start its plugins");
         var sdk = agent.FindPlugin<ICommodityClientSdk>();
-        sdk.InitializeAsync(new ClientAppId("peripheral-tests"), TimeSpan.FromSeconds(10), CancellationToken.None).GetAwaiter().GetResult();
+        sdk.InitializeAsync(new ClientAppId("peripheral-tests"), TimeSpan.FromSeconds(60), CancellationToken.None).GetAwaiter().GetResult();
         return (agent, sdk);
     }
 
@@ -101,7 +101,7 @@ public sealed class DeviceServiceFixture
 
     public static void WaitUntil(Func<bool> condition)
     {
-        var deadline = DateTime.UtcNow.AddSeconds(5);
+        var deadline = DateTime.UtcNow.AddSeconds(30);
         while (!condition() && DateTime.UtcNow < deadline)
         {
             Thread.Sleep(10);

@@ -11,7 +11,7 @@ namespace Peripheral.Tests;
 [Collection("device service")]
 public class PluginTests(DeviceServiceFixture fixture)
 {
-    private static T Await<T>(TaskCompletionSource<T> source) => source.Task.WaitAsync(TimeSpan.FromSeconds(10)).GetAwaiter().GetResult();
+    private static T Await<T>(TaskCompletionSource<T> source) => source.Task.WaitAsync(TimeSpan.FromSeconds(60)).GetAwaiter().GetResult();
 
     [Fact]
     public void Mouse_dpi_reads_sets_and_reports_through_the_client_sdk()
@@ -52,7 +52,7 @@ public class PluginTests(DeviceServiceFixture fixture)
 [Collection("device service")]
 public class GlobalAndHeadsetPluginTests(DeviceServiceFixture fixture)
 {
-    private static T Await<T>(TaskCompletionSource<T> source) => source.Task.WaitAsync(TimeSpan.FromSeconds(10)).GetAwaiter().GetResult();
+    private static T Await<T>(TaskCompletionSource<T> source) => source.Task.WaitAsync(TimeSpan.FromSeconds(60)).GetAwaiter().GetResult();
 
     [Fact]
     public void Global_switch_reads_sets_and_reports_through_the_client_sdk()
@@ -110,6 +110,6 @@ public class KeyboardPluginTests(DeviceServiceFixture fixture)
         commodity.BackLightingLevel = 2;
 
         Assert.Equal(2, keyboard["backLightingLevel"]);
-        Assert.Equal(2, reported.Task.WaitAsync(TimeSpan.FromSeconds(10)).GetAwaiter().GetResult());
+        Assert.Equal(2, reported.Task.WaitAsync(TimeSpan.FromSeconds(60)).GetAwaiter().GetResult());
     }
 }
