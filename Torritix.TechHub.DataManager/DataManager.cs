@@ -2,20 +2,25 @@ using System.Collections.Concurrent;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
 using Torritix.TechHub.Common.PluginInterfaces.Transmission;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
 
 namespace Torritix.TechHub.DataManager;
 
 /// <summary>
-/// Keeps what the pipeline plugins store: the transmission queue, its subscribers and the notification states. It
+/// Keeps what the pipeline plugins store: the collected items, the transmission queue, its subscribers and the notification states. It
 /// holds them in memory for as long as the agent runs.
 /// </summary>
 [Plugin("{3C9306B7-CFBE-4936-8B45-B60C8ACA7EDC}", "Data Manager Plugin", Version = "3.6.7.9056", Description = "Stores the data of the telemetry pipeline")]
 [PublishedInterface(typeof(IDataManager))]
 public class DataManager : BaseAgentPlugin, IDataManager
 {
+    private readonly ConcurrentDictionary<long, (DatatypeId DatatypeId, ICollectionDatatypeItem Item, ClientAppId[] AppIds)> _collectionRows = new();
+    private long _lastRowId;
     private readonly ConcurrentDictionary<TransmissionId, (DateTimeOffset ActionTime, TransmissionDataUnit DataUnit)> _queue = new();
     private readonly ConcurrentDictionary<(ClientAppId, TransmissionId), byte> _subscribers = new();
     private readonly ConcurrentDictionary<(ClientAppId, TransmissionId), TransmissionStatus> _currentStates = new();
@@ -24,6 +29,20 @@ public class DataManager : BaseAgentPlugin, IDataManager
     public DataManager(IAgent agent)
         : base(agent, "DataManager")
     {
+    }
+
+    public Task<IEnumerable<long>> SaveCollectionDatatypeAsync(DatatypeId datatypeId, IEnumerable<ItemAndAppIds<ICollectionDatatypeItem>> items, CollectionReason reason, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        var rowIds = new List<long>();
+        foreach (var item in items)
+        {
+            long rowId = Interlocked.Increment(ref _lastRowId);
+            _collectionRows[rowId] = (datatypeId, item.Item, item.AppIds.ToArray());
+            rowIds.Add(rowId);
+        }
+
+        return Task.FromResult<IEnumerable<long>>(rowIds);
     }
 
     public Task PersistQueueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct)

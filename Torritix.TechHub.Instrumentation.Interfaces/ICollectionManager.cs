@@ -17,4 +17,11 @@ public interface ICollectionManager
     /// Collects the datatype, accepting stored items no older than the datatype's default collection interval.
     /// </summary>
     Task<IEnumerable<ICollectionDatatypeItem>> CollectDatatypeUsingDefaultAgeAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, CancellationToken ct);
+
+    /// <summary>
+    /// Starts collecting the datatype every interval of the request until its duration ends or it is cancelled.
+    /// </summary>
+    Task<CollectionRequestId> RequestCollectionAsync(CollectionRequestData request, CancellationToken ct);
+
+    Task CancelCollectionRequestAsync(CollectionRequestId requestId, CancellationToken ct);
 }

@@ -42,6 +42,10 @@ public class CollectionDatatypeMetadata(DatatypeId datatypeId, string datatypeNa
     public TimeSpan RetentionPeriod { get; } = retentionPeriod;
 
     public TimeSpan DefaultCollectionInterval { get; } = defaultCollectionInterval;
+
+    public string PluginId { get; init; }
+
+    public string PluginVersion { get; init; }
 }
 
 /// <summary>

@@ -24,6 +24,7 @@ namespace Torritix.TechHub.Transmission
 
     using Sdk.Common.Identifiers;
     using Sdk.Common.Utilities.Extensions;
+    using Sdk.Common.PluginInterfaces.DataManager;
     using Torritix.TechHub.Metadata;
     using Client.Framework.Interfaces;
     using Exceptions;

@@ -1,16 +1,22 @@
 using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
 using Torritix.TechHub.Common.PluginInterfaces.Transmission;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 
-namespace Torritix.TechHub.Sdk.Common.PluginInterfaces;
+namespace Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
 
 /// <summary>
-/// The data manager plugin: keeps what the pipeline plugins store, such as the transmission queue, its subscribers
-/// and the notification states.
+/// The data manager plugin: keeps what the pipeline plugins store, such as the collected items, the transmission
+/// queue, its subscribers and the notification states.
 /// </summary>
 public interface IDataManager : IAgentPlugin
 {
+    /// <summary>
+    /// Stores the collected items and gives the row id of each, in the order of the items.
+    /// </summary>
+    Task<IEnumerable<long>> SaveCollectionDatatypeAsync(DatatypeId datatypeId, IEnumerable<ItemAndAppIds<ICollectionDatatypeItem>> items, CollectionReason reason, CancellationToken ct);
+
     Task PersistQueueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct);
 
     Task RequeueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct);

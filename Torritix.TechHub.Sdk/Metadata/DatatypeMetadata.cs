@@ -43,6 +43,13 @@ public interface ICollectionDatatypeMetadata : IDatatypeMetadata
     TimeSpan RetentionPeriod { get; }
 
     TimeSpan DefaultCollectionInterval { get; }
+
+    /// <summary>
+    /// The collector plugin that the datatype's items come from, where the metadata names one.
+    /// </summary>
+    string PluginId { get; }
+
+    string PluginVersion { get; }
 }
 
 public enum CommodityType
