@@ -97,7 +97,7 @@ public static class SoltarixCommonHelper
         }
     }
 
-    public static T FindVisualParent<T>(DependencyObject child) where T : DependencyObject
+    public static T FindVisualParent<T>(DependencyObject child) where T : class
     {
         DependencyObject parent = child == null ? null : VisualTreeHelper.GetParent(child);
         while (parent != null && parent is not T)

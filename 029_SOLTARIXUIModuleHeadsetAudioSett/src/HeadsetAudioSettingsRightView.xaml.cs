@@ -1,4 +1,3 @@
-using DCF.Common.Logging;
 using SOLTARIX.SA.Common;
 using SOLTARIX.SA.Common.Settings;
 using SOLTARIX.UI.Common;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using SOLTARIX.UI.Common.Helpers;
 using SOLTARIX.UI.Common.Interfaces;
 using SOLTARIX.UI.Common.Models;
 using SOLTARIX.UI.Interfaces;

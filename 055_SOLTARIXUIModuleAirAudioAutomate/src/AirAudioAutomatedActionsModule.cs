@@ -4,7 +4,6 @@ using SOLTARIX.UI.Common.Models;
 using SOLTARIX.UI.Interfaces;
 using SOLTARIX.UI.Plugin;
 using SOLTARIX.UI.Plugin.ViewModels;
-using SoltarixHelper;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,8 +4,6 @@ using SOLTARIX.UI.Common.Interfaces;
 using SOLTARIX.UI.Common.Models;
 using SOLTARIX.UI.Interfaces;
 using SOLTARIX.UI.Plugin.ViewModels;
-using DCF.UX.WPF.Interfaces;
-using SOLTARIX.UI.Common.Common;
 using System.Diagnostics;
 
 namespace SOLTARIX.UI.Module.AddTravelHub

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using SOLTARIX.UI.Common.Common;
 using SOLTARIX.UI.Resources.Helper;
 using SOLTARIX.UI.Plugin.ViewModels;
 

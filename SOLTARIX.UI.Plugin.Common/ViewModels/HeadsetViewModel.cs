@@ -1,0 +1,161 @@
+using System.Windows;
+using CommunityToolkit.Mvvm.ComponentModel;
+using SOLTARIX.SA.Common;
+using SOLTARIX.UI.Common;
+using SOLTARIX.UI.Common.Models;
+using Torritix.Client.Framework.Common;
+
+namespace SOLTARIX.UI.Plugin.ViewModels;
+
+/// <summary>
+/// The headset page: the headset's equalizer bands, noise cancellation, and what IT locked. The
+/// headset's values are the device manager's properties of the same names as the headset
+/// commodity's (IsPresetsSupported, Band1Gain ... Band5Gain).
+/// </summary>
+public partial class HeadsetViewModel : PeripheralViewModel
+{
+    public readonly HeadsetDeviceManager _deviceManager;
+
+    public bool _isRestoreEnable;
+
+    private bool _isAncModeLockedVisible;
+
+    private bool _isMicCancelLockedVisible;
+
+    private bool _ancEnabled = true;
+
+    private bool _micTabStopped = true;
+
+    [ObservableProperty]
+    private bool _isDarkTheme;
+
+    public HeadsetViewModel(ILog log, IConsole console = null)
+        : base(log, console)
+    {
+        _deviceManager = new HeadsetDeviceManager(this);
+    }
+
+    /// <summary>
+    /// Raised when the headset's values change.
+    /// </summary>
+    public event EventHandler HeadsetSettingChanged;
+
+    public UILayout UILayout { get; set; } = UILayout.TwoView;
+
+    public Device_Peripherals CurrentDeviceInfo { get; private set; }
+
+    public HeadsetDeviceInfoDTP DeviceInfoDTP { get; private set; }
+
+    public bool isAncEnabled
+    {
+        get => _ancEnabled;
+        set => SetProperty(ref _ancEnabled, value);
+    }
+
+    public bool isMicTabStopped
+    {
+        get => _micTabStopped;
+        set => SetProperty(ref _micTabStopped, value);
+    }
+
+    public Visibility isAncModeLocked
+    {
+        get => _isAncModeLockedVisible ? Visibility.Visible : Visibility.Collapsed;
+        set => SetProperty(ref _isAncModeLockedVisible, value == Visibility.Visible);
+    }
+
+    public Visibility isMicCancelLocked
+    {
+        get => _isMicCancelLockedVisible ? Visibility.Visible : Visibility.Collapsed;
+        set => SetProperty(ref _isMicCancelLockedVisible, value == Visibility.Visible);
+    }
+
+    /// <summary>
+    /// Shows the headset: its values are read and its modules told.
+    /// </summary>
+    public void SetCurrentDevice(Device_Peripherals device)
+    {
+        CurrentDeviceInfo = device;
+        Model = device?.Name ?? string.Empty;
+        DeviceInfoDTP = device == null ? null : new HeadsetDeviceInfoDTP(device.Properties);
+        SetSelectedHomeDevice(device == null ? null : new HomeDevice { ID = device.ID, Name = device.Name });
+        HeadsetSettingChanged?.Invoke(this, EventArgs.Empty);
+    }
+
+    /// <summary>
+    /// A band's gain as the headset took it.
+    /// </summary>
+    internal void OnBandGainSet(int band, int gain)
+    {
+        if (CurrentDeviceInfo != null)
+        {
+            CurrentDeviceInfo.Properties[$"Band{band}Gain"] = gain.ToString();
+            DeviceInfoDTP = new HeadsetDeviceInfoDTP(CurrentDeviceInfo.Properties);
+        }
+        _isRestoreEnable = true;
+        HeadsetSettingChanged?.Invoke(this, EventArgs.Empty);
+    }
+}
+
+/// <summary>
+/// The headset's equalizer as the device manager reports it.
+/// </summary>
+public class HeadsetDeviceInfoDTP
+{
+    public HeadsetDeviceInfoDTP(IReadOnlyDictionary<string, string> properties)
+    {
+        IsPresetsSupported = properties.TryGetValue(nameof(IsPresetsSupported), out string supported) && bool.TryParse(supported, out bool isSupported) && isSupported;
+        int Gain(int band) => properties.TryGetValue($"Band{band}Gain", out string value) && int.TryParse(value, out int gain) ? gain : 0;
+        Band1Gain = Gain(1);
+        Band2Gain = Gain(2);
+        Band3Gain = Gain(3);
+        Band4Gain = Gain(4);
+        Band5Gain = Gain(5);
+    }
+
+    public bool IsPresetsSupported { get; }
+
+    public int Band1Gain { get; }
+
+    public int Band2Gain { get; }
+
+    public int Band3Gain { get; }
+
+    public int Band4Gain { get; }
+
+    public int Band5Gain { get; }
+}
+
+/// <summary>
+/// Sets the headset's equalizer bands. The service side's device manager takes no values, so a
+/// gain is kept in the headset's values on this side.
+/// </summary>
+public class HeadsetDeviceManager
+{
+    private readonly HeadsetViewModel _vm;
+
+    public HeadsetDeviceManager(HeadsetViewModel vm)
+    {
+        _vm = vm;
+    }
+
+    public Task SetBand1GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 1, gain);
+
+    public Task SetBand2GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 2, gain);
+
+    public Task SetBand3GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 3, gain);
+
+    public Task SetBand4GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 4, gain);
+
+    public Task SetBand5GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 5, gain);
+
+    private Task SetBandGainAsync(string deviceId, int band, int gain)
+    {
+        if (deviceId != null && deviceId == _vm.CurrentDeviceInfo?.ID)
+        {
+            _vm._log?.Info($"[HeadsetDeviceManager] band {band} gain {gain}");
+            _vm.OnBandGainSet(band, gain);
+        }
+        return Task.CompletedTask;
+    }
+}
