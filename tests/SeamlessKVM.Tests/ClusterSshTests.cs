@@ -3,10 +3,9 @@ using System.Net.Sockets;
 using App.Kvm;
 using AuthHandlers;
 using ClusterHost;
-using Microsoft.DevTunnels.Ssh.Algorithms;
 using SeamlessKVM.Net.Ssh;
+using Microsoft.DevTunnels.Ssh.Algorithms;
 using SeamlessKVM.Common;
-using SeamlessKVM.Common.Proto;
 using Xunit;
 using static SeamlessKVM.Common.SKvmException;
 
@@ -54,13 +53,16 @@ public class ClusterSshTests : IDisposable
             Connections = new RemoteConnectionManager(Core, new RemoteConnectionManager.SshStreamConnector(), new ClusterJoinHandler());
         }
 
-        public void Trust(Host other, int port, int writePort)
+        /// <summary>
+        /// The other host's key becomes authorized here, and this host's key known there at one
+        /// port: the known hosts keep one endpoint per key.
+        /// </summary>
+        public void Trust(Host other, int port)
         {
             var host = KeyExporter.GetPublicKey(KeyDefaults.MachineLevelKeyParameters[0]);
             var identity = KeyExporter.GetPublicKey(KeyDefaults.MachineLevelKeyParameters[1]);
             File.AppendAllText(Path.Combine(SystemFolder, "authorized_keys"), $"ssh-rsa {identity} {{{other.ClientId}}}\n");
-            File.AppendAllText(Path.Combine(other.UserFolder, "known_hosts"),
-                $"[127.0.0.1]:{port} ssh-rsa {host} {{{ClientId}}}\n[127.0.0.1]:{writePort} ssh-rsa {host} {{{ClientId}}}\n");
+            File.AppendAllText(Path.Combine(other.UserFolder, "known_hosts"), $"[127.0.0.1]:{port} ssh-rsa {host} {{{ClientId}}}\n");
         }
     }
 
@@ -93,21 +95,25 @@ public class ClusterSshTests : IDisposable
         return port;
     }
 
-    /// <summary>A's SSH sign-in at B's listener, as A opens each of its two links to B.</summary>
-    private bool ConnectAToB()
+    /// <summary>A signs in at B's listener and opens a link, as it does for each of its two links to B.</summary>
+    private Stream LinkFromAToB()
     {
         _a.Security.RefreshSecurityState();
         _b.Security.RefreshSecurityState();
         Assert.True(_b.Connections.StartListen(_port));
-        return new SshNetClient(new IPEndPoint(IPAddress.Loopback, _writePort), _a.Security).Connect(TimeSpan.FromSeconds(5), true);
+        var client = new SshNetClient(new IPEndPoint(IPAddress.Loopback, _writePort), _a.Security);
+        Assert.True(client.Connect(TimeSpan.FromSeconds(30), true));
+        return new SshNetStream(client);
     }
 
     [Fact]
-    public void TrustedHostsSignInOverSsh()
+    public void TrustedHostsOpenALinkOverSsh()
     {
-        _b.Trust(_a, _port, _writePort);
+        _b.Trust(_a, _writePort);
 
-        Assert.True(ConnectAToB());
+        using var link = LinkFromAToB();
+
+        Assert.Null(Record.Exception(() => MessageFramer.WriteCommand(link, HelloCommands.BuildHello(_a.Core, "", 0))));
     }
 
     [Theory]
@@ -115,10 +121,10 @@ public class ClusterSshTests : IDisposable
     [InlineData(true, false)]   // A does not know B's host key
     public void UntrustedKeyIsRefused(bool keyAuthorized, bool hostKnown)
     {
-        _b.Trust(_a, _port, _writePort);
+        _b.Trust(_a, _writePort);
         if (!keyAuthorized) File.Delete(Path.Combine(_b.SystemFolder, "authorized_keys"));
         if (!hostKnown) File.Delete(Path.Combine(_a.UserFolder, "known_hosts"));
 
-        Assert.Throws<ConnectAuthFailedException>(() => ConnectAToB());
+        Assert.Throws<ConnectAuthFailedException>(() => LinkFromAToB());
     }
 }

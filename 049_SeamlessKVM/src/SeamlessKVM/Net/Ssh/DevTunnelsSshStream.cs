@@ -29,7 +29,7 @@ namespace SeamlessKVM.Net.Ssh
 
             // The listener refuses password sign-in through its security manager, so the package's stream
             // needs no flag for it.
-            _stream = new SecureStream(transportStream, serverCredentials, null, traceSource);
+            _stream = new ShellSecureStream(transportStream, serverCredentials, traceSource);
 
             _stream.Authenticating += OnAuthenticating;
             _stream.Closed += OnCloseReceived;
