@@ -32,6 +32,7 @@ namespace DorreTia
         L_INFO = Release, LOG_LEVEL_INFO = Release, CALIBRATION = Release,
         WARN = Official, Warn = Official, WARNING = Official, Warning = Official, L_WARNING = Official,
         ERROR = Official, Error = Official, LOG_LEVEL_ERRO = Official, Sys = Official,
+        TRACE = Debug, info = Release, Information = Release, Exception = Official,
     }
 
     public enum ReleaseType

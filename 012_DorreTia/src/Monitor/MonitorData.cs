@@ -53,7 +53,10 @@ namespace DorreTia.Monitor
     public enum GetSetMode
     {
         Get,
-        Set
+        Set,
+        // The UI's (071) spelling.
+        VCP_GET = Get,
+        VCP_SET = Set,
     }
 
     /// <summary>

@@ -7,6 +7,9 @@ namespace DorreTia.UISetting
     public enum ColorTheme
     {
         Dark = 0,
-        Light = 1
+        Light = 1,
+        // The UI's (071) spelling.
+        DarkMode = Dark,
+        LightMode = Light,
     }
 }

@@ -35,7 +35,16 @@ namespace DorreTia.Utility
         Import1Success,
         ImportDDMRestart,
         ImportFinish,
-        ImportNoMonitorImported
+        ImportNoMonitorImported,
+        ImportSucessed,
+        ImportSucessed1,
+        ImportFailed,
+        // The UI's (071) spellings of the states above.
+        ModelNotMatch = CurrentModelNotMatch,
+        ShowTheSameServiceTag = TheSameServiceTag,
+        ShowDoYouWantToImportForEaseUse = ImportForEaseOfUse,
+        ImportToFilesCorrupt = ImportFileCorrupt,
+        ExportHasInvalidChar = ImportExportHasInvalidCharacters,
     }
 
     /// <summary>
@@ -203,7 +212,23 @@ namespace DorreTia.Utility
         NetworkKVMServiceStarted,
         NetworkKVMERRUnknown,
         NetworkKVMClusterRemovedByTimestamps,
-        NetworkKvmKeyResetDescription
+        NetworkKvmKeyResetDescription,
+        ERRSETTINGNetworkKVMStopped,
+        NetworkKVMBlocked,
+        NetworkKVMIsConnected,
+        NetworkKVMPINAttemptExceedLimit,
+        NetworkKVMSecurityFinishExpiryConfig,
+        NetworkKVMUDPFlood,
+        // The UI's (071) spellings of the messages above.
+        NONE = None,
+        ModelNotMatch = ApplicationSettingsModelNotMatch,
+        ApplicationSettingsImportFileCorrupted = ApplicationSettingsFileCorrupt,
+        ApplicationSettingsImportToxxxxFailed = ApplicationSettingsImportToFails,
+        ShowDoYouWantToImportForEaseUse_Yes = ApplicationSettingsDoYouWantToImportForEaseUseYes,
+        ShowDoYouWantToImportForEaseUse_No = ApplicationSettingsDoYouWantToImportForEaseUseNo,
+        ShowTheSameServiceTag_Yes = ApplicationSettingsTheSameMonitorIsDetectedYes,
+        ShowTheSameServiceTag_No = ApplicationSettingsTheSameMonitorIsDetectedNo,
+        NetworkKVMKeyExpiredWarning = NetworkKvmKeyExpiredWarning,
     }
 
     public enum ToastTitle : byte
@@ -213,7 +238,10 @@ namespace DorreTia.Utility
         ConnectMsg,
         DDCCIOFF,
         NotSupport,
-        NewVersionAvailable
+        NewVersionAvailable,
+        NORMAL,
+        ERROR,
+        Basic,
     }
 
     /// <summary>
