@@ -46,11 +46,11 @@ namespace BRANOVIO._0_UX
         /// </summary>
         public static void Publish_GetSetVcp(MessageTypes type,object packet,bool bMatrixControl=false,List<int> MatrixControlID = null)
         {
-            DorreTia.Monitor.VcpStruct vcp;
+            global::DorreTia.Monitor.VcpStruct vcp;
             switch (type)
             {
                 case MessageTypes.VcpCommand_Set:
-                    vcp = (DorreTia.Monitor.VcpStruct)packet;
+                    vcp = (global::DorreTia.Monitor.VcpStruct)packet;
                     vcp.controlmode = GetSetMode.VCP_SET;
                     // if MatrixControlID is not null, it means that we will send vcp to multi monitors by themselves ResID
                     if (MatrixControlID != null)
@@ -68,7 +68,7 @@ namespace BRANOVIO._0_UX
                     }
                     break;
                 case MessageTypes.VcpCommand_Get:
-                    vcp = (DorreTia.Monitor.VcpStruct)packet;
+                    vcp = (global::DorreTia.Monitor.VcpStruct)packet;
                     vcp.controlmode = GetSetMode.VCP_GET;
                     CheckQueue(vcp);
                     Logger.LogLine(LogLevel.Debug, string.Format("[Publish_GetSetVcp] VcpCommand: mode:Get, vcptype:{0}", vcp.vcptype));
@@ -87,7 +87,7 @@ namespace BRANOVIO._0_UX
         /// </summary>
         public static void Publish_SetVcp(VcpTypes vcptype_, double setval)
         {
-            DorreTia.Monitor.VcpStruct vcp = new VcpStruct();
+            global::DorreTia.Monitor.VcpStruct vcp = new VcpStruct();
 
             vcp.controlmode = GetSetMode.VCP_SET;
             vcp.vcptype = vcptype_;
@@ -102,7 +102,7 @@ namespace BRANOVIO._0_UX
         }
         public static void Publish_GetVcp(VcpTypes vcptype_, int SendId = 0, int Retry = 0)
         {
-            DorreTia.Monitor.VcpStruct vcp = new VcpStruct();
+            global::DorreTia.Monitor.VcpStruct vcp = new VcpStruct();
             vcp.controlmode = GetSetMode.VCP_GET;
             vcp.vcptype = vcptype_;
             vcp.Value = 0;
@@ -155,7 +155,7 @@ namespace BRANOVIO._0_UX
                 }
                 else
                 {
-                    DorreTia.Logger.LogLine(DorreTia.LogLevel.Debug, string.Format("[vcpQueue][CheckQueue] vcp is in vcpQueue, skip.., vcp:{0}, mode:{1}, IDX:{2}", _vcp.vcptype, _vcp.controlmode, _vcp.MonitorIdx));
+                    global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.Debug, string.Format("[vcpQueue][CheckQueue] vcp is in vcpQueue, skip.., vcp:{0}, mode:{1}, IDX:{2}", _vcp.vcptype, _vcp.controlmode, _vcp.MonitorIdx));
                 }
             }
         }
@@ -172,7 +172,7 @@ namespace BRANOVIO._0_UX
                 {
                     item = vcpQueue[0];
                     vcpQueue.RemoveAt(0);
-                    DorreTia.Logger.LogLine(DorreTia.LogLevel.Debug, string.Format("[vcpQueue][DeQueue] vcp:{0}, mode:{1}, IDX:{2}", item.vcptype, item.controlmode, item.MonitorIdx));
+                    global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.Debug, string.Format("[vcpQueue][DeQueue] vcp:{0}, mode:{1}, IDX:{2}", item.vcptype, item.controlmode, item.MonitorIdx));
                 }
                 return item;
             }
@@ -183,7 +183,7 @@ namespace BRANOVIO._0_UX
             lock (locker)
             {
                 vcpQueue.Add(_vcp);
-                DorreTia.Logger.LogLine(DorreTia.LogLevel.Debug, string.Format("[vcpQueue][Enqueue] vcp:{0}, mode:{1}, IDX:{2}", _vcp.vcptype, _vcp.controlmode, _vcp.MonitorIdx));
+                global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.Debug, string.Format("[vcpQueue][Enqueue] vcp:{0}, mode:{1}, IDX:{2}", _vcp.vcptype, _vcp.controlmode, _vcp.MonitorIdx));
             }
         }
 
@@ -260,7 +260,7 @@ namespace BRANOVIO._0_UX
             if (MonitorIndex >= 0)
             {
                 CommunityDataStruct sendData = new CommunityDataStruct();
-                sendData.AddVal("Job", (byte)DorreTia.Communication.TargetJob.Monitor_Be_Selected);
+                sendData.AddVal("Job", (byte)global::DorreTia.Communication.TargetJob.Monitor_Be_Selected);
 
                 sendData.AddVal("MonitorID", MonitorIndex);
                 UI2WinformCommunication.GetInstance().Send(sendData);
@@ -281,9 +281,9 @@ namespace BRANOVIO._0_UX
         {
             if (ClassMonitorInfo.GetInstance() != null)
             {
-                Logger.LogLine(DorreTia.LogLevel.Warning, string.Format("[Publish_RefreshF2]nowMonitorId:{0}", nowMonitorId));
+                Logger.LogLine(global::DorreTia.LogLevel.Warning, string.Format("[Publish_RefreshF2]nowMonitorId:{0}", nowMonitorId));
                 CommunityDataStruct sendData = new CommunityDataStruct();
-                sendData.AddVal("Job", (byte)DorreTia.Communication.TargetJob.UpdateF2ButtonStatus);
+                sendData.AddVal("Job", (byte)global::DorreTia.Communication.TargetJob.UpdateF2ButtonStatus);
                 sendData.AddVal("nowMonitorId", nowMonitorId);
                 UI2WinformCommunication.GetInstance().Send(sendData);
             }
@@ -345,7 +345,7 @@ namespace BRANOVIO._0_UX
 
             CommunityDataStruct sendData = new CommunityDataStruct();
             sendData.AddVal("Job", (byte)job);
-            DorreTia.Communication.UI2WinformCommunication.GetInstance().Send(sendData);
+            global::DorreTia.Communication.UI2WinformCommunication.GetInstance().Send(sendData);
         }
 
         #endregion
@@ -360,7 +360,7 @@ namespace BRANOVIO._0_UX
             sendData.AddVal("isControl", isControl);
             sendData.AddVal("isAlt", isAlt);
             sendData.AddVal("isShift", isShift);
-            DorreTia.Communication.UI2WinformCommunication.GetInstance().Send(sendData);
+            global::DorreTia.Communication.UI2WinformCommunication.GetInstance().Send(sendData);
         }
 
         /// <summary>
@@ -372,7 +372,7 @@ namespace BRANOVIO._0_UX
             Logger.LogLine(LogLevel.Debug, "GetForeGroundApp");
             CommunityDataStruct sendData = new CommunityDataStruct();
             sendData.AddVal("Job", (byte)TargetJob.GetForeground);
-            var response = DorreTia.Communication.UI2WinformCommunication.GetInstance().Send(sendData);
+            var response = global::DorreTia.Communication.UI2WinformCommunication.GetInstance().Send(sendData);
             if (response.Value.ContainsKey("ForeGroundApp"))
                 return (string)response.Value["ForeGroundApp"];
             else
@@ -384,7 +384,7 @@ namespace BRANOVIO._0_UX
             CommunityDataStruct sendData = new CommunityDataStruct();
             sendData.AddVal("Job", (byte)TargetJob.UpdateMonitorPosition);
             sendData.AddVal("MonitorLocationIndex", MonitorLocationIndex);
-            DorreTia.Communication.UI2WinformCommunication.GetInstance().Send(sendData);
+            global::DorreTia.Communication.UI2WinformCommunication.GetInstance().Send(sendData);
         }
 
         public static void Publish_ChangeNetwokAccess(MyResult res)

@@ -54,7 +54,7 @@ namespace BRANOVIO._0_UX
         {
             if (INSTANCE == null)
             {
-                DorreTia.Logger.LogLine(LogLevel.Debug, "New FormHandler");
+                global::DorreTia.Logger.LogLine(LogLevel.Debug, "New FormHandler");
                 INSTANCE = new FormHandler();
                 GetcurPageType();
             }

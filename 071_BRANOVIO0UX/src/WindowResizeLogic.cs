@@ -69,7 +69,7 @@ public class WindowResizeLogic
 		float ww = UISetting.MainUIWidth * scaleDPI * CheckUIScaleRate;
 		float hh = UISetting.MainUIHeight * scaleDPI * CheckUIScaleRate;
 
-		DorreTia.Logger.LogLine(DorreTia.LogLevel.TRACE, "ww:" + ww.ToString() + "  , hh:" + hh.ToString());
+		global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.TRACE, "ww:" + ww.ToString() + "  , hh:" + hh.ToString());
 		return (ww, hh);
 	}
 }

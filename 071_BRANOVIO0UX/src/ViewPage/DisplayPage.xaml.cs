@@ -670,7 +670,7 @@ namespace BRANOVIO._0_UX.ViewPage
             {
                 // Any earlier popup is closed and this dialog is hidden before new content is set,
                 // so the same CustomDialog instance can be shown again.
-                DorreTia.Utility.MISC.ClosePreviousPopup();
+                global::DorreTia.Utility.MISC.ClosePreviousPopup();
 
                 try
                 {
@@ -772,7 +772,7 @@ namespace BRANOVIO._0_UX.ViewPage
                     }
                 }
 
-                var cw = (UIComponent.CustomWindow)DorreTia.Utility.MISC.InitCustomWindowForShowDialog("DisplayAdvancedPage", -1);
+                var cw = (UIComponent.CustomWindow)global::DorreTia.Utility.MISC.InitCustomWindowForShowDialog("DisplayAdvancedPage", -1);
                 cw.Owner = formHandler.FullUIForm;
                 // When the dialog closes, the main form is told to clear its NavigationWindowShow
                 // flag.

@@ -306,7 +306,7 @@ namespace BRANOVIO._0_UX.ViewPage.KVM
             {
                 DDMextension.Utility.MonitorInfoFormatUtil tool = new DDMextension.Utility.MonitorInfoFormatUtil();
                 // A failed conversion and a null result are both treated as iMST being off.
-                if (!tool.ToMonitorInfo(DDMextension.SeamlessKVM.DDMSKvmSystemManager.GetInstance()?.CurrentMonitorInfo, out DorreTia.Monitor.MonitorInfo info))
+                if (!tool.ToMonitorInfo(DDMextension.SeamlessKVM.DDMSKvmSystemManager.GetInstance()?.CurrentMonitorInfo, out global::DorreTia.Monitor.MonitorInfo info))
                 {
                     Logger.LogLine("[KVMPageBase] GetCurrentMonitorInfo ToMonitorInfo fail", LogLevel.ERROR);
                     return false;
@@ -427,7 +427,7 @@ namespace BRANOVIO._0_UX.ViewPage.KVM
                         path = @"https://www.vendor.example/support/ddm";
                         try
                         {
-                            DorreTia.Utility.MISCLibrary.OpenPathbyExplorer(path);
+                            global::DorreTia.Utility.MISCLibrary.OpenPathbyExplorer(path);
                         }
                         catch (InvalidOperationException ex)
                         {
@@ -439,7 +439,7 @@ namespace BRANOVIO._0_UX.ViewPage.KVM
                         path = @"https://www.vendor.example/support/soltarix";
                         try
                         {
-                            DorreTia.Utility.MISCLibrary.OpenPathbyExplorer(path);
+                            global::DorreTia.Utility.MISCLibrary.OpenPathbyExplorer(path);
                         }
                         catch (InvalidOperationException ex)
                         {

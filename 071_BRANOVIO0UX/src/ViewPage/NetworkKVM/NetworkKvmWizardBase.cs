@@ -26,7 +26,7 @@ namespace BRANOVIO._0_UX.ViewPage.NetworkKVM
         {
             _skvmControl.StatusUpdated += SKvm_StatusUpdated;
             if (_skvmControl.IsRunning() && _skvmControl.IsOnline())
-                DoDelegate(DorreTia.Communication.TargetJob.ReLanguage, 0, 0, this);
+                DoDelegate(global::DorreTia.Communication.TargetJob.ReLanguage, 0, 0, this);
         }
 
         public void OnBaseUnloaded(object sender, RoutedEventArgs e)
@@ -38,12 +38,12 @@ namespace BRANOVIO._0_UX.ViewPage.NetworkKVM
         {
             // Status changes are ignored while offline, so ReLanguage is sent only when online.
             if (_skvmControl.IsOnline() == false) return;            
-            DoDelegate(DorreTia.Communication.TargetJob.ReLanguage, 0, 0, this);
+            DoDelegate(global::DorreTia.Communication.TargetJob.ReLanguage, 0, 0, this);
         }
 
         protected object DoDelegate(global::DorreTia.Communication.TargetJob job, int param1, int param2, object obj)
         {
-            var mo = new DorreTia.Communication.MessageObject();
+            var mo = new global::DorreTia.Communication.MessageObject();
             mo.job = job;
             mo.param1 = param1;
             mo.param2 = param2;

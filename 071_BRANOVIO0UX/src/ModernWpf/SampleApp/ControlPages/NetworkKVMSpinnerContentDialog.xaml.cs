@@ -60,19 +60,19 @@ namespace ModernWpf.SampleApp.ControlPages
         /// <summary>
         /// 接收 IPC 指令，當收到特定訊息時調整 ContentGrid 的寬度。
         /// </summary>
-        private void BasicRecieveEvent(DorreTia.Communication.CommunityDataStruct args)
+        private void BasicRecieveEvent(global::DorreTia.Communication.CommunityDataStruct args)
         {
             // A missing "Job" key, or a Value that is not a Dictionary<string, object>, throws
             // here and is only logged.
             try
             {
                 // 從 IPC 訊息中取得目標工作編號
-                DorreTia.Communication.TargetJob idx = (DorreTia.Communication.TargetJob)((Dictionary<string, object>)args.Value)["Job"];
+                global::DorreTia.Communication.TargetJob idx = (global::DorreTia.Communication.TargetJob)((Dictionary<string, object>)args.Value)["Job"];
 
                 switch (idx)
                 {
                     // Only SHOW_WAITCALL_INFO is handled; all other jobs are ignored.
-                    case DorreTia.Communication.TargetJob.SHOW_WAITCALL_INFO: // 顯示等待資訊
+                    case global::DorreTia.Communication.TargetJob.SHOW_WAITCALL_INFO: // 顯示等待資訊
                         // 僅在 ContentGrid 為可見狀態時進行調整
                         if (this.NetworkKVMContentGrid.IsVisible)
                             this.NetworkKVMContentGrid.Width = this.NetworkKVMContentGrid.ActualWidth * UISetting.ResizedScale;
@@ -81,7 +81,7 @@ namespace ModernWpf.SampleApp.ControlPages
             }
             catch (Exception ex)
             {
-                DorreTia.Logger.LogLine(DorreTia.LogLevel.ERROR, $"{this.GetType().Name} BasicRecieveEvent exception, e = {ex.ToString()}");
+                global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.ERROR, $"{this.GetType().Name} BasicRecieveEvent exception, e = {ex.ToString()}");
             }
         }
 
@@ -108,7 +108,7 @@ namespace ModernWpf.SampleApp.ControlPages
         {
             try
             {
-                DorreTia.Logger.LogLine(DorreTia.LogLevel.TRACE, $"spinnerContentDialog ShowDialog");
+                global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.TRACE, $"spinnerContentDialog ShowDialog");
 #pragma warning disable CS4014 // 因為此呼叫不會被等候，因此會在呼叫完成之前繼續執行目前的方法
                 // The show runs at Background priority, so it waits until higher-priority work on
                 // the dispatcher has finished. Awaiting the operation waits only for the delegate
@@ -126,7 +126,7 @@ namespace ModernWpf.SampleApp.ControlPages
                     // The shared shown flag is set before ShowAsync and is cleared only by
                     // CloseDialog or CloseDialogNow.
                     DDMHandler.setContentDialogShow(true);
-                    DorreTia.Logger.LogLine(DorreTia.LogLevel.TRACE, "[spinnerContentDialog.ShowWaitDialog] ShowAsync");
+                    global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.TRACE, "[spinnerContentDialog.ShowWaitDialog] ShowAsync");
                     this.ShowAsync(); // 顯示對話框
                 }));
 
@@ -142,7 +142,7 @@ namespace ModernWpf.SampleApp.ControlPages
             }
             catch (Exception ex)
             {
-                DorreTia.Logger.LogLine(DorreTia.LogLevel.TRACE, "[spinnerContentDialog.ShowWaitDialog]" + ex.ToString());
+                global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.TRACE, "[spinnerContentDialog.ShowWaitDialog]" + ex.ToString());
             }
         }
 

@@ -61,16 +61,16 @@ namespace ModernWpf.SampleApp.ControlPages
             this.ContentGrid.Width = this.ContentGrid.ActualWidth * UISetting.ResizedScale * UISetting.ScaleFactor;
         }
 
-        private void BasicRecieveEvent(DorreTia.Communication.CommunityDataStruct args)
+        private void BasicRecieveEvent(global::DorreTia.Communication.CommunityDataStruct args)
         {
             try
             {
                 // A missing "Job" key, or a Value of the wrong type, throws here and is only
                 // logged.
-                DorreTia.Communication.TargetJob idx = (DorreTia.Communication.TargetJob)((Dictionary<string, object>)args.Value)["Job"];
+                global::DorreTia.Communication.TargetJob idx = (global::DorreTia.Communication.TargetJob)((Dictionary<string, object>)args.Value)["Job"];
                 switch (idx)
                 {
-                    case DorreTia.Communication.TargetJob.SHOW_WAITCALL_INFO: //顯示  DRB 取消按寛度小於 ContentDialog
+                    case global::DorreTia.Communication.TargetJob.SHOW_WAITCALL_INFO: //顯示  DRB 取消按寛度小於 ContentDialog
 
                         // The width is adjusted only while the grid is visible, because
                         // ActualWidth is not meaningful before layout.
@@ -82,7 +82,7 @@ namespace ModernWpf.SampleApp.ControlPages
             }
             catch (Exception e)
             {
-                DorreTia.Logger.LogLine(DorreTia.LogLevel.ERROR, string.Format("{0} BasicRecieveEvent exception, e = {1}", this.GetType().Name, e.ToString()));
+                global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.ERROR, string.Format("{0} BasicRecieveEvent exception, e = {1}", this.GetType().Name, e.ToString()));
             }
         }
         public void SetOwner(Window w)
@@ -103,7 +103,7 @@ namespace ModernWpf.SampleApp.ControlPages
 
             try
             {
-                DorreTia.Logger.LogLine(DorreTia.LogLevel.TRACE, $"spinnerContentDialog ShowDialog");
+                global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.TRACE, $"spinnerContentDialog ShowDialog");
 #pragma warning disable CS4014 // 因為此呼叫不會被等候，因此會在呼叫完成之前繼續執行目前的方法
                 // The show runs at Background priority, and awaiting it waits only for the
                 // delegate to run.
@@ -118,7 +118,7 @@ namespace ModernWpf.SampleApp.ControlPages
                          this.Owner = w;
                      }
                      DDMHandler.setContentDialogShow(true);
-                     DorreTia.Logger.LogLine(DorreTia.LogLevel.TRACE, $"[spinnerContentDialog.ShowWaitDialog] ShowAsync");
+                     global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.TRACE, $"[spinnerContentDialog.ShowWaitDialog] ShowAsync");
                      this.ShowAsync();
                  }));
 #pragma warning restore CS4014 // 因為此呼叫不會被等候，因此會在呼叫完成之前繼續執行目前的方法
@@ -133,7 +133,7 @@ namespace ModernWpf.SampleApp.ControlPages
             }
             catch (Exception e)
             {
-                DorreTia.Logger.LogLine(DorreTia.LogLevel.TRACE, "[spinnerContentDialog.ShowWaitDialog]" + e.ToString());
+                global::DorreTia.Logger.LogLine(global::DorreTia.LogLevel.TRACE, "[spinnerContentDialog.ShowWaitDialog]" + e.ToString());
             }
         }
 
