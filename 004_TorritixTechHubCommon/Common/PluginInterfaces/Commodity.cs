@@ -68,28 +68,3 @@ public interface ICommoditySupport
     Task UnsubscribeAsync(CommodityInterfaceId commodityInterfaceId, ItemId itemId,
         CommodityEventSubscriptionId subscriptionId, CancellationToken ct);
 }
-
-/// <summary>
-/// The agent's commodity request handler, as client applications call it.
-/// </summary>
-public interface IClientRequestHandler
-{
-    Task<IEnumerable<CommodityInterfaceId>> GetCommodityInterfacesAsync(ClientAppId clientAppId, CancellationToken ct);
-
-    Task<IEnumerable<ItemId>> GetItemsAsync(ClientAppId clientAppId, CommodityInterfaceId commodityInterfaceId, CancellationToken ct);
-
-    Task<bool> IsOperationSupportedAsync(ClientAppId clientAppId, CommodityInterfaceId commodityInterfaceId, ItemId itemId,
-        CommodityOperation operation, string memberName, CancellationToken ct);
-
-    Task<object> GetPropertyAsync(ClientAppId clientAppId, CommodityInterfaceId commodityInterfaceId, ItemId itemId,
-        string memberName, CancellationToken ct);
-
-    Task SetPropertyAsync(ClientAppId clientAppId, CommodityInterfaceId commodityInterfaceId, ItemId itemId,
-        string memberName, object value, CancellationToken ct);
-
-    Task<CommodityEventSubscriptionId> SubscribeAsync(ClientAppId clientAppId, CommodityInterfaceId commodityInterfaceId,
-        ItemId itemId, string memberName, IObserver<EventArgs> observer, CancellationToken ct);
-
-    Task UnsubscribeAsync(ClientAppId clientAppId, CommodityInterfaceId commodityInterfaceId, ItemId itemId,
-        CommodityEventSubscriptionId subscriptionId, CancellationToken ct);
-}
