@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Torritix.TechHub.Plugins.SystemNotification;
 using Torritix.TechHub.Plugins.SystemNotification.Events;
-using Torritix.TechHub.Sdk.ClientCoreExtensions;
 using Torritix.TechHub.Sdk.Exceptions;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 
