@@ -10,9 +10,10 @@ namespace SOLTARIX.UI.App
 {
     /// <summary>
     /// The console that the page plugins are handed: it lists their pages, shows one at a time
-    /// (told when it is shown, activated and deactivated), and finds the plugins for them.
+    /// (told when it is shown, activated and deactivated), and finds the plugins for them: its own,
+    /// then the service side's.
     /// </summary>
-    internal sealed class PeripheralConsole : IConsole, IShowPluginManager
+    internal sealed class PeripheralConsole : IConsole, IShowPluginManager, IPluginManager
     {
         private readonly ConsoleWindow _window;
 
@@ -20,17 +21,42 @@ namespace SOLTARIX.UI.App
 
         private readonly ConsolePluginManager _pluginManager;
 
+        private readonly IPluginManager _servicePlugins;
+
         private IConsolePagePlugin _currentPlugin;
 
-        public PeripheralConsole(ConsoleWindow window)
+        public PeripheralConsole(ConsoleWindow window, IPluginManager servicePlugins)
         {
             _window = window;
+            _servicePlugins = servicePlugins;
             _log = CreateLog("Console");
             _pluginManager = new ConsolePluginManager(_log);
             _window.PageSelected += (sender, plugin) => ShowPlugin(plugin, null);
         }
 
-        public IPluginManager PluginManager => _pluginManager;
+        public IPluginManager PluginManager => this;
+
+        public event EventHandler<PluginsStartedEventArgs> PluginsStarted
+        {
+            add => _pluginManager.PluginsStarted += value;
+            remove => _pluginManager.PluginsStarted -= value;
+        }
+
+        public event EventHandler<PluginsStoppedEventArgs> PluginsStopped
+        {
+            add => _pluginManager.PluginsStopped += value;
+            remove => _pluginManager.PluginsStopped -= value;
+        }
+
+        public T FindPlugin<T>() where T : class => _pluginManager.FindPlugin<T>() ?? _servicePlugins?.FindPlugin<T>();
+
+        public IEnumerable<T> FindPluginsByType<T>() where T : class => _pluginManager.FindPluginsByType<T>().Concat(_servicePlugins?.FindPluginsByType<T>() ?? Enumerable.Empty<T>());
+
+        public T FindPluginByType<T>(PluginResolution resolution = PluginResolution.Default) where T : class => FindPlugin<T>();
+
+        public Task<T> FindPluginByTypeAsync<T>(PluginResolution resolution = PluginResolution.Default) where T : class => Task.FromResult(FindPlugin<T>());
+
+        public IFrameworkPlugin FindPluginByGuid(Guid pluginGuid) => _pluginManager.FindPluginByGuid(pluginGuid) ?? _servicePlugins?.FindPluginByGuid(pluginGuid);
 
         public string ProductRegKey => "SOFTWARE\\Torritix\\SOLTARIX";
 
@@ -43,7 +69,7 @@ namespace SOLTARIX.UI.App
             ServiceProvider services = new ServiceCollection()
                 .AddSingleton<IConsole>(this)
                 .AddSingleton<IShowPluginManager>(this)
-                .AddSingleton<IPluginManager>(_pluginManager)
+                .AddSingleton<IPluginManager>(this)
                 .BuildServiceProvider();
 
             _pluginManager.Load(assemblies, services);
@@ -69,7 +95,7 @@ namespace SOLTARIX.UI.App
 
         public void ShowPluginById(string pluginId)
         {
-            if (_pluginManager.FindPluginByGuid(new Guid(pluginId)) is IConsolePagePlugin plugin)
+            if (FindPluginByGuid(new Guid(pluginId)) is IConsolePagePlugin plugin)
             {
                 ShowPlugin(plugin, null);
             }
