@@ -32,7 +32,6 @@ namespace Torritix.TechHub.Plugins
         private readonly DatatypeId _datatypeId = (new RawInputUsageInfo()).Metadata.DatatypeId;
         private readonly ItemId _rawInputItemId = new ItemId(LogId);
         private ISystemNotificationSupport _sns = null;
-        private readonly IAgent _agent;
 
         private IEventListener _rawInputEventListener = null;
 

@@ -53,8 +53,6 @@ public class BiosEventCollector : BaseCollectorPlugin
     /// </summary>
     private IEventListener? _eventListener;
 
-    private readonly IAgent _agent;
-
     /// <summary>
     /// Error message is for the event listener
     /// </summary>
