@@ -166,17 +166,17 @@ namespace Torritix.TechHub.Plugins
         }
 
         /// <summary>
-        /// Any device type without a mapping, including new enum values, maps to RawinputUndefined.
+        /// Any device type without a mapping, including new enum values, maps to Unknown.
         /// </summary>
         internal static RawInputType MapDeviceType(RawInputUsageEvent.DeviceType dt)
         {
             return dt switch
             {
-                RawInputUsageEvent.DeviceType.DtKeyboard => RawInputType.RawinputKeyboard,
-                RawInputUsageEvent.DeviceType.DtMouse => RawInputType.RawinputMouse,
-                RawInputUsageEvent.DeviceType.DtPointer => RawInputType.RawinputPen,
-                RawInputUsageEvent.DeviceType.DtTouchscreen => RawInputType.RawinputTouch,
-                _ => RawInputType.RawinputUndefined,
+                RawInputUsageEvent.DeviceType.DtKeyboard => RawInputType.Keyboard,
+                RawInputUsageEvent.DeviceType.DtMouse => RawInputType.Mouse,
+                RawInputUsageEvent.DeviceType.DtPointer => RawInputType.Touchpad,
+                RawInputUsageEvent.DeviceType.DtTouchscreen => RawInputType.Touchscreen,
+                _ => RawInputType.Unknown,
             };
         }
     }

@@ -12,19 +12,14 @@ using Torritix.TechHub.Sdk.Metadata;
 namespace Torritix.TechHub.Datatypes {
 
   /// <summary>
-  /// Kind of raw-input device. The collector's names (Rawinput*) and the analyzer's names stand for the same values.
+  /// Kind of raw-input device. The C# names are the analyzer's; the wire names keep the collector's Rawinput prefix.
   /// </summary>
   public enum RawInputType {
-    [pbr::OriginalName("RawinputUndefined")] RawinputUndefined = 0,
-    [pbr::OriginalName("RawinputKeyboard")] RawinputKeyboard = 1,
-    [pbr::OriginalName("RawinputMouse")] RawinputMouse = 2,
-    [pbr::OriginalName("RawinputPen")] RawinputPen = 3,
-    [pbr::OriginalName("RawinputTouch")] RawinputTouch = 4,
-    Undefined = RawinputUndefined,
-    Keyboard = RawinputKeyboard,
-    Mouse = RawinputMouse,
-    Touchpad = RawinputPen,
-    Touchscreen = RawinputTouch,
+    [pbr::OriginalName("RawinputUndefined")] Unknown = 0,
+    [pbr::OriginalName("RawinputKeyboard")] Keyboard = 1,
+    [pbr::OriginalName("RawinputMouse")] Mouse = 2,
+    [pbr::OriginalName("RawinputPen")] Touchpad = 3,
+    [pbr::OriginalName("RawinputTouch")] Touchscreen = 4,
   }
 
   /// <summary>
@@ -48,7 +43,7 @@ namespace Torritix.TechHub.Datatypes {
     public RawInputUsageData Clone() { return new RawInputUsageData(this); }
 
     public const int TypeFieldNumber = 1;
-    private global::Torritix.TechHub.Datatypes.RawInputType type_ = global::Torritix.TechHub.Datatypes.RawInputType.RawinputUndefined;
+    private global::Torritix.TechHub.Datatypes.RawInputType type_ = global::Torritix.TechHub.Datatypes.RawInputType.Unknown;
     public global::Torritix.TechHub.Datatypes.RawInputType Type { get { return type_; } set { type_ = value; } }
 
     public const int TotalUsageFieldNumber = 2;
@@ -67,7 +62,7 @@ namespace Torritix.TechHub.Datatypes {
 
     public override int GetHashCode() {
       int hash = 1;
-      if (Type != global::Torritix.TechHub.Datatypes.RawInputType.RawinputUndefined) hash ^= Type.GetHashCode();
+      if (Type != global::Torritix.TechHub.Datatypes.RawInputType.Unknown) hash ^= Type.GetHashCode();
       if (totalUsage_ != null) hash ^= TotalUsage.GetHashCode();
       if (_unknownFields != null) hash ^= _unknownFields.GetHashCode();
       return hash;
@@ -76,7 +71,7 @@ namespace Torritix.TechHub.Datatypes {
     public override string ToString() { return pb::JsonFormatter.ToDiagnosticString(this); }
 
     public void WriteTo(pb::CodedOutputStream output) {
-      if (Type != global::Torritix.TechHub.Datatypes.RawInputType.RawinputUndefined) {
+      if (Type != global::Torritix.TechHub.Datatypes.RawInputType.Unknown) {
         output.WriteRawTag(8);
         output.WriteEnum((int) Type);
       }
@@ -89,7 +84,7 @@ namespace Torritix.TechHub.Datatypes {
 
     public int CalculateSize() {
       int size = 0;
-      if (Type != global::Torritix.TechHub.Datatypes.RawInputType.RawinputUndefined) size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) Type);
+      if (Type != global::Torritix.TechHub.Datatypes.RawInputType.Unknown) size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) Type);
       if (totalUsage_ != null) size += 1 + pb::CodedOutputStream.ComputeMessageSize(TotalUsage);
       if (_unknownFields != null) size += _unknownFields.CalculateSize();
       return size;
@@ -97,7 +92,7 @@ namespace Torritix.TechHub.Datatypes {
 
     public void MergeFrom(RawInputUsageData other) {
       if (other == null) return;
-      if (other.Type != global::Torritix.TechHub.Datatypes.RawInputType.RawinputUndefined) Type = other.Type;
+      if (other.Type != global::Torritix.TechHub.Datatypes.RawInputType.Unknown) Type = other.Type;
       if (other.totalUsage_ != null) {
         if (totalUsage_ == null) TotalUsage = new pbwkt::Duration();
         TotalUsage.MergeFrom(other.TotalUsage);
