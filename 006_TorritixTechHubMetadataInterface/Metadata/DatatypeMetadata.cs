@@ -55,5 +55,14 @@ public class AnalysisDatatypeMetadata(DatatypeId id, string name, Version versio
     DatatypeState state, string source, IEnumerable<DependencyRulesBase> dependencies)
     : DatatypeMetadata(id, name, version, commodity, state, source), IAnalysisDatatypeMetadata
 {
+    /// <summary>
+    /// The spelling of the analysis datatypes that name their arguments datatypeId, protoFileName and dependencies.
+    /// </summary>
+    public AnalysisDatatypeMetadata(DatatypeId datatypeId, string name, Version version, CommodityType commodityType,
+        DatatypeState datatypeState, string protoFileName, List<DependencyRulesBase> dependencies)
+        : this(datatypeId, name, version, commodityType, datatypeState, protoFileName, (IEnumerable<DependencyRulesBase>)dependencies)
+    {
+    }
+
     public IEnumerable<DependencyRulesBase> DependencyRules { get; } = dependencies?.ToArray() ?? [];
 }
