@@ -2,8 +2,11 @@ using System.Collections.Concurrent;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.PluginInterfaces.Analytics;
 using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
 using Torritix.TechHub.Common.PluginInterfaces.Transmission;
+using Torritix.TechHub.Sdk.Common;
+using Torritix.TechHub.Sdk.Common.DataManager;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
@@ -20,6 +23,7 @@ namespace Torritix.TechHub.DataManager;
 public class DataManager : BaseAgentPlugin, IDataManager
 {
     private readonly ConcurrentDictionary<long, (DatatypeId DatatypeId, ICollectionDatatypeItem Item, ClientAppId[] AppIds)> _collectionRows = new();
+    private readonly ConcurrentDictionary<long, (DatatypeId DatatypeId, IAnalysisDatatypeItem Item, ClientAppId[] AppIds)> _analysisRows = new();
     private long _lastRowId;
     private readonly ConcurrentDictionary<TransmissionId, (DateTimeOffset ActionTime, TransmissionDataUnit DataUnit)> _queue = new();
     private readonly ConcurrentDictionary<(ClientAppId, TransmissionId), byte> _subscribers = new();
@@ -43,6 +47,47 @@ public class DataManager : BaseAgentPlugin, IDataManager
         }
 
         return Task.FromResult<IEnumerable<long>>(rowIds);
+    }
+
+    public IAsyncEnumerable<(long, ICollectionDatatypeItem)> RetrieveSavedCollectionDataWithIdsAsync(DatatypeId datatypeId, ItemId itemId, DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken ct) =>
+        Select(_collectionRows, datatypeId, itemId, fromTime, toTime, ct).ToAsyncEnumerable();
+
+    public Task<IEnumerable<long>> SaveAnalysisDatatypeAsync(DatatypeId datatypeId, IEnumerable<ItemAndAppIds<IAnalysisDatatypeItem>> items, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        var rowIds = new List<long>();
+        foreach (var item in items)
+        {
+            long rowId = Interlocked.Increment(ref _lastRowId);
+            _analysisRows[rowId] = (datatypeId, item.Item, item.AppIds.ToArray());
+            rowIds.Add(rowId);
+        }
+
+        return Task.FromResult<IEnumerable<long>>(rowIds);
+    }
+
+    public IAsyncEnumerable<(long, IAnalysisDatatypeItem)> RetrieveSavedAnalysisDataWithIdsAsync(DatatypeId datatypeId, ItemId itemId, DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken ct) =>
+        Select(_analysisRows, datatypeId, itemId, fromTime, toTime, ct).ToAsyncEnumerable();
+
+    // No plugin of this build computes alerts, so no alert is stored.
+    public IAsyncEnumerable<(long, IAlertDatatypeItem, string)> RetrieveSavedAlertDataWithIdsAsync(DatatypeId datatypeId, ItemId itemId, DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken ct) =>
+        AsyncEnumerable.Empty<(long, IAlertDatatypeItem, string)>();
+
+    public IAsyncEnumerable<(long, IAlertDatatypeItem, string)> RetrieveSavedAlertDataWithIdsAsync(DatatypeId datatypeId, ItemId itemId, TimeRange range, CancellationToken ct) =>
+        RetrieveSavedAlertDataWithIdsAsync(datatypeId, itemId, range.Start, range.End, ct);
+
+    /// <summary>
+    /// The rows of the datatype and item stamped within the range, oldest first.
+    /// </summary>
+    private static List<(long, T)> Select<T>(ConcurrentDictionary<long, (DatatypeId DatatypeId, T Item, ClientAppId[] AppIds)> rows, DatatypeId datatypeId, ItemId itemId, DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken ct)
+        where T : IDatatypeItem
+    {
+        ct.ThrowIfCancellationRequested();
+        return rows.Where(row => row.Value.DatatypeId == datatypeId && (itemId == null || itemId.IsAll || row.Value.Item.ItemId == itemId)
+                && row.Value.Item.Timestamp >= fromTime && row.Value.Item.Timestamp <= toTime)
+            .OrderBy(row => row.Value.Item.Timestamp)
+            .Select(row => (row.Key, row.Value.Item))
+            .ToList();
     }
 
     public Task PersistQueueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct)

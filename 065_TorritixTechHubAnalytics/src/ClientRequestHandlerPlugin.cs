@@ -9,18 +9,12 @@ using System.Threading.Tasks;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Common.Exceptions;
-using Torritix.DTM.Workflow.Common.Interfaces;
-using Torritix.TechHub.Analytics.Common.ClientRequestHandler;
-using Torritix.TechHub.Analytics.ClientRequestHandler.Interfaces;
 using Torritix.TechHub.Analytics.Interfaces;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
-using Torritix.TechHub.Common.Extensions;
+using Torritix.TechHub.Common.PluginInterfaces;
 using Torritix.TechHub.Common.PluginInterfaces.Analytics;
-using Torritix.TechHub.Common.PluginInterfaces.DataManager;
-using Torritix.TechHub.DataManager.Interfaces;
 using Torritix.TechHub.Metadata.Interfaces;
-using Torritix.TechHub.Sdk.Common.ClientRequestHandler;
 using Torritix.TechHub.Sdk.Common.DataManager;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces.ClientRequestHandler;
@@ -50,7 +44,7 @@ namespace Torritix.TechHub.Analytics;
 [PluginRequires ( Id                    =   "{c073f24f-5935-4be4-a5ad-ae7233b8e554}",
                   Version               =   "3.6.7.9056",
                   AllowDynamicResolving =   true)]
-[PublishedInterface    ( typeof ( Interfaces.IClientRequestHandler))]
+[PublishedInterface    ( typeof ( IClientRequestHandler))]
 [DependencyKnownTypes(typeof(IAnalysisManager), typeof(IAlertManager), typeof(IDataManager), typeof(ISecureFileStorePlugin))]
 public partial class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, IClientRequestHandler
 {

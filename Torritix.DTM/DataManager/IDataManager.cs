@@ -1,7 +1,9 @@
 using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.PluginInterfaces.Analytics;
 using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
 using Torritix.TechHub.Common.PluginInterfaces.Transmission;
+using Torritix.TechHub.Sdk.Common.DataManager;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 
 namespace Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
@@ -16,6 +18,19 @@ public interface IDataManager : IAgentPlugin
     /// Stores the collected items and gives the row id of each, in the order of the items.
     /// </summary>
     Task<IEnumerable<long>> SaveCollectionDatatypeAsync(DatatypeId datatypeId, IEnumerable<ItemAndAppIds<ICollectionDatatypeItem>> items, CollectionReason reason, CancellationToken ct);
+
+    /// <summary>
+    /// The stored collected items of the datatype and item whose time stamps lie in the range, with their row ids.
+    /// </summary>
+    IAsyncEnumerable<(long, ICollectionDatatypeItem)> RetrieveSavedCollectionDataWithIdsAsync(DatatypeId datatypeId, ItemId itemId, DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken ct);
+
+    Task<IEnumerable<long>> SaveAnalysisDatatypeAsync(DatatypeId datatypeId, IEnumerable<ItemAndAppIds<IAnalysisDatatypeItem>> items, CancellationToken ct);
+
+    IAsyncEnumerable<(long, IAnalysisDatatypeItem)> RetrieveSavedAnalysisDataWithIdsAsync(DatatypeId datatypeId, ItemId itemId, DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken ct);
+
+    IAsyncEnumerable<(long, IAlertDatatypeItem, string)> RetrieveSavedAlertDataWithIdsAsync(DatatypeId datatypeId, ItemId itemId, DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken ct);
+
+    IAsyncEnumerable<(long, IAlertDatatypeItem, string)> RetrieveSavedAlertDataWithIdsAsync(DatatypeId datatypeId, ItemId itemId, TimeRange range, CancellationToken ct);
 
     Task PersistQueueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct);
 
