@@ -351,24 +351,17 @@ namespace DorreTia.Utility
                 return _primaryForSync.Count > 0;
         }
 
-        public static bool SetAutoBrightness(MonitorInfo info, bool isOn, bool setPrimaryForSync)
-        {
-            int now = 0, max = 0;
-            if (!CLI.GetVCP(info, VcpTypes.AmbientLightSensor, ref now, ref max))
-                return false;
-            var value = isOn ? (now | 0x01) : (now & ~0x01);
-            var ok = CLI.SetVCP(info, VcpTypes.AmbientLightSensor, value);
-            if (ok && setPrimaryForSync)
-                SetPrimaryMonitorForSync(info, isOn);
-            return ok;
-        }
+        public static bool SetAutoBrightness(MonitorInfo info, bool isOn, bool setPrimaryForSync) => SetAmbientLightBit(info, 0x01, isOn, setPrimaryForSync);
 
-        public static bool SetAutoColorTemperature(MonitorInfo info, bool isOn, bool setPrimaryForSync)
+        public static bool SetAutoColorTemperature(MonitorInfo info, bool isOn, bool setPrimaryForSync) => SetAmbientLightBit(info, 0x02, isOn, setPrimaryForSync);
+
+        // Auto brightness and auto colour temperature are two bits of the one ambient-light VCP value.
+        private static bool SetAmbientLightBit(MonitorInfo info, int bit, bool isOn, bool setPrimaryForSync)
         {
             int now = 0, max = 0;
             if (!CLI.GetVCP(info, VcpTypes.AmbientLightSensor, ref now, ref max))
                 return false;
-            var value = isOn ? (now | 0x02) : (now & ~0x02);
+            var value = isOn ? (now | bit) : (now & ~bit);
             var ok = CLI.SetVCP(info, VcpTypes.AmbientLightSensor, value);
             if (ok && setPrimaryForSync)
                 SetPrimaryMonitorForSync(info, isOn);
