@@ -8,17 +8,18 @@ namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers;
 /// </summary>
 public static class RegistryHelper
 {
-    private static readonly (string[] Names, RegistryKey Hive)[] Hives =
+    private static readonly (string[] Names, RegistryHive Hive)[] Hives =
     [
-        (["HKEY_LOCAL_MACHINE", "HKLM"], Registry.LocalMachine),
-        (["HKEY_CURRENT_USER", "HKCU"], Registry.CurrentUser),
-        (["HKEY_USERS", "HKU"], Registry.Users),
-        (["HKEY_CLASSES_ROOT", "HKCR"], Registry.ClassesRoot),
-        (["HKEY_CURRENT_CONFIG", "HKCC"], Registry.CurrentConfig),
+        (["HKEY_LOCAL_MACHINE", "HKLM"], RegistryHive.LocalMachine),
+        (["HKEY_CURRENT_USER", "HKCU"], RegistryHive.CurrentUser),
+        (["HKEY_USERS", "HKU"], RegistryHive.Users),
+        (["HKEY_CLASSES_ROOT", "HKCR"], RegistryHive.ClassesRoot),
+        (["HKEY_CURRENT_CONFIG", "HKCC"], RegistryHive.CurrentConfig),
     ];
 
     /// <summary>
-    /// Splits a full key name into its hive and the path below it.
+    /// Splits a full key name into its hive and the path below it. Opening the hive throws
+    /// <see cref="PlatformNotSupportedException"/> where there is no registry.
     /// </summary>
     internal static (RegistryKey Hive, string SubKey) SplitFullName(string fullName)
     {
@@ -29,11 +30,11 @@ public static class RegistryHelper
         {
             if (names.Contains(first, StringComparer.OrdinalIgnoreCase))
             {
-                return (hive, separator < 0 ? string.Empty : fullName[(separator + 1)..]);
+                return (RegistryKey.OpenBaseKey(hive, RegistryView.Default), separator < 0 ? string.Empty : fullName[(separator + 1)..]);
             }
         }
 
-        return (Registry.LocalMachine, fullName);
+        return (RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default), fullName);
     }
 
     /// <summary>
