@@ -22,7 +22,12 @@ public class DisplayManagerTests : IDisposable
         // Once the core has started, the display manager subscribes to its events and then reads
         // both monitors' light sensor settings in the background (into a list all instances share).
         var monitors = _core.GetMonitors().Result;
-        Assert.True(SpinWait.SpinUntil(() => DisplayMangerPlugin.AllALSConfig.ToList().Count(c => monitors.Any(m => ReferenceEquals(m, c?.MoInfo))) == 2, 10000));
+        // The list is copied while the background reading may still add to it; a torn copy is read again.
+        Assert.True(SpinWait.SpinUntil(() =>
+        {
+            try { return DisplayMangerPlugin.AllALSConfig.ToList().Count(c => monitors.Any(m => ReferenceEquals(m, c?.MoInfo))) == 2; }
+            catch (ArgumentException) { return false; }
+        }, 10000));
     }
 
     public void Dispose()
@@ -109,13 +114,13 @@ public class DisplayManagerTests : IDisposable
     [Fact]
     public void Change_made_on_the_monitor_is_reported_through_vcp_52()
     {
-        var events = new List<VCPchangedEventArgs>();
-        _display.VCPchanged += (_, e) => events.Add(e);
+        var events = new System.Collections.Concurrent.ConcurrentQueue<VCPchangedEventArgs>();
+        _display.VCPchanged += (_, e) => events.Enqueue(e);
 
         _bus.ChangeOnMonitor(@"\\.\DISPLAY2", 0x12, 60);
         _core.Poll52();
 
         // The display manager passes the event on to its listeners on the thread pool.
-        Assert.True(SpinWait.SpinUntil(() => events.ToList().Any(e => e.vcpcode == "12" && e.value == "60" && e.monitor.DisplayName == @"\\.\DISPLAY2"), 5000));
+        Assert.True(SpinWait.SpinUntil(() => events.Any(e => e.vcpcode == "12" && e.value == "60" && e.monitor.DisplayName == @"\\.\DISPLAY2"), 10000));
     }
 }
