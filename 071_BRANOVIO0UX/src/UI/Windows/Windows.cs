@@ -64,102 +64,6 @@ namespace BRANOVIO._0_UX.UI.Windows
     }
 
     /// <summary>
-    /// The window that the settings, help, licence, launcher and network KVM pages open in: a
-    /// page frame and a user-control area, one of them visible, and the narrator's name of the page.
-    /// </summary>
-    public class CustomWindow : PlacedWindow
-    {
-        public static readonly DependencyProperty NarratorContentProperty = DependencyProperty.Register(
-            "NarratorContent", typeof(string), typeof(CustomWindow),
-            new PropertyMetadata("", (d, e) => AutomationProperties.SetName(d, e.NewValue as string ?? "")));
-
-        private readonly Frame _pageFrame = new Frame { NavigationUIVisibility = System.Windows.Navigation.NavigationUIVisibility.Hidden };
-        private readonly ContentControl _userControl = new ContentControl { Visibility = Visibility.Collapsed };
-
-        public CustomWindow(IMonitorLocationUtils monitorLocationUtils) : base(monitorLocationUtils)
-        {
-            var grid = new Grid();
-            grid.Children.Add(_pageFrame);
-            grid.Children.Add(_userControl);
-            Content = grid;
-        }
-
-        public object PageContent
-        {
-            get => _pageFrame.Content;
-            set => _pageFrame.Content = value;
-        }
-
-        public object UserControlContent
-        {
-            get => _userControl.Content;
-            set => _userControl.Content = value;
-        }
-
-        public Visibility PageContentVisibility
-        {
-            get => _pageFrame.Visibility;
-            set => _pageFrame.Visibility = value;
-        }
-
-        public Visibility UserControlContentVisibility
-        {
-            get => _userControl.Visibility;
-            set => _userControl.Visibility = value;
-        }
-    }
-
-    /// <summary>
-    /// A dialog with a text and up to two buttons; actionIndex is the index of the button pressed
-    /// (-1 when it was closed without one).
-    /// </summary>
-    public class CustomDialog : ContentDialog
-    {
-        private readonly TextBlock _text = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(12) };
-        private readonly Button[] _buttons = { new Button { Margin = new Thickness(6) }, new Button { Margin = new Thickness(6) } };
-
-        public int actionIndex { get; set; } = -1;
-
-        public CustomDialog()
-        {
-            var buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            for (int i = 0; i < _buttons.Length; i++)
-            {
-                int index = i;
-                _buttons[i].Visibility = Visibility.Collapsed;
-                _buttons[i].Click += (s, e) =>
-                {
-                    actionIndex = index;
-                    Hide();
-                };
-                buttons.Children.Add(_buttons[i]);
-            }
-            var panel = new StackPanel();
-            panel.Children.Add(_text);
-            panel.Children.Add(buttons);
-            Content = panel;
-        }
-
-        public void SetContent(string content)
-        {
-            actionIndex = -1;
-            _text.Text = content;
-        }
-
-        public void SetButton(int index, string text)
-        {
-            _buttons[index].Content = text;
-            _buttons[index].Visibility = string.IsNullOrEmpty(text) ? Visibility.Collapsed : Visibility.Visible;
-        }
-
-        public void SetDefault(int index)
-        {
-            for (int i = 0; i < _buttons.Length; i++)
-                _buttons[i].IsDefault = i == index;
-        }
-    }
-
-    /// <summary>
     /// The network KVM's yes/no question: ShowDialog answers true for yes.
     /// </summary>
     public class SKvmYesNoDialog : Window
@@ -238,10 +142,118 @@ namespace BRANOVIO._0_UX.UI.Windows
 
 namespace BRANOVIO._0_UX.UI.UIComponent
 {
+    /// <summary>
+    /// A dialog with a text and up to two buttons; actionIndex is the index of the button pressed
+    /// (-1 when it was closed without one).
+    /// </summary>
+    public class CustomDialog : ContentDialog
+    {
+        private readonly TextBlock _text = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(12) };
+        private readonly Button[] _buttons = { new Button { Margin = new Thickness(6) }, new Button { Margin = new Thickness(6) } };
+
+        public int actionIndex { get; set; } = -1;
+
+        public CustomDialog()
+        {
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+            for (int i = 0; i < _buttons.Length; i++)
+            {
+                int index = i;
+                _buttons[i].Visibility = Visibility.Collapsed;
+                _buttons[i].Click += (s, e) =>
+                {
+                    actionIndex = index;
+                    Hide();
+                };
+                buttons.Children.Add(_buttons[i]);
+            }
+            var panel = new StackPanel();
+            panel.Children.Add(_text);
+            panel.Children.Add(buttons);
+            Content = panel;
+        }
+
+        public void SetContent(string content)
+        {
+            actionIndex = -1;
+            _text.Text = content;
+        }
+
+        public void SetButton(int index, string text)
+        {
+            _buttons[index].Content = text;
+            _buttons[index].Visibility = string.IsNullOrEmpty(text) ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        public void SetDefault(int index)
+        {
+            for (int i = 0; i < _buttons.Length; i++)
+                _buttons[i].IsDefault = i == index;
+        }
+    }
+
     /// <summary>A borderless pop-up (PIN entry, dialogs) placed over the display manager's window.</summary>
     public class PopupStyleWindow : BRANOVIO._0_UX.UI.Windows.PlacedWindow
     {
         public PopupStyleWindow(IMonitorLocationUtils monitorLocationUtils) : base(monitorLocationUtils)
+        {
+        }
+    }
+}
+
+namespace BRANOVIO._0_UX.UIComponent
+{
+    /// <summary>
+    /// The window that the settings, help, licence, launcher and network KVM pages open in: a
+    /// page frame and a user-control area, one of them visible, and the narrator's name of the page.
+    /// </summary>
+    public class CustomWindow : BRANOVIO._0_UX.UI.Windows.PlacedWindow
+    {
+        public static readonly DependencyProperty NarratorContentProperty = DependencyProperty.Register(
+            "NarratorContent", typeof(string), typeof(CustomWindow),
+            new PropertyMetadata("", (d, e) => AutomationProperties.SetName(d, e.NewValue as string ?? "")));
+
+        private readonly Frame _pageFrame = new Frame { NavigationUIVisibility = System.Windows.Navigation.NavigationUIVisibility.Hidden };
+        private readonly ContentControl _userControl = new ContentControl { Visibility = Visibility.Collapsed };
+
+        public CustomWindow(IMonitorLocationUtils monitorLocationUtils) : base(monitorLocationUtils)
+        {
+            var grid = new Grid();
+            grid.Children.Add(_pageFrame);
+            grid.Children.Add(_userControl);
+            Content = grid;
+        }
+
+        public object PageContent
+        {
+            get => _pageFrame.Content;
+            set => _pageFrame.Content = value;
+        }
+
+        public object UserControlContent
+        {
+            get => _userControl.Content;
+            set => _userControl.Content = value;
+        }
+
+        public Visibility PageContentVisibility
+        {
+            get => _pageFrame.Visibility;
+            set => _pageFrame.Visibility = value;
+        }
+
+        public Visibility UserControlContentVisibility
+        {
+            get => _userControl.Visibility;
+            set => _userControl.Visibility = value;
+        }
+    }
+
+
+    /// <summary>The reposition-screen page's window: a CustomWindow under its own name, which the window lists look for.</summary>
+    public class CustomWindowRepositionScreen : CustomWindow
+    {
+        public CustomWindowRepositionScreen(IMonitorLocationUtils monitorLocationUtils) : base(monitorLocationUtils)
         {
         }
     }
