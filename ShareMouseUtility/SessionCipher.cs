@@ -31,6 +31,15 @@ namespace ShareMouseUtility
             }
         }
 
+        /// <summary>Makes a new session key and returns it wrapped with the RSA public key in XML form, as Base64.</summary>
+        public string CreateKey(string rsaPublicKeyXml)
+        {
+            using var rsa = RSA.Create();
+            rsa.FromXmlString(rsaPublicKeyXml);
+            _key = RandomNumberGenerator.GetBytes(32);
+            return Convert.ToBase64String(rsa.Encrypt(_key, RSAEncryptionPadding.OaepSHA1));
+        }
+
         public string Encrypt(string message)
         {
             using var aes = Aes.Create();

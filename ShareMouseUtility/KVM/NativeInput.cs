@@ -41,6 +41,12 @@ namespace ShareMouseUtility.KVM
         public static extern bool GetCursorPos(out System.Drawing.Point lpPoint);
 
         [DllImport("user32.dll")]
+        public static extern bool SetCursorPos(int x, int y);
+
+        [DllImport("user32.dll")]
+        public static extern void mouse_event(uint dwFlags, int dx, int dy, int dwData, nint dwExtraInfo);
+
+        [DllImport("user32.dll")]
         public static extern short GetAsyncKeyState(int vKey);
 
         /// <summary>Marks input this program injects, so its own hooks pass it on untouched.</summary>
