@@ -90,6 +90,7 @@ namespace Torritix.TechHub.Plugins {
         /// The agent.
         /// </param>
         public EventLogCollector(IAgent agent) : base(LogId) {
+            _agent = agent;
             _getterCreator = new EventLogGetterCreator(_log);
             _dateTimePersistentStore = new DateTimePersistentStore(_log, new PersistentStore(_log));
             _bsodRetriever = new BsodRetriever(_log);
@@ -121,6 +122,7 @@ namespace Torritix.TechHub.Plugins {
             using (DebugEx.TraceEntryAndExit()) {
                 base.OnStart();
                 OnStartOfEventLogSuspendResume();
+                OnStartOfEventLogChangedEventRegistration();
             }
         }
 
