@@ -143,13 +143,15 @@ namespace BRANOVIO._0_UX.UI.Windows
 namespace BRANOVIO._0_UX.UI.UIComponent
 {
     /// <summary>
-    /// A dialog with a text and up to two buttons; actionIndex is the index of the button pressed
-    /// (-1 when it was closed without one).
+    /// A dialog with an optional title, a text, up to two buttons and an optional close button;
+    /// actionIndex is the index of the button pressed (-1 when it was closed without one).
     /// </summary>
     public class CustomDialog : ContentDialog
     {
+        private readonly TextBlock _title = new TextBlock { FontSize = 18, Margin = new Thickness(12, 12, 12, 0), Visibility = Visibility.Collapsed };
         private readonly TextBlock _text = new TextBlock { TextWrapping = TextWrapping.Wrap, Margin = new Thickness(12) };
         private readonly Button[] _buttons = { new Button { Margin = new Thickness(6) }, new Button { Margin = new Thickness(6) } };
+        private readonly Button _close = new Button { Content = "\u2715", HorizontalAlignment = HorizontalAlignment.Right, Visibility = Visibility.Collapsed };
 
         public int actionIndex { get; set; } = -1;
 
@@ -167,10 +169,19 @@ namespace BRANOVIO._0_UX.UI.UIComponent
                 };
                 buttons.Children.Add(_buttons[i]);
             }
+            _close.Click += (s, e) => Hide();
             var panel = new StackPanel();
+            panel.Children.Add(_close);
+            panel.Children.Add(_title);
             panel.Children.Add(_text);
             panel.Children.Add(buttons);
             Content = panel;
+        }
+
+        public void SetTitle(string title)
+        {
+            _title.Text = title;
+            _title.Visibility = string.IsNullOrEmpty(title) ? Visibility.Collapsed : Visibility.Visible;
         }
 
         public void SetContent(string content)
@@ -185,11 +196,16 @@ namespace BRANOVIO._0_UX.UI.UIComponent
             _buttons[index].Visibility = string.IsNullOrEmpty(text) ? Visibility.Collapsed : Visibility.Visible;
         }
 
+        public void SetButtonCloseVisibility(Visibility visibility) => _close.Visibility = visibility;
+
         public void SetDefault(int index)
         {
             for (int i = 0; i < _buttons.Length; i++)
                 _buttons[i].IsDefault = i == index;
         }
+
+        /// <summary>Shows the dialog and completes when it is closed; actionIndex then holds the answer.</summary>
+        public Task ShowWaitDialog() => ShowAsync();
     }
 
     /// <summary>A borderless pop-up (PIN entry, dialogs) placed over the display manager's window.</summary>
