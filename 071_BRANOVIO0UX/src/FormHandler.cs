@@ -10,7 +10,7 @@ using DorreTia.Communication;
 
 namespace BRANOVIO._0_UX
 {
-    public class FormHandler
+    public partial class FormHandler
     {
         private static object locker = new object();
         private static FormHandler INSTANCE=null;

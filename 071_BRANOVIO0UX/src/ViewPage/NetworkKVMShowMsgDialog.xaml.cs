@@ -147,7 +147,7 @@ namespace BRANOVIO._0_UX.ViewPage
             return Result;
         }
 
-        public async Task<MyResult> ShowDialog(string title, string content, bool ConvertString = true, string btn1Text = "", string btn2Text = "")
+        public async Task<MyResult> ShowDialog(string title, string content, bool isLang = true, string btn1Text = "", string btn2Text = "")
         {
             try
             {
@@ -201,9 +201,9 @@ namespace BRANOVIO._0_UX.ViewPage
 
                     if (title == "SettingCheckUpdates" || title == "ProfileTitle") SetButton("OK", "");
 
-                    // With ConvertString false, title and content are shown as given instead of
+                    // With isLang false, title and content are shown as given instead of
                     // being looked up as resource keys.
-                    if (ConvertString)
+                    if (isLang)
                     {
                         DialogTitle.Text = (title == "" ? "" : LanguageLibrary.FindResourceString(title));
                         DialogContent.Text = (content == "" ? "" : LanguageLibrary.FindResourceString(content));

@@ -47,7 +47,7 @@ namespace BRANOVIO._0_UX.UI.Windows
         }
 
         /// <summary>Places the window on the kept rectangle, in WPF units of that monitor.</summary>
-        public void Resize(bool fill)
+        public void Resize(bool fill = true)
         {
             var scale = 1.0;
             var source = Owner != null ? PresentationSource.FromVisual(Owner) : null;

@@ -16,7 +16,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
     /// of its category. The user's selections are reported through onLVSelectionChanged with the
     /// row as sender; selections made in code are not.
     /// </summary>
-    public class KVMPagePxPListView : UserControl
+    public class KVMPagePxPListView : ListView
     {
         public delegate object onDelegateHandler(MessageObject mo);
         public event onDelegateHandler onDelegate;
@@ -28,7 +28,6 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
 
         public bool bIsAutoLoadItemsSource { get; set; } = true;
 
-        private readonly ListView _listView = new ListView { SelectionMode = SelectionMode.Single };
         private object _selectedItem;
         private bool _settingInCode;
 
@@ -36,16 +35,16 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
         {
             var panel = new FrameworkElementFactory(typeof(StackPanel));
             panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
-            _listView.ItemsPanel = new ItemsPanelTemplate(panel);
-            _listView.ItemTemplate = ItemTemplate();
-            ScrollViewer.SetHorizontalScrollBarVisibility(_listView, ScrollBarVisibility.Auto);
-            _listView.SelectionChanged += ListView_SelectionChanged;
-            Content = _listView;
+            SelectionMode = SelectionMode.Single;
+            ItemsPanel = new ItemsPanelTemplate(panel);
+            ItemTemplate = ModeTemplate();
+            ScrollViewer.SetHorizontalScrollBarVisibility(this, ScrollBarVisibility.Auto);
+            SelectionChanged += ListView_SelectionChanged;
             Loaded += KVMPagePxPListView_Loaded;
         }
 
         /// <summary>A mode's picture above its name.</summary>
-        private static DataTemplate ItemTemplate()
+        private static DataTemplate ModeTemplate()
         {
             var stack = new FrameworkElementFactory(typeof(StackPanel));
             stack.SetValue(MarginProperty, new Thickness(4));
@@ -61,28 +60,26 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
             return new DataTemplate { VisualTree = stack };
         }
 
-        public IEnumerable ItemsSource
+        public new IEnumerable ItemsSource
         {
-            get => _listView.ItemsSource;
+            get => base.ItemsSource;
             set => SetInCode(() =>
             {
-                _listView.ItemsSource = value;
-                _listView.SelectedItem = _selectedItem;
+                base.ItemsSource = value;
+                base.SelectedItem = _selectedItem;
             });
         }
-
-        public ItemCollection Items => _listView.Items;
 
         /// <summary>
         /// The selected mode. Set before the items are there, it is selected once they are.
         /// </summary>
-        public object SelectedItem
+        public new object SelectedItem
         {
-            get => _listView.SelectedItem;
+            get => base.SelectedItem;
             set
             {
                 _selectedItem = value;
-                SetInCode(() => _listView.SelectedItem = value);
+                SetInCode(() => base.SelectedItem = value);
             }
         }
 
@@ -128,7 +125,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
         {
             if (_settingInCode)
                 return;
-            _selectedItem = _listView.SelectedItem;
+            _selectedItem = base.SelectedItem;
             onLVSelectionChanged?.Invoke(this, e);
         }
     }
