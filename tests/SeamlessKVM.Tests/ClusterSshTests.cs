@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using App.Kvm;
@@ -6,6 +7,9 @@ using ClusterHost;
 using SeamlessKVM.Net.Ssh;
 using Microsoft.DevTunnels.Ssh.Algorithms;
 using SeamlessKVM.Common;
+using SeamlessKVM.Common.Proto;
+using SeamlessKVM.FileTransfer;
+using SeamlessKVM.Net;
 using Xunit;
 using static SeamlessKVM.Common.SKvmException;
 
@@ -28,6 +32,10 @@ public class ClusterSshTests : IDisposable
         public readonly IAppController Core;
         public readonly SshKeyAuthHandler Security;
         public readonly RemoteConnectionManager Connections;
+        public readonly Cluster Cluster;
+        /// <summary>The requests that reach this host over its cluster links, heartbeats left out.</summary>
+        public readonly BlockingCollection<BaseClusterCommand> Received = new();
+        public bool Running;
 
         public Host(string clientId, int port, int writePort)
         {
@@ -38,8 +46,8 @@ public class ClusterSshTests : IDisposable
                 a["AuthenticationSystemFolder"] = _ => SystemFolder;
                 a["LocalClientId"] = _ => clientId;
             });
-            var local = new LocalClient(clientId, null, settings, clientId) { PreferredEp = new IPEndPoint(IPAddress.Loopback, port) };
-            var cluster = new Cluster(local);
+            var local = new LocalClient(clientId, Fake.Create<ISKvmSystemManager>(), settings, clientId) { PreferredEp = new IPEndPoint(IPAddress.Loopback, port) };
+            var cluster = Cluster = new Cluster(local);
             SshKeyAuthHandler security = null;
             Core = Fake.Create<IAppController>(a =>
             {
@@ -48,25 +56,44 @@ public class ClusterSshTests : IDisposable
                 a["GetLocalClient"] = _ => local;
                 a["GetCluster"] = _ => cluster;
                 a["GetSessionState"] = _ => security;
+                a["IsRunning"] = _ => Running;
+                a["GetClusterStateSnapshot"] = _ => cluster.GetClusterAll();
+                a["HasClient"] = args => Connections.Exist((string)args[0]);
+                // As the cluster controller does: the link's requests go to the host, and the
+                // connection manager lists and starts the link.
+                a["RegisterConnection"] = args =>
+                {
+                    var link = (RemoteConnection)args[1];
+                    link.OnRequestReceived += (cmd, _, _) =>
+                    {
+                        if (cmd.Type != BaseClusterCommand.Types.Type.Alive) Received.Add(cmd);
+                        return null;
+                    };
+                    Connections.SetConnection((string)args[0], link);
+                    return null;
+                };
             });
             Security = security = new SshKeyAuthHandler(Core, Fake.Create<ISKvmSystemManager>(), settings);
             Connections = new RemoteConnectionManager(Core, new RemoteConnectionManager.SshStreamConnector(), new ClusterJoinHandler());
         }
 
         /// <summary>
-        /// The other host's key becomes authorized here, and this host's key known there at one
-        /// port: the known hosts keep one endpoint per key.
+        /// The other host's key becomes authorized here, and this host's key known there at both
+        /// ports, one for each link.
         /// </summary>
-        public void Trust(Host other, int port)
+        public void Trust(Host other, params int[] ports)
         {
             var host = KeyExporter.GetPublicKey(KeyDefaults.MachineLevelKeyParameters[0]);
             var identity = KeyExporter.GetPublicKey(KeyDefaults.MachineLevelKeyParameters[1]);
             File.AppendAllText(Path.Combine(SystemFolder, "authorized_keys"), $"ssh-rsa {identity} {{{other.ClientId}}}\n");
-            File.AppendAllText(Path.Combine(other.UserFolder, "known_hosts"), $"[127.0.0.1]:{port} ssh-rsa {host} {{{ClientId}}}\n");
+            foreach (var port in ports)
+                File.AppendAllText(Path.Combine(other.UserFolder, "known_hosts"), $"[127.0.0.1]:{port} ssh-rsa {host} {{{ClientId}}}\n");
         }
     }
 
-    private readonly int _port = FreeTcpPort(), _writePort = FreeTcpPort();
+    private readonly int _port = FreeTcpPort(), _writePort = FreeTcpPort(), _contentPort = FreeTcpPort();
+    private SshDownloadServer _server;
+    private SshDownloadManager _manager;
     private readonly Host _a, _b;
 
     public ClusterSshTests()
@@ -78,7 +105,11 @@ public class ClusterSshTests : IDisposable
 
     public void Dispose()
     {
+        _a.Connections.RemoveAll();
+        _b.Connections.RemoveAll();
         _b.Connections.StopListen();
+        _server?.Stop();
+        _manager?.Stop();
         foreach (var host in new[] { _a, _b })
         {
             Directory.Delete(host.UserFolder, true);
@@ -106,14 +137,73 @@ public class ClusterSshTests : IDisposable
         return new SshNetStream(client);
     }
 
-    [Fact]
-    public void TrustedHostsOpenALinkOverSsh()
+    /// <summary>A joins B's running cluster over its two links to B, as a user's connect does.</summary>
+    private void JoinAToB()
     {
-        _b.Trust(_a, _writePort);
+        _b.Trust(_a, _writePort, _port);
+        _b.Cluster.InitCluster(Guid.NewGuid().ToString(), "cluster", SetupType.SingleDisplay, new IPEndPoint(IPAddress.Loopback, _port));
+        _b.Running = true;
+        _a.Security.RefreshSecurityState();
+        _b.Security.RefreshSecurityState();
+        Assert.True(_b.Connections.StartListen(_port));
 
-        using var link = LinkFromAToB();
+        Assert.Null(_a.Connections.NewConnect(new IPEndPoint(IPAddress.Loopback, _port), SetupType.SingleDisplay, "", CancellationToken.None, IsKnowhost: true));
+    }
 
-        Assert.Null(Record.Exception(() => MessageFramer.WriteCommand(link, HelloCommands.BuildHello(_a.Core, "", 0))));
+    private static BaseClusterCommand Next(Host host)
+    {
+        Assert.True(host.Received.TryTake(out var cmd, TimeSpan.FromSeconds(60)));
+        return cmd;
+    }
+
+    [Fact]
+    public void TrustedHostJoinsARunningClusterAndTheyExchangeCommands()
+    {
+        JoinAToB();
+
+        Assert.True(_b.Cluster.IsClientExist(_a.ClientId));
+        Assert.True(_a.Connections.Exist(_b.ClientId) && _b.Connections.Exist(_a.ClientId));
+        _a.Connections.Send(_b.ClientId, CommandFactory.CreateKeyboard(_b.Cluster.ClusterId, CommandKeyboard.Types.SubType.Keydown, VirtualKey.AnsiA));
+        Assert.Equal(VirtualKey.AnsiA, Next(_b).Keyboard.VkCode);
+        _b.Connections.Send(_a.ClientId, CommandFactory.CreateLeave(_b.Cluster.ClusterId, _b.ClientId));
+        Assert.Equal(_b.ClientId, Next(_a).Leave.LeaveClientId);
+    }
+
+    /// <summary>
+    /// B offers a file on its download server; A, a member of B's cluster, asks its download
+    /// manager for it, which fetches it over SFTP, signed in with the machine's key.
+    /// </summary>
+    [Fact]
+    public void ClusterMemberFetchesAnOfferedFileOverSftp()
+    {
+        JoinAToB();
+        var offered = Path.Combine(_b.UserFolder, "offered.txt");
+        File.WriteAllText(offered, "shared over sftp");
+        _server = new SshDownloadServer
+        {
+            Callback = new SshDownloadServer.SkvmCallback
+            {
+                Authenticate = e => _b.Security.IsKeyAuthorizedForClient(e.Username, e.PublicKey.KeyAlgorithmName, e.PublicKey.GetPublicKeyBytes().ToBase64()),
+            },
+        };
+        _server.Start(_contentPort);
+        _server.SetWhiteListPaths(new List<FileItem> { FileItem.GetByPath(offered) });
+        _manager = new SshDownloadManager();
+        _manager.Callback.IsValidClient = _a.Connections.Exist;
+        _manager.Callback.GetClientIp = _a.Connections.getRemotehostip;
+        _manager.Start(_contentPort);
+
+        Assert.NotEqual(0u, _manager.Request(_b.ClientId, new List<string> { offered }, _a.UserFolder));
+
+        var fetched = Path.Combine(_a.UserFolder, "offered.txt");
+        var deadline = DateTime.UtcNow.AddSeconds(60);
+        string text = null;
+        while (text != "shared over sftp" && DateTime.UtcNow < deadline)
+        {
+            Thread.Sleep(100);
+            try { text = File.ReadAllText(fetched); } catch (IOException) { }
+        }
+        Assert.Equal("shared over sftp", text);
     }
 
     [Theory]

@@ -74,8 +74,9 @@ namespace ClusterHost
 
         /// <summary>
         /// Lines without a hostname, key type or key are ignored. An entry with the same key type
-        /// and key replaces any earlier one whatever its hostname, so one key maps to one host. The
-        /// caller must hold _storeLock.
+        /// and key replaces any earlier one at another host or at the same endpoint, so one key
+        /// maps to one host; that host keeps it at each of its ports (a cluster link opens two).
+        /// The caller must hold _storeLock.
         /// </summary>
         private void AddEntry(KnownHostEntry newEntry)
         {
@@ -89,7 +90,8 @@ namespace ClusterHost
             System.Collections.Generic.List<KnownHostEntry> list = new System.Collections.Generic.List<KnownHostEntry>();
             foreach (KnownHostEntry entry in _knownHosts)
             {
-                if (entry.KeyType.Equals(newEntry.KeyType) && entry.Base64Key.Equals(newEntry.Base64Key))
+                if (entry.KeyType.Equals(newEntry.KeyType) && entry.Base64Key.Equals(newEntry.Base64Key)
+                    && (entry.Hostname.Equals(newEntry.Hostname) || !HostOf(entry.Hostname).Equals(HostOf(newEntry.Hostname))))
                 {
                     list.Add(entry);
                 }
@@ -100,6 +102,13 @@ namespace ClusterHost
                 _knownHosts.Remove(entry2);
             }
             _knownHosts.Add(newEntry);
+        }
+
+        /// <summary>"[pc1]" of "[pc1]:22"; a hostname without a port stands for itself.</summary>
+        private static string HostOf(string hostname)
+        {
+            int end = hostname.IndexOf(']');
+            return hostname.StartsWith("[") && end > 0 ? hostname.Substring(0, end + 1) : hostname;
         }
 
         public bool HasKnownHost(string host, int port, string keyType, string base64Key)

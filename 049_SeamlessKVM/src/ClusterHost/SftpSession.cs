@@ -819,7 +819,7 @@ namespace ClusterHost
                         path = path.Substring(1);
                     } else
                     {
-                        if (UserRootDirectory.EndsWith('\\')) path = UserRootDirectory + path; else path = UserRootDirectory + "\\" + path;
+                        if (UserRootDirectory.EndsWith(Path.DirectorySeparatorChar)) path = UserRootDirectory + path; else path = UserRootDirectory + Path.DirectorySeparatorChar + path;
                     }
                 }
             } 
