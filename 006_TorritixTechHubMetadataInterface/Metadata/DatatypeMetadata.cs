@@ -64,5 +64,15 @@ public class AnalysisDatatypeMetadata(DatatypeId id, string name, Version versio
     {
     }
 
+    /// <summary>
+    /// The spelling of the analysis datatypes that name their arguments as the base metadata does, with filename and
+    /// dependencyRules.
+    /// </summary>
+    public AnalysisDatatypeMetadata(DatatypeId datatypeId, string datatypeName, Version typeVersion, CommodityType commodityType,
+        DatatypeState datatypeState, string filename, IList<DependencyRulesBase> dependencyRules)
+        : this(datatypeId, datatypeName, typeVersion, commodityType, datatypeState, filename, (IEnumerable<DependencyRulesBase>)dependencyRules)
+    {
+    }
+
     public IEnumerable<DependencyRulesBase> DependencyRules { get; } = dependencies?.ToArray() ?? [];
 }
