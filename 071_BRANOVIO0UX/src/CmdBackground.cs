@@ -1443,7 +1443,7 @@ namespace BRANOVIO._0_UX
                                             {
                                                 // Created on the UI thread the first time, then
                                                 // reused by later OSD commands.
-                                                dmsUx = new global::DorreTia.Utility.MMS.DDMMMSUX(cli);
+                                                dmsUx = new DorreTia.Utility.MMS.DDMMMSUX(cli);
                                             }
 
                                             lock (dmsUx)
@@ -1483,7 +1483,7 @@ namespace BRANOVIO._0_UX
                                     {
                                         if (dmsUx == null)
                                         {
-                                            dmsUx = new global::DorreTia.Utility.MMS.DDMMMSUX(cli);
+                                            dmsUx = new DorreTia.Utility.MMS.DDMMMSUX(cli);
                                         }
 
                                         lock (dmsUx)

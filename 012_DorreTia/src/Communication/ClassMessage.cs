@@ -173,5 +173,13 @@ namespace DorreTia.Communication
         /// </summary>
         public const Int32 WM_HOTKEY = 0x0312;     //786
         public const Int32 WM_SYSCOMMAND = 0x0112; //274
+
+        /// <summary>
+        /// The keys of a message's entries.
+        /// </summary>
+        public static class Key
+        {
+            public const string Job = "Job";
+        }
     }
 }

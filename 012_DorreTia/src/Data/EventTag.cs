@@ -52,5 +52,9 @@ namespace DorreTia.Data
         app_heart_beat = 0x2B,
         app_one_time_ping = 0x2C,
         app_telemetry = 0x2D,
+        // The UI's (071) tags.
+        Application_Setting = ApplicationSettings,
+        TabVisit = 0x2E,
+        OtherSetting = 0x2F,
     }
 }

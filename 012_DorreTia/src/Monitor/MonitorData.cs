@@ -97,6 +97,13 @@ namespace DorreTia.Monitor
         Instance_DDMGen3 = 5,
         none = 6,
         vcpinputselect = 7,
+        // The UI's (071) names: no limit, a monitor whose settings are exported and imported (.mms),
+        // one that manages its own firmware, and one whose restored settings are written without
+        // reading them back.
+        NONE = none, Ready = FullAccess,
+        DDMMMS = 8,
+        ModelSelfManaged = 9,
+        NOVERIFY = 10,
     };
     public enum MonitorHDRType
     {

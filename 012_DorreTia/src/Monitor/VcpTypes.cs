@@ -62,5 +62,25 @@ namespace DorreTia.Monitor
         AssetManageryear = 0xFA,
         LCDIfDebug = 0xFB,
         VCP_AA = 0xFC,
+        // The UI's (071) names for the codes above.
+        InputSource = 0x60, OsdLanguage = 0xCC, orientationVCP = 0xAA, OSDRotation = 0xFD,
+        ColorTemperature = 0x14, ColorPresetFloweVCP = 0xDC, TARGET_VCP_PICTURE_PALETTE = 0xDC,
+        HardwareHistogramVCP = 0xF0, VCPE2 = 0xE2, VCP_F1 = 0xF1, AutoBrightness = 0xE1, BrightnessContrast = 0x13,
+        InputSelectFlagA = 0xE5, InputSelectFlagB = 0xE6, InputSourceA = 0xE7, InputSourceB = 0xE8, InputSourceC = 0xE9,
+        UpstreamCtrl = 0xE7, TARGET_LM_4K2K_SMART_HDR_TWO = 0xF4, TARGET_VCP_9BIT_PARAMETER = 0xE9,
+        // The video-swap page's names: the PxP state, the mode (0xE9), the windows' inputs (0xE8)
+        // and the swap command (0xE5).
+        APPLE_VendorSpecific_PowerKey_Operating_Point = 0xEA, APPLE_VendorSpecific_Sleep_Mode_By_UI_App = 0xE9,
+        APPLE_VendorSpecific_LocalController_Major_FW_Version = 0xE8, APPLE_VendorSpecific_Execute_PxP_Command = 0xE5,
+        // Codes that only the UI's restore of saved settings names, with no number given in any
+        // file: unused codes of the maker's range, one each.
+        orientateOSDVCP = 0xFE,
+        RequestResetOneVCP = 0xFF,
+        DSCControlForE3417HandE4317H = 0xDE,
+        DSCControlForE2417HandE2717H = 0xDD,
+        DSCSwitchForP24V2 = 0xDB,
+        DSCSwitchForP27V2 = 0xDA,
+        ManufacturerSpecificLowBVCP = 0xD9,
+        ManufacturerSpecificLowBV2AndforE2724HAndE2424HL = 0xD8,
     }
 }

@@ -30,6 +30,13 @@ namespace DorreTia.Utility
             Failed = -1,
             PortConflict = -2,
             UnAdminPrivilege = -3
+            ,
+            // The UI's (071) names; a second instance exits with these codes.
+            none = None, DoNothing = None, success = Success, failure = Failed, conflictSwitch = PortConflict,
+            Conflict = PortConflict, administrator = UnAdminPrivilege, NoPermission = UnAdminPrivilege,
+            unknown = -4,
+            Redundant = -5,
+            TooManyDdmRunning = -6,
         }
 
         /// <summary>

@@ -17,6 +17,8 @@ namespace DorreTia.Utility
             Yes = 1,
             No = 2,
             NotChinaSKU = 3,
+            // The UI's (071) names: not asked yet, and refused.
+            NotAsking = Unknow, Denied = No,
         }
 
         public enum Languages

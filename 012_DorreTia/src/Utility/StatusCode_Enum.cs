@@ -125,6 +125,11 @@ namespace DorreTia.Utility
         KVMPageUSB6,
         KVMPageUSB7,
         KVMPageUSB8
+        ,
+        // The UI's (071) names: the USB KVM page, the page shown now, and the network KVM settings.
+        UsbKVMPage = KVMPageMain, StatusPageUSB2 = KVMPageUSB2, StatusPageUSB4 = KVMPageUSB4,
+        StatusCurrent,
+        NkvmSettingPage,
     }
 
     public enum LayoutStatus
@@ -151,6 +156,9 @@ namespace DorreTia.Utility
         RightDown,
         LeftDown,
         LeftUp
+        ,
+        // The UI's (071) names.
+        TopRight = RightUp, BottomRight = RightDown, BottomLeft = LeftDown, TopLeft = LeftUp
     }
 
     public enum ParseISPLogRes : byte
@@ -169,6 +177,7 @@ namespace DorreTia.Utility
         PBP2Windows,
         PBP3Windows,
         PBP4Windows,
+        FULL = Full,
     }
 
     public enum ToastMsg
@@ -260,7 +269,9 @@ namespace DorreTia.Utility
         USBC3 = 0x0A,
         USBC4 = 0x0B,
         Thunderbolt1 = 0x0C,
-        Thunderbolt2 = 0x0D                    
+        Thunderbolt2 = 0x0D
+        ,
+        None = NONE                    
     }
     
     /// <summary>
@@ -300,5 +311,15 @@ namespace DorreTia.Utility
         // The UI's names: no table given, and "keep the current table" in a hotkey box.
         Default = None,
         FN_Switch_ToShortcuMenu = 0x1A,
+        // The UI's (071) names for the tables above, and the functions only its hotkey boxes name.
+        NULL = None, Undefine = None, MaxValue = None, FuncNameShowMenu = MainMenu,
+        SOURCE2 = NetworkKVMToggleInputSource, hhkFistYKeyboardSwitch = NetworkKVMToggleInputSource,
+        FN_InputSwitch_DP0 = 0x1B,
+        FN_InputSwitch_HDMI1 = 0x1C,
+        FN_Go_2_KVM = 0x1D,
+        FN_BKVirtualEQ = 0x1E,
+        KVM_OSD = 0x1F,
+        NetworkKVM = 0x20,
+        Action1 = 0x21,
     }
 }

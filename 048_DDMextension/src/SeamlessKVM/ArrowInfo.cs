@@ -27,6 +27,10 @@ namespace DDMextension.SeamlessKVM
             LeftDown,
             RightUp,
             RightDown,
+            // The UI's (071) names.
+            Up_1 = Up1, Up_2 = Up2, Up_3 = Up3, Down_1 = Down1, Down_2 = Down2, Down_3 = Down3,
+            Left_1 = Left1, Left_2 = Left2, Left_3 = Left3, Right_1 = Right1, Right_2 = Right2, Right_3 = Right3,
+            UL = LeftUp, DL = LeftDown, UR = RightUp, DR = RightDown,
         }
         public Direction Direct;
         public int SwappedPosition;

@@ -45,6 +45,22 @@ namespace DDMextension.SeamlessKVM
             ConnectLocalhost,
             WrongClient,
             ConnectNoSuitableAuth,
+            // The UI's (071) names for the results above.
+            Successful = Success, ERROR_CONNECT = Fail, AuthFailed = ConnectAuthFailed, ErrorWrongPinCode = ConnectAuthFailed,
+            Need_Pincode = NeedAuth, ERRNeedPin = NeedAuth, PasswordRequired = NeedAuth, ConnectionPinCodeRequest = NeedAuth,
+            Timeout = ConnectTimeout, ErrorConnectTimeout = ConnectTimeout, VersionMismatch = IncompatibleProcotol,
+            ERRAlreadyInCluster = AlreadyConnected, ErrorDeviceAlreadyInCluster = AlreadyConnected,
+            Duplicate = DuplicateSystemId, Duplicate_Device_Name = DuplicateSystemId, PCNotOnline = NotActiveClient,
+            ConnectToOfflineClient = ClientNotOffline, ConnectToNonDefClusterPC = WrongCluster, Exceptionally = UnknownError,
+            // Results that the UI tells apart and the engine doesn't report yet.
+            AlreadyHost, CaptureSchedulerAcquireFail, CaptureSchedulerPauseFail, ClientReject, ConnectPeerIpFailed,
+            ConnectionBlocked, ConnectionClosed, ConnectionRefused, CurrentlyInCall, DDMClientVersionMismatch,
+            DDMServerVersionMismatch, DeviceRedundancyAlreadyExists, ErrorCannotRemoveHost, ErrorClusterRecreated,
+            ErrorDeviceRedundancyAlreadyExistsAsleep, ErrorDeviceRedundancyAlreadyExistsAwake,
+            ErrorDeviceRedundancyNotInClusterList, ErrorDeviceRedundancyNotInClusterListFound,
+            ErrorResumeConnectWithWrongMac, InValidIPAddress, RESPONSE_NO_PERMISSION, RESPONSE_NO_PERMISSION_SAME_VERSION,
+            SupportWindows10SP1AboveError, WlanEadError, WlanEncryptFailed, WlanInvalidCountryBand, WlanNotConfigured,
+            WlanP2pBusy, WlanUnSupported,
         };
 
         /// <summary>

@@ -34,6 +34,10 @@ namespace DDMextension.SeamlessKVM
         LeftBottom,
         RightBottom,
         Center,
+        /// <summary>
+        /// The UI's (071) name for the gear of a window that fills the display: drawn at the centre.
+        /// </summary>
+        all = Center,
     }
 
     /// <summary>
@@ -45,6 +49,8 @@ namespace DDMextension.SeamlessKVM
         RightTop,
         LeftBottom,
         RightBottom,
+        // The UI's (071) names: the icon on the right or the left.
+        R = RightTop, L = LeftTop,
     }
 }
 

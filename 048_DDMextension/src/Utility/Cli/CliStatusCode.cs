@@ -20,5 +20,13 @@ namespace DDMextension.Utility.Cli
         ExecuteFailure = 4,
         OtherFailure = 5,
         Failed = 6,
+        // The UI's (071) names: the same results under its spellings, and the results it reports itself.
+        success = Success, SucceedPassNoError = Success, fail = Failed,
+        CommandInvalid = InvalidCommand, ParameterInvalid = InvalidParameter,
+        FailedWrite = 7,
+        SWError = 8,
+        MonitorOutOfRange = 9,
+        NoMonitorFitConditions = 10,
+        ExecuteDisplayModelFail = 11,
     }
 }

@@ -145,6 +145,9 @@ namespace SeamlessKVM.Common
             InvalidParameter,
             Expired,
             ContentTransferDisabled,
+            // The UI's (071) names: a running download, and one whose cancel it has asked for.
+            DOWNLOADING = Running,
+            CANCELLING,
         }
     }
 

@@ -26,5 +26,22 @@ namespace SeamlessKVM.Common
         /// The name the PIN page joins a multi-display cluster under.
         /// </summary>
         Client = MultipleDisplays,
+        // The UI's (071) names for the same setups: its pages, its setup wizard and its add-PC page.
+        NONE = None, Single = SingleDisplay, Multiple = MultipleDisplays, MultipleDisplay = MultipleDisplays,
+        S_1_PC_1_01 = SingleDisplay, S_2_PC_2_01 = MultipleDisplays,
+        SameMonitor = SingleDisplay, DifferentMonitor = MultipleDisplays,
+        FullScreen = SingleDisplay, NetworkKvm = MultipleDisplays,
+        /// <summary>
+        /// The main page before a setup is chosen: it shows both setups.
+        /// </summary>
+        AutoSetup,
+        /// <summary>
+        /// A link opened from a PxP window by IP address with a PIN.
+        /// </summary>
+        TCP_PIN,
+        /// <summary>
+        /// A link opened from the IP dialog to a PC that allows automatic connection.
+        /// </summary>
+        AutoConnectAllow,
     };
 }

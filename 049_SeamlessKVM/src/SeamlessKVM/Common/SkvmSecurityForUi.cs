@@ -26,6 +26,8 @@ namespace SeamlessKVM.Common
             KeyExpired = 13,
             // State transited to illegal 
             KeyIllegal = 14,
+            // The UI's (071) names.
+            ShowPIN = ShowPinCode, HidePIN = HidePinCode, ForbidPIN = ForbidPinCode, WarningKeyExpired = KeyExpiredWarning,
         }
 
         /// <summary>
