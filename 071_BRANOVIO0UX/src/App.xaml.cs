@@ -11,6 +11,7 @@ using System.Reflection;
 using BRANOVIO._0_UX;
 using System.Runtime.InteropServices;
 using ModernWpf;
+using MessageBox = System.Windows.MessageBox;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Input;

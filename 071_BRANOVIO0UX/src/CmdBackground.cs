@@ -17,6 +17,7 @@ using DorreTia.Monitor;
 using DDMextension.Utility.Cli;
 using DDMExtension.DDMHandler;
 using DDMextension.SeamlessKVM;
+using MainBackgroundStatus = DDMExtension.ClassMainBackground.MainBackgroundStatus;
 
 namespace BRANOVIO._0_UX
 {
@@ -770,7 +771,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.ReadAssetAttributes(item, ref assetAttrsReport);
+                                result = CliCmdHandler.ReadAssetAttributes(item, out assetAttrsReport);
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
                                     CliCmdHandler.OutputStatus(cmd, assetAttrsReport);
@@ -866,7 +867,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.ReadDecodedEDID(item, ref edidDecoded);
+                                result = CliCmdHandler.ReadDecodedEDID(item, out edidDecoded);
 
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
@@ -886,7 +887,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.ReadMonitorActiveHours(item, ref activeHours);
+                                result = CliCmdHandler.ReadMonitorActiveHours(item, out activeHours);
 
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
@@ -906,7 +907,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.ReadManufacturedDate(item, ref manufacturedDate);
+                                result = CliCmdHandler.ReadManufacturedDate(item, out manufacturedDate);
 
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
@@ -926,7 +927,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.ReadTechnologyType(item, ref technologyType);
+                                result = CliCmdHandler.ReadTechnologyType(item, out technologyType);
 
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
@@ -972,7 +973,7 @@ namespace BRANOVIO._0_UX
                                 foreach (MonitorInfo info in monitorInfos)
                                 {
                                     // only support native monitor
-                                    result = CliCmdHandler.ReadSerialNumber(info, ref serialNumber);
+                                    result = CliCmdHandler.ReadSerialNumber(info, out serialNumber);
                                     if (result == CliStatusCode.SucceedPassNoError)
                                     {
                                         CliCmdHandler.OutputStatus(cmd, serialNumber);
@@ -995,7 +996,7 @@ namespace BRANOVIO._0_UX
                                 foreach (MonitorInfo info in monitorInfos)
                                 {
                                     // only support native monitor
-                                    result = CliCmdHandler.ReadServiceTag(info, ref serviceTag);
+                                    result = CliCmdHandler.ReadServiceTag(info, out serviceTag);
                                     if (result == CliStatusCode.SucceedPassNoError)
                                     {
                                         CliCmdHandler.OutputStatus(cmd, serviceTag);
@@ -1126,7 +1127,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.ReadUsbCPrioritization(item, cmd, ref usbBPriority);
+                                result = CliCmdHandler.ReadUsbCPrioritization(item, cmd, out usbBPriority);
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
                                     CliCmdHandler.OutputStatus(cmd, usbBPriority);
@@ -1182,7 +1183,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.ReadAudioProfile(item, ref audioProfile);
+                                result = CliCmdHandler.ReadAudioProfile(item, out audioProfile);
 
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
@@ -1219,7 +1220,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.ReadDisplayMode(item, ref displayMode);
+                                result = CliCmdHandler.ReadDisplayMode(item, out displayMode);
 
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
@@ -1251,7 +1252,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.ReadOrientation(item, ref orientation);
+                                result = CliCmdHandler.ReadOrientation(item, out orientation);
 
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
@@ -1327,7 +1328,7 @@ namespace BRANOVIO._0_UX
                             var matchMonitorInfoList = cmd.GetMonitorInfosFitPreindexAndServicetag(monitorInfos);
                             foreach (var item in matchMonitorInfoList)
                             {
-                                result = CliCmdHandler.DebugRead(item, cmd, ref valueString);
+                                result = CliCmdHandler.DebugRead(item, cmd, out valueString);
                                 if (result == CliStatusCode.SucceedPassNoError)
                                 {
                                     CliCmdHandler.OutputStatus(cmd, valueString);

@@ -79,7 +79,7 @@ namespace BRANOVIO._0_UX
         
         public System.Windows.Window GetCurrentShowWindow()
         {
-            var res = FullUIForm;
+            System.Windows.Window res = FullUIForm;
             // Windows are searched from the last opened backwards, so the newest matching window
             // wins. BasicUI and MainMenu count only when curPage matches them. Without a match the
             // result is FullUIForm, which is null before CreateMainMenu.

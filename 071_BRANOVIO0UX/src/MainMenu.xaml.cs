@@ -34,6 +34,7 @@ using DDMextension;
 using DorreTia.Monitor;
 using DorreTia.UISetting;
 using System.Windows.Automation;
+using MainBackgroundStatus = DDMExtension.ClassMainBackground.MainBackgroundStatus;
 
 namespace BRANOVIO._0_UX
 {
@@ -205,7 +206,7 @@ namespace BRANOVIO._0_UX
         {
             IntPtr window1Handle = new WindowInteropHelper(window).Handle;
             NativeStructures.RECT rect = default;
-            NativeMethods.GetWindowRect(window1Handle, ref rect);
+            NativeMethods.GetWindowRect(window1Handle, out rect);
             var source = PresentationSource.FromVisual(window);
             if (source?.CompositionTarget != null)
             {

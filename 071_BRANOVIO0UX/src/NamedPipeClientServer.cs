@@ -17,6 +17,7 @@ using System.Security.Principal;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using MainBackgroundStatus = DDMExtension.ClassMainBackground.MainBackgroundStatus;
 
 namespace BRANOVIO._0_UX
 {
@@ -213,7 +214,7 @@ namespace BRANOVIO._0_UX
                             continue;
                         }
                         string consoleString = string.Empty;
-                        if (DDMNetworkAppSettings.ProcessCLICmds(cmd, ref consoleString, ref cliResult))
+                        if (DDMNetworkAppSettings.ProcessCLICmds(cmd, ref consoleString, out cliResult))
                         {
                             if (npti == null)
                             {

@@ -52,6 +52,20 @@ namespace BRANOVIO._0_UX {
             }
         }
 
+        /// <summary>
+        /// Whether this PC is in an online network KVM session.
+        /// </summary>
+        public bool IsSessionOnline() => SKvmControl.GetInstance()?.IsOnline() ?? false;
+
+        /// <summary>
+        /// Whether Windows waits for a restart to finish its updates (then the session may end).
+        /// </summary>
+        public bool IsRebootRequired()
+        {
+            using var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\RebootRequired");
+            return key != null;
+        }
+
         private DDMextension.Utility.IMonitorLocationUtils _IMonitorLocationUtils;
         public SKvmUIControlHandler(DDMextension.Utility.IMonitorLocationUtils monitorLocationUtils) {
             InitializeUIComponent();

@@ -72,6 +72,26 @@ namespace DorreTia.Communication
         }
 
         /// <summary>
+        /// The UI's message to the background window: the same message object, handed to the
+        /// background's request handler in this process.
+        /// </summary>
+        public static void sendMessage2Winform(TargetJob job, Int32 param1, Int32 param2, Object obj = null)
+        {
+            MessageObject message = new MessageObject()
+            {
+                job = job,
+                param1 = param1,
+                param2 = param2,
+                obj = obj
+            };
+
+            CommunityDataStruct data = new CommunityDataStruct();
+            data.AddVal("Job", (byte)TargetJob.MessageObject);
+            data.AddVal("message", Serialize(message));
+            UI2WinformCommunication.GetInstance().Send(data);
+        }
+
+        /// <summary>
         /// Telemetry goes out as a Send package; every failure is swallowed so telemetry can never
         /// interrupt the caller.
         /// </summary>

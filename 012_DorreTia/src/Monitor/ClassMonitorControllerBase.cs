@@ -336,6 +336,11 @@ namespace DorreTia.Monitor
 
         public static ClassMonitorInfo GetInstance() => _instance;
 
+        /// <summary>
+        /// The model name of the monitor the main window shows.
+        /// </summary>
+        public static string currentMonitorName { get; set; } = "";
+
         public MonitorInfo[] monitorInfos => ClassMonitorControllerBase.GetInstance()?.MonitorInfos;
 
         public int iCurrentMonitorSelectIndex
@@ -400,5 +405,11 @@ namespace DorreTia.Utility
         public static int lasterMonitorIndex;
 
         public bool bTestMode { get; set; }
+
+        /// <summary>
+        /// How soon a single-key hotkey box and the video-swap panel take the same input again.
+        /// </summary>
+        public static readonly TimeSpan HotekeyInvokeDelay = TimeSpan.FromMilliseconds(500);
+        public static readonly TimeSpan VideoSwapInvokeDelay = TimeSpan.FromMilliseconds(500);
     }
 }

@@ -33,6 +33,18 @@ namespace DorreTia.Monitor
         public LimitedSWType bLimitedSW { get; set; } = LimitedSWType.none;
         public int iLimitedSWRetryTimes { get; set; }
         public bool IsWindowsHDROn { get; set; }
+
+        /// <summary>
+        /// HDR: the monitor lists its HDR control (VCP 0xF4) or reports smart HDR.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public bool IsMonitorSupportHDR => CapsDataMap.ContainsKey("F4") || ColorInfos.bSupportSHDR;
+
+        /// <summary>
+        /// USB-C prioritization: the same capability that the command line's read of it needs.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public bool IsMonitorSupportUsbCPrioritization => DorreTia.Utility.MISCLibrary.GetVCPEACapability(this) == VCPEACapability.NewVersion;
         public bool IsMonitorSupportAudioProfiles { get; set; }
         public List<int> MatrixControlID { get; set; }
         public object[] ColorArray { get; set; }
@@ -105,6 +117,8 @@ namespace DorreTia.Monitor
         private readonly Dictionary<VcpTypes, VCPValue> _values = new Dictionary<VcpTypes, VCPValue>();
         private readonly object _lock = new object();
 
+        public VCPValue GetVCPValue(byte code) => GetVCPValue((VcpTypes)code);
+
         public VCPValue GetVCPValue(VcpTypes type)
         {
             lock (_lock)
@@ -156,6 +170,9 @@ namespace DorreTia.Monitor
     {
         public int Code { get; set; }
         public List<int> Values { get; set; } = new List<int>();
+
+        [Newtonsoft.Json.JsonIgnore]
+        public List<int> Value => Values;
 
         public VCP()
         {

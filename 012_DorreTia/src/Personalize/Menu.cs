@@ -13,5 +13,8 @@ namespace Personalize
         KVM = 5,
         Audio = 6,
         WebCam = 7,
+        // The menu launcher's (071) pages.
+        AutoKVM = 8,
+        EcoPower = 9,
     }
 }

@@ -42,6 +42,12 @@ namespace DorreTia.Utility
         public List<VCP> VCPs { get; set; } = new List<VCP>();
 
         /// <summary>
+        /// The user's standing answer to applying imported settings to this monitor: null while
+        /// the user is still asked each time.
+        /// </summary>
+        public bool? ApplicationSettingsImport { get; set; }
+
+        /// <summary>
         /// The number of layouts that the most-recently-used list keeps.
         /// </summary>
         public const int LayoutMRUCount = 5;
@@ -168,6 +174,28 @@ namespace DorreTia.Utility
         public static bool isProjectInExtend(string model, string serviceTag) => Get(model, serviceTag, e => e.ProjectInExtend, false);
         public static bool getProjectInExtend(string model, string serviceTag) => isProjectInExtend(model, serviceTag);
         public static bool setProjectInExtend(string model, string serviceTag, bool on) => Set(model, serviceTag, e => e.ProjectInExtend = on);
+        public static bool isApplicationSettingsImportDoNotPrompt(string model, string serviceTag) => Get(model, serviceTag, e => e.ApplicationSettingsImport.HasValue, false);
+        public static bool isApplicationSettingsImportYesOrNo(string model, string serviceTag) => Get(model, serviceTag, e => e.ApplicationSettingsImport ?? false, false);
+        public static bool setApplicationSettingsImportYesOrNo(string model, string serviceTag, bool yes) => Set(model, serviceTag, e => e.ApplicationSettingsImport = yes);
+
+        /// <summary>
+        /// After user settings are imported: each desktop's recently used profiles keep only the
+        /// imported profiles, and its profiles only those too.
+        /// </summary>
+        public static bool sortoutLayoutMRUAndProfiles(List<int> custLayoutIds, List<int> profileIds)
+        {
+            lock (Lock)
+            {
+                if (!Restore())
+                    return false;
+                foreach (var desktop in allSettings.Values.SelectMany(e => e.EasyArrangement?.Desktops ?? new List<EADesktopSettings>()))
+                {
+                    desktop.ProfileMRU?.RemoveAll(id => !profileIds.Contains(id));
+                    desktop.Profiles?.RemoveAll(p => !profileIds.Contains(p.ID));
+                }
+                return Store();
+            }
+        }
         public static int getPowerNap(string model, string serviceTag) => Get(model, serviceTag, e => e.PowerNap, 0);
         public static bool setPowerNap(string model, string serviceTag, int state) => Set(model, serviceTag, e => e.PowerNap = state);
         public static List<int> getMeunLauncherItem(string model, string serviceTag) => Get(model, serviceTag, e => e.MenuLauncherItems?.ToList(), null);

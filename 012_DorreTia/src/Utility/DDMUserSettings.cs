@@ -57,6 +57,7 @@ namespace DorreTia.Utility
         public bool LockRotate { get; set; }
         public bool ImportPermission { get; set; } = true;
         public string OTANextCheckTime { get; set; } = "";
+        public string LastImportedMonitor { get; set; } = "";
 
         public DDMUserSettings()
         {
@@ -213,8 +214,11 @@ namespace DorreTia.Utility
         public static bool isLockRotate() => Get(s => s.LockRotate, false);
         public static bool setLockRotate(bool on) => Set(s => s.LockRotate = on);
         public static bool setImportPermission(bool on) => Set(s => s.ImportPermission = on);
+        public static bool isImportRequirePermission() => Get(s => s.ImportPermission, true);
+        public static bool setLastImportedMonitor(string monitor) => Set(s => s.LastImportedMonitor = monitor);
+        public static List<EAProfile> getProfiles() => Get(s => s.Profiles.ToList(), new List<EAProfile>());
         public static string getOTANextCheckTime() => Get(s => s.OTANextCheckTime, "");
-        public static bool SetOTANextCheckTime(string time) => Set(s => s.OTANextCheckTime = time);
+        public static bool SetOTANextCheckTime(string time = "") => Set(s => s.OTANextCheckTime = time);
     }
 
     /// <summary>
@@ -259,6 +263,7 @@ namespace DorreTia.Utility
     /// </summary>
     public class EAProfile
     {
+        public int ID { get; set; }
         public string Name { get; set; }
         public int LayoutID { get; set; }
     }

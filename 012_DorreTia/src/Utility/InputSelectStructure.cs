@@ -10,6 +10,21 @@ namespace DorreTia.Utility
     {
         public int mode { get; set; }
         public int windowCount { get; set; }
+
+        /// <summary>
+        /// The label a layout list shows under the mode.
+        /// </summary>
+        public string percentHint { get; set; } = "";
+
+        /// <summary>
+        /// The mode's picture in a layout list; a mode without one is left out of the list.
+        /// </summary>
+        public string PIPPBPImageLocation { get; set; } = "";
+
+        /// <summary>
+        /// The corner of a PIP mode's small window.
+        /// </summary>
+        public PIPPosition PIPPosition { get; set; } = PIPPosition.RightDown;
         public string name { get; set; }
     }
 
@@ -29,6 +44,7 @@ namespace DorreTia.Utility
                 {
                     mode = g.Key,
                     name = g.First().ToString(),
+                    PIPPBPImageLocation = $"PxP_{g.Key:X2}.png",
                     windowCount = g.Key == 0x21 || g.Key == 0x22 ? 2 : g.Key < 0x21 ? 0 : DdmCommon.VCP.VcpHelperMethods.PbpWindowCount(g.First()),
                 });
 

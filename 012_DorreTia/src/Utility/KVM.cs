@@ -4,6 +4,8 @@ namespace DorreTia.Utility.KVM
     {
         USB = 0,
         Network = 1,
+        // The network KVM page's (071) names.
+        USBKVM = USB, NetowrkKVM = Network,
     }
 
     /// <summary>

@@ -45,7 +45,7 @@ namespace DorreTia.Utility
     /// <summary>
     /// Maps an effective DPI to the Windows scale factor.
     /// </summary>
-    public static class CalMouseLocation
+    public static partial class CalMouseLocation
     {
         public static readonly Dictionary<int, float> DPImapping = new Dictionary<int, float>
         {

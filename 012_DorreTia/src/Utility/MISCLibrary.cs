@@ -14,7 +14,7 @@ namespace DorreTia.Utility
     /// display-configuration queries, and the ambient-light (ALS) and display-matrix sync that
     /// copies one monitor's VCP values to its peers.
     /// </summary>
-    public static class MISCLibrary
+    public static partial class MISCLibrary
     {
         public enum RunProcessReturnCode
         {
@@ -482,7 +482,7 @@ namespace DorreTia.Utility
 
         public static bool IsWindowsHDROn(MonitorInfo info) => GetWindowsHDRStatus(info, out var colorInfo) && colorInfo.advancedColorEnabled;
 
-        private static readonly uint[] DpiValues = { 100, 125, 150, 175, 200, 225, 250, 300, 350, 400, 450, 500 };
+        private static readonly uint[] DpiValues = NativeStructures.DpiVals;
 
         public static bool GetDPIScalingInfo(MonitorInfo info, out NativeStructures.DPIScalingInfo scaling)
         {
@@ -584,6 +584,11 @@ namespace DorreTia.Utility
         {
             if (widthHeight == null || widthHeight.Count < 2 || !int.TryParse(widthHeight[0], out var width) || !int.TryParse(widthHeight[1], out var height))
                 return false;
+            return WriteResolution(info, width, height);
+        }
+
+        public static bool WriteResolution(MonitorInfo info, int width, int height)
+        {
             var mode = GetDEVMODE(info);
             mode.dmPelsWidth = width;
             mode.dmPelsHeight = height;
@@ -595,6 +600,11 @@ namespace DorreTia.Utility
         {
             if (refreshRate == null || refreshRate.Count < 1 || !int.TryParse(refreshRate[0], out var hz))
                 return false;
+            return WriteRefreshRate(info, hz);
+        }
+
+        public static bool WriteRefreshRate(MonitorInfo info, int hz)
+        {
             var mode = GetDEVMODE(info);
             mode.dmDisplayFrequency = hz;
             mode.dmFields = DM.DisplayFrequency;

@@ -25,6 +25,7 @@ namespace DorreTia.Utility
             DISPLAYCONFIG_DEVICE_INFO_GET_TARGET_PREFERRED_MODE = 3,
             DISPLAYCONFIG_DEVICE_INFO_GET_ADAPTER_NAME = 4,
             DISPLAYCONFIG_DEVICE_INFO_GET_ADVANCED_COLOR_INFO = 9,
+            DISPLAYCONFIG_DEVICE_INFO_SET_ADVANCED_COLOR_STATE = 10,
             DISPLAYCONFIG_DEVICE_INFO_GET_DPI_SCALE = unchecked((uint)-3),
             DISPLAYCONFIG_DEVICE_INFO_SET_DPI_SCALE = unchecked((uint)-4),
         }
@@ -67,6 +68,14 @@ namespace DorreTia.Utility
             public uint bitsPerColorChannel;
             public bool advancedColorSupported => (value & 0x1) != 0;
             public bool advancedColorEnabled => (value & 0x2) != 0;
+            public bool advancedColorForceDisabled => (value & 0x4) != 0;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct DISPLAYCONFIG_SET_ADVANCED_COLOR_STATE
+        {
+            public DISPLAYCONFIG_DEVICE_INFO_HEADER header;
+            public uint value;
         }
 
         [StructLayout(LayoutKind.Sequential)]

@@ -14,17 +14,17 @@ namespace DDMExtension.DDMHandler
     /// the background's messages to the UI (RecieveEvent) and the UI's requests to the background
     /// (SendRequest2DLL).
     /// </summary>
-    public class DDMHandler
+    public partial class DDMHandler
     {
         private static DDMHandler _instance;
         private static readonly object _lock = new object();
 
-        public delegate void RecieveEventHandler(CommunityDataStruct args);
+        public delegate void DDMRecvDataHandler(CommunityDataStruct args);
 
         /// <summary>
         /// Messages that the background sends to the UI.
         /// </summary>
-        public event RecieveEventHandler RecieveEvent;
+        public event DDMRecvDataHandler RecieveEvent;
 
         public TelemetryHandler TelemetryHandler { get; } = new TelemetryHandler();
 

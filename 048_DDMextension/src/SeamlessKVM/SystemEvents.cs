@@ -50,7 +50,7 @@ namespace DDMextension.SeamlessKVM
         LeftBottom,
         RightBottom,
         // The UI's (071) names: the icon on the right or the left.
-        R = RightTop, L = LeftTop,
+        R, L,
     }
 }
 

@@ -993,6 +993,8 @@ namespace DDMExtension.Utility
 			return MISCLibrary.SetDisplayConfigSourceDpiScale(info, dpiPercent);
         }
 
+        public static bool SetDPIScaling(MonitorInfo info, uint dpiPercent) => SetDPIScaling(info, (int)dpiPercent);
+
 		private static List<int> GetMonitorsForMatrixWithoutScheduleOn(List<int> _origMid, ref List<string> _listForPrint)
 		{
 			List<int> ret = new List<int>(_origMid);

@@ -668,7 +668,7 @@ namespace SeamlessKVM
         /// While the core is stopped this returns a completed result of (false, 0, 0) instead of
         /// null, so callers can always await it.
         /// </summary>
-        public Task<AutoConnectResult> ResumeCurrentClusterWithInterface(string networkInterfaceId,CancellationToken ct)
+        public Task<AutoConnectResult> ResumeCurrentClusterWithInterface(string networkInterfaceId,CancellationToken ct = default)
         {
             if (!this._core.Running)
                 return Task.FromResult(new AutoConnectResult(false, 0, 0));
@@ -676,7 +676,7 @@ namespace SeamlessKVM
             return _core.ResumeAutoConnect(networkInterfaceId,ct);
         }
 
-        public Task<AutoConnectResult> ResumeAllRecentClustersWithInterface(string networkInterfaceId,CancellationToken ct,Transition transition = Transition.SkvmOn)
+        public Task<AutoConnectResult> ResumeAllRecentClustersWithInterface(string networkInterfaceId,CancellationToken ct = default,Transition transition = Transition.SkvmOn)
         {
             if (!this._core.Running)
                 return Task.FromResult(new AutoConnectResult(false, 0, 0));

@@ -118,10 +118,10 @@ namespace BRANOVIO._0_UX.UIComponent
             if (!isContainPage)
                 FormHandler.GetInstance().NavigationWindowShow = false;
             IntPtr intPtr;
-            intPtr = global::DorreTia.NativeMethods.GetCurrentProcess();
+            intPtr = global::DorreTia.Utility.NativeMethods.GetCurrentProcess();
             // Passing -1 for both sizes asks Windows to trim the process working set after the
             // window closes.
-            global::DorreTia.NativeMethods.SetProcessWorkingSetSize(intPtr, -1, -1);
+            global::DorreTia.Utility.NativeMethods.SetProcessWorkingSetSize(intPtr, -1, -1);
 
             ClassMessageBroker.UIEvent -= new ClassMessageBroker.UIHandler(UIEvent);
             MainMenu.onDelegate -= new MainMenu.onDelegateHandler(onChhildTask);

@@ -58,7 +58,7 @@ namespace BRANOVIO._0_UX.UIComponent
             MainMenu.onDelegate += onChhildTask;
             ClassMessageBroker.UIEvent += UIEvent;
 
-            EVRANOExtension.EVRANOHandler.EVRANOHandler.GetInstance().RecieveEvent += BasicRecieveEvent;
+            DDMExtension.DDMHandler.DDMHandler.GetInstance().RecieveEvent += BasicRecieveEvent;
 
             this.Closing += WindowBase_Closing;
 
@@ -162,8 +162,8 @@ namespace BRANOVIO._0_UX.UIComponent
 
             // The first call moves the window with a size one pixel off and no repaint, so the
             // second call with the real bounds counts as a change and redraws.
-            global::DorreTia.NativeMethods.MoveWindow(hWnd, rect.Left + 1, rect.Top, rect.Width - 1, rect.Height, false);
-            global::DorreTia.NativeMethods.MoveWindow(hWnd, rect.Left, rect.Top, rect.Width, rect.Height, true);
+            global::DorreTia.Utility.NativeMethods.MoveWindow(hWnd, rect.Left + 1, rect.Top, rect.Width - 1, rect.Height, false);
+            global::DorreTia.Utility.NativeMethods.MoveWindow(hWnd, rect.Left, rect.Top, rect.Width, rect.Height, true);
         }
 
         public struct RECT
@@ -193,8 +193,8 @@ namespace BRANOVIO._0_UX.UIComponent
         {
             var handle = new WindowInteropHelper(window).Handle;
 
-            global::DorreTia.NativeStructures.RECT rect = default;
-            global::DorreTia.NativeMethods.GetWindowRect(handle, ref rect);
+            global::DorreTia.Utility.NativeStructures.RECT rect = default;
+            global::DorreTia.Utility.NativeMethods.GetWindowRect(handle, ref rect);
             
             var source = PresentationSource.FromVisual(window);
             if (source?.CompositionTarget != null)
@@ -311,12 +311,12 @@ namespace BRANOVIO._0_UX.UIComponent
             if (!isContainPage)
                 FormHandler.GetInstance().NavigationWindowShow = false;
             IntPtr intPtr;
-            intPtr = global::DorreTia.NativeMethods.GetCurrentProcess();
-            global::DorreTia.NativeMethods.SetProcessWorkingSetSize(intPtr, -1, -1);
+            intPtr = global::DorreTia.Utility.NativeMethods.GetCurrentProcess();
+            global::DorreTia.Utility.NativeMethods.SetProcessWorkingSetSize(intPtr, -1, -1);
 
             ClassMessageBroker.UIEvent -= new ClassMessageBroker.UIHandler(UIEvent);
             MainMenu.onDelegate -= new MainMenu.onDelegateHandler(onChhildTask);
-            EVRANOExtension.EVRANOHandler.EVRANOHandler.GetInstance().RecieveEvent -= BasicRecieveEvent;
+            DDMExtension.DDMHandler.DDMHandler.GetInstance().RecieveEvent -= BasicRecieveEvent;
 
             this.LocationChanged -= new System.EventHandler(WindowBase_LocationChanged);
         }

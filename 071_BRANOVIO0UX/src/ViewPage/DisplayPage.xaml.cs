@@ -230,7 +230,7 @@ namespace BRANOVIO._0_UX.ViewPage
             if (monitorInfo != null)
             {
                 DPIScalingInfo dpiScalingInfo = new DPIScalingInfo();
-                var bRet = MISCLibrary.GetDPIScalingInfo(monitorInfo, ref dpiScalingInfo);
+                var bRet = MISCLibrary.GetDPIScalingInfo(monitorInfo, out dpiScalingInfo);
                 if (bRet)
                 {
                     var dicScaleFactor = new Dictionary<ScaleSelectedItem, string>();
@@ -371,7 +371,7 @@ namespace BRANOVIO._0_UX.ViewPage
 
             if (isEnabled)
             {
-                if (MISCLibrary.GetWindowsHDRStatus(monitorInfo, ref colorInfo))
+                if (MISCLibrary.GetWindowsHDRStatus(monitorInfo, out colorInfo))
                 {
                     LogLine(LogLevel.Debug, $"{GetType().Name} {MethodBase.GetCurrentMethod()!.Name} advancedColorSupported={colorInfo.advancedColorSupported}, advancedColorForceDisabled={colorInfo.advancedColorForceDisabled}, advancedColorEnabled={colorInfo.advancedColorEnabled}");
                     if (colorInfo.advancedColorSupported)
@@ -670,7 +670,7 @@ namespace BRANOVIO._0_UX.ViewPage
             {
                 // Any earlier popup is closed and this dialog is hidden before new content is set,
                 // so the same CustomDialog instance can be shown again.
-                global::DorreTia.Utility.MISC.ClosePreviousPopup();
+                DorreTia.Utility.MISC.ClosePreviousPopup();
 
                 try
                 {
@@ -772,7 +772,7 @@ namespace BRANOVIO._0_UX.ViewPage
                     }
                 }
 
-                var cw = (UIComponent.CustomWindow)global::DorreTia.Utility.MISC.InitCustomWindowForShowDialog("DisplayAdvancedPage", -1);
+                var cw = (UIComponent.CustomWindow)DorreTia.Utility.MISC.InitCustomWindowForShowDialog("DisplayAdvancedPage", -1);
                 cw.Owner = formHandler.FullUIForm;
                 // When the dialog closes, the main form is told to clear its NavigationWindowShow
                 // flag.

@@ -928,7 +928,7 @@ namespace BRANOVIO._0_UX.ViewPage
 
                 // The window created here is not stored in the window field, so CloseChildWindow
                 // and the check above act only on a window stored earlier.
-                CustomWindow customWindow = (CustomWindow)global::DorreTia.Utility.MISC.InitCustomWindowForShowDialog("KVMConfigureScreenPage", -1);
+                CustomWindow customWindow = (CustomWindow)DorreTia.Utility.MISC.InitCustomWindowForShowDialog("KVMConfigureScreenPage", -1);
             
                 var dpTemp = this.window?.Parent as DependencyObject;
                 dpTemp?.SetValue(System.Windows.Controls.ContentPresenter.ContentProperty, null);

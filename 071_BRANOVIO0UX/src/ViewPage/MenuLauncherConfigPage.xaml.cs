@@ -15,6 +15,8 @@ using System.Windows.Threading;
 using System;
 using DorreTia.Data;
 using static DorreTia.Data.TelemEventData;
+using ApplicationSettings = DorreTia.Data.TelemEventData.ApplicationSettings;
+using Menu = Personalize.Menu;
 
 using DDMExtension.DDMHandler;
 

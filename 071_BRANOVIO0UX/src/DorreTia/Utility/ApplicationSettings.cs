@@ -20,6 +20,7 @@ using System.Runtime.CompilerServices;
 using Microsoft.Toolkit.Uwp.Notifications;
 using System.Windows.Threading;
 using DorreTia.Utility.Securiry;
+using MainBackgroundStatus = DDMExtension.ClassMainBackground.MainBackgroundStatus;
 
 namespace BRANOVIO._0_UX.DorreTia.Utility
 {

@@ -38,6 +38,7 @@ using Path = System.IO.Path;
 using ModernWpf;
 using ModernWpf.Controls;
 using DDMextension.SeamlessKVM;
+using MainBackgroundStatus = DDMExtension.ClassMainBackground.MainBackgroundStatus;
 
 
 namespace BRANOVIO._0_UX.DorreTia.Utility

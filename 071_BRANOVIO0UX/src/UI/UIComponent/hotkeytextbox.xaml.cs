@@ -202,7 +202,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent
                 }
                 else
                 {
-                    if (this.hk.getKeyExclusiveSpecial(keyPressedBar, ref id))
+                    if (this.hk.getKeyExclusiveSpecial(keyPressedBar, out id))
                     {
                         this.hk.key = (int)keyPressedBar;
                         this.hk.setKeyExclusiveSpecial(id);

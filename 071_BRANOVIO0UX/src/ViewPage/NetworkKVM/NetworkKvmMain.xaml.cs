@@ -111,18 +111,18 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		ExpKVMModeComboItem expKVMModeComboItem = null;
 		if (misc.isMonitorSupportNetworkKVM())
 		{
-			expKVMModeComboItem = new ExpKVMModeComboItem(KVM.KVMType.NetowrkKVM, LanguageLibrary.FindResourceString("NetworkKVM"));
+			expKVMModeComboItem = new ExpKVMModeComboItem(global::DorreTia.Utility.KVM.KVMType.NetowrkKVM, LanguageLibrary.FindResourceString("NetworkKVM"));
 			list.Add(expKVMModeComboItem);
 		}
 		if (misc.isMonitorSupportUSBUpStream() && !IsiMSTOn())
 		{
-			expKVMModeComboItem = new ExpKVMModeComboItem(KVM.KVMType.USBKVM, LanguageLibrary.FindResourceString("NetworkUSB"));
+			expKVMModeComboItem = new ExpKVMModeComboItem(global::DorreTia.Utility.KVM.KVMType.USBKVM, LanguageLibrary.FindResourceString("NetworkUSB"));
 			list.Add(expKVMModeComboItem);
 		}
 		KvmModeComboBox.ItemsSource = list;
 		((System.Windows.Controls.Primitives.Selector)(object)KvmModeComboBox).SelectedValuePath = "mode";
 		KvmModeComboBox.DisplayMemberPath = "displayString";
-		((System.Windows.Controls.Primitives.Selector)(object)KvmModeComboBox).SelectedValue = KVM.KVMType.NetowrkKVM;
+		((System.Windows.Controls.Primitives.Selector)(object)KvmModeComboBox).SelectedValue = global::DorreTia.Utility.KVM.KVMType.NetowrkKVM;
 		if (list.Count <= 1)
 		{
 			((UIElement)(object)KvmModeComboBox).IsEnabled = false;
@@ -144,7 +144,7 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		if (sender is System.Windows.Controls.ComboBox comboBox)
 		{
 			ExpKVMModeComboItem expKVMModeComboItem = (ExpKVMModeComboItem)((Selector)comboBox).SelectedItem;
-			KVM.KVMType mode = expKVMModeComboItem.mode;
+			global::DorreTia.Utility.KVM.KVMType mode = expKVMModeComboItem.mode;
 			KVMSetting usbKvmSetting = this.GetUsbKvmSetting();
 			if (usbKvmSetting == null)
 			{
@@ -157,9 +157,9 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 				return;
 			}
 			setting.KVMMode = mode;
-			if (mode == KVM.KVMType.USBKVM)
+			if (mode == global::DorreTia.Utility.KVM.KVMType.USBKVM)
 			{
-				MISCEX.SetNetworkKVMOn(enable: false);
+				MISCEX.SetNetworkKVMOn(false);
 				this.UsbKvmModeSelected?.Invoke(this, e);
 			}
 		}
@@ -467,8 +467,8 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 			{
 				return;
 			}
-			DDMNetworkKVMSettings.setNetowrkKVMOn(isNetworkKVMOn: true);
-			DDMNetworkUserSettings.setNetworkKVMOn(isNetwrokKVMOn: true);
+			DDMNetworkKVMSettings.setNetowrkKVMOn(true);
+			DDMNetworkUserSettings.setNetworkKVMOn(true);
 			StartSKvm();
 			if (_setup == SKvmSetup.SingleDisplay || _setup == SKvmSetup.MultipleDisplay)
 			{
@@ -487,8 +487,8 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 	/// </summary>
 	private async void KvmToggleButton_OffClick()
 	{
-		DDMNetworkUserSettings.setNetworkKVMOn(isNetwrokKVMOn: false);
-		DDMNetworkKVMSettings.setNetowrkKVMOn(isNetworkKVMOn: false);
+		DDMNetworkUserSettings.setNetworkKVMOn(false);
+		DDMNetworkKVMSettings.setNetowrkKVMOn(false);
 		DDMSKvmSystemManager.GetInstance().StopSKVM();
 		await Task.Delay(2000);
 		DDMSKvmSystemManager.GetInstance().DisableNkvmOrCloseApp();
@@ -512,7 +512,7 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 			{
 				((UIElement)(object)ClientListView.AddPC_Tooltip).Visibility = Visibility.Visible;
 				ClusterNameNone = true;
-				DDMNetworkKVMSettings.setNetworkKVMHintShowed(isShowed: true);
+				DDMNetworkKVMSettings.setNetworkKVMHintShowed(true);
 				string text = LanguageLibrary.FindResourceString("ClusterNameNone");
 				text = ((text == null) ? "" : text);
 				((ContentControl)(object)ClientListView.AddPC_Tooltip).Content = text;
@@ -699,7 +699,7 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		if (ClusterNameNone && DDMNetworkKVMSettings.isNetworkKVMHintShowed())
 		{
 			((UIElement)(object)ClientListView.AddPC_Tooltip).Visibility = Visibility.Collapsed;
-			DDMNetworkKVMSettings.setNetworkKVMHintShowed(isShowed: false);
+			DDMNetworkKVMSettings.setNetworkKVMHintShowed(false);
 		}
 	}
 

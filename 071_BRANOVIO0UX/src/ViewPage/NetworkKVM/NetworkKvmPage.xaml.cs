@@ -18,6 +18,7 @@ using System.Windows.Markup;
 using SeamlessKVM;
 using SeamlessKVM.Common;
 using System.Windows.Threading;
+using MainBackgroundStatus = DDMExtension.ClassMainBackground.MainBackgroundStatus;
 
 namespace BRANOVIO._0_UX.ViewPage.NetworkKVM
 {

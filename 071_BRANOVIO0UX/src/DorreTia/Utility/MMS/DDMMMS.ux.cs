@@ -125,7 +125,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility.MMS
 
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                MISCEX.TelemetrySend(EventTag.Application_Setting, new ApplicationSettings { MMS = "Export", });
+                MISCEX.TelemetrySend(EventTag.Application_Setting, new TelemEventData.ApplicationSettings { MMS = "Export", });
 
                 // The work runs on a separate thread so the caller is not blocked while the
                 // monitor is read and the file is written.
@@ -387,7 +387,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility.MMS
 
             if (result == System.Windows.Forms.DialogResult.OK)
 			{
-                MISCEX.TelemetrySend(EventTag.Application_Setting, new ApplicationSettings { MMS = "Import", });
+                MISCEX.TelemetrySend(EventTag.Application_Setting, new TelemEventData.ApplicationSettings { MMS = "Import", });
 
                 Thread uiThread = new Thread(() =>
                 {

@@ -584,7 +584,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                 var msg = string.Empty;
                 try
                 {
-                    msg = Utility.LanguageLibrary.FindResourceString(resourceKey);
+                    msg = global::DorreTia.Utility.LanguageLibrary.FindResourceString(resourceKey);
                 }
                 catch (Exception)
                 {

@@ -1,3 +1,4 @@
+using DorreTia;
 using DorreTia.Utility;
 using SeamlessKVM;
 using SeamlessKVM.Common;

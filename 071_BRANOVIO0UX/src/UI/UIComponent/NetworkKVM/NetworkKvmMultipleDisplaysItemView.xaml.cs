@@ -12,6 +12,7 @@ using DDMextension.SeamlessKVM;
 using DorreTia.Utility;
 using FortifyUtils.BrokenAccess;
 using ModernWpf.Controls.Primitives;
+using SeamlessKVM;
 using SeamlessKVM.Common;
 
 namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM;

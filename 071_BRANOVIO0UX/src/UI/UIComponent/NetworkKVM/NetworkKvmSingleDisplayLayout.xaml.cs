@@ -342,7 +342,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                 if (window != null)
                     window.Close();
 
-                var _window = global::DorreTia.Utility.MISC.InitCustomWindowForShowDialog("NetworkKvmConfigureScreenPage");
+                var _window = DorreTia.Utility.MISC.InitCustomWindowForShowDialog("NetworkKvmConfigureScreenPage");
                 if (window?.Parent is DependencyObject parent) 
                 {
                     // remove WindowsFormsHost(form) from CustomWindow
