@@ -132,6 +132,12 @@ namespace ModernWpf.Controls
         public void Hide() => _popup.IsOpen = false;
     }
 
+    /// <summary>A button shown as a link.</summary>
+    public class HyperlinkButton : Button
+    {
+        public System.Uri NavigateUri { get; set; }
+    }
+
     /// <summary>A button that opens its Flyout when clicked.</summary>
     public class DropDownButton : Button
     {

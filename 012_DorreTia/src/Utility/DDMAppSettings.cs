@@ -44,6 +44,32 @@ namespace DorreTia.Utility
                 }
             }
         }
+
+        /// <summary>
+        /// Takes imported settings as this program's and writes them to the settings file.
+        /// </summary>
+        public static bool importAppSettings(DDMAppSettings settings)
+        {
+            if (settings == null || settings.IsAnyIllegal())
+                return false;
+            lock (Lock)
+            {
+                try
+                {
+                    if (ProgramDataHandler.GetSystmService() || MISCLibrary.IsSymbolic(FilePath))
+                        return false;
+                    Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                    File.WriteAllBytes(FilePath, TryCacheLogger.Encrypt(Encoding.UTF8.GetBytes(NewtonsoftJson.JsonConvert.SerializeObject(settings))));
+                    appSettings = settings;
+                    return true;
+                }
+                catch (Exception e)
+                {
+                    Logger.LogLine(LogLevel.Debug, "importAppSettings Exception:" + e.Message);
+                    return false;
+                }
+            }
+        }
     }
 }
 

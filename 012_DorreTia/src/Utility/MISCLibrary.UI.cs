@@ -39,16 +39,19 @@ namespace DorreTia.Utility
         /// <summary>
         /// The first element of the type below the given one in the visual tree, depth first.
         /// </summary>
-        public static T FindChild<T>(DependencyObject parent) where T : DependencyObject
+        public static T FindChild<T>(object parent) where T : class => FindVisualChild<T>(parent);
+
+        // The WPF types stay inside this body, so the class loads where WPF doesn't run.
+        private static T FindVisualChild<T>(object parent) where T : class
         {
-            if (parent == null)
+            if (parent is not DependencyObject element)
                 return null;
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
             {
-                var child = VisualTreeHelper.GetChild(parent, i);
+                var child = VisualTreeHelper.GetChild(element, i);
                 if (child is T found)
                     return found;
-                var below = FindChild<T>(child);
+                var below = FindVisualChild<T>(child);
                 if (below != null)
                     return below;
             }

@@ -194,7 +194,7 @@ namespace BRANOVIO._0_UX.UIComponent
             var handle = new WindowInteropHelper(window).Handle;
 
             global::DorreTia.Utility.NativeStructures.RECT rect = default;
-            global::DorreTia.Utility.NativeMethods.GetWindowRect(handle, ref rect);
+            global::DorreTia.Utility.NativeMethods.GetWindowRect(handle, out rect);
             
             var source = PresentationSource.FromVisual(window);
             if (source?.CompositionTarget != null)

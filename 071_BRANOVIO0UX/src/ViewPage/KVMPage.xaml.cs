@@ -14,6 +14,7 @@ using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Reflection;
 using KVMType = DorreTia.Utility.KVM.KVMType;
+using KVMPCParam = DorreTia.Utility.KVM.KVMPCParam;
 using DorreTia.Utility;
 using DorreTia.Data;
 using ModernWpf.SampleApp.ControlPages;

@@ -15,8 +15,6 @@ using System.Windows.Threading;
 using System;
 using DorreTia.Data;
 using static DorreTia.Data.TelemEventData;
-using ApplicationSettings = DorreTia.Data.TelemEventData.ApplicationSettings;
-using Menu = Personalize.Menu;
 
 using DDMExtension.DDMHandler;
 
@@ -40,6 +38,8 @@ namespace BRANOVIO._0_UX.ViewPage
 	using static DDMExtension.Utility.MISCEX;
 	using global::DorreTia.Data;
 	using static global::DorreTia.Data.TelemEventData;
+	using ApplicationSettings = global::DorreTia.Data.TelemEventData.ApplicationSettings;
+	using Menu = global::Personalize.Menu;
 
 	public partial class MenuLauncherConfigPage : Page
 	{
