@@ -1,16 +1,12 @@
 using Torritix.TechHub.Common.Attributes;
-using Torritix.TechHub.Common.Enums;
 using Torritix.TechHub.Common.Utilities.BaseClasses;
-using Torritix.TechHub.Common.Utilities.Models;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Exceptions;
 using Torritix.TechHub.Metadata;
-using Torritix.TechHub.Metadata.Data_Samples;
 using Google.Protobuf;
 
 namespace Torritix.TechHub.Plugins
 {
-    [DtpPlugin("{c521ac28-c9a2-4c63-aeb2-06e417bcd3d6}", "Power Management Analyzer Plugin", "Analyze the data related to Power Management")]
     public partial class PowerManagementAnalyzer : BaseAnalyzerPlugin
     {
         /// <summary>

@@ -4,7 +4,6 @@ namespace Torritix.TechHub.Plugins
     using Torritix.TechHub.Common.Attributes;
     using Torritix.TechHub.Common.Utilities.BaseClasses;
     using Torritix.TechHub.Datatypes;
-    using Torritix.TechHub.Plugins.PowerManagement;
     using Torritix.TechHub.Sdk.Common;
     using Torritix.TechHub.Sdk.Common.Identifiers;
 

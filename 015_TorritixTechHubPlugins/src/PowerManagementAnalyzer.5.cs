@@ -3,7 +3,6 @@ namespace Torritix.TechHub.Plugins;
 using Torritix.TechHub.AnalyticsDatatypes;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Common.Utilities.BaseClasses;
-using Torritix.TechHub.Common.Utilities.Consts;
 using Torritix.TechHub.Common.Utilities.Helpers;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Metadata;
@@ -21,10 +20,6 @@ using Torritix.TechHub.Metadata;
 /// cref="PowerSourceChangeEvent"/>, in addition to some system states.
 /// </para>
 /// </remarks>
-[DtpPlugin(
-    "{c521ac28-c9a2-4c63-aeb2-06e417bcd3d6}",
-    "Power Management Analyzer Plugin",
-    "Analyze the data related to Power Management")]
 public partial class PowerManagementAnalyzer : BaseAnalyzerPlugin
 {
     /// <summary>

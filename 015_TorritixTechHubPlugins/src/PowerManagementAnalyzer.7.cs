@@ -11,8 +11,6 @@ namespace Torritix.TechHub.Plugins
     using Torritix.TechHub.Common.Utilities.BaseClasses;
     using Torritix.TechHub.Datatypes;
     using Torritix.TechHub.Exceptions;
-    using Torritix.TechHub.Plugins.PowerManagement;
-    using Torritix.TechHub.Plugins.PowerManagement.Model;
 
     /// <summary>
     /// Part of the Power Management Analyzer Plugin

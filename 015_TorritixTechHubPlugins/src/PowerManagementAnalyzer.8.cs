@@ -26,7 +26,7 @@ public partial class PowerManagementAnalyzer : BaseAnalyzerPlugin
 	/// the same boot, shutdown and service-state framing.
 	/// </summary>
 	[AnalysisDependencies]
-	private record LidStateAnalyzerDependencies(IEnumerable<CollectionSample<OsBootInfo>> OsBootInfo,
+	private partial record LidStateAnalyzerDependencies(IEnumerable<CollectionSample<OsBootInfo>> OsBootInfo,
 		IEnumerable<CollectionSample<OsRestartShutdownInfo>> OsRestartShutdownInfo,
 		IEnumerable<CollectionSample<ServiceStatus>> ServiceStatus,
 		IEnumerable<CollectionSample<LidState>> LidState,
@@ -37,18 +37,6 @@ public partial class PowerManagementAnalyzer : BaseAnalyzerPlugin
 	/// effective power mode events and firmware-side charger and BIOS events, so each AC session
 	/// can be related to the plan, mode and firmware state active during it.
 	/// </summary>
-	[AnalysisDependencies]
-	private record AcSessionAnalyzerDependencies(
-		IEnumerable<CollectionSample<OsBootInfo>> OsBootInfo,
-		IEnumerable<CollectionSample<OsRestartShutdownInfo>> OsRestartShutdownInfo,
-		IEnumerable<CollectionSample<ServiceStatus>> ServiceStatus,
-		IEnumerable<CollectionSample<PowerSource>> PowerSource,
-		IEnumerable<CollectionSample<PowerSourceChangeEvent>> PowerSourceChangeEvent,
-		IEnumerable<CollectionSample<PowerPlan>> PowerPlan,
-		IEnumerable<CollectionSample<EffectivePowerModeEvent>> EffectivePowerModeEvent,
-		IEnumerable<CollectionSample<BiosIqGenericEvent>> BiosIqGenericEvent,
-		IEnumerable<CollectionSample<BiosAttributes>> BiosAttributes,
-		IEnumerable<CollectionSample<ChargerBiosEventInfo>> ChargerBiosEventInfo
-		);
+	private partial record AcSessionAnalyzerDependencies;
 
 }

@@ -20,7 +20,13 @@ public abstract class BaseAnalyticsMethodRegistration<TMetadata>(IAgent agent, s
     /// <summary>
     /// A collected value handed to an analytics method: the value and when it was taken.
     /// </summary>
-    public record CollectionSample<T>(T Data, DateTimeOffset Timestamp, ItemId ItemId) where T : class, IMessage<T>, new();
+    public record CollectionSample<T>(T Data, DateTimeOffset Timestamp, ItemId ItemId) where T : class, IMessage<T>, new()
+    {
+        /// <summary>
+        /// The time since the datatype's sample before it; null for the first.
+        /// </summary>
+        public TimeSpan? Interval { get; init; }
+    }
 }
 
 /// <summary>
@@ -138,9 +144,13 @@ public abstract class BaseAnalyzerPlugin : BaseAnalyzer
             }
 
             var samples = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(sampleType));
+            DateTimeOffset? previous = null;
             foreach (var item in collectedItems.Where(item => item.DatatypeId == datatypeId).OrderBy(item => item.Timestamp))
             {
-                samples.Add(Activator.CreateInstance(sampleType, item.Deserialize(datatype), item.Timestamp, item.ItemId));
+                var sample = Activator.CreateInstance(sampleType, item.Deserialize(datatype), item.Timestamp, item.ItemId);
+                sampleType.GetProperty("Interval").SetValue(sample, item.Timestamp - previous);
+                samples.Add(sample);
+                previous = item.Timestamp;
             }
 
             return samples.Count == 0 ? null : (object)samples;
