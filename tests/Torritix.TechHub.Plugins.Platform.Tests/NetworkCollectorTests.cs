@@ -23,6 +23,6 @@ public class NetworkCollectorTests
     public void Wlan_collector_opens_the_native_wifi_client_on_windows_only()
     {
         // The retriever opens its Native Wifi handle when the plugin is made.
-        Assert.Throws<DllNotFoundException>(() => new PluginHost().Start(agent => new WLANPlugin(agent)));
+        Assert.Contains("wlanapi", Assert.Throws<DllNotFoundException>(() => new PluginHost().Start(agent => new WLANPlugin(agent))).Message);
     }
 }

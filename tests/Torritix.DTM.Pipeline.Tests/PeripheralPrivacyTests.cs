@@ -1,0 +1,42 @@
+using Google.Protobuf;
+using Torritix.DTM.Common;
+using Torritix.DTM.PrivacyPlugin.Interfaces;
+using Torritix.TechHub.Common;
+using Torritix.TechHub.Datatypes;
+using Torritix.TechHub.Sdk.Common;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces;
+using Xunit;
+
+namespace Torritix.DTM.Pipeline.Tests;
+
+[Collection("agent")]
+public class PeripheralPrivacyTests
+{
+    [Fact]
+    public async Task Privacy_hashes_the_address_of_each_connected_bluetooth_device_in_a_snapshot()
+    {
+        using var agent = new PipelineAgent("Torritix.DTM.PrivacyPlugin.dll");
+        var privacy = agent.Plugin<IPrivacy>();
+        var snapshot = new PeripheralInfo();
+        foreach (var address in new[] { "001A7DDA7113", "D0C5F3A12B45" })
+        {
+            snapshot.ConnectedBluetoothPeripheralData.Add(new ConnectedBluetoothPeripheralData { ConnectedBluetoothStaticData = new() { ConnectedBluetoothInfo = new() { Name = "Headset", MacAddress = address } } });
+        }
+
+        var datatype = snapshot.Metadata.DatatypeId;
+        var item = new CollectionDatatypeItem { DatatypeId = datatype, ItemId = ItemId.System, Timestamp = DateTimeOffset.UtcNow, SerializedBlob = snapshot.ToByteArray() };
+        var data = new TransmissionData(new ClientInformation(ApplicationContracts.ApplicationGuid("DDVLite"), "DDVLite", "1.0"),
+            new TransmissionConfiguration(7, "1.0", DataClassificationId.Pseudo, Priority.Normal, null, TransmissionOptions.None),
+            [new PayloadUnit(datatype, [item]) { Status = new PayloadUnit.Success() }]);
+
+        var unit = await privacy.AnonymizeAsync(TransmissionDataUnit.Create(data, DateTimeOffset.UtcNow));
+
+        var infos = Assert.Single(Assert.Single(((TransmissionData)unit.Data).PayloadUnits).Content).SerializedBlob.Deserialize<PeripheralInfo>()
+            .ConnectedBluetoothPeripheralData.Select(b => b.ConnectedBluetoothStaticData.ConnectedBluetoothInfo).ToList();
+        Assert.Equal(2, infos.Count);
+        Assert.All(infos, i => Assert.Matches("^[0-9a-f]{64}$", i.MacAddress));
+        Assert.NotEqual(infos[0].MacAddress, infos[1].MacAddress);
+        Assert.Equal("Headset", infos[0].Name);
+    }
+}
