@@ -25,6 +25,9 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
         public void ShowToast(string tag, string title, string content) => ShowToast(tag, title, content, null, null);
 
+        /// <summary>A toast with the given title and text, replacing none.</summary>
+        public void ShowToast(string title, string content) => ShowToast(null, title, content, null, null);
+
         public void ShowToast(string tag, string title, string content, ToastButtonEx tbe1, ToastButtonEx tbe2)
         {
             try
@@ -54,6 +57,12 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         public void ShowToast(ToastTitle title, ToastMsg msg)
         {
             ShowToast(msg.ToString(), LanguageLibrary.FindResourceString(title.ToString()), LanguageLibrary.FindResourceString(msg.ToString()));
+        }
+
+        /// <summary>A toast of the kind msg whose text is given (a language string already filled in).</summary>
+        public void ShowToast(ToastTitle title, ToastMsg msg, string content)
+        {
+            ShowToast(msg.ToString(), LanguageLibrary.FindResourceString(title.ToString()), content);
         }
 
         /// <summary>Removes the display manager's toasts from the notification centre.</summary>

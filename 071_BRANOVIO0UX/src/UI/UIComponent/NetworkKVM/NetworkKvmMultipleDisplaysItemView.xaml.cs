@@ -456,7 +456,7 @@ public partial class NetworkKvmMultipleDisplaysItemView : Border
             if (address == null) return;
             // Closes any earlier PIN window for this tile before opening a new one.
             this.EnterPinPageWindow?.Close();
-            var window = MISC.InitCustomWindowForShowDialog("NetworkKvmEnterPinPage1", -1);
+            var window = (BRANOVIO._0_UX.UIComponent.CustomWindow)MISC.InitCustomWindowForShowDialog("NetworkKvmEnterPinPage1", -1);
             var page = new NetworkKvmEnterPinPage(window);
             page.IsResume(ClientName,ClientId);
             page.IpToConnect = address;
