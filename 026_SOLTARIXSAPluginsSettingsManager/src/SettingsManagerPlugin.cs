@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
+using JalraRix.DPeM.Broker;
 using Newtonsoft.Json;
+using PelneVio.Common.Enums;
 using SOLTARIX.SA.Common;
 using SOLTARIX.SA.Common.Settings;
 using Torritix.Client.Framework.Common.Annotations;
@@ -13,7 +16,8 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
 {
     /// <summary>
     /// The settings manager: the application configuration, per-model monitor settings, the trusted
-    /// metadata hashes and the temporary resource list, kept as JSON under GlobalDefinitions.ResourcePath.
+    /// metadata hashes and the temporary resource list, kept as JSON under GlobalDefinitions.ResourcePath;
+    /// and the connected peripherals, as the peripheral broker reports them.
     /// </summary>
     [Plugin("{5E2F8C1A-7D3B-4C6E-9A1F-2B8D4E6F0A13}", "SettingsManagerPlugin", PluginOrderGroupType.OrderGroup0, Version = "1.0.0")]
     [Descriptor(Description = "SOLTARIX settings manager.")]
@@ -21,6 +25,8 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
     public class SettingsManagerPlugin : BaseAgentPlugin, IDeviceManagerSA, ISettingsManagerDev
     {
         private readonly object _lock = new object();
+        private readonly Dictionary<Guid, Device_Peripherals> _devices = new Dictionary<Guid, Device_Peripherals>();
+        private IClient _client;
 
         public SettingsManagerPlugin(IAgent agent)
             : base(agent, "SettingsManager")
@@ -33,6 +39,83 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
         protected override void OnPluginStarting()
         {
             TemporaryResource.Initialize();
+            // As the peripheral commodities do: the handler first, then a client that already runs.
+            JalraRix.DPeM.Broker.Client.StatusEvent += Client_StatusEvent;
+            IClient client = JalraRix.DPeM.Broker.Client.StartImpersonator();
+            if (client != null)
+            {
+                Client_StatusEvent(ClientStatus.Connected, client);
+            }
+        }
+
+        private void Client_StatusEvent(ClientStatus status, IClient client)
+        {
+            lock (_devices)
+            {
+                if (status == ClientStatus.Connected && client != null)
+                {
+                    if (_client == client)
+                    {
+                        return;
+                    }
+                    _client = client;
+                    client.DeviceManager.DeviceAddedEvent += OnDeviceAdded;
+                    client.DeviceManager.DeviceRemovedEvent += OnDeviceRemoved;
+                }
+                else
+                {
+                    _client = null;
+                }
+            }
+        }
+
+        private void OnDeviceAdded(IPhysicalDevice device)
+        {
+            DeviceChanged?.Invoke(this, new DeviceChangedEventArgs { type = DeviceChangedType.InstanceAdded, device_peripherals = Map(device) });
+        }
+
+        private void OnDeviceRemoved(Guid id)
+        {
+            Device_Peripherals device;
+            lock (_devices)
+            {
+                if (!_devices.Remove(id, out device))
+                {
+                    device = new Device_Peripherals { ID = id.ToString() };
+                }
+            }
+            DeviceChanged?.Invoke(this, new DeviceChangedEventArgs { type = DeviceChangedType.InstanceRemoved, device_peripherals = device });
+        }
+
+        /// <summary>
+        /// A physical device as the pages read it: its kind under the type's first name (PhysicalDongle,
+        /// PhysicalAudioDongle, ...), and the values the broker gives of it.
+        /// </summary>
+        private Device_Peripherals Map(IPhysicalDevice device)
+        {
+            var peripheral = new Device_Peripherals
+            {
+                ID = device.Id.ToString(),
+                Name = device.Name,
+                LogicalDeviceType = typeof(DeviceType).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => Equals(f.GetValue(null), device.Type)).Name,
+            };
+            peripheral.Properties["ModelNumber"] = device.ModelNumber;
+            peripheral.Properties["FirmwareVersion"] = device.FirmwareVersion.ToString();
+            peripheral.Properties["ConnectedDeviceInfo"] = JsonConvert.SerializeObject(device.Devices.Select(d => new { Id = d.Id.ToString(), d.Name, IsConnected = true }));
+            if (device is IPhysicalDeviceDongle dongle)
+            {
+                peripheral.Properties["PairedDeviceCount"] = dongle.PairedDeviceCount.ToString();
+            }
+            else if (device is IPhysicalAudioDeviceDongle audioDongle)
+            {
+                peripheral.Properties["PairedDeviceCount"] = audioDongle.PairedDeviceCount.ToString();
+                peripheral.Properties["ActiveDeviceId"] = audioDongle.ActiveDeviceId.ToString();
+            }
+            lock (_devices)
+            {
+                _devices[device.Id] = peripheral;
+            }
+            return peripheral;
         }
 
         private static string PathOf(string name) => Path.Combine(GlobalDefinitions.ResourcePath, name);
@@ -52,7 +135,12 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
             return SOLTARIXFileSecurity.SetJsonContentFromSerializedString(JsonConvert.SerializeObject(value), PathOf(name), ref info);
         }
 
-        public Task<DeviceHelper> GetDevices() => Task.FromResult(new DeviceHelper());
+        public Task<DeviceHelper> GetDevices()
+        {
+            IClient client = _client;
+            var devices = client == null ? new List<Device_Peripherals>() : client.DeviceManager.Devices.Select(Map).ToList();
+            return Task.FromResult(new DeviceHelper { deviceInfo = devices });
+        }
 
         /// <summary>
         /// Reads the configuration; when notify, tells listeners the IT lock settings it holds.
