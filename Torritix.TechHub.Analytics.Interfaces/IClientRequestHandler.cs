@@ -10,7 +10,7 @@ namespace Torritix.TechHub.Analytics;
 /// The agent's analytics request handler, as client applications and the workflows call it: analyses and alerts
 /// are run for a registered client and their stored results read back.
 /// </summary>
-public interface IClientRequestHandler : IInitializationNotificationSupport
+public partial interface IClientRequestHandler : IInitializationNotificationSupport
 {
     Task<bool> RegisterAsync(ClientAppId clientAppId, CancellationToken ct);
 

@@ -20,7 +20,7 @@ namespace Torritix.TechHub.DataManager;
 /// </summary>
 [Plugin("{3C9306B7-CFBE-4936-8B45-B60C8ACA7EDC}", "Data Manager Plugin", Version = "3.6.7.9056", Description = "Stores the data of the telemetry pipeline")]
 [PublishedInterface(typeof(IDataManager))]
-public class DataManager : BaseAgentPlugin, IDataManager
+public partial class DataManager : BaseAgentPlugin, IDataManager
 {
     private readonly ConcurrentDictionary<long, (DatatypeId DatatypeId, ICollectionDatatypeItem Item, ClientAppId[] AppIds)> _collectionRows = new();
     private readonly ConcurrentDictionary<long, (DatatypeId DatatypeId, IAnalysisDatatypeItem Item, ClientAppId[] AppIds)> _analysisRows = new();

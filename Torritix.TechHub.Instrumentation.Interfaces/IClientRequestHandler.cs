@@ -1,3 +1,4 @@
+using Torritix.DTM.Workflow.Interfaces;
 using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
 using Torritix.TechHub.Sdk.Common.DataManager;
 using Torritix.TechHub.Sdk.Common.Identifiers;
@@ -38,4 +39,24 @@ public interface IClientRequestHandler : IInitializationNotificationSupport
     /// The row ids of the datatype's items stored in the range for this client.
     /// </summary>
     Task<IEnumerable<long>> RetrieveCollectionDataRowIdsForClientAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeRange timeFrame, CancellationToken ct);
+
+    Task<IEnumerable<long>> RetrieveCollectionDataRowIdsAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeRange timeFrame,
+        TelemetryInstrumentationRetrievalOption retrievalOption, CancellationToken ct);
+
+    /// <summary>
+    /// The client's collected items from <paramref name="startTime"/>, within the relative range (back from now) or the
+    /// absolute range, one result per datatype.
+    /// </summary>
+    Task<IEnumerable<WorkflowResult<ICollectionDatatypeItem>>> GetCollectedItems(ClientAppId clientAppId, DateTimeOffset startTime,
+        RelativeTimeRange relativeTimeRange, AbsoluteTimeRange absoluteTimeRange, CancellationToken ct);
+}
+
+/// <summary>
+/// Which of a datatype's stored rows a workflow reads: all in the range, or only those that the client has not been
+/// handed yet.
+/// </summary>
+public enum TelemetryInstrumentationRetrievalOption
+{
+    All,
+    FromLastSeenMark,
 }

@@ -87,4 +87,6 @@ public class MetadataVault<T>(Func<IEnumerable<(Type Type, IDatatypeMetadata Met
 
     public Type GetDatatypeType(DatatypeId datatypeId) =>
         Entries.FirstOrDefault(x => x.Metadata.DatatypeId == datatypeId).Type;
+
+    public IEnumerable<Type> GetDatatypeTypes() => Entries.Select(x => x.Type);
 }

@@ -8,6 +8,7 @@ public enum TransmissionScheduleTime
     Realtime,
     Midnight,
     OnWorkflowDatasetReady,
+    OnDemandOnly,
 }
 
 /// <summary>
@@ -20,6 +21,8 @@ public enum NonTransmissionReasonKind
     DtpInternalError,
     NotAttempted,
     NightlyReportNotAvailable,
+    Failed,
+    WorkflowCanceled,
 }
 
 /// <summary>

@@ -36,6 +36,8 @@ namespace Torritix.TechHub.Common
             "DtpInternalError" => NonTransmissionReasonKind.DtpInternalError,
             "NotAttempted" => NonTransmissionReasonKind.NotAttempted,
             "NightlyReportNotAvailable" => NonTransmissionReasonKind.NightlyReportNotAvailable,
+            "Failed" => NonTransmissionReasonKind.Failed,
+            "WorkflowCanceled" => NonTransmissionReasonKind.WorkflowCanceled,
             // don't throw if ntr is null or empty because it can happen
             _ when !string.IsNullOrEmpty(nonTransmissionReason) => throw new InvalidOperationException("Not a valid value of NonTransmissionReasonKind"),
             _ => null,

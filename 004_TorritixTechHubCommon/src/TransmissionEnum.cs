@@ -22,6 +22,7 @@ public static class TransmissionEnum
 			"Realtime" => TransmissionScheduleTime.Realtime,
 			"Midnight" => TransmissionScheduleTime.Midnight,
 			"OnWorkflowDatasetReady" => TransmissionScheduleTime.OnWorkflowDatasetReady,
+			"OnDemandOnly" => TransmissionScheduleTime.OnDemandOnly,
 			_ => throw new InvalidCastException(transmissionScheduleTime + " is not a valid value of TransmissionSchedule"),
 		};
 	}

@@ -12,7 +12,7 @@ namespace Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
 /// The data manager plugin: keeps what the pipeline plugins store, such as the collected items, the transmission
 /// queue, its subscribers and the notification states.
 /// </summary>
-public interface IDataManager : IAgentPlugin
+public partial interface IDataManager : IAgentPlugin
 {
     /// <summary>
     /// Stores the collected items and gives the row id of each, in the order of the items.

@@ -44,3 +44,8 @@ public class WorkflowFailedException(string message) : WorkflowException(message
 public class WorkflowCanceledException(string message) : WorkflowException(message);
 
 public class WorkflowIncompleteException(string message) : WorkflowException(message);
+
+/// <summary>
+/// The datatype was not part of the batch that the workflow ran.
+/// </summary>
+public class NotPartOfBatchExecutionException(string message) : WorkflowException(message);

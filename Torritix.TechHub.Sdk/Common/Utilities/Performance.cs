@@ -34,4 +34,11 @@ public class Performance
             ExecutionTimeSpan = Stopwatch.GetElapsedTime(start);
         }
     }
+
+    public Task MeasureExecutionAsync(Func<Task> work) =>
+        MeasureExecutionAsync(async () =>
+        {
+            await work().ConfigureAwait(false);
+            return true;
+        });
 }

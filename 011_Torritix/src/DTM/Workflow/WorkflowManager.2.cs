@@ -9,60 +9,27 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
-using DCF.Common.Exceptions;
-using DCF.Common.ExtensionMethods;
-using DCF.Common.ExtensionMethods.Linq;
-using DCF.Common.PluginInterfaces.Agent;
-using DCF.Common.PluginInterfaces.Transmission;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.Client.Framework.Security;
 using Torritix.DTM.ConfigurationManager.Interfaces;
-using Torritix.DTM.Exceptions;
-using Torritix.DTM.TransmissionData;
-using Torritix.DTM.Workflow.Exceptions;
 using Torritix.DTM.Workflow.Interfaces;
-using Torritix.DTM.Workflow.Interfaces.Exceptions;
 using Torritix.DTM.Workflow.Loading;
-using Torritix.DTM.Workflow.Mapping;
-using Torritix.DTM.Workflow.Processing;
-using Torritix.DTM.Workflow.Telemetry;
-using Torritix.DTM.Workflow.Telemetry.Transmission;
-using Torritix.DTM.Workflow.Telemetry.Transmission.Schedules;
-using Torritix.DTM.Workflow.Telemetry.Transmission.Schedules.IntraDay;
-using Torritix.DTM.Workflow.Telemetry.Types.Records;
-using Torritix.DTM.Workflow.Telemetry.Types.Records.WorkflowExecution;
-using Torritix.TechHub.Analytics.ClientRequestHandler.Interfaces;
 using Torritix.TechHub.Analytics.Interfaces;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
-using Torritix.TechHub.Common.ExtensionMethods.Base64;
-using Torritix.TechHub.Common.ExtensionMethods.Enum;
-using Torritix.TechHub.Common.ExtensionMethods;
 using Torritix.TechHub.Common.PluginInterfaces.Analytics;
 using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
 using Torritix.TechHub.Common.PluginInterfaces;
 using Torritix.TechHub.Common.PluginInterfaces.Transmission;
-using Torritix.TechHub.Datatypes.ExtensionMethods;
-using Torritix.TechHub.DataTypes.Generic;
-using Torritix.TechHub.DataTypes;
-using Torritix.TechHub.Instrumentation.ClientRequestHandler.Interfaces;
 using Torritix.TechHub.Instrumentation.Interfaces;
 using Torritix.TechHub.Metadata;
-using Torritix.TechHub.Sdk.Common.Exceptions;
-using Torritix.TechHub.Sdk.Common.Exceptions.Data;
-using Torritix.TechHub.Sdk.Common.Extensions.Async;
 using Torritix.TechHub.Sdk.Common.Identifiers;
-using Torritix.TechHub.Sdk.Common.Interfaces;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
 using Torritix.TechHub.Sdk.Common.Utilities;
 using Torritix.TechHub.Sdk.Common.Utilities.Extensions;
 using Torritix.TechHub.Sdk.Common.Utilities.Helpers;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
-using Torritix.TechHub.Sdk.Common.Utilities.Tasks;
-using Torritix.TechHub.Sdk.Common.ExtensionMethods.Async;
-using Torritix.TechHub.Transmission.ClientRequestHandler.Interfaces;
-using Torritix.TechHub.Transmission.Interfaces;
 using TransmissionStatus = Torritix.TechHub.Common.PluginInterfaces.Transmission.TransmissionStatus;
 
 namespace Torritix.DTM.Workflow
@@ -277,12 +244,14 @@ namespace Torritix.DTM.Workflow
             cancelToken.ThrowIfCancellationRequested();
             // Items already yielded stay with the caller. An exception ends the stream with a
             // single failure result instead of propagating.
+            // A yield may not stand in a try block with a catch clause, so the results are gathered first.
+            var results = new List<WorkflowResult<ICollectionDatatypeItem>>();
             try
             {
                 await foreach (var item in RetrieveDatatypesAsync(clientAppId, workflowId, DtpPluginIds.InstrumentationId, ids, _transmissionHelper.RetrieveCollectionDatatypeItemsAsync, cancelToken)
                                    .ConfigureAwait(false))
                 {
-                    yield return WorkflowResult<ICollectionDatatypeItem>.ToSuccessResult(item);
+                    results.Add(WorkflowResult<ICollectionDatatypeItem>.ToSuccessResult(item));
                 }
             }
             catch (Exception ex)
@@ -294,7 +263,12 @@ namespace Torritix.DTM.Workflow
                     _log?.Error(ex, "Exception while retrieving instrumentation datatypes");
                 }
 
-                yield return WorkflowResult<ICollectionDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId);
+                results.Add(WorkflowResult<ICollectionDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId));
+            }
+
+            foreach (var result in results)
+            {
+                yield return result;
             }
         }
 
@@ -309,18 +283,25 @@ namespace Torritix.DTM.Workflow
             using var cTokenSrc = _tokenSource.LinkToken(cancellationToken);
             var cancelToken = cTokenSrc.Token;
             cancelToken.ThrowIfCancellationRequested();
+            // A yield may not stand in a try block with a catch clause, so the results are gathered first.
+            var results = new List<WorkflowResult<ICollectionDatatypeItem>>();
             try
             {
                 await foreach (var item in RetrieveDatatypesAsync(clientAppId, workflowId, DtpPluginIds.InstrumentationId, _transmissionHelper.RetrieveCollectionDatatypeItemsAsync, cancelToken)
                                    .ConfigureAwait(false))
                 {
-                    yield return WorkflowResult<ICollectionDatatypeItem>.ToSuccessResult(item);
+                    results.Add(WorkflowResult<ICollectionDatatypeItem>.ToSuccessResult(item));
                 }
             }
             catch (Exception ex)
             {
                 _log?.Error(ex, "Exception while retrieving instrumentation datatypes");
-                yield return WorkflowResult<ICollectionDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId);
+                results.Add(WorkflowResult<ICollectionDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId));
+            }
+
+            foreach (var result in results)
+            {
+                yield return result;
             }
         }
 
@@ -352,19 +333,26 @@ namespace Torritix.DTM.Workflow
             using var cTokenSrc = _tokenSource.LinkToken(cancellationToken);
             var cancelToken = cTokenSrc.Token;
             cancelToken.ThrowIfCancellationRequested();
+            // A yield may not stand in a try block with a catch clause, so the results are gathered first.
+            var results = new List<WorkflowResult<IAnalysisDatatypeItem>>();
             try
             {
                 await foreach (var item in RetrieveDatatypesAsync(clientAppId, workflowId, DtpPluginIds.AnalyticsId, ids, _transmissionHelper.RetrieveAnalysisDatatypeItemsAsync, cancelToken)
                                    .ConfigureAwait(false))
                 {
-                    yield return WorkflowResult<IAnalysisDatatypeItem>.ToSuccessResult(item);
+                    results.Add(WorkflowResult<IAnalysisDatatypeItem>.ToSuccessResult(item));
                 }
 
             }
             catch (Exception ex)
             {
                 _log?.Error(ex, "Exception while retrieving analytics datatypes");
-                yield return WorkflowResult<IAnalysisDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId);
+                results.Add(WorkflowResult<IAnalysisDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId));
+            }
+
+            foreach (var result in results)
+            {
+                yield return result;
             }
         }
         
@@ -379,18 +367,25 @@ namespace Torritix.DTM.Workflow
             using var cTokenSrc = _tokenSource.LinkToken(cancellationToken);
             var cancelToken = cTokenSrc.Token;
             cancelToken.ThrowIfCancellationRequested();
+            // A yield may not stand in a try block with a catch clause, so the results are gathered first.
+            var results = new List<WorkflowResult<IAnalysisDatatypeItem>>();
             try
             {
                 await foreach (var item in RetrieveDatatypesAsync(clientAppId, workflowId, DtpPluginIds.AnalyticsId, _transmissionHelper.RetrieveAnalysisDatatypeItemsAsync, cancelToken)
                                    .ConfigureAwait(false))
                 {
-                    yield return WorkflowResult<IAnalysisDatatypeItem>.ToSuccessResult(item);
+                    results.Add(WorkflowResult<IAnalysisDatatypeItem>.ToSuccessResult(item));
                 }
             }
             catch (Exception ex)
             {
                 _log?.Error(ex, "Exception while retrieving analytics datatypes");
-                yield return WorkflowResult<IAnalysisDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId);
+                results.Add(WorkflowResult<IAnalysisDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId));
+            }
+
+            foreach (var result in results)
+            {
+                yield return result;
             }
         }
 
@@ -423,19 +418,26 @@ namespace Torritix.DTM.Workflow
             using var cTokenSrc = _tokenSource.LinkToken(cancellationToken);
             var cancelToken = cTokenSrc.Token;
             cancelToken.ThrowIfCancellationRequested();
+            // A yield may not stand in a try block with a catch clause, so the results are gathered first.
+            var results = new List<WorkflowResult<IAlertDatatypeItem>>();
             try
             {
                 // Alert items are read under the analytics plugin id, the same as analysis items.
                 await foreach (var item in RetrieveDatatypesAsync(clientAppId, workflowId, DtpPluginIds.AnalyticsId, ids, _transmissionHelper.RetrieveAlertDatatypeItemsAsync, cancelToken)
                                    .ConfigureAwait(false))
                 {
-                    yield return WorkflowResult<IAlertDatatypeItem>.ToSuccessResult(item);
+                    results.Add(WorkflowResult<IAlertDatatypeItem>.ToSuccessResult(item));
                 }
             }
             catch (Exception ex)
             {
                 _log?.Error(ex, "Exception while retrieving analytics datatypes");
-                yield return WorkflowResult<IAlertDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId);
+                results.Add(WorkflowResult<IAlertDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId));
+            }
+
+            foreach (var result in results)
+            {
+                yield return result;
             }
         }
 
@@ -450,18 +452,25 @@ namespace Torritix.DTM.Workflow
             using var cTokenSrc = _tokenSource.LinkToken(cancellationToken);
             var cancelToken = cTokenSrc.Token;
             cancelToken.ThrowIfCancellationRequested();
+            // A yield may not stand in a try block with a catch clause, so the results are gathered first.
+            var results = new List<WorkflowResult<IAlertDatatypeItem>>();
             try
             {
                 await foreach (var item in RetrieveDatatypesAsync(clientAppId, workflowId, DtpPluginIds.AnalyticsId, _transmissionHelper.RetrieveAlertDatatypeItemsAsync, cancelToken)
                                    .ConfigureAwait(false))
                 {
-                    yield return WorkflowResult<IAlertDatatypeItem>.ToSuccessResult(item);
+                    results.Add(WorkflowResult<IAlertDatatypeItem>.ToSuccessResult(item));
                 }
             }
             catch (Exception ex)
             {
                 _log?.Error(ex, "Exception while retrieving analytics datatypes");
-                yield return WorkflowResult<IAlertDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId);
+                results.Add(WorkflowResult<IAlertDatatypeItem>.ToFailureResult(ex, workflowId, clientAppId));
+            }
+
+            foreach (var result in results)
+            {
+                yield return result;
             }
         }
 

@@ -1,23 +1,15 @@
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Interfaces;
-using Torritix.Client.Framework.Metadata.Interfaces;
 using Torritix.Client.Framework.Security.Interfaces;
 using Torritix.DTM.Workflow.Interfaces;
-using Torritix.DTM.Workflow.Processing;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
-using Torritix.TechHub.Common.Errors;
 using Torritix.TechHub.Common.NonTransmissionReasons;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Exceptions;
 using Torritix.TechHub.Sdk.Common;
-using Torritix.TechHub.Sdk.Common.Config;
-using Torritix.TechHub.Sdk.Common.Exceptions;
 using Torritix.TechHub.Sdk.Common.Identifiers;
-using Torritix.TechHub.Sdk.Common.Metadata;
-using Torritix.TechHub.Sdk.Common.Metadata.Datatype;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
-using Torritix.TechHub.Sdk.Common.Transmission;
 using Torritix.TechHub.Sdk.Common.Utilities;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.TechHub.Sdk.Exceptions;
@@ -81,11 +73,11 @@ namespace Torritix.DTM.Workflow
                 // Both ranges start at the same instant. The end times add the configured
                 // durations, for example a start at 10:00 with a 2h instrumentation duration ends
                 // at 12:00.
-                var instrumentationEndTime = instrumentationStartTime.Add(workflow.Telemetry.InstrumentationDuration),
+                DateTimeOffset instrumentationEndTime = instrumentationStartTime.Add(workflow.Telemetry.InstrumentationDuration),
                     analyticsEndTime = analyticsStartTime.Add(workflow.Telemetry.AnalyticsDuration);
 
-                Torritix.TechHub.Common.TimeRange instrumentationTimeRange = new Torritix.TechHub.Common.TimeRange(instrumentationStartTime, instrumentationEndTime),
-                                              analyticsTimeRange = new Torritix.TechHub.Common.TimeRange(analyticsStartTime, analyticsEndTime);
+                TimeRange instrumentationTimeRange = new TimeRange(instrumentationStartTime, instrumentationEndTime),
+                                              analyticsTimeRange = new TimeRange(analyticsStartTime, analyticsEndTime);
 
                 var performance = new Performance();
 

@@ -12,7 +12,6 @@ using Torritix.TechHub.Sdk.Common.PluginInterfaces;
 using Torritix.TechHub.Sdk.Common.Utilities.Extensions;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.TechHub.Sdk.Exceptions;
-using Torritix.DTM.Workflow.Common;
 
 namespace Torritix.DTM.Workflow
 {
@@ -23,7 +22,7 @@ namespace Torritix.DTM.Workflow
     {
         /// <summary>
         /// Schedules are sent in order, and each one gets a transmission entry. Success stores the
-        /// real transmission id with an empty reason. Missing consent stores NoConsent and moves on
+        /// real transmission id with an empty reason. Missing consent stores NoTelemetryConsent and moves on
         /// to the next schedule. Any other failure stores Failed and rethrows, so later schedules
         /// are not attempted.
         /// </summary>
@@ -65,7 +64,7 @@ namespace Torritix.DTM.Workflow
                     _log.Error($"Error while transmitting data for workflow id {workflowRecord.WorkflowId}, schedule {schedule.Name} as there is no consent for transmission. Exception is {ntce}");
                     // No transmission happened here, so a fresh GUID keys the entry. The exception
                     // is not rethrown, so the remaining schedules still run.
-                    await _dataManager.UpdateWorkflowTransmissionEntryAsync(workflowRecord.RowId!.Value, new TransmissionId(Guid.NewGuid().ToString()!), schedule.Name, schedule.ScheduleTime.ToString(), NonTransmissionReasonKind.NoConsent.ToString(), ct).ConfigureAwait(false);
+                    await _dataManager.UpdateWorkflowTransmissionEntryAsync(workflowRecord.RowId!.Value, new TransmissionId(Guid.NewGuid().ToString()!), schedule.Name, schedule.ScheduleTime.ToString(), NonTransmissionReasonKind.NoTelemetryConsent.ToString(), ct).ConfigureAwait(false);
                 }
                 catch (Exception ex)
                 {

@@ -12,8 +12,6 @@ using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Exceptions;
 using Torritix.TechHub.Instrumentation;
 using Torritix.TechHub.Metadata;
-using Torritix.TechHub.Platform.Common.Constants.Interfaces;
-using Torritix.TechHub.Platform.Common.Utility;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.Utilities;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;

@@ -3,27 +3,13 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Interfaces;
-using Torritix.DTM.TransmissionData;
-using Torritix.DTM.Workflow.Common;
 using Torritix.DTM.Workflow.Interfaces;
 using Torritix.TechHub.Analytics;
-using Torritix.TechHub.Analytics.Common.Telemetry.Keys;
 using Torritix.TechHub.Analytics.Common.Telemetry.Options;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
-using Torritix.TechHub.Datatypes.Inventory;
-using Torritix.TechHub.Datatypes.Inventory.Common.Telemetry.Keys;
-using Torritix.TechHub.Datatypes.Monitoring;
-using Torritix.TechHub.Datatypes.Monitoring.Common.Telemetry.Keys;
-using Torritix.TechHub.Datatypes.TelemetryConfiguration;
-using Torritix.TechHub.Datatypes.TelemetryConfiguration.Common.Telemetry.Keys;
-using Torritix.TechHub.Datatypes.Vitals;
-using Torritix.TechHub.Datatypes.Vitals.Common.Telemetry.Keys;
 using Torritix.TechHub.Instrumentation;
-using Torritix.TechHub.Platform.Common;
 using Torritix.TechHub.Sdk.Common;
-using Torritix.TechHub.Sdk.Common.DatatypeImp;
-using Torritix.TechHub.Sdk.Common.Exceptions;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
@@ -199,7 +185,7 @@ public partial class WorkflowManager : IAgentPlugin, IFrameworkPlugin, IWorkflow
         {
             _log?.Trace($"{nameof(GetDatatypeItemsHelperAsync)}: Getting the overall status of the workflow {workflowId}.",
                         sourceFilePath: ProjectSourcePath.Value);
-            var overallStatus = await GetWorkflowStatusAsync(clientAppId, workflowId, cancellationToken).ConfigureAwait(false);
+            var overallStatus = await GetStatusAsync(clientAppId, workflowId, cancellationToken).ConfigureAwait(false);
             // Only terminal failure states are rejected here. Running or pending workflows pass
             // and return whatever rows are saved so far. This check runs only when specific
             // datatypes were asked for; the request for all data in the else branch skips it.

@@ -4,14 +4,10 @@ using System.Collections.Immutable;
 using System.Runtime.CompilerServices;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Interfaces;
-using Torritix.DTM.TransmissionData;
-using Torritix.DTM.Workflow.Common;
 using Torritix.DTM.Workflow.Interfaces;
-using Torritix.DTM.Workflow.Processing;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
 using Torritix.TechHub.Exceptions;
-using Torritix.TechHub.Sdk.Common.Extensions;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
 

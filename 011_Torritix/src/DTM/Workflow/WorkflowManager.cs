@@ -2,21 +2,13 @@ using System.Collections.Concurrent;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.DTM.ConfigurationManager.Interfaces;
-using Torritix.DTM.TransmissionData;
-using Torritix.DTM.Workflow.Common;
-using Torritix.DTM.Workflow.Common.DataTypes.Json.Alerts;
-using Torritix.DTM.Workflow.Common.Telemetry;
-using Torritix.DTM.Workflow.Common.Telemetry.Collections;
-using Torritix.DTM.Workflow.Common.Telemetry.Events;
 using Torritix.DTM.Workflow.Interfaces;
 using Torritix.DTM.Workflow.Loading;
-using Torritix.DTM.Workflow.Processing;
 using Torritix.TechHub.Analytics;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Exceptions;
 using Torritix.TechHub.Instrumentation;
-using Torritix.TechHub.Metadata.Helpers;
 using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
@@ -195,6 +187,7 @@ public partial class WorkflowManager : IAgentPlugin, IFrameworkPlugin, IWorkflow
 
 		// Get a reference to the Data Manager
 		_dataManager = _agent.PluginManager.FindPluginByType<IDataManager>();
+		TransmissionRecordsContext.DataManager = _dataManager;
 	}
 
 	/// <summary>
@@ -248,7 +241,7 @@ public partial class WorkflowManager : IAgentPlugin, IFrameworkPlugin, IWorkflow
 			// status changes for workflows still in flight. A failure here is logged and does not
 			// undo the observer registration.
 			IAsyncEnumerable<WorkflowRecord> results =
-				_dataManager.GetWorkflowRequestHistoryAsync(clientAppId,
+				_dataManager.RetrieveClientWorkflowHistoryAsync(clientAppId,
 					new TimeRange(DateTimeOffset.MinValue, DateTimeOffset.Now), cancellationToken);
 			await foreach (WorkflowRecord result in results.ConfigureAwait(false))
 			{
@@ -485,7 +478,7 @@ public partial class WorkflowManager : IAgentPlugin, IFrameworkPlugin, IWorkflow
 		// is added, so if the write fails, no subscription or limit entry is left behind.
 		long persistedWorkflowRecordId = await _dataManager.CreateWorkflowAsync(new WorkflowRecord(workflowId,
 					clientAppId, workflowJson, null, null, null, null,
-					clientWorkflowId, version, clientInformation.ApplicationName, clientInformation.ApplicationVersion)
+					clientWorkflowId, version, clientInformation.ClientName, clientInformation.ClientVersion)
 				, ct).ConfigureAwait(false);
 
 		_log?.Info($"Workflow {workflowId} created with rowId {persistedWorkflowRecordId}");

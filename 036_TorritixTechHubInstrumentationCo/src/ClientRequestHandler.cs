@@ -1,0 +1,161 @@
+using System.Collections.Concurrent;
+using Torritix.Client.Framework.Common;
+using Torritix.Client.Framework.Common.Annotations;
+using Torritix.Client.Framework.Interfaces;
+using Torritix.DTM.Workflow.Interfaces;
+using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.Attributes;
+using Torritix.TechHub.Common.PluginInterfaces;
+using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
+using Torritix.TechHub.Instrumentation.Interfaces;
+using Torritix.TechHub.Sdk.Common.DataManager;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
+using Torritix.TechHub.Sdk.Common.Utilities.BaseClasses;
+
+namespace Torritix.TechHub.Instrumentation;
+
+/// <summary>
+/// The instrumentation request handler that client applications and the workflows call: collections run now or on a
+/// schedule through the collection manager, event datatypes turned on for a while, and the stored rows read back
+/// from the data manager.
+/// </summary>
+[DtpPlugin("{8328a7f0-21b0-41cd-85bf-7e019afd273d}", "Instrumentation Client Request Handler Plugin", "Server-side client SDK for the collection of instrumentation datatypes")]
+[DtpPublisher]
+[PluginRequires(Id = "{a7036587-de7b-46a5-a946-647c1916408d}", Version = "3.6.7.9056", AllowDynamicResolving = true)]
+[PluginRequires(Id = "{3C9306B7-CFBE-4936-8B45-B60C8ACA7EDC}", Version = "3.6.7.9056", AllowDynamicResolving = true)]
+[PublishedInterface(typeof(IClientRequestHandler))]
+public class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, IClientRequestHandler
+{
+    private readonly ICollectionManager _collectionManager;
+    private readonly ConcurrentDictionary<(ClientAppId, DatatypeId, ItemId), CollectionRequestId> _periodicRequests = new();
+    private readonly ConcurrentDictionary<DatatypeStateChangeRequestId, (ClientAppId ClientAppId, DatatypeId DatatypeId, DateTimeOffset Until)> _eventDatatypeRequests = new();
+    private readonly ConcurrentDictionary<(ClientAppId, DatatypeId), long> _lastSeenMarks = new();
+
+    public ClientRequestHandler(IAgent agent)
+        : base(agent, "InstrumentationCRH")
+    {
+        _collectionManager = PluginProxy.Create<ICollectionManager>(agent, _log);
+    }
+
+    public Task<CollectionRequestId> StartPeriodicCollectionRequestAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeSpan duration, CancellationToken ct) =>
+        StartPeriodicCollectionRequestAsync(clientAppId, datatypeId, itemId,
+            DatatypeMetadataVault.Collection.GetMetadata(datatypeId)?.DefaultCollectionInterval ?? throw new ArgumentException($"{datatypeId} is no collection datatype"),
+            duration, ct);
+
+    public async Task<CollectionRequestId> StartPeriodicCollectionRequestAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeSpan interval, TimeSpan duration, CancellationToken ct)
+    {
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        var requestId = await _collectionManager.RequestCollectionAsync(new CollectionRequestData
+        {
+            ClientAppId = clientAppId,
+            DatatypeId = datatypeId,
+            ItemId = itemId,
+            Interval = interval,
+            Duration = duration,
+            Expires = DateTimeOffset.UtcNow + duration,
+        }, ct).ConfigureAwait(false);
+        _periodicRequests[(clientAppId, datatypeId, itemId)] = requestId;
+        return requestId;
+    }
+
+    public async Task CancelPeriodicCollectionRequestAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, CancellationToken ct)
+    {
+        if (_periodicRequests.TryRemove((clientAppId, datatypeId, itemId), out var requestId))
+        {
+            await _collectionManager.CancelCollectionRequestAsync(requestId, ct).ConfigureAwait(false);
+        }
+    }
+
+    /// <summary>
+    /// No collector of this build changes its datatype's state on request: the request is kept until it is undone
+    /// or its duration ends, and the items that the collector stores meanwhile are the workflow's.
+    /// </summary>
+    public async Task<DatatypeStateChangeRequestId> EnableEventBasedDatatypeAsync(ClientAppId clientAppId, DatatypeId datatypeId, TimeSpan duration, CancellationToken ct)
+    {
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        var requestId = DatatypeStateChangeRequestId.New();
+        _eventDatatypeRequests[requestId] = (clientAppId, datatypeId, DateTimeOffset.UtcNow + duration);
+        return requestId;
+    }
+
+    public Task UndoDatatypeStateRequestAsync(ClientAppId clientAppId, DatatypeStateChangeRequestId requestId, CancellationToken ct)
+    {
+        ct.ThrowIfCancellationRequested();
+        _eventDatatypeRequests.TryRemove(requestId, out _);
+        return Task.CompletedTask;
+    }
+
+    public async Task<List<(long RowId, ICollectionDatatypeItem Item)>> CollectDatatypeAndRowIdsAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, CancellationToken ct)
+    {
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        var items = (await _collectionManager.CollectDatatypeAsync(clientAppId, datatypeId, itemId, TimeSpan.Zero, ct).ConfigureAwait(false)).ToList();
+        if (items.Count == 0)
+        {
+            return [];
+        }
+
+        var rows = await DataManager.RetrieveSavedCollectionDataWithIdsAsync(datatypeId, itemId, items.Min(i => i.Timestamp), items.Max(i => i.Timestamp), ct)
+            .ToListAsync(ct).ConfigureAwait(false);
+        return rows.Where(row => items.Contains(row.Item2)).Select(row => (row.Item1, row.Item2)).ToList();
+    }
+
+    public async Task<IEnumerable<long>> RetrieveCollectionDataRowIdsForClientAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeRange timeFrame, CancellationToken ct)
+    {
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        return await DataManager.RetrieveSavedCollectionDataWithIdsAsync(datatypeId, itemId, timeFrame.Start, timeFrame.End, ct)
+            .Select(row => row.Item1).ToListAsync(ct).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// The row ids in the range; from the last seen mark, only those after the last row that this client was handed.
+    /// </summary>
+    public async Task<IEnumerable<long>> RetrieveCollectionDataRowIdsAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeRange timeFrame,
+        TelemetryInstrumentationRetrievalOption retrievalOption, CancellationToken ct)
+    {
+        var rowIds = (await RetrieveCollectionDataRowIdsForClientAsync(clientAppId, datatypeId, itemId, timeFrame, ct).ConfigureAwait(false)).ToList();
+        if (retrievalOption == TelemetryInstrumentationRetrievalOption.FromLastSeenMark)
+        {
+            var mark = _lastSeenMarks.GetValueOrDefault((clientAppId, datatypeId));
+            rowIds = rowIds.Where(id => id > mark).ToList();
+        }
+
+        if (rowIds.Count > 0)
+        {
+            _lastSeenMarks.AddOrUpdate((clientAppId, datatypeId), rowIds.Max(), (_, mark) => Math.Max(mark, rowIds.Max()));
+        }
+
+        return rowIds;
+    }
+
+    /// <summary>
+    /// The client's collected items of every collection datatype, from <paramref name="startTime"/> within the
+    /// relative range (back from now) or the absolute range, one result per datatype.
+    /// </summary>
+    public async Task<IEnumerable<WorkflowResult<ICollectionDatatypeItem>>> GetCollectedItems(ClientAppId clientAppId, DateTimeOffset startTime,
+        RelativeTimeRange relativeTimeRange, AbsoluteTimeRange absoluteTimeRange, CancellationToken ct)
+    {
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        var now = DateTimeOffset.UtcNow;
+        var from = absoluteTimeRange?.Start ?? (relativeTimeRange is null ? startTime : now - relativeTimeRange.Duration);
+        if (from < startTime)
+        {
+            from = startTime;
+        }
+
+        var to = absoluteTimeRange?.End ?? now;
+        var results = new List<WorkflowResult<ICollectionDatatypeItem>>();
+        foreach (var datatypeId in DatatypeIdMapper.GetCollectionDatatypes().Select(DatatypeIdMapper.GetDatatypeId).Distinct())
+        {
+            var items = await DataManager.RetrieveSavedCollectionDataWithIdsAsync(datatypeId, ItemId.All, from, to, ct)
+                .Select(row => row.Item2).ToListAsync(ct).ConfigureAwait(false);
+            if (items.Count > 0)
+            {
+                results.Add(new WorkflowResult<ICollectionDatatypeItem>(datatypeId, items, null));
+            }
+        }
+
+        return results;
+    }
+}
