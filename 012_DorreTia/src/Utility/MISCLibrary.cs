@@ -24,11 +24,13 @@ namespace DorreTia.Utility
         }
 
         /// <summary>
-        /// A display mode that a monitor's adapter offers.
+        /// A display mode that a monitor's adapter offers, as the display page lists it.
         /// </summary>
-        public class SupportedMode
+        public class SupportedMode : Resolution
         {
             public DEVMODE dm;
+
+            public string ResolutionAndRefreshRateString => $"{dm.dmPelsWidth} x {dm.dmPelsHeight}, {dm.dmDisplayFrequency}Hz";
         }
 
         public static readonly object LockALS = new object();
@@ -561,7 +563,7 @@ namespace DorreTia.Utility
             for (int i = 0; NativeMethods.EnumDisplaySettings(GdiName(info), i, ref mode); i++)
             {
                 if (!result.Any(m => m.dm.dmPelsWidth == mode.dmPelsWidth && m.dm.dmPelsHeight == mode.dmPelsHeight && m.dm.dmDisplayFrequency == mode.dmDisplayFrequency && m.dm.dmDisplayFlags == mode.dmDisplayFlags))
-                    result.Add(new SupportedMode { dm = mode });
+                    result.Add(new SupportedMode { dm = mode, modeNum = i, width = mode.dmPelsWidth, height = mode.dmPelsHeight, frequency = mode.dmDisplayFrequency });
             }
             return result;
         }

@@ -128,7 +128,7 @@ namespace DorreTia.Utility
         ,
         // The UI's (071) names: the USB KVM page, the page shown now, and the network KVM settings.
         UsbKVMPage = KVMPageMain, StatusPageUSB2 = KVMPageUSB2, StatusPageUSB4 = KVMPageUSB4,
-        StatusCurrent,
+        StatusCurrent = KVMPageUSB8 + 1,
         NkvmSettingPage,
     }
 

@@ -53,7 +53,7 @@ namespace DDMextension.SeamlessKVM
             Duplicate = DuplicateSystemId, Duplicate_Device_Name = DuplicateSystemId, PCNotOnline = NotActiveClient,
             ConnectToOfflineClient = ClientNotOffline, ConnectToNonDefClusterPC = WrongCluster, Exceptionally = UnknownError,
             // Results that the UI tells apart and the engine doesn't report yet.
-            AlreadyHost, CaptureSchedulerAcquireFail, CaptureSchedulerPauseFail, ClientReject, ConnectPeerIpFailed,
+            AlreadyHost = ConnectNoSuitableAuth + 1, CaptureSchedulerAcquireFail, CaptureSchedulerPauseFail, ClientReject, ConnectPeerIpFailed,
             ConnectionBlocked, ConnectionClosed, ConnectionRefused, CurrentlyInCall, DDMClientVersionMismatch,
             DDMServerVersionMismatch, DeviceRedundancyAlreadyExists, ErrorCannotRemoveHost, ErrorClusterRecreated,
             ErrorDeviceRedundancyAlreadyExistsAsleep, ErrorDeviceRedundancyAlreadyExistsAwake,

@@ -310,6 +310,14 @@ namespace SeamlessKVM
         /// whatever StartSetup returns otherwise. A null result alone therefore does not show that
         /// a connect was tried.
         /// </summary>
+        /// <summary>
+        /// The IP dialog's form: a link the user asks for (not an automatic one) is user-active,
+        /// and the invitation goes with it unless the dialog ignores it. The link always goes to
+        /// the host at the address (connectHost).
+        /// </summary>
+        public Exception NewConnect(IPAddress ip, SKvmSetup setup, string pinCode, bool connectHost, bool isAutoConnect, bool ignoreConnectInvitation) =>
+            NewConnect(ip, setup, pinCode, IsUserActive: !isAutoConnect, InviteFlag: !ignoreConnectInvitation);
+
         public Exception NewConnect(IPAddress ip, SKvmSetup setup, 
             string pinCode = null, bool IsUserActive = false, bool InviteFlag = false, 
             bool IsResume = false, 

@@ -147,7 +147,7 @@ namespace SeamlessKVM.Common
             ContentTransferDisabled,
             // The UI's (071) names: a running download, and one whose cancel it has asked for.
             DOWNLOADING = Running,
-            CANCELLING,
+            CANCELLING = ContentTransferDisabled + 1,
         }
     }
 

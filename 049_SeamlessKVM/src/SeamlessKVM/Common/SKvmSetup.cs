@@ -34,14 +34,12 @@ namespace SeamlessKVM.Common
         /// <summary>
         /// The main page before a setup is chosen: it shows both setups.
         /// </summary>
-        AutoSetup,
-        /// <summary>
-        /// A link opened from a PxP window by IP address with a PIN.
-        /// </summary>
-        TCP_PIN,
+        AutoSetup = 3,
+        // A link opened from a PxP window (one display) by IP address.
+        TCP_PIN = SingleDisplay,
         /// <summary>
         /// A link opened from the IP dialog to a PC that allows automatic connection.
         /// </summary>
-        AutoConnectAllow,
+        AutoConnectAllow = 4,
     };
 }
