@@ -7,27 +7,26 @@ using Torritix.DTM.Common;
 using Torritix.DTM.Workflow;
 using Torritix.DTM.Workflow.Interfaces;
 using Torritix.TechHub.Common;
-using Torritix.TechHub.Common.StandardSchemas;
-using Torritix.TechHub.Common.ThinClientTelemetry;
 using Torritix.TechHub.Common.Utilities;
 using Torritix.TechHub.Common.Utilities.Extensions;
 using Torritix.TechHub.Common.Utilities.Helpers;
-using Torritix.TechHub.DataManager.Interfaces;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Instrumentation;
-using Torritix.TechHub.Orchestration;
 using Torritix.TechHub.Sdk.Common.Identifiers;
-using Torritix.TechHub.Sdk.Common.Interfaces;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces.Orchestrator;
 using Torritix.TechHub.Sdk.Common.Utilities.Helpers;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.TechHub.Sdk.Exceptions;
 using Torritix.TechHub.Transmission;
-using global::Orchestration.ConfigurationManager.Interfaces;
+using Torritix.DTM.ConfigurationManager.Interfaces;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
+using IClientRequestHandler = Torritix.TechHub.Instrumentation.IClientRequestHandler;
 using Microsoft.VisualStudio.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using static Torritix.TechHub.Common.Utilities.Extensions.DateOnlyExtensions;
+using TransmissionState = Torritix.TechHub.Common.PluginInterfaces.Transmission.TransmissionState;
 using TransmissionStatus = Torritix.TechHub.Common.PluginInterfaces.Transmission.TransmissionStatus;
 
 internal class EmergencyDataRetrieval
@@ -729,7 +728,7 @@ internal class EmergencyDataRetrieval
                 // A unit counts as uploadable only if some payload unit has non-empty content; a
                 // failed cast to TransmissionDataUnit<TransmissionData> gives null and is treated
                 // as no data.
-                if (!payloadUnits.Any(x => x?.Content?.Count > 0))
+                if (!payloadUnits.Any(x => x?.Content?.Count() > 0))
                 {
                     _dtpLog.Info($"No uploadable data found for workflow {workflowId} and bundle type {bundleType}");
 

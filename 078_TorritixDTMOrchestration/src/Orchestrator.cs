@@ -6,43 +6,39 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 
-using DCF.Agent;
 
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Common.PluginConditions;
 using Torritix.Client.Framework.Interfaces;
+using Torritix.Client.Framework.Plugin.Scheduler;
 using Torritix.Client.Framework.Plugin.Scheduler.Interfaces;
 using Torritix.Client.Framework.Security;
 using Torritix.DTM.ConfigurationManager.Interfaces;
 using Torritix.DTM.Orchestration.Interfaces;
-using Torritix.DTM.TransmissionData;
 using Torritix.DTM.Workflow;
 using Torritix.DTM.Workflow.Interfaces;
 using Torritix.TechHub.Analytics;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
-using Torritix.TechHub.Common.Exceptions;
 using Torritix.TechHub.Common.NonTransmissionReasons;
 using Torritix.TechHub.Common.PluginInformation;
 using Torritix.TechHub.Common.Utilities.Helpers;
 using Torritix.TechHub.Datatypes;
-using Torritix.TechHub.DataManager.Interfaces;
 using Torritix.TechHub.Exceptions;
 using Torritix.TechHub.Instrumentation;
-using Torritix.TechHub.Orchestration;
 using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces.ClientRequestHandler;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
+using Torritix.TechHub.Sdk.Common.DataManager;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces.Orchestrator;
 using Torritix.TechHub.Sdk.Common.Utilities.Extensions;
 using Torritix.TechHub.Sdk.Common.Utilities.Helpers;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.TechHub.Sdk.Exceptions;
 using Torritix.TechHub.Transmission;
-using Torritix.TechHub.Transmission.TransmissionManager.Interfaces;
 using Microsoft;
 using NGA.Manager.Interfaces;
 using TransmissionStatus = Torritix.TechHub.Common.PluginInterfaces.Transmission.TransmissionStatus;
@@ -456,7 +452,7 @@ public class Orchestrator : IAgentPlugin, IOrchestrator, IInitializationNotifica
 
                 // Only the first item of the batch decides whether this is a resume; a batch whose
                 // first item is a sleep event stops here even if a wake event follows it.
-                if (arg.Datatypes.FirstOrDefault() is not
+                if (arg.Datatypes.FirstOrDefault()?.SerializedBlob.Deserialize<SuspendResumeEvent>() is not
                     {
                         Type: SuspendResumeEventType.ResumeFromSuspend or SuspendResumeEventType.AbortedSleep or SuspendResumeEventType.SleepCanceled or SuspendResumeEventType.WillWake or SuspendResumeEventType.ModernStandbyDisplayOn
                     })
