@@ -46,4 +46,24 @@ public class PrivacyTests
         Assert.Equal("", anonymized.AssetTag);
         Assert.Equal("alice-laptop", masked.Hostname);
     }
+
+    [Fact]
+    public async Task Privacy_hashes_the_address_of_each_connected_bluetooth_device_in_a_snapshot()
+    {
+        using var agent = new PipelineAgent("Torritix.DTM.PrivacyPlugin.dll");
+        var privacy = agent.Plugin<IPrivacy>();
+        var snapshot = new PeripheralInfo();
+        foreach (var address in new[] { "001A7DDA7113", "D0C5F3A12B45" })
+        {
+            snapshot.ConnectedBluetoothPeripheralData.Add(new ConnectedBluetoothPeripheralData { ConnectedBluetoothStaticData = new() { ConnectedBluetoothInfo = new() { Name = "Headset", MacAddress = address } } });
+        }
+
+        var unit = await privacy.AnonymizeAsync(DataUnit(snapshot, snapshot.Metadata.DatatypeId));
+
+        var infos = Single<PeripheralInfo>(unit).ConnectedBluetoothPeripheralData.Select(b => b.ConnectedBluetoothStaticData.ConnectedBluetoothInfo).ToList();
+        Assert.Equal(2, infos.Count);
+        Assert.All(infos, i => Assert.Matches("^[0-9a-f]{64}$", i.MacAddress));
+        Assert.NotEqual(infos[0].MacAddress, infos[1].MacAddress);
+        Assert.Equal("Headset", infos[0].Name);
+    }
 }
