@@ -10,7 +10,7 @@ namespace Torritix.TechHub.Instrumentation;
 /// The agent's instrumentation request handler, as client applications and the workflows call it: collections are
 /// run and scheduled for a registered client and their stored rows read back.
 /// </summary>
-public interface IClientRequestHandler : IInitializationNotificationSupport
+public partial interface IClientRequestHandler : IInitializationNotificationSupport
 {
     Task<bool> RegisterAsync(ClientAppId clientAppId, CancellationToken ct);
 

@@ -15,7 +15,7 @@ public static class DatatypeIdMapper
 
     public static IEnumerable<Type> GetAlertDatatypes() => DatatypeMetadataVault.Alert.GetDatatypeTypes();
 
-    public static DatatypeId GetDatatypeId(Type type) =>
+    public static DatatypeId GetDatatypeId(this Type type) =>
         ((IMetadataProvider<IDatatypeMetadata>)Activator.CreateInstance(type)).Metadata.DatatypeId;
 }
 

@@ -23,6 +23,8 @@ public enum NonTransmissionReasonKind
     NightlyReportNotAvailable,
     Failed,
     WorkflowCanceled,
+    /// <summary>The orchestrator's name for a day with nothing to upload.</summary>
+    NoDataAvailable = NoUploadableData,
 }
 
 /// <summary>

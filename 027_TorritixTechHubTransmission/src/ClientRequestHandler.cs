@@ -27,6 +27,22 @@ public class ClientRequestHandler(IAgent agent) : BaseClientRequestHandler<ITran
         return transmissionId;
     }
 
+    public async Task<TransmissionId> TransmitDataAsync(ClientAppId clientAppId, BaseTransmissionData data, DateTime eventCreateTime, CancellationToken ct)
+    {
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        var transmissionId = await DataManager.TransmitDataAsync(data, eventCreateTime, ct).ConfigureAwait(false);
+        await DataManager.SubscribeToTransmissionUpdatesAsync(clientAppId, transmissionId, ct).ConfigureAwait(false);
+        return transmissionId;
+    }
+
+    public async Task RegisterObserverAsync(ClientAppId clientAppId, IObserver<TransmissionStatus> observer, CancellationToken ct)
+    {
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        await DataManager.RegisterObserverAsync(clientAppId, observer, ct).ConfigureAwait(false);
+    }
+
+    public Task UnregisterObserverAsync(ClientAppId clientAppId, CancellationToken ct) => DataManager.UnregisterObserverAsync(clientAppId, ct);
+
     public async Task<TransmissionStatus> QueryCurrentTransmissionStatusAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct)
     {
         await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Runtime.CompilerServices;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Interfaces;
@@ -127,6 +128,70 @@ public class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, ICli
         }
 
         return rowIds;
+    }
+
+    /// <summary>
+    /// Collects the datatype through the collection manager, which answers from its last collection while that is
+    /// younger than <paramref name="maximumAge"/>, and stores what it collects.
+    /// </summary>
+    public async Task<IEnumerable<ICollectionDatatypeItem>> CollectDatatypeAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeSpan maximumAge, CancellationToken ct)
+    {
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        return await _collectionManager.CollectDatatypeAsync(clientAppId, datatypeId, itemId, maximumAge, ct).ConfigureAwait(false);
+    }
+
+    public async IAsyncEnumerable<ICollectionDatatypeItem> RetrieveCollectionDataAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, DateTimeOffset fromTime, DateTimeOffset toTime,
+        [EnumeratorCancellation] CancellationToken ct)
+    {
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        await foreach (var item in ResultFilterAsync(DataManager.RetrieveSavedCollectionDataWithIdsAsync(datatypeId, itemId, fromTime, toTime, ct).Select(row => row.Item2), ct).ConfigureAwait(false))
+        {
+            yield return item;
+        }
+    }
+
+    /// <summary>
+    /// Each time a collector of the datatype tells of a new value, the value is collected and stored through the
+    /// collection manager and handed to the observer, until the subscription is disposed.
+    /// </summary>
+    public async Task<IMarshalableDisposable> SubscribeToDatatypeAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, IObserver<DatatypeStreamingArg> observer,
+        CancellationToken ct)
+    {
+        ArgumentNullException.ThrowIfNull(observer);
+        await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        var metadata = DatatypeMetadataVault.Collection.GetMetadata(datatypeId) ?? throw new ArgumentException($"{datatypeId} is no collection datatype");
+        var collectors = Agent.PluginManager.FindPluginsByType<ICollector>().Where(collector => collector.SupportedDatatypes?.Contains(datatypeId) == true).ToList();
+
+        void OnValueChanged(object sender, DatatypeValueChangedArg e)
+        {
+            if (e.DatatypeId != datatypeId || (itemId != null && !itemId.IsAll && e.ItemId != itemId))
+            {
+                return;
+            }
+
+            _ = Task.Run(async () =>
+            {
+                try
+                {
+                    var items = await _collectionManager.CollectDatatypeAsync(clientAppId, datatypeId, e.ItemId ?? itemId, TimeSpan.Zero, CancellationToken.None).ConfigureAwait(false);
+                    observer.OnNext(new DatatypeStreamingArg(metadata, items.Select(item => new DatatypeStreamingItem(metadata, item.SerializedBlob)).ToList()));
+                }
+                catch (Exception ex)
+                {
+                    _log.Error(ex, $"{nameof(SubscribeToDatatypeAsync)}: failed to hand {metadata.Name} to {clientAppId}");
+                }
+            });
+        }
+
+        collectors.ForEach(collector => collector.DatatypeValueChanged += OnValueChanged);
+        return new DatatypeSubscription(() => collectors.ForEach(collector => collector.DatatypeValueChanged -= OnValueChanged));
+    }
+
+    private sealed class DatatypeSubscription(Action unsubscribe) : IMarshalableDisposable
+    {
+        private Action _unsubscribe = unsubscribe;
+
+        public void Dispose() => Interlocked.Exchange(ref _unsubscribe, null)?.Invoke();
     }
 
     /// <summary>

@@ -180,6 +180,14 @@ namespace Torritix.TechHub.Datatypes {
     [pbr::OriginalName("ResumeFromModernStandby")] ResumeFromModernStandby = 4,
     [pbr::OriginalName("Hibernate")] Hibernate = 5,
     [pbr::OriginalName("ResumeFromHibernate")] ResumeFromHibernate = 6,
+    [pbr::OriginalName("WillSleep")] WillSleep = 7,
+    [pbr::OriginalName("AbortedSleep")] AbortedSleep = 8,
+    [pbr::OriginalName("SleepCanceled")] SleepCanceled = 9,
+    [pbr::OriginalName("WillWake")] WillWake = 10,
+    /// <summary>The orchestrator's (078) names of a resume and of modern standby's display going off and on.</summary>
+    [pbr::OriginalName("Resume", PreferredAlias = false)] ResumeFromSuspend = Resume,
+    [pbr::OriginalName("ModernStandby", PreferredAlias = false)] ModernStandbyDisplayOff = ModernStandby,
+    [pbr::OriginalName("ResumeFromModernStandby", PreferredAlias = false)] ModernStandbyDisplayOn = ResumeFromModernStandby,
   }
 
   /// <summary>

@@ -73,7 +73,7 @@ public class DatatypeItem<T> : DatatypeItem where T : class, IMessage<T>, new()
     public T Value => SerializedBlob.Deserialize<T>();
 }
 
-public static class DatatypeItemExtensions
+public static class ProtobufExtension
 {
     /// <summary>
     /// Parses serialized bytes as the protobuf datatype T.

@@ -49,6 +49,11 @@ public class InitializationNotificationSupport : IInitializationNotificationSupp
     private readonly InitializationNotificationCondition[] _conditions;
     private readonly TaskCompletionSource _started = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
+    public InitializationNotificationSupport(object owner, IDtpLog log)
+        : this(owner, log, Array.Empty<InitializationNotificationCondition>())
+    {
+    }
+
     public InitializationNotificationSupport(object owner, IDtpLog log, params Func<bool>[] conditions)
         : this(owner, log, conditions.Select((c, i) => new InitializationNotificationCondition($"Condition {i + 1}", c)).ToArray())
     {

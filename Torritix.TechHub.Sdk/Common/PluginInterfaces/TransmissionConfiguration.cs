@@ -43,6 +43,16 @@ public class TransmissionConfiguration(int schemaId, string schemaVersion, DataC
     public DataClassificationId DataClassificationId { get; } = dataClassificationId;
 
     public string Thumbprint { get; } = thumbprint;
+
+    /// <summary>
+    /// A configuration whose thumbprint is the signing certificate's hash, written in hexadecimal.
+    /// </summary>
+    public TransmissionConfiguration(int schemaId, int schemaVersion, DataClassificationId dataClassificationId, Priority priority,
+        byte[] thumbprint, TransmissionOptions options)
+        : this(schemaId, schemaVersion.ToString(System.Globalization.CultureInfo.InvariantCulture), dataClassificationId, priority,
+            thumbprint == null ? null : Convert.ToHexString(thumbprint), options)
+    {
+    }
 }
 
 /// <summary>

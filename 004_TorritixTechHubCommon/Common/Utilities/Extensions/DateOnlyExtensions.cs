@@ -12,4 +12,10 @@ public static class DateOnlyExtensions
     /// </summary>
     public static DateTimeOffset ToLocalMidnight(this DateOnly date, TimeSpan offset) =>
         new(date.ToDateTime(TimeOnly.MinValue), offset);
+
+    /// <summary>
+    /// The midnight that starts the date, in UTC.
+    /// </summary>
+    public static DateTimeOffset ToDateTimeOffsetUtc(this DateOnly date) =>
+        new(date.ToDateTime(TimeOnly.MinValue), TimeSpan.Zero);
 }

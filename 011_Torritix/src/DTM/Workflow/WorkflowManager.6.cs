@@ -9,6 +9,7 @@ using Torritix.TechHub.Analytics.Common.Telemetry.Options;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Instrumentation;
+using Torritix.TechHub.Platform.Common;
 using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;

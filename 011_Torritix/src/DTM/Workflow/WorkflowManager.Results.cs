@@ -51,16 +51,3 @@ internal static class ProjectSourcePath
 
     private static string Folder([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
 }
-
-/// <summary>
-/// A datatype that a workflow action names.
-/// </summary>
-public record ActionElement(DatatypeId DatatypeId);
-
-/// <summary>
-/// The priority of a workflow action.
-/// </summary>
-public enum ActionPriority
-{
-    Normal,
-}

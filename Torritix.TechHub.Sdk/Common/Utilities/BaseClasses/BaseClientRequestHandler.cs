@@ -47,6 +47,16 @@ public abstract class BaseClientRequestHandler<TDataManager> : BaseAgentPlugin, 
         return Task.FromResult(true);
     }
 
+    /// <summary>
+    /// Forgets the client; false when it was not registered.
+    /// </summary>
+    public Task<bool> UnregisterAsync(ClientAppId clientAppId, CancellationToken ct)
+    {
+        ArgumentNullException.ThrowIfNull(clientAppId);
+        ct.ThrowIfCancellationRequested();
+        return Task.FromResult(_registeredApps.TryRemove(clientAppId, out _));
+    }
+
     protected override void OnPluginStarting() => _notificationSupport.SignalInitialization();
 
     protected override void OnPluginStopping() => _cts.Cancel();

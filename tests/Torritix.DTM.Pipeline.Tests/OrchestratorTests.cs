@@ -1,0 +1,49 @@
+using System.Security;
+using Torritix.DTM.Common;
+using Torritix.DTM.Orchestration;
+using Torritix.DTM.Orchestration.Interfaces;
+using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.NonTransmissionReasons;
+using Torritix.TechHub.Sdk.Common.DataManager;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
+using Xunit;
+
+namespace Torritix.DTM.Pipeline.Tests;
+
+[Collection("agent")]
+public class OrchestratorTests
+{
+    [Fact]
+    public async Task BundleStatusOfADayIsReportedFromItsRecords()
+    {
+        using var agent = new PipelineAgent("Torritix.DTM.Orchestration.dll", "Torritix.Client.Framework.Plugin.Scheduler.dll",
+            "Torritix.TechHub.DataManager.dll");
+        var orchestrator = agent.Plugin<IOrchestrator>();
+        var dataManager = agent.Plugin<IDataManager>();
+        var day = new DateTimeOffset(DateTime.Today.AddDays(-1));
+        var bundleId = GuidIdentifier<BundleId>.New();
+        await dataManager.CreateBundleTransmissionRecordAsync(new BundleTransmissionRecord(GuidIdentifier<TransmissionId>.New(), bundleId,
+            BundleType.CollectionAnalysis, day, (int)TransmissionExecutor.SchemaId.DTMStandardBundleId, NonTransmissionReasonKind.NoDataAvailable), CancellationToken.None);
+        // No transmission request handler runs, so the status of a transmitted alert bundle cannot be read.
+        await dataManager.CreateBundleTransmissionRecordAsync(new BundleTransmissionRecord(GuidIdentifier<TransmissionId>.New(), bundleId,
+            BundleType.Alert, day, (int)TransmissionExecutor.SchemaId.AlertsId), CancellationToken.None);
+
+        var days = await orchestrator.RetrieveBundleTransmissionStatusItemsAsync(new TimeRange(day.AddDays(-1), day.AddDays(1)), CancellationToken.None);
+
+        var report = Assert.Single(days);
+        Assert.Equal(day.Date, report.LocalDate.Date);
+        Assert.Equal(bundleId, report.BundleId);
+        Assert.IsType<NoUploadableData>(Assert.Single(report.BundleDetails, d => d.BundleType == BundleType.CollectionAnalysis).NonTransmissionReason);
+        Assert.IsType<DtpInternalError>(Assert.Single(report.BundleDetails, d => d.BundleType == BundleType.Alert).NonTransmissionReason);
+    }
+
+    [Fact]
+    public void UploadIsRefusedWhenTheOrchestratorsSignatureDoesNotVerify()
+    {
+        // The build here is not signed, so its Authenticode signature does not verify.
+        var refusal = Assert.Throws<SecurityException>(() =>
+            TransmissionExecutor.InitTDUConfiguration(TransmissionExecutor.SchemaId.DTMStandardBundleId, Priority.Normal, TransmissionOptions.None));
+        Assert.Contains("Not allowed upload", refusal.Message);
+    }
+}
