@@ -124,7 +124,7 @@ public partial class PowerManagementAnalyzer : BaseAnalyzerPlugin
             toTime,
             samples,
             expectedSampleInterval,
-            this.LogInformation);
+            this.LogBatterySession);
 
         var acHours = (float)acM.Sessions.Sum(s => s.EstimatedLength.TotalHours);
         var batteryHours = (float)batteryM.Sessions.Sum(s => s.EstimatedLength.TotalHours);

@@ -25,13 +25,13 @@ namespace Torritix.TechHub.Datatypes {
       byte[] descriptorData = global::System.Convert.FromBase64String(
           string.Concat(
             "ChNTZXJ2aWNlU3RhdHVzLnByb3RvEhpUb3JyaXRpeC5UZWNoSHViLkRhdGF0",
-            "eXBlcxofZ29vZ2xlL3Byb3RvYnVmL3RpbWVzdGFtcC5wcm90byLiAQoNU2Vy",
+            "eXBlcxofZ29vZ2xlL3Byb3RvYnVmL3RpbWVzdGFtcC5wcm90byLtAQoNU2Vy",
             "dmljZVN0YXR1cxItCglUaW1lc3RhbXAYASABKAsyGi5nb29nbGUucHJvdG9i",
             "dWYuVGltZXN0YW1wEkQKBlN0YXR1cxgCIAEoDjI0LlRvcnJpdGl4LlRlY2hI",
-            "dWIuRGF0YXR5cGVzLlNlcnZpY2VTdGF0dXMuU3RhdHVzVHlwZSJcCgpTdGF0",
+            "dWIuRGF0YXR5cGVzLlNlcnZpY2VTdGF0dXMuU3RhdHVzVHlwZSJnCgpTdGF0",
             "dXNUeXBlEgsKB1Vua25vd24QABIGCgJVcBABEggKBERvd24QAhIICgRJZGxl",
-            "EAMSCwoHVGltZW91dBAEEgsKB1J1bm5pbmcQBRILCgdTdG9wcGVkEAZiBnBy",
-            "b3RvMw=="));
+            "EAMSCwoHVGltZW91dBAEEgsKB1J1bm5pbmcQBRILCgdTdG9wcGVkEAYSCQoF",
+            "RXJyb3IQB2IGcHJvdG8z"));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, },
           new pbr::GeneratedClrTypeInfo(null, null, new pbr::GeneratedClrTypeInfo[] {
@@ -297,6 +297,7 @@ namespace Torritix.TechHub.Datatypes {
         [pbr::OriginalName("Timeout")] Timeout = 4,
         [pbr::OriginalName("Running")] Running = 5,
         [pbr::OriginalName("Stopped")] Stopped = 6,
+        [pbr::OriginalName("Error")] Error = 7,
       }
 
     }

@@ -188,6 +188,14 @@ namespace Torritix.TechHub.Datatypes {
     [pbr::OriginalName("Resume", PreferredAlias = false)] ResumeFromSuspend = Resume,
     [pbr::OriginalName("ModernStandby", PreferredAlias = false)] ModernStandbyDisplayOff = ModernStandby,
     [pbr::OriginalName("ResumeFromModernStandby", PreferredAlias = false)] ModernStandbyDisplayOn = ResumeFromModernStandby,
+    /// <summary>The power management analyzer's (015) names of a modern standby and of entering and leaving a suspend, modern standby or hibernate.</summary>
+    [pbr::OriginalName("ModernStandby", PreferredAlias = false)] Standby = ModernStandby,
+    [pbr::OriginalName("Suspend", PreferredAlias = false)] SuspendCallEnterSuccess = Suspend,
+    [pbr::OriginalName("Resume", PreferredAlias = false)] SuspendCallExitSuccess = Resume,
+    [pbr::OriginalName("ModernStandby", PreferredAlias = false)] StandbyCallEnterSuccess = ModernStandby,
+    [pbr::OriginalName("ResumeFromModernStandby", PreferredAlias = false)] StandbyCallExitSuccess = ResumeFromModernStandby,
+    [pbr::OriginalName("Hibernate", PreferredAlias = false)] HibernateCallEnterSuccess = Hibernate,
+    [pbr::OriginalName("ResumeFromHibernate", PreferredAlias = false)] HibernateCallExitSuccess = ResumeFromHibernate,
   }
 
   /// <summary>
