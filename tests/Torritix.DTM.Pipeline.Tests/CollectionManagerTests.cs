@@ -30,4 +30,25 @@ public class CollectionManagerTests
         await Assert.ThrowsAsync<UnavailablePluginDependencyException>(() =>
             collection.CollectDatatypeAsync(appId, new RawInputUsageInfo().Metadata.DatatypeId, ItemId.All, TimeSpan.Zero, CancellationToken.None));
     }
+
+    [Fact]
+    public async Task TheRequestHandlerStoresAClientsCollectionReadsItBackAndRefusesTheClientOnceUnregistered()
+    {
+        using var agent = new PipelineAgent("Torritix.TechHub.Instrumentation.CollectionManager.dll", "Torritix.TechHub.DataManager.dll",
+            "Torritix.TechHub.Plugins.SystemInformation.dll");
+        var handler = agent.Plugin<Torritix.TechHub.Instrumentation.IClientRequestHandler>();
+        var appId = ApplicationContracts.ApplicationGuid("DDVLite");
+        var id = new SystemInformation().Metadata.DatatypeId;
+        Assert.True(await handler.RegisterAsync(appId, CancellationToken.None));
+
+        var collected = Assert.Single(await handler.CollectDatatypeAsync(appId, id, ItemId.All, TimeSpan.Zero, CancellationToken.None));
+        var stored = Assert.Single(await handler.RetrieveCollectionDataAsync(appId, id, ItemId.All, collected.Timestamp.AddMinutes(-1),
+            collected.Timestamp.AddMinutes(1), CancellationToken.None).ToListAsync());
+
+        Assert.Equal(collected.SerializedBlob, stored.SerializedBlob);
+        Assert.Empty(await handler.RetrieveCollectionDataAsync(appId, id, ItemId.All, collected.Timestamp.AddMinutes(1),
+            collected.Timestamp.AddMinutes(2), CancellationToken.None).ToListAsync());
+        Assert.True(await handler.UnregisterAsync(appId, CancellationToken.None));
+        await Assert.ThrowsAsync<DtpException>(() => handler.CollectDatatypeAsync(appId, id, ItemId.All, TimeSpan.Zero, CancellationToken.None));
+    }
 }
