@@ -5,7 +5,7 @@ using Torritix.TechHub.Sdk.Metadata;
 
 namespace Torritix.TechHub.Datatypes
 {
-    /// <summary>The metadata of the lid and power plan datatypes that the power management analyzer (015) reads.</summary>
+    /// <summary>The metadata of the lid, power plan and power source datatypes that the power management analyzer (015) reads.</summary>
     internal static class PowerManagementMetadata
     {
         internal static CollectionDatatypeMetadata Create(string id, string name, string protoFileName, CollectionTrigger trigger,
@@ -55,6 +55,22 @@ namespace Torritix.TechHub.Datatypes
     {
         private static readonly CollectionDatatypeMetadata _metadata = PowerManagementMetadata.Create(
             "{63488a92-b794-4c1e-9a61-e809065ab8e1}", "PowerPlan", "PowerPlan.proto", CollectionTrigger.Periodic, Volatility.Low, "A power plan and whether it is active");
+
+        public CollectionDatatypeMetadata Metadata => _metadata;
+    }
+
+    public sealed partial class PowerSource : IMetadataProvider<CollectionDatatypeMetadata>
+    {
+        private static readonly CollectionDatatypeMetadata _metadata = PowerManagementMetadata.Create(
+            "{43fa4441-e704-493c-922f-4f68f867cd68}", "PowerSource", "PowerSource.proto", CollectionTrigger.Periodic, Volatility.Medium, "The power source, AC or battery");
+
+        public CollectionDatatypeMetadata Metadata => _metadata;
+    }
+
+    public sealed partial class PowerSourceChangeEvent : IMetadataProvider<CollectionDatatypeMetadata>
+    {
+        private static readonly CollectionDatatypeMetadata _metadata = PowerManagementMetadata.Create(
+            "{530218df-92c7-48d5-9260-29a818c06c30}", "PowerSourceChangeEvent", "PowerSourceChangeEvent.proto", CollectionTrigger.Event, Volatility.Medium, "The power source changed");
 
         public CollectionDatatypeMetadata Metadata => _metadata;
     }

@@ -22,6 +22,11 @@ public class PowerManagementAnalyzerTests
     private static CollectionDatatypeItem<T> Item<T>(T value, int minutes) where T : class, Google.Protobuf.IMessage<T>, new() =>
         new(value, new ItemId(typeof(T).Name), T0.AddMinutes(minutes));
 
+    private static async Task<T> Analyze<T>(PowerManagementAnalyzer analyzer, params IDatatypeItem[] items)
+        where T : class, Google.Protobuf.IMessage<T>, Torritix.TechHub.Sdk.Metadata.IMetadataProvider<Torritix.TechHub.Metadata.AnalysisDatatypeMetadata>, new() =>
+        Assert.IsType<AnalysisDatatypeItem<T>>(Assert.Single(
+            await analyzer.AnalyzeAsync(new T().Metadata.DatatypeId, ItemId.All, T0, T0.AddDays(1), items, CancellationToken.None))).Value;
+
     private static CollectionDatatypeItem<SuspendResumeEvent> Power(SuspendResumeEventType type, int minutes) =>
         Item(new SuspendResumeEvent { Type = type, Timestamp = At(minutes) }, minutes);
 
@@ -61,5 +66,74 @@ public class PowerManagementAnalyzerTests
 
         await Assert.ThrowsAsync<InsufficientAnalyticsDependenciesException>(() =>
             analyzer.AnalyzeAsync(SuspendAndShutdown, ItemId.All, T0, T0.AddDays(1), [], CancellationToken.None));
+    }
+
+    [Fact]
+    public async Task AcSessionsCarryTheirPowerModesAndChargerEventsWithBiosAndPowerPlanFindings()
+    {
+        using var agent = new EventAgent(Plugin);
+        var biosAttributes = new BiosAttributes { BiosVersion = "1.0" };
+        biosAttributes.EnumerationAttributes.Add(new EnumerationAttribute { Name = "expresscharge", CurrentValue = "Enabled" });
+        biosAttributes.EnumerationAttributes.Add(new EnumerationAttribute { Name = "BootMode", CurrentValue = "Uefi" });
+
+        var result = await Analyze<AcSessionAnalysis>(agent.Plugin<PowerManagementAnalyzer>(),
+            Item(new OsBootInfo { LastStartTime = At(0) }, 0),
+            Item(new ServiceStatus { Timestamp = At(0) }, 0),
+            Item(new PowerSource { State = PowerStatus.Ac }, 0),
+            Item(new EffectivePowerModeEvent { EffectivePowerMode = EffectivePowerMode.Balanced }, 5),
+            Item(new ChargerBiosEventInfo { AttachedAdapterWattage = 65, MinimumRequiredAdapterWattage = 90, Causes = { ChargerEventCause.LessThanSysMin, ChargerEventCause.OverCurrent } }, 6),
+            Item(new ChargerBiosEventInfo { AttachedAdapterWattage = 45, MinimumRequiredAdapterWattage = 0, Causes = { ChargerEventCause.OverCurrent } }, 8),
+            Item(new PowerSourceChangeEvent { StateChange = PowerStatus.Battery, Timestamp = At(10) }, 10),
+            Item(new PowerSourceChangeEvent { StateChange = PowerStatus.Ac, Timestamp = At(20) }, 20),
+            Item(new OsRestartShutdownInfo { LastShutdownTime = At(30) }, 30),
+            Item(new PowerPlan { Name = "Balanced", Active = true }, 0),
+            Item(new PowerPlan { Name = "Saver", Active = false }, 0),
+            Item(new BiosIqGenericEvent { EventName = "POST 0x3808195", IsLogTimeGenerated = false, DataMapTimestamp = At(60) }, 60),
+            Item(biosAttributes, 0));
+
+        Assert.Equal([(0, 10), (20, 30)], result.AcSessions.Select(s => (
+            (int)(s.StartTime.ToDateTimeOffset() - T0).TotalMinutes, (int)(s.EndTime.ToDateTimeOffset() - T0).TotalMinutes)));
+        var first = result.AcSessions[0];
+        Assert.Equal(EffectivePowerMode.Balanced, Assert.Single(first.PowerModes).EffectivePowerMode);
+        Assert.Equal((45u, 90u), (first.InsertedAdaptorWattage, first.MinimumRequiredWattage));
+        Assert.Equal([ChargerEventCause.OverCurrent, ChargerEventCause.LessThanSysMin], first.ChargerEventCauses);
+        Assert.Empty(result.AcSessions[1].PowerModes);
+        Assert.Equal("expresscharge", Assert.Single(Assert.Single(result.BiosSettings).BiosAttributes.EnumerationAttributes).Name);
+        Assert.Equal("0x3808195", Assert.Single(result.BiosIqErrorInfos).ErrorCode);
+        Assert.Equal("Balanced", Assert.Single(result.PowerPlanSettings).PowerPlans.Name);
+    }
+
+    [Fact]
+    public async Task BatterySessionsAreTimedBetweenPowerSourceChanges()
+    {
+        using var agent = new EventAgent(Plugin);
+
+        var result = await Analyze<BatterySessionAnalysis>(agent.Plugin<PowerManagementAnalyzer>(),
+            Item(new OsBootInfo { LastStartTime = At(0) }, 0),
+            Item(new ServiceStatus { Timestamp = At(0), Status = ServiceStatus.Types.StatusType.Running }, 0),
+            Item(new PowerSource { State = PowerStatus.Ac }, 0),
+            Item(new PowerSourceChangeEvent { StateChange = PowerStatus.Dc, Timestamp = At(10) }, 10),
+            Item(new PowerSourceChangeEvent { StateChange = PowerStatus.Ac, Timestamp = At(20) }, 20),
+            Item(new OsRestartShutdownInfo { LastShutdownTime = At(30) }, 30));
+
+        Assert.Equal([0.5, 0.3333, 0.1667], new double[] { result.HoursOn.Value, result.HoursOnAc.Value, result.HoursOnBattery.Value }.Select(h => Math.Round(h, 4)));
+        Assert.Equal((1, 1, 1), (result.NumberOfAcInsertion, result.NumberOfBatterySession, result.BatterySession0To30Mins));
+    }
+
+    [Fact]
+    public async Task LidHoursAreSplitBetweenOpenAndClosed()
+    {
+        using var agent = new EventAgent(Plugin);
+
+        var result = await Analyze<LidStateAnalysis>(agent.Plugin<PowerManagementAnalyzer>(),
+            Item(new OsBootInfo { LastStartTime = At(0) }, 0),
+            Item(new ServiceStatus { Timestamp = At(0), Status = ServiceStatus.Types.StatusType.Running }, 0),
+            Item(new LidState { State = LidState.Types.StateType.Open }, 0),
+            Item(new LidStateChangeEvent { StateChange = LidStateChangeEvent.Types.ChangeType.OpenToClosedSwitch, Timestamp = At(10) }, 10),
+            Item(new LidStateChangeEvent { StateChange = LidStateChangeEvent.Types.ChangeType.ClosedToOpenSwitch, Timestamp = At(20) }, 20),
+            Item(new OsRestartShutdownInfo { LastShutdownTime = At(30) }, 30));
+
+        Assert.Equal(2, result.LidTransitions);
+        Assert.Equal([0.3333, 0.1667], new double[] { result.LidHoursOpen, result.LidHoursClosed }.Select(h => Math.Round(h, 4)));
     }
 }
