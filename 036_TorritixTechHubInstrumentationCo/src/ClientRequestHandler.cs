@@ -173,7 +173,7 @@ public class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, ICli
             {
                 try
                 {
-                    var items = await _collectionManager.CollectDatatypeAsync(clientAppId, datatypeId, e.ItemId ?? itemId, TimeSpan.Zero, CancellationToken.None).ConfigureAwait(false);
+                    var items = await _collectionManager.CollectDatatypeAsync(clientAppId, datatypeId, itemId, TimeSpan.Zero, CancellationToken.None).ConfigureAwait(false);
                     observer.OnNext(new DatatypeStreamingArg(metadata, items.Select(item => new DatatypeStreamingItem(metadata, item.SerializedBlob)).ToList()));
                 }
                 catch (Exception ex)

@@ -1,5 +1,9 @@
+using System.Collections.Concurrent;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Datatypes;
+using Torritix.TechHub.Instrumentation;
+using Torritix.TechHub.Plugins;
+using Torritix.TechHub.Plugins.SystemNotification.Events;
 using Torritix.TechHub.Instrumentation.Interfaces;
 using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
@@ -50,5 +54,38 @@ public class CollectionManagerTests
             collected.Timestamp.AddMinutes(2), CancellationToken.None).ToListAsync());
         Assert.True(await handler.UnregisterAsync(appId, CancellationToken.None));
         await Assert.ThrowsAsync<DtpException>(() => handler.CollectDatatypeAsync(appId, id, ItemId.All, TimeSpan.Zero, CancellationToken.None));
+    }
+
+    [Fact]
+    public async Task ASubscribedClientIsHandedEachNewValueThatACollectorReportsAndTheValueIsStored()
+    {
+        using var agent = new PipelineAgent("Torritix.TechHub.Instrumentation.CollectionManager.dll", "Torritix.TechHub.DataManager.dll",
+            "Torritix.TechHub.Plugins.SystemNotification.dll", "Torritix.TechHub.Plugins.BiosEvent.dll");
+        var handler = agent.Plugin<Torritix.TechHub.Instrumentation.IClientRequestHandler>();
+        var appId = ApplicationContracts.ApplicationGuid("DDVLite");
+        var id = new BiosEventData().Metadata.DatatypeId;
+        var values = new BlockingCollection<DatatypeStreamingArg>();
+        await Assert.ThrowsAsync<DtpException>(() => handler.SubscribeToDatatypeAsync(appId, id, ItemId.All, new Observer(values.Add), CancellationToken.None));
+        Assert.True(await handler.RegisterAsync(appId, CancellationToken.None));
+        using var subscription = await handler.SubscribeToDatatypeAsync(appId, id, ItemId.All, new Observer(values.Add), CancellationToken.None);
+
+        agent.Plugin<BiosEventCollector>().OnBiosEventHandler(new BiosEvent { Type = BiosEvent.EventType.SystemEvent, Data = [1, 2, 3] });
+
+        Assert.True(values.TryTake(out var value, TimeSpan.FromSeconds(30)), "no value was handed to the subscriber");
+        Assert.Equal(id, value.Datatype.DatatypeId);
+        var item = Assert.Single(value.Datatypes);
+        Assert.Equal(new byte[] { 1, 2, 3 }, item.SerializedBlob.Deserialize<BiosEventData>().RawData.ToByteArray());
+        var stored = Assert.Single(await handler.RetrieveCollectionDataAsync(appId, id, ItemId.All, DateTimeOffset.UtcNow.AddHours(-1),
+            DateTimeOffset.UtcNow.AddMinutes(1), CancellationToken.None).ToListAsync());
+        Assert.Equal(item.SerializedBlob, stored.SerializedBlob);
+    }
+
+    private sealed class Observer(Action<DatatypeStreamingArg> onNext) : IObserver<DatatypeStreamingArg>
+    {
+        public void OnNext(DatatypeStreamingArg value) => onNext(value);
+
+        public void OnError(Exception error) { }
+
+        public void OnCompleted() { }
     }
 }
