@@ -13,7 +13,7 @@ namespace Torritix.TechHub.Transmission;
 /// The transmission request handler that client applications and the workflows call: a registered client's data
 /// is handed to the transmission manager, and the client is subscribed to its status.
 /// </summary>
-[DtpPlugin("{4f0c3b6e-5a2d-4e8f-9c1b-7d6e2a9f8b31}", "Transmission Client Request Handler Plugin", "Server-side client SDK for the transmission of telemetry")]
+[DtpPlugin("{1c7af1c7-95e9-4db4-b049-7350c2f82a2a}", "Transmission Client Request Handler Plugin", "Server-side client SDK for the transmission of telemetry")]
 [DtpPublisher]
 [PluginRequires(Id = "{f92f513c-78cd-46ca-88a3-8dca12e24ae0}", Version = "3.6.7.9056", AllowDynamicResolving = true)]
 [PublishedInterface(typeof(IClientRequestHandler))]

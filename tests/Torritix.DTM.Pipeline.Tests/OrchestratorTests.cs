@@ -4,6 +4,9 @@ using Torritix.DTM.Orchestration;
 using Torritix.DTM.Orchestration.Interfaces;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Common.NonTransmissionReasons;
+using Torritix.TechHub.Common.PluginInterfaces.Instrumentation;
+using Torritix.TechHub.Datatypes;
+using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.DataManager;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
@@ -36,6 +39,25 @@ public class OrchestratorTests
         Assert.Equal(bundleId, report.BundleId);
         Assert.IsType<NoUploadableData>(Assert.Single(report.BundleDetails, d => d.BundleType == BundleType.CollectionAnalysis).NonTransmissionReason);
         Assert.IsType<DtpInternalError>(Assert.Single(report.BundleDetails, d => d.BundleType == BundleType.Alert).NonTransmissionReason);
+    }
+
+    [Fact]
+    public async Task TheStartUpRunCollectsTheDatatypesOfTheActionList()
+    {
+        using var agent = new PipelineAgent("Torritix.DTM.Orchestration.dll", "Torritix.Client.Framework.Plugin.Scheduler.dll",
+            "Torritix.TechHub.DataManager.dll", "Torritix.TechHub.Instrumentation.CollectionManager.dll", "Torritix.TechHub.Plugins.SystemInformation.dll",
+            "Torritix.TechHub.Analytics.dll", "Torritix.TechHub.Analytics.AnalysisManager.dll", "Torritix.TechHub.Analytics.AlertManager.dll",
+            "Torritix.TechHub.Transmission.dll", "Torritix.DTM.Pipeline.Tests.dll", "Torritix.NGA.Manager.dll");
+        var dataManager = agent.Plugin<IDataManager>();
+        var id = new SystemInformation().Metadata.DatatypeId;
+        var rows = new List<(long, ICollectionDatatypeItem)>();
+        for (var deadline = DateTime.UtcNow.AddSeconds(30); rows.Count == 0 && DateTime.UtcNow < deadline; await Task.Delay(100))
+        {
+            rows = await dataManager.RetrieveSavedCollectionDataWithIdsAsync(id, ItemId.All, DateTimeOffset.UtcNow.AddHours(-1), DateTimeOffset.UtcNow.AddMinutes(1),
+                CancellationToken.None).ToListAsync();
+        }
+
+        Assert.Equal(Environment.MachineName, Assert.Single(rows).Item2.SerializedBlob.Deserialize<SystemInformation>().Hostname);
     }
 
     [Fact]

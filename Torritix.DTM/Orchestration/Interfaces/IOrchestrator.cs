@@ -1,3 +1,4 @@
+using Torritix.Client.Framework.Common;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Sdk.Common.DataManager;
 using Torritix.TechHub.Sdk.Common.Identifiers;
@@ -9,7 +10,7 @@ namespace Torritix.DTM.Orchestration.Interfaces;
 /// The orchestrator plugin as other plugins and the UI call it: the daily bundles' ids and transmission status, and
 /// the emergency retrieval of the days whose bundle did not reach the server.
 /// </summary>
-public interface IOrchestrator
+public interface IOrchestrator : IFrameworkPlugin
 {
     Task<BundleId> RetrieveBundleIdAsync(DateTime dateTime, CancellationToken cancellationToken);
 

@@ -1,5 +1,7 @@
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
+using Torritix.Client.Framework.Common;
+using Torritix.Client.Framework.Common.PluginConditions;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces;
@@ -57,7 +59,18 @@ public abstract class BaseClientRequestHandler<TDataManager> : BaseAgentPlugin, 
         return Task.FromResult(_registeredApps.TryRemove(clientAppId, out _));
     }
 
-    protected override void OnPluginStarting() => _notificationSupport.SignalInitialization();
+    protected override void OnPluginStarting() => Agent.PluginManager.PluginsStarted += OnPluginsStarted;
+
+    /// <summary>
+    /// The handler serves through the plugins that the agent starts with it: once they are all started, it runs and
+    /// tells of its start.
+    /// </summary>
+    private void OnPluginsStarted(object sender, PluginsStartedEventArgs e)
+    {
+        Agent.PluginManager.PluginsStarted -= OnPluginsStarted;
+        PluginCondition = new PluginRunningCondition();
+        _notificationSupport.SignalInitialization();
+    }
 
     protected override void OnPluginStopping() => _cts.Cancel();
 
