@@ -17,6 +17,14 @@ namespace Torritix.DTM.Pipeline.Tests;
 [Collection("agent")]
 public class OrchestratorTests
 {
+    private static readonly string[] Pipeline =
+    [
+        "Torritix.DTM.Orchestration.dll", "Torritix.Client.Framework.Plugin.Scheduler.dll", "Torritix.TechHub.DataManager.dll",
+        "Torritix.TechHub.Instrumentation.CollectionManager.dll", "Torritix.TechHub.Plugins.SystemInformation.dll", "Torritix.TechHub.Analytics.dll",
+        "Torritix.TechHub.Analytics.AnalysisManager.dll", "Torritix.TechHub.Analytics.AlertManager.dll", "Torritix.TechHub.Transmission.dll",
+        "Torritix.DTM.Workflow.dll", "Torritix.DTM.Pipeline.Tests.dll", "Torritix.NGA.Manager.dll",
+    ];
+
     [Fact]
     public async Task BundleStatusOfADayIsReportedFromItsRecords()
     {
@@ -44,10 +52,7 @@ public class OrchestratorTests
     [Fact]
     public async Task TheStartUpRunCollectsTheDatatypesOfTheActionList()
     {
-        using var agent = new PipelineAgent("Torritix.DTM.Orchestration.dll", "Torritix.Client.Framework.Plugin.Scheduler.dll",
-            "Torritix.TechHub.DataManager.dll", "Torritix.TechHub.Instrumentation.CollectionManager.dll", "Torritix.TechHub.Plugins.SystemInformation.dll",
-            "Torritix.TechHub.Analytics.dll", "Torritix.TechHub.Analytics.AnalysisManager.dll", "Torritix.TechHub.Analytics.AlertManager.dll",
-            "Torritix.TechHub.Transmission.dll", "Torritix.DTM.Pipeline.Tests.dll", "Torritix.NGA.Manager.dll");
+        using var agent = new PipelineAgent(Pipeline);
         var dataManager = agent.Plugin<IDataManager>();
         var id = new SystemInformation().Metadata.DatatypeId;
         var rows = new List<(long, ICollectionDatatypeItem)>();
@@ -58,6 +63,20 @@ public class OrchestratorTests
         }
 
         Assert.Equal(Environment.MachineName, Assert.Single(rows).Item2.SerializedBlob.Deserialize<SystemInformation>().Hostname);
+    }
+
+    [Fact]
+    public async Task EmergencyRetrievalRunsTodaysPartialDayWorkflowAndReportsEarlierDaysWithoutANightlyReport()
+    {
+        using var agent = new PipelineAgent(Pipeline);
+
+        var days = await agent.Plugin<IOrchestrator>().RunEmergencyDataRetrievalAsync(2, CancellationToken.None);
+
+        // Today's bundle is built from the embedded partial-day workflow; no transmission manager runs here, so its upload fails.
+        var today = Assert.Single(days, d => d.LocalDate.Date == DateTime.Today);
+        Assert.IsType<DtpInternalError>(Assert.Single(today.BundleDetails).NonTransmissionReason);
+        Assert.Equal(2, days.Count(d => d.LocalDate.Date < DateTime.Today));
+        Assert.All(days.Where(d => d.LocalDate.Date < DateTime.Today), d => Assert.IsType<NightlyReportNotAvailable>(Assert.Single(d.BundleDetails).NonTransmissionReason));
     }
 
     [Fact]
