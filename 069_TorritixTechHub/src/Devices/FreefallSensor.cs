@@ -98,6 +98,8 @@ internal sealed class FreefallSensor : IDisposable
     /// </summary>
     public static async Task<FreefallSensor> CreateAsync(IDtpLog log, CancellationToken ct)
     {
+        // The custom sensor API is WinRT's, which runs on Windows only; a failed WinRT start elsewhere ends the process.
+        if (!OperatingSystem.IsWindows()) throw new PlatformNotSupportedException("no freefall sensor: WinRT runs on Windows only");
         string[] properties = ["System.Devices.Manufacturer", "System.Devices.ModelName"];
         var devices = await DeviceInformation.FindAllAsync(CustomSensor.GetDeviceSelector(SensorTypeId), properties).AsTask(ct).ConfigureAwait(false);
         var device = devices.FirstOrDefault() ?? throw new InvalidOperationException("no freefall sensor");
