@@ -2,6 +2,7 @@ using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Common.PluginConditions;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.Client.Framework.Plugin.Scheduler.Interfaces;
+using Torritix.TechHub.Sdk.Common.Utilities.Extensions;
 
 namespace Torritix.Client.Framework.Plugin.Scheduler;
 
@@ -33,12 +34,12 @@ public class Scheduler : BaseAgentPlugin, IScheduler
             if (!_started)
             {
                 _startupTasks.Add(entry);
-                return new Registration(() => { lock (_sync) { _startupTasks.Remove(entry); } });
+                return new Disposable(() => { lock (_sync) { _startupTasks.Remove(entry); } });
             }
         }
 
         Run(name, task, ExecutionType.Scheduled, DateTime.UtcNow);
-        return new Registration(() => { });
+        return new Disposable(() => { });
     }
 
     public IDisposable ScheduleDaily(string name, TimeOnly localTime, Action<SchedulerInvocationDetails> task)
@@ -66,7 +67,7 @@ public class Scheduler : BaseAgentPlugin, IScheduler
 
         Arm();
         Log.Info($"{name} runs every day at {localTime}");
-        return new Registration(() => { lock (_sync) { _timers.Remove(timer); } timer.Dispose(); });
+        return new Disposable(() => { lock (_sync) { _timers.Remove(timer); } timer.Dispose(); });
     }
 
     protected override void OnPluginStarting()
@@ -109,12 +110,5 @@ public class Scheduler : BaseAgentPlugin, IScheduler
                 Log.Error(ex, $"{name} failed");
             }
         });
-    }
-
-    private sealed class Registration(Action remove) : IDisposable
-    {
-        private Action _remove = remove;
-
-        public void Dispose() => Interlocked.Exchange(ref _remove, null)?.Invoke();
     }
 }

@@ -21,7 +21,6 @@ namespace DorreTia
 
         public static void SetLogLevel(LogLevel level) => _level = level;
 
-        /// <summary>Opens the log with a line naming the program's version.</summary>
         /// <summary>
         /// Whether the running build is a released one: its version was stamped (not the
         /// default 0.0.0.0 or 1.0.0.0); a released build runs from its install path only.
@@ -31,6 +30,7 @@ namespace DorreTia
         public static void InitInstallerVersionAndOfficialFlag(string version) =>
             IsInstallerVersionOfficial = Version.TryParse(version, out var v) && v != new Version(0, 0, 0, 0) && v != new Version(1, 0, 0, 0);
 
+        /// <summary>Opens the log with a line naming the program's version.</summary>
         public static void InitLogger(string version) => Write(LogFileName, _level, LogLevel.Official, $"{Assemblytitle} {version} log started");
 
         public static void LogLine(LogLevel level, string message) => Write(LogFileName, _level, level, message);

@@ -35,7 +35,12 @@ namespace Torritix.TechHub.Plugins
 
         public abstract string EventType { get; }
 
-        public abstract int EventIndex { get; }
+        private int _eventIndex;
+
+        /// <summary>
+        /// The number of the next read entry: it counts up on every read.
+        /// </summary>
+        public virtual int EventIndex => _eventIndex++;
 
         public abstract DateTime CollectedFromTime { get; }
 

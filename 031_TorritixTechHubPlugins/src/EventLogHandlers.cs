@@ -8,6 +8,7 @@ using Google.Protobuf.WellKnownTypes;
 using Torritix.TechHub.Common.Utilities.Helpers;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Plugins.EventLog.Common;
+using Torritix.TechHub.Plugins.EventLog.Utilities;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 
@@ -31,7 +32,7 @@ namespace Torritix.TechHub.Plugins
             null => null,
             string s when s.StartsWith("0x", StringComparison.OrdinalIgnoreCase) =>
                 ulong.TryParse(s[2..], NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var h) ? h : null,
-            string s => ulong.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var d) ? d : null,
+            string s => Parser.TryParseDecimalToUlong(s, out var d) ? d : null,
             bool b => b ? 1ul : 0ul,
             var v => Convert.ToUInt64(v, CultureInfo.InvariantCulture),
         };
@@ -63,13 +64,11 @@ namespace Torritix.TechHub.Plugins
     internal class BsodHandler(IDtpLog log, DateTime collectedFromTime) : EventLogHandler<BsodEvent>
     {
         private readonly BsodEventListHandler _listHandler = new(log, collectedFromTime);
-        private int _index;
 
         protected override int[] EventId => [1001];
         protected override string ProviderName => "Microsoft-Windows-WER-SystemErrorReporting";
         protected override string EventLocation => "System";
         public override string EventType => "BsodEvent";
-        public override int EventIndex => _index++;
         public override DateTime CollectedFromTime => collectedFromTime;
 
         public override BsodEvent ParseEvent(EventRecord eventRecord)
@@ -99,13 +98,10 @@ namespace Torritix.TechHub.Plugins
     /// </summary>
     internal class WERBsodEventHandler(IDtpLog log, DateTime collectedFromTime) : EventLogHandler<WERBsodEvent>
     {
-        private int _index;
-
         protected override int[] EventId => [1001];
         protected override string ProviderName => "Windows Error Reporting";
         protected override string EventLocation => "Application";
         public override string EventType => "WERBsodEvent";
-        public override int EventIndex => _index++;
         public override DateTime CollectedFromTime => collectedFromTime;
 
         public override bool IsValid(EventRecord eventRecord) =>
@@ -164,13 +160,10 @@ namespace Torritix.TechHub.Plugins
     /// </summary>
     internal class DiagnosticPerformanceHandler(IDtpLog log, DateTime collectedFromTime) : EventLogHandler<DiagnosticPerformanceEvent>
     {
-        private int _index;
-
         protected override int[] EventId => [100, 101, 102, 103, 200, 201, 202, 203];
         protected override string ProviderName => "Microsoft-Windows-Diagnostics-Performance";
         protected override string EventLocation => "Microsoft-Windows-Diagnostics-Performance/Operational";
         public override string EventType => "DiagnosticPerformanceEvent";
-        public override int EventIndex => _index++;
         public override DateTime CollectedFromTime => collectedFromTime;
 
         public override DiagnosticPerformanceEvent ParseEvent(EventRecord eventRecord)
@@ -219,13 +212,10 @@ namespace Torritix.TechHub.Plugins
     /// </summary>
     internal class UnexpectedShutdownHandler(IDtpLog log, DateTime collectedFromTime) : EventLogHandler<UnexpectedShutdownEvent>
     {
-        private int _index;
-
         protected override int[] EventId => [41];
         protected override string ProviderName => "Microsoft-Windows-Kernel-Power";
         protected override string EventLocation => "System";
         public override string EventType => "UnexpectedShutdownEvent";
-        public override int EventIndex => _index++;
         public override DateTime CollectedFromTime => collectedFromTime;
 
         public override bool IsValid(EventRecord eventRecord) => base.IsValid(eventRecord) && eventRecord.Properties.Count > 8;
@@ -274,13 +264,10 @@ namespace Torritix.TechHub.Plugins
     /// </summary>
     internal class WiFiConnectHandler(IDtpLog log, DateTime collectedFromTime) : EventLogHandler<WiFiConnectEvent>
     {
-        private int _index;
-
         protected override int[] EventId => [8001];
         protected override string ProviderName => "Microsoft-Windows-WLAN-AutoConfig";
         protected override string EventLocation => "Microsoft-Windows-WLAN-AutoConfig/Operational";
         public override string EventType => "WiFiConnectEvent";
-        public override int EventIndex => _index++;
         public override DateTime CollectedFromTime => collectedFromTime;
 
         public override WiFiConnectEvent ParseEvent(EventRecord eventRecord)
@@ -308,13 +295,10 @@ namespace Torritix.TechHub.Plugins
     /// </summary>
     internal class WirelessSecurityHandler(IDtpLog log, DateTime collectedFromTime) : EventLogHandler<WirelessSecurityEvent>
     {
-        private int _index;
-
         protected override int[] EventId => [11005];
         protected override string ProviderName => "Microsoft-Windows-WLAN-AutoConfig";
         protected override string EventLocation => "Microsoft-Windows-WLAN-AutoConfig/Operational";
         public override string EventType => "WirelessSecurityEvent";
-        public override int EventIndex => _index++;
         public override DateTime CollectedFromTime => collectedFromTime;
 
         public override WirelessSecurityEvent ParseEvent(EventRecord eventRecord)
@@ -343,13 +327,10 @@ namespace Torritix.TechHub.Plugins
     internal class OsBootInfoHandler(IDtpLog log, DateTime collectedFromTime, DateTimePersistentStore dateTimePersistentStore)
         : EventLogHandler<OsBootInfo>
     {
-        private int _index;
-
         protected override int[] EventId => [12];
         protected override string ProviderName => "Microsoft-Windows-Kernel-General";
         protected override string EventLocation => "System";
         public override string EventType => "OsBootInfo";
-        public override int EventIndex => _index++;
         public override DateTime CollectedFromTime => collectedFromTime;
 
         public override OsBootInfo ParseEvent(EventRecord eventRecord)
@@ -370,13 +351,10 @@ namespace Torritix.TechHub.Plugins
     internal class OsRestartShutdownInfoHandler(IDtpLog log, DateTime collectedFromTime, DateTimePersistentStore dateTimePersistentStore)
         : EventLogHandler<OsRestartShutdownInfo>
     {
-        private int _index;
-
         protected override int[] EventId => [1074];
         protected override string ProviderName => "User32";
         protected override string EventLocation => "System";
         public override string EventType => "OsRestartShutdownInfo";
-        public override int EventIndex => _index++;
         public override DateTime CollectedFromTime => collectedFromTime;
 
         public override OsRestartShutdownInfo ParseEvent(EventRecord eventRecord)
@@ -410,13 +388,11 @@ namespace Torritix.TechHub.Plugins
         };
 
         internal DateTime _collectedFromTime;
-        private int _index;
 
         protected override int[] EventId => [1, 12, 13, 42];
         protected override string ProviderName => null;
         protected override string EventLocation => "System";
         public override string EventType => "OperatingSystemUptimeInfo";
-        public override int EventIndex => _index++;
         public override DateTime CollectedFromTime => _collectedFromTime;
 
         public override bool IsValid(EventRecord eventRecord) =>

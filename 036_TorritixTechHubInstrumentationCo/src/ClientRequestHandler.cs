@@ -32,7 +32,6 @@ public class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, ICli
     private readonly ICollectionManager _collectionManager;
     private readonly ConcurrentDictionary<(ClientAppId, DatatypeId, ItemId), CollectionRequestId> _periodicRequests = new();
     private readonly ConcurrentDictionary<DatatypeStateChangeRequestId, (ClientAppId ClientAppId, DatatypeId DatatypeId, DateTimeOffset Until)> _eventDatatypeRequests = new();
-    private readonly ConcurrentDictionary<(ClientAppId, DatatypeId), long> _lastSeenMarks = new();
 
     public ClientRequestHandler(IAgent agent)
         : base(agent, "InstrumentationCRH")
@@ -116,18 +115,7 @@ public class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, ICli
         TelemetryInstrumentationRetrievalOption retrievalOption, CancellationToken ct)
     {
         var rowIds = (await RetrieveCollectionDataRowIdsForClientAsync(clientAppId, datatypeId, itemId, timeFrame, ct).ConfigureAwait(false)).ToList();
-        if (retrievalOption == TelemetryInstrumentationRetrievalOption.FromLastSeenMark)
-        {
-            var mark = _lastSeenMarks.GetValueOrDefault((clientAppId, datatypeId));
-            rowIds = rowIds.Where(id => id > mark).ToList();
-        }
-
-        if (rowIds.Count > 0)
-        {
-            _lastSeenMarks.AddOrUpdate((clientAppId, datatypeId), rowIds.Max(), (_, mark) => Math.Max(mark, rowIds.Max()));
-        }
-
-        return rowIds;
+        return ApplyLastSeenMark(clientAppId, datatypeId, rowIds, retrievalOption == TelemetryInstrumentationRetrievalOption.FromLastSeenMark);
     }
 
     /// <summary>

@@ -14,7 +14,6 @@ namespace Torritix.TechHub.Analytics;
 /// </summary>
 public partial class ClientRequestHandler
 {
-    private readonly ConcurrentDictionary<(ClientAppId, DatatypeId), long> _lastSeenMarks = new();
     private readonly ConcurrentDictionary<DatatypeStateChangeRequestId, (ClientAppId ClientAppId, DatatypeId DatatypeId)> _realtimeAlertRequests = new();
 
     public Task<IEnumerable<long>> RetrieveAnalysisDataRowIdsForClientAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeRange timeFrame,
@@ -88,17 +87,6 @@ public partial class ClientRequestHandler
     {
         await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
         var rowIds = await rows.ToListAsync(ct).ConfigureAwait(false);
-        if (retrievalOption == TelemetryAnalyticsRetrievalOption.FromLastSeenMark)
-        {
-            var mark = _lastSeenMarks.GetValueOrDefault((clientAppId, datatypeId));
-            rowIds = rowIds.Where(id => id > mark).ToList();
-        }
-
-        if (rowIds.Count > 0)
-        {
-            _lastSeenMarks.AddOrUpdate((clientAppId, datatypeId), rowIds.Max(), (_, mark) => Math.Max(mark, rowIds.Max()));
-        }
-
-        return rowIds;
+        return ApplyLastSeenMark(clientAppId, datatypeId, rowIds, retrievalOption == TelemetryAnalyticsRetrievalOption.FromLastSeenMark);
     }
 }

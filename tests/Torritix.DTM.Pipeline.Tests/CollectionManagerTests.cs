@@ -65,9 +65,9 @@ public class CollectionManagerTests
         var appId = ApplicationContracts.ApplicationGuid("DDVLite");
         var id = new BiosEventData().Metadata.DatatypeId;
         var values = new BlockingCollection<DatatypeStreamingArg>();
-        await Assert.ThrowsAsync<DtpException>(() => handler.SubscribeToDatatypeAsync(appId, id, ItemId.All, new Observer(values.Add), CancellationToken.None));
+        await Assert.ThrowsAsync<DtpException>(() => handler.SubscribeToDatatypeAsync(appId, id, ItemId.All, new Observer<DatatypeStreamingArg>(values.Add), CancellationToken.None));
         Assert.True(await handler.RegisterAsync(appId, CancellationToken.None));
-        using var subscription = await handler.SubscribeToDatatypeAsync(appId, id, ItemId.All, new Observer(values.Add), CancellationToken.None);
+        using var subscription = await handler.SubscribeToDatatypeAsync(appId, id, ItemId.All, new Observer<DatatypeStreamingArg>(values.Add), CancellationToken.None);
 
         agent.Plugin<BiosEventCollector>().OnBiosEventHandler(new BiosEvent { Type = BiosEvent.EventType.SystemEvent, Data = [1, 2, 3] });
 
@@ -78,14 +78,5 @@ public class CollectionManagerTests
         var stored = Assert.Single(await handler.RetrieveCollectionDataAsync(appId, id, ItemId.All, DateTimeOffset.UtcNow.AddHours(-1),
             DateTimeOffset.UtcNow.AddMinutes(1), CancellationToken.None).ToListAsync());
         Assert.Equal(item.SerializedBlob, stored.SerializedBlob);
-    }
-
-    private sealed class Observer(Action<DatatypeStreamingArg> onNext) : IObserver<DatatypeStreamingArg>
-    {
-        public void OnNext(DatatypeStreamingArg value) => onNext(value);
-
-        public void OnError(Exception error) { }
-
-        public void OnCompleted() { }
     }
 }

@@ -46,3 +46,15 @@ public sealed class PipelineAgent : IDisposable
         Directory.Delete(DataFolder, true);
     }
 }
+
+/// <summary>
+/// Hands each value that it is told of to an action.
+/// </summary>
+internal sealed class Observer<T>(Action<T> onNext) : IObserver<T>
+{
+    public void OnNext(T value) => onNext(value);
+
+    public void OnError(Exception error) { }
+
+    public void OnCompleted() { }
+}

@@ -38,13 +38,13 @@ public class WorkflowTests
         var json = WorkflowJson(Guid.NewGuid(), DateTimeOffset.Now.AddHours(-1));
         var otherApp = ApplicationContracts.ApplicationGuid("SomeOtherApp");
         await Assert.ThrowsAsync<WorkflowException>(() => workflows.CreateWorkflowAsync(otherApp, new ClientInformation(otherApp, "SomeOtherApp", "1.0"), json, CancellationToken.None));
-        var observer = new StatusObserver();
-        using var registration = await workflows.RegisterObserverAsync(appId, observer, CancellationToken.None);
+        var changes = new System.Collections.Concurrent.ConcurrentQueue<WorkflowStatusChangeEventArgs>();
+        using var registration = await workflows.RegisterObserverAsync(appId, new Observer<WorkflowStatusChangeEventArgs>(changes.Enqueue), CancellationToken.None);
 
         var workflowId = await workflows.CreateWorkflowAsync(appId, client, json, CancellationToken.None);
 
         Assert.IsType<WorkflowPendingStatus>(await workflows.GetStatusAsync(appId, workflowId, CancellationToken.None));
-        Assert.Contains(observer.Changes, c => c.WorkflowId == workflowId && c.WorkflowStatus is WorkflowPendingStatus);
+        Assert.Contains(changes, c => c.WorkflowId == workflowId && c.WorkflowStatus is WorkflowPendingStatus);
         Assert.Equal(workflowId, await workflows.CreateOrGetWorkflowAsync(appId, client, json, CancellationToken.None));
         var duplicate = await Assert.ThrowsAsync<WorkflowInstanceAlreadyExistsException>(() => workflows.CreateWorkflowAsync(appId, client, json, CancellationToken.None));
         Assert.Equal(workflowId, duplicate.WorkflowInstanceId);
@@ -64,7 +64,7 @@ public class WorkflowTests
         await agent.Plugin<IDataManager>().SaveCollectionDatatypeAsync(usage.Metadata.DatatypeId,
             [new ItemAndAppIds<ICollectionDatatypeItem>(sample, [appId], ItemId.All)], CollectionReason.OnDemand, CancellationToken.None);
 
-        using var registration = await workflows.RegisterObserverAsync(appId, new StatusObserver(), CancellationToken.None);
+        using var registration = await workflows.RegisterObserverAsync(appId, new Observer<WorkflowStatusChangeEventArgs>(_ => { }), CancellationToken.None);
         var workflowId = await workflows.StartWorkflowAsync(appId, new ClientInformation(appId, "DDVLite", "1.0"),
             WorkflowJson(Guid.NewGuid(), DateTimeOffset.Now.AddHours(-1)), CancellationToken.None);
 
@@ -80,16 +80,5 @@ public class WorkflowTests
         Assert.Equal([usage.Metadata.DatatypeId], await workflows.GetCollectionDatatypeIdsAsync(appId, workflowId, CancellationToken.None).ToListAsync());
         var result = Assert.Single(await workflows.GetCollectionDatatypeItemsAsync(appId, workflowId, [usage.Metadata.DatatypeId], CancellationToken.None).ToListAsync());
         Assert.Same(sample, Assert.Single(result.Result));
-    }
-
-    private sealed class StatusObserver : IObserver<WorkflowStatusChangeEventArgs>
-    {
-        public System.Collections.Concurrent.ConcurrentQueue<WorkflowStatusChangeEventArgs> Changes { get; } = new();
-
-        public void OnNext(WorkflowStatusChangeEventArgs value) => Changes.Enqueue(value);
-
-        public void OnError(Exception error) { }
-
-        public void OnCompleted() { }
     }
 }

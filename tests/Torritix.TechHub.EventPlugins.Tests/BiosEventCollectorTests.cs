@@ -4,6 +4,7 @@ using Torritix.TechHub.Plugins;
 using Torritix.TechHub.Plugins.SystemNotification.Events;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Xunit;
+using static Torritix.TechHub.EventPlugins.Tests.EventAgent;
 
 namespace Torritix.TechHub.EventPlugins.Tests;
 
@@ -25,9 +26,6 @@ public class BiosEventCollectorTests
         if (length >= 11) { BitConverter.GetBytes(impacts).CopyTo(data, 8); data[10] = required; }
         return new BiosEvent { Type = BiosEvent.EventType.SystemEvent, Data = data };
     }
-
-    private static async Task<List<T>> Collect<T>(BiosEventCollector collector, DatatypeId id) where T : class, Google.Protobuf.IMessage<T>, new() =>
-        (await collector.CollectAsync(id, ItemId.All, CancellationToken.None)).Cast<CollectionDatatypeItem<T>>().Select(i => i.Value).ToList();
 
     [Fact]
     public async Task ChargerEventsAreParsedAndEveryEventIsKeptRaw()

@@ -8,6 +8,7 @@ using Torritix.TechHub.Plugins.SystemNotification.Events;
 using Torritix.TechHub.Plugins.SystemNotification.Providers;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Xunit;
+using static Torritix.TechHub.EventPlugins.Tests.EventAgent;
 
 namespace Torritix.TechHub.EventPlugins.Tests;
 
@@ -16,9 +17,6 @@ public class DockCollectorTests
 {
     private static readonly DatatypeId DockInfoId = new DockInfo().Metadata.DatatypeId;
     private static readonly DatatypeId DockStateId = new DockStateEvent().Metadata.DatatypeId;
-
-    private static async Task<List<T>> Collect<T>(DockCollector collector, DatatypeId id, ItemId itemId) where T : class, Google.Protobuf.IMessage<T>, new() =>
-        (await collector.CollectAsync(id, itemId, CancellationToken.None)).Cast<CollectionDatatypeItem<T>>().Select(i => i.Value).ToList();
 
     [Fact]
     public async Task RaisedDockInfoIsCachedUpToTenAndCollectedOnce()

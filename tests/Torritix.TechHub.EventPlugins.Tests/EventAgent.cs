@@ -1,4 +1,7 @@
 using Torritix.Client.Framework.Agent;
+using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.Utilities.BaseClasses;
+using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.UnifiedAgent.Common;
 using Xunit;
 
@@ -36,6 +39,12 @@ public sealed class EventAgent : IDisposable
     public string DataFolder { get; }
 
     public T Plugin<T>() where T : class => Assert.IsAssignableFrom<T>(Agent.PluginManager.FindPluginByType<T>());
+
+    /// <summary>
+    /// The values of the datatype that the collector collects (of every item unless one is named).
+    /// </summary>
+    public static async Task<List<T>> Collect<T>(BaseCollectorPlugin collector, DatatypeId id, ItemId itemId = null) where T : class, Google.Protobuf.IMessage<T>, new() =>
+        (await collector.CollectAsync(id, itemId ?? ItemId.All, CancellationToken.None)).Cast<CollectionDatatypeItem<T>>().Select(i => i.Value).ToList();
 
     public void Dispose()
     {

@@ -8,6 +8,7 @@ using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.TechHub.Sdk.Exceptions;
 using Windows.Foundation;
 using Xunit;
+using static Torritix.TechHub.EventPlugins.Tests.EventAgent;
 
 namespace Torritix.TechHub.EventPlugins.Tests;
 
@@ -49,9 +50,6 @@ public class FreefallCollectorTests
             ReadingChanged?.Invoke(this, this);
         }
     }
-
-    private static async Task<List<T>> Collect<T>(FreefallCollector collector, DatatypeId id) where T : class, Google.Protobuf.IMessage<T>, new() =>
-        (await collector.CollectAsync(id, ItemId.All, CancellationToken.None)).Cast<CollectionDatatypeItem<T>>().Select(i => i.Value).ToList();
 
     [Fact]
     public async Task FallIsReportedAsStartingAndEndedWithTheSensorInfo()

@@ -14,7 +14,6 @@ namespace Torritix.TechHub.EventPlugins.Tests;
 public class PowerManagementAnalyzerTests
 {
     private const string Plugin = "Torritix.TechHub.Plugins.PowerManagement.dll";
-    private static readonly DatatypeId SuspendAndShutdown = new SuspendAndShutdownAnalysis().Metadata.DatatypeId;
     private static readonly DateTimeOffset T0 = new(2026, 12, 1, 8, 0, 0, TimeSpan.Zero);
 
     private static Timestamp At(int minutes) => Timestamp.FromDateTimeOffset(T0.AddMinutes(minutes));
@@ -36,9 +35,7 @@ public class PowerManagementAnalyzerTests
         using var agent = new EventAgent(Plugin);
         var analyzer = agent.Plugin<PowerManagementAnalyzer>();
 
-        var result = Assert.IsType<AnalysisDatatypeItem<SuspendAndShutdownAnalysis>>(Assert.Single(
-            await analyzer.AnalyzeAsync(SuspendAndShutdown, ItemId.All, T0, T0.AddDays(1),
-            [
+        var result = await Analyze<SuspendAndShutdownAnalysis>(analyzer,
                 Item(new OsBootInfo { LastStartTime = At(10) }, 10),
                 Power(SuspendResumeEventType.Suspend, 60),
                 Power(SuspendResumeEventType.Resume, 105),
@@ -47,8 +44,7 @@ public class PowerManagementAnalyzerTests
                 Power(SuspendResumeEventType.Hibernate, 720),
                 Power(SuspendResumeEventType.ResumeFromHibernate, 730),
                 Power(SuspendResumeEventType.Suspend, -60),
-                Item(new OsRestartShutdownInfo { LastRestartTime = At(800), LastShutdownTime = At(900) }, 900),
-            ], CancellationToken.None))).Value;
+                Item(new OsRestartShutdownInfo { LastRestartTime = At(800), LastShutdownTime = At(900) }, 900));
 
         Assert.Equal(TimeSpan.FromMinutes(45 + 150 + 10), result.TotalSuspendTime.ToTimeSpan());
         Assert.Equal((1u, 1u, 0u, 1u, 0u), (result.SuspendEventBin0To30Mins, result.SuspendEventBin30To60Mins,
@@ -64,8 +60,7 @@ public class PowerManagementAnalyzerTests
         using var agent = new EventAgent(Plugin);
         var analyzer = agent.Plugin<PowerManagementAnalyzer>();
 
-        await Assert.ThrowsAsync<InsufficientAnalyticsDependenciesException>(() =>
-            analyzer.AnalyzeAsync(SuspendAndShutdown, ItemId.All, T0, T0.AddDays(1), [], CancellationToken.None));
+        await Assert.ThrowsAsync<InsufficientAnalyticsDependenciesException>(() => Analyze<SuspendAndShutdownAnalysis>(analyzer));
     }
 
     [Fact]

@@ -144,11 +144,12 @@ public abstract class BaseAnalyzerPlugin : BaseAnalyzer
             }
 
             var samples = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(sampleType));
+            var interval = sampleType.GetProperty("Interval");
             DateTimeOffset? previous = null;
             foreach (var item in collectedItems.Where(item => item.DatatypeId == datatypeId).OrderBy(item => item.Timestamp))
             {
                 var sample = Activator.CreateInstance(sampleType, item.Deserialize(datatype), item.Timestamp, item.ItemId);
-                sampleType.GetProperty("Interval").SetValue(sample, item.Timestamp - previous);
+                interval.SetValue(sample, item.Timestamp - previous);
                 samples.Add(sample);
                 previous = item.Timestamp;
             }

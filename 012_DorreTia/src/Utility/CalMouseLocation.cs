@@ -17,12 +17,15 @@ namespace DorreTia.Utility
             return DPImapping.TryGetValue((int)dpiX, out float scale) ? scale : 1.0f;
         }
 
-        private static IScreenWrapper ScreenUnderCursor(out int index)
+        private static IScreenWrapper PrimaryOf(List<IScreenWrapper> screens) => screens.FirstOrDefault(s => s.Primary) ?? screens.FirstOrDefault();
+
+        private static IScreenWrapper ScreenUnderCursor(out int index, out Point mouse)
         {
             var screens = ScreenWrapper.GetAllScreens().ToList();
-            var mouse = MonitorLocationUtils.GetInstance().GetMousePosition();
-            var screen = screens.FirstOrDefault(s => s.Bounds.Contains((int)mouse.X, (int)mouse.Y))
-                ?? screens.FirstOrDefault(s => s.Primary) ?? screens.FirstOrDefault();
+            mouse = MonitorLocationUtils.GetInstance().GetMousePosition();
+            var point = mouse;
+            var screen = screens.FirstOrDefault(s => s.Bounds.Contains((int)point.X, (int)point.Y))
+                ?? PrimaryOf(screens);
             index = screen == null ? -1 : screens.IndexOf(screen);
             return screen;
         }
@@ -33,7 +36,7 @@ namespace DorreTia.Utility
         public static Point PrimaryScreenWorkingArea(ref int targetIdx, ref float scaleDpi)
         {
             var screens = ScreenWrapper.GetAllScreens().ToList();
-            var primary = screens.FirstOrDefault(s => s.Primary) ?? screens.FirstOrDefault();
+            var primary = PrimaryOf(screens);
             targetIdx = primary == null ? -1 : screens.IndexOf(primary);
             if (primary == null)
                 return new Point(0, 0);
@@ -47,7 +50,7 @@ namespace DorreTia.Utility
         /// </summary>
         public static Point CurrentMonitorWorkingAreaDPI(ref int targetIdx, ref float scaleDpi, ref Point monitorXY)
         {
-            var screen = ScreenUnderCursor(out targetIdx);
+            var screen = ScreenUnderCursor(out targetIdx, out _);
             if (screen == null)
                 return new Point(0, 0);
             scaleDpi = ScaleOf(screen);
@@ -61,10 +64,9 @@ namespace DorreTia.Utility
         /// </summary>
         public static Point CurrentMonitorInfoDPI(int width, int height, float scaleDpi)
         {
-            var screen = ScreenUnderCursor(out _);
+            var screen = ScreenUnderCursor(out _, out var mouse);
             if (screen == null)
                 return new Point(0, 0);
-            var mouse = MonitorLocationUtils.GetInstance().GetMousePosition();
             Rectangle area = screen.WorkingArea;
             double w = width * scaleDpi, h = height * scaleDpi;
             double x = Math.Max(area.Left, Math.Min(mouse.X, area.Right - w));
@@ -88,7 +90,7 @@ namespace DorreTia.Utility
         public static Point checkTaskBarPosition(int width, int height)
         {
             var screens = ScreenWrapper.GetAllScreens().ToList();
-            var primary = screens.FirstOrDefault(s => s.Primary) ?? screens.FirstOrDefault();
+            var primary = PrimaryOf(screens);
             if (primary == null)
                 return new Point(0, 0);
             Rectangle area = primary.WorkingArea, bounds = primary.Bounds;

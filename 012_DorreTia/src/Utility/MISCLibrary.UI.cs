@@ -88,7 +88,7 @@ namespace DorreTia.Utility
         /// </summary>
         public static bool SetDisplayConfigSourceDpiScale(MonitorInfo info, uint dpiPercent) => SetDisplayConfigSourceDpiScale(info, (int)dpiPercent);
 
-        public static bool IsAnyMonitorConnected() => (ClassMonitorInfo.GetInstance().monitorInfos?.Length ?? 0) > 0;
+        public static bool IsAnyMonitorConnected() => Infos.Length > 0;
 
         /// <summary>
         /// Whether this process runs as the local system account (Windows only).
@@ -123,9 +123,7 @@ namespace DorreTia.Utility
         /// </summary>
         public static void SyncFirstPrimaryMonitorForSync2AllALSMonitors()
         {
-            var infos = ClassMonitorInfo.GetInstance().monitorInfos;
-            if (infos == null)
-                return;
+            var infos = Infos;
             var primary = infos.FirstOrDefault(i => i != null && IsPrimaryMonitorForSync(i))
                 ?? infos.FirstOrDefault(i => i != null && IsALSOn(i));
             if (primary == null)

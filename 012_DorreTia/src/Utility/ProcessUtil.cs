@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using ShareMouseUtility;
 
 namespace DorreTia.Utility
 {
@@ -13,7 +14,7 @@ namespace DorreTia.Utility
         public static List<Process> GetDDMProcessesMatchCurrentSession()
         {
             using var current = Process.GetCurrentProcess();
-            return Process.GetProcessesByName(current.ProcessName).Where(p => p.SessionId == current.SessionId).ToList();
+            return ProcessLocator.GetAllProcessesByName(current.ProcessName, current.SessionId).ToList();
         }
     }
 }

@@ -306,11 +306,6 @@ namespace SeamlessKVM
         }
 
         /// <summary>
-        /// Returns null both when nothing was attempted (core stopped, setup None or unknown) and
-        /// whatever StartSetup returns otherwise. A null result alone therefore does not show that
-        /// a connect was tried.
-        /// </summary>
-        /// <summary>
         /// The IP dialog's form: a link the user asks for (not an automatic one) is user-active,
         /// and the invitation goes with it unless the dialog ignores it. The link always goes to
         /// the host at the address (connectHost).
@@ -318,6 +313,11 @@ namespace SeamlessKVM
         public Exception NewConnect(IPAddress ip, SKvmSetup setup, string pinCode, bool connectHost, bool isAutoConnect, bool ignoreConnectInvitation) =>
             NewConnect(ip, setup, pinCode, IsUserActive: !isAutoConnect, InviteFlag: !ignoreConnectInvitation);
 
+        /// <summary>
+        /// Returns null both when nothing was attempted (core stopped, setup None or unknown) and
+        /// whatever StartSetup returns otherwise. A null result alone therefore does not show that
+        /// a connect was tried.
+        /// </summary>
         public Exception NewConnect(IPAddress ip, SKvmSetup setup, 
             string pinCode = null, bool IsUserActive = false, bool InviteFlag = false, 
             bool IsResume = false, 

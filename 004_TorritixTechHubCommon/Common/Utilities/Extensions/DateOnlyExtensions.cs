@@ -16,6 +16,5 @@ public static class DateOnlyExtensions
     /// <summary>
     /// The midnight that starts the date, in UTC.
     /// </summary>
-    public static DateTimeOffset ToDateTimeOffsetUtc(this DateOnly date) =>
-        new(date.ToDateTime(TimeOnly.MinValue), TimeSpan.Zero);
+    public static DateTimeOffset ToDateTimeOffsetUtc(this DateOnly date) => date.ToLocalMidnight(TimeSpan.Zero);
 }

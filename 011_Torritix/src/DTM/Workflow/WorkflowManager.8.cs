@@ -11,7 +11,10 @@ using System.Threading.Tasks;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.DTM.ConfigurationManager.Interfaces;
+using Torritix.DTM.TransmissionData;
+using Torritix.DTM.Workflow.Common;
 using Torritix.DTM.Workflow.Interfaces;
+using Torritix.DTM.Workflow.Processing;
 using Torritix.TechHub.Common.Attributes;
 using Torritix.TechHub.Common.PluginInterfaces;
 using Torritix.TechHub.Common.PluginInterfaces.Analytics;
@@ -22,12 +25,28 @@ using Torritix.TechHub.Sdk.Common.PluginInterfaces;
 using Torritix.TechHub.Sdk.Common.Utilities;
 using Torritix.TechHub.Sdk.Common.Utilities.Extensions;
 using Torritix.TechHub.Sdk.Exceptions;
+using Torritix.TechHub.Sdk.Logging.Serialization.Impl;
 using Torritix.TechHub.Sdk.Metadata;
+using Destructurama;
+using ILogger = cxLogger.ILogger;
 
 #endregion
 
 namespace Torritix.DTM.Workflow
 {
+    [DtpPlugin("{689DA439-A15C-4DD5-BB45-5D3732EF6DC0}", "Workflow Manager Plugin",
+        "Provides access to workflow management"),
+     PluginRequires(Id = "{8328a7f0-21b0-41cd-85bf-7e019afd273d}", Version = "3.6.7.9056",
+         AllowDynamicResolving = true),
+
+     PluginRequires(Id = "{ee7a4e17-f8e0-4e69-b7c3-3ee7f245880a}", Version = "3.6.7.9056",
+         AllowDynamicResolving = true),
+
+     PluginRequires(Id = "{e42712de-b325-4513-961f-46d454d00e43}", Version = "3.6.7.9056",
+         AllowDynamicResolving = true),
+
+     PluginRequires(Id = "{3C9306B7-CFBE-4936-8B45-B60C8ACA7EDC}", Version = "3.6.7.9056",
+         AllowDynamicResolving = false)]
     public partial class WorkflowManager : IAgentPlugin, IWorkflowManager, IInitializationNotificationSupport
     {
 

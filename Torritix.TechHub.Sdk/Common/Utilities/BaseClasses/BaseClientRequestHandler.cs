@@ -19,6 +19,7 @@ public abstract class BaseClientRequestHandler<TDataManager> : BaseAgentPlugin, 
     where TDataManager : class
 {
     private readonly ConcurrentDictionary<ClientAppId, byte> _registeredApps = new();
+    private readonly ConcurrentDictionary<(ClientAppId, DatatypeId), long> _lastSeenMarks = new();
     private readonly CancellationTokenSource _cts = new();
     protected readonly IDtpLog _log;
     protected readonly InitializationNotificationSupport _notificationSupport;
@@ -85,6 +86,26 @@ public abstract class BaseClientRequestHandler<TDataManager> : BaseAgentPlugin, 
         return clientAppId != null && _registeredApps.ContainsKey(clientAppId)
             ? Task.CompletedTask
             : throw new DtpException($"Client {clientAppId} is not registered with {GetType().Name}");
+    }
+
+    /// <summary>
+    /// The row ids handed to a client; from its last seen mark of the datatype, only those after the last row that it
+    /// was handed. The mark moves to the last row handed.
+    /// </summary>
+    protected List<long> ApplyLastSeenMark(ClientAppId clientAppId, DatatypeId datatypeId, List<long> rowIds, bool fromLastSeenMark)
+    {
+        if (fromLastSeenMark)
+        {
+            var mark = _lastSeenMarks.GetValueOrDefault((clientAppId, datatypeId));
+            rowIds = rowIds.Where(id => id > mark).ToList();
+        }
+
+        if (rowIds.Count > 0)
+        {
+            _lastSeenMarks.AddOrUpdate((clientAppId, datatypeId), rowIds.Max(), (_, mark) => Math.Max(mark, rowIds.Max()));
+        }
+
+        return rowIds;
     }
 
     /// <summary>

@@ -43,7 +43,7 @@ public interface IDtpLog
     IDtpLog Debug(Exception exception) => Log(DtpLogLevel.Debug, exception, null);
     IDtpLog Debug(Exception exception, string message) => Log(DtpLogLevel.Debug, exception, message);
     IDtpLog Trace(string message) => Log(DtpLogLevel.Trace, null, message);
-    IDtpLog Verbose(string message) => Log(DtpLogLevel.Trace, null, message);
+    IDtpLog Verbose(string message) => Trace(message);
     IDtpLog Trace(Exception exception) => Log(DtpLogLevel.Trace, exception, null);
     IDtpLog Trace(Exception exception, string message) => Log(DtpLogLevel.Trace, exception, message);
 }
