@@ -205,9 +205,8 @@ public abstract class RequestHandlerExecutor(IInitializationNotificationSupport 
 public class CollectionExecutor(Torritix.TechHub.Instrumentation.IClientRequestHandler requestHandler, IDtpLog log)
     : RequestHandlerExecutor(requestHandler, log), ICollectionExecutor
 {
-    public Task<IAsyncEnumerable<ICollectionDatatypeItem>> CollectDatatypeAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeSpan maximumAge, CancellationToken ct) =>
-        requestHandler.CollectDatatypeAsync(clientAppId, datatypeId, itemId, maximumAge, ct)
-            .ContinueWith(t => t.Result.ToAsyncEnumerable(), ct, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.Default);
+    public async Task<IAsyncEnumerable<ICollectionDatatypeItem>> CollectDatatypeAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, TimeSpan maximumAge, CancellationToken ct) =>
+        (await requestHandler.CollectDatatypeAsync(clientAppId, datatypeId, itemId, maximumAge, ct).ConfigureAwait(false)).ToAsyncEnumerable();
 
     public async Task<IEnumerable<CollectionDatatypeWithItem>> CollectDatatypeAsync(ClientAppId clientAppId, IEnumerable<(DatatypeId DatatypeId, ItemId ItemId)> datatypeIdWithItemId, TimeSpan maximumAge, CancellationToken ct)
     {
