@@ -61,17 +61,23 @@ public class SecureStoreContext
 /// </summary>
 public sealed class SecureDataInfo : IDisposable
 {
+    private readonly SecureByteArray _data;
+
     public SecureDataInfo(string name, byte[] data)
     {
         Name = name;
-        Bytes = new DecryptedBytes(data);
+        _data = new SecureByteArray(data);
     }
 
     public string Name { get; }
 
-    public DecryptedBytes Bytes { get; }
+    /// <summary>
+    /// The plain bytes, a copy of their own each time: disposing the info clears its masked copy, not the bytes
+    /// that a caller has read.
+    /// </summary>
+    public DecryptedBytes Bytes => _data.ToDecryptedBytes();
 
-    public void Dispose() => Bytes.Dispose();
+    public void Dispose() => _data.Dispose();
 }
 
 public class StoreDataNotFoundException : Exception
