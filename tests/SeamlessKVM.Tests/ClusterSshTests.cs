@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using App.Kvm;
 using AuthHandlers;
 using ClusterHost;
@@ -13,14 +14,25 @@ using SeamlessKVM.Net;
 using Xunit;
 using static SeamlessKVM.Common.SKvmException;
 
-// The hosts share the machine's keys, which ClusterSshTests makes afresh, so the tests run one at a time.
+// The hosts share the run's keys, made on first use, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SeamlessKVM.Tests;
 
+static class TestKeys
+{
+    /// <summary>Each run keeps its keys as files in a folder of its own, and the machine's keys stay as they are.</summary>
+    [ModuleInitializer]
+    internal static void UseOwnFolder()
+    {
+        KeyDescriptor.FileFolder = Directory.CreateTempSubdirectory("kvm-keys").FullName;
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(KeyDescriptor.FileFolder, true);
+    }
+}
+
 /// <summary>
 /// Two cluster hosts on this machine, each with its own trust files, talking over SSH on 127.0.0.1.
-/// Both use the machine's keys, made afresh for each test.
+/// Both use the run's keys.
 /// </summary>
 public class ClusterSshTests : IDisposable
 {
@@ -30,8 +42,9 @@ public class ClusterSshTests : IDisposable
         public readonly string UserFolder = Directory.CreateTempSubdirectory("kvm-user").FullName;
         public readonly string SystemFolder = Directory.CreateTempSubdirectory("kvm-system").FullName;
         public readonly IAppController Core;
-        public readonly SshKeyAuthHandler Security;
+        public readonly SecurityManager Security;
         public readonly RemoteConnectionManager Connections;
+        public readonly RemoteCommandHandler Commands;
         public readonly Cluster Cluster;
         /// <summary>The requests that reach this host over its cluster links, heartbeats left out.</summary>
         public readonly BlockingCollection<BaseClusterCommand> Received = new();
@@ -48,7 +61,7 @@ public class ClusterSshTests : IDisposable
             });
             var local = new LocalClient(clientId, Fake.Create<ISKvmSystemManager>(), settings, clientId) { PreferredEp = new IPEndPoint(IPAddress.Loopback, port) };
             var cluster = Cluster = new Cluster(local);
-            SshKeyAuthHandler security = null;
+            SecurityManager security = null;
             Core = Fake.Create<IAppController>(a =>
             {
                 a["NetworkPort"] = _ => port;
@@ -59,13 +72,29 @@ public class ClusterSshTests : IDisposable
                 a["IsRunning"] = _ => Running;
                 a["GetClusterStateSnapshot"] = _ => cluster.GetClusterAll();
                 a["HasClient"] = args => Connections.Exist((string)args[0]);
-                // As the cluster controller does: the link's requests go to the host, and the
-                // connection manager lists and starts the link.
+                a["SendClusterCommand"] = args =>
+                {
+                    Connections.Send((string)args[0], (BaseClusterCommand)args[1]);
+                    return null;
+                };
+                a["ExchangeClusterCommand"] = args => Connections.SendAndWaitResponse((string)args[0], (BaseClusterCommand)args[1]);
+                // As the cluster controller does: a linked client trades keys, the link's key
+                // requests are answered by the command handler and the others go to the host, and
+                // the connection manager lists and starts the link.
+                a["UpdateClientStatus"] = args =>
+                {
+                    security.SetRemoteState((string)args[0], (bool)args[2]);
+                    security.SetUserLock((string)args[0], (bool)args[1]);
+                    security.ApplySetup(cluster.Setup);
+                    return null;
+                };
                 a["RegisterConnection"] = args =>
                 {
                     var link = (RemoteConnection)args[1];
-                    link.OnRequestReceived += (cmd, _, _) =>
+                    link.OnRequestReceived += (cmd, localEp, remoteEp) =>
                     {
+                        if (cmd.Type is BaseClusterCommand.Types.Type.SshCopyId or BaseClusterCommand.Types.Type.SshKeyScan)
+                            return Commands.HandleCommand(cmd, localEp, remoteEp);
                         if (cmd.Type != BaseClusterCommand.Types.Type.Alive) Received.Add(cmd);
                         return null;
                     };
@@ -73,8 +102,9 @@ public class ClusterSshTests : IDisposable
                     return null;
                 };
             });
-            Security = security = new SshKeyAuthHandler(Core, Fake.Create<ISKvmSystemManager>(), settings);
+            Security = security = new SecurityManager(Core, Fake.Create<ISKvmSystemManager>(), settings);
             Connections = new RemoteConnectionManager(Core, new RemoteConnectionManager.SshStreamConnector(), new ClusterJoinHandler());
+            Commands = new RemoteCommandHandler(Core, cluster, Connections, null, null, null, security, null, Fake.Create<ISKvmSystemManager>());
         }
 
         /// <summary>
@@ -98,7 +128,6 @@ public class ClusterSshTests : IDisposable
 
     public ClusterSshTests()
     {
-        KeyExporter.DeleteKeys(KeyDefaults.MachineLevelKeyParameters);
         _a = new Host("client-A", _port, _writePort);
         _b = new Host("client-B", _port, _writePort);
     }
@@ -137,17 +166,25 @@ public class ClusterSshTests : IDisposable
         return new SshNetStream(client);
     }
 
-    /// <summary>A joins B's running cluster over its two links to B, as a user's connect does.</summary>
-    private void JoinAToB()
+    /// <summary>B runs a cluster of the setup and listens.</summary>
+    private void StartB(SetupType setup)
     {
-        _b.Trust(_a, _writePort, _port);
-        _b.Cluster.InitCluster(Guid.NewGuid().ToString(), "cluster", SetupType.SingleDisplay, new IPEndPoint(IPAddress.Loopback, _port));
+        _b.Cluster.InitCluster(Guid.NewGuid().ToString(), "cluster", setup, new IPEndPoint(IPAddress.Loopback, _port));
         _b.Running = true;
         _a.Security.RefreshSecurityState();
         _b.Security.RefreshSecurityState();
         Assert.True(_b.Connections.StartListen(_port));
+    }
 
-        Assert.Null(_a.Connections.NewConnect(new IPEndPoint(IPAddress.Loopback, _port), SetupType.SingleDisplay, "", CancellationToken.None, IsKnowhost: true));
+    /// <summary>A joins B's running cluster over its two links to B, as a user's connect does.</summary>
+    private Exception ConnectAToB(SetupType setup, bool knownHostOnly) =>
+        _a.Connections.NewConnect(new IPEndPoint(IPAddress.Loopback, _port), setup, "", CancellationToken.None, IsKnowhost: knownHostOnly);
+
+    private void JoinAToB()
+    {
+        _b.Trust(_a, _writePort, _port);
+        StartB(SetupType.SingleDisplay);
+        Assert.Null(ConnectAToB(SetupType.SingleDisplay, true));
     }
 
     private static BaseClusterCommand Next(Host host)
@@ -204,6 +241,40 @@ public class ClusterSshTests : IDisposable
             try { text = File.ReadAllText(fetched); } catch (IOException) { }
         }
         Assert.Equal("shared over sftp", text);
+    }
+
+    /// <summary>
+    /// Two fresh hosts: B's PIN page shows a PIN, A signs in with it as the enter-PIN page hands it
+    /// on, and the join trades their keys and host keys; once the PIN page is closed, A joins again
+    /// with keys alone.
+    /// </summary>
+    [Fact]
+    public void FreshHostsPairByPinThenJoinWithoutIt()
+    {
+        StartB(SetupType.MultipleDisplays);
+        _b.Security.ApplyPairResponse("042917");
+        _a.Security.ApplyKeyCredentials(SecurityControllerBase.USERNAME_MD, "042917");
+
+        Assert.Null(ConnectAToB(SetupType.MultipleDisplays, false));
+        Assert.Contains($"[127.0.0.1]:{_port} ssh-rsa", File.ReadAllText(Path.Combine(_b.UserFolder, "known_hosts")));
+        Assert.Contains($"{{{_b.ClientId}}}", File.ReadAllText(Path.Combine(_a.SystemFolder, "authorized_keys")));
+
+        _a.Connections.RemoveAll();
+        _b.Connections.RemoveAll();
+        _b.Security.ApplyPairResponse(string.Empty);
+        Assert.Null(ConnectAToB(SetupType.MultipleDisplays, true));
+        Assert.True(_b.Connections.Exist(_a.ClientId));
+    }
+
+    [Fact]
+    public void WrongPinIsRefused()
+    {
+        StartB(SetupType.MultipleDisplays);
+        _b.Security.ApplyPairResponse("042917");
+        _a.Security.ApplyKeyCredentials(SecurityControllerBase.USERNAME_MD, "042918");
+
+        Assert.IsType<ConnectAuthFailedException>(ConnectAToB(SetupType.MultipleDisplays, false));
+        Assert.False(_b.Cluster.IsClientExist(_a.ClientId));
     }
 
     [Theory]

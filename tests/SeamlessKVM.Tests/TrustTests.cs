@@ -25,7 +25,8 @@ public class TrustTests : IDisposable
         return keyPair.GetPublicKeyBytes(keyPair.KeyAlgorithmName).ToBase64();
     }
 
-    private SshKeyAuthHandler Handler()
+    /// <summary>The logon helper's handler, or the desktop engine's security manager.</summary>
+    private T Handler<T>(Func<IAppController, ISKvmSystemManager, ISKvmSettings, T> create) where T : ClusterHost.SecurityControllerBase
     {
         var settings = Fake.Create<ISKvmSettings>(a =>
         {
@@ -34,7 +35,7 @@ public class TrustTests : IDisposable
             a["LocalClientId"] = _ => "client-local";
         });
         var core = Fake.Create<IAppController>(a => a["HasClient"] = args => (string)args[0] == "client-1");
-        var handler = new SshKeyAuthHandler(core, Fake.Create<ISKvmSystemManager>(), settings);
+        var handler = create(core, Fake.Create<ISKvmSystemManager>(), settings);
         handler.RefreshSecurityState();
         return handler;
     }
@@ -46,7 +47,7 @@ public class TrustTests : IDisposable
         File.WriteAllText(Path.Combine(_systemFolder, "authorized_keys"), $"ssh-rsa {trusted} {{client-1}}\n");
         File.WriteAllText(Path.Combine(_userFolder, "known_hosts"), $"[127.0.0.1]:7000 ssh-rsa {host} {{client-1}}\n");
 
-        var handler = Handler();
+        var handler = Handler((core, system, settings) => new SshKeyAuthHandler(core, system, settings));
 
         Assert.True(handler.IsKeyAuthorized("SKvm_Multiple", "ssh-rsa", trusted));
         Assert.False(handler.IsKeyAuthorized("SKvm_Multiple", "ssh-rsa", stranger));
@@ -63,8 +64,8 @@ public class TrustTests : IDisposable
         File.WriteAllText(Path.Combine(_systemFolder, "authorized_keys"), $"ssh-rsa {key} {{client-1}}\nssh-rsa {other} {{client-2}}\n");
         File.WriteAllText(Path.Combine(_userFolder, "known_hosts"), $"[127.0.0.1]:7002 ssh-rsa {key} {{client-1}}\n");
 
-        Handler().CleanAccessKeys(new List<string> { "client-1" });
-        var restarted = Handler();
+        Handler((core, system, settings) => new SecurityManager(core, system, settings)).CleanAccessKeys(new List<string> { "client-1" });
+        var restarted = Handler((core, system, settings) => new SecurityManager(core, system, settings));
 
         Assert.False(restarted.IsKeyAuthorized("SKvm_Multiple", "ssh-rsa", key));
         Assert.True(restarted.IsKeyAuthorized("SKvm_Multiple", "ssh-rsa", other));

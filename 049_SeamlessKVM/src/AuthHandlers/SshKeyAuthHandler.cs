@@ -9,7 +9,7 @@ namespace AuthHandlers
     /// SSH key based security. Username and password login is always refused, and trust rests only
     /// on authorized client keys and known host keys.
     /// </summary>
-    partial class SshKeyAuthHandler : SecurityControllerBase
+    class SshKeyAuthHandler : SecurityControllerBase
     {
         readonly IAppController _core;
         private Tuple<string, string> _userAuthAccount;

@@ -169,7 +169,7 @@ internal class ClusterController : IAppController
     /// <summary>
     /// Security manager.
     /// </summary>
-    private readonly AuthHandlers.SshKeyAuthHandler _securityManager;
+    private readonly AuthHandlers.SecurityManager _securityManager;
 
     /// <summary>
     /// SKVM core do update ui task.
@@ -207,7 +207,7 @@ internal class ClusterController : IAppController
         this.LoadSettings(settings);
         _settings = settings;
         _systemManager = systemManager;
-        _securityManager = new AuthHandlers.SshKeyAuthHandler(this, _systemManager, _settings);
+        _securityManager = new AuthHandlers.SecurityManager(this, _systemManager, _settings);
         _joinHandler = new ClusterJoinHandler();
         _remoteConnectionManager = new AuthHandlers.RemoteConnectionManager(this, new AuthHandlers.RemoteConnectionManager.SshStreamConnector(), _joinHandler);
         _downloadManager = new SshDownloadManager();

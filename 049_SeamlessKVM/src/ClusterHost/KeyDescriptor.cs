@@ -31,16 +31,19 @@ namespace ClusterHost
         }
 
         /// <summary>
-        /// Where there is no machine key store (CSP is Windows-only), the container is a file of that
-        /// name in the machine's application data, holding the key as a CSP blob.
+        /// Where the keys are files rather than key containers: where there is no machine key store
+        /// (CSP is Windows-only), the machine's application data; a test sets a folder of its own.
+        /// Each file is named after its container and holds the key as a CSP blob.
         /// </summary>
-        private string ContainerFile => Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SeamlessKVM", "MachineKeys", ContainerName);
+        public static string FileFolder { get; set; } = OperatingSystem.IsWindows() ? null : Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SeamlessKVM", "MachineKeys");
+
+        private string ContainerFile => Path.Combine(FileFolder, ContainerName);
 
         /// <summary>Opens the container, creating the key when it does not exist.</summary>
         public RSACryptoServiceProvider Open()
         {
-            if (OperatingSystem.IsWindows()) return new RSACryptoServiceProvider(Bits, A());
+            if (FileFolder == null) return new RSACryptoServiceProvider(Bits, A());
 
             var rsa = new RSACryptoServiceProvider(Bits);
             if (File.Exists(ContainerFile))
@@ -59,7 +62,7 @@ namespace ClusterHost
         /// <summary>Removes the container and its key.</summary>
         public void Delete()
         {
-            if (!OperatingSystem.IsWindows())
+            if (FileFolder != null)
             {
                 File.Delete(ContainerFile);
                 return;

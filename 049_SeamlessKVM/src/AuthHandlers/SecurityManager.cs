@@ -1,0 +1,221 @@
+using App.Kvm;
+using ClusterHost;
+using SeamlessKVM.Common.Proto;
+using SeamlessKVM.Security;
+using SeamlessKVM.Utils;
+using System;
+
+namespace AuthHandlers
+{
+    /// <summary>
+    /// Security of the desktop's cluster engine. Trust rests on authorized client keys and known
+    /// host keys, as at the logon screen; a PIN pairs two PCs that don't trust each other yet: while
+    /// the PIN page shows a PIN, a multi-display login with it is accepted, and the PC that joins
+    /// then trades its key and host key with the other (SshCopyId, SshKeyScan), so that later links
+    /// sign in with keys alone.
+    /// </summary>
+    class SecurityManager : SecurityControllerBase
+    {
+        readonly IAppController _core;
+        private Tuple<string, string> _userAuthAccount = new Tuple<string, string>(USERNAME_MD, string.Empty);
+        private string _pairPin = string.Empty;
+        private object _userAuthLock = new object();
+
+        private AuthorizedKeyStore _authorizedKeysStore = new AuthorizedKeyStore();
+        private KnownHostsStore _knownHostsStore = new KnownHostsStore();
+        public SecurityManager(IAppController core, SeamlessKVM.ISKvmSystemManager sKvmSystemManager, SeamlessKVM.ISKvmSettings sKvmSettings) : base(core, sKvmSystemManager, sKvmSettings, KeyDefaults.MachineLevelKeyParameters)
+        {
+            _core = core;
+        }
+
+        public override void RefreshSecurityState()
+        {
+            base.RefreshSecurityState();
+            PrepareKeys();
+            _authorizedKeysStore.ClearKeys();
+            _authorizedKeysStore.ImportKeyFile(KeyPathManager.b());
+            _knownHostsStore.Clear();
+            _knownHostsStore.ImportFile(KeyPathManager.B());
+        }
+
+        public override void PrepareKeys()
+        {
+            base.PrepareKeys();
+            KeyInitializer.A(KeyInitializer.a(true), KeyPathManager.C());
+            KeyInitializer.A(KeyInitializer.A(true), KeyPathManager.c());
+        }
+
+        /// <summary>The links of a setup sign in under its user name, with no password.</summary>
+        public override void ApplySetup(SetupType setupType)
+        {
+            ApplyKeyCredentials(setupType == SetupType.MultipleDisplays ? USERNAME_MD : USERNAME_SD, string.Empty);
+        }
+
+        /// <summary>The PIN that the user typed becomes the password of the next links.</summary>
+        public override void ApplyKeyCredentials(string user, string pass)
+        {
+            lock (_userAuthLock)
+            {
+                _userAuthAccount = new Tuple<string, string>(user, pass ?? string.Empty);
+            }
+        }
+
+        public override Tuple<string, string> GetCredentials()
+        {
+            lock (_userAuthLock)
+            {
+                return new Tuple<string, string>(_userAuthAccount.Item1, _userAuthAccount.Item2);
+            }
+        }
+
+        /// <summary>The PIN that the PIN page shows; an empty one ends password logins.</summary>
+        public void ApplyPairResponse(string pin)
+        {
+            lock (_userAuthLock)
+            {
+                _pairPin = pin ?? string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// A multi-display login with the PIN shown, in the form the SSH client sends it (the
+        /// SHA-256 of its shifted hex).
+        /// </summary>
+        public override bool ValidateCredentials(string user, string pass)
+        {
+            lock (_userAuthLock)
+            {
+                return !string.IsNullOrEmpty(_pairPin) && user == USERNAME_MD
+                    && pass == CommonUtils.SHA256Hash(CommonUtils.GetShiftedHex(_pairPin));
+            }
+        }
+
+        public override bool IsKeyAuthorized(string user, string keyType, string key)
+        {
+            string s = "";
+            return _authorizedKeysStore.TryGetClientId(keyType, key, ref s);
+        }
+
+        public override bool IsKeyAuthorizedForClient(string user, string keyType, string key)
+        {
+            string s = "";
+            bool isAuthorized = _authorizedKeysStore.TryGetClientId(keyType, key, ref s);
+            return isAuthorized & _core.HasClient(s);
+        }
+
+        public override bool SendDataPacket(string host, int port, string keyType, byte[] key)
+        {
+            return _knownHostsStore.HasKnownHost(host, port, keyType, Convert.ToBase64String(key));
+        }
+
+        /// <summary>
+        /// Sends this PC's key to a peer (with relay, the peer passes it on to the rest of its
+        /// cluster) and authorizes the key that the peer answers with.
+        /// </summary>
+        public override void SetRemoteState(string clientId, bool relay)
+        {
+            var response = _core.ExchangeClusterCommand(clientId, CommandFactory.CreateSshCopyId(KeyInitializer.a(true), _core.GetLocalClient().ClientId, relay));
+            if (response?.Type == BaseClusterCommand.Types.Type.SshCopyIdResponse) AddIdentities(response.SshCopyIdResponse.DestIdentities);
+        }
+
+        /// <summary>
+        /// Sends this PC's host key to a peer and keeps the host keys that it answers with (with
+        /// scanAll, those of its whole cluster).
+        /// </summary>
+        public override void SetUserLock(string clientId, bool scanAll)
+        {
+            var response = _core.ExchangeClusterCommand(clientId, CommandFactory.CreateSshKeyScan(OwnKnownHosts(), _core.GetLocalClient().ClientId, scanAll));
+            if (response?.Type == BaseClusterCommand.Types.Type.SshKeyScanResponse) AddKnownHosts(response.SshKeyScanResponse.DestKnownHosts);
+        }
+
+        /// <summary>A peer's key is authorized; the answer carries this PC's key.</summary>
+        public override BaseClusterCommand CreateClusterCommand(ulong id, string identities)
+        {
+            AddIdentities(identities);
+            return CommandFactory.CreateSshCopyIdResponse(id, KeyInitializer.a(true));
+        }
+
+        /// <summary>
+        /// Passes a peer's key on to the other members that are linked, waiting for each, and then
+        /// answers the peer, so that it can link to them next.
+        /// </summary>
+        public override void SendClusterCommand(string clientId, string identities, BaseClusterCommand response)
+        {
+            foreach (var other in _core.GetCluster().GetRemoteClientIds())
+            {
+                if (other != clientId && _core.HasClient(other))
+                    _core.ExchangeClusterCommand(other, CommandFactory.CreateSshCopyId(identities, clientId, false));
+            }
+
+            _core.SendClusterCommand(clientId, response);
+        }
+
+        /// <summary>A peer's host key is kept; the answer carries this PC's (and, asked for all, the other members').</summary>
+        public override BaseClusterCommand CreateSshKeyScanCommand(ulong id, CommandSshKeyScan command)
+        {
+            AddKnownHosts(command.SourceKnownHosts);
+            string knownHosts = OwnKnownHosts();
+            if (command.RequestScanAll)
+            {
+                foreach (var clientId in _core.GetCluster().GetRemoteClientIds())
+                {
+                    var client = _core.GetCluster().GetRemote(clientId);
+                    if (clientId == command.SourceClientId || client?.Ep == null) continue;
+                    foreach (var entry in _knownHostsStore.FindHostsByName(client.Ep.Address.ToString()))
+                        knownHosts += "\n" + entry;
+                }
+            }
+
+            return CommandFactory.CreateSshKeyScanResponse(id, knownHosts);
+        }
+
+        /// <summary>This PC's host key at its address and both cluster ports, one for each link.</summary>
+        private string OwnKnownHosts()
+        {
+            string address = _core.GetLocalClient().PreferredEp?.Address.ToString();
+            string hostKey = KeyInitializer.A(true);
+            return $"[{address}]:{_core.NetworkWritePort} {hostKey}\n[{address}]:{_core.NetworkPort} {hostKey}";
+        }
+
+        /// <summary>Each client's keys are replaced by those given, on disk too.</summary>
+        private void AddIdentities(string identities)
+        {
+            if (string.IsNullOrEmpty(identities)) return;
+            _authorizedKeysStore.RemoveKeysByClientId(Lines(identities).Select(line => new IdentityKeyFile(line)).ToList());
+            _authorizedKeysStore.ExportKeys(KeyPathManager.b());
+        }
+
+        /// <summary>Each client's known hosts are replaced by those given, on disk too.</summary>
+        private void AddKnownHosts(string knownHosts)
+        {
+            if (string.IsNullOrEmpty(knownHosts)) return;
+            _knownHostsStore.RemoveClients(Lines(knownHosts).Select(line => new KnownHostEntry(line)).ToList());
+            _knownHostsStore.ExportToFile(KeyPathManager.B());
+        }
+
+        private static string[] Lines(string text) => text.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+
+        /// <summary>
+        /// Drops every trusted key and known host, on disk too, and replaces the machine keys, so
+        /// peers must be trusted anew.
+        /// </summary>
+        public void ReinitializeKeys()
+        {
+            _authorizedKeysStore.ClearKeys();
+            _authorizedKeysStore.ExportKeys(KeyPathManager.b());
+            _knownHostsStore.Clear();
+            _knownHostsStore.ExportToFile(KeyPathManager.B());
+            KeyExporter.DeleteKeys(KeyDefaults.MachineLevelKeyParameters);
+        }
+
+        /// <summary>Removes the keys and known hosts of the given clients, on disk too.</summary>
+        public void CleanAccessKeys(List<string> clientIds)
+        {
+            if (clientIds == null || clientIds.Count == 0) return;
+            _authorizedKeysStore.RemoveKeysByClientId(clientIds);
+            _authorizedKeysStore.ExportKeys(KeyPathManager.b());
+            _knownHostsStore.RemoveClients(clientIds);
+            _knownHostsStore.ExportToFile(KeyPathManager.B());
+        }
+    }
+}
