@@ -15,8 +15,9 @@ namespace VcpCore.Plugins
 {
     /// <summary>
     /// The monitor-control core: lists the monitors, reads and writes their VCP features over the
-    /// DDC/CI bus, and polls VCP 0x52 for changes made on the monitor.
-    /// The bus is the type that the VCPCORE_DDCCI_BUS setting names (assembly-qualified).
+    /// DDC/CI bus, and polls VCP 0x52 for changes made on the monitor. Each poll also looks whether the
+    /// bus's monitor list changed; each read or write tells whether the monitor's DDC/CI answers.
+    /// The bus is dxva2's (Dxva2Bus) unless the VCPCORE_DDCCI_BUS setting names another type (assembly-qualified).
     /// </summary>
     [Plugin("{A409E0AF-E2C3-4568-A194-B2D173DA26D4}", "VcpCorePlugin", PluginOrderGroupType.OrderGroup0, Version = "1.0.0")]
     [Descriptor(Description = "Monitor control over DDC/CI.")]
@@ -45,8 +46,13 @@ namespace VcpCore.Plugins
         private readonly object _busLock = new object();
         private IDdcCiBus _bus;
         private List<MonitorInfo> _monitors = new List<MonitorInfo>();
+        /// <summary>
+        /// The display names of the monitors whose DDC/CI stopped answering.
+        /// </summary>
+        private readonly HashSet<string> _ddcOff = new HashSet<string>();
         private Timer _pollTimer;
         private volatile bool _isUserActive = true;
+        private volatile bool _isStopReceiveDisplaychanged;
 
         public VcpCorePlugin(IAgent agent)
             : base(agent, "VcpCore")
@@ -59,7 +65,7 @@ namespace VcpCore.Plugins
         public event EventHandler<MonitorinfoUpdateEventArgs> MonitorinfoUpdated;
 
         /// <summary>
-        /// The DDC/CI bus; the setting's type when not set.
+        /// The DDC/CI bus; when not set, the setting's type, else dxva2's.
         /// </summary>
         public IDdcCiBus Bus
         {
@@ -68,7 +74,7 @@ namespace VcpCore.Plugins
                 if (_bus == null)
                 {
                     string typeName = Environment.GetEnvironmentVariable("VCPCORE_DDCCI_BUS");
-                    Type type = string.IsNullOrEmpty(typeName) ? null : Type.GetType(typeName);
+                    Type type = string.IsNullOrEmpty(typeName) ? typeof(Dxva2Bus) : Type.GetType(typeName);
                     _bus = type == null ? null : (IDdcCiBus)Activator.CreateInstance(type);
                 }
                 return _bus;
@@ -100,29 +106,64 @@ namespace VcpCore.Plugins
             {
                 foreach (var (displayName, edidBytes) in Bus.EnumerateMonitors())
                 {
-                    var edid = CommonFun.getEDID(edidBytes);
-                    string caps = Bus.GetCapabilities(displayName) ?? string.Empty;
-                    var monitor = new MonitorInfo
-                    {
-                        DisplayName = displayName,
-                        AliasDeviceName = displayName,
-                        edid = edid,
-                        CapabilityString = caps,
-                        CapabilityDic = ParseVcpSection(caps),
-                        modelName = Regex.Match(caps, @"model\(([^)]*)\)").Groups[1].Value is string m && m.Length > 0 ? m : edid.ModelName,
-                    };
-                    if (Bus.GetVcpFeature(displayName, 0xC9, out uint firmware, out _))
-                    {
-                        monitor.FwVersion = firmware.ToString("X4");
-                    }
-                    if (Bus.GetVcpFeature(displayName, 0x60, out uint input, out _))
-                    {
-                        monitor.inputSource = Label(0x60, input) as string ?? string.Empty;
-                    }
-                    list.Add(monitor);
+                    list.Add(ReadMonitor(displayName, CommonFun.getEDID(edidBytes)));
                 }
             }
             return list;
+        }
+
+        /// <summary>
+        /// One monitor's capabilities, firmware and input; the caller holds the bus lock.
+        /// </summary>
+        private MonitorInfo ReadMonitor(string displayName, EDID edid)
+        {
+            string caps = Bus.GetCapabilities(displayName) ?? string.Empty;
+            var monitor = new MonitorInfo
+            {
+                DisplayName = displayName,
+                AliasDeviceName = displayName,
+                edid = edid,
+                CapabilityString = caps,
+                CapabilityDic = ParseVcpSection(caps),
+                modelName = Regex.Match(caps, @"model\(([^)]*)\)").Groups[1].Value is string m && m.Length > 0 ? m : edid.ModelName,
+            };
+            if (Bus.GetVcpFeature(displayName, 0xC9, out uint firmware, out _))
+            {
+                monitor.FwVersion = firmware.ToString("X4");
+            }
+            if (Bus.GetVcpFeature(displayName, 0x60, out uint input, out _))
+            {
+                monitor.inputSource = Label(0x60, input) as string ?? string.Empty;
+            }
+            return monitor;
+        }
+
+        /// <summary>
+        /// Notes whether a monitor's DDC/CI answered a call. A failed call counts only when brightness (0x10)
+        /// fails too, as a code the monitor lacks fails as well. DDCCIStatuschanged tells when it stops or
+        /// starts answering; once it answers again its info is read anew (MonitorinfoUpdated).
+        /// </summary>
+        private void NoteDdcCi(MonitorInfo monitor, bool answered)
+        {
+            bool changed;
+            lock (_busLock)
+            {
+                answered = answered || Bus.GetVcpFeature(monitor.DisplayName, 0x10, out _, out _);
+                changed = answered ? _ddcOff.Remove(monitor.DisplayName) : _ddcOff.Add(monitor.DisplayName);
+                if (changed && answered)
+                {
+                    monitor = ReadMonitor(monitor.DisplayName, monitor.edid);
+                    _monitors = _monitors.Select(m => m.DisplayName == monitor.DisplayName ? monitor : m).ToList();
+                }
+            }
+            if (changed)
+            {
+                DDCCIStatuschanged?.Invoke(this, new DDCCIchangedEventArgs { monitors = monitor, DDCisON = answered });
+                if (answered)
+                {
+                    MonitorinfoUpdated?.Invoke(this, new MonitorinfoUpdateEventArgs { edid = monitor.edid, monitor = monitor });
+                }
+            }
         }
 
         /// <summary>
@@ -169,9 +210,14 @@ namespace VcpCore.Plugins
         public Task<List<MonitorInfo>> Re_GetMonitors(CancellationToken token)
         {
             token.ThrowIfCancellationRequested();
-            var found = ReadMonitors();
-            bool changed = found.Count != _monitors.Count || found.Any(m => !_monitors.Contains(m));
-            _monitors = found;
+            List<MonitorInfo> found;
+            bool changed;
+            lock (_busLock)
+            {
+                found = ReadMonitors();
+                changed = found.Count != _monitors.Count || found.Any(m => !_monitors.Contains(m));
+                _monitors = found;
+            }
             if (changed)
             {
                 Displaychanged?.Invoke(this, new DisplaychangedEventArgs { count = found.Count, monitors = found.ToList() });
@@ -228,6 +274,7 @@ namespace VcpCore.Plugins
                     _cache[(monitor.DisplayName, code.ToString("X2"))] = new Dictionary<object, object> { { "value", current }, { "max", maximum } };
                 }
             }
+            NoteDdcCi(monitor, result.result);
             return Task.FromResult(result);
         }
 
@@ -259,15 +306,17 @@ namespace VcpCore.Plugins
             {
                 return Task.FromResult(false);
             }
+            bool ok;
             lock (_busLock)
             {
-                bool ok = Bus.SetVcpFeature(monitor.DisplayName, code, value);
+                ok = Bus.SetVcpFeature(monitor.DisplayName, code, value);
                 if (ok)
                 {
                     _cache.AddOrUpdate((monitor.DisplayName, code.ToString("X2")), _ => new Dictionary<object, object> { { "value", value } }, (_, d) => { d["value"] = value; return d; });
                 }
-                return Task.FromResult(ok);
             }
+            NoteDdcCi(monitor, ok);
+            return Task.FromResult(ok);
         }
 
         public Task<bool> SetVCPCapability(MonitorInfo monitorInfo, string functionName, string value, Guid guid = default, Priority priority = Priority.Normal)
@@ -317,6 +366,7 @@ namespace VcpCore.Plugins
         public void SetIsUserActive(bool isUserActive, bool isStopReceiveDisplaychanged = false)
         {
             _isUserActive = isUserActive;
+            _isStopReceiveDisplaychanged = isStopReceiveDisplaychanged;
         }
 
         public void CancelVcpTask(Guid userGuid)
@@ -325,14 +375,27 @@ namespace VcpCore.Plugins
         }
 
         /// <summary>
-        /// Reads VCP 0x52 (active control) of each monitor until it reports no more changes, and
-        /// raises VCPchanged with the current value of each changed code.
+        /// Reads the monitor list again when the bus lists other monitors (Displaychanged), then reads VCP
+        /// 0x52 (active control) of each monitor until it reports no more changes, and raises VCPchanged
+        /// with the current value of each changed code.
         /// </summary>
         public void Poll52()
         {
             if (!_isUserActive || Bus == null)
             {
                 return;
+            }
+            if (!_isStopReceiveDisplaychanged)
+            {
+                IReadOnlyList<(string DisplayName, byte[] Edid)> present;
+                lock (_busLock)
+                {
+                    present = Bus.EnumerateMonitors();
+                }
+                if (!present.Select(p => (p.DisplayName, CommonFun.getEDID(p.Edid))).SequenceEqual(_monitors.Select(m => (m.DisplayName, m.edid))))
+                {
+                    Re_GetMonitors(CancellationToken.None);
+                }
             }
             foreach (var monitor in _monitors.ToList())
             {

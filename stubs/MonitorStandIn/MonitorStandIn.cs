@@ -1,7 +1,8 @@
 // Stand-in for the monitors: the DDC/CI end of the VCP core. Monitors are devices and are not
 // rebuilt; this keeps each monitor's VCP values in memory, answers reads and writes over the
 // IDdcCiBus the VCP core calls, and queues each change made "on the monitor" in VCP 0x52 as MCCS
-// active control does. Point the VCP core at it with
+// active control does. A monitor can be plugged in while the host runs, and its DDC/CI turned off
+// in its menu (it then answers nothing). Point the VCP core at it with
 // VCPCORE_DDCCI_BUS="MonitorStandIn.MonitorBus, MonitorStandIn".
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,10 @@ namespace MonitorStandIn
         public string Capabilities { get; set; }
         public Dictionary<byte, (uint Value, uint Max)> Features { get; } = new Dictionary<byte, (uint, uint)>();
         public Queue<byte> ActiveControl { get; } = new Queue<byte>();
+        /// <summary>
+        /// The monitor menu's DDC/CI switch.
+        /// </summary>
+        public bool DdcCi { get; set; } = true;
     }
 
     public class MonitorBus : IDdcCiBus
@@ -88,9 +93,32 @@ namespace MonitorStandIn
             Array.Copy(bytes, 0, edid, offset + 5, 13);
         }
 
-        private StandInMonitor Get(string displayName) => Monitors.FirstOrDefault(m => m.DisplayName == displayName);
+        private StandInMonitor Get(string displayName)
+        {
+            lock (Monitors)
+            {
+                return Monitors.FirstOrDefault(m => m.DisplayName == displayName && m.DdcCi);
+            }
+        }
 
-        public IReadOnlyList<(string DisplayName, byte[] Edid)> EnumerateMonitors() => Monitors.Select(m => (m.DisplayName, m.Edid)).ToList();
+        public IReadOnlyList<(string DisplayName, byte[] Edid)> EnumerateMonitors()
+        {
+            lock (Monitors)
+            {
+                return Monitors.Select(m => (m.DisplayName, m.Edid)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// A monitor plugged in while the host runs.
+        /// </summary>
+        public void Plug(StandInMonitor monitor)
+        {
+            lock (Monitors)
+            {
+                Monitors.Add(monitor);
+            }
+        }
 
         public string GetCapabilities(string displayName) => Get(displayName)?.Capabilities;
 

@@ -123,4 +123,41 @@ public class DisplayManagerTests : IDisposable
         // The display manager passes the event on to its listeners on the thread pool.
         Assert.True(SpinWait.SpinUntil(() => events.Any(e => e.vcpcode == "12" && e.value == "60" && e.monitor.DisplayName == @"\\.\DISPLAY2"), 10000));
     }
+
+    [Fact]
+    public void Monitor_plugged_in_later_reaches_the_display_manager()
+    {
+        var events = new System.Collections.Concurrent.ConcurrentQueue<DisplaychangedEventArgs>();
+        _display.Displaychanged += (_, e) => events.Enqueue(e);
+
+        _bus.Plug(MonitorBus.Create(@"\\.\DISPLAY3", "U2725QE", "ST0003C", 0x4100));
+        _core.Poll52();
+
+        Assert.True(SpinWait.SpinUntil(() => events.Any(e => e.count == 3 && e.monitors.Any(m => m.edid.ServiceTag == "ST0003C" && m.CapabilityDic.ContainsKey("60"))), 10000));
+    }
+
+    [Fact]
+    public void Ddc_ci_turned_off_and_on_on_the_monitor_is_reported()
+    {
+        var core = new System.Collections.Concurrent.ConcurrentQueue<DDCCIchangedEventArgs>();
+        var forwarded = new System.Collections.Concurrent.ConcurrentQueue<EventArgs>();
+        _core.DDCCIStatuschanged += (_, e) => core.Enqueue(e);
+        _display.DDCCIStatuschanged += (_, e) => forwarded.Enqueue(e);
+        _display.MonitorinfoUpdated += (_, e) => forwarded.Enqueue(e);
+
+        // A code that the monitor lacks fails too, but the monitor still answers.
+        Assert.False(_display.GetVCPCapability(Monitor(1), (byte)0xEA).Result.result);
+        Assert.Empty(core);
+
+        _bus.Monitors[1].DdcCi = false;
+        _core.Poll52();
+        Assert.True(SpinWait.SpinUntil(() => forwarded.OfType<DDCCIchangedEventArgs>().Any(e => !e.DDCisON && e.monitors.DisplayName == @"\\.\DISPLAY2"), 10000));
+
+        _bus.Monitors[1].Features[0xC9] = (0x0102, 0xFFFF);
+        _bus.Monitors[1].DdcCi = true;
+        _core.Poll52();
+        Assert.True(SpinWait.SpinUntil(() => forwarded.OfType<DDCCIchangedEventArgs>().Any(e => e.DDCisON), 10000));
+        Assert.True(SpinWait.SpinUntil(() => forwarded.OfType<MonitorinfoUpdateEventArgs>().Any(e => e.monitor.FwVersion == "0102"), 10000));
+        Assert.Equal(new[] { false, true }, core.Select(e => e.DDCisON));
+    }
 }
