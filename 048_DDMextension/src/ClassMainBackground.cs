@@ -1562,6 +1562,28 @@ namespace DDMExtension
                             }
                         }
                         break;
+                    case DorreTia.Communication.TargetJob.VCP:
+                        {
+                            // The UI's get or set of one VCP code (ClassUwpVcpEngine); a set with
+                            // MatrixControl goes to each listed monitor too. The answer carries NOW,
+                            // MAX and IsSuccess.
+                            var values = (Dictionary<string, object>)args.Value;
+                            VcpTypes vcp = (VcpTypes)Convert.ToByte(values["VCPTYPE"]);
+                            GetSetMode mode = (GetSetMode)Convert.ToByte(values["GETSET"]);
+                            int setVal = values.ContainsKey("SetVal") ? Convert.ToInt32(values["SetVal"]) : 0;
+                            int retry = values.ContainsKey("Retry") ? Convert.ToInt32(values["Retry"]) : 3;
+                            int now = setVal, max = 0;
+                            var monitors = new List<int> { Convert.ToInt32(values["MonitorID"]) };
+                            if (values.TryGetValue("MatrixControl", out var matrix) && matrix is List<int> ids)
+                                monitors = monitors.Union(ids).ToList();
+                            bool success = true;
+                            foreach (int monitor in monitors)
+                                success &= ClassMonitorControllerBase.GetInstance().VcpSetCmd(monitor, mode, vcp, ref now, ref max, setVal, retry);
+                            response.AddVal("NOW", now);
+                            response.AddVal("MAX", max);
+                            response.AddVal("IsSuccess", success);
+                        }
+                        break;
                     case DorreTia.Communication.TargetJob.ReloadUI:
                         if (ClassMonitorControllerBase.GetInstance().MonitorInfos != null)
                         {

@@ -193,16 +193,17 @@ namespace DorreTia.Monitor
         }
 
         /// <summary>
-        /// Gets or sets one VCP code of the monitor at the index over DDC/CI.
+        /// Gets or sets one VCP code of the monitor at the index over DDC/CI; a get fills value and
+        /// max, a set writes setVal.
         /// </summary>
-        public bool VcpSetCmd(int monitorIdx, GetSetMode mode, VcpTypes vcp, ref int value, ref int max, int sendID = 0, int retry = 3, bool isForced = true)
+        public bool VcpSetCmd(int monitorIdx, GetSetMode mode, VcpTypes vcp, ref int value, ref int max, int setVal = 0, int retry = 3, bool isForced = true)
         {
             var infos = MonitorInfos;
             if (monitorIdx < 0 || monitorIdx >= infos.Length || infos[monitorIdx] == null)
                 return false;
             if (mode == GetSetMode.Get)
                 return ClassVcpEngine.GetVCP(infos[monitorIdx], vcp, ref value, ref max, Math.Max(1, retry));
-            return ClassVcpEngine.SetVCP(infos[monitorIdx], vcp, value, retry, isForced);
+            return ClassVcpEngine.SetVCP(infos[monitorIdx], vcp, setVal, retry, isForced);
         }
 
         public DisplayConfigStructure.StatusCode ChangeMonitorResolution(string devName, int modeNum)
