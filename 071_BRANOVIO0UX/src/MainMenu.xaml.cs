@@ -112,6 +112,9 @@ namespace BRANOVIO._0_UX
                 ///  Handling DPI change will require re-design of the UI layout or resizing UI and that could take long time
             }
             _logic = new WindowResizeLogic(monitorLocationUtils);
+            // One menu row per page; gname is the tag SwitchPage opens the page by.
+            MenuItems = new[] { "KVM", "Display", "Personalize", "VideoSwap", "HotkeyBri", "MenuLauncher", "Analytics", "Help" }
+                .Select(page => new Viewinfo_ { name = LanguageLibrary.FindResourceString(page), gname = page }).ToList();
             InitializeComponent();
 
             // Initialize the timer with a callback to reset the flag.
@@ -796,6 +799,10 @@ namespace BRANOVIO._0_UX
                     break;
                 case "Help":
                     page = new Frame { Content = new HelpPage() };
+                    break;
+                // The analytics page closes its own window, so it opens in a CustomWindow.
+                case "Analytics":
+                    MISC.InitCustomWindowForShowDialog("AnalyticsPage").ShowDialog();
                     break;
             }
             if (page != null)

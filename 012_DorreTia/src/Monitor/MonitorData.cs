@@ -100,7 +100,7 @@ namespace DorreTia.Monitor
         // The UI's (071) names: no limit, a monitor whose settings are exported and imported (.mms),
         // one that manages its own firmware, and one whose restored settings are written without
         // reading them back.
-        NONE = none, Ready = FullAccess,
+        NONE = FullAccess, Ready = FullAccess,
         DDMMMS = 8,
         ModelSelfManaged = 9,
         NOVERIFY = 10,
