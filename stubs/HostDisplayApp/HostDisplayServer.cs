@@ -18,8 +18,8 @@ namespace HostDisplayApp
     }
 
     /// <summary>
-    /// Serves one client on the named pipe: monitor list, current monitor, VCP get and set, and
-    /// a notification for every value that a client sets.
+    /// Serves one client on the named pipe: network KVM announced, monitor list, current monitor,
+    /// VCP get and set, and the display-feature reports.
     /// </summary>
     public class HostDisplayServer : IDisposable
     {
@@ -48,9 +48,11 @@ namespace HostDisplayApp
         }
 
         /// <summary>
-        /// Waits for a client; false when none came within the connect timeout.
+        /// Waits for a client; false when none came within the connect timeout. As the host does,
+        /// it then announces network KVM (ON_NKVM, which the client does not answer): only after
+        /// that does the client read the monitor list.
         /// </summary>
-        public bool WaitForClient() => _access.Start();
+        public bool WaitForClient() => _access.Start() && _access.SendCommand(new ON_NKVM());
 
         public bool IsConnected => _access.IsConnected;
 

@@ -1,4 +1,7 @@
 using DalroVan;
+using DalroVan.StateMachine;
+using DalroVan.StateMachine.SOLTARIX.States;
+using DdmCommon;
 using DdmCommon.CommunicationStream;
 using DdmCommon.JsonCommunicationStream;
 using HostDisplayApp;
@@ -21,6 +24,22 @@ namespace DorreTia.Tests
                 Values = new Dictionary<int, int> { [0x10] = 75 },
             },
         };
+
+        /// <summary>
+        /// The machine's own monitor lookup (Windows): one supported monitor, no plug events.
+        /// </summary>
+        private class NativeMonitors : IMonitorInfoHelper
+        {
+            public List<MonitorInfo> GetSupportedMonitorInfo() => new() { new MonitorInfo("U2720Q", "SN0", "TAG0", "DISPLAY1") { Index = 0, LimitedSW = false } };
+            public List<MonitorInfo> GetSupportedMonitorInfoWithResponse(GET_MONITOR_INFO_RESPONSE response, Func<SoltarixJsonCommon.Monitor, IVCP> createVcpFunc) => throw new NotSupportedException();
+            public void UpdateSupportedMonitorList(List<string> monitors) { }
+            public List<string> GetAllSupportedDeviceID() => new();
+            public List<IntPtr> GetAllLogicalMonitorHandles() => new();
+            public bool IsSupportedModel(string modelName) => true;
+            public bool IsNewPBPModeSupportedModel(string modelName) => false;
+            public event EventHandler<IDdmNotification> DisplaySettingsChanged { add { } remove { } }
+            public event EventHandler<IDdmNotification> MonitorPlugDetected { add { } remove { } }
+        }
 
         [Fact]
         public void A_long_message_crosses_the_pipe_in_one_frame()
@@ -73,6 +92,42 @@ namespace DorreTia.Tests
             }
         }
     
+        [Fact]
+        public void The_host_client_takes_the_host_monitor_list_once_the_host_announces_network_kvm()
+        {
+            var name = "ddmtest" + Guid.NewGuid().ToString("N");
+            var monitors = Monitors();
+            monitors.Add(new HostMonitor { Info = new SoltarixJsonCommon.Monitor { Index = 2, ModelName = "Torritix P2425", SerialNumber = "SN2", ServiceTag = "TAG2", DeviceName = "DISPLAY2", CapabilityString = "(vcp(10 12))" } });
+            using var host = new HostDisplayServer(name, monitors) { CurrentMonitorIndex = 2 };
+            var serving = Task.Run(host.WaitForClient);
+            var library = new DynamicVCPSDKWrapper(Path.Combine(AppContext.BaseDirectory, "VCPSDK.dll"));
+            var client = new TorlatoDdmAccess(new ClientCommunicationStream(library), new NativeMonitors(), false);
+            // The fall-back to the native monitors waits longer than a loaded machine may take.
+            var machine = new TorlatoDdmAccess.SoltarixStateMach(client) { WaitForDDPMisReadyInterval = 60000 };
+            var hostMonitorsGot = new TaskCompletionSource();
+            client.SOLTARIXMonitorInfoGot += (s, e) => hostMonitorsGot.TrySetResult();
+            client.Initialization(machine);
+            try
+            {
+                Assert.True(client.Start());
+                Assert.IsType<NoSOLTARIX>(machine.State);
+                Assert.Equal("U2720Q", Assert.Single(client.MonitorInfos).ModelName);
+
+                client.Handle(new ConnectSOLTARIX { NamedPipeName = name });
+                Assert.True(serving.Wait(20000) && serving.Result);
+                Assert.True(hostMonitorsGot.Task.Wait(30000));
+
+                Assert.IsType<Running>(machine.State);
+                Assert.True(client.IsSOLTARIXReady);
+                Assert.Equal(new[] { "X2700", "P2425" }, client.MonitorInfos.Select(m => m.ModelName));
+                Assert.Equal(2, client.CurrentMonitorIndex);
+            }
+            finally
+            {
+                client.Stop();
+            }
+        }
+
         [Fact]
         public void The_client_over_the_host_library_reaches_the_stand_in_host()
         {
