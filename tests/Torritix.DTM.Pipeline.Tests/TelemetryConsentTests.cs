@@ -1,0 +1,33 @@
+using Torritix.NGA.Manager;
+using Xunit;
+
+namespace Torritix.DTM.Pipeline.Tests;
+
+public class TelemetryConsentTests
+{
+    [Fact]
+    public void AChangeOfTheStoredConsentIsToldWhileNobodyAsks()
+    {
+        bool stored = false;
+        using var read = new ManualResetEventSlim();
+        using var changed = new ManualResetEventSlim();
+        var plugin = new TelemetryConsent(null, () =>
+        {
+            read.Set();
+            return Volatile.Read(ref stored);
+        });
+        plugin.TelemetryConsentChanged += (_, _) => changed.Set();
+        plugin.OnStartPlugin();
+        try
+        {
+            Assert.True(read.Wait(TimeSpan.FromSeconds(30)), "the consent was not read on start");
+            Volatile.Write(ref stored, true);
+
+            Assert.True(changed.Wait(TimeSpan.FromSeconds(30)), "the change was not told");
+        }
+        finally
+        {
+            plugin.OnStopPlugin();
+        }
+    }
+}
