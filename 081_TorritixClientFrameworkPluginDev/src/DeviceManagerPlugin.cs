@@ -459,6 +459,8 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager
             // RegistrationResponse, so subscribers only need to listen here.
             deviceRegistration.RegistrationResponse += (sender, args) => RegistrationResponse?.Invoke(sender, args);
             SetDeviceRegistration(context, deviceRegistration);
+            // A registration kept from an earlier run is read back when its context is first used.
+            (deviceRegistration as IEnhancedDeviceRegistration)?.TryRestore(tenantInfo);
 
             return context;
         }

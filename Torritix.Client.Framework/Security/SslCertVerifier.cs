@@ -111,7 +111,10 @@ public class SslCertVerifier
 
     public bool Verify(X509Certificate2 certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
     {
-        if (sslPolicyErrors != SslPolicyErrors.None || certificate == null || chain == null || chain.ChainElements.Count == 0)
+        // A root that the system does not trust is trusted by its pin, which is checked below.
+        bool onlyUntrustedRoot = sslPolicyErrors == SslPolicyErrors.RemoteCertificateChainErrors && TrustedRootCerts != null
+            && chain != null && chain.ChainStatus.All(status => status.Status == X509ChainStatusFlags.UntrustedRoot);
+        if ((sslPolicyErrors != SslPolicyErrors.None && !onlyUntrustedRoot) || certificate == null || chain == null || chain.ChainElements.Count == 0)
         {
             return false;
         }

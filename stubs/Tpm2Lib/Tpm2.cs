@@ -1,6 +1,7 @@
 // Stand-in for the TPM 2.0 library Microsoft.TSS (namespace Tpm2Lib), which no served package
 // provides here, and for the TPM itself, a device this machine does not have. It is a software
-// TPM: one endorsement key pair, made when the device connects and kept in memory, with a
+// TPM: one endorsement key pair, made when a device first connects and kept, as a TPM keeps it,
+// in a file of this user's (Tpm2Lib/EndorsementKey in the local application data), with a
 // self-signed endorsement certificate. Only the members that the device manager plugin calls.
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -25,10 +26,35 @@ namespace Tpm2Lib
                 return;
             }
 
-            EndorsementKey = RSA.Create(2048);
+            EndorsementKey = LoadEndorsementKey();
             var request = new CertificateRequest("CN=Software TPM endorsement key", EndorsementKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             using X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(10));
             EndorsementCertificate = certificate.Export(X509ContentType.Cert);
+        }
+
+        private static RSA LoadEndorsementKey()
+        {
+            string keyFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Tpm2Lib", "EndorsementKey");
+            if (!File.Exists(keyFile))
+            {
+                // Written aside and moved in place: of two devices connecting at once, the first keeps its key.
+                using RSA created = RSA.Create(2048);
+                string aside = keyFile + "." + Guid.NewGuid().ToString("N");
+                Directory.CreateDirectory(Path.GetDirectoryName(keyFile));
+                File.WriteAllBytes(aside, created.ExportPkcs8PrivateKey());
+                try
+                {
+                    File.Move(aside, keyFile);
+                }
+                catch (IOException)
+                {
+                    File.Delete(aside);
+                }
+            }
+
+            RSA key = RSA.Create();
+            key.ImportPkcs8PrivateKey(File.ReadAllBytes(keyFile), out _);
+            return key;
         }
 
         public virtual void Close()

@@ -27,13 +27,19 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager.Helpers
         void Decrypt(byte[] ciphertext, out byte[] data, IWebProxy webProxy);
 
         X509Certificate2 GetEkRsaCert();
+
+        /// <summary>
+        /// Reads back the registration with the tenant that secure storage keeps; false when none is kept.
+        /// </summary>
+        bool TryRestore(ITenantInfo tenant);
     }
 
     /// <summary>
     /// This device's registration with one device management service: the service tag and the
     /// TPM's endorsement key are posted to the service's register path; its answer (agent id,
-    /// tenant, tenant certificates and keys) is kept in secure storage, where there is one, and
-    /// read back on the next start. Device claims (JWT) are signed with the TPM's key.
+    /// tenant, tenant certificates and keys, the device's identity certificate) is kept in secure
+    /// storage, where there is one, and read back when the registration is first used. The JWT comes
+    /// from the service's challenge path, answered with the device's claims signed by the TPM.
     /// </summary>
     public sealed class EnhancedDeviceRegistration : IEnhancedDeviceRegistration, IDeviceClaimIssuer, IDisposable
     {
@@ -93,8 +99,7 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager.Helpers
                         EkPublic = Convert.ToBase64String(_tpm.ReadPublicEk()),
                         EkCertificate = Convert.ToBase64String(_tpm.ReadEkCertificate()),
                     };
-                    string answer = _communicationProvider.PostAsync(_resourcePaths.Register, JsonSerializer.Serialize(request, JsonOptions), webProxy).GetAwaiter().GetResult();
-                    RegisterResponse response = JsonSerializer.Deserialize<RegisterResponse>(answer, JsonOptions);
+                    RegisterResponse response = Post<RegisterResponse>(_resourcePaths.Register, request, webProxy);
                     if (response == null || response.AgentId == Guid.Empty)
                     {
                         throw new InvalidDataException("The registration service answered without an agent id");
@@ -133,14 +138,22 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager.Helpers
         public X509Certificate2 GetEkRsaCert() => X509CertificateLoader.LoadCertificate(_tpm.ReadEkCertificate());
 
         /// <summary>
-        /// A JWT (RS256, signed by the TPM) that names this agent, tenant and service tag; empty
-        /// while the device is not registered.
+        /// A JWT that the service signs for this agent: the service answers a challenge, and the
+        /// device answers it with its claims (agent, tenant, service tag, the extra claims and the
+        /// challenge, at the server's time), signed by the TPM (RS256). Empty while the device is
+        /// not registered or when the service refuses.
         /// </summary>
         public string GetDeviceClaimJwt(IWebProxy webProxy, TimeSpan? utcOffset, IDictionary<string, string> extraClaims)
         {
             if (AgentID == Guid.Empty)
             {
                 _log?.Warning($"No device claim for {_server}: the device is not registered");
+                return string.Empty;
+            }
+
+            string challenge = PostChallenge(new ChallengeRequest { AgentId = AgentID }, webProxy)?.Challenge;
+            if (challenge == null)
+            {
                 return string.Empty;
             }
 
@@ -158,8 +171,26 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager.Helpers
                 claims[claim.Key] = claim.Value;
             }
 
+            claims["nonce"] = challenge;
             string unsigned = Base64Url(JsonSerializer.SerializeToUtf8Bytes(new { alg = "RS256", typ = "JWT" })) + "." + Base64Url(JsonSerializer.SerializeToUtf8Bytes(claims));
-            return unsigned + "." + Base64Url(_tpm.Sign(SHA256.HashData(Encoding.ASCII.GetBytes(unsigned))));
+            string answer = unsigned + "." + Base64Url(_tpm.Sign(SHA256.HashData(Encoding.ASCII.GetBytes(unsigned))));
+            return PostChallenge(new ChallengeRequest { AgentId = AgentID, Answer = answer }, webProxy)?.Jwt ?? string.Empty;
+        }
+
+        /// <summary>
+        /// The service's answer on its challenge path; null, and logged, where the post fails.
+        /// </summary>
+        private ChallengeResponse PostChallenge(ChallengeRequest request, IWebProxy webProxy)
+        {
+            try
+            {
+                return Post<ChallengeResponse>(_resourcePaths.Challenge, request, webProxy);
+            }
+            catch (Exception e)
+            {
+                _log?.Error(e, $"The challenge path of {_server} failed");
+                return null;
+            }
         }
 
         /// <summary>
@@ -169,7 +200,13 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager.Helpers
 
         private static string Base64Url(byte[] data) => Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
-        private bool TryRestore(ITenantInfo tenant)
+        private T Post<T>(string path, object body, IWebProxy webProxy)
+        {
+            string answer = _communicationProvider.PostAsync(path, JsonSerializer.Serialize(body, JsonOptions), webProxy).GetAwaiter().GetResult();
+            return JsonSerializer.Deserialize<T>(answer, JsonOptions);
+        }
+
+        public bool TryRestore(ITenantInfo tenant)
         {
             if (_storage == null)
             {
@@ -201,9 +238,7 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager.Helpers
 
             try
             {
-                using RSA identityKey = RSA.Create(2048);
-                var identityRequest = new CertificateRequest($"CN={_serviceTag}", identityKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                using X509Certificate2 identity = identityRequest.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(5));
+                using X509Certificate2 identity = X509CertificateLoader.LoadCertificate(Convert.FromBase64String(response.IdentityCertificate ?? string.Empty));
                 using var tenantPublicKey = new SecureByteArray(Convert.FromBase64String(response.TenantPublicKey ?? string.Empty));
                 using var tenantPrivateKey = new SecureByteArray(Convert.FromBase64String(response.TenantPrivateKey ?? string.Empty));
                 using var ekPublicKey = new SecureByteArray(_tpm.ReadPublicEk());
@@ -267,6 +302,28 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager.Helpers
             public string TenantPrivateKey { get; set; }
 
             public DateTimeOffset? ServerTime { get; set; }
+
+            /// <summary>
+            /// The certificate that the service issues to this agent for its endorsement key.
+            /// </summary>
+            public string IdentityCertificate { get; set; }
+        }
+
+        private sealed class ChallengeRequest
+        {
+            public Guid AgentId { get; set; }
+
+            /// <summary>
+            /// The device's signed claims that name the challenge; none to ask for a challenge.
+            /// </summary>
+            public string Answer { get; set; }
+        }
+
+        private sealed class ChallengeResponse
+        {
+            public string Challenge { get; set; }
+
+            public string Jwt { get; set; }
         }
     }
 }
