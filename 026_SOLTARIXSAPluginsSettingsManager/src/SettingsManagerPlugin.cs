@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading.Tasks;
 using JalraRix.DPeM.Broker;
 using Newtonsoft.Json;
@@ -17,7 +18,8 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
     /// <summary>
     /// The settings manager: the application configuration, per-model monitor settings, the trusted
     /// metadata hashes and the temporary resource list, kept as JSON under GlobalDefinitions.ResourcePath;
-    /// and the connected peripherals, as the peripheral broker reports them.
+    /// and the connected peripherals, as the peripheral broker reports them. When it starts it hands itself
+    /// to the display manager, which keeps each monitor's settings (auto-rotation) through it.
     /// </summary>
     [Plugin("{5E2F8C1A-7D3B-4C6E-9A1F-2B8D4E6F0A13}", "SettingsManagerPlugin", PluginOrderGroupType.OrderGroup0, Version = "1.0.0")]
     [Descriptor(Description = "SOLTARIX settings manager.")]
@@ -39,6 +41,7 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
         protected override void OnPluginStarting()
         {
             TemporaryResource.Initialize();
+            Agent.PluginManager.FindPluginByType<IDisplayService>()?.GetSettingsPlugin(this);
             // As the peripheral commodities do: the handler first, then a client that already runs.
             JalraRix.DPeM.Broker.Client.StatusEvent += Client_StatusEvent;
             IClient client = JalraRix.DPeM.Broker.Client.StartImpersonator();
@@ -61,6 +64,10 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
                     _client = client;
                     client.DeviceManager.DeviceAddedEvent += OnDeviceAdded;
                     client.DeviceManager.DeviceRemovedEvent += OnDeviceRemoved;
+                    foreach (IPhysicalDevice device in client.DeviceManager.Devices)
+                    {
+                        Follow(device);
+                    }
                 }
                 else
                 {
@@ -71,6 +78,7 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
 
         private void OnDeviceAdded(IPhysicalDevice device)
         {
+            Follow(device);
             DeviceChanged?.Invoke(this, new DeviceChangedEventArgs { type = DeviceChangedType.InstanceAdded, device_peripherals = Map(device) });
         }
 
@@ -88,10 +96,62 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
         }
 
         /// <summary>
-        /// A physical device as the pages read it: its kind under the type's first name (PhysicalDongle,
-        /// PhysicalAudioDongle, ...), and the values the broker gives of it.
+        /// Raises PropertyValues, with the property that changed, on the broker's change events of a
+        /// physical device and of its logical devices.
         /// </summary>
-        private Device_Peripherals Map(IPhysicalDevice device)
+        private void Follow(IPhysicalDevice device)
+        {
+            device.DeviceAddedEvent += logical =>
+            {
+                Follow(logical);
+                Changed(device, "ConnectedDeviceInfo");
+            };
+            device.DeviceRemovedEvent += id => Changed(device, "ConnectedDeviceInfo");
+            if (device is IPhysicalDeviceDongle dongle)
+            {
+                dongle.PairedDeviceCountChanged += (sender, count) => Changed(device, "PairedDeviceCount");
+            }
+            else if (device is IPhysicalAudioDeviceDongle audioDongle)
+            {
+                audioDongle.PairedDeviceCountChanged += (sender, count) => Changed(device, "PairedDeviceCount");
+                audioDongle.ActiveDeviceIdChanged += (sender, id) => Changed(device, "ActiveDeviceId");
+            }
+            foreach (ILogicalDevice logical in device.Devices)
+            {
+                Follow(logical);
+            }
+        }
+
+        private void Follow(ILogicalDevice device)
+        {
+            if (device is ILogicalDevice3 io)
+            {
+                io.PairedHostNameChanged += (sender, index, name) => Changed(device, $"PairedHostName{index}");
+            }
+            if (device is ILogicalDeviceHeadset headset)
+            {
+                headset.Band1GainChanged += (sender, gain) => Changed(device, "Band1Gain");
+                headset.Band2GainChanged += (sender, gain) => Changed(device, "Band2Gain");
+                headset.Band3GainChanged += (sender, gain) => Changed(device, "Band3Gain");
+                headset.Band4GainChanged += (sender, gain) => Changed(device, "Band4Gain");
+                headset.Band5GainChanged += (sender, gain) => Changed(device, "Band5Gain");
+                headset.FirmwareVersionCaseChanged += (sender, version) => Changed(device, "FirmwareVersionCase");
+                headset.GestureControlAssignedActionChanged += (sender, actions) => Changed(device, "GestureControlAssignedAction");
+            }
+        }
+
+        private void Changed(IDevice device, string property)
+        {
+            DeviceChanged?.Invoke(this, new DeviceChangedEventArgs { type = DeviceChangedType.PropertyValues, device_peripherals = Map(device), changedProperty = property });
+        }
+
+        /// <summary>
+        /// A device as the pages read it: its kind under the type's first name (PhysicalDongle,
+        /// PhysicalAudioDongle, LogicalHeadset, LogicalAirAudio, LogicalMouse, ...), and its values
+        /// under the names of the commodities' members. The earbuds' gesture lists are the UTF-8 JSON
+        /// that the device gives (its supported actions are each gesture's default action).
+        /// </summary>
+        private Device_Peripherals Map(IDevice device)
         {
             var peripheral = new Device_Peripherals
             {
@@ -101,7 +161,14 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
             };
             peripheral.Properties["ModelNumber"] = device.ModelNumber;
             peripheral.Properties["FirmwareVersion"] = device.FirmwareVersion.ToString();
-            peripheral.Properties["ConnectedDeviceInfo"] = JsonConvert.SerializeObject(device.Devices.Select(d => new { Id = d.Id.ToString(), d.Name, IsConnected = true }));
+            if (device is IPhysicalDevice physical)
+            {
+                peripheral.Properties["ConnectedDeviceInfo"] = JsonConvert.SerializeObject(physical.Devices.Select(d => new { Id = d.Id.ToString(), d.Name, IsConnected = true }));
+                lock (_devices)
+                {
+                    _devices[device.Id] = peripheral;
+                }
+            }
             if (device is IPhysicalDeviceDongle dongle)
             {
                 peripheral.Properties["PairedDeviceCount"] = dongle.PairedDeviceCount.ToString();
@@ -111,9 +178,27 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
                 peripheral.Properties["PairedDeviceCount"] = audioDongle.PairedDeviceCount.ToString();
                 peripheral.Properties["ActiveDeviceId"] = audioDongle.ActiveDeviceId.ToString();
             }
-            lock (_devices)
+            if (device is ILogicalDevice2 logical)
             {
-                _devices[device.Id] = peripheral;
+                peripheral.Properties["PhysicalDeviceFirmwareVersion"] = logical.ParentPhysicalDevice.FirmwareVersion.ToString();
+                peripheral.Properties["PairedHostName1"] = logical.PairedHostName1;
+                peripheral.Properties["PairedHostName2"] = logical.PairedHostName2;
+                peripheral.Properties["PairedHostName3"] = logical.PairedHostName3;
+            }
+            if (device is ILogicalDeviceHeadset headset)
+            {
+                peripheral.Properties["IsPresetsSupported"] = headset.IsPresetsSupported.ToString();
+                peripheral.Properties["Band1Gain"] = headset.Band1Gain.ToString();
+                peripheral.Properties["Band2Gain"] = headset.Band2Gain.ToString();
+                peripheral.Properties["Band3Gain"] = headset.Band3Gain.ToString();
+                peripheral.Properties["Band4Gain"] = headset.Band4Gain.ToString();
+                peripheral.Properties["Band5Gain"] = headset.Band5Gain.ToString();
+            }
+            if (device is ILogicalDeviceHeadset earbuds && device.Type == DeviceType.LogicalAirAudio)
+            {
+                peripheral.Properties["FirmwareVersionCase"] = earbuds.FirmwareVersionCase.ToString();
+                peripheral.Properties["GestureControlAssignedAction"] = Encoding.UTF8.GetString(earbuds.GetGestureControlAssignedActions() ?? Array.Empty<byte>());
+                peripheral.Properties["DefaultGestureControlAssignedAction"] = Encoding.UTF8.GetString(earbuds.GetGestureControlSupportedActions() ?? Array.Empty<byte>());
             }
             return peripheral;
         }
@@ -138,7 +223,7 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
         public Task<DeviceHelper> GetDevices()
         {
             IClient client = _client;
-            var devices = client == null ? new List<Device_Peripherals>() : client.DeviceManager.Devices.Select(Map).ToList();
+            var devices = client == null ? new List<Device_Peripherals>() : client.DeviceManager.Devices.SelectMany(d => d.Devices.Select(Map).Prepend(Map(d))).ToList();
             return Task.FromResult(new DeviceHelper { deviceInfo = devices });
         }
 

@@ -1,5 +1,7 @@
 using MonitorStandIn;
 using SOLTARIX.SA.Common;
+using SOLTARIX.SA.Common.Settings;
+using SOLTARIX.SA.Plugins.SettingsManager;
 using SOLTARIX.SA.Plugins.User.DisplayManager;
 using VcpCore.Common;
 using VcpCore.Plugins;
@@ -7,18 +9,19 @@ using Xunit;
 
 namespace SOLTARIX.SA.Plugins.Tests;
 
+[Collection("resource path")]
 public class DisplayManagerTests : IDisposable
 {
+    private readonly PluginHost _host = new PluginHost();
     private readonly MonitorBus _bus = new MonitorBus();
     private readonly IDisplayService _display;
     private readonly VcpCorePlugin _core;
 
     public DisplayManagerTests()
     {
-        var host = new PluginHost();
-        host.Start(agent => new VcpCorePlugin(agent) { Bus = _bus }, agent => new DisplayMangerPlugin(agent));
-        _display = host.FindPlugin<IDisplayService>();
-        _core = host.FindPlugin<VcpCorePlugin>();
+        _host.Start(agent => new VcpCorePlugin(agent) { Bus = _bus }, agent => new DisplayMangerPlugin(agent));
+        _display = _host.FindPlugin<IDisplayService>();
+        _core = _host.FindPlugin<VcpCorePlugin>();
         // Once the core has started, the display manager subscribes to its events and then reads
         // both monitors' light sensor settings in the background (into a list all instances share).
         var monitors = _core.GetMonitors().Result;
@@ -109,6 +112,21 @@ public class DisplayManagerTests : IDisposable
 
         Assert.Equal(30u, _bus.Monitors[1].Features[0x67].Value);
         Assert.Equal(0u, _bus.Monitors[0].Features[0x67].Value);
+    }
+
+    [Fact]
+    public void Auto_rotation_is_kept_per_monitor_by_the_settings_manager_that_starts_beside()
+    {
+        GlobalDefinitions.ResourcePath = Path.Combine(Path.GetTempPath(), "sa-rotation-" + Guid.NewGuid().ToString("N"));
+        _host.Start(agent => new SettingsManagerPlugin(agent));
+
+        Assert.True(_display.SetAutoRotation(Monitor(1), true).Result);
+
+        Assert.True(_display.GetAutoRotation(Monitor(1)).Result);
+        Assert.False(_display.GetAutoRotation(Monitor(0)).Result);
+        SOLTARIXMonitorSettings stored = Assert.Single(_host.FindPlugin<ISettingsManagerDev>().ReloadMonitorSettings("U2725QE").Result);
+        Assert.Equal((Monitor(1).edid.ServiceTag, true), (stored.ServiceTag, stored.IsEnableAutoRotation));
+        Directory.Delete(GlobalDefinitions.ResourcePath, true);
     }
 
     [Fact]

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace SOLTARIX.SA.Plugins.Tests;
 
+[Collection("resource path")]
 public class TemporaryResourceTests
 {
     [Fact]
