@@ -9,7 +9,8 @@ namespace DeviceService.Stub;
 /// One late-bound service object. A member that was set reads back its value; a member never set
 /// reads as the default of the type it is converted to; "+=" on any other member subscribes to the
 /// event of that name. Setting a value raises "&lt;name&gt;Changed" with it when it differs.
-/// getX()/setX(v) calls read and write the member X unless a method is registered under that name.
+/// getX()/setX(v) calls read and write the member X unless a method is registered under that name;
+/// getX(i)/setX(i, v) read and write the member X{i}, and the write raises "XChanged" with i and v.
 /// </summary>
 public class StandInObject : DynamicObject
 {
@@ -117,6 +118,18 @@ public class StandInObject : DynamicObject
         if (name.StartsWith("set", StringComparison.OrdinalIgnoreCase) && args.Length == 1)
         {
             Set(name.Substring(3), args[0]);
+            result = null;
+            return true;
+        }
+        if (name.StartsWith("get", StringComparison.OrdinalIgnoreCase) && args.Length == 1)
+        {
+            result = this[name.Substring(3) + args[0]] ?? new EventSlot();
+            return true;
+        }
+        if (name.StartsWith("set", StringComparison.OrdinalIgnoreCase) && args.Length == 2)
+        {
+            Set(name.Substring(3) + args[0], args[1]);
+            Raise(name.Substring(3) + "Changed", args[0], args[1]);
             result = null;
             return true;
         }

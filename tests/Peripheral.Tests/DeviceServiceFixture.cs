@@ -25,6 +25,7 @@ public sealed class DeviceServiceFixture
     /// handler, loaded from the test's folder as the agent's start loads them.
     /// </summary>
     public ICommodityClientSdk Sdk => _agent.Value.Item2;
+    public Agent Agent => _agent.Value.Item1;
     public BrokerService Service => _started.Value.Item2;
 
     private static (IClient, BrokerService) Start()
