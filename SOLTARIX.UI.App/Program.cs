@@ -2,14 +2,17 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using Torritix.Client.Framework.Agent;
+using Torritix.TechHub.Commodity;
+using Torritix.TechHub.Common;
 using Torritix.UnifiedAgent.Common;
 
 namespace SOLTARIX.UI.App
 {
     /// <summary>
     /// The peripheral manager's start: the service side's settings manager (026, the device
-    /// manager the pages read) in an agent of this process, the console window with the theme,
-    /// then the page plugins found in this folder's SOLTARIX.UI.Plugin.*.dll.
+    /// manager the pages read) with the commodity client SDK (083) and the commodity plugins, through
+    /// which the pages write to the devices, in an agent of this process; the console window with the
+    /// theme, then the page plugins found in this folder's SOLTARIX.UI.Plugin.*.dll.
     /// </summary>
     public static class Program
     {
@@ -39,8 +42,9 @@ namespace SOLTARIX.UI.App
         }
 
         /// <summary>
-        /// Runs the settings manager plugin in an agent of this process, in place of reaching the
-        /// service agent's across processes; waits up to 30 seconds for it to start.
+        /// Runs the settings manager plugin, the commodity client SDK and the commodity plugins in an
+        /// agent of this process, in place of reaching the service agent's across processes; waits up
+        /// to 30 seconds for them to start, then binds the SDK to this application.
         /// </summary>
         private static Agent StartServiceAgent()
         {
@@ -49,7 +53,7 @@ namespace SOLTARIX.UI.App
                 CompanyName = "Torritix",
                 ProductName = "SOLTARIX",
                 ServiceName = "SOLTARIX",
-                PluginWildcards = new[] { "Torritix.SOLTARIX.SA.Plugins.SettingsManager.dll" },
+                PluginWildcards = new[] { "Torritix.SOLTARIX.SA.Plugins.SettingsManager.dll", "Torritix.TechHub.Commodity.dll", "Torritix.TechHub.Plugins.*Commodity.dll" },
                 AllowUnelevatedExecution = true,
                 MultiSessionAgent = true,
                 PluginsToPublish = new List<Guid>(),
@@ -60,6 +64,7 @@ namespace SOLTARIX.UI.App
             agent.PluginsStarted += (sender, e) => started.Set();
             new Thread(agent.RunAndBlock) { IsBackground = true }.Start();
             started.Wait(TimeSpan.FromSeconds(30));
+            agent.FindPlugin<ICommodityClientSdk>()?.InitializeAsync(ApplicationContracts.ApplicationGuid("SOLTARIX"), TimeSpan.FromSeconds(30), CancellationToken.None).Wait();
             return agent;
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Text;
 using System.Text.Json;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -6,13 +7,15 @@ using SOLTARIX.SA.Common;
 using SOLTARIX.UI.Common;
 using SOLTARIX.UI.Common.Models;
 using Torritix.Client.Framework.Common;
+using Torritix.TechHub.Commodity.Peripheral;
 
 namespace SOLTARIX.UI.Plugin.ViewModels;
 
 /// <summary>
 /// The earbuds' page: their settings, wear detection and the actions their gestures run. The
 /// earbuds' properties "GestureControlAssignedAction" and "DefaultGestureControlAssignedAction"
-/// hold the assigned and the default actions (JSON lists of GestureControlAssignedAction).
+/// hold the assigned and the default actions (JSON lists of GestureControlAssignedAction); an
+/// action is assigned, and the defaults restored, on the earbuds through their commodity.
 /// </summary>
 public partial class AirAudioViewModel : PeripheralViewModel
 {
@@ -94,24 +97,23 @@ public partial class AirAudioViewModel : PeripheralViewModel
         Name = device?.Name ?? string.Empty;
         Model = Property("ModelNumber") ?? Name;
         FirmwareVersion2 = Property("FirmwareVersionCase") ?? string.Empty;
-        _assigned = Actions("GestureControlAssignedAction");
-        _defaults = Actions("DefaultGestureControlAssignedAction");
+        _assigned = Actions(Property("GestureControlAssignedAction"));
+        _defaults = Actions(Property("DefaultGestureControlAssignedAction"));
         UpdateResetToDefault();
         SetSelectedHomeDevice(device == null ? null : new HomeDevice { ID = device.ID, Name = device.Name });
     }
 
     private string Property(string name) => CurrentDeviceInfo?.Properties != null && CurrentDeviceInfo.Properties.TryGetValue(name, out string value) ? value : null;
 
-    private List<GestureControlAssignedAction> Actions(string property)
+    private List<GestureControlAssignedAction> Actions(string json)
     {
-        string json = Property(property);
         try
         {
             return string.IsNullOrEmpty(json) ? new List<GestureControlAssignedAction>() : JsonSerializer.Deserialize<List<GestureControlAssignedAction>>(json);
         }
         catch (JsonException ex)
         {
-            _log?.Error(ex, $"[AirAudioViewModel] {property} can't be read");
+            _log?.Error(ex, $"[AirAudioViewModel] gesture actions can't be read: {json}");
             return new List<GestureControlAssignedAction>();
         }
     }
@@ -125,12 +127,19 @@ public partial class AirAudioViewModel : PeripheralViewModel
         RefreshEarbudControlsActions();
     }
 
+    /// <summary>
+    /// Reads the earbuds' assigned actions again and shows the earbud's gestures.
+    /// </summary>
     public Task<bool> GetEarBudsSettingRefresh(int earbud)
     {
         SelectedEarbud = earbud;
+        bool read = Earbuds(earbuds => _assigned = Actions(Encoding.UTF8.GetString(earbuds.GestureControlAssignedActionList ?? Array.Empty<byte>())));
+        UpdateResetToDefault();
         RefreshEarbudControlsActions();
-        return Task.FromResult(true);
+        return Task.FromResult(read);
     }
+
+    private bool Earbuds(Action<IAirAudioCommodity> call) => OnDevice("TorritixPeripheral.AirAudio", CurrentDeviceInfo?.ID, earbuds => earbuds.DeviceItems, earbuds => earbuds.DeviceItemsEx, call);
 
     private void RefreshEarbudControlsActions()
     {
@@ -164,19 +173,11 @@ public partial class AirAudioViewModel : PeripheralViewModel
     }
 
     /// <summary>
-    /// Assigns the action to its earbud's gesture; the earbuds' values take it.
+    /// Assigns the action to its earbud's gesture on the earbuds (the action's JSON, UTF-8).
     /// </summary>
     public bool SetAirAudioGestureControlAssignedActionAsync(GestureControlAssignedAction action)
     {
-        if (action == null || CurrentDeviceInfo == null)
-        {
-            return false;
-        }
-        _assigned.RemoveAll(a => a.Earbud == action.Earbud && a.Gesture == action.Gesture);
-        _assigned.Add(new GestureControlAssignedAction { Earbud = action.Earbud, Gesture = action.Gesture, Action = action.Action });
-        CurrentDeviceInfo.Properties["GestureControlAssignedAction"] = JsonSerializer.Serialize(_assigned);
-        UpdateResetToDefault();
-        return true;
+        return action != null && Earbuds(earbuds => earbuds.GestureControlAssignedAction = JsonSerializer.SerializeToUtf8Bytes(action));
     }
 
     public void UpdateResetToDefault()
@@ -185,13 +186,24 @@ public partial class AirAudioViewModel : PeripheralViewModel
     }
 
     /// <summary>
-    /// Gives the selected earbud's gestures their default actions.
+    /// Gives the selected earbud's gestures (0 left, 1 right) their default actions.
     /// </summary>
     public void RestoreActionToDefault(bool isRestore)
     {
         if (isRestore)
         {
-            Restore(_defaults.Where(d => d.Earbud == SelectedEarbud));
+            Earbuds(earbuds =>
+            {
+                if (SelectedEarbud == 0)
+                {
+                    earbuds.ResetGestureControlActionsLeft = true;
+                }
+                else
+                {
+                    earbuds.ResetGestureControlActionsRight = true;
+                }
+            });
+            GetEarBudsSettingRefresh(SelectedEarbud);
         }
     }
 
@@ -202,17 +214,9 @@ public partial class AirAudioViewModel : PeripheralViewModel
     {
         if (isRestore)
         {
-            Restore(_defaults);
+            Earbuds(earbuds => earbuds.ResetGestureControlActions = true);
+            GetEarBudsSettingRefresh(SelectedEarbud);
         }
-    }
-
-    private void Restore(IEnumerable<GestureControlAssignedAction> defaults)
-    {
-        foreach (GestureControlAssignedAction standard in defaults.ToList())
-        {
-            SetAirAudioGestureControlAssignedActionAsync(standard);
-        }
-        RefreshEarbudControlsActions();
     }
 
     /// <summary>

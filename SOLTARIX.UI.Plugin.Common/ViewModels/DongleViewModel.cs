@@ -7,6 +7,7 @@ using SOLTARIX.UI.Common;
 using SOLTARIX.UI.Common.Models;
 using SOLTARIX.UI.Plugin.Common;
 using Torritix.Client.Framework.Common;
+using Torritix.TechHub.Commodity.Peripheral;
 
 namespace SOLTARIX.UI.Plugin.ViewModels;
 
@@ -219,8 +220,9 @@ public partial class DongleViewModel : PeripheralViewModel
     }
 
     /// <summary>
-    /// Makes the paired device at the index the one that plays audio; the others stop. The device
-    /// that plays stays on: only another device can take its place.
+    /// Makes the paired device at the index the one that plays audio (the dongle commodity's
+    /// ActiveDeviceId); the others stop. The device that plays stays on: only another device can
+    /// take its place.
     /// </summary>
     public void ChangeAudioSwitchAfterClickButton(int index)
     {
@@ -232,10 +234,8 @@ public partial class DongleViewModel : PeripheralViewModel
         {
             PairedDevices[i].IsAudioPlaybackDevice = i == index;
         }
-        if (CurrentDeviceInfo != null)
-        {
-            CurrentDeviceInfo.Properties["ActiveDeviceId"] = PairedDevices[index].Id;
-        }
+        string active = PairedDevices[index].Id;
+        OnDevice<IDongleCommodity>("TorritixPeripheral.Dongle", CurrentDeviceID, dongle => dongle.DeviceItems, dongle => dongle.DeviceItemsEx, dongle => dongle.ActiveDeviceId = active);
         _log?.Info($"[DongleViewModel] audio switched to paired device {index}");
     }
 
@@ -265,15 +265,17 @@ public partial class DongleViewModel : PeripheralViewModel
     }
 
     /// <summary>
-    /// Asks before unpairing the paired devices; on yes they leave the dongle.
+    /// Asks before unpairing the paired devices; on yes each is unpaired from the dongle through its
+    /// earbuds commodity (UnPair).
     /// </summary>
     public void ShowUnpairModalDialog()
     {
-        if (ShowDialog(new ConfirmModalDialog("Unpair", "Unpair the devices from this receiver?")) == true && CurrentDeviceInfo != null)
+        if (ShowDialog(new ConfirmModalDialog("Unpair", "Unpair the devices from this receiver?")) == true)
         {
-            CurrentDeviceInfo.Properties["ConnectedDeviceInfo"] = "[]";
-            CurrentDeviceInfo.Properties["PairedDeviceCount"] = "0";
-            SetCurrentDevice(CurrentDeviceID);
+            foreach (PairedDevice paired in PairedDevices.ToList())
+            {
+                OnDevice<IAirAudioCommodity>("TorritixPeripheral.AirAudio", paired.Id, earbuds => earbuds.DeviceItems, earbuds => earbuds.DeviceItemsEx, earbuds => earbuds.UnPair = true);
+            }
         }
     }
 

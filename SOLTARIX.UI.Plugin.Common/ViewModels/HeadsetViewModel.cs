@@ -4,6 +4,7 @@ using SOLTARIX.SA.Common;
 using SOLTARIX.UI.Common;
 using SOLTARIX.UI.Common.Models;
 using Torritix.Client.Framework.Common;
+using Torritix.TechHub.Commodity.Peripheral;
 
 namespace SOLTARIX.UI.Plugin.ViewModels;
 
@@ -81,20 +82,6 @@ public partial class HeadsetViewModel : PeripheralViewModel
         SetSelectedHomeDevice(device == null ? null : new HomeDevice { ID = device.ID, Name = device.Name });
         HeadsetSettingChanged?.Invoke(this, EventArgs.Empty);
     }
-
-    /// <summary>
-    /// A band's gain as the headset took it.
-    /// </summary>
-    internal void OnBandGainSet(int band, int gain)
-    {
-        if (CurrentDeviceInfo != null)
-        {
-            CurrentDeviceInfo.Properties[$"Band{band}Gain"] = gain.ToString();
-            DeviceInfoDTP = new HeadsetDeviceInfoDTP(CurrentDeviceInfo.Properties);
-        }
-        _isRestoreEnable = true;
-        HeadsetSettingChanged?.Invoke(this, EventArgs.Empty);
-    }
 }
 
 /// <summary>
@@ -127,8 +114,7 @@ public class HeadsetDeviceInfoDTP
 }
 
 /// <summary>
-/// Sets the headset's equalizer bands. The service side's device manager takes no values, so a
-/// gain is kept in the headset's values on this side.
+/// Sets the headset's equalizer bands on the headset, through its headset commodity.
 /// </summary>
 public class HeadsetDeviceManager
 {
@@ -139,23 +125,20 @@ public class HeadsetDeviceManager
         _vm = vm;
     }
 
-    public Task SetBand1GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 1, gain);
+    public Task SetBand1GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 1, headset => headset.Band1Gain = gain);
 
-    public Task SetBand2GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 2, gain);
+    public Task SetBand2GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 2, headset => headset.Band2Gain = gain);
 
-    public Task SetBand3GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 3, gain);
+    public Task SetBand3GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 3, headset => headset.Band3Gain = gain);
 
-    public Task SetBand4GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 4, gain);
+    public Task SetBand4GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 4, headset => headset.Band4Gain = gain);
 
-    public Task SetBand5GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 5, gain);
+    public Task SetBand5GainAsync(string deviceId, int gain) => SetBandGainAsync(deviceId, 5, headset => headset.Band5Gain = gain);
 
-    private Task SetBandGainAsync(string deviceId, int band, int gain)
+    private Task SetBandGainAsync(string deviceId, int band, Action<IHeadsetCommodity> set)
     {
-        if (deviceId != null && deviceId == _vm.CurrentDeviceInfo?.ID)
-        {
-            _vm._log?.Info($"[HeadsetDeviceManager] band {band} gain {gain}");
-            _vm.OnBandGainSet(band, gain);
-        }
+        _vm._log?.Info($"[HeadsetDeviceManager] band {band} of {deviceId}");
+        _vm.OnDevice("TorritixPeripheral.Headset", deviceId, headset => headset.DeviceItems, headset => headset.DeviceItemsEx, set);
         return Task.CompletedTask;
     }
 }

@@ -2,11 +2,13 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Newtonsoft.Json.Linq;
 using SOLTARIX.UI.Common;
 using SOLTARIX.UI.Common.Interfaces;
 using SOLTARIX.UI.Common.Models;
 using SOLTARIX.UI.Interfaces;
 using Torritix.Client.Framework.Common;
+using Torritix.TechHub.Commodity;
 
 namespace SOLTARIX.UI.Plugin.ViewModels;
 
@@ -127,6 +129,31 @@ public abstract partial class PeripheralViewModel : ObservableObject, IPeriphera
         {
             module.SelectedHomeDevice = device;
             module.OnSelectedHomeDeviceChanged();
+        }
+    }
+
+    /// <summary>
+    /// Runs the call on the commodity of the device of the id (<see cref="DeviceLookup.Commodity"/>): the pages
+    /// read and write their devices through it. False where the device is not found or the call fails (logged).
+    /// </summary>
+    internal bool OnDevice<T>(string peripheralItem, string deviceId, Func<T, string[]> items, Func<T, JArray> devices, Action<T> call)
+        where T : class, ICommodity
+    {
+        try
+        {
+            T commodity = DeviceLookup.Commodity(_console, peripheralItem, deviceId, items, devices);
+            if (commodity == null)
+            {
+                _log?.Info($"[{GetType().Name}] {peripheralItem} has no device {deviceId}");
+                return false;
+            }
+            call(commodity);
+            return true;
+        }
+        catch (Exception ex)
+        {
+            _log?.Error(ex, $"[{GetType().Name}] {peripheralItem} device {deviceId} can't be reached");
+            return false;
         }
     }
 

@@ -1,4 +1,5 @@
-using SOLTARIX.SA.Common;
+using DeviceService.Stub;
+using PelneVio.Common.Enums;
 using SOLTARIX.UI.Interfaces;
 using SOLTARIX.UI.Plugin.DonglePlugin;
 using SOLTARIX.UI.Plugin.ViewModels;
@@ -7,79 +8,70 @@ using Torritix.Client.Framework.UX.WPF;
 namespace SOLTARIX.UI.Tests;
 
 /// <summary>
-/// The dongle page (017) as the console shows it, and its audio switch (079). The modules build their
-/// WPF views when created, so they are followed on Windows only.
+/// The dongle page (017) as the console shows it, and its audio switch (079), on an audio dongle of the
+/// stand-in device service. The modules build their WPF views when created, so they are followed on Windows only.
 /// </summary>
-public class DonglePageTests
+[Collection("device service")]
+public class DonglePageTests(DeviceServiceFixture fixture)
 {
-    private static Device_Peripherals Dongle(string id, string active = "host-a") => new Device_Peripherals
-    {
-        ID = id,
-        Name = "Audio dongle",
-        LogicalDeviceType = "AudioDongle",
-        Properties = new Dictionary<string, string>
-        {
-            ["InstanceId"] = "1",
-            ["PairedDeviceCount"] = "2",
-            ["ActiveDeviceId"] = active,
-            ["ConnectedDeviceInfo"] = "[{\"Id\":\"host-a\",\"Name\":\"Headset\",\"IsConnected\":true},{\"Id\":\"host-b\",\"Name\":\"Earbuds\",\"IsConnected\":true}]",
-        },
-    };
-
     // The plugin keeps its view model in one static container, as in the program: one page per process.
-    private static readonly Lazy<(DonglePlugin Plugin, TestConsole Console, TestDeviceManager Devices)> _page = new(() =>
-    {
-        var devices = new TestDeviceManager();
-        var console = new TestConsole(devices);
-        var plugin = new DonglePlugin(console, console, console);
-        console.StartPlugins();
-        return (plugin, console, devices);
-    });
+    private static DonglePlugin _plugin;
 
     /// <summary>
-    /// Shows the page for dongle-1 as the console does; the device manager reports it afresh.
+    /// An audio dongle with a headset and earbuds paired, the headset playing, shown as the console shows it.
     /// </summary>
-    private static (DonglePlugin Plugin, DongleViewModel ViewModel, TestConsole Console, TestDeviceManager Devices) ShowPage()
+    private (DongleViewModel ViewModel, StandInObject Dongle, string[] Ids) ShowPage()
     {
-        var (plugin, console, devices) = _page.Value;
-        devices.Devices.Clear();
-        devices.Devices.Add(Dongle("dongle-1"));
-        ((IConsolePagePlugin)plugin).OnShown("dongle-1");
-        ((IConsolePagePlugin)plugin).OnActivated();
-        return (plugin, (DongleViewModel)DonglePlugin.PluginIoc.GetService(typeof(IPeripheralViewModel)), console, devices);
+        var dongle = BrokerService.NewDevice((int)DeviceType.AudioDongle, (int)DeviceInterfaceType.USB, "Audio dongle");
+        var headset = BrokerService.NewDevice((int)DeviceType.Headset, (int)DeviceInterfaceType.USB, "Headset");
+        dongle["activeRemoteDeviceId"] = headset["id"];
+        dongle["pairedDeviceCount"] = 2;
+        string[] ids = fixture.Add(dongle, headset, BrokerService.NewDevice((int)DeviceType.SoftwareAirAudioAltadOohma, (int)DeviceInterfaceType.Software, "Earbuds"));
+        if (_plugin == null)
+        {
+            _plugin = new DonglePlugin(fixture.Console, fixture.Console, fixture.Console);
+            fixture.Console.StartPlugins();
+        }
+        ((IConsolePagePlugin)_plugin).OnShown(ids[0]);
+        ((IConsolePagePlugin)_plugin).OnActivated();
+        return ((DongleViewModel)DonglePlugin.PluginIoc.GetService(typeof(IPeripheralViewModel)), dongle, ids);
     }
 
     [Fact]
     public void ShownPageListsThePairedDevicesAndLeavesWhenTheDongleIsRemoved()
     {
-        var (plugin, vm, console, devices) = ShowPage();
-        int homePageShown = console.HomePageShown;
+        var (vm, dongle, ids) = ShowPage();
+        int homePageShown = fixture.Console.HomePageShown;
 
-        Assert.Equal("dongle-1", vm.CurrentDeviceID);
+        Assert.Equal(ids[0], vm.CurrentDeviceID);
         Assert.Equal(new[] { "Headset", "Earbuds" }, vm.PairedDevices.Select(d => d.Name));
         Assert.True(vm.PairedDevices[0].IsAudioPlaybackDevice);
         Assert.Equal(2, vm.GetPairedDeviceCount());
 
-        devices.Raise(DeviceChangedType.InstanceRemoved, Dongle("dongle-1"));
-        Assert.Equal(homePageShown + 1, console.HomePageShown);
+        fixture.Service.RemovePhysicalDevice(dongle);
+        Assert.True(SpinWait.SpinUntil(() => fixture.Console.HomePageShown > homePageShown, TimeSpan.FromSeconds(30)));
 
-        ((IConsolePagePlugin)plugin).OnDeactivated();
-        devices.Raise(DeviceChangedType.InstanceRemoved, Dongle("dongle-1"));
-        Assert.Equal(homePageShown + 1, console.HomePageShown);
+        ((IConsolePagePlugin)_plugin).OnDeactivated();
+        homePageShown = fixture.Console.HomePageShown;
+        fixture.Service.AddPhysicalDevice(dongle);
+        fixture.Service.RemovePhysicalDevice(dongle);
+        Assert.Equal(homePageShown, fixture.Console.HomePageShown);
     }
 
     [Fact]
-    public void AudioSwitchMovesToTheClickedDeviceAndCannotBeSwitchedOff()
+    public void AudioSwitchMovesTheDonglesActiveDeviceToTheClickedOneAndCannotBeSwitchedOff()
     {
-        var (_, vm, _, _) = ShowPage();
+        var (vm, dongle, ids) = ShowPage();
 
         vm.ChangeAudioSwitchAfterClickButton(1);
         Assert.Equal(new[] { false, true }, vm.PairedDevices.Select(d => d.IsAudioPlaybackDevice));
-        Assert.Equal("host-b", vm.CurrentDeviceInfo.Properties["ActiveDeviceId"]);
+        Assert.Equal(Guid.Parse(ids[2]), Guid.Parse((string)dongle["activeRemoteDeviceId"]));
 
         // Clicking the device that plays again keeps it on; one device always plays.
         vm.ChangeAudioSwitchAfterClickButton(1);
         vm.ChangeAudioSwitchAfterClickButton(5);
         Assert.Equal(new[] { false, true }, vm.PairedDevices.Select(d => d.IsAudioPlaybackDevice));
+        Assert.Equal(Guid.Parse(ids[2]), Guid.Parse((string)dongle["activeRemoteDeviceId"]));
+        fixture.Service.RemovePhysicalDevice(dongle);
     }
 }

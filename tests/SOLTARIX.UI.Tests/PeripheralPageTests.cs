@@ -1,4 +1,7 @@
-using SOLTARIX.SA.Common;
+using System.Text;
+using System.Text.Json;
+using DeviceService.Stub;
+using PelneVio.Common.Enums;
 using SOLTARIX.UI.Common;
 using SOLTARIX.UI.Plugin.AirAudioPlugin;
 using SOLTARIX.UI.Plugin.HeadsetPlugin;
@@ -11,9 +14,11 @@ namespace SOLTARIX.UI.Tests;
 
 /// <summary>
 /// The mouse (035), headset (029) and earbuds (039, 055) pages' view models as their page plugins
-/// show them; the modules' WPF views are followed on Windows only.
+/// show them, the headset and earbuds on the stand-in device service; the modules' WPF views are
+/// followed on Windows only.
 /// </summary>
-public class PeripheralPageTests
+[Collection("device service")]
+public class PeripheralPageTests(DeviceServiceFixture fixture)
 {
     [Fact]
     public void DpiPresetsKeepTheirOrderAndEmptySlotsFollowThem()
@@ -40,59 +45,57 @@ public class PeripheralPageTests
     }
 
     [Fact]
-    public void HeadsetEqualizerBandTakesTheGainSetOnTheCurve()
+    public void HeadsetPageFindsItsHeadsetAndSetsTheBandGainOnIt()
     {
-        var devices = new TestDeviceManager();
-        devices.Devices.Add(new Device_Peripherals
-        {
-            ID = "headset-1",
-            Name = "Headset",
-            LogicalDeviceType = "Headset",
-            Properties = new Dictionary<string, string> { ["IsPresetsSupported"] = "true", ["Band2Gain"] = "-2" },
-        });
+        var headset = BrokerService.NewDevice((int)DeviceType.Headset, (int)DeviceInterfaceType.Usb, "Headset");
+        headset["isPresetsSupported"] = true;
+        headset["bandsGain2"] = -2;
+        string id = fixture.Add(BrokerService.NewDevice((int)DeviceType.PhysicalWired, (int)DeviceInterfaceType.Usb, "Headset receiver"), headset)[1];
         SoltarixCommonHelper.DeviceManagerSA = null;
-        ((IConsolePagePlugin)new HeadsetPlugin(new TestConsole(devices), new TestConsole(devices))).OnShown("headset-1");
+        var plugin = new HeadsetPlugin(fixture.Console, fixture.Console);
+        ((IConsolePagePlugin)plugin).OnShown(id);
         HeadsetViewModel vm = HeadsetPlugin.ViewModel;
+        Assert.Equal(id, vm.CurrentDeviceInfo.ID);
         Assert.True(vm.DeviceInfoDTP.IsPresetsSupported);
         Assert.Equal(-2, vm.DeviceInfoDTP.Band2Gain);
-        int changes = 0;
-        vm.HeadsetSettingChanged += (sender, e) => changes++;
 
         vm._deviceManager.SetBand2GainAsync(vm.CurrentDeviceInfo?.ID.ToString(), 3).Wait();
-        vm._deviceManager.SetBand3GainAsync("another-headset", 4).Wait();
 
+        Assert.Equal(3, headset["bandsGain2"]);
+        ((IConsolePagePlugin)plugin).OnShown(id);
         Assert.Equal(3, vm.DeviceInfoDTP.Band2Gain);
-        Assert.Equal(0, vm.DeviceInfoDTP.Band3Gain);
-        Assert.Equal(1, changes);
     }
 
     [Fact]
-    public void EarbudGestureTakesItsActionAndRestoresTheDefault()
+    public void EarbudGestureIsAssignedOnTheEarbudsAndTheirDefaultsRestored()
     {
-        var devices = new TestDeviceManager();
-        devices.Devices.Add(new Device_Peripherals
+        // The earbuds keep their gestures' actions as a JSON list; their supported actions give each gesture's default.
+        byte[] defaults = JsonSerializer.SerializeToUtf8Bytes(new[] { new GestureControlAssignedAction { Earbud = 1, Gesture = "Double tap", Action = "Next track" } });
+        var earbuds = BrokerService.NewDevice((int)DeviceType.SoftwareAirAudioAltadOohma, (int)DeviceInterfaceType.Software, "Earbuds");
+        earbuds["gestureControlSupportedActions"] = defaults;
+        earbuds["gestureControlAssignedActions"] = defaults;
+        earbuds.Method("setGestureControlAssignedAction", args =>
         {
-            ID = "earbuds-1",
-            Name = "Earbuds",
-            LogicalDeviceType = "AirAudio",
-            Properties = new Dictionary<string, string>
-            {
-                ["GestureControlAssignedAction"] = "[{\"Earbud\":1,\"Gesture\":\"Double tap\",\"Action\":\"Next track\"}]",
-                ["DefaultGestureControlAssignedAction"] = "[{\"Earbud\":1,\"Gesture\":\"Double tap\",\"Action\":\"Next track\"}]",
-            },
+            var action = JsonSerializer.Deserialize<GestureControlAssignedAction>((byte[])args[0]);
+            var actions = JsonSerializer.Deserialize<List<GestureControlAssignedAction>>((byte[])earbuds["gestureControlAssignedActions"]);
+            actions.RemoveAll(a => a.Earbud == action.Earbud && a.Gesture == action.Gesture);
+            earbuds["gestureControlAssignedActions"] = JsonSerializer.SerializeToUtf8Bytes(actions.Append(action));
+            return null;
         });
+        earbuds.Method("resetGestureControlActionsRight", args => earbuds["gestureControlAssignedActions"] = defaults);
+        string id = fixture.Add(BrokerService.NewDevice((int)DeviceType.PhysicalBluetoothAudio, (int)DeviceInterfaceType.Software, "Earbuds receiver"), earbuds)[1];
         SoltarixCommonHelper.DeviceManagerSA = null;
-        var console = new TestConsole(devices);
-        ((IConsolePagePlugin)new AirAudioPlugin(console, console)).OnShown("earbuds-1");
+        ((IConsolePagePlugin)new AirAudioPlugin(fixture.Console, fixture.Console)).OnShown(id);
         AirAudioViewModel vm = AirAudioPlugin.ViewModel;
         vm.SetEarbudControlsActions(1);
+        Assert.Equal("Next track", vm.EarbudControlsActions.Single().SettingActionName);
         Assert.False(vm.IsResetToDefaultEnabled);
 
         Assert.True(vm.SetAirAudioGestureControlAssignedActionAsync(new GestureControlAssignedAction { Earbud = 1, Gesture = "Double tap", Action = "Play/Pause" }));
-        _ = vm.GetEarBudsSettingRefresh(1).Result;
+        Assert.True(vm.GetEarBudsSettingRefresh(1).Result);
+        Assert.Contains("Play/Pause", Encoding.UTF8.GetString((byte[])earbuds["gestureControlAssignedActions"]));
         Assert.Equal("Play/Pause", vm.EarbudControlsActions.Single().SettingActionName);
         Assert.True(vm.IsResetToDefaultEnabled);
-        Assert.Contains("Play/Pause", vm.CurrentDeviceInfo.Properties["GestureControlAssignedAction"]);
 
         vm.RestoreActionToDefault(true);
         Assert.Equal("Next track", vm.EarbudControlsActions.Single().SettingActionName);

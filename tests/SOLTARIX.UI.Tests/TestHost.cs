@@ -1,17 +1,21 @@
 global using Xunit;
+using DeviceService.Stub;
+using PelneVio.Common.Enums;
 using SOLTARIX.SA.Common;
-using SOLTARIX.SA.Common.Settings;
+using Torritix.Client.Framework.Agent;
 using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Logging;
-using Torritix.Client.Framework.Common.PluginConditions;
 using Torritix.Client.Framework.UX.WPF;
+using Torritix.TechHub.Commodity;
+using Torritix.TechHub.Sdk.Common.Identifiers;
+using Torritix.UnifiedAgent.Common;
 
 namespace SOLTARIX.UI.Tests;
 
 /// <summary>
-/// The console that a page plugin is handed: its plugin manager holds the device manager.
+/// The console that a page plugin is handed: its plugin manager holds the plugins of the UI's agent.
 /// </summary>
-internal sealed class TestConsole : IConsole, IPluginManager, IShowPluginManager
+public sealed class TestConsole : IConsole, IPluginManager, IShowPluginManager
 {
     private readonly List<object> _plugins = new List<object>();
 
@@ -58,32 +62,64 @@ internal sealed class TestConsole : IConsole, IPluginManager, IShowPluginManager
 }
 
 /// <summary>
-/// The service side's device manager with the devices it reports and the changes it raises.
+/// The UI's agent as its start runs it: the settings manager (026), the commodity client SDK and its request
+/// handler (083) and the commodity plugins, against the stand-in device service; the console holds its plugins.
 /// </summary>
-internal sealed class TestDeviceManager : IDeviceManagerSA, IFrameworkPluginConditionNotification
+public sealed class DeviceServiceFixture
 {
-    public List<Device_Peripherals> Devices { get; } = new List<Device_Peripherals>();
-
-    public event EventHandler<DeviceChangedEventArgs> DeviceChanged;
-
-    public event EventHandler<ITSettingEventArgs> ITSettingsActionEvent;
-
-    public event EventHandler PluginConditionChangeHandler;
-
-    public Task<PluginCondition> CurrentConditionAsync() => Task.FromResult<PluginCondition>(new PluginRunningCondition());
-
-    public Task<DeviceHelper> GetDevices() => Task.FromResult(new DeviceHelper { deviceInfo = Devices.ToList() });
-
-    public Task<SOLTARIXSettings> ReloadAppConfigData(bool notify = true) => Task.FromResult(new SOLTARIXSettings());
-
-    public void Raise(DeviceChangedType type, Device_Peripherals device, string property = null)
-        => DeviceChanged?.Invoke(this, new DeviceChangedEventArgs { type = type, device_peripherals = device, changedProperty = property });
-
-    public void OnStartPlugin()
+    public DeviceServiceFixture()
     {
+        // The broker finds the stand-in by its ProgId among the loaded assemblies.
+        _ = typeof(BrokerService).Assembly;
+        var connected = new TaskCompletionSource();
+        JalraRix.DPeM.Broker.Client.StatusEvent += (status, client) =>
+        {
+            if (status == ClientStatus.Connected && client != null)
+            {
+                connected.TrySetResult();
+            }
+        };
+        JalraRix.DPeM.Broker.Client.StartImpersonator();
+        connected.Task.WaitAsync(TimeSpan.FromSeconds(60)).GetAwaiter().GetResult();
+        var agent = new Agent(new UnifiedAgentConfig(Guid.NewGuid(), Guid.NewGuid())
+        {
+            ProductName = "SOLTARIX test",
+            PluginWildcards = new[] { "Torritix.SOLTARIX.SA.Plugins.SettingsManager.dll", "Torritix.TechHub.Commodity.dll", "Torritix.TechHub.Plugins.*Commodity.dll" },
+            AllowUnelevatedExecution = true,
+            MultiSessionAgent = true,
+            PluginsToPublish = new List<Guid>(),
+        });
+        using var started = new ManualResetEventSlim();
+        agent.PluginsStarted += (_, _) => started.Set();
+        new Thread(agent.RunAndBlock) { IsBackground = true }.Start();
+        Assert.True(started.Wait(TimeSpan.FromSeconds(120)), "the agent did not start its plugins");
+        agent.FindPlugin<ICommodityClientSdk>().InitializeAsync(new ClientAppId("soltarix-ui-tests"), TimeSpan.FromSeconds(60), CancellationToken.None).GetAwaiter().GetResult();
+        Console = new TestConsole(agent.FindPluginsByType<object>().ToArray());
     }
 
-    public void OnStopPlugin()
+    public TestConsole Console { get; }
+
+    public BrokerService Service => BrokerService.Current;
+
+    /// <summary>
+    /// Adds a physical device with logical devices of the kind, waits until the device manager lists
+    /// them, and gives their ids as it reports them.
+    /// </summary>
+    public string[] Add(StandInObject physical, params StandInObject[] logical)
     {
+        Service.AddPhysicalDevice(physical);
+        foreach (StandInObject device in logical)
+        {
+            Service.AddLogicalDevice(physical, device);
+        }
+        string[] ids = logical.Prepend(physical).Select(d => Guid.Parse((string)d["id"]).ToString()).ToArray();
+        IDeviceManagerSA devices = Console.FindPlugin<IDeviceManagerSA>();
+        Assert.True(SpinWait.SpinUntil(() => ids.All(id => devices.GetDevices().Result.deviceInfo.Any(d => d.ID == id)), TimeSpan.FromSeconds(30)));
+        return ids;
     }
+}
+
+[CollectionDefinition("device service")]
+public class DeviceServiceCollection : ICollectionFixture<DeviceServiceFixture>
+{
 }
