@@ -131,4 +131,16 @@ public class PowerManagementAnalyzerTests
         Assert.Equal(2, result.LidTransitions);
         Assert.Equal([0.3333, 0.1667], new double[] { result.LidHoursOpen, result.LidHoursClosed }.Select(h => Math.Round(h, 4)));
     }
+
+    [Fact]
+    public async Task LidReadingsWithoutSwitchEventsOrOtherSamplesAreAnalyzed()
+    {
+        using var agent = new EventAgent(Plugin);
+
+        var result = await Analyze<LidStateAnalysis>(agent.Plugin<PowerManagementAnalyzer>(),
+            Item(new LidState { State = LidState.Types.StateType.Open }, 0),
+            Item(new LidState { State = LidState.Types.StateType.Closed }, 30));
+
+        Assert.Equal(0.25f, result.LidHoursClosed);
+    }
 }

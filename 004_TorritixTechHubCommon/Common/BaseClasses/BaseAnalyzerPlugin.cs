@@ -120,7 +120,7 @@ public abstract class BaseAnalyzerPlugin : BaseAnalyzer
 
     /// <summary>
     /// Builds the dependencies record: each constructor parameter <c>IEnumerable&lt;CollectionSample&lt;T&gt;&gt;</c> gets the
-    /// items of T's datatype, oldest first, or null when there are none.
+    /// items of T's datatype, oldest first (an empty list when there are none).
     /// </summary>
     private static object GatherDependencies(Type recordType, IReadOnlyList<IDatatypeItem> collectedItems)
     {
@@ -154,7 +154,7 @@ public abstract class BaseAnalyzerPlugin : BaseAnalyzer
                 previous = item.Timestamp;
             }
 
-            return samples.Count == 0 ? null : (object)samples;
+            return samples;
         }).ToArray();
 
         return constructor.Invoke(arguments);
