@@ -24,4 +24,10 @@ public interface ICollectionManager
     Task<CollectionRequestId> RequestCollectionAsync(CollectionRequestData request, CancellationToken ct);
 
     Task CancelCollectionRequestAsync(CollectionRequestId requestId, CancellationToken ct);
+
+    /// <summary>
+    /// Turns the collection of an event datatype on or off in the collectors that support it: the first request that
+    /// turns it on activates them, the end of the last one deactivates them.
+    /// </summary>
+    Task ChangeDatatypeStateAsync(DatatypeId datatypeId, bool active, CancellationToken ct);
 }

@@ -31,7 +31,7 @@ public class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, ICli
 {
     private readonly ICollectionManager _collectionManager;
     private readonly ConcurrentDictionary<(ClientAppId, DatatypeId, ItemId), CollectionRequestId> _periodicRequests = new();
-    private readonly ConcurrentDictionary<DatatypeStateChangeRequestId, (ClientAppId ClientAppId, DatatypeId DatatypeId, DateTimeOffset Until)> _eventDatatypeRequests = new();
+    private readonly ConcurrentDictionary<DatatypeStateChangeRequestId, (ClientAppId ClientAppId, DatatypeId DatatypeId)> _eventDatatypeRequests = new();
 
     public ClientRequestHandler(IAgent agent)
         : base(agent, "InstrumentationCRH")
@@ -69,22 +69,30 @@ public class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, ICli
     }
 
     /// <summary>
-    /// No collector of this build changes its datatype's state on request: the request is kept until it is undone
-    /// or its duration ends, and the items that the collector stores meanwhile are the workflow's.
+    /// The collection manager activates the datatype's collectors; the request holds until it is undone or its
+    /// duration, when finite and positive, ends.
     /// </summary>
     public async Task<DatatypeStateChangeRequestId> EnableEventBasedDatatypeAsync(ClientAppId clientAppId, DatatypeId datatypeId, TimeSpan duration, CancellationToken ct)
     {
         await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
+        await _collectionManager.ChangeDatatypeStateAsync(datatypeId, true, ct).ConfigureAwait(false);
         var requestId = DatatypeStateChangeRequestId.New();
-        _eventDatatypeRequests[requestId] = (clientAppId, datatypeId, DateTimeOffset.UtcNow + duration);
+        _eventDatatypeRequests[requestId] = (clientAppId, datatypeId);
+        if (duration > TimeSpan.Zero && duration != Timeout.InfiniteTimeSpan && duration != TimeSpan.MaxValue)
+        {
+            _ = Task.Delay(duration).ContinueWith(_ => UndoDatatypeStateRequestAsync(clientAppId, requestId, CancellationToken.None), TaskScheduler.Default);
+        }
+
         return requestId;
     }
 
-    public Task UndoDatatypeStateRequestAsync(ClientAppId clientAppId, DatatypeStateChangeRequestId requestId, CancellationToken ct)
+    public async Task UndoDatatypeStateRequestAsync(ClientAppId clientAppId, DatatypeStateChangeRequestId requestId, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _eventDatatypeRequests.TryRemove(requestId, out _);
-        return Task.CompletedTask;
+        if (_eventDatatypeRequests.TryRemove(requestId, out var request))
+        {
+            await _collectionManager.ChangeDatatypeStateAsync(request.DatatypeId, false, ct).ConfigureAwait(false);
+        }
     }
 
     public async Task<List<(long RowId, ICollectionDatatypeItem Item)>> CollectDatatypeAndRowIdsAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, CancellationToken ct)

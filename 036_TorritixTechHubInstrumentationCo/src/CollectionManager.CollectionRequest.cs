@@ -88,9 +88,8 @@ namespace Torritix.TechHub.Instrumentation.CollectionManager
 				Performance performance = new();
 				try
 				{
-					// The reader lock on this datatype's state is held across collection, state
-					// application and saving, so state changes cannot interleave with a
-					// fulfillment.
+					// The reader lock on this datatype's state is held across collection and
+					// saving, so state changes cannot interleave with a fulfillment.
 					using var readerAccess = await CollectionManager._datatypeStatesAccess
 						.AcquireReaderAsync(DatatypeId, ct);
 
@@ -106,9 +105,6 @@ namespace Torritix.TechHub.Instrumentation.CollectionManager
 					// All items from one fulfillment get the same new collection id.
 					SetCollectionProperties(items, DatatypeMetadata.PluginId, DatatypeMetadata.PluginVersion, CollectionId.New());
 					SetCollectionProperties(items, Interval);
-
-					// Apply datatype state
-					await CollectorHelper.ApplyStateAsync(items, ct);
 
 					// Trace response
 					Log.Trace(

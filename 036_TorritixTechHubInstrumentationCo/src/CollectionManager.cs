@@ -37,6 +37,7 @@ namespace Torritix.TechHub.Instrumentation.CollectionManager
 		private readonly TimeSpan _retentionDuration = TimeSpan.FromDays(30);
 		private readonly ConcurrentDictionary<DatatypeId, List<ICollectionDatatypeItem>> _lastCollected = new();
 		private readonly ConcurrentDictionary<CollectionRequestId, CollectionOperation> _operations = new();
+		private readonly ConcurrentDictionary<DatatypeId, int> _datatypeStateRequests = new();
 		private readonly CancellationTokenSource _cts = new();
 
 		public CollectionManager(IAgent agent)
@@ -99,6 +100,24 @@ namespace Torritix.TechHub.Instrumentation.CollectionManager
 			}
 
 			return Task.CompletedTask;
+		}
+
+		/// <summary>
+		/// The change holds the datatype's state writer lock, so it waits for the fulfillments that hold its reader lock.
+		/// </summary>
+		public async Task ChangeDatatypeStateAsync(DatatypeId datatypeId, bool active, CancellationToken ct)
+		{
+			using var writerAccess = await _datatypeStatesAccess.AcquireWriterAsync(datatypeId, ct);
+			var requests = _datatypeStateRequests.GetValueOrDefault(datatypeId) + (active ? 1 : -1);
+			if (requests == (active ? 1 : 0))
+			{
+				foreach (var collector in _agent.PluginManager.FindPluginsByType<ICollector>().Where(collector => collector.SupportedDatatypes?.Contains(datatypeId) == true))
+				{
+					await (active ? collector.ActivateAsync(datatypeId, ct) : collector.DeactivateAsync(datatypeId, ct)).ConfigureAwait(false);
+				}
+			}
+
+			_datatypeStateRequests[datatypeId] = requests;
 		}
 
 		private static ICollectionDatatypeMetadata GetMetadata(CollectionManager collectionManager, DatatypeId datatypeId)

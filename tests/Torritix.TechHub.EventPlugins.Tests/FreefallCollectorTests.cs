@@ -2,7 +2,9 @@ using System.Reflection;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Devices;
+using Torritix.TechHub.Instrumentation;
 using Torritix.TechHub.Plugins.FreefallSensorCollector;
+using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.TechHub.Sdk.Exceptions;
@@ -76,5 +78,30 @@ public class FreefallCollectorTests
         Assert.Equal((FreefallSensorState.Available, "Maker", "FF-1", 400u, 350u, 30u),
             (info.State, info.Manufacturer, info.Model, info.AccelerometerOutputDataRateInHertz, info.ThresholdInMilligravity, info.ConfiguredDurationInMillisecond));
         await Assert.ThrowsAsync<DtpException>(() => collector.CollectAsync(InfoId, ItemId.All, CancellationToken.None));
+    }
+
+    [Fact]
+    public async Task ReadingsAreCollectedWhileTheRequestHandlerHasTheirDatatypeTurnedOn()
+    {
+        using var agent = new EventAgent("Torritix.TechHub.Plugins.FreefallSensorCollector.dll", "Torritix.TechHub.Instrumentation.CollectionManager.dll",
+            "Torritix.TechHub.DataManager.dll");
+        var sensor = new FakeSensor();
+        typeof(FreefallCollector).GetField("_sensor", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .SetValue(agent.Plugin<FreefallCollector>(), new FreefallSensor(sensor, DtpLog.Create("FreefallTest"), "Maker", "FF-1"));
+        var handler = agent.Plugin<IClientRequestHandler>();
+        var appId = ApplicationContracts.ApplicationGuid("DDVLite");
+        Assert.True(await handler.RegisterAsync(appId, CancellationToken.None));
+        async Task<List<FreefallSensorReading>> Readings() => (await handler.CollectDatatypeAsync(appId, ReadingId, ItemId.All, TimeSpan.Zero, CancellationToken.None))
+            .Select(item => item.SerializedBlob.Deserialize<FreefallSensorReading>()).ToList();
+
+        var start = new DateTimeOffset(2026, 3, 1, 10, 0, 0, TimeSpan.Zero);
+        sensor.Raise(start, 1, 1, 0);
+        Assert.Empty(await Readings());
+        var request = await handler.EnableEventBasedDatatypeAsync(appId, ReadingId, TimeSpan.FromHours(1), CancellationToken.None);
+        sensor.Raise(start, 1, 1, 0);
+        Assert.Equal(Datatypes.FreefallSensorStatus.Starting, Assert.Single(await Readings()).Status);
+        await handler.UndoDatatypeStateRequestAsync(appId, request, CancellationToken.None);
+        sensor.Raise(start.AddMilliseconds(350), 1, 0, 350);
+        Assert.Empty(await Readings());
     }
 }
