@@ -102,25 +102,68 @@ internal class DeviceChangeProvider : BaseEventNotificationProvider<DeviceChange
 }
 
 /// <summary>
-/// Suspend and resume of the system, from the system's power-mode notifications.
+/// Suspend and resume of the system: WM_POWERBROADCAST on the shared message window, which is registered for the
+/// suspend and resume notifications (a message-only window gets no broadcasts). Every resume is first an automatic
+/// one; a resume that the user starts follows it as a resume.
 /// </summary>
 [DefaultProvider]
 internal class SuspendResumeNotificationProvider : BaseEventNotificationProvider<SuspendResumeNotificationEvent>
 {
-    public override void Activate() => SystemEvents.PowerModeChanged += OnPowerModeChanged;
+    private const uint WM_POWERBROADCAST = 0x0218;
+    private const uint PBT_APMSUSPEND = 0x4;
+    private const uint PBT_APMRESUMESUSPEND = 0x7;
+    private const uint PBT_APMRESUMEAUTOMATIC = 0x12;
+    private const uint DEVICE_NOTIFY_WINDOW_HANDLE = 0;
 
-    public override void Deactivate() => SystemEvents.PowerModeChanged -= OnPowerModeChanged;
+    private IntPtr _notification;
 
-    private void OnPowerModeChanged(object sender, PowerModeChangedEventArgs e)
+    public override void Activate()
     {
-        if (e.Mode is PowerModes.Suspend or PowerModes.Resume)
+        lock (Win32EventCore.Instance.Sync)
         {
-            DeliverEvent(new SuspendResumeNotificationEvent
+            IntPtr window = Win32EventCore.Instance.Handle;
+            Win32EventCore.Instance.OnWin32MessagesReceived += OnMessageReceived;
+            _notification = RegisterSuspendResumeNotification(window, DEVICE_NOTIFY_WINDOW_HANDLE);
+            if (_notification == IntPtr.Zero)
             {
-                Type = e.Mode == PowerModes.Suspend ? SuspendResumeNotificationEvent.SuspendResumeType.Suspend : SuspendResumeNotificationEvent.SuspendResumeType.Resume,
-            });
+                Shared.Log.Error($"{nameof(SuspendResumeNotificationProvider)}: suspend/resume registration failed, error {Marshal.GetLastPInvokeError()}");
+            }
         }
     }
+
+    public override void Deactivate()
+    {
+        lock (Win32EventCore.Instance.Sync)
+        {
+            Win32EventCore.Instance.OnWin32MessagesReceived -= OnMessageReceived;
+            if (_notification != IntPtr.Zero)
+            {
+                UnregisterSuspendResumeNotification(_notification);
+                _notification = IntPtr.Zero;
+            }
+        }
+    }
+
+    internal void OnMessageReceived(object sender, Win32MessageArgument msg)
+    {
+        SuspendResumeNotificationEvent.SuspendResumeType? type = msg.WParam switch
+        {
+            PBT_APMSUSPEND => SuspendResumeNotificationEvent.SuspendResumeType.Suspend,
+            PBT_APMRESUMESUSPEND => SuspendResumeNotificationEvent.SuspendResumeType.Resume,
+            PBT_APMRESUMEAUTOMATIC => SuspendResumeNotificationEvent.SuspendResumeType.ResumeAutomatic,
+            _ => null,
+        };
+        if (msg.Message == WM_POWERBROADCAST && type != null)
+        {
+            DeliverEvent(new SuspendResumeNotificationEvent { Type = type.Value });
+        }
+    }
+
+    [DllImport("user32.dll", SetLastError = true)]
+    private static extern IntPtr RegisterSuspendResumeNotification(IntPtr recipient, uint flags);
+
+    [DllImport("user32.dll")]
+    private static extern bool UnregisterSuspendResumeNotification(IntPtr handle);
 }
 
 /// <summary>

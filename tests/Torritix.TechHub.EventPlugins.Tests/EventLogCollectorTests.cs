@@ -7,6 +7,7 @@ using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Plugins;
 using Torritix.TechHub.Plugins.SystemNotification;
 using Torritix.TechHub.Plugins.SystemNotification.Events;
+using Torritix.TechHub.Plugins.SystemNotification.Providers;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Xunit;
 
@@ -79,6 +80,24 @@ public class EventLogCollectorTests
             Assert.Equal(new DateTimeOffset(occurred), change.Timestamp);
             Assert.DoesNotContain(changes, c => c.DatatypeId == new ApplicationHangEvent().Metadata.DatatypeId);
         }
+    }
+
+    [Fact]
+    public void AnAutomaticResumeStartsAnUptimeCollectionPass()
+    {
+        using var agent = new EventAgent("Torritix.TechHub.Plugins.SystemNotification.dll", "Torritix.TechHub.Plugins.EventLog.dll");
+        var collector = agent.Plugin<EventLogCollector>();
+        var listener = (IEventListener)typeof(EventLogCollector)
+            .GetField("_suspendResumeEventListener", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(collector)!;
+        listener.SetDelayInterval(TimeSpan.Zero);
+        var passStart = typeof(EventLogCollector).GetField("_collectionProcessStartUtcTime", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        Assert.Equal(default(DateTime), passStart.GetValue(collector));
+        var provider = new SuspendResumeNotificationProvider();
+        ((IEventNotificationProvider)provider).EventDelivered += (_, e) => ((IEventListenerSink)listener).Deliver(e);
+
+        provider.OnMessageReceived(null, new Win32MessageArgument(0x0218, 0x12, 0));
+
+        Assert.True(SpinWait.SpinUntil(() => (DateTime)passStart.GetValue(collector)! != default, TimeSpan.FromSeconds(10)), "no uptime collection pass started");
     }
 
     [Fact]
