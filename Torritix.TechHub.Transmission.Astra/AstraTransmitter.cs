@@ -3,9 +3,11 @@ using System.Net.Http.Headers;
 using System.Text;
 using Google.Protobuf;
 using Newtonsoft.Json;
+using Torritix.Client.Framework.Common;
 using Torritix.Client.Framework.Common.Annotations;
 using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Common;
+using Torritix.TechHub.Common.PluginInterfaces.Transmission.Interfaces;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 
 namespace Torritix.TechHub.Transmission.Astra;
@@ -13,14 +15,14 @@ namespace Torritix.TechHub.Transmission.Astra;
 /// <summary>
 /// Uploads each transmission data unit as one JSON bundle to the telemetry server: POST
 /// <c>{server}bundles/{transmissionId}</c>. The server is the one the <c>TORRITIX_TELEMETRY_SERVER</c> setting
-/// (environment) names, else the stand-in on this machine (stubs/TelemetryServer). A refused or failed upload is
+/// (environment) names, else the Astra agent server of the server config plugin (022). A refused or failed upload is
 /// retried later; a request the server can't take is dropped.
 /// </summary>
 [Plugin("{6B0F8E29-3C47-4E0A-9F5C-2D8A1B7E4C31}", "Astra Transmitter Plugin", Version = "3.6.7.9056", Description = "Uploads transmission data to the telemetry server")]
+[PluginRequires(Id = "c35a641a-00d6-4829-a3ca-224eb2e904ae", Version = "1.0.0")]
 public class AstraTransmitter : BaseAgentPlugin, ITransmitter
 {
     public const string ServerSetting = "TORRITIX_TELEMETRY_SERVER";
-    private const string DefaultServer = "http://localhost:5087/telemetry/";
     private static readonly TimeSpan RetryWait = TimeSpan.FromMinutes(15);
 
     private readonly JsonSerializerSettings _jsonSettings = new() { Formatting = Formatting.None, NullValueHandling = NullValueHandling.Ignore };
@@ -35,7 +37,9 @@ public class AstraTransmitter : BaseAgentPlugin, ITransmitter
 
     public Transmitter TransmitterSupport => Transmitter.Astra;
 
-    public Uri ServerUri { get; } = new(Environment.GetEnvironmentVariable(ServerSetting) is { Length: > 0 } server ? server : DefaultServer);
+    public Uri ServerUri => Environment.GetEnvironmentVariable(ServerSetting) is { Length: > 0 } server
+        ? new Uri(server)
+        : Agent.PluginManager.FindPluginByType<IAstraServerConfig>().GetServerUri().Item1;
 
     public void Initialize(SystemEnvelope systemEnvelope, NetworkSettings networkSettings)
     {

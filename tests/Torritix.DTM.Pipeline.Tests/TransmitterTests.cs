@@ -14,6 +14,9 @@ namespace Torritix.DTM.Pipeline.Tests;
 [Collection("agent")]
 public class TransmitterTests
 {
+    private const string Transmitter = "Torritix.TechHub.Transmission.Astra.dll";
+    private const string ServerConfig = "Torritix.TechHub.Plugins.AstraPreProd.Config.dll";
+
     private sealed class OpenNetwork : NetworkSettings
     {
         public override NetworkTrafficRules AllowedNetworkTraffic => NetworkTrafficRules.TorritixCommunicationsOnly;
@@ -44,7 +47,7 @@ public class TransmitterTests
         string folder = Directory.CreateTempSubdirectory("telemetry-server").FullName;
         using var server = new TelemetryServer.TelemetryServer(FreePrefix(), folder);
         Environment.SetEnvironmentVariable(AstraTransmitter.ServerSetting, server.Prefix);
-        using var agent = new PipelineAgent("Torritix.TechHub.Transmission.Astra.dll");
+        using var agent = new PipelineAgent(Transmitter, ServerConfig);
         var transmitter = agent.Plugin<ITransmitter>();
         transmitter.Initialize(new SystemEnvelope(null, null), new OpenNetwork());
         var unit = DataUnit();
@@ -60,5 +63,21 @@ public class TransmitterTests
         Assert.True(retry.MinimumWaitTime > TimeSpan.Zero);
         Assert.Single(server.ReceivedBundles);
         Directory.Delete(folder, true);
+    }
+
+    [Fact]
+    public void WithoutTheSettingTheTransmitterUploadsToTheAstraServerOfTheConfigPlugin()
+    {
+        var setting = Environment.GetEnvironmentVariable(AstraTransmitter.ServerSetting);
+        Environment.SetEnvironmentVariable(AstraTransmitter.ServerSetting, null);
+        try
+        {
+            using var agent = new PipelineAgent(Transmitter, ServerConfig);
+            Assert.Equal(new Uri("https://agent.astra-stage.example/"), Assert.IsType<AstraTransmitter>(agent.Plugin<ITransmitter>()).ServerUri);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(AstraTransmitter.ServerSetting, setting);
+        }
     }
 }
