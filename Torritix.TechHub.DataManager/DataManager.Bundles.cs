@@ -12,7 +12,7 @@ public partial class DataManager
     public Task CreateBundleTransmissionRecordAsync(BundleTransmissionRecord record, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _bundleRecords[record.TransmissionId] = record;
+        Keep("BundleRecord", _bundleRecords, record.TransmissionId, record);
         return Task.CompletedTask;
     }
 
@@ -24,14 +24,14 @@ public partial class DataManager
             throw new InvalidOperationException($"No bundle transmission record {update.TransmissionId}");
         }
 
-        _bundleRecords[update.TransmissionId] = record with { SchemaId = update.SchemaId };
+        Keep("BundleRecord", _bundleRecords, update.TransmissionId, record with { SchemaId = update.SchemaId });
         return Task.CompletedTask;
     }
 
     public Task DeleteBundleTransmissionRecordAsync(TransmissionId transmissionId, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _bundleRecords.TryRemove(transmissionId, out _);
+        Drop("BundleRecord", _bundleRecords, transmissionId);
         return Task.CompletedTask;
     }
 

@@ -10,7 +10,7 @@ using Torritix.TechHub.Sdk.Metadata;
 namespace Torritix.TechHub.DataManager;
 
 /// <summary>
-/// The workflow manager's store, in memory like the rest.
+/// The workflow manager's store, kept like the rest.
 /// </summary>
 public partial class DataManager
 {
@@ -24,13 +24,13 @@ public partial class DataManager
         ct.ThrowIfCancellationRequested();
         long rowId = Interlocked.Increment(ref _lastRowId);
         var now = DateTimeOffset.Now;
-        _workflows[rowId] = workflowRecord with
+        Keep("Workflow", _workflows, rowId, workflowRecord with
         {
             RowId = rowId,
             CreationTime = now,
             InstrumentationWorkflowRecord = workflowRecord.InstrumentationWorkflowRecord ?? new WorkflowExecutionRecord(now),
             AnalyticsWorkflowRecord = workflowRecord.AnalyticsWorkflowRecord ?? new WorkflowExecutionRecord(now),
-        };
+        });
         return Task.FromResult(rowId);
     }
 
@@ -48,7 +48,7 @@ public partial class DataManager
         ct.ThrowIfCancellationRequested();
         foreach (var (rowId, workflow) in _workflows.Where(w => w.Value.WorkflowId == workflowId))
         {
-            _workflows[rowId] = workflow with { Status = workflowStatus };
+            Keep("Workflow", _workflows, rowId, workflow with { Status = workflowStatus });
         }
 
         return Task.CompletedTask;
@@ -59,13 +59,13 @@ public partial class DataManager
         ct.ThrowIfCancellationRequested();
         if (_workflows.TryGetValue(workflowRowId, out var workflow) && workflow.Status is not WorkflowCanceledStatus)
         {
-            _workflows[workflowRowId] = workflow with { Status = new WorkflowCanceledStatus() };
+            Keep("Workflow", _workflows, workflowRowId, workflow with { Status = new WorkflowCanceledStatus() });
         }
 
         return Task.CompletedTask;
     }
 
-    // The rows live in memory for as long as the agent runs, so there is nothing more to keep.
+    // Each change of a workflow and of its rows is stored as it is made, so there is nothing more to keep.
     public Task PersistWorkflowAsync(long workflowRowId, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
@@ -93,7 +93,7 @@ public partial class DataManager
     {
         ct.ThrowIfCancellationRequested();
         var kind = DatatypeMetadataVault.IsAnalysisDatatype(datatypeId) ? "Analysis" : DatatypeMetadataVault.IsAlertDatatype(datatypeId) ? "Alert" : "Collection";
-        Results(workflowRowId, kind).Enqueue((datatypeId, null, exception));
+        KeepResults(workflowRowId, kind, [(datatypeId, null, exception)]);
         return Task.CompletedTask;
     }
 
@@ -127,7 +127,7 @@ public partial class DataManager
     public Task UpdateWorkflowTransmissionEntryAsync(long workflowRowId, TransmissionId transmissionId, string transmissionScheduleName, string transmissionScheduleTime, string nonTransmissionReason, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _transmissionEntries[(workflowRowId, transmissionScheduleName)] = (transmissionId, transmissionScheduleTime, nonTransmissionReason);
+        Keep("TransmissionEntry", _transmissionEntries, (workflowRowId, transmissionScheduleName), (transmissionId, transmissionScheduleTime, nonTransmissionReason));
         return Task.CompletedTask;
     }
 
@@ -138,7 +138,7 @@ public partial class DataManager
     public Task SaveWorkflowMissedNotificationAsync(ClientAppId clientAppId, WorkflowId workflowId, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _missedNotifications[(clientAppId, workflowId)] = 0;
+        Keep("MissedNotification", _missedNotifications, (clientAppId, workflowId), (byte)0);
         return Task.CompletedTask;
     }
 
@@ -154,19 +154,51 @@ public partial class DataManager
     }
 
     public Task<bool> DeleteWorkflowMissedNotificationAsync(ClientAppId clientAppId, WorkflowId workflowId, CancellationToken ct) =>
-        Task.FromResult(_missedNotifications.TryRemove((clientAppId, workflowId), out _));
+        Task.FromResult(Drop("MissedNotification", _missedNotifications, (clientAppId, workflowId)));
 
     private Task SaveRequestedResults(long workflowRowId, string kind, IEnumerable<long> rowIds, DatatypeId datatypeId, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        var results = Results(workflowRowId, kind);
-        foreach (var rowId in rowIds)
-        {
-            results.Enqueue((datatypeId, rowId, null));
-        }
-
+        KeepResults(workflowRowId, kind, rowIds.Select(rowId => (datatypeId, (long?)rowId, (Exception)null)));
         return Task.CompletedTask;
     }
+
+    /// <summary>
+    /// Adds the results to the workflow's and stores them all; a fault is stored as its type and message.
+    /// </summary>
+    private void KeepResults(long workflowRowId, string kind, IEnumerable<(DatatypeId, long?, Exception)> added)
+    {
+        lock (_store)
+        {
+            var results = Results(workflowRowId, kind);
+            foreach (var result in added)
+            {
+                results.Enqueue(result);
+            }
+
+            _store.Put("Results", (workflowRowId, kind), (workflowRowId, kind, results.Select(r => (r.Item1, r.Item2, r.Item3 == null ? null : $"{r.Item3.GetType().FullName}, {r.Item3.GetType().Assembly.GetName().Name}", r.Item3?.Message)).ToList()));
+        }
+    }
+
+    private void LoadWorkflows()
+    {
+        Load("Workflow", _workflows);
+        foreach (var (workflowRowId, kind, results) in _store.Read<(long, string, List<(DatatypeId, long?, string ExceptionType, string Message)>)>("Results"))
+        {
+            _requestedResults[(workflowRowId, kind)] = new(results.Select(r => (r.Item1, r.Item2, r.ExceptionType == null ? null : Fault(r.ExceptionType, r.Message))));
+        }
+
+        Load("TransmissionEntry", _transmissionEntries);
+        Load("MissedNotification", _missedNotifications);
+    }
+
+    /// <summary>
+    /// A stored fault again as its exception type where that type takes a message, else as a plain exception.
+    /// </summary>
+    private static Exception Fault(string typeName, string message) =>
+        Type.GetType(typeName) is { } type && typeof(Exception).IsAssignableFrom(type) && type.GetConstructor([typeof(string)]) != null
+            ? (Exception)Activator.CreateInstance(type, message)
+            : new Exception(message);
 
     private ConcurrentQueue<(DatatypeId, long?, Exception)> Results(long workflowRowId, string kind) =>
         _requestedResults.GetOrAdd((workflowRowId, kind), _ => new());

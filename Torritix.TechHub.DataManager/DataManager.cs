@@ -16,7 +16,8 @@ namespace Torritix.TechHub.DataManager;
 
 /// <summary>
 /// Keeps what the pipeline plugins store: the collected items, the transmission queue, its subscribers and the notification states. It
-/// holds them in memory for as long as the agent runs.
+/// reads them from memory and writes each change through to its store in the agent's database folder, from which a new data manager
+/// reads them back after a restart.
 /// </summary>
 [Plugin("{3C9306B7-CFBE-4936-8B45-B60C8ACA7EDC}", "Data Manager Plugin", Version = "3.6.7.9056", Description = "Stores the data of the telemetry pipeline")]
 [PublishedInterface(typeof(IDataManager))]
@@ -29,10 +30,21 @@ public partial class DataManager : BaseAgentPlugin, IDataManager
     private readonly ConcurrentDictionary<(ClientAppId, TransmissionId), byte> _subscribers = new();
     private readonly ConcurrentDictionary<(ClientAppId, TransmissionId), TransmissionStatus> _currentStates = new();
     private readonly ConcurrentDictionary<(ClientAppId, TransmissionId), TransmissionState> _notifiedStates = new();
+    private readonly RecordStore _store;
 
     public DataManager(IAgent agent)
         : base(agent, "DataManager")
     {
+        _store = new RecordStore(KnownFolders.Database, Log);
+        Load("CollectionRow", _collectionRows);
+        Load("AnalysisRow", _analysisRows);
+        Load("Queue", _queue);
+        Load("Subscriber", _subscribers);
+        Load("CurrentState", _currentStates);
+        Load("NotifiedState", _notifiedStates);
+        LoadWorkflows();
+        Load("BundleRecord", _bundleRecords);
+        _lastRowId = _collectionRows.Keys.Concat(_analysisRows.Keys).Concat(_workflows.Keys).DefaultIfEmpty().Max();
     }
 
     public Task<IEnumerable<long>> SaveCollectionDatatypeAsync(DatatypeId datatypeId, IEnumerable<ItemAndAppIds<ICollectionDatatypeItem>> items, CollectionReason reason, CancellationToken ct)
@@ -42,7 +54,7 @@ public partial class DataManager : BaseAgentPlugin, IDataManager
         foreach (var item in items)
         {
             long rowId = Interlocked.Increment(ref _lastRowId);
-            _collectionRows[rowId] = (datatypeId, item.Item, item.AppIds.ToArray());
+            Keep("CollectionRow", _collectionRows, rowId, (datatypeId, item.Item, item.AppIds.ToArray()));
             rowIds.Add(rowId);
         }
 
@@ -59,7 +71,7 @@ public partial class DataManager : BaseAgentPlugin, IDataManager
         foreach (var item in items)
         {
             long rowId = Interlocked.Increment(ref _lastRowId);
-            _analysisRows[rowId] = (datatypeId, item.Item, item.AppIds.ToArray());
+            Keep("AnalysisRow", _analysisRows, rowId, (datatypeId, item.Item, item.AppIds.ToArray()));
             rowIds.Add(rowId);
         }
 
@@ -93,7 +105,7 @@ public partial class DataManager : BaseAgentPlugin, IDataManager
     public Task PersistQueueItemAsync(DateTimeOffset actionTime, TransmissionDataUnit dataUnit, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _queue[dataUnit.Id] = (actionTime, dataUnit);
+        Keep("Queue", _queue, dataUnit.Id, (actionTime, dataUnit));
         return Task.CompletedTask;
     }
 
@@ -103,7 +115,7 @@ public partial class DataManager : BaseAgentPlugin, IDataManager
     public Task RemoveQueueItemAsync(TransmissionId transmissionId, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _queue.TryRemove(transmissionId, out _);
+        Drop("Queue", _queue, transmissionId);
         return Task.CompletedTask;
     }
 
@@ -116,14 +128,14 @@ public partial class DataManager : BaseAgentPlugin, IDataManager
     public Task PersistSubscriberAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _subscribers[(clientAppId, transmissionId)] = 0;
+        Keep("Subscriber", _subscribers, (clientAppId, transmissionId), (byte)0);
         return Task.CompletedTask;
     }
 
     public Task RemoveSubscriberAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _subscribers.TryRemove((clientAppId, transmissionId), out _);
+        Drop("Subscriber", _subscribers, (clientAppId, transmissionId));
         return Task.CompletedTask;
     }
 
@@ -144,7 +156,8 @@ public partial class DataManager : BaseAgentPlugin, IDataManager
     public Task PersistCurrentNotificationStateAsync(ClientAppId clientAppId, TransmissionStatus transmissionStatus, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _currentStates[(clientAppId, transmissionStatus.Id)] = transmissionStatus with { NotificationTime = transmissionStatus.NotificationTime ?? DateTimeOffset.UtcNow };
+        Keep("CurrentState", _currentStates, (clientAppId, transmissionStatus.Id),
+            transmissionStatus with { NotificationTime = transmissionStatus.NotificationTime ?? DateTimeOffset.UtcNow });
         return Task.CompletedTask;
     }
 
@@ -157,7 +170,44 @@ public partial class DataManager : BaseAgentPlugin, IDataManager
     public Task PersistNotifiedStateAsync(ClientAppId clientAppId, TransmissionStatus transmissionStatus, CancellationToken ct)
     {
         ct.ThrowIfCancellationRequested();
-        _notifiedStates[(clientAppId, transmissionStatus.Id)] = transmissionStatus.State;
+        Keep("NotifiedState", _notifiedStates, (clientAppId, transmissionStatus.Id), transmissionStatus.State);
         return Task.CompletedTask;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            _store.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Sets the record in memory and in the store, under one lock so that both hold the last change.
+    /// </summary>
+    private void Keep<TKey, TValue>(string kind, ConcurrentDictionary<TKey, TValue> records, TKey key, TValue value)
+    {
+        lock (_store)
+        {
+            records[key] = value;
+            _store.Put(kind, key, (key, value));
+        }
+    }
+
+    private bool Drop<TKey, TValue>(string kind, ConcurrentDictionary<TKey, TValue> records, TKey key)
+    {
+        lock (_store)
+        {
+            _store.Delete(kind, key);
+            return records.TryRemove(key, out _);
+        }
+    }
+
+    private void Load<TKey, TValue>(string kind, ConcurrentDictionary<TKey, TValue> records)
+    {
+        foreach (var (key, value) in _store.Read<(TKey, TValue)>(kind))
+        {
+            records[key] = value;
+        }
     }
 }

@@ -6,16 +6,20 @@ namespace Torritix.DTM.Pipeline.Tests;
 
 /// <summary>
 /// Runs the agent on the pipeline's plugin assemblies (from the test's folder) until it has started them; the
-/// persistent store goes to a folder of the test's own.
+/// persistent store goes to a folder of the test's own, or to the one given (which the test then deletes).
 /// </summary>
 public sealed class PipelineAgent : IDisposable
 {
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
     private readonly Thread _thread;
+    private readonly bool _ownsDataFolder;
 
     public PipelineAgent(params string[] pluginAssemblies)
+        : this(Directory.CreateTempSubdirectory("pipeline-tests").FullName, pluginAssemblies) => _ownsDataFolder = true;
+
+    public PipelineAgent(string dataFolder, string[] pluginAssemblies)
     {
-        DataFolder = Directory.CreateTempSubdirectory("pipeline-tests").FullName;
+        DataFolder = dataFolder;
         Environment.SetEnvironmentVariable("TORRITIX_TECHHUB_DATA", DataFolder);
         Agent = new Agent(new UnifiedAgentConfig(Guid.NewGuid(), Guid.NewGuid())
         {
@@ -43,7 +47,10 @@ public sealed class PipelineAgent : IDisposable
         Agent.StopAgent();
         _thread.Join(Timeout);
         Agent.Dispose();
-        Directory.Delete(DataFolder, true);
+        if (_ownsDataFolder)
+        {
+            Directory.Delete(DataFolder, true);
+        }
     }
 }
 
