@@ -63,7 +63,10 @@ namespace ClusterHost
         public VirtualKey GetVirtualKey(Keys key) =>
             ToKvm.TryGetValue(key & Keys.KeyCode, out var kvm) ? kvm : VirtualKey.InvalidKey;
 
-        public Keys GetKeys(VirtualKey key) =>
+        /// <summary>The Windows key of a virtual key; Keys.None when it has none.</summary>
+        public Keys ToWinKey(VirtualKey key) =>
             ToWin.TryGetValue(key, out var win) ? win : Keys.None;
+
+        public Keys GetKeys(VirtualKey key) => ToWinKey(key);
     }
 }

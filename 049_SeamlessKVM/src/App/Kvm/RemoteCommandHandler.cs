@@ -250,7 +250,7 @@ namespace App.Kvm
         {
             if (_cluster.IsActive() == false)
                 return;
-            var winKey = _keyMapper.GetKeys(keyboardCmd.VkCode);
+            var winKey = _keyMapper.ToWinKey(keyboardCmd.VkCode);
             if (winKey == Keys.None)
             {
                 Logger2.Error($"Failed to map kvm key to win key kvmKey={keyboardCmd.VkCode}");
@@ -268,7 +268,7 @@ namespace App.Kvm
         {
             if (_cluster.IsActive() == false)
                 return;
-            var winKey = _keyMapper.GetKeys(keyboardCmd.VkCode);
+            var winKey = _keyMapper.ToWinKey(keyboardCmd.VkCode);
             if (winKey == Keys.None)
             {
                 Logger2.Error($"Failed to map kvm key to win key kvmKey={keyboardCmd.VkCode}");
