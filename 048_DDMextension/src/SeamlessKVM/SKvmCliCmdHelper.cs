@@ -14,7 +14,7 @@ namespace DDMextension.SeamlessKVM
     /// </summary>
     class SKvmCliCmdHelper
     {
-        private const String SHARE_MOUSE_SERVICE = "SOLTARIXNetworkKVMService";
+        private const String SHARE_MOUSE_SERVICE = App.Kvm.ServiceNames.SHARE_MOUSE_SERVICE;
 
         private static string HostGuid = "{F4A7452D-5694-4036-857B-390501B2BC1B}";
         private static string IdentityGuid = "{811721C9-414B-4A3D-8982-416D81BA5200}";
