@@ -18,7 +18,8 @@ namespace ShareMouseUtility
 
         /// <summary>
         /// Throws when this process runs from outside the recorded install folder and outside the
-        /// given extra root; does nothing when no install folder is recorded.
+        /// given folder (a helper's own install folder, which the service starts it from); does
+        /// nothing when no install folder is recorded.
         /// </summary>
         public static void CheckInstallPath(string allowedRoot)
         {

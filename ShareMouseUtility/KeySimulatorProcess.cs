@@ -12,7 +12,8 @@ namespace ShareMouseUtility
     /// </summary>
     public class KeySimulatorProcess
     {
-        public const string LogonHelper = "ReceiveKMEventWinLogon";
+        /// <summary>The logon helper (037), by the name the display manager's pipe client looks it up by.</summary>
+        public const string LogonHelper = "5B00B2D3-3273-4627-ACA2-315CD52896B3_SysWinLogon";
         public const string DesktopHelper = "ShareMouse";
         public const string DisplayManager = "DDM";
 
@@ -65,11 +66,16 @@ namespace ShareMouseUtility
             }
         }
 
-        /// <summary>Starts the input helper in a session whose user just logged on or unlocked.</summary>
+        /// <summary>
+        /// Starts the input helper in a session whose user just logged on or unlocked, and the logon
+        /// helper on that user's desktop with "TRUE", which shows the boot notice (when network KVM
+        /// is on) and ends by itself.
+        /// </summary>
         public void StartSoltarixNkvmAndNotice(int sessionId)
         {
-            Log.Debug($"KeySimulatorProcess: network KVM helper for session {sessionId}");
+            Log.Debug($"KeySimulatorProcess: network KVM helper and notice for session {sessionId}");
             StartDesktopAt(sessionId);
+            Launch(LogonHelperPath, sessionId, UserDesktop, "TRUE");
         }
 
         private void StartLogonAt(int sessionId)
@@ -77,7 +83,7 @@ namespace ShareMouseUtility
             lock (_lock)
             {
                 if (IsRunning(_logon)) return;
-                _logon = Launch(Path.Combine($@"C:\{Constant.BinaryPackageFolder}", LogonHelper + ".exe"), sessionId, LogonDesktop);
+                _logon = Launch(LogonHelperPath, sessionId, LogonDesktop);
             }
         }
 
@@ -89,6 +95,8 @@ namespace ShareMouseUtility
                 _desktop = Launch(Path.Combine(AppContext.BaseDirectory, DesktopHelper + ".exe"), sessionId, UserDesktop);
             }
         }
+
+        private static string LogonHelperPath => Path.Combine($@"C:\{Constant.BinaryPackageFolder}", LogonHelper + ".exe");
 
         private static bool IsRunning(Process process)
         {
@@ -120,8 +128,8 @@ namespace ShareMouseUtility
             }
         }
 
-        /// <summary>Runs an executable with a copy of this process's token in the given session and desktop.</summary>
-        private static Process Launch(string exePath, int sessionId, string desktop)
+        /// <summary>Runs an executable, with the given arguments, with a copy of this process's token in the given session and desktop.</summary>
+        private static Process Launch(string exePath, int sessionId, string desktop, string arguments = null)
         {
             if (!File.Exists(exePath))
             {
@@ -140,7 +148,8 @@ namespace ShareMouseUtility
                     throw new Win32Exception(Marshal.GetLastWin32Error());
 
                 var startup = new STARTUPINFO { cb = Marshal.SizeOf<STARTUPINFO>(), lpDesktop = desktop };
-                if (!CreateProcessAsUser(primary, exePath, null, 0, 0, false, CREATE_NO_WINDOW, 0,
+                var commandLine = arguments == null ? null : $"\"{exePath}\" {arguments}";
+                if (!CreateProcessAsUser(primary, exePath, commandLine, 0, 0, false, CREATE_NO_WINDOW, 0,
                         Path.GetDirectoryName(exePath), ref startup, out var info))
                     throw new Win32Exception(Marshal.GetLastWin32Error());
                 CloseHandle(info.hThread);

@@ -6,6 +6,7 @@ using Microsoft.Win32;
 using SeamlessKVM;
 using ShareMouseUtility;
 using ShareMouseUtility.KVM;
+using ShareMouseUtility.Pipe;
 using ShareMouseUtility.Security;
 using System;
 using System.Diagnostics;
@@ -47,7 +48,7 @@ namespace ReceiveKMEventWinLogon
             ProgramDataHandler.CheckProgramPth();
 
             // Application should start from its installation path,
-            BinaryCheckHelper.CheckInstallPath("TorritixDisplayManagerNetworkKVMService\\ReceiveKMEventWinLogon");
+            BinaryCheckHelper.CheckInstallPath($@"C:\{Constant.BinaryPackageFolder}");
 
             // Security check: Check the authenticiy of this process, only for offical release
             if (BinaryCheckHelper.CheckOfficialRelease())
@@ -148,7 +149,7 @@ namespace ReceiveKMEventWinLogon
             LogHelper.InitLogger("ReceiveKMEventWinLogon");
             _skvmKeyManagement = new SKvmKeyManagement(_skvmLogonControlHandler);
             _mouseHandler = new MouseHandler(_skvmKeyManagement);
-            _mouseHandler.Start("YOUR-SERVICE-KEY-GUID"); // use service key.
+            _mouseHandler.Start(PipeNames.LOGON); // use service key.
             // Subscribing before _skvmKeyManagement.Start matters. Start renews at once when the
             // stored expiry is missing or past, and the mouse handler must receive that first
             // Renewed.

@@ -1,4 +1,5 @@
 using ReceiveKMEventWinLogon;
+using ShareMouseUtility;
 using Xunit;
 
 namespace ReceiveKMEventWinLogon.Tests
@@ -15,6 +16,14 @@ namespace ReceiveKMEventWinLogon.Tests
         public void TheFirstArgumentTrueSelectsTheNoticeRun(string[] args, bool noticeOnly)
         {
             Assert.Equal(noticeOnly, StartArguments.IsNoticeOnly(args));
+        }
+
+        // The service starts the file that this project builds, under the name that the display
+        // manager's pipe client looks the logon helper up by.
+        [Fact]
+        public void TheServiceStartsTheLogonHelperByItsBuiltName()
+        {
+            Assert.Equal(KeySimulatorProcess.LogonHelper, typeof(StartArguments).Assembly.GetName().Name);
         }
     }
 }

@@ -48,6 +48,8 @@ public class ClusterSshTests : IDisposable
         public readonly Cluster Cluster;
         /// <summary>The requests that reach this host over its cluster links, heartbeats left out.</summary>
         public readonly BlockingCollection<BaseClusterCommand> Received = new();
+        /// <summary>What the command handler hands the service's helper to inject.</summary>
+        public readonly BlockingCollection<object[]> Injected = new();
         public bool Running;
 
         public Host(string clientId, int port, int writePort)
@@ -79,8 +81,8 @@ public class ClusterSshTests : IDisposable
                 };
                 a["ExchangeClusterCommand"] = args => Connections.SendAndWaitResponse((string)args[0], (BaseClusterCommand)args[1]);
                 // As the cluster controller does: a linked client trades keys, the link's key
-                // requests are answered by the command handler and the others go to the host, and
-                // the connection manager lists and starts the link.
+                // requests are answered by the command handler, keystrokes pass through it and all
+                // go to the host, and the connection manager lists and starts the link.
                 a["UpdateClientStatus"] = args =>
                 {
                     security.SetRemoteState((string)args[0], (bool)args[2]);
@@ -95,6 +97,7 @@ public class ClusterSshTests : IDisposable
                     {
                         if (cmd.Type is BaseClusterCommand.Types.Type.SshCopyId or BaseClusterCommand.Types.Type.SshKeyScan)
                             return Commands.HandleCommand(cmd, localEp, remoteEp);
+                        if (cmd.Type == BaseClusterCommand.Types.Type.Keyboard) Commands.HandleCommand(cmd, localEp, remoteEp);
                         if (cmd.Type != BaseClusterCommand.Types.Type.Alive) Received.Add(cmd);
                         return null;
                     };
@@ -104,7 +107,8 @@ public class ClusterSshTests : IDisposable
             });
             Security = security = new SecurityManager(Core, Fake.Create<ISKvmSystemManager>(), settings);
             Connections = new RemoteConnectionManager(Core, new RemoteConnectionManager.SshStreamConnector(), new ClusterJoinHandler());
-            Commands = new RemoteCommandHandler(Core, cluster, Connections, null, null, null, security, null, Fake.Create<ISKvmSystemManager>());
+            var service = Fake.Create<SeamlessKVM.Service.IShareMouseServiceConnection>(a => a["Send"] = args => { Injected.Add(args); return null; });
+            Commands = new RemoteCommandHandler(Core, cluster, Connections, null, null, null, security, service, Fake.Create<ISKvmSystemManager>());
         }
 
         /// <summary>
@@ -202,6 +206,9 @@ public class ClusterSshTests : IDisposable
         Assert.True(_a.Connections.Exist(_b.ClientId) && _b.Connections.Exist(_a.ClientId));
         _a.Connections.Send(_b.ClientId, CommandFactory.CreateKeyboard(_b.Cluster.ClusterId, CommandKeyboard.Types.SubType.Keydown, VirtualKey.AnsiA));
         Assert.Equal(VirtualKey.AnsiA, Next(_b).Keyboard.VkCode);
+        // B, the active host, hands the key to its service connection as the Windows key A.
+        Assert.True(_b.Injected.TryTake(out var injected));
+        Assert.Equal(65, Convert.ToInt32(injected[1]));
         _b.Connections.Send(_a.ClientId, CommandFactory.CreateLeave(_b.Cluster.ClusterId, _b.ClientId));
         Assert.Equal(_b.ClientId, Next(_a).Leave.LeaveClientId);
     }

@@ -11,9 +11,10 @@ using ShareMouseUtility.Pipe;
 namespace AuthHandlers
 {
     /// <summary>
-    /// The service link over the desktop pipe. Commands use the pipe's "action,dx,dy,specific"
-    /// layout with the mouse event flags as actions (1 move, 2/4 left, 8/16 right, 32/64 middle,
-    /// 2048 wheel, 32768 absolute), key actions 65280 down and 65282 up, and two redirect actions.
+    /// The service links over the desktop pipe (the input helper) and the logon pipe (the logon
+    /// helper, which renews the keys). Commands use the pipe's "action,dx,dy,specific" layout with
+    /// the mouse event flags as actions (1 move, 2/4 left, 8/16 right, 32/64 middle, 2048 wheel,
+    /// 32768 absolute), key actions 65280 down and 65282 up, and two redirect actions.
     /// </summary>
     internal class ShareMouseServiceConnection : IShareMouseServiceConnection
     {
@@ -27,6 +28,7 @@ namespace AuthHandlers
         private readonly ServiceWatcher _watcher = new ServiceWatcher();
         private readonly object _lock = new object();
         private ServicePipeManager _pipe;
+        private ServicePipeManager _logonPipe;
 
         public ShareMouseServiceConnection(ClusterController core, KeyboardInputHandler keyboardHandler, BoundaryBase mouseHandler, IHotkeyHandler hotkeyHandler)
         {
@@ -43,8 +45,11 @@ namespace AuthHandlers
                 {
                     _pipe = new ServicePipeManager(_core, PipeNames.DESKTOP, _dispatcher);
                     _pipe.ErrorRestart += OnErrorRestart;
+                    _logonPipe = new ServicePipeManager(_core, PipeNames.LOGON, _dispatcher);
+                    _logonPipe.ErrorRestart += OnErrorRestart;
                 }
                 _pipe.Start();
+                _logonPipe.Start();
             }
             _watcher.CheckServiceStatus();
         }
@@ -54,13 +59,14 @@ namespace AuthHandlers
             lock (_lock)
             {
                 _pipe?.Stop();
+                _logonPipe?.Stop();
             }
         }
 
         public SKvmServiceStatusForUi GetStatus() => _watcher.ServiceStatus;
 
-        /// <summary>Tells the helper when the authentication keys expire.</summary>
-        public void RenewKeys(DateTime expiry) => _pipe?.SendTimedCommand(ACTION_KEY_EXPIRY, expiry);
+        /// <summary>Tells the logon helper, whose key management renews the keys, when they expire.</summary>
+        public void RenewKeys(DateTime expiry) => _logonPipe?.SendTimedCommand(ACTION_KEY_EXPIRY, expiry);
 
         public void Send(CommandKeyboard cmd, Keys key)
         {
