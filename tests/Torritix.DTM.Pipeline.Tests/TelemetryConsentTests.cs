@@ -13,8 +13,10 @@ public class TelemetryConsentTests
         using var changed = new ManualResetEventSlim();
         var plugin = new TelemetryConsent(null, () =>
         {
+            // The value is taken before the test is told, so the first read never sees the change.
+            bool value = Volatile.Read(ref stored);
             read.Set();
-            return Volatile.Read(ref stored);
+            return value;
         });
         plugin.TelemetryConsentChanged += (_, _) => changed.Set();
         plugin.OnStartPlugin();
