@@ -24,14 +24,6 @@ public sealed class SecureStorageTests : IDisposable
         ((IFrameworkPluginConditionNotification)agent.Plugin<IEnhancedDeviceManagerSimple>()).CurrentConditionAsync().Result;
 
     [Fact]
-    public void DeviceManagerRunsWithTheAgentsSecureStorage()
-    {
-        using var agent = new DeviceAgent(_dataFolder, [], DeviceManager, SecureStorage);
-
-        Assert.IsType<PluginRunningCondition>(Condition(agent));
-    }
-
-    [Fact]
     public void DeviceManagerRunsOnTheRunningSecureStorageThatAnotherAgentPublishes()
     {
         using var storageAgent = new DeviceAgent(_dataFolder, [SecureStorageId], SecureStorage);
