@@ -7,11 +7,55 @@ using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 namespace Torritix.TechHub.Plugins.SystemNotification.Providers;
 
 /// <summary>
+/// A provider that listens on the shared message window, which is registered for its notification while it is active.
+/// </summary>
+internal abstract class WindowNotificationProvider<T> : BaseEventNotificationProvider<T> where T : class
+{
+    private IntPtr _notification;
+
+    /// <summary>
+    /// Registers the window for the notification: its handle, or zero where that failed.
+    /// </summary>
+    protected abstract IntPtr Register(IntPtr window);
+
+    protected abstract void Unregister(IntPtr notification);
+
+    internal abstract void OnMessageReceived(object sender, Win32MessageArgument msg);
+
+    public override void Activate()
+    {
+        lock (Win32EventCore.Instance.Sync)
+        {
+            IntPtr window = Win32EventCore.Instance.Handle;
+            Win32EventCore.Instance.OnWin32MessagesReceived += OnMessageReceived;
+            _notification = Register(window);
+            if (_notification == IntPtr.Zero)
+            {
+                Shared.Log.Error($"{GetType().Name}: notification registration failed, error {Marshal.GetLastPInvokeError()}");
+            }
+        }
+    }
+
+    public override void Deactivate()
+    {
+        lock (Win32EventCore.Instance.Sync)
+        {
+            Win32EventCore.Instance.OnWin32MessagesReceived -= OnMessageReceived;
+            if (_notification != IntPtr.Zero)
+            {
+                Unregister(_notification);
+                _notification = IntPtr.Zero;
+            }
+        }
+    }
+}
+
+/// <summary>
 /// Device interfaces that arrive or leave: WM_DEVICECHANGE on the shared message window, registered for every
 /// device interface class; the listeners' user arguments pick the classes and names they want.
 /// </summary>
 [DefaultProvider]
-internal class DeviceChangeProvider : BaseEventNotificationProvider<DeviceChangeEvent>
+internal class DeviceChangeProvider : WindowNotificationProvider<DeviceChangeEvent>
 {
     private const uint WM_DEVICECHANGE = 0x0219;
     private const uint DBT_DEVICEARRIVAL = 0x8000;
@@ -26,50 +70,28 @@ internal class DeviceChangeProvider : BaseEventNotificationProvider<DeviceChange
     private const int NameOffset = 28;
     private const int FilterSize = 32;
 
-    private IntPtr _notification;
-
-    public override void Activate()
+    protected override IntPtr Register(IntPtr window)
     {
-        lock (Win32EventCore.Instance.Sync)
+        IntPtr filter = Marshal.AllocHGlobal(FilterSize);
+        try
         {
-            IntPtr window = Win32EventCore.Instance.Handle;
-            Win32EventCore.Instance.OnWin32MessagesReceived += OnMessageReceived;
-            IntPtr filter = Marshal.AllocHGlobal(FilterSize);
-            try
-            {
-                Marshal.Copy(new byte[FilterSize], 0, filter, FilterSize);
-                Marshal.WriteInt32(filter, 0, FilterSize);
-                Marshal.WriteInt32(filter, 4, DBT_DEVTYP_DEVICEINTERFACE);
-                _notification = RegisterDeviceNotification(window, filter, DEVICE_NOTIFY_ALL_INTERFACE_CLASSES);
-                if (_notification == IntPtr.Zero)
-                {
-                    Shared.Log.Error($"{nameof(DeviceChangeProvider)}: device notification registration failed, error {Marshal.GetLastPInvokeError()}");
-                }
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(filter);
-            }
+            Marshal.Copy(new byte[FilterSize], 0, filter, FilterSize);
+            Marshal.WriteInt32(filter, 0, FilterSize);
+            Marshal.WriteInt32(filter, 4, DBT_DEVTYP_DEVICEINTERFACE);
+            return RegisterDeviceNotification(window, filter, DEVICE_NOTIFY_ALL_INTERFACE_CLASSES);
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(filter);
         }
     }
 
-    public override void Deactivate()
-    {
-        lock (Win32EventCore.Instance.Sync)
-        {
-            Win32EventCore.Instance.OnWin32MessagesReceived -= OnMessageReceived;
-            if (_notification != IntPtr.Zero)
-            {
-                UnregisterDeviceNotification(_notification);
-                _notification = IntPtr.Zero;
-            }
-        }
-    }
+    protected override void Unregister(IntPtr notification) => UnregisterDeviceNotification(notification);
 
     /// <summary>
     /// Turns the arrival or removal of a device interface into an event; other device messages are ignored.
     /// </summary>
-    internal void OnMessageReceived(object sender, Win32MessageArgument msg)
+    internal override void OnMessageReceived(object sender, Win32MessageArgument msg)
     {
         DeviceChangeEvent.EventType type = msg.WParam switch
         {
@@ -107,7 +129,7 @@ internal class DeviceChangeProvider : BaseEventNotificationProvider<DeviceChange
 /// one; a resume that the user starts follows it as a resume.
 /// </summary>
 [DefaultProvider]
-internal class SuspendResumeNotificationProvider : BaseEventNotificationProvider<SuspendResumeNotificationEvent>
+internal class SuspendResumeNotificationProvider : WindowNotificationProvider<SuspendResumeNotificationEvent>
 {
     private const uint WM_POWERBROADCAST = 0x0218;
     private const uint PBT_APMSUSPEND = 0x4;
@@ -115,36 +137,11 @@ internal class SuspendResumeNotificationProvider : BaseEventNotificationProvider
     private const uint PBT_APMRESUMEAUTOMATIC = 0x12;
     private const uint DEVICE_NOTIFY_WINDOW_HANDLE = 0;
 
-    private IntPtr _notification;
+    protected override IntPtr Register(IntPtr window) => RegisterSuspendResumeNotification(window, DEVICE_NOTIFY_WINDOW_HANDLE);
 
-    public override void Activate()
-    {
-        lock (Win32EventCore.Instance.Sync)
-        {
-            IntPtr window = Win32EventCore.Instance.Handle;
-            Win32EventCore.Instance.OnWin32MessagesReceived += OnMessageReceived;
-            _notification = RegisterSuspendResumeNotification(window, DEVICE_NOTIFY_WINDOW_HANDLE);
-            if (_notification == IntPtr.Zero)
-            {
-                Shared.Log.Error($"{nameof(SuspendResumeNotificationProvider)}: suspend/resume registration failed, error {Marshal.GetLastPInvokeError()}");
-            }
-        }
-    }
+    protected override void Unregister(IntPtr notification) => UnregisterSuspendResumeNotification(notification);
 
-    public override void Deactivate()
-    {
-        lock (Win32EventCore.Instance.Sync)
-        {
-            Win32EventCore.Instance.OnWin32MessagesReceived -= OnMessageReceived;
-            if (_notification != IntPtr.Zero)
-            {
-                UnregisterSuspendResumeNotification(_notification);
-                _notification = IntPtr.Zero;
-            }
-        }
-    }
-
-    internal void OnMessageReceived(object sender, Win32MessageArgument msg)
+    internal override void OnMessageReceived(object sender, Win32MessageArgument msg)
     {
         SuspendResumeNotificationEvent.SuspendResumeType? type = msg.WParam switch
         {
