@@ -25,11 +25,14 @@ namespace SOLTARIX.UI.Plugin.AirAudioPlugin
 
         private readonly IPluginManager _pluginManager;
 
+        private readonly DeviceFollower _follower;
+
         public AirAudioPlugin(IPluginManager pluginManager, IConsole console)
         {
             _pluginManager = pluginManager;
             _console = console;
             _log = console.CreateLog("AirAudio");
+            _follower = new DeviceFollower(_log, () => ViewModel?.CurrentDeviceInfo?.ID, device => ViewModel.SetCurrentDevice(device), () => ViewModel.OnGoBackClicked());
         }
 
         internal static AirAudioViewModel ViewModel { get; private set; }
@@ -42,6 +45,7 @@ namespace SOLTARIX.UI.Plugin.AirAudioPlugin
         {
             ViewModel ??= new AirAudioViewModel(_log, _console);
             SoltarixCommonHelper.DeviceManagerSA ??= _pluginManager.FindPluginByType<IDeviceManagerSA>();
+            _follower.Start(SoltarixCommonHelper.DeviceManagerSA);
             try
             {
                 ViewModel.SetCurrentDevice(DeviceLookup.Find(SoltarixCommonHelper.DeviceManagerSA, pluginParameter, "AirAudio"));
@@ -51,6 +55,8 @@ namespace SOLTARIX.UI.Plugin.AirAudioPlugin
                 _log?.Error(e, $"[{nameof(AirAudioPlugin)}] {nameof(OnShown)} ... failed: {e.Message}");
             }
         }
+
+        public void OnDeactivated() => _follower.Stop();
     }
 
     /// <summary>

@@ -22,11 +22,14 @@ namespace SOLTARIX.UI.Plugin.HeadsetPlugin
 
         private readonly IPluginManager _pluginManager;
 
+        private readonly DeviceFollower _follower;
+
         public HeadsetPlugin(IPluginManager pluginManager, IConsole console)
         {
             _pluginManager = pluginManager;
             _console = console;
             _log = console.CreateLog("Headset");
+            _follower = new DeviceFollower(_log, () => ViewModel?.CurrentDeviceInfo?.ID, device => ViewModel.SetCurrentDevice(device), () => ViewModel.OnGoBackClicked());
         }
 
         internal static HeadsetViewModel ViewModel { get; private set; }
@@ -39,6 +42,7 @@ namespace SOLTARIX.UI.Plugin.HeadsetPlugin
         {
             ViewModel ??= new HeadsetViewModel(_log, _console);
             SoltarixCommonHelper.DeviceManagerSA ??= _pluginManager.FindPluginByType<IDeviceManagerSA>();
+            _follower.Start(SoltarixCommonHelper.DeviceManagerSA);
             try
             {
                 ViewModel.SetCurrentDevice(DeviceLookup.Find(SoltarixCommonHelper.DeviceManagerSA, pluginParameter, "Headset"));
@@ -48,6 +52,8 @@ namespace SOLTARIX.UI.Plugin.HeadsetPlugin
                 _log?.Error(e, $"[{nameof(HeadsetPlugin)}] {nameof(OnShown)} ... failed: {e.Message}");
             }
         }
+
+        public void OnDeactivated() => _follower.Stop();
     }
 
     /// <summary>

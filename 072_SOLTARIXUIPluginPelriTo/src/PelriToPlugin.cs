@@ -28,11 +28,14 @@ namespace SOLTARIX.UI.Plugin.PelriTo
 
         private readonly IPluginManager _pluginManager;
 
+        private readonly DeviceFollower _follower;
+
         public PelriToPlugin(IPluginManager pluginManager, IConsole console)
         {
             _pluginManager = pluginManager;
             Console = console;
             _log = console.CreateLog("PelriTo");
+            _follower = new DeviceFollower(_log, () => ViewModel?.CurrentDeviceInfo?.ID, device => ViewModel.SetCurrentDevice(device), () => ViewModel.OnGoBackClicked());
         }
 
         internal static IConsole Console { get; private set; }
@@ -47,6 +50,7 @@ namespace SOLTARIX.UI.Plugin.PelriTo
         {
             ViewModel ??= new PelriToViewModel(_log, Console);
             SoltarixCommonHelper.DeviceManagerSA ??= _pluginManager.FindPluginByType<IDeviceManagerSA>();
+            _follower.Start(SoltarixCommonHelper.DeviceManagerSA);
             try
             {
                 ViewModel.SetCurrentDevice(DeviceLookup.Find(SoltarixCommonHelper.DeviceManagerSA, pluginParameter, "Mouse") ?? DeviceLookup.Find(SoltarixCommonHelper.DeviceManagerSA, pluginParameter, "Keyboard"));
@@ -56,6 +60,8 @@ namespace SOLTARIX.UI.Plugin.PelriTo
                 _log?.Error(e, $"[{nameof(PelriToPlugin)}] {nameof(OnShown)} ... failed: {e.Message}");
             }
         }
+
+        public void OnDeactivated() => _follower.Stop();
     }
 
     /// <summary>

@@ -265,16 +265,27 @@ public partial class DongleViewModel : PeripheralViewModel
     }
 
     /// <summary>
-    /// Asks before unpairing the paired devices; on yes each is unpaired from the dongle through its
-    /// earbuds commodity (UnPair).
+    /// Asks before unpairing the paired devices; on yes they are unpaired.
     /// </summary>
     public void ShowUnpairModalDialog()
     {
         if (ShowDialog(new ConfirmModalDialog("Unpair", "Unpair the devices from this receiver?")) == true)
         {
-            foreach (PairedDevice paired in PairedDevices.ToList())
+            UnpairPairedDevices();
+        }
+    }
+
+    /// <summary>
+    /// Unpairs each paired device from the dongle through its own commodity's UnPair: earbuds through
+    /// the earbuds commodity, a headset through the headset commodity.
+    /// </summary>
+    public void UnpairPairedDevices()
+    {
+        foreach (PairedDevice paired in PairedDevices.ToList())
+        {
+            if (!OnDevice<IAirAudioCommodity>("TorritixPeripheral.AirAudio", paired.Id, earbuds => earbuds.DeviceItems, earbuds => earbuds.DeviceItemsEx, earbuds => earbuds.UnPair = true))
             {
-                OnDevice<IAirAudioCommodity>("TorritixPeripheral.AirAudio", paired.Id, earbuds => earbuds.DeviceItems, earbuds => earbuds.DeviceItemsEx, earbuds => earbuds.UnPair = true);
+                OnDevice<IHeadsetCommodity>("TorritixPeripheral.Headset", paired.Id, headset => headset.DeviceItems, headset => headset.DeviceItemsEx, headset => headset.UnPair = true);
             }
         }
     }

@@ -1,6 +1,8 @@
 // Stand-in for the peripheral device service's broker object (a Windows COM server that can't be
 // had here). The broker's ConnectionHelper creates it by its ProgId where COM is not available.
 using System.Runtime.InteropServices;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace DeviceService.Stub;
 
@@ -48,7 +50,95 @@ public class BrokerService : StandInObject
             ["firmwareVersion"] = 1u,
             ["logicalDevices"] = new List<object>(),
         };
+        // The device does what the broker asks of it: the earbuds' gesture actions, unpairing from a dongle.
+        device.Method("setGestureControlAssignedAction", args => SetGesture(device, JsonNode.Parse((byte[])args[0])));
+        device.Method("resetGestureControlActions", args => ResetGestures(device, null));
+        device.Method("resetGestureControlActionsLeft", args => ResetGestures(device, 0));
+        device.Method("resetGestureControlActionsRight", args => ResetGestures(device, 1));
+        device.Method("UnPair", args => UnPair(device, (string)args[0]));
         return device;
+    }
+
+    /// <summary>
+    /// A gesture's action ({ Earbud, Gesture, Action }) takes the place of the one assigned to its
+    /// earbud's gesture in the list that getGestureControlAssignedActions reads.
+    /// </summary>
+    private static object SetGesture(StandInObject device, JsonNode action)
+    {
+        return ChangeGestures(device, assigned =>
+        {
+            int index = assigned.ToList().FindIndex(a => (int?)a["Earbud"] == (int?)action["Earbud"] && (string)a["Gesture"] == (string)action["Gesture"]);
+            if (index < 0)
+            {
+                assigned.Add(action);
+            }
+            else
+            {
+                assigned[index] = action;
+            }
+        });
+    }
+
+    /// <summary>
+    /// The gestures of the earbud (0 left, 1 right; all where null) take their defaults again: the
+    /// earbuds' supported actions.
+    /// </summary>
+    private static object ResetGestures(StandInObject device, int? earbud)
+    {
+        bool OfEarbud(JsonNode action) => earbud == null || (int?)action["Earbud"] == earbud;
+        return ChangeGestures(device, assigned =>
+        {
+            foreach (JsonNode action in assigned.Where(OfEarbud).ToList())
+            {
+                assigned.Remove(action);
+            }
+            foreach (JsonNode standard in Actions(device, "gestureControlSupportedActions").Where(OfEarbud))
+            {
+                assigned.Add(standard.DeepClone());
+            }
+        });
+    }
+
+    private static JsonArray Actions(StandInObject device, string name) => (JsonArray)JsonNode.Parse((byte[])device[name] ?? "[]"u8.ToArray());
+
+    private static object ChangeGestures(StandInObject device, Action<JsonArray> change)
+    {
+        byte[] list;
+        lock (device)
+        {
+            JsonArray assigned = Actions(device, "gestureControlAssignedActions");
+            change(assigned);
+            list = JsonSerializer.SerializeToUtf8Bytes(assigned);
+            device["gestureControlAssignedActions"] = list;
+        }
+        device.Raise("gestureControlAssignedActionChanged", list);
+        return null;
+    }
+
+    /// <summary>
+    /// Unpairs the logical device of the id from the dongle: it leaves the dongle's logical devices
+    /// (logicalDeviceRemoved) and the paired count drops (pairedDeviceCountChanged). False where it is
+    /// not paired to the dongle.
+    /// </summary>
+    private static bool UnPair(StandInObject dongle, string logicalDeviceId)
+    {
+        var list = (List<object>)dongle["logicalDevices"];
+        StandInObject paired;
+        lock (list)
+        {
+            paired = list.OfType<StandInObject>().FirstOrDefault(d => Guid.Parse((string)d["id"]) == Guid.Parse(logicalDeviceId));
+            list.Remove(paired);
+        }
+        if (paired == null)
+        {
+            return false;
+        }
+        dongle.Raise("logicalDeviceRemoved", (string)paired["id"]);
+        if (dongle["pairedDeviceCount"] is int count && count > 0)
+        {
+            dongle["pairedDeviceCount"] = count - 1;
+        }
+        return true;
     }
 
     public void AddPhysicalDevice(StandInObject physical)

@@ -72,6 +72,21 @@ public class DonglePageTests(DeviceServiceFixture fixture)
         vm.ChangeAudioSwitchAfterClickButton(5);
         Assert.Equal(new[] { false, true }, vm.PairedDevices.Select(d => d.IsAudioPlaybackDevice));
         Assert.Equal(Guid.Parse(ids[2]), Guid.Parse((string)dongle["activeRemoteDeviceId"]));
+        ((IConsolePagePlugin)_plugin).OnDeactivated();
+        fixture.Service.RemovePhysicalDevice(dongle);
+    }
+
+    [Fact]
+    public void UnpairingTakesThePairedHeadsetAndEarbudsOffTheDongle()
+    {
+        var (vm, dongle, ids) = ShowPage();
+
+        vm.UnpairPairedDevices();
+
+        ((IConsolePagePlugin)_plugin).OnShown(ids[0]);
+        Assert.Empty(vm.PairedDevices);
+        Assert.Equal(0, vm.GetPairedDeviceCount());
+        ((IConsolePagePlugin)_plugin).OnDeactivated();
         fixture.Service.RemovePhysicalDevice(dongle);
     }
 }

@@ -45,12 +45,13 @@ public class PeripheralPageTests(DeviceServiceFixture fixture)
     }
 
     [Fact]
-    public void HeadsetPageFindsItsHeadsetAndSetsTheBandGainOnIt()
+    public void HeadsetPageSetsTheBandGainOnItsHeadsetAndFollowsIt()
     {
         var headset = BrokerService.NewDevice((int)DeviceType.Headset, (int)DeviceInterfaceType.Usb, "Headset");
         headset["isPresetsSupported"] = true;
         headset["bandsGain2"] = -2;
-        string id = fixture.Add(BrokerService.NewDevice((int)DeviceType.PhysicalWired, (int)DeviceInterfaceType.Usb, "Headset receiver"), headset)[1];
+        var receiver = BrokerService.NewDevice((int)DeviceType.PhysicalWired, (int)DeviceInterfaceType.Usb, "Headset receiver");
+        string id = fixture.Add(receiver, headset)[1];
         SoltarixCommonHelper.DeviceManagerSA = null;
         var plugin = new HeadsetPlugin(fixture.Console, fixture.Console);
         ((IConsolePagePlugin)plugin).OnShown(id);
@@ -61,9 +62,13 @@ public class PeripheralPageTests(DeviceServiceFixture fixture)
 
         vm._deviceManager.SetBand2GainAsync(vm.CurrentDeviceInfo?.ID.ToString(), 3).Wait();
 
+        // The headset's change reaches the page that shows it; its removal sends the page back.
         Assert.Equal(3, headset["bandsGain2"]);
-        ((IConsolePagePlugin)plugin).OnShown(id);
         Assert.Equal(3, vm.DeviceInfoDTP.Band2Gain);
+        int homePageShown = fixture.Console.HomePageShown;
+        fixture.Service.RemoveLogicalDevice(receiver, headset);
+        Assert.Equal(homePageShown + 1, fixture.Console.HomePageShown);
+        ((IConsolePagePlugin)plugin).OnDeactivated();
     }
 
     [Fact]
@@ -74,18 +79,10 @@ public class PeripheralPageTests(DeviceServiceFixture fixture)
         var earbuds = BrokerService.NewDevice((int)DeviceType.SoftwareAirAudioAltadOohma, (int)DeviceInterfaceType.Software, "Earbuds");
         earbuds["gestureControlSupportedActions"] = defaults;
         earbuds["gestureControlAssignedActions"] = defaults;
-        earbuds.Method("setGestureControlAssignedAction", args =>
-        {
-            var action = JsonSerializer.Deserialize<GestureControlAssignedAction>((byte[])args[0]);
-            var actions = JsonSerializer.Deserialize<List<GestureControlAssignedAction>>((byte[])earbuds["gestureControlAssignedActions"]);
-            actions.RemoveAll(a => a.Earbud == action.Earbud && a.Gesture == action.Gesture);
-            earbuds["gestureControlAssignedActions"] = JsonSerializer.SerializeToUtf8Bytes(actions.Append(action));
-            return null;
-        });
-        earbuds.Method("resetGestureControlActionsRight", args => earbuds["gestureControlAssignedActions"] = defaults);
         string id = fixture.Add(BrokerService.NewDevice((int)DeviceType.PhysicalBluetoothAudio, (int)DeviceInterfaceType.Software, "Earbuds receiver"), earbuds)[1];
         SoltarixCommonHelper.DeviceManagerSA = null;
-        ((IConsolePagePlugin)new AirAudioPlugin(fixture.Console, fixture.Console)).OnShown(id);
+        var plugin = new AirAudioPlugin(fixture.Console, fixture.Console);
+        ((IConsolePagePlugin)plugin).OnShown(id);
         AirAudioViewModel vm = AirAudioPlugin.ViewModel;
         vm.SetEarbudControlsActions(1);
         Assert.Equal("Next track", vm.EarbudControlsActions.Single().SettingActionName);
@@ -100,5 +97,6 @@ public class PeripheralPageTests(DeviceServiceFixture fixture)
         vm.RestoreActionToDefault(true);
         Assert.Equal("Next track", vm.EarbudControlsActions.Single().SettingActionName);
         Assert.False(vm.IsResetToDefaultEnabled);
+        ((IConsolePagePlugin)plugin).OnDeactivated();
     }
 }
