@@ -50,6 +50,8 @@ public class ClusterSshTests : IDisposable
         public readonly BlockingCollection<BaseClusterCommand> Received = new();
         /// <summary>What the command handler hands the service's helper to inject.</summary>
         public readonly BlockingCollection<object[]> Injected = new();
+        /// <summary>The PIN actions that the engine pushes to its UI.</summary>
+        public readonly BlockingCollection<SKvmSecurityForUi> PinActions = new();
         public bool Running;
 
         public Host(string clientId, int port, int writePort)
@@ -80,6 +82,13 @@ public class ClusterSshTests : IDisposable
                     return null;
                 };
                 a["ExchangeClusterCommand"] = args => Connections.SendAndWaitResponse((string)args[0], (BaseClusterCommand)args[1]);
+                a["ApplySecurity"] = args =>
+                {
+                    var state = (SKvmSecurityForUi)args[0];
+                    if (state.Action is SKvmSecurityForUi.SecurityAction.ShowPinCode or SKvmSecurityForUi.SecurityAction.HidePinCode
+                        or SKvmSecurityForUi.SecurityAction.ForbidPinCode) PinActions.Add(state);
+                    return null;
+                };
                 // As the cluster controller does: a linked client trades keys, the link's key
                 // requests are answered by the command handler, keystrokes pass through it and all
                 // go to the host, and the connection manager lists and starts the link.
@@ -250,38 +259,63 @@ public class ClusterSshTests : IDisposable
         Assert.Equal("shared over sftp", text);
     }
 
+    private static SKvmSecurityForUi NextPinAction(Host host, SKvmSecurityForUi.SecurityAction action)
+    {
+        Assert.True(host.PinActions.TryTake(out var state, TimeSpan.FromSeconds(60)));
+        Assert.Equal(action, state.Action);
+        return state;
+    }
+
+    /// <summary>A, not trusted by B yet, signs in by password with no PIN; B makes one and shows it.</summary>
+    private string PinThatBShows()
+    {
+        _a.Security.ApplyKeyCredentials(SecurityControllerBase.USERNAME_MD, string.Empty);
+        Assert.IsType<ConnectAuthFailedException>(ConnectAToB(SetupType.MultipleDisplays, false));
+        var pin = NextPinAction(_b, SKvmSecurityForUi.SecurityAction.ShowPinCode).PinCode;
+        Assert.Matches("^[0-9]{6}$", pin);
+        return pin;
+    }
+
     /// <summary>
-    /// Two fresh hosts: B's PIN page shows a PIN, A signs in with it as the enter-PIN page hands it
-    /// on, and the join trades their keys and host keys; once the PIN page is closed, A joins again
-    /// with keys alone.
+    /// Two fresh hosts: B shows a PIN, A signs in with it as the enter-PIN page hands it on, B hides
+    /// it and the join trades their keys and host keys; then A joins again with keys alone.
     /// </summary>
     [Fact]
-    public void FreshHostsPairByPinThenJoinWithoutIt()
+    public void FreshHostsPairByThePinShownThenJoinWithoutIt()
     {
         StartB(SetupType.MultipleDisplays);
-        _b.Security.ApplyPairResponse("042917");
-        _a.Security.ApplyKeyCredentials(SecurityControllerBase.USERNAME_MD, "042917");
+        _a.Security.ApplyKeyCredentials(SecurityControllerBase.USERNAME_MD, PinThatBShows());
 
         Assert.Null(ConnectAToB(SetupType.MultipleDisplays, false));
+        NextPinAction(_b, SKvmSecurityForUi.SecurityAction.HidePinCode);
         Assert.Contains($"[127.0.0.1]:{_port} ssh-rsa", File.ReadAllText(Path.Combine(_b.UserFolder, "known_hosts")));
         Assert.Contains($"{{{_b.ClientId}}}", File.ReadAllText(Path.Combine(_a.SystemFolder, "authorized_keys")));
 
         _a.Connections.RemoveAll();
         _b.Connections.RemoveAll();
-        _b.Security.ApplyPairResponse(string.Empty);
         Assert.Null(ConnectAToB(SetupType.MultipleDisplays, true));
         Assert.True(_b.Connections.Exist(_a.ClientId));
     }
 
+    /// <summary>The PinCodeAttempt-th wrong PIN forbids logins for a while, the right PIN too.</summary>
     [Fact]
-    public void WrongPinIsRefused()
+    public void WrongPinsUpToTheLimitForbidLogins()
     {
         StartB(SetupType.MultipleDisplays);
-        _b.Security.ApplyPairResponse("042917");
-        _a.Security.ApplyKeyCredentials(SecurityControllerBase.USERNAME_MD, "042918");
+        var pin = PinThatBShows();
+        _a.Security.ApplyKeyCredentials(SecurityControllerBase.USERNAME_MD, ((int.Parse(pin) + 1) % 1000000).ToString("D6"));
 
+        for (int attempt = 1; attempt < SecurityManager.PinCodeAttempt; attempt++)
+            Assert.IsType<ConnectAuthFailedException>(ConnectAToB(SetupType.MultipleDisplays, false));
+        Assert.Empty(_b.PinActions);
+        Assert.IsType<ConnectAuthFailedException>(ConnectAToB(SetupType.MultipleDisplays, false));
+        var forbid = NextPinAction(_b, SKvmSecurityForUi.SecurityAction.ForbidPinCode);
+        Assert.InRange(forbid.AllowTime, DateTime.Now, DateTime.Now + SecurityManager.PinCodeForbidTime);
+
+        _a.Security.ApplyKeyCredentials(SecurityControllerBase.USERNAME_MD, pin);
         Assert.IsType<ConnectAuthFailedException>(ConnectAToB(SetupType.MultipleDisplays, false));
         Assert.False(_b.Cluster.IsClientExist(_a.ClientId));
+        Assert.Empty(_b.PinActions);
     }
 
     [Theory]

@@ -1,24 +1,33 @@
 using App.Kvm;
 using ClusterHost;
+using SeamlessKVM.Common;
 using SeamlessKVM.Common.Proto;
 using SeamlessKVM.Security;
 using SeamlessKVM.Utils;
 using System;
+using System.Security.Cryptography;
 
 namespace AuthHandlers
 {
     /// <summary>
     /// Security of the desktop's cluster engine. Trust rests on authorized client keys and known
-    /// host keys, as at the logon screen; a PIN pairs two PCs that don't trust each other yet: while
-    /// the PIN page shows a PIN, a multi-display login with it is accepted, and the PC that joins
-    /// then trades its key and host key with the other (SshCopyId, SshKeyScan), so that later links
-    /// sign in with keys alone.
+    /// host keys, as at the logon screen; a PIN pairs two PCs that don't trust each other yet: a
+    /// multi-display login by password, with no PIN shown, makes one and has the PIN page show it;
+    /// a login with it is then accepted, and the PC that joins trades its key and host key with the
+    /// other (SshCopyId, SshKeyScan), which ends the PIN, so that later links sign in with keys alone.
     /// </summary>
     class SecurityManager : SecurityControllerBase
     {
+        /// <summary>The wrong PINs after which logins are forbidden (SecurityAction.ForbidPinCode).</summary>
+        public const int PinCodeAttempt = 3;
+        /// <summary>How long they then stay forbidden (the action's 1 - 100 seconds).</summary>
+        public static readonly TimeSpan PinCodeForbidTime = TimeSpan.FromSeconds(100);
+
         readonly IAppController _core;
         private Tuple<string, string> _userAuthAccount = new Tuple<string, string>(USERNAME_MD, string.Empty);
         private string _pairPin = string.Empty;
+        private int _wrongPins;
+        private DateTime _forbiddenUntil = DateTime.MinValue;
         private object _userAuthLock = new object();
 
         private AuthorizedKeyStore _authorizedKeysStore = new AuthorizedKeyStore();
@@ -68,7 +77,10 @@ namespace AuthHandlers
             }
         }
 
-        /// <summary>The PIN that the PIN page shows; an empty one ends password logins.</summary>
+        /// <summary>
+        /// The PIN that the PIN page shows; an empty one ends it (the page closed), and the next
+        /// password login makes another.
+        /// </summary>
         public void ApplyPairResponse(string pin)
         {
             lock (_userAuthLock)
@@ -78,20 +90,53 @@ namespace AuthHandlers
         }
 
         /// <summary>
-        /// A multi-display login with the PIN shown, in the form the SSH client sends it (the
-        /// SHA-256 of its shifted hex).
+        /// A multi-display login with the PIN, in the form the SSH client sends it (the SHA-256 of
+        /// its shifted hex). With no PIN yet, the login makes a six-digit one and has the UI show it
+        /// (ShowPinCode); the first login with it hides it (HidePinCode), and it stays good for the
+        /// join's other link until the keys are traded. The PinCodeAttempt-th wrong one ends it and
+        /// forbids every login until the time the UI is told (ForbidPinCode).
         /// </summary>
         public override bool ValidateCredentials(string user, string pass)
         {
+            if (user != USERNAME_MD) return false;
+            SKvmSecurityForUi state;
             lock (_userAuthLock)
             {
-                return !string.IsNullOrEmpty(_pairPin) && user == USERNAME_MD
-                    && pass == CommonUtils.SHA256Hash(CommonUtils.GetShiftedHex(_pairPin));
+                if (DateTime.Now < _forbiddenUntil) return false;
+                if (string.IsNullOrEmpty(_pairPin))
+                {
+                    _pairPin = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
+                    _wrongPins = 0;
+                    state = new SKvmSecurityForUi(SKvmSecurityForUi.SecurityAction.ShowPinCode, _pairPin);
+                }
+                else if (pass == CommonUtils.SHA256Hash(CommonUtils.GetShiftedHex(_pairPin)))
+                {
+                    state = new SKvmSecurityForUi(SKvmSecurityForUi.SecurityAction.HidePinCode);
+                }
+                else if (++_wrongPins < PinCodeAttempt)
+                {
+                    return false;
+                }
+                else
+                {
+                    _pairPin = string.Empty;
+                    _forbiddenUntil = DateTime.Now + PinCodeForbidTime;
+                    state = new SKvmSecurityForUi(SKvmSecurityForUi.SecurityAction.ForbidPinCode, _forbiddenUntil);
+                }
             }
+
+            PushSecurityState(state);
+            return state.Action == SKvmSecurityForUi.SecurityAction.HidePinCode;
         }
 
+        /// <summary>A known key signs in, unless wrong PINs forbid every login for now.</summary>
         public override bool IsKeyAuthorized(string user, string keyType, string key)
         {
+            lock (_userAuthLock)
+            {
+                if (DateTime.Now < _forbiddenUntil) return false;
+            }
+
             string s = "";
             return _authorizedKeysStore.TryGetClientId(keyType, key, ref s);
         }
@@ -177,12 +222,16 @@ namespace AuthHandlers
             return $"[{address}]:{_core.NetworkWritePort} {hostKey}\n[{address}]:{_core.NetworkPort} {hostKey}";
         }
 
-        /// <summary>Each client's keys are replaced by those given, on disk too.</summary>
+        /// <summary>
+        /// Each client's keys are replaced by those given, on disk too. The peer signs in with its
+        /// key from now on, so the PIN that paired it ends.
+        /// </summary>
         private void AddIdentities(string identities)
         {
             if (string.IsNullOrEmpty(identities)) return;
             _authorizedKeysStore.RemoveKeysByClientId(Lines(identities).Select(line => new IdentityKeyFile(line)).ToList());
             _authorizedKeysStore.ExportKeys(KeyPathManager.b());
+            ApplyPairResponse(string.Empty);
         }
 
         /// <summary>Each client's known hosts are replaced by those given, on disk too.</summary>
