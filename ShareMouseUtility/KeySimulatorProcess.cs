@@ -21,8 +21,15 @@ namespace ShareMouseUtility
         private const string UserDesktop = @"winsta0\default";
 
         private readonly object _lock = new object();
+        private readonly string _desktopFolder;
         private Process _logon;
         private Process _desktop;
+
+        /// <summary>The input helper is started from desktopFolder, the folder that 047's pipe server checks it against.</summary>
+        public KeySimulatorProcess(string desktopFolder)
+        {
+            _desktopFolder = desktopFolder;
+        }
 
         public void StartLogon() => StartLogonAt(WTSGetActiveConsoleSessionId());
 
@@ -92,7 +99,7 @@ namespace ShareMouseUtility
             lock (_lock)
             {
                 if (IsRunning(_desktop)) return;
-                _desktop = Launch(Path.Combine(AppContext.BaseDirectory, DesktopHelper + ".exe"), sessionId, UserDesktop);
+                _desktop = Launch(Path.Combine(_desktopFolder, DesktopHelper + ".exe"), sessionId, UserDesktop);
             }
         }
 

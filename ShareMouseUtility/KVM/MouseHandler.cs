@@ -32,6 +32,7 @@ namespace ShareMouseUtility.KVM
         private readonly LocalKeyboardHooker _keyboardHooker;
         private readonly object _sendLock = new object();
         private string _key;
+        private string _folder;
         private volatile bool _running;
         private volatile bool _redirect;
         private NamedPipeClientStream _client;
@@ -44,11 +45,16 @@ namespace ShareMouseUtility.KVM
             _keyboardHooker = new LocalKeyboardHooker(this, null);
         }
 
-        /// <summary>Serves the link under the given key and hooks this desktop's input (call on a thread with a message loop).</summary>
-        public void Start(string key)
+        /// <summary>
+        /// Serves the link under the given key and hooks this desktop's input (call on a thread with a
+        /// message loop). The helper names itself by folder, the one that 047's pipe server checks it
+        /// against for that link; by default its own.
+        /// </summary>
+        public void Start(string key, string folder = null)
         {
             if (_running) return;
             _key = key;
+            _folder = folder ?? AppContext.BaseDirectory;
             _running = true;
             _mouseHooker.Hook();
             _keyboardHooker.Hook();
@@ -97,7 +103,7 @@ namespace ShareMouseUtility.KVM
                 _client = client;
                 _cipher = null;
                 var self = Process.GetCurrentProcess();
-                WriteMessage(ComputeSha256Hex(AppContext.BaseDirectory.ToLower().Trim() + self.ProcessName + self.Id));
+                WriteMessage(ComputeSha256Hex(_folder.ToLower().Trim() + self.ProcessName + self.Id));
             }
         }
 

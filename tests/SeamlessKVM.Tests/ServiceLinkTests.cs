@@ -13,8 +13,8 @@ using Xunit;
 namespace SeamlessKVM.Tests;
 
 /// <summary>
-/// The logon helper's end of the display manager's logon link (MouseHandler under PipeNames.LOGON
-/// with its key management, as 037 starts it), with the display manager's end played here as
+/// The helpers' ends of the display manager's links (MouseHandler under PipeNames.LOGON with its key
+/// management, as 037 starts it, and under PipeNames.DESKTOP, as ShareMouse starts it), with the display manager's end played here as
 /// ServicePipeManager plays it. 047's pipes, which check the peer process, and the input hooks are
 /// Windows-only: the hooks count as set, and a process under the display manager's name stands in
 /// for the display manager that the helper looks up.
@@ -68,28 +68,57 @@ public class ServiceLinkTests : IDisposable
         return read.Result;
     }
 
-    [Fact]
-    public async Task LogonHelperTradesTheSessionKeyRenewsTheKeysAndForwardsInputWhileRedirected()
+    /// <summary>
+    /// Starts the helper under the key, its hooks counted as set, and links to it as the display
+    /// manager does; returns the display manager's ends, with the helper's first text still unread.
+    /// </summary>
+    private async Task<(NamedPipeServerStream Events, NamedPipeClientStream Commands)> Link(MouseHandler helper, string key, string folder = null)
     {
-        var keys = new ExpiredKeys();
-        var helper = new MouseHandler(keys);
         foreach (var name in new[] { "_mouseHooker", "_keyboardHooker" })
         {
             var hooker = typeof(MouseHandler).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(helper);
             hooker.GetType().GetField("_hook", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hooker, (nint)1);
         }
-        keys.Renewed += helper.OnKeysRenewed;
-        using var events = new NamedPipeServerStream($@"{PipeNames.LOGON}\{_displayManager.Id}", PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.WriteThrough);
-        helper.Start(PipeNames.LOGON);
+        var events = new NamedPipeServerStream($@"{key}\{_displayManager.Id}", PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.WriteThrough);
+        helper.Start(key, folder);
 
-        using var commands = new NamedPipeClientStream(".", $@"{PipeNames.LOGON}\{Environment.ProcessId}", PipeDirection.Out);
+        var commands = new NamedPipeClientStream(".", $@"{key}\{Environment.ProcessId}", PipeDirection.Out);
         commands.Connect(30000);
         Write(commands, HashUtils.ComputeSha256Hex("display manager"));
         await events.WaitForConnectionAsync().WaitAsync(TimeSpan.FromSeconds(30));
+        return (events, commands);
+    }
+
+    /// <summary>The helper serves until its process ends; stopped here, it takes its pipe down once the display manager's end closes.</summary>
+    private static void Stop(MouseHandler helper, Stream events, Stream commands)
+    {
+        typeof(MouseHandler).GetField("_running", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(helper, false);
+        commands.Dispose();
+        events.Dispose();
+    }
+
+    /// <summary>The input helper, started as ShareMouse starts it, names itself as 047's pipe server checks the desktop link's helper.</summary>
+    [Fact]
+    public async Task DesktopHelperNamesItselfByTheFolderThatThePipeServerChecks()
+    {
+        var helper = new MouseHandler(null);
+        var (events, commands) = await Link(helper, PipeNames.DESKTOP, SessionHelper.DesktopFolder);
+
+        var checkedFolder = SessionHelper.GetClientFolder(BinaryCheckHelper.GetRegInstallPath(), SessionHelper.DesktopDir);
+        Assert.Equal(SessionHelper.ComputeClientHash(checkedFolder, Process.GetCurrentProcess()), Read(events));
+        Stop(helper, events, commands);
+    }
+
+    [Fact]
+    public async Task LogonHelperTradesTheSessionKeyRenewsTheKeysAndForwardsInputWhileRedirected()
+    {
+        var keys = new ExpiredKeys();
+        var helper = new MouseHandler(keys);
+        keys.Renewed += helper.OnKeysRenewed;
+        var (events, commands) = await Link(helper, PipeNames.LOGON);
 
         // The helper names itself as 047's pipe server checks a helper in the helper's folder.
-        var self = Process.GetCurrentProcess();
-        Assert.Equal(SessionHelper.ComputeSha256Hex(AppContext.BaseDirectory.ToLower() + self.ProcessName + self.Id), Read(events));
+        Assert.Equal(SessionHelper.ComputeClientHash(AppContext.BaseDirectory.ToLower(), Process.GetCurrentProcess()), Read(events));
         using var rsa = RsaKeyProvider.GenerateRsaKey();
         Write(commands, rsa.ToXmlString(false));
         var session = new SessionCipher();
@@ -103,10 +132,6 @@ public class ServiceLinkTests : IDisposable
         Assert.Equal($"false,257,0,0,{DateTimeUtils.ToString(keys.RenewedAt)}", renewal);
         Assert.True(helper.MouseMove(5, 7));
         Assert.Equal("false,32768,5,7,0", session.Decrypt(Read(events)));
-
-        // The helper serves until its process ends; stopped here, it takes its pipe down once the
-        // display manager's end closes.
-        typeof(MouseHandler).GetField("_running", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(helper, false);
-        commands.Dispose();
+        Stop(helper, events, commands);
     }
 }

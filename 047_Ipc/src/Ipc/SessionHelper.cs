@@ -276,17 +276,14 @@ namespace Ipc
         {
             try
             {
-                string diskPath = ShareMouseUtility.BinaryCheckHelper.GetRegInstallPath().ToLower();
-                if (string.IsNullOrEmpty(diskPath))
+                string installPath = ShareMouseUtility.BinaryCheckHelper.GetRegInstallPath();
+                if (string.IsNullOrEmpty(installPath))
                 {
                     throw new ArgumentNullException("find installPath failed");
                 }
 
                 // Set client hash folder path
-                if (!string.IsNullOrEmpty(clientHashFolder))
-                {
-                    diskPath = System.IO.Path.Combine(diskPath, clientHashFolder).ToLower();
-                }
+                string diskPath = GetClientFolder(installPath, clientHashFolder);
 
                 int processID = GetClientProcessID(stream);
                 if (processID == 0)
@@ -294,7 +291,7 @@ namespace Ipc
                     throw new ArgumentException("invalid pid");
                 }
 
-                var input = ComputeSha256Hex(diskPath.Trim() + Process.GetProcessById(processID).ProcessName + processID);
+                var input = ComputeClientHash(diskPath, Process.GetProcessById(processID));
 
                 Log.Debug(string.Format("servicehash: {0} {1} {2}", diskPath, Process.GetProcessById(processID).ProcessName, processID));
 
@@ -315,6 +312,27 @@ namespace Ipc
                 return false;
             }
         }
+
+        /// <summary>
+        /// The folder that a link's helper is checked against: the install folder, with the link's
+        /// folder (DesktopDir, WinLogonDir) joined to it, in lower case.
+        /// </summary>
+        public static string GetClientFolder(string installPath, string clientHashFolder)
+        {
+            string diskPath = installPath.ToLower();
+            if (!string.IsNullOrEmpty(clientHashFolder))
+            {
+                diskPath = System.IO.Path.Combine(diskPath, clientHashFolder).ToLower();
+            }
+            return diskPath;
+        }
+
+        /// <summary>The desktop helper's folder: the service starts it there, and it names itself by it.</summary>
+        public static string DesktopFolder => GetClientFolder(ShareMouseUtility.BinaryCheckHelper.GetRegInstallPath(), DesktopDir);
+
+        /// <summary>The hash that a helper process in the given folder sends first on its link.</summary>
+        public static string ComputeClientHash(string folder, Process process) =>
+            ComputeSha256Hex(folder.Trim() + process.ProcessName + process.Id);
 
         public static string ComputeSha256Hex(string text)
         {

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Management;
 using System.ServiceProcess;
 using System.Threading;
+using Ipc;
 using Microsoft.Win32;
 using ShareMouseUtility;
 using Serilog;
@@ -16,7 +17,7 @@ namespace ShareMouseService
     /// </summary>
     public class MouseService : ServiceBase
     {
-        private readonly KeySimulatorProcess _keySimulatorProcess = new KeySimulatorProcess();
+        private readonly KeySimulatorProcess _keySimulatorProcess = new KeySimulatorProcess(SessionHelper.DesktopFolder);
         /// <summary>
         /// Holds the session ids already passed to StartSoltarixNkvmAndNotice. An id is removed only on
         /// logoff, so an unlock or a repeated logon of the same session does not start it a second
