@@ -239,6 +239,7 @@ namespace DDMExtension
             ClassApp2AppCommunication.CreateInstance();
 
             MessageBroker.RecieveRequestEvent += new MessageBroker.RecieveRequestHandler(RecvFromUIEvent111);
+            MessageBroker.SendRequestEvent += new MessageBroker.SendRequestHandler(ReceiveEvent);
             bool bHaveConn = ClassApp2AppCommunication.GetInstance().OpenStatus;
               
             Logger.LogLine(LogLevel.Info, "Get SaveAppPth:");

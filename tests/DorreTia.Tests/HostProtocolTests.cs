@@ -4,9 +4,12 @@ using DalroVan.StateMachine.SOLTARIX.States;
 using DdmCommon;
 using DdmCommon.CommunicationStream;
 using DdmCommon.JsonCommunicationStream;
+using DDMExtension.DDMHandler;
+using DorreTia.Monitor;
 using HostDisplayApp;
 using SoltarixJsonCommon;
 using Xunit;
+using MonitorInfo = DdmCommon.MonitorInfo;
 
 namespace DorreTia.Tests
 {
@@ -121,6 +124,50 @@ namespace DorreTia.Tests
                 Assert.True(client.IsSOLTARIXReady);
                 Assert.Equal(new[] { "X2700", "P2425" }, client.MonitorInfos.Select(m => m.ModelName));
                 Assert.Equal(2, client.CurrentMonitorIndex);
+            }
+            finally
+            {
+                client.Stop();
+            }
+        }
+
+        [Fact]
+        public void A_host_monitor_stands_in_the_core_list_with_the_host_access_and_its_vcp_goes_through_the_host()
+        {
+            var name = "ddmtest" + Guid.NewGuid().ToString("N");
+            var monitors = Monitors();
+            monitors.Add(new HostMonitor { Info = new SoltarixJsonCommon.Monitor { Index = 2, ModelName = "Torritix P2425", SerialNumber = "SN2", ServiceTag = "TAG2", DeviceName = "DISPLAY2", CapabilityString = "(vcp(10 12))", LimitedSW = true } });
+            using var host = new HostDisplayServer(name, monitors);
+            var serving = Task.Run(host.WaitForClient);
+            var library = new DynamicVCPSDKWrapper(Path.Combine(AppContext.BaseDirectory, "VCPSDK.dll"));
+            var client = new TorlatoDdmAccess(new ClientCommunicationStream(library), new NativeMonitors(), false);
+            var machine = new TorlatoDdmAccess.SoltarixStateMach(client) { WaitForDDPMisReadyInterval = 60000 };
+            var hostMonitorsGot = new TaskCompletionSource();
+            client.SOLTARIXMonitorInfoGot += (s, e) => hostMonitorsGot.TrySetResult();
+            client.Initialization(machine);
+            try
+            {
+                Assert.True(client.Start());
+                client.Handle(new ConnectSOLTARIX { NamedPipeName = name });
+                Assert.True(serving.Wait(20000) && serving.Result);
+                Assert.True(hostMonitorsGot.Task.Wait(30000));
+
+                // DDMSKvmSystemManager, when the client's monitor list changes. The hub's
+                // constructor reads the telemetry settings from the registry (Windows): the test
+                // takes the hub without it.
+                var hub = (DDMHandler)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(DDMHandler));
+                hub.ChangeMonitorInfo(client.MonitorInfos);
+                var controller = ClassMonitorControllerBase.GetInstance();
+                Assert.Equal(new[] { LimitedSWType.FullAccess, LimitedSWType.none }, controller.MonitorInfos.Select(m => m.bLimitedSW));
+
+                // ClassMainBackground's TargetJob.VCP handler
+                int now = 0, max = 0;
+                Assert.True(controller.VcpSetCmd(0, GetSetMode.Get, VcpTypes.Brightness, ref now, ref max));
+                Assert.Equal(75, now);
+                Assert.True(controller.VcpSetCmd(0, GetSetMode.Set, VcpTypes.Brightness, ref now, ref max, 40));
+                Assert.Equal(40, monitors[0].Values[0x10]);
+                Assert.True(controller.VcpSetCmd(0, GetSetMode.Get, VcpTypes.Brightness, ref now, ref max));
+                Assert.Equal(40, now);
             }
             finally
             {

@@ -2,15 +2,16 @@ using System.Collections.Concurrent;
 using DdmCommon.Utilities;
 using DorreTia;
 using DorreTia.Communication;
+using DorreTia.Monitor;
 using Xunit;
 
 namespace DorreTia.Tests
 {
     /// <summary>
-    /// Jobs that the background sends under one name and the UI reads under another go through
-    /// the core's broker (MessageBroker, whose sends the DDMHandler hub hands to the UI) as their
-    /// senders send them, and are taken under the names that their readers (WPF, which doesn't run
-    /// here) switch on.
+    /// Jobs that the background sends under one name and the UI or the background window reads
+    /// under another go through the core's broker (MessageBroker, whose sends the DDMHandler hub
+    /// hands to the UI and ApplicationStartUp takes) as their senders send them, and are taken
+    /// under the names that their readers (WPF and WinForms, which don't run here) switch on.
     /// </summary>
     public class JobTests
     {
@@ -44,6 +45,10 @@ namespace DorreTia.Tests
                     case TargetJob.TJ_MonitorDisableNKVM:
                         handled.Enqueue("hide network KVM");
                         break;
+                    // ApplicationStartUp.cs
+                    case TargetJob.ShowDDCCIOFF:
+                        handled.Enqueue($"limited {((MonitorInfo)values["MonitorInfo"]).name}");
+                        break;
                     // CmdBackground.cs
                     case TargetJob.MonitorInfoUpdate:
                         handled.Enqueue($"monitors updated {values["MonitorCt"]}");
@@ -61,6 +66,8 @@ namespace DorreTia.Tests
                 new Misc().HideNkvm();
                 // DDMHandler and ClassMainBackground, on a new monitor list
                 Send(TargetJob.UpdateMonitorInfos, ("MonitorCt", 2));
+                // ClassVcpEngine, when a monitor's DDC/CI no longer answers
+                ClassVcpEngine.checkDDCCIconnect(new MonitorInfo { name = "U2720Q" }, VcpTypes.Brightness);
             }
             finally
             {
@@ -71,6 +78,7 @@ namespace DorreTia.Tests
             Assert.Contains("show network KVM on 1 at 100,50", handled);
             Assert.Contains("hide network KVM", handled);
             Assert.Contains("monitors updated 2", handled);
+            Assert.Contains("limited U2720Q", handled);
         }
     }
 }

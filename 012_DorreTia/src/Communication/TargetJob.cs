@@ -197,7 +197,7 @@ namespace DorreTia.Communication
         SOLTARIXToast = 188,
         ScreenSaverPreview = OpenScreenSaverSettings,
         SetUserDefineFunctionKey = 190,
-        ShowDDCCIOFF = 191,
+        ShowDDCCIOFF = ChangetoLimitedSW,
         ShowDDMFullMode = 192,
         ShowToastNotification = 193,
         Switch_Network_KVM_Picture = 194,

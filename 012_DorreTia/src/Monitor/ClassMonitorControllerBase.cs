@@ -193,14 +193,27 @@ namespace DorreTia.Monitor
         }
 
         /// <summary>
-        /// Gets or sets one VCP code of the monitor at the index over DDC/CI; a get fills value and
-        /// max, a set writes setVal.
+        /// Gets or sets one VCP code of the monitor at the index over DDC/CI, or through its host
+        /// for a host's monitor (the host gives no max); a get fills value and max, a set writes
+        /// setVal.
         /// </summary>
         public bool VcpSetCmd(int monitorIdx, GetSetMode mode, VcpTypes vcp, ref int value, ref int max, int setVal = 0, int retry = 3, bool isForced = true)
         {
             var infos = MonitorInfos;
             if (monitorIdx < 0 || monitorIdx >= infos.Length || infos[monitorIdx] == null)
                 return false;
+            var info = infos[monitorIdx];
+            if (info.HostVCP != null)
+            {
+                if (info.bLimitedSW != LimitedSWType.FullAccess)
+                    return false;
+                var (success, now) = mode == GetSetMode.Get ? info.HostVCP.GetValue((byte)vcp) : (info.HostVCP.SetValue((byte)vcp, setVal), setVal);
+                if (success)
+                    info.vcpValues.SetVCPValue(vcp, now, info.GetVCPValue(vcp).Max);
+                if (success && mode == GetSetMode.Get)
+                    value = now;
+                return success;
+            }
             if (mode == GetSetMode.Get)
                 return ClassVcpEngine.GetVCP(infos[monitorIdx], vcp, ref value, ref max, Math.Max(1, retry));
             return ClassVcpEngine.SetVCP(infos[monitorIdx], vcp, setVal, retry, isForced);

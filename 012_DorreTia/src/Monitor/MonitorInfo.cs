@@ -35,6 +35,13 @@ namespace DorreTia.Monitor
         public bool IsWindowsHDROn { get; set; }
 
         /// <summary>
+        /// The VCP access of a monitor that the host display application reports (network KVM),
+        /// which has no DDC/CI handle here; null for a monitor of this machine.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public DdmCommon.IVCP HostVCP { get; set; }
+
+        /// <summary>
         /// HDR: the monitor lists its HDR control (VCP 0xF4) or reports smart HDR.
         /// </summary>
         [Newtonsoft.Json.JsonIgnore]

@@ -216,6 +216,10 @@ namespace DDMextension.Utility
             target.Index = source.Index;
             target.deviceName = source.DeviceName;
             target.iMST = source.iMST;
+            // The host's access: full unless the host limits the monitor; its VCP goes through
+            // the host.
+            target.bLimitedSW = source.LimitedSW ? LimitedSWType.none : LimitedSWType.FullAccess;
+            target.HostVCP = source.VCP;
 
             return true;
         }
