@@ -38,6 +38,7 @@ namespace Torritix.TechHub.Instrumentation.CollectionManager
 		private readonly ConcurrentDictionary<DatatypeId, List<ICollectionDatatypeItem>> _lastCollected = new();
 		private readonly ConcurrentDictionary<CollectionRequestId, CollectionOperation> _operations = new();
 		private readonly ConcurrentDictionary<DatatypeId, int> _datatypeStateRequests = new();
+		private readonly ConcurrentDictionary<DatatypeId, EventHandler<DatatypeValueChangedArg>> _datatypeValueChangedHandlers = new();
 		private readonly CancellationTokenSource _cts = new();
 
 		public CollectionManager(IAgent agent)
@@ -104,6 +105,7 @@ namespace Torritix.TechHub.Instrumentation.CollectionManager
 
 		/// <summary>
 		/// The change holds the datatype's state writer lock, so it waits for the fulfillments that hold its reader lock.
+		/// While the datatype is on, each value that its collectors report is collected and stored.
 		/// </summary>
 		public async Task ChangeDatatypeStateAsync(DatatypeId datatypeId, bool active, CancellationToken ct)
 		{
@@ -111,13 +113,46 @@ namespace Torritix.TechHub.Instrumentation.CollectionManager
 			var requests = _datatypeStateRequests.GetValueOrDefault(datatypeId) + (active ? 1 : -1);
 			if (requests == (active ? 1 : 0))
 			{
+				var onValueChanged = _datatypeValueChangedHandlers.GetOrAdd(datatypeId, id => (_, e) => CollectReportedValue(id, e));
 				foreach (var collector in _agent.PluginManager.FindPluginsByType<ICollector>().Where(collector => collector.SupportedDatatypes?.Contains(datatypeId) == true))
 				{
+					if (active)
+					{
+						collector.DatatypeValueChanged += onValueChanged;
+					}
+					else
+					{
+						collector.DatatypeValueChanged -= onValueChanged;
+					}
+
 					await (active ? collector.ActivateAsync(datatypeId, ct) : collector.DeactivateAsync(datatypeId, ct)).ConfigureAwait(false);
 				}
 			}
 
 			_datatypeStateRequests[datatypeId] = requests;
+		}
+
+		/// <summary>
+		/// Collects and stores the datatype's values, as for a subscriber, when a collector reports one.
+		/// </summary>
+		private void CollectReportedValue(DatatypeId datatypeId, DatatypeValueChangedArg e)
+		{
+			if (e.DatatypeId != datatypeId)
+			{
+				return;
+			}
+
+			_ = Task.Run(async () =>
+			{
+				try
+				{
+					await CollectDatatypeAsync(null, datatypeId, ItemId.All, TimeSpan.Zero, _cts.Token).ConfigureAwait(false);
+				}
+				catch (Exception ex)
+				{
+					_log.Error(ex, $"{nameof(CollectReportedValue)}: failed to collect {datatypeId}");
+				}
+			});
 		}
 
 		private static ICollectionDatatypeMetadata GetMetadata(CollectionManager collectionManager, DatatypeId datatypeId)

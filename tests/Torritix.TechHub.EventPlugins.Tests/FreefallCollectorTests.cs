@@ -1,4 +1,5 @@
 using System.Reflection;
+using Torritix.DTM.Workflow.Interfaces;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Devices;
@@ -6,6 +7,7 @@ using Torritix.TechHub.Instrumentation;
 using Torritix.TechHub.Plugins.FreefallSensorCollector;
 using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.TechHub.Sdk.Exceptions;
 using Windows.Foundation;
@@ -53,6 +55,16 @@ public class FreefallCollectorTests
         }
     }
 
+    /// <summary>The status observer that a workflow's client registers.</summary>
+    private sealed class StatusObserver : IObserver<WorkflowStatusChangeEventArgs>
+    {
+        public void OnNext(WorkflowStatusChangeEventArgs value) { }
+
+        public void OnError(Exception error) { }
+
+        public void OnCompleted() { }
+    }
+
     [Fact]
     public async Task FallIsReportedAsStartingAndEndedWithTheSensorInfo()
     {
@@ -81,27 +93,48 @@ public class FreefallCollectorTests
     }
 
     [Fact]
-    public async Task ReadingsAreCollectedWhileTheRequestHandlerHasTheirDatatypeTurnedOn()
+    public async Task AWorkflowGetsTheFallsSensedWhileItHasTheirDatatypeTurnedOn()
     {
         using var agent = new EventAgent("Torritix.TechHub.Plugins.FreefallSensorCollector.dll", "Torritix.TechHub.Instrumentation.CollectionManager.dll",
-            "Torritix.TechHub.DataManager.dll");
+            "Torritix.TechHub.DataManager.dll", "Torritix.DTM.Workflow.dll", "Torritix.TechHub.Analytics.dll", "Torritix.TechHub.Analytics.AnalysisManager.dll",
+            "Torritix.TechHub.Analytics.AlertManager.dll");
         var sensor = new FakeSensor();
         typeof(FreefallCollector).GetField("_sensor", BindingFlags.NonPublic | BindingFlags.Instance)!
             .SetValue(agent.Plugin<FreefallCollector>(), new FreefallSensor(sensor, DtpLog.Create("FreefallTest"), "Maker", "FF-1"));
-        var handler = agent.Plugin<IClientRequestHandler>();
+        var workflows = agent.Plugin<IWorkflowManager>();
         var appId = ApplicationContracts.ApplicationGuid("DDVLite");
-        Assert.True(await handler.RegisterAsync(appId, CancellationToken.None));
-        async Task<List<FreefallSensorReading>> Readings() => (await handler.CollectDatatypeAsync(appId, ReadingId, ItemId.All, TimeSpan.Zero, CancellationToken.None))
-            .Select(item => item.SerializedBlob.Deserialize<FreefallSensorReading>()).ToList();
+        async Task Until(Func<Task<bool>> condition)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!await condition() && DateTime.UtcNow < deadline)
+            {
+                await Task.Delay(10);
+            }
+        }
 
+        using var registration = await workflows.RegisterObserverAsync(appId, new StatusObserver(), CancellationToken.None);
+        // The readings are turned on for the first two of the workflow's four seconds.
+        var workflowId = await workflows.StartWorkflowAsync(appId, new ClientInformation(appId, "DDVLite", "1.0"), $$"""
+            { "Workflow": { "Telemetry": {
+                "Header": { "ClientWorkflowId": "{{Guid.NewGuid():B}}", "Version": "1.0" },
+                "Instrumentation": { "Duration": "00:00:04",
+                    "Datatypes": { "{{new FreefallSensorReading().Metadata.Name}}": { "Collect": { "Duration": "00:00:02" } } } } } } }
+            """, CancellationToken.None);
+        await Until(() => Task.FromResult(sensor.ReportInterval == 60_000));
         var start = new DateTimeOffset(2026, 3, 1, 10, 0, 0, TimeSpan.Zero);
         sensor.Raise(start, 1, 1, 0);
-        Assert.Empty(await Readings());
-        var request = await handler.EnableEventBasedDatatypeAsync(appId, ReadingId, TimeSpan.FromHours(1), CancellationToken.None);
-        sensor.Raise(start, 1, 1, 0);
-        Assert.Equal(Datatypes.FreefallSensorStatus.Starting, Assert.Single(await Readings()).Status);
-        await handler.UndoDatatypeStateRequestAsync(appId, request, CancellationToken.None);
         sensor.Raise(start.AddMilliseconds(350), 1, 0, 350);
-        Assert.Empty(await Readings());
+        sensor.Raise(start.AddSeconds(1), 1, 1, 0);
+        sensor.Raise(start.AddSeconds(1.2), 1, 0, 200);
+        await Until(() => Task.FromResult(sensor.ReportInterval == 0));
+        sensor.Raise(start.AddSeconds(2), 1, 1, 0);
+        await Until(async () => await workflows.GetStatusAsync(appId, workflowId, CancellationToken.None) is WorkflowCompletedStatus or WorkflowFailedStatus);
+
+        Assert.IsType<WorkflowCompletedStatus>(await workflows.GetStatusAsync(appId, workflowId, CancellationToken.None));
+        var results = await workflows.GetCollectionDatatypeItemsAsync(appId, workflowId, [ReadingId], CancellationToken.None).ToListAsync();
+        Assert.Equal(new[] { (Datatypes.FreefallSensorStatus.Starting, start), (Datatypes.FreefallSensorStatus.Ended, start.AddMilliseconds(350)),
+                (Datatypes.FreefallSensorStatus.Starting, start.AddSeconds(1)), (Datatypes.FreefallSensorStatus.Ended, start.AddSeconds(1.2)) },
+            results.SelectMany(result => result.Result).Select(item => item.SerializedBlob.Deserialize<FreefallSensorReading>())
+                .Select(r => (r.Status, r.Timestamp.ToDateTimeOffset())).OrderBy(r => r.Item2));
     }
 }
