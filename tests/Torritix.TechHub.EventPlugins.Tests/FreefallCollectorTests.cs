@@ -3,7 +3,6 @@ using Torritix.DTM.Workflow.Interfaces;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Devices;
-using Torritix.TechHub.Instrumentation;
 using Torritix.TechHub.Plugins.FreefallSensorCollector;
 using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
@@ -113,12 +112,12 @@ public class FreefallCollectorTests
         }
 
         using var registration = await workflows.RegisterObserverAsync(appId, new StatusObserver(), CancellationToken.None);
-        // The readings are turned on for the first two of the workflow's four seconds.
+        // The readings are turned on for the first three of the workflow's six seconds.
         var workflowId = await workflows.StartWorkflowAsync(appId, new ClientInformation(appId, "DDVLite", "1.0"), $$"""
             { "Workflow": { "Telemetry": {
                 "Header": { "ClientWorkflowId": "{{Guid.NewGuid():B}}", "Version": "1.0" },
-                "Instrumentation": { "Duration": "00:00:04",
-                    "Datatypes": { "{{new FreefallSensorReading().Metadata.Name}}": { "Collect": { "Duration": "00:00:02" } } } } } } }
+                "Instrumentation": { "Duration": "00:00:06",
+                    "Datatypes": { "{{new FreefallSensorReading().Metadata.Name}}": { "Collect": { "Duration": "00:00:03" } } } } } } }
             """, CancellationToken.None);
         await Until(() => Task.FromResult(sensor.ReportInterval == 60_000));
         var start = new DateTimeOffset(2026, 3, 1, 10, 0, 0, TimeSpan.Zero);
@@ -126,6 +125,7 @@ public class FreefallCollectorTests
         sensor.Raise(start.AddMilliseconds(350), 1, 0, 350);
         sensor.Raise(start.AddSeconds(1), 1, 1, 0);
         sensor.Raise(start.AddSeconds(1.2), 1, 0, 200);
+        // Turned off (the collector resets the report interval), a third fall is not stored.
         await Until(() => Task.FromResult(sensor.ReportInterval == 0));
         sensor.Raise(start.AddSeconds(2), 1, 1, 0);
         await Until(async () => await workflows.GetStatusAsync(appId, workflowId, CancellationToken.None) is WorkflowCompletedStatus or WorkflowFailedStatus);
