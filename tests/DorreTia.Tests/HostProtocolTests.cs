@@ -44,6 +44,22 @@ namespace DorreTia.Tests
             public event EventHandler<IDdmNotification> MonitorPlugDetected { add { } remove { } }
         }
 
+        /// <summary>
+        /// The host client over the host library, started on the machine's own monitors; the task
+        /// completes when it takes the host's monitor list.
+        /// </summary>
+        private static (TorlatoDdmAccess, TorlatoDdmAccess.SoltarixStateMach, TaskCompletionSource) HostClient()
+        {
+            var library = new DynamicVCPSDKWrapper(Path.Combine(AppContext.BaseDirectory, "VCPSDK.dll"));
+            var client = new TorlatoDdmAccess(new ClientCommunicationStream(library), new NativeMonitors(), false);
+            // The fall-back to the native monitors waits longer than a loaded machine may take.
+            var machine = new TorlatoDdmAccess.SoltarixStateMach(client) { WaitForDDPMisReadyInterval = 60000 };
+            var hostMonitorsGot = new TaskCompletionSource();
+            client.SOLTARIXMonitorInfoGot += (s, e) => hostMonitorsGot.TrySetResult();
+            client.Initialization(machine);
+            return (client, machine, hostMonitorsGot);
+        }
+
         [Fact]
         public void A_long_message_crosses_the_pipe_in_one_frame()
         {
@@ -103,13 +119,7 @@ namespace DorreTia.Tests
             monitors.Add(new HostMonitor { Info = new SoltarixJsonCommon.Monitor { Index = 2, ModelName = "Torritix P2425", SerialNumber = "SN2", ServiceTag = "TAG2", DeviceName = "DISPLAY2", CapabilityString = "(vcp(10 12))" } });
             using var host = new HostDisplayServer(name, monitors) { CurrentMonitorIndex = 2 };
             var serving = Task.Run(host.WaitForClient);
-            var library = new DynamicVCPSDKWrapper(Path.Combine(AppContext.BaseDirectory, "VCPSDK.dll"));
-            var client = new TorlatoDdmAccess(new ClientCommunicationStream(library), new NativeMonitors(), false);
-            // The fall-back to the native monitors waits longer than a loaded machine may take.
-            var machine = new TorlatoDdmAccess.SoltarixStateMach(client) { WaitForDDPMisReadyInterval = 60000 };
-            var hostMonitorsGot = new TaskCompletionSource();
-            client.SOLTARIXMonitorInfoGot += (s, e) => hostMonitorsGot.TrySetResult();
-            client.Initialization(machine);
+            var (client, machine, hostMonitorsGot) = HostClient();
             try
             {
                 Assert.True(client.Start());
@@ -139,12 +149,7 @@ namespace DorreTia.Tests
             monitors.Add(new HostMonitor { Info = new SoltarixJsonCommon.Monitor { Index = 2, ModelName = "Torritix P2425", SerialNumber = "SN2", ServiceTag = "TAG2", DeviceName = "DISPLAY2", CapabilityString = "(vcp(10 12))", LimitedSW = true } });
             using var host = new HostDisplayServer(name, monitors);
             var serving = Task.Run(host.WaitForClient);
-            var library = new DynamicVCPSDKWrapper(Path.Combine(AppContext.BaseDirectory, "VCPSDK.dll"));
-            var client = new TorlatoDdmAccess(new ClientCommunicationStream(library), new NativeMonitors(), false);
-            var machine = new TorlatoDdmAccess.SoltarixStateMach(client) { WaitForDDPMisReadyInterval = 60000 };
-            var hostMonitorsGot = new TaskCompletionSource();
-            client.SOLTARIXMonitorInfoGot += (s, e) => hostMonitorsGot.TrySetResult();
-            client.Initialization(machine);
+            var (client, _, hostMonitorsGot) = HostClient();
             try
             {
                 Assert.True(client.Start());
