@@ -15,43 +15,30 @@ namespace AuthHandlers
     /// multi-display login by password, with no PIN shown, makes one and has the PIN page show it;
     /// a login with it is then accepted, and the PC that joins trades its key and host key with the
     /// other (SshCopyId, SshKeyScan), which ends the PIN, so that later links sign in with keys alone.
+    /// The stores of keys and known hosts, and the checks against them, are the key handler's.
     /// </summary>
-    class SecurityManager : SecurityControllerBase
+    class SecurityManager : SshKeyAuthHandler
     {
         /// <summary>The wrong PINs after which logins are forbidden (SecurityAction.ForbidPinCode).</summary>
         public const int PinCodeAttempt = 3;
         /// <summary>How long they then stay forbidden (the action's 1 - 100 seconds).</summary>
         public static readonly TimeSpan PinCodeForbidTime = TimeSpan.FromSeconds(100);
 
-        readonly IAppController _core;
         private Tuple<string, string> _userAuthAccount = new Tuple<string, string>(USERNAME_MD, string.Empty);
         private string _pairPin = string.Empty;
         private int _wrongPins;
         private DateTime _forbiddenUntil = DateTime.MinValue;
         private object _userAuthLock = new object();
 
-        private AuthorizedKeyStore _authorizedKeysStore = new AuthorizedKeyStore();
-        private KnownHostsStore _knownHostsStore = new KnownHostsStore();
-        public SecurityManager(IAppController core, SeamlessKVM.ISKvmSystemManager sKvmSystemManager, SeamlessKVM.ISKvmSettings sKvmSettings) : base(core, sKvmSystemManager, sKvmSettings, KeyDefaults.MachineLevelKeyParameters)
+        public SecurityManager(IAppController core, SeamlessKVM.ISKvmSystemManager sKvmSystemManager, SeamlessKVM.ISKvmSettings sKvmSettings) : base(core, sKvmSystemManager, sKvmSettings)
         {
-            _core = core;
         }
 
+        /// <summary>A fresh PC makes its machine keys first, so that their public lines are written.</summary>
         public override void RefreshSecurityState()
         {
+            KeyInitializer.GeneratePrivateKey();
             base.RefreshSecurityState();
-            PrepareKeys();
-            _authorizedKeysStore.ClearKeys();
-            _authorizedKeysStore.ImportKeyFile(KeyPathManager.b());
-            _knownHostsStore.Clear();
-            _knownHostsStore.ImportFile(KeyPathManager.B());
-        }
-
-        public override void PrepareKeys()
-        {
-            base.PrepareKeys();
-            KeyInitializer.A(KeyInitializer.a(true), KeyPathManager.C());
-            KeyInitializer.A(KeyInitializer.A(true), KeyPathManager.c());
         }
 
         /// <summary>The links of a setup sign in under its user name, with no password.</summary>
@@ -137,20 +124,7 @@ namespace AuthHandlers
                 if (DateTime.Now < _forbiddenUntil) return false;
             }
 
-            string s = "";
-            return _authorizedKeysStore.TryGetClientId(keyType, key, ref s);
-        }
-
-        public override bool IsKeyAuthorizedForClient(string user, string keyType, string key)
-        {
-            string s = "";
-            bool isAuthorized = _authorizedKeysStore.TryGetClientId(keyType, key, ref s);
-            return isAuthorized & _core.HasClient(s);
-        }
-
-        public override bool SendDataPacket(string host, int port, string keyType, byte[] key)
-        {
-            return _knownHostsStore.HasKnownHost(host, port, keyType, Convert.ToBase64String(key));
+            return base.IsKeyAuthorized(user, keyType, key);
         }
 
         /// <summary>

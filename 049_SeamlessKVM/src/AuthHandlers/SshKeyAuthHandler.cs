@@ -11,12 +11,12 @@ namespace AuthHandlers
     /// </summary>
     class SshKeyAuthHandler : SecurityControllerBase
     {
-        readonly IAppController _core;
+        protected readonly IAppController _core;
         private Tuple<string, string> _userAuthAccount;
         private object _userAuthLock = new object();
 
-        private AuthorizedKeyStore _authorizedKeysStore = new AuthorizedKeyStore();
-        private KnownHostsStore _knownHostsStore = new KnownHostsStore();
+        protected AuthorizedKeyStore _authorizedKeysStore = new AuthorizedKeyStore();
+        protected KnownHostsStore _knownHostsStore = new KnownHostsStore();
         public SshKeyAuthHandler(IAppController core, SeamlessKVM.ISKvmSystemManager sKvmSystemManager, SeamlessKVM.ISKvmSettings sKvmSettings) : base(core, sKvmSystemManager, sKvmSettings, KeyDefaults.MachineLevelKeyParameters)
         {
             _core = core;
