@@ -209,7 +209,7 @@ namespace DorreTia.Monitor
                     return false;
                 var (success, now) = mode == GetSetMode.Get ? info.HostVCP.GetValue((byte)vcp) : (info.HostVCP.SetValue((byte)vcp, setVal), setVal);
                 if (success)
-                    info.vcpValues.SetVCPValue(vcp, now, info.GetVCPValue(vcp).Max);
+                    new VCPCacheHandler().SetVCPCache(info, vcp, now);
                 if (success && mode == GetSetMode.Get)
                     value = now;
                 return success;

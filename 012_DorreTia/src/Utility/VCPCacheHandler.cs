@@ -11,7 +11,7 @@ namespace DorreTia.Utility
         public void SetVCPCache(IntPtr physicalMonitor, VcpTypes vcp, int now, int max = int.MinValue)
         {
             var infos = ClassMonitorControllerBase.GetInstance()?.MonitorInfos;
-            Set(infos?.FirstOrDefault(i => i != null && i.PhysicalMonitor == physicalMonitor), vcp, now, max);
+            SetVCPCache(infos?.FirstOrDefault(i => i != null && i.PhysicalMonitor == physicalMonitor), vcp, now, max);
         }
 
         /// <summary>
@@ -20,10 +20,13 @@ namespace DorreTia.Utility
         public void SetVCPCache(int vcp, int now, int max = int.MinValue)
         {
             var controller = ClassMonitorControllerBase.GetInstance();
-            Set(controller?.GetCurrMonitorInfo(), (VcpTypes)vcp, now, max);
+            SetVCPCache(controller?.GetCurrMonitorInfo(), (VcpTypes)vcp, now, max);
         }
 
-        private static void Set(MonitorInfo info, VcpTypes vcp, int now, int max)
+        /// <summary>
+        /// For the given monitor (a host's monitor has no handle); max stays where none is given.
+        /// </summary>
+        public void SetVCPCache(MonitorInfo info, VcpTypes vcp, int now, int max = int.MinValue)
         {
             if (info == null)
                 return;
