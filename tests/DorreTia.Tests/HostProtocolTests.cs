@@ -153,6 +153,9 @@ namespace DorreTia.Tests
             try
             {
                 Assert.True(client.Start());
+                // Before the host, 030 hands over the machine's own monitors, with no VCP: limited.
+                ((DDMHandler)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(DDMHandler))).ChangeMonitorInfo(client.MonitorInfos);
+                Assert.Equal(new[] { LimitedSWType.none }, ClassMonitorControllerBase.GetInstance().MonitorInfos.Select(m => m.bLimitedSW));
                 client.Handle(new ConnectSOLTARIX { NamedPipeName = name });
                 Assert.True(serving.Wait(20000) && serving.Result);
                 Assert.True(hostMonitorsGot.Task.Wait(30000));

@@ -216,9 +216,9 @@ namespace DDMextension.Utility
             target.Index = source.Index;
             target.deviceName = source.DeviceName;
             target.iMST = source.iMST;
-            // The host's access: full unless the host limits the monitor; its VCP goes through
-            // the host.
-            target.bLimitedSW = source.LimitedSW ? LimitedSWType.none : LimitedSWType.FullAccess;
+            // The host's access: full only when the host gives the monitor a VCP and doesn't
+            // limit it (030's own monitors come with none); its VCP goes through the host.
+            target.bLimitedSW = source.LimitedSW || source.VCP == null ? LimitedSWType.none : LimitedSWType.FullAccess;
             target.HostVCP = source.VCP;
 
             return true;

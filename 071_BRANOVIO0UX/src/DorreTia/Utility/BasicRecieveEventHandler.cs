@@ -96,6 +96,13 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                             manager.Hide();
                         }
                         break;
+                    case TargetJob.SOLTARIXToast:
+                        {
+                            // ToastTitle names the title's language string; ToastMsg is filled in.
+                            var values = (Dictionary<string, object>)args.Value;
+                            ToastHandler.GetInstance().ShowToast((string)values["ToastKey"], LanguageLibrary.FindResourceString((string)values["ToastTitle"]), (string)values["ToastMsg"]);
+                        }
+                        break;
                     // SwitchSinkMode and unknown jobs are ignored.
                     case TargetJob.TJ_MonitorSwitchSinkMode:
                         break;
