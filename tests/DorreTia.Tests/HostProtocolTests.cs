@@ -153,19 +153,19 @@ namespace DorreTia.Tests
             try
             {
                 Assert.True(client.Start());
-                // Before the host, 030 hands over the machine's own monitors, with no VCP: limited.
-                ((DDMHandler)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(DDMHandler))).ChangeMonitorInfo(client.MonitorInfos);
-                Assert.Equal(new[] { LimitedSWType.none }, ClassMonitorControllerBase.GetInstance().MonitorInfos.Select(m => m.bLimitedSW));
-                client.Handle(new ConnectSOLTARIX { NamedPipeName = name });
-                Assert.True(serving.Wait(20000) && serving.Result);
-                Assert.True(hostMonitorsGot.Task.Wait(30000));
-
                 // DDMSKvmSystemManager, when the client's monitor list changes. The hub's
                 // constructor reads the telemetry settings from the registry (Windows): the test
                 // takes the hub without it.
                 var hub = (DDMHandler)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(DDMHandler));
+                // Before the host, 030 hands over the machine's own monitors, with no VCP: limited.
                 hub.ChangeMonitorInfo(client.MonitorInfos);
                 var controller = ClassMonitorControllerBase.GetInstance();
+                Assert.Equal(new[] { LimitedSWType.none }, controller.MonitorInfos.Select(m => m.bLimitedSW));
+                client.Handle(new ConnectSOLTARIX { NamedPipeName = name });
+                Assert.True(serving.Wait(20000) && serving.Result);
+                Assert.True(hostMonitorsGot.Task.Wait(30000));
+
+                hub.ChangeMonitorInfo(client.MonitorInfos);
                 Assert.Equal(new[] { LimitedSWType.FullAccess, LimitedSWType.none }, controller.MonitorInfos.Select(m => m.bLimitedSW));
 
                 // ClassMainBackground's TargetJob.VCP handler
