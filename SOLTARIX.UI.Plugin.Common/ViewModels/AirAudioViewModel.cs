@@ -89,7 +89,7 @@ public partial class AirAudioViewModel : PeripheralViewModel
     }
 
     /// <summary>
-    /// Shows the earbuds: their values are read and the modules told.
+    /// Shows the earbuds: their values (the selected earbud's gestures too) are read and the modules told.
     /// </summary>
     public void SetCurrentDevice(Device_Peripherals device)
     {
@@ -100,6 +100,7 @@ public partial class AirAudioViewModel : PeripheralViewModel
         _assigned = Actions(Property("GestureControlAssignedAction"));
         _defaults = Actions(Property("DefaultGestureControlAssignedAction"));
         UpdateResetToDefault();
+        RefreshEarbudControlsActions();
         SetSelectedHomeDevice(device == null ? null : new HomeDevice { ID = device.ID, Name = device.Name });
     }
 

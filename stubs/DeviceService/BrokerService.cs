@@ -30,7 +30,7 @@ public class BrokerService : StandInObject
         this["updateManager"] = new StandInObject { ["updateMetadata"] = Array.Empty<byte>() };
         this["deviceManager"] = Devices;
         Devices["physicalDevices"] = new List<object>();
-        Devices.Method("getWiredHeadsetConnectedCount", args => 0u);
+        Devices.Method("getWiredHeadsetConnectedCount", args => WiredHeadsetCount((string)args[0]));
         Current = this;
     }
 
@@ -141,6 +141,43 @@ public class BrokerService : StandInObject
         return true;
     }
 
+    // PelneVio's DeviceType of a wired physical device and of a headset.
+    private const int PhysicalWired = 3, LogicalHeadset = 19;
+
+    private static bool IsWiredHeadset(StandInObject physical, StandInObject logical) => physical["type"] is PhysicalWired && logical["type"] is LogicalHeadset;
+
+    private static List<StandInObject> LogicalDevices(StandInObject physical)
+    {
+        var list = (List<object>)physical["logicalDevices"];
+        lock (list)
+        {
+            return list.OfType<StandInObject>().ToList();
+        }
+    }
+
+    /// <summary>
+    /// The headsets of the model on the wired physical devices that the service holds.
+    /// </summary>
+    private uint WiredHeadsetCount(string modelNumber)
+    {
+        var list = (List<object>)Devices["physicalDevices"];
+        lock (list)
+        {
+            return (uint)list.OfType<StandInObject>().Sum(p => LogicalDevices(p).Count(d => IsWiredHeadset(p, d) && (string)d["modelNumber"] == modelNumber));
+        }
+    }
+
+    /// <summary>
+    /// Reports the count of each model of the wired headsets added or removed (wiredHeadsetConnectedCountChanged).
+    /// </summary>
+    private void WiredHeadsetsChanged(StandInObject physical, IEnumerable<StandInObject> logical)
+    {
+        foreach (string model in logical.Where(d => IsWiredHeadset(physical, d)).Select(d => (string)d["modelNumber"]).Distinct())
+        {
+            Devices.Raise("wiredHeadsetConnectedCountChanged", model, WiredHeadsetCount(model));
+        }
+    }
+
     public void AddPhysicalDevice(StandInObject physical)
     {
         var list = (List<object>)Devices["physicalDevices"];
@@ -149,6 +186,7 @@ public class BrokerService : StandInObject
             list.Add(physical);
         }
         Devices.Raise("physicalDeviceAdded", (string)physical["id"], physical);
+        WiredHeadsetsChanged(physical, LogicalDevices(physical));
     }
 
     public void RemovePhysicalDevice(StandInObject physical)
@@ -159,6 +197,7 @@ public class BrokerService : StandInObject
             list.Remove(physical);
         }
         Devices.Raise("physicalDeviceRemoved", (string)physical["id"]);
+        WiredHeadsetsChanged(physical, LogicalDevices(physical));
     }
 
     public void AddLogicalDevice(StandInObject physical, StandInObject logical)
@@ -169,6 +208,7 @@ public class BrokerService : StandInObject
             list.Add(logical);
         }
         physical.Raise("logicalDeviceAdded", (string)logical["id"], logical);
+        WiredHeadsetsChanged(physical, new[] { logical });
     }
 
     public void RemoveLogicalDevice(StandInObject physical, StandInObject logical)
@@ -179,6 +219,7 @@ public class BrokerService : StandInObject
             list.Remove(logical);
         }
         physical.Raise("logicalDeviceRemoved", (string)logical["id"]);
+        WiredHeadsetsChanged(physical, new[] { logical });
     }
 }
 

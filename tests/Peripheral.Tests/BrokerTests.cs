@@ -39,6 +39,23 @@ public class BrokerTests(DeviceServiceFixture fixture)
     }
 
     [Fact]
+    public void A_wired_headset_reports_several_connected_while_another_of_its_model_is()
+    {
+        var first = fixture.AddDevice(DeviceType.PhysicalWired, DeviceType.Headset, DeviceInterfaceType.USB, "Twin headset");
+        DeviceServiceFixture.WaitUntil(() => Find(fixture.Client, first) != null);
+        var headset = (ILogicalDeviceHeadset)Find(fixture.Client, first);
+        Assert.False(headset.IsMultipleWiredHeadsetsConnected);
+
+        // A second headset of the model on its own receiver, then that receiver removed.
+        var receiver = BrokerService.NewDevice((int)DeviceType.PhysicalWired, (int)DeviceInterfaceType.USB, "Twin headset receiver");
+        fixture.Service.AddPhysicalDevice(receiver);
+        fixture.Service.AddLogicalDevice(receiver, BrokerService.NewDevice((int)DeviceType.Headset, (int)DeviceInterfaceType.USB, "Twin headset"));
+        DeviceServiceFixture.WaitUntil(() => headset.IsMultipleWiredHeadsetsConnected);
+        fixture.Service.RemovePhysicalDevice(receiver);
+        DeviceServiceFixture.WaitUntil(() => !headset.IsMultipleWiredHeadsetsConnected);
+    }
+
+    [Fact]
     public void A_global_switch_is_stored_by_the_service_and_reported_back()
     {
         var settings = fixture.Client.SettingsManager;

@@ -97,6 +97,10 @@ public class PeripheralPageTests(DeviceServiceFixture fixture)
         vm.RestoreActionToDefault(true);
         Assert.Equal("Next track", vm.EarbudControlsActions.Single().SettingActionName);
         Assert.False(vm.IsResetToDefaultEnabled);
+
+        // A gesture changed on the earbuds themselves reaches the shown gestures.
+        ((dynamic)earbuds).setGestureControlAssignedAction(JsonSerializer.SerializeToUtf8Bytes(new GestureControlAssignedAction { Earbud = 1, Gesture = "Double tap", Action = "Volume up" }));
+        Assert.Equal("Volume up", vm.EarbudControlsActions.Single().SettingActionName);
         ((IConsolePagePlugin)plugin).OnDeactivated();
     }
 }
