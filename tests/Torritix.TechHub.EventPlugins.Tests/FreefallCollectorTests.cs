@@ -34,6 +34,8 @@ public class FreefallCollectorTests
         public DateTimeOffset Timestamp { get; set; }
         public ICustomSensorReading Reading => this;
 
+        public bool Listened => ReadingChanged != null;
+
         public ICustomSensorReading GetCurrentReading() => this;
 
         public event TypedEventHandler<ICustomSensor, ICustomSensorReadingChangedEventArgs> ReadingChanged;
@@ -119,7 +121,7 @@ public class FreefallCollectorTests
                 "Instrumentation": { "Duration": "00:00:06",
                     "Datatypes": { "{{new FreefallSensorReading().Metadata.Name}}": { "Collect": { "Duration": "00:00:03" } } } } } } }
             """, CancellationToken.None);
-        await Until(() => Task.FromResult(sensor.ReportInterval == 60_000));
+        await Until(() => Task.FromResult(sensor.Listened));
         var start = new DateTimeOffset(2026, 3, 1, 10, 0, 0, TimeSpan.Zero);
         sensor.Raise(start, 1, 1, 0);
         sensor.Raise(start.AddMilliseconds(350), 1, 0, 350);
