@@ -148,7 +148,8 @@ public class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, ICli
 
     /// <summary>
     /// Each time a collector of the datatype tells of a new value, the value is collected and stored through the
-    /// collection manager and handed to the observer, until the subscription is disposed.
+    /// collection manager and handed to the observer, until the subscription is disposed. While the datatype is on,
+    /// the collection manager collects it once and the observer is handed the items of its item that it stored.
     /// </summary>
     public async Task<IMarshalableDisposable> SubscribeToDatatypeAsync(ClientAppId clientAppId, DatatypeId datatypeId, ItemId itemId, IObserver<DatatypeStreamingArg> observer,
         CancellationToken ct)
@@ -157,30 +158,47 @@ public class ClientRequestHandler : BaseClientRequestHandler<IDataManager>, ICli
         await ValidateClientRegisteredAsync(clientAppId, ct).ConfigureAwait(false);
         var metadata = DatatypeMetadataVault.Collection.GetMetadata(datatypeId) ?? throw new ArgumentException($"{datatypeId} is no collection datatype");
         var collectors = Agent.PluginManager.FindPluginsByType<ICollector>().Where(collector => collector.SupportedDatatypes?.Contains(datatypeId) == true).ToList();
+        var collectionManager = Agent.PluginManager.FindPluginByType<CollectionManager.CollectionManager>();
+        bool IsOfItem(ItemId valueItemId) => itemId == null || itemId.IsAll || valueItemId == itemId;
+
+        async Task HandAsync(Func<Task<IEnumerable<ICollectionDatatypeItem>>> collect)
+        {
+            try
+            {
+                var items = await collect().ConfigureAwait(false);
+                observer.OnNext(new DatatypeStreamingArg(metadata, items.Select(item => new DatatypeStreamingItem(metadata, item.SerializedBlob)).ToList()));
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex, $"{nameof(SubscribeToDatatypeAsync)}: failed to hand {metadata.Name} to {clientAppId}");
+            }
+        }
 
         void OnValueChanged(object sender, DatatypeValueChangedArg e)
         {
-            if (e.DatatypeId != datatypeId || (itemId != null && !itemId.IsAll && e.ItemId != itemId))
+            if (e.DatatypeId != datatypeId || !IsOfItem(e.ItemId) || collectionManager.IsDatatypeOn(datatypeId))
             {
                 return;
             }
 
-            _ = Task.Run(async () =>
+            _ = Task.Run(() => HandAsync(() => _collectionManager.CollectDatatypeAsync(clientAppId, datatypeId, itemId, TimeSpan.Zero, CancellationToken.None)));
+        }
+
+        void OnReportedValueCollected(DatatypeValueChangedArg e, IEnumerable<ICollectionDatatypeItem> items)
+        {
+            if (e.DatatypeId == datatypeId && IsOfItem(e.ItemId))
             {
-                try
-                {
-                    var items = await _collectionManager.CollectDatatypeAsync(clientAppId, datatypeId, itemId, TimeSpan.Zero, CancellationToken.None).ConfigureAwait(false);
-                    observer.OnNext(new DatatypeStreamingArg(metadata, items.Select(item => new DatatypeStreamingItem(metadata, item.SerializedBlob)).ToList()));
-                }
-                catch (Exception ex)
-                {
-                    _log.Error(ex, $"{nameof(SubscribeToDatatypeAsync)}: failed to hand {metadata.Name} to {clientAppId}");
-                }
-            });
+                _ = HandAsync(() => Task.FromResult(items.Where(item => IsOfItem(item.ItemId))));
+            }
         }
 
         collectors.ForEach(collector => collector.DatatypeValueChanged += OnValueChanged);
-        return new DatatypeSubscription(() => collectors.ForEach(collector => collector.DatatypeValueChanged -= OnValueChanged));
+        collectionManager.ReportedValueCollected += OnReportedValueCollected;
+        return new DatatypeSubscription(() =>
+        {
+            collectors.ForEach(collector => collector.DatatypeValueChanged -= OnValueChanged);
+            collectionManager.ReportedValueCollected -= OnReportedValueCollected;
+        });
     }
 
     private sealed class DatatypeSubscription(Action unsubscribe) : IMarshalableDisposable

@@ -133,7 +133,14 @@ namespace Torritix.TechHub.Instrumentation.CollectionManager
 		}
 
 		/// <summary>
-		/// Collects and stores the datatype's values, as for a subscriber, when a collector reports one.
+		/// Hands the items collected and stored for a reported value of a datatype that is on to its subscribers.
+		/// </summary>
+		internal event Action<DatatypeValueChangedArg, IEnumerable<ICollectionDatatypeItem>> ReportedValueCollected;
+
+		internal bool IsDatatypeOn(DatatypeId datatypeId) => _datatypeStateRequests.GetValueOrDefault(datatypeId) > 0;
+
+		/// <summary>
+		/// Collects and stores the datatype's values when a collector reports one, and hands them to its subscribers.
 		/// </summary>
 		private void CollectReportedValue(DatatypeId datatypeId, DatatypeValueChangedArg e)
 		{
@@ -146,7 +153,8 @@ namespace Torritix.TechHub.Instrumentation.CollectionManager
 			{
 				try
 				{
-					await CollectDatatypeAsync(null, datatypeId, ItemId.All, TimeSpan.Zero, _cts.Token).ConfigureAwait(false);
+					var items = await CollectDatatypeAsync(null, datatypeId, ItemId.All, TimeSpan.Zero, _cts.Token).ConfigureAwait(false);
+					ReportedValueCollected?.Invoke(e, items);
 				}
 				catch (Exception ex)
 				{

@@ -1,8 +1,10 @@
+using System.Collections.Concurrent;
 using System.Reflection;
 using Torritix.DTM.Workflow.Interfaces;
 using Torritix.TechHub.Common;
 using Torritix.TechHub.Datatypes;
 using Torritix.TechHub.Devices;
+using Torritix.TechHub.Instrumentation;
 using Torritix.TechHub.Plugins.FreefallSensorCollector;
 using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.Identifiers;
@@ -60,6 +62,16 @@ public class FreefallCollectorTests
     private sealed class StatusObserver : IObserver<WorkflowStatusChangeEventArgs>
     {
         public void OnNext(WorkflowStatusChangeEventArgs value) { }
+
+        public void OnError(Exception error) { }
+
+        public void OnCompleted() { }
+    }
+
+    /// <summary>The observer of a client's datatype subscription.</summary>
+    private sealed class StreamObserver(Action<DatatypeStreamingArg> onNext) : IObserver<DatatypeStreamingArg>
+    {
+        public void OnNext(DatatypeStreamingArg value) => onNext(value);
 
         public void OnError(Exception error) { }
 
@@ -138,5 +150,47 @@ public class FreefallCollectorTests
                 (Datatypes.FreefallSensorStatus.Starting, start.AddSeconds(1)), (Datatypes.FreefallSensorStatus.Ended, start.AddSeconds(1.2)) },
             results.SelectMany(result => result.Result).Select(item => item.SerializedBlob.Deserialize<FreefallSensorReading>())
                 .Select(r => (r.Status, r.Timestamp.ToDateTimeOffset())).OrderBy(r => r.Item2));
+    }
+
+    [Fact]
+    public async Task ASubscriberGetsEachFallSensedWhileItHasTheirDatatypeTurnedOnAndEachIsStoredOnce()
+    {
+        using var agent = new EventAgent("Torritix.TechHub.Plugins.FreefallSensorCollector.dll", "Torritix.TechHub.Instrumentation.CollectionManager.dll",
+            "Torritix.TechHub.DataManager.dll");
+        var sensor = new FakeSensor();
+        typeof(FreefallCollector).GetField("_sensor", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .SetValue(agent.Plugin<FreefallCollector>(), new FreefallSensor(sensor, DtpLog.Create("FreefallTest"), "Maker", "FF-1"));
+        var handler = agent.Plugin<IClientRequestHandler>();
+        var appId = ApplicationContracts.ApplicationGuid("DDVLite");
+        var notices = new BlockingCollection<DatatypeStreamingArg>();
+        Assert.True(await handler.RegisterAsync(appId, CancellationToken.None));
+        using var subscription = await handler.SubscribeToDatatypeAsync(appId, ReadingId, ItemId.All, new StreamObserver(notices.Add), CancellationToken.None);
+        await handler.EnableEventBasedDatatypeAsync(appId, ReadingId, Timeout.InfiniteTimeSpan, CancellationToken.None);
+
+        var start = new DateTimeOffset(2026, 3, 1, 10, 0, 0, TimeSpan.Zero);
+        var falls = Enumerable.Range(0, 3).SelectMany(fall => new[] { (Datatypes.FreefallSensorStatus.Starting, start.AddSeconds(fall)),
+            (Datatypes.FreefallSensorStatus.Ended, start.AddSeconds(fall).AddMilliseconds(300)) }).ToList();
+        for (var fall = 0; fall < 3; fall++)
+        {
+            sensor.Raise(start.AddSeconds(fall), 1, 1, 0);
+            sensor.Raise(start.AddSeconds(fall).AddMilliseconds(300), 1, 0, 300);
+        }
+
+        static (Datatypes.FreefallSensorStatus, DateTimeOffset) Of(byte[] blob)
+        {
+            var reading = blob.Deserialize<FreefallSensorReading>();
+            return (reading.Status, reading.Timestamp.ToDateTimeOffset());
+        }
+
+        var handed = new List<(Datatypes.FreefallSensorStatus, DateTimeOffset)>();
+        while (handed.Count < falls.Count && notices.TryTake(out var notice, TimeSpan.FromSeconds(30)))
+        {
+            handed.AddRange(notice.Datatypes.Select(item => Of(item.SerializedBlob)));
+        }
+
+        Assert.Equal(falls, handed.OrderBy(r => r.Item2));
+        var stored = await handler.RetrieveCollectionDataAsync(appId, ReadingId, ItemId.All, DateTimeOffset.UtcNow.AddHours(-1), DateTimeOffset.UtcNow.AddMinutes(1),
+            CancellationToken.None).ToListAsync();
+        Assert.Equal(falls, stored.Select(item => Of(item.SerializedBlob)).OrderBy(r => r.Item2));
     }
 }
