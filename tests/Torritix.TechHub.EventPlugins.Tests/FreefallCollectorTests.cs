@@ -58,24 +58,23 @@ public class FreefallCollectorTests
         }
     }
 
-    /// <summary>The status observer that a workflow's client registers.</summary>
-    private sealed class StatusObserver : IObserver<WorkflowStatusChangeEventArgs>
+    /// <summary>The observer that a client registers (a workflow's status, a datatype subscription).</summary>
+    private sealed class Observer<T>(Action<T> onNext) : IObserver<T>
     {
-        public void OnNext(WorkflowStatusChangeEventArgs value) { }
+        public void OnNext(T value) => onNext(value);
 
         public void OnError(Exception error) { }
 
         public void OnCompleted() { }
     }
 
-    /// <summary>The observer of a client's datatype subscription.</summary>
-    private sealed class StreamObserver(Action<DatatypeStreamingArg> onNext) : IObserver<DatatypeStreamingArg>
+    /// <summary>The collector reads the test's sensor.</summary>
+    private static FakeSensor SensorOf(FreefallCollector collector)
     {
-        public void OnNext(DatatypeStreamingArg value) => onNext(value);
-
-        public void OnError(Exception error) { }
-
-        public void OnCompleted() { }
+        var sensor = new FakeSensor();
+        typeof(FreefallCollector).GetField("_sensor", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .SetValue(collector, new FreefallSensor(sensor, DtpLog.Create("FreefallTest"), "Maker", "FF-1"));
+        return sensor;
     }
 
     [Fact]
@@ -83,9 +82,7 @@ public class FreefallCollectorTests
     {
         using var agent = new EventAgent("Torritix.TechHub.Plugins.FreefallSensorCollector.dll");
         var collector = agent.Plugin<FreefallCollector>();
-        var sensor = new FakeSensor();
-        typeof(FreefallCollector).GetField("_sensor", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .SetValue(collector, new FreefallSensor(sensor, DtpLog.Create("FreefallTest"), "Maker", "FF-1"));
+        var sensor = SensorOf(collector);
         await collector.ActivateAsync(ReadingId, CancellationToken.None);
         Assert.Equal(60_000u, sensor.ReportInterval);
 
@@ -111,9 +108,7 @@ public class FreefallCollectorTests
         using var agent = new EventAgent("Torritix.TechHub.Plugins.FreefallSensorCollector.dll", "Torritix.TechHub.Instrumentation.CollectionManager.dll",
             "Torritix.TechHub.DataManager.dll", "Torritix.DTM.Workflow.dll", "Torritix.TechHub.Analytics.dll", "Torritix.TechHub.Analytics.AnalysisManager.dll",
             "Torritix.TechHub.Analytics.AlertManager.dll");
-        var sensor = new FakeSensor();
-        typeof(FreefallCollector).GetField("_sensor", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .SetValue(agent.Plugin<FreefallCollector>(), new FreefallSensor(sensor, DtpLog.Create("FreefallTest"), "Maker", "FF-1"));
+        var sensor = SensorOf(agent.Plugin<FreefallCollector>());
         var workflows = agent.Plugin<IWorkflowManager>();
         var appId = ApplicationContracts.ApplicationGuid("DDVLite");
         async Task Until(Func<Task<bool>> condition)
@@ -125,7 +120,7 @@ public class FreefallCollectorTests
             }
         }
 
-        using var registration = await workflows.RegisterObserverAsync(appId, new StatusObserver(), CancellationToken.None);
+        using var registration = await workflows.RegisterObserverAsync(appId, new Observer<WorkflowStatusChangeEventArgs>(_ => { }), CancellationToken.None);
         // The readings are turned on for the first three of the workflow's six seconds.
         var workflowId = await workflows.StartWorkflowAsync(appId, new ClientInformation(appId, "DDVLite", "1.0"), $$"""
             { "Workflow": { "Telemetry": {
@@ -157,14 +152,12 @@ public class FreefallCollectorTests
     {
         using var agent = new EventAgent("Torritix.TechHub.Plugins.FreefallSensorCollector.dll", "Torritix.TechHub.Instrumentation.CollectionManager.dll",
             "Torritix.TechHub.DataManager.dll");
-        var sensor = new FakeSensor();
-        typeof(FreefallCollector).GetField("_sensor", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .SetValue(agent.Plugin<FreefallCollector>(), new FreefallSensor(sensor, DtpLog.Create("FreefallTest"), "Maker", "FF-1"));
+        var sensor = SensorOf(agent.Plugin<FreefallCollector>());
         var handler = agent.Plugin<IClientRequestHandler>();
         var appId = ApplicationContracts.ApplicationGuid("DDVLite");
         var notices = new BlockingCollection<DatatypeStreamingArg>();
         Assert.True(await handler.RegisterAsync(appId, CancellationToken.None));
-        using var subscription = await handler.SubscribeToDatatypeAsync(appId, ReadingId, ItemId.All, new StreamObserver(notices.Add), CancellationToken.None);
+        using var subscription = await handler.SubscribeToDatatypeAsync(appId, ReadingId, ItemId.All, new Observer<DatatypeStreamingArg>(notices.Add), CancellationToken.None);
         await handler.EnableEventBasedDatatypeAsync(appId, ReadingId, Timeout.InfiniteTimeSpan, CancellationToken.None);
 
         var start = new DateTimeOffset(2026, 3, 1, 10, 0, 0, TimeSpan.Zero);
