@@ -249,6 +249,15 @@ namespace BRANOVIO._0_UX
         public void Init()
         {
             hDDM = DDMExtension.DDMHandler.DDMHandler.GetInstance();
+            // The monitor list is refilled at once (FullUIShow selects in it right after), one name
+            // per core monitor in the core's order, with the core's current monitor selected.
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                cbMonitor.Items.Clear();
+                foreach (var info in hDDM.monitorInfos ?? [])
+                    cbMonitor.Items.Add(info.name);
+                cbMonitor.SelectedIndex = hDDM.iCurrMonitorIndex;
+            }));
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
                 SwitchPage("KVM");
