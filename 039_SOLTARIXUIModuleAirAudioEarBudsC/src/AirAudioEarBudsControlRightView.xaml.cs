@@ -130,6 +130,17 @@ namespace SOLTARIX.UI.Module.AirAudioEarBudsControl
             Initialize();
         }
 
+        /// <summary>
+        /// The overview's link names the earbud in its Tag ("Left Earbud" or "Right Earbud"), so
+        /// Initialize opens that earbud's gestures.
+        /// </summary>
+        private void EarbudClicked(object sender, RoutedEventArgs e)
+        {
+            _vm.SelectedKey = (string)((FrameworkContentElement)sender).Tag;
+            _vm.RefreshKeyImageFile(_vm.SelectedKey, false, true);
+            Initialize();
+        }
+
         private void btnRestoreClicked(object sender, MouseButtonEventArgs e)
         {
             var restoreModalDialog = new RestoreModalDialog();

@@ -74,6 +74,9 @@ namespace SOLTARIX.UI.Plugin.PelriTo
         [ObservableProperty]
         private double _iO_Dongle_Width = 240;
 
+        [ObservableProperty]
+        private string _firmware_2;
+
         public PelriToViewModel(ILog log, IConsole console)
             : base(log, console)
         {
@@ -84,8 +87,6 @@ namespace SOLTARIX.UI.Plugin.PelriTo
         public string ConnectorHoverHostname_IO => Environment.MachineName;
 
         public string Firmware => Property("FirmwareVersion");
-
-        public string Firmware_2 => Property("PhysicalDeviceFirmwareVersion");
 
         public string ConnectorHoverSlot => Property("CurrentSlot") is string slot ? $"Slot {slot}" : null;
 
@@ -113,6 +114,7 @@ namespace SOLTARIX.UI.Plugin.PelriTo
         {
             CurrentDeviceInfo = device;
             Model = device?.Name ?? string.Empty;
+            Firmware_2 = Property("PhysicalDeviceFirmwareVersion");
             OnPropertyChanged(string.Empty);
         }
     }
