@@ -137,6 +137,16 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
                 headset.Band5GainChanged += (sender, gain) => Changed(device, "Band5Gain");
                 headset.FirmwareVersionCaseChanged += (sender, version) => Changed(device, "FirmwareVersionCase");
                 headset.GestureControlAssignedActionChanged += (sender, actions) => Changed(device, "GestureControlAssignedAction");
+                headset.MicNoiseCancellationChanged += (sender, on) => Changed(device, "MicNoiseCancellation");
+                headset.MicNCIncomingChanged += (sender, on) => Changed(device, "MicNCIncoming");
+                headset.SidetoneChanged += (sender, on) => Changed(device, "Sidetone");
+                headset.SidetoneLevelChanged += (sender, level) => Changed(device, "SidetoneLevel");
+                headset.IsWearDetectionEnabledChanged += (sender, on) => Changed(device, "WearDetection");
+                headset.IsWearDetectionPauseMusicEnabledChanged += (sender, on) => Changed(device, "IsWearDetectionPauseMusicEnabled");
+                headset.IsWearDetectionMuteMicEnabledChanged += (sender, on) => Changed(device, "IsWearDetectionMuteMicEnabled");
+                headset.IsWearDetectionAnswerCallsEnabledChanged += (sender, on) => Changed(device, "IsWearDetectionAnswerCallsEnabled");
+                headset.WearDetectionQuickPauseChanged += (sender, quickPause) => Changed(device, "WearDetectionQuickPause");
+                headset.IsAutoPowerOffEnabledChanged += (sender, on) => Changed(device, "IsAutoPowerOffEnabled");
             }
         }
 
@@ -148,7 +158,8 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
         /// <summary>
         /// A device as the pages read it: its kind under the type's first name (PhysicalDongle,
         /// PhysicalAudioDongle, LogicalHeadset, LogicalAirAudio, LogicalMouse, ...), and its values
-        /// under the names of the commodities' members. The earbuds' gesture lists are the UTF-8 JSON
+        /// under the names of the commodities' members (WearDetection: the device's IsWearDetectionEnabled;
+        /// WearDetectionQuickPause: its name, Off or On). The earbuds' gesture lists are the UTF-8 JSON
         /// that the device gives (its supported actions are each gesture's default action).
         /// </summary>
         private Device_Peripherals Map(IDevice device)
@@ -193,12 +204,22 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
                 peripheral.Properties["Band3Gain"] = headset.Band3Gain.ToString();
                 peripheral.Properties["Band4Gain"] = headset.Band4Gain.ToString();
                 peripheral.Properties["Band5Gain"] = headset.Band5Gain.ToString();
+                peripheral.Properties["MicNoiseCancellation"] = headset.MicNoiseCancellation.ToString();
+                peripheral.Properties["MicNCIncoming"] = headset.MicNCIncoming.ToString();
+                peripheral.Properties["Sidetone"] = headset.Sidetone.ToString();
+                peripheral.Properties["SidetoneLevel"] = headset.SidetoneLevel.ToString();
             }
             if (device is ILogicalDeviceHeadset earbuds && device.Type == DeviceType.LogicalAirAudio)
             {
                 peripheral.Properties["FirmwareVersionCase"] = earbuds.FirmwareVersionCase.ToString();
                 peripheral.Properties["GestureControlAssignedAction"] = Encoding.UTF8.GetString(earbuds.GetGestureControlAssignedActions() ?? Array.Empty<byte>());
                 peripheral.Properties["DefaultGestureControlAssignedAction"] = Encoding.UTF8.GetString(earbuds.GetGestureControlSupportedActions() ?? Array.Empty<byte>());
+                peripheral.Properties["WearDetection"] = earbuds.IsWearDetectionEnabled.ToString();
+                peripheral.Properties["IsWearDetectionPauseMusicEnabled"] = earbuds.IsWearDetectionPauseMusicEnabled.ToString();
+                peripheral.Properties["IsWearDetectionMuteMicEnabled"] = earbuds.IsWearDetectionMuteMicEnabled.ToString();
+                peripheral.Properties["IsWearDetectionAnswerCallsEnabled"] = earbuds.IsWearDetectionAnswerCallsEnabled.ToString();
+                peripheral.Properties["WearDetectionQuickPause"] = earbuds.WearDetectionQuickPause.ToString();
+                peripheral.Properties["IsAutoPowerOffEnabled"] = earbuds.IsAutoPowerOffEnabled.ToString();
             }
             return peripheral;
         }

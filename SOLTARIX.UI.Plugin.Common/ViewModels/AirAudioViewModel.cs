@@ -15,7 +15,8 @@ namespace SOLTARIX.UI.Plugin.ViewModels;
 /// The earbuds' page: their settings, wear detection and the actions their gestures run. The
 /// earbuds' properties "GestureControlAssignedAction" and "DefaultGestureControlAssignedAction"
 /// hold the assigned and the default actions (JSON lists of GestureControlAssignedAction); an
-/// action is assigned, and the defaults restored, on the earbuds through their commodity.
+/// action is assigned, and the defaults restored, on the earbuds through their commodity. Their
+/// settings switches show the earbuds' properties of the commodity's member names and set those members the same way.
 /// </summary>
 public partial class AirAudioViewModel : PeripheralViewModel
 {
@@ -89,6 +90,49 @@ public partial class AirAudioViewModel : PeripheralViewModel
     }
 
     /// <summary>
+    /// The switches of the earbuds' wear detection, of what it does and of their automatic power off: they show the
+    /// earbuds' value and set it on the earbuds, as a gesture's action is set.
+    /// </summary>
+    public bool WearDetection
+    {
+        get => IsOn(nameof(WearDetection));
+        set => Earbuds(earbuds => earbuds.WearDetection = value);
+    }
+
+    public bool IsWearDetectionPauseMusicEnabled
+    {
+        get => IsOn(nameof(IsWearDetectionPauseMusicEnabled));
+        set => Earbuds(earbuds => earbuds.IsWearDetectionPauseMusicEnabled = value);
+    }
+
+    public bool IsWearDetectionMuteMicEnabled
+    {
+        get => IsOn(nameof(IsWearDetectionMuteMicEnabled));
+        set => Earbuds(earbuds => earbuds.IsWearDetectionMuteMicEnabled = value);
+    }
+
+    public bool IsWearDetectionAnswerCallsEnabled
+    {
+        get => IsOn(nameof(IsWearDetectionAnswerCallsEnabled));
+        set => Earbuds(earbuds => earbuds.IsWearDetectionAnswerCallsEnabled = value);
+    }
+
+    /// <summary>
+    /// Quick pause on: the earbuds' WearDetectionQuickPause is On (1; Off is 0).
+    /// </summary>
+    public bool WearDetectionQuickPause
+    {
+        get => Property(nameof(WearDetectionQuickPause)) == "On";
+        set => Earbuds(earbuds => earbuds.WearDetectionQuickPause = value ? 1 : 0);
+    }
+
+    public bool IsAutoPowerOffEnabled
+    {
+        get => IsOn(nameof(IsAutoPowerOffEnabled));
+        set => Earbuds(earbuds => earbuds.IsAutoPowerOffEnabled = value);
+    }
+
+    /// <summary>
     /// Shows the earbuds: their values (the selected earbud's gestures too) are read and the modules told.
     /// </summary>
     public void SetCurrentDevice(Device_Peripherals device)
@@ -102,9 +146,17 @@ public partial class AirAudioViewModel : PeripheralViewModel
         UpdateResetToDefault();
         RefreshEarbudControlsActions();
         SetSelectedHomeDevice(device == null ? null : new HomeDevice { ID = device.ID, Name = device.Name });
+        OnPropertyChanged(nameof(WearDetection));
+        OnPropertyChanged(nameof(IsWearDetectionPauseMusicEnabled));
+        OnPropertyChanged(nameof(IsWearDetectionMuteMicEnabled));
+        OnPropertyChanged(nameof(IsWearDetectionAnswerCallsEnabled));
+        OnPropertyChanged(nameof(WearDetectionQuickPause));
+        OnPropertyChanged(nameof(IsAutoPowerOffEnabled));
     }
 
     private string Property(string name) => CurrentDeviceInfo?.Properties != null && CurrentDeviceInfo.Properties.TryGetValue(name, out string value) ? value : null;
+
+    private bool IsOn(string name) => bool.TryParse(Property(name), out bool on) && on;
 
     private List<GestureControlAssignedAction> Actions(string json)
     {

@@ -72,6 +72,55 @@ public class PeripheralPageTests(DeviceServiceFixture fixture)
     }
 
     [Fact]
+    public void HeadsetPageSwitchesTheSidetoneOnItsHeadsetAndFollowsIt()
+    {
+        var headset = BrokerService.NewDevice((int)DeviceType.Headset, (int)DeviceInterfaceType.Usb, "Headset");
+        string id = fixture.Add(BrokerService.NewDevice((int)DeviceType.PhysicalWired, (int)DeviceInterfaceType.Usb, "Headset receiver"), headset)[1];
+        SoltarixCommonHelper.DeviceManagerSA = null;
+        var plugin = new HeadsetPlugin(fixture.Console, fixture.Console);
+        ((IConsolePagePlugin)plugin).OnShown(id);
+        HeadsetViewModel vm = HeadsetPlugin.ViewModel;
+        Assert.False(vm.Sidetone);
+
+        // As the sidetone switch and slider set them through their bindings.
+        vm.Sidetone = true;
+        vm.SidetoneLevel = 7;
+        Assert.Equal(true, headset["sidetone"]);
+        Assert.Equal(7, headset["sidetoneLevel"]);
+        Assert.True(vm.Sidetone);
+        Assert.Equal(7, vm.SidetoneLevel);
+
+        // A level changed on the headset itself reaches the shown slider.
+        var shown = new List<string>();
+        vm.PropertyChanged += (sender, e) => shown.Add(e.PropertyName);
+        ((dynamic)headset).setSidetoneLevel(3);
+        Assert.Equal(3, vm.SidetoneLevel);
+        Assert.Contains(nameof(vm.SidetoneLevel), shown);
+        ((IConsolePagePlugin)plugin).OnDeactivated();
+    }
+
+    [Fact]
+    public void EarbudsWearDetectionIsSwitchedOnTheEarbuds()
+    {
+        var earbuds = BrokerService.NewDevice((int)DeviceType.SoftwareAirAudioAltadOohma, (int)DeviceInterfaceType.Software, "Earbuds");
+        string id = fixture.Add(BrokerService.NewDevice((int)DeviceType.PhysicalBluetoothAudio, (int)DeviceInterfaceType.Software, "Earbuds receiver"), earbuds)[1];
+        SoltarixCommonHelper.DeviceManagerSA = null;
+        var plugin = new AirAudioPlugin(fixture.Console, fixture.Console);
+        ((IConsolePagePlugin)plugin).OnShown(id);
+        AirAudioViewModel vm = AirAudioPlugin.ViewModel;
+        Assert.False(vm.WearDetection);
+
+        // As the wear detection and quick pause switches set them through their bindings.
+        vm.WearDetection = true;
+        vm.WearDetectionQuickPause = true;
+        Assert.Equal(true, earbuds["isWearDetectionEnabled"]);
+        Assert.Equal(1, earbuds["wearDetectionQuickPause"]);
+        Assert.True(vm.WearDetection);
+        Assert.True(vm.WearDetectionQuickPause);
+        ((IConsolePagePlugin)plugin).OnDeactivated();
+    }
+
+    [Fact]
     public void EarbudGestureIsAssignedOnTheEarbudsAndTheirDefaultsRestored()
     {
         // The earbuds keep their gestures' actions as a JSON list; their supported actions give each gesture's default.
