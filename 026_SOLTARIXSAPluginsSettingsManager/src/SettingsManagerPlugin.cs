@@ -160,7 +160,8 @@ namespace SOLTARIX.SA.Plugins.SettingsManager
         /// PhysicalAudioDongle, LogicalHeadset, LogicalAirAudio, LogicalMouse, ...), and its values
         /// under the names of the commodities' members (WearDetection: the device's IsWearDetectionEnabled;
         /// WearDetectionQuickPause: its name, Off or On). The earbuds' gesture lists are the UTF-8 JSON
-        /// that the device gives (its supported actions are each gesture's default action).
+        /// that the device gives (its supported actions: every action that each gesture can take, the
+        /// first of a gesture its default).
         /// </summary>
         private Device_Peripherals Map(IDevice device)
         {

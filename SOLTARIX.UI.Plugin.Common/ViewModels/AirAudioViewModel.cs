@@ -14,7 +14,8 @@ namespace SOLTARIX.UI.Plugin.ViewModels;
 /// <summary>
 /// The earbuds' page: their settings, wear detection and the actions their gestures run. The
 /// earbuds' properties "GestureControlAssignedAction" and "DefaultGestureControlAssignedAction"
-/// hold the assigned and the default actions (JSON lists of GestureControlAssignedAction); an
+/// hold the assigned and the supported actions (JSON lists of GestureControlAssignedAction): the
+/// latter every action that each earbud's gesture can take, the first of a gesture its default; an
 /// action is assigned, and the defaults restored, on the earbuds through their commodity. Their
 /// settings switches show the earbuds' properties of the commodity's member names and set those members the same way.
 /// </summary>
@@ -73,7 +74,8 @@ public partial class AirAudioViewModel : PeripheralViewModel
     public Device_Peripherals CurrentDeviceInfo { get; private set; }
 
     /// <summary>
-    /// The selected earbud's gestures: each with its action (Tag) and its default action.
+    /// The selected earbud's gestures: each with its action (Tag), its default action and, as its
+    /// items (level 1), the actions it supports, the assigned one checked.
     /// </summary>
     public ObservableCollection<ElemItem> EarbudControlsActions { get; } = new ObservableCollection<ElemItem>();
 
@@ -200,7 +202,7 @@ public partial class AirAudioViewModel : PeripheralViewModel
         foreach (GestureControlAssignedAction action in _assigned.Where(a => a.Earbud == SelectedEarbud))
         {
             GestureControlAssignedAction standard = Default(action);
-            EarbudControlsActions.Add(new ElemItem
+            var gesture = new ElemItem
             {
                 Title = action.Gesture,
                 SettingTitle = action.Gesture,
@@ -208,7 +210,21 @@ public partial class AirAudioViewModel : PeripheralViewModel
                 DefaultSettingActionName = standard?.Action,
                 Tag = action,
                 DefaultAction = standard,
-            });
+            };
+            foreach (GestureControlAssignedAction supported in _defaults.Where(d => d.Earbud == action.Earbud && d.Gesture == action.Gesture))
+            {
+                gesture.EItems.Add(new ElemItem
+                {
+                    Level = 1,
+                    SettingTitle = action.Gesture,
+                    SettingActionName = supported.Action,
+                    DefaultSettingActionName = standard.Action,
+                    Tag = supported,
+                    DefaultAction = standard,
+                    IsChecked = supported.Action == action.Action,
+                });
+            }
+            EarbudControlsActions.Add(gesture);
         }
     }
 

@@ -80,8 +80,8 @@ public class BrokerService : StandInObject
     }
 
     /// <summary>
-    /// The gestures of the earbud (0 left, 1 right; all where null) take their defaults again: the
-    /// earbuds' supported actions.
+    /// The gestures of the earbud (0 left, 1 right; all where null) take their defaults again: each
+    /// gesture's first action in the earbuds' supported actions.
     /// </summary>
     private static object ResetGestures(StandInObject device, int? earbud)
     {
@@ -92,7 +92,7 @@ public class BrokerService : StandInObject
             {
                 assigned.Remove(action);
             }
-            foreach (JsonNode standard in Actions(device, "gestureControlSupportedActions").Where(OfEarbud))
+            foreach (JsonNode standard in Actions(device, "gestureControlSupportedActions").Where(OfEarbud).DistinctBy(a => ((int?)a["Earbud"], (string)a["Gesture"])))
             {
                 assigned.Add(standard.DeepClone());
             }

@@ -121,34 +121,38 @@ public class PeripheralPageTests(DeviceServiceFixture fixture)
     }
 
     [Fact]
-    public void EarbudGestureIsAssignedOnTheEarbudsAndTheirDefaultsRestored()
+    public void EarbudGestureListsItsActionsAssignsTheOnePickedAndRestoresTheFirst()
     {
-        // The earbuds keep their gestures' actions as a JSON list; their supported actions give each gesture's default.
-        byte[] defaults = JsonSerializer.SerializeToUtf8Bytes(new[] { new GestureControlAssignedAction { Earbud = 1, Gesture = "Double tap", Action = "Next track" } });
+        // The earbuds keep their gestures' actions as a JSON list; their supported actions list every action a gesture
+        // can take, its first the gesture's default.
+        GestureControlAssignedAction Action(string action) => new() { Earbud = 1, Gesture = "Double tap", Action = action };
         var earbuds = BrokerService.NewDevice((int)DeviceType.SoftwareAirAudioAltadOohma, (int)DeviceInterfaceType.Software, "Earbuds");
-        earbuds["gestureControlSupportedActions"] = defaults;
-        earbuds["gestureControlAssignedActions"] = defaults;
+        earbuds["gestureControlSupportedActions"] = JsonSerializer.SerializeToUtf8Bytes(new[] { Action("Next track"), Action("Play/Pause") });
+        earbuds["gestureControlAssignedActions"] = JsonSerializer.SerializeToUtf8Bytes(new[] { Action("Next track") });
         string id = fixture.Add(BrokerService.NewDevice((int)DeviceType.PhysicalBluetoothAudio, (int)DeviceInterfaceType.Software, "Earbuds receiver"), earbuds)[1];
         SoltarixCommonHelper.DeviceManagerSA = null;
         var plugin = new AirAudioPlugin(fixture.Console, fixture.Console);
         ((IConsolePagePlugin)plugin).OnShown(id);
         AirAudioViewModel vm = AirAudioPlugin.ViewModel;
         vm.SetEarbudControlsActions(1);
-        Assert.Equal("Next track", vm.EarbudControlsActions.Single().SettingActionName);
+        string[] Checked() => vm.EarbudControlsActions.Single().EItems.Where(i => i.IsChecked).Select(i => i.SettingActionName).ToArray();
+        Assert.Equal(new[] { "Next track", "Play/Pause" }, vm.EarbudControlsActions.Single().EItems.Select(i => i.SettingActionName));
+        Assert.Equal(new[] { "Next track" }, Checked());
         Assert.False(vm.IsResetToDefaultEnabled);
 
-        Assert.True(vm.SetAirAudioGestureControlAssignedActionAsync(new GestureControlAssignedAction { Earbud = 1, Gesture = "Double tap", Action = "Play/Pause" }));
+        // As the other action's radio button assigns its Tag and refreshes the earbud.
+        Assert.True(vm.SetAirAudioGestureControlAssignedActionAsync((GestureControlAssignedAction)vm.EarbudControlsActions.Single().EItems[1].Tag));
         Assert.True(vm.GetEarBudsSettingRefresh(1).Result);
         Assert.Contains("Play/Pause", Encoding.UTF8.GetString((byte[])earbuds["gestureControlAssignedActions"]));
-        Assert.Equal("Play/Pause", vm.EarbudControlsActions.Single().SettingActionName);
+        Assert.Equal(new[] { "Play/Pause" }, Checked());
         Assert.True(vm.IsResetToDefaultEnabled);
 
         vm.RestoreActionToDefault(true);
-        Assert.Equal("Next track", vm.EarbudControlsActions.Single().SettingActionName);
+        Assert.Equal(new[] { "Next track" }, Checked());
         Assert.False(vm.IsResetToDefaultEnabled);
 
         // A gesture changed on the earbuds themselves reaches the shown gestures.
-        ((dynamic)earbuds).setGestureControlAssignedAction(JsonSerializer.SerializeToUtf8Bytes(new GestureControlAssignedAction { Earbud = 1, Gesture = "Double tap", Action = "Volume up" }));
+        ((dynamic)earbuds).setGestureControlAssignedAction(JsonSerializer.SerializeToUtf8Bytes(Action("Volume up")));
         Assert.Equal("Volume up", vm.EarbudControlsActions.Single().SettingActionName);
         ((IConsolePagePlugin)plugin).OnDeactivated();
     }
