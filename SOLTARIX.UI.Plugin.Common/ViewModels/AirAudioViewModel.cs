@@ -211,7 +211,7 @@ public partial class AirAudioViewModel : PeripheralViewModel
                 Tag = action,
                 DefaultAction = standard,
             };
-            foreach (GestureControlAssignedAction supported in _defaults.Where(d => d.Earbud == action.Earbud && d.Gesture == action.Gesture))
+            foreach (GestureControlAssignedAction supported in Supported(action))
             {
                 gesture.EItems.Add(new ElemItem
                 {
@@ -228,7 +228,9 @@ public partial class AirAudioViewModel : PeripheralViewModel
         }
     }
 
-    private GestureControlAssignedAction Default(GestureControlAssignedAction action) => _defaults.FirstOrDefault(d => d.Earbud == action.Earbud && d.Gesture == action.Gesture);
+    private IEnumerable<GestureControlAssignedAction> Supported(GestureControlAssignedAction action) => _defaults.Where(d => d.Earbud == action.Earbud && d.Gesture == action.Gesture);
+
+    private GestureControlAssignedAction Default(GestureControlAssignedAction action) => Supported(action).FirstOrDefault();
 
     /// <summary>
     /// Marks the gestures that run their default action.
