@@ -161,10 +161,11 @@ namespace FortifyUtils.BrokenAccess
             try
             {
                 string fullPath = Path.GetFullPath(path);
-                string fullBase = Path.GetFullPath(basePath);
-                // This is a raw prefix test. A base written without a trailing separator also
-                // accepts sibling names that start with the same text.
-                return fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase);
+                string fullBase = Path.GetFullPath(basePath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                // The base must match whole or be followed by a separator, so sibling names that
+                // only start with the same text are not accepted.
+                return fullPath.Equals(fullBase, StringComparison.OrdinalIgnoreCase)
+                    || fullPath.StartsWith(fullBase + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
             }
             catch
             {
