@@ -155,6 +155,7 @@ internal class AppProfile : IDisposable
     {
         Logger.LogDebug($"OnDeviceProfileComAdded enter, pluginId : {pluginId}");
 
+        lock(_deviceProfiles)
         lock(_deviceProfilesCom)
         {
             if (!_deviceProfilesCom.TryAdd(pluginId, comObject))
