@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using PelneVio.Common;
 
@@ -19,6 +20,12 @@ namespace JalraRix.DPeM.Broker
             {
                 Logger.LogDebug("Invoking method " + targetMethod?.Name);
                 return targetMethod?.Invoke(Target, args);
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException is COMException comEx)
+            {
+                Logger.LogError(comEx.ToString());
+                ExceptionDispatchInfo.Capture(comEx).Throw();
+                throw;
             }
             catch (COMException ex)
             {
