@@ -113,6 +113,7 @@ namespace JalraRix.DPeM.Broker
                     // Reads the stored value back instead of parsing arg3, and raises the event on
                     // every notification without comparing to the previous value.
                     var isZoomMultipleCallsDetected = _settingsManager.GetVolatileSetting<bool>(false, "ZoomSDK_isMultipleCallsDetected",false);
+                    IsZoomMultipleCallsDetected = isZoomMultipleCallsDetected;
                     IsZoomMultipleCallsDetectedChanged?.Invoke(isZoomMultipleCallsDetected);
                     Logger.LogInformation($"ZoomSDK_isMultipleCallsDetected changed to: {isZoomMultipleCallsDetected}");
                     break;
@@ -131,6 +132,7 @@ namespace JalraRix.DPeM.Broker
 
                 case "CollabMultipleCallsDetected":
                     var collabMultipleCallsDetected = _settingsManager.GetVolatileSetting<bool>(false, "CollabMultipleCallsDetected",false);
+                    IsCollabMultipleCallsDetected = collabMultipleCallsDetected;
                     CollabMultipleCallsDetectedChanged?.Invoke(collabMultipleCallsDetected);
                     Logger.LogInformation($"CollabMultipleCallsDetected changed to: {collabMultipleCallsDetected}");
                     break;
