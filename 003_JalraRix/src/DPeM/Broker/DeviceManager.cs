@@ -250,7 +250,7 @@ namespace JalraRix.DPeM.Broker
                         _comProxy.PhysicalDeviceAdded -= OnPhysicalDeviceAdded;
                         _comProxy.PhysicalDeviceRemoved -= OnPhysicalDeviceRemoved;
 
-                        foreach (var physicalDevice in _physicalDevicesMap.Values)
+                        foreach (var physicalDevice in _physicalDevicesMap.Values.ToList())
                         {
                             DeleteDevice(physicalDevice.Id.ToString());
                         }
