@@ -48,6 +48,8 @@ namespace JalraRix.DPeM.Broker
 
         private Metadata.Webcam.Settings _customSettings = new Metadata.Webcam.Settings();
 
+        private readonly object _customSettingsLock = new object();
+
         /// <summary>
         /// The constructor subscribes to service changes before it reads the settings. It then runs
         /// a one-time migration, which writes back only if something changed.
@@ -123,6 +125,8 @@ namespace JalraRix.DPeM.Broker
                 }
             }
 
+            CurrentSelectedPresetId = _customSettings.CurrentSelectedPresetId;
+
             //Adds predefined presets
             _defaultSettings.PredefinedPresets.ForEach((o) => PredefinedPresets.Add(new WebcamPreset(o)));
 
@@ -192,7 +196,7 @@ namespace JalraRix.DPeM.Broker
             // An empty string is returned when the template Id does not match any built-in preset.
             string presetId = "";
 
-            lock (_customSettings)
+            lock (_customSettingsLock)
             {
                 Metadata.Webcam.Preset? preset = _defaultSettings.PredefinedPresets.Where((o) => o.Id == templatePresetId).FirstOrDefault();
 
@@ -232,7 +236,7 @@ namespace JalraRix.DPeM.Broker
         {
             Logger.LogDebug($"DeleteCustomPreset enter, presetId : {presetId}");
 
-            lock (_customSettings)
+            lock (_customSettingsLock)
             {
                 Metadata.Webcam.Preset? preset = _customSettings.CustomPresets.Where((o) => o.Id == presetId).FirstOrDefault();
 
@@ -260,7 +264,7 @@ namespace JalraRix.DPeM.Broker
         {
             Logger.LogDebug($"SetCurrentSelectedPresetId enter, presetId : {presetId}");
 
-            lock (_customSettings)
+            lock (_customSettingsLock)
             {
                 // Choosing the preset that is already selected writes and saves nothing.
                 if (_customSettings.CurrentSelectedPresetId != presetId)
@@ -280,7 +284,7 @@ namespace JalraRix.DPeM.Broker
         {
             Logger.LogDebug($"SetCustomPresetProperties enter, presetId : {presetId}, args : {newArgs}");
 
-            lock (_customSettings)
+            lock (_customSettingsLock)
             {
                 Metadata.Webcam.Preset? preset = _customSettings.CustomPresets.Where((o) => o.Id == presetId).FirstOrDefault();
 
@@ -360,7 +364,7 @@ namespace JalraRix.DPeM.Broker
                 CurrentSelectedPresetIdChanged?.Invoke(CurrentSelectedPresetId);
             }
 
-            lock (_customSettings)
+            lock (_customSettingsLock)
             {
                 // The service's copy replaces the local settings as a whole, so later local writes
                 // start from the service's state.
