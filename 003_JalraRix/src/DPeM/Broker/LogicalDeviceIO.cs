@@ -57,17 +57,20 @@ namespace JalraRix.DPeM.Broker
         }
 
         /// <summary>
-        /// Detaches the per-app-profile handlers that OnAppProfileCreated attached, for every app
-        /// profile known to the profile manager at the time the finalizer runs.
+        /// Detaches the handlers that the constructor and OnAppProfileCreated attached, for every
+        /// app profile known to the profile manager at the time the device is disposed.
         /// </summary>
-        ~LogicalDeviceIO()
+        protected override void Dispose(bool disposing)
         {
-            Logger.LogDebug("~LogicalDeviceIO enter");
-            foreach (var appProfile in _profileManager.AppProfiles)
+            if (disposing)
             {
-                appProfile.DeviceProfileAdded -= OnDeviceProfileAdded;
+                _profileManager.AppProfileCreated -= OnAppProfileCreated;
+                foreach (var appProfile in _profileManager.AppProfiles)
+                {
+                    appProfile.DeviceProfileAdded -= OnDeviceProfileAdded;
+                }
             }
-            Logger.LogDebug("~LogicalDeviceIO exit");
+            base.Dispose(disposing);
         }
 
         private void OnAppProfileCreated(AppProfile appProfile)
