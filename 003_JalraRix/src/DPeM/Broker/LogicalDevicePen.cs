@@ -890,7 +890,12 @@ namespace JalraRix.DPeM.Broker
 
                 // Only the isHoverEnabled property is read. Its JSON text, such as true, turns
                 // into "True" through ToString, which Convert.ToBoolean accepts.
-                var isHoverEnabledProperty = root.GetProperty("isHoverEnabled"); 
+                if (root.ValueKind != JsonValueKind.Object ||
+                    !root.TryGetProperty("isHoverEnabled", out var isHoverEnabledProperty))
+                {
+                    Logger.LogWarning("Json has no isHoverEnabled property");
+                    return false;
+                }
                 return Convert.ToBoolean(isHoverEnabledProperty.ToString());
             }
             catch (JsonException e)
