@@ -809,10 +809,10 @@ namespace JalraRix.DPeM.Broker
 					var h = Convert.ToInt32(_settingsManager.GetDevicePluginSettingBase(PluginId, "LastSelectedResolutionHeight"));
 					var fps = Convert.ToInt32(_settingsManager.GetDevicePluginSettingBase(PluginId, "LastSelectedResolutionFPS"));
 					// The stored width, height and fps are used only if all three are
-					// non-negative; otherwise it falls back to 1920x1080 at 30 fps. A missing
-					// setting converts to 0, so only a negative stored value selects the fallback.
+					// positive; otherwise it falls back to 1920x1080 at 30 fps. A missing
+					// setting converts to 0, so it also selects the fallback.
 					// For example, (1280, 720, -1) becomes (1920, 1080, 30).
-					var trio = w >= 0 && h >= 0 && fps >= 0
+					var trio = w > 0 && h > 0 && fps > 0
 						? new Tuple<Tuple<uint, uint>, uint>(new Tuple<uint, uint>((uint)w, (uint)h), (uint)fps)
 						: new Tuple<Tuple<uint, uint>, uint>(new Tuple<uint, uint>(1920, 1080), 30);
 					LogModule.LogInformation($"Initializing resolution/fps : ({trio.Item1.Item1}, {trio.Item1.Item2}, {trio.Item2})");
