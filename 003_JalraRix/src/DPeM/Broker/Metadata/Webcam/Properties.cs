@@ -185,7 +185,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                     // those values, so sending a value equal to the factory default reports no
                     // change.
                     if (KSPROPERTY_CAMERACONTROL_AUTO_EXPOSURE_PRIORITY == null) {
-                        var item = Default.KSPROPERTY_CAMERACONTROL_AUTO_EXPOSURE_PRIORITY ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_CAMERACONTROL_AUTO_EXPOSURE_PRIORITY ?? Property.Default).Clone();
                         KSPROPERTY_CAMERACONTROL_AUTO_EXPOSURE_PRIORITY = item;
                     }
 
@@ -202,7 +202,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                     // Produce.
                     var value = ((bool)args.IsFocusOn) ? 1 : 2;
                     if (KSPROPERTY_CAMERACONTROL_FOCUS == null) {
-                        var item = Default.KSPROPERTY_CAMERACONTROL_FOCUS ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_CAMERACONTROL_FOCUS ?? Property.Default).Clone();
                         KSPROPERTY_CAMERACONTROL_FOCUS = item;
                     }
 
@@ -218,7 +218,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.Focus != null) {
                     var value = (int)args.Focus;
                     if (KSPROPERTY_CAMERACONTROL_FOCUS == null) {
-                        var item = Default.KSPROPERTY_CAMERACONTROL_FOCUS ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_CAMERACONTROL_FOCUS ?? Property.Default).Clone();
                         KSPROPERTY_CAMERACONTROL_FOCUS = item;
                     }
 
@@ -232,7 +232,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.Pan != null) {
                     var value = (int)args.Pan;
                     if (KSPROPERTY_CAMERACONTROL_PAN == null) {
-                        var item = Default.KSPROPERTY_CAMERACONTROL_PAN ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_CAMERACONTROL_PAN ?? Property.Default).Clone();
                         KSPROPERTY_CAMERACONTROL_PAN = item;
                     }
 
@@ -246,7 +246,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.Tilt != null) {
                     var value = (int)args.Tilt;
                     if (KSPROPERTY_CAMERACONTROL_TILT == null) {
-                        var item = Default.KSPROPERTY_CAMERACONTROL_TILT ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_CAMERACONTROL_TILT ?? Property.Default).Clone();
                         KSPROPERTY_CAMERACONTROL_TILT = item;
                     }
 
@@ -260,7 +260,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.Zoom != null) {
                     var value = (int)args.Zoom;
                     if (KSPROPERTY_CAMERACONTROL_ZOOM == null) {
-                        var item = Default.KSPROPERTY_CAMERACONTROL_ZOOM ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_CAMERACONTROL_ZOOM ?? Property.Default).Clone();
                         KSPROPERTY_CAMERACONTROL_ZOOM = item;
                     }
 
@@ -274,7 +274,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.Brightness != null) {
                     var value = (int)args.Brightness;
                     if (KSPROPERTY_VIDEOPROCAMP_BRIGHTNESS == null) {
-                        var item = Default.KSPROPERTY_VIDEOPROCAMP_BRIGHTNESS ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_VIDEOPROCAMP_BRIGHTNESS ?? Property.Default).Clone();
                         KSPROPERTY_VIDEOPROCAMP_BRIGHTNESS = item;
                     }
 
@@ -288,7 +288,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.Contrast != null) {
                     var value = (int)args.Contrast;
                     if (KSPROPERTY_VIDEOPROCAMP_CONTRAST == null) {
-                        var item = Default.KSPROPERTY_VIDEOPROCAMP_CONTRAST ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_VIDEOPROCAMP_CONTRAST ?? Property.Default).Clone();
                         KSPROPERTY_VIDEOPROCAMP_CONTRAST = item;
                     }
 
@@ -302,7 +302,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.AntiFlicker != null) {
                     var value = (int)args.AntiFlicker;
                     if (KSPROPERTY_VIDEOPROCAMP_POWERLINE_FREQUENCY == null) {
-                        var item = Default.KSPROPERTY_VIDEOPROCAMP_POWERLINE_FREQUENCY ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_VIDEOPROCAMP_POWERLINE_FREQUENCY ?? Property.Default).Clone();
                         KSPROPERTY_VIDEOPROCAMP_POWERLINE_FREQUENCY = item;
                     }
 
@@ -316,7 +316,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.Saturation != null) {
                     var value = (int)args.Saturation;
                     if (KSPROPERTY_VIDEOPROCAMP_SATURATION == null) {
-                        var item = Default.KSPROPERTY_VIDEOPROCAMP_SATURATION ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_VIDEOPROCAMP_SATURATION ?? Property.Default).Clone();
                         KSPROPERTY_VIDEOPROCAMP_SATURATION = item;
                     }
 
@@ -330,7 +330,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.Sharpness != null) {
                     var value = (int)args.Sharpness;
                     if (KSPROPERTY_VIDEOPROCAMP_SHARPNESS == null) {
-                        var item = Default.KSPROPERTY_VIDEOPROCAMP_SHARPNESS ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_VIDEOPROCAMP_SHARPNESS ?? Property.Default).Clone();
                         KSPROPERTY_VIDEOPROCAMP_SHARPNESS = item;
                     }
 
@@ -345,7 +345,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.IsAutoWhiteBalanceOn != null) {
                     var value = ((bool)args.IsAutoWhiteBalanceOn) ? 1 : 2;
                     if (KSPROPERTY_VIDEOPROCAMP_WHITEBALANCE == null) {
-                        var item = Default.KSPROPERTY_VIDEOPROCAMP_WHITEBALANCE ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_VIDEOPROCAMP_WHITEBALANCE ?? Property.Default).Clone();
                         KSPROPERTY_VIDEOPROCAMP_WHITEBALANCE = item;
                     }
 
@@ -361,7 +361,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.AutoWhiteBalance != null) {
                     var value = (int)args.AutoWhiteBalance;
                     if (KSPROPERTY_VIDEOPROCAMP_WHITEBALANCE == null) {
-                        var item = Default.KSPROPERTY_VIDEOPROCAMP_WHITEBALANCE ?? Property.Default;
+                        var item = (Property)(Default.KSPROPERTY_VIDEOPROCAMP_WHITEBALANCE ?? Property.Default).Clone();
                         KSPROPERTY_VIDEOPROCAMP_WHITEBALANCE = item;
                     }
 
@@ -377,7 +377,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                     // true. Swapping these would make a round trip flip the setting.
                     var value = ((bool)args.IsAutoFramingOn) ? 2 : 1;
                     if (WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_ENABLE == null) {
-                        var item = Default.WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_ENABLE ?? Property.Default;
+                        var item = (Property)(Default.WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_ENABLE ?? Property.Default).Clone();
                         WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_ENABLE = item;
                     }
 
@@ -391,7 +391,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.AutoFramingSensitivity != null) {
                     var value = (int)args.AutoFramingSensitivity;
                     if (WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_SENSITIVITY == null) {
-                        var item = Default.WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_SENSITIVITY ?? Property.Default;
+                        var item = (Property)(Default.WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_SENSITIVITY ?? Property.Default).Clone();
                         WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_SENSITIVITY = item;
                     }
 
@@ -405,7 +405,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.AutoFramingFrameSize != null) {
                     var value = (int)args.AutoFramingFrameSize;
                     if (WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_SIZE == null) {
-                        var item = Default.WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_SIZE ?? Property.Default;
+                        var item = (Property)(Default.WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_SIZE ?? Property.Default).Clone();
                         WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_SIZE = item;
                     }
 
@@ -420,7 +420,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                     // Same 2 = on, 1 = off mapping as auto-framing, read back through bit 2.
                     var value = ((bool)args.IsAutoFramingTransitionOn) ? 2 : 1;
                     if (WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_TRANSITION == null) {
-                        var item = Default.WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_TRANSITION ?? Property.Default;
+                        var item = (Property)(Default.WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_TRANSITION ?? Property.Default).Clone();
                         WEBCAM_XU_CONTROL_PROPERTY_AUTOFRAME_TRANSITION = item;
                     }
 
@@ -434,7 +434,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                 if (args.FieldOfView != null) {
                     var value = (int)args.FieldOfView;
                     if (WEBCAM_XU_CONTROL_PROPERTY_FOV == null) {
-                        var item = Default.WEBCAM_XU_CONTROL_PROPERTY_FOV ?? Property.Default;
+                        var item = (Property)(Default.WEBCAM_XU_CONTROL_PROPERTY_FOV ?? Property.Default).Clone();
                         WEBCAM_XU_CONTROL_PROPERTY_FOV = item;
                     }
 
@@ -449,7 +449,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam {
                     // Same 2 = on, 1 = off mapping as auto-framing, read back through bit 2.
                     var value = ((bool)args.IsHDROn) ? 2 : 1;
                     if (WEBCAM_XU_CONTROL_PROPERTY_HDR == null) {
-                        var item = Default.WEBCAM_XU_CONTROL_PROPERTY_HDR ?? Property.Default;
+                        var item = (Property)(Default.WEBCAM_XU_CONTROL_PROPERTY_HDR ?? Property.Default).Clone();
                         WEBCAM_XU_CONTROL_PROPERTY_HDR = item;
                     }
 
