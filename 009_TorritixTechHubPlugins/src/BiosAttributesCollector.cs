@@ -54,12 +54,11 @@ public class BiosAttributesCollector : BaseCollectorPlugin
 
       if (cps == null)
       {
-        // Lazy caches this exception, so once the first resolution fails, every later access
-        // rethrows it instead of retrying.
+        // Lazy does not cache this exception, so a later access retries the resolution.
         throw new UnavailablePluginDependencyException("CollectData is not ready - the CPS cannot be resolved.");
       }
       return new BiosAttributesRetriever(_log, cps);
-    });
+    }, LazyThreadSafetyMode.PublicationOnly);
   }
 
   /// <summary>   Bios Attributes collection. </summary>
