@@ -44,7 +44,7 @@ namespace Torritix.DTM.Workflow
 
             // Get all datatypes with PeriodicSnapshot action.
             IEnumerable<TelemetryInstrumentationDatatypeCollectAction> datatypes = workflow.Telemetry.Instrumentation.Datatypes
-                .Where(d => d.Key.Trigger == CollectionTrigger.PeriodicSnapshot)
+                .Where(d => d.Key.Trigger == CollectionTrigger.PeriodicSnapshot && d.Value.HasCollectAction)
                 .Select(d => d.Value.Collect);
 
             // Cancel periodic collection for each datatype.
