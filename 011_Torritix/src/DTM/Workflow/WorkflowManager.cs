@@ -604,6 +604,12 @@ public partial class WorkflowManager : IAgentPlugin, IFrameworkPlugin, IWorkflow
 		// Execution runs on its own cancellable task. The lock is released when this method
 		// returns, not when the workflow finishes. TryAdd leaves an existing task entry for the
 		// same id in place.
+		if (_workflowIdToTask.ContainsKey(workflowId))
+		{
+			_log?.Info($"Workflow {workflowId} is already started. Skipping... ");
+			return;
+		}
+
 		var workflowTask = new CancellableTask(token => StartWorkflowExecutionAsync(workflow, workflowConfiguration, token).ConfigureAwait(false));
 		_workflowIdToTask.TryAdd(workflowId, workflowTask);
 		workflowTask.Start();
@@ -631,15 +637,15 @@ public partial class WorkflowManager : IAgentPlugin, IFrameworkPlugin, IWorkflow
 
 		WaitForInitialization(ct);
 
+		WorkflowRecord workflow = await RetrieveWorkflowAsync(clientAppId, workflowId, ct).ConfigureAwait(false);
+		ArgumentNullException.ThrowIfNull(workflow, nameof(workflow));
+		ArgumentNullException.ThrowIfNull(workflow.RowId);
+
 		// Remove workflow definition from dictionary
 		if (!_clientAppIdToDefinitionsDictionary.TryRemove(clientAppId, out var _))
 		{
 			throw new WorkflowException($"Client {clientAppId} does not have a workflow running!");
 		}
-
-		WorkflowRecord workflow = await RetrieveWorkflowAsync(clientAppId, workflowId, ct).ConfigureAwait(false);
-		ArgumentNullException.ThrowIfNull(workflow, nameof(workflow));
-		ArgumentNullException.ThrowIfNull(workflow.RowId);
 
 		// Remove workflow task from dictionary
 		if (_workflowIdToTask.TryRemove(workflowId, out CancellableTask workflowTask))
