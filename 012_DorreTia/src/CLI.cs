@@ -90,15 +90,12 @@ namespace DorreTia
             GetVCP(info, vcp, ref now, ref max);
 
 
-            // The E2 reply is overwritten by the final else branch below, because this if is not
-            // part of the later if/else chain.
             if (vcp == VcpTypes.ColorSpaceE2)
             {
                 // VCPE2[now] throws if the monitor reports a value that is not in the table.
                 returnMsg = ind > 0 ? ind.ToString() + ":" + command + " = " + ColorPresetModeStruct.VCPE2[now] : command + " = " + ColorPresetModeStruct.VCPE2[now];
             }
-
-            if (vcp == VcpTypes.TechnologyType)
+            else if (vcp == VcpTypes.TechnologyType)
             {
                 // Values outside 0..9 leave TextMsg empty, so the reply is an empty string with no
                 // command prefix.
