@@ -41,11 +41,11 @@ namespace DorreTia.Communication
         }
 
         /// <summary>
-        /// ASCII encoding turns characters outside ASCII into '?'.
+        /// Text is encoded with the default encoding, the same one the server decodes with.
         /// </summary>
         public void Send(String txtData)
         {
-            Byte[] sendBytes = Encoding.ASCII.GetBytes(txtData);
+            Byte[] sendBytes = Encoding.Default.GetBytes(txtData);
             NetworkStream stream = null;
             try
             {
