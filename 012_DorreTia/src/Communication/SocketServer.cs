@@ -48,13 +48,15 @@ namespace DorreTia.Communication
                 do
                 {
                     i = stream.Read(recvData, 0, client.ReceiveBufferSize);
+                    if (i == 0)
+                        break;
                     data = System.Text.Encoding.Default.GetString(recvData, 0, i);
                     
                     // The handler runs once per read chunk, not once per full message, so
                     // receivers must join chunks themselves.
                     RecvhandlerEvent.Invoke(data);
                 }
-                while (stream.DataAvailable);
+                while (i > 0);
                 
             }
             // Closing the stream ends the connection, so Send_data after a receive needs a new
