@@ -64,7 +64,7 @@ namespace DorreTia
             }
             catch (Exception ex)
             {
-                LogLine(ex.ToString());
+                System.Diagnostics.Debug.WriteLine(ex.ToString());
             }
         }
         /// <summary>
@@ -127,9 +127,8 @@ namespace DorreTia
             }
             catch (Exception ex)
             {
-                // Errors are logged through this same method; if the failure repeats, this
-                // recursion can continue indefinitely.
-                LogLine(ex.ToString());
+                // Errors go to the debug output, since writing them to this log could fail again.
+                System.Diagnostics.Debug.WriteLine(ex.ToString());
             }
         }
 
@@ -155,7 +154,7 @@ namespace DorreTia
             }
             catch (Exception ex)
             {
-                LogLine(ex.ToString());
+                System.Diagnostics.Debug.WriteLine(ex.ToString());
             }
         }
 
@@ -226,7 +225,7 @@ namespace DorreTia
             }
             catch (Exception ex)
             {
-                LogLine(ex.ToString());
+                System.Diagnostics.Debug.WriteLine(ex.ToString());
             }
         }
     }
