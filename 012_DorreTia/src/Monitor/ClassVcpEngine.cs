@@ -611,7 +611,7 @@ namespace DorreTia.Monitor
                                 Thread.Sleep(100);
                                 ushort max = 0;
                                 ushort now = 0;
-                                SDKGetDDCCI(ref info, (byte)0xE9, ref now, ref max);
+                                SDKGetDDCCI(ref info, (byte)0xE9, ref max, ref now);
                                 // Same rule as the DDC/CI path: keep the UI only when both
                                 // requested and read-back values are 33 or 34. A failed read
                                 // leaves now at 0, so the UI is closed.
