@@ -47,12 +47,12 @@ namespace DorreTia.UISetting
         }
 
         /// <summary>
-        /// Works on a new object rather than the cached one, so a cached GamingSetting keeps its
-        /// old hotkeys in memory after the reset is saved.
+        /// Works on the cached object, so the cached GamingSetting holds the reset hotkeys
+        /// in memory after the reset is saved.
         /// </summary>
         public void ResetSettings(MonitorInfo info)
         {
-            GamingSetting gaming = new GamingSetting(info);
+            GamingSetting gaming = GetGamingSetting(info);
             gaming.ResetSettings();
             gaming.SavePreference();
         }
