@@ -151,10 +151,11 @@ namespace DorreTia.UISetting
         }
 
         /// <summary>
-        /// Writes storage only; the USBIn dictionary in memory is left unchanged.
+        /// Writes storage and updates the USBIn dictionary in memory.
         /// </summary>
         internal bool SaveUSBIn(int inputId, USBUpstreamPort usbPort)
         {
+            USBIn[inputId] = usbPort;
             SetValue(monitorID, "USBIn_" + inputId.ToString(), (int)usbPort);
             return true;
         }
@@ -185,13 +186,13 @@ namespace DorreTia.UISetting
             return dislayName;
         }
         /// <summary>
-        /// Both dictionaries become empty, so the following SavePreference writes no input names or
-        /// USB ports.
+        /// Every input's friendly name and USB port return to their defaults, so the following
+        /// SavePreference writes those defaults.
         /// </summary>
         public void ResetSettings()
         {
-            InputName = new Dictionary<int, string>();
-            USBIn = new Dictionary<int, USBUpstreamPort>();
+            foreach (int key in InputName.Keys.ToList()) InputName[key] = "";
+            foreach (int key in USBIn.Keys.ToList()) USBIn[key] = USBUpstreamPort.NONE;
             hotkeySetting.resetSettings("InputSelectSetting");
         }
     }
