@@ -102,11 +102,11 @@ namespace DorreTia.UISetting
 
         /// <summary>
         /// Wraps from the last PC back to 0. Example: with 3 PCs, 2 becomes 0. With an empty list
-        /// the count minus one is -1, so the index keeps increasing.
+        /// or an index at or past the last PC, the index becomes 0.
         /// </summary>
         public int NextPCIndex()
         {
-            if (iPCIndex == PCList.Count - 1)
+            if (iPCIndex >= PCList.Count - 1)
             {
                 iPCIndex = 0;
             }
