@@ -8,7 +8,7 @@ namespace DorreTia.Utility
 {
     /// <summary>
     /// Turns a monitor index from ClassMonitorControllerBase into rectangles from the native
-    /// monitor list, matched by whether the device name contains the monitor's Index as text.
+    /// monitor list, matched by the monitor's Index as a whole number in the device name.
     /// </summary>
     public class CalMonitorLocation
     {
@@ -39,9 +39,9 @@ namespace DorreTia.Utility
                     foreach (ClassMonitorControllerBase.MonitorInfoEx mHI in ClassMonitorControllerBaseInstance.MonitorHandle_info)
                     {
                         string DeviceName = new string(mHI.szDevice).Trim('\0');
-                        // Every entry is checked with no break, so when several device names
-                        // contain the Index text, the last match wins.
-                        if (DeviceName.Contains(ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
+                        // The Index must stand as a whole number in the device name, so Index 1
+                        // does not match "DISPLAY12".
+                        if (ContainsWholeNumber(DeviceName, ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
                         {
                             // Layout of the result: [0] width, [1] height, [2] left, [3] top, [4]
                             // right, [5] bottom, all from the work area (rcWork).
@@ -63,6 +63,19 @@ namespace DorreTia.Utility
             return MonitorLocation;
         }
 
+        private static bool ContainsWholeNumber(string text, string number)
+        {
+            for (int i = text.IndexOf(number); i >= 0; i = text.IndexOf(number, i + 1))
+            {
+                int end = i + number.Length;
+                bool digitBefore = i > 0 && char.IsDigit(text[i - 1]);
+                bool digitAfter = end < text.Length && char.IsDigit(text[end]);
+                if (!digitBefore && !digitAfter)
+                    return true;
+            }
+            return false;
+        }
+
         /// <summary>
         /// Same lookup as CurrentMonitorInfo for a given index, but it also writes the result into
         /// the static mBounds_* and mWorkingArea_* fields, which every instance shares.
@@ -76,7 +89,7 @@ namespace DorreTia.Utility
             ClassMonitorControllerBaseInstance = ClassMonitorControllerBase.GetInstance();
             // This guard lets monitorIdx equal Length through, so that value and negative values
             // reach the indexer, throw inside the try, and give six zeros.
-            if (ClassMonitorControllerBaseInstance.MonitorInfos.Length < monitorIdx)
+            if (ClassMonitorControllerBaseInstance.MonitorInfos == null || ClassMonitorControllerBaseInstance.MonitorInfos.Length < monitorIdx)
                 return this.MonitorLocation;
 
             monitorInfoIndex = monitorIdx;
@@ -86,13 +99,12 @@ namespace DorreTia.Utility
                 foreach (ClassMonitorControllerBase.MonitorInfoEx mHI in ClassMonitorControllerBaseInstance.MonitorHandle_info)
                 {
                     string DeviceName = new string(mHI.szDevice).Trim('\0');
-                    if (DeviceName.Contains(ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
+                    if (ContainsWholeNumber(DeviceName, ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
                     {
-                        // The absolute values are taken before subtracting. For a work area from
-                        // -1920 to 0 this gives 0 - 1920 = -1920, and the next step turns that
-                        // into 1920.
-                        mWorkingArea_W = Math.Abs(mHI.rcWork.right) - Math.Abs(mHI.rcWork.left);
-                        mWorkingArea_H = Math.Abs(mHI.rcWork.bottom) - Math.Abs(mHI.rcWork.top);
+                        // The difference is taken before the absolute value. For a work area from
+                        // -1920 to 0 this gives 0 - (-1920) = 1920.
+                        mWorkingArea_W = Math.Abs(mHI.rcWork.right - mHI.rcWork.left);
+                        mWorkingArea_H = Math.Abs(mHI.rcWork.bottom - mHI.rcWork.top);
 
                         mWorkingArea_W = Math.Abs(mWorkingArea_W);
                         mWorkingArea_H = Math.Abs(mWorkingArea_H);
@@ -130,7 +142,7 @@ namespace DorreTia.Utility
             int[] MonitorLocation = new int[6];
 
             ClassMonitorControllerBaseInstance = ClassMonitorControllerBase.GetInstance();
-            if (ClassMonitorControllerBaseInstance.MonitorInfos.Length < monitorIdx)
+            if (ClassMonitorControllerBaseInstance.MonitorInfos == null || ClassMonitorControllerBaseInstance.MonitorInfos.Length < monitorIdx)
                 return this.MonitorLocation;
 
             monitorInfoIndex = monitorIdx;
@@ -139,7 +151,7 @@ namespace DorreTia.Utility
                 foreach (ClassMonitorControllerBase.MonitorInfoEx mHI in ClassMonitorControllerBaseInstance.MonitorHandle_info)
                 {
                     string DeviceName = new string(mHI.szDevice).Trim('\0');
-                    if (DeviceName.Contains(ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
+                    if (ContainsWholeNumber(DeviceName, ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
                     {
                         int tempWorkingArea_W = Math.Abs(mHI.rcWork.right - mHI.rcWork.left);
                         int tempWorkingArea_H = Math.Abs(mHI.rcWork.bottom - mHI.rcWork.top);
@@ -174,7 +186,7 @@ namespace DorreTia.Utility
             float dpiPercentage = 0;
 
             ClassMonitorControllerBaseInstance = ClassMonitorControllerBase.GetInstance();
-            if (ClassMonitorControllerBaseInstance.MonitorInfos.Length < monitorIdx)
+            if (ClassMonitorControllerBaseInstance.MonitorInfos == null || ClassMonitorControllerBaseInstance.MonitorInfos.Length < monitorIdx)
                 return 0;
 
             monitorInfoIndex = monitorIdx;
@@ -183,7 +195,7 @@ namespace DorreTia.Utility
                 foreach (ClassMonitorControllerBase.MonitorInfoEx mHI in ClassMonitorControllerBaseInstance.MonitorHandle_info)
                 {
                     string DeviceName = new string(mHI.szDevice).Trim('\0');
-                    if (DeviceName.Contains(ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
+                    if (ContainsWholeNumber(DeviceName, ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
                     {
 
                         foreach (System.Windows.Forms.Screen screen in System.Windows.Forms.Screen.AllScreens)
@@ -249,7 +261,7 @@ namespace DorreTia.Utility
                     foreach (MonitorInfo monitorInf in ClassMonitorControllerBase.GetInstance().MonitorInfos)
                     {
                         // find iMonitor Index by device name
-                        if (DeviceName.Contains(monitorInf.Index.ToString()))
+                        if (ContainsWholeNumber(DeviceName, monitorInf.Index.ToString()))
                         {
                             System.Drawing.Rectangle iMon = new System.Drawing.Rectangle(mHI.rcMonitor.left, mHI.rcMonitor.top,
                                       mHI.rcMonitor.right - mHI.rcMonitor.left,
@@ -434,7 +446,7 @@ namespace DorreTia.Utility
             int monitorInfoIndex = 0;
             int[] MonitorLocation = new int[6];
             ClassMonitorControllerBaseInstance = ClassMonitorControllerBase.GetInstance();
-            if (ClassMonitorControllerBaseInstance.MonitorInfos.Length < monitorIdx)
+            if (ClassMonitorControllerBaseInstance.MonitorInfos == null || ClassMonitorControllerBaseInstance.MonitorInfos.Length < monitorIdx)
                 return this.MonitorLocation;
 
             monitorInfoIndex = monitorIdx;
@@ -443,7 +455,7 @@ namespace DorreTia.Utility
                 foreach (ClassMonitorControllerBase.MonitorInfoEx mHI in ClassMonitorControllerBaseInstance.MonitorHandle_info)
                 {
                     string DeviceName = new string(mHI.szDevice).Trim('\0');
-                    if (DeviceName.Contains(ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
+                    if (ContainsWholeNumber(DeviceName, ClassMonitorControllerBaseInstance.MonitorInfos[monitorInfoIndex].Index.ToString()))
                     {
                         int tempMonitorArea_W = Math.Abs(mHI.rcMonitor.right - mHI.rcMonitor.left);
                         int tempMonitorArea_H = Math.Abs(mHI.rcMonitor.bottom - mHI.rcMonitor.top);
