@@ -157,10 +157,18 @@ namespace DorreTia.Utility
                 }
                 else if (tmpOSVersion.Equals("11"))
                 {
-                    // On Windows 11 this always uses VirtualDesktopHandler11, whatever the build;
-                    // there is no 21H2 branch here.
-                    VirtualDesktopHandler11.Desktop current = VirtualDesktopHandler11.Desktop.Current;
-                    current.MoveActiveWindow(hWnd);
+                    // On Windows 11, build 22000 and below uses the 21H2 handler, matching
+                    // getVirtualDesktopIndex_.
+                    if (GetWindowsBuildVersion() <= 22000)
+                    {
+                        VirtualDesktopHandler11_21H2.Desktop current = VirtualDesktopHandler11_21H2.Desktop.Current;
+                        current.MoveActiveWindow(hWnd);
+                    }
+                    else
+                    {
+                        VirtualDesktopHandler11.Desktop current = VirtualDesktopHandler11.Desktop.Current;
+                        current.MoveActiveWindow(hWnd);
+                    }
                 }
 
             }
@@ -218,13 +226,13 @@ namespace DorreTia.Utility
                     string mainMonitormmInfo;
                     // Keeps only the digits of each name, and the first two are compared. For
                     // example "AB2723C" gives "2723" and then "27". A name with fewer than two
-                    // digits makes Substring throw.
+                    // digits is compared with the digits it has.
                     getStrInt(origMonitorInfos[i].name, out mainMonitormmInfo);
                     string appInMonitormmInfo;
                     getStrInt(origMonitorInfos[j].name, out appInMonitormmInfo);
 
-                    mainMonitormmInfo = mainMonitormmInfo.Substring(0, 2);
-                    appInMonitormmInfo = appInMonitormmInfo.Substring(0, 2);
+                    mainMonitormmInfo = mainMonitormmInfo.Substring(0, Math.Min(2, mainMonitormmInfo.Length));
+                    appInMonitormmInfo = appInMonitormmInfo.Substring(0, Math.Min(2, appInMonitormmInfo.Length));
                     string mainPhysicalSize = String.Format("[EasyArrange] {0}: {1}", origMonitorInfos[i].name, mainMonitormmInfo);
                     string appInPhysicalSize = String.Format("[EasyArrange] {0}: {1}", origMonitorInfos[j].name, appInMonitormmInfo);
                     Logger.LogLine(LogLevel.Official, "[EasyArrange] ===Physical size of monitiors===");
@@ -429,7 +437,7 @@ namespace DorreTia.Utility
                 if (spanMonitorList != null && spanMonitorList.Count > 0 && iCount == spanMonitorList.Count)
                 {
                     // bSpanEnable follows the user setting only when span is supported. Otherwise
-                    // it keeps its previous value.
+                    // it is turned off.
                     if (DDMUserSettings.isEASpan())
                         bSpanEnable = true;
                     else
@@ -438,6 +446,7 @@ namespace DorreTia.Utility
                     return true;
                 }
 
+                bSpanEnable = false;
                 spanInit = true;
                 return false;
             }
@@ -536,7 +545,7 @@ namespace DorreTia.Utility
             bool bIsMST = ClassMonitorControllerBase.GetInstance().MonitorInfos[selectedMonitor].iMST;
             List<int> _lastLayoutList = DDMMonitorSettings.getLayoutMRU(getModelName(), getServiceTag(), getVirtualDesktopID(bIsMST, selectedMonitor));
             
-            int[] monitorLayoutMRU = _lastLayoutList.ToArray();
+            int[] monitorLayoutMRU = (_lastLayoutList ?? new List<int>()).ToArray();
             //Fill last layout layoutID to index 0
             Array.Reverse(monitorLayoutMRU);
 
