@@ -41,7 +41,7 @@ namespace DorreTia.Utility
 
         /// <summary>
         /// Runs one network KVM CLI command and returns true only when the command was accepted.
-        /// detailedResult starts as None and is set to Success or PortConflict. UnAdminPrivilege is
+        /// detailedResult starts as None and is set to Success, Failed or PortConflict. UnAdminPrivilege is
         /// never set here. outputString is left unchanged when a required parameter is blank, and
         /// also when an outgoing-port or content-transfer-port command hits the restore-failed or
         /// null-parameter branch.
@@ -186,11 +186,10 @@ namespace DorreTia.Utility
                         !param1.Equals(networkappSettings._AppContentTransferPort) &&
                         (!param1.Equals("5568") || !string.IsNullOrWhiteSpace(networkappSettings._AppContentTransferPort)))
                     {
-                        setAppNetworkKVMPort(param1);
+                        proceeded = setAppNetworkKVMPort(param1);
 
-                        outputString = $"{ cmd.Cmd}: OK";
-                        proceeded = true;
-                        detailedResult = ProcessCLIResult.Success;
+                        outputString = proceeded ? $"{ cmd.Cmd}: OK" : $"Network KVM CLI command {cmd.Cmd} {param1} : failed.";
+                        detailedResult = proceeded ? ProcessCLIResult.Success : ProcessCLIResult.Failed;
                     }
                     else
                     {
@@ -235,11 +234,10 @@ namespace DorreTia.Utility
                         !param1.Equals(networkappSettings._AppContentTransferPort) &&
                         (!param1.Equals("5568") || !string.IsNullOrWhiteSpace(networkappSettings._AppContentTransferPort)))
                     {
-                        setAppNetworkKVMOutgoingPort(param1);
+                        proceeded = setAppNetworkKVMOutgoingPort(param1);
 
-                        outputString = $"{ cmd.Cmd}: OK";
-                        proceeded = true;
-                        detailedResult = ProcessCLIResult.Success;
+                        outputString = proceeded ? $"{ cmd.Cmd}: OK" : $"Network KVM CLI command {cmd.Cmd} {param1} : failed.";
+                        detailedResult = proceeded ? ProcessCLIResult.Success : ProcessCLIResult.Failed;
                     }
                     else
                     {
@@ -282,11 +280,10 @@ namespace DorreTia.Utility
                         !param1.Equals(networkappSettings._AppNetworkKVMOutgoingPort) &&
                         (!param1.Equals("5566") || !string.IsNullOrWhiteSpace(networkappSettings._AppNetworkKVMOutgoingPort)))
                     {
-                        setAppContentTransferPort(param1);
+                        proceeded = setAppContentTransferPort(param1);
 
-                        outputString = $"{ cmd.Cmd}: OK";
-                        proceeded = true;
-                        detailedResult = ProcessCLIResult.Success;
+                        outputString = proceeded ? $"{ cmd.Cmd}: OK" : $"Network KVM CLI command {cmd.Cmd} {param1} : failed.";
+                        detailedResult = proceeded ? ProcessCLIResult.Success : ProcessCLIResult.Failed;
                     }
                     else
                     {
@@ -728,8 +725,7 @@ namespace DorreTia.Utility
                 }
 
                 // The port setters write only when running with administrator rights. A caller
-                // without them still gets true, and the log says "the same setting", even though
-                // the value was not applied.
+                // without them gets false and the value is not applied.
                 if (!networkappSettings._AppNetworkKVMPort.Equals(port))
                 {
                     if (MISCLibrary.IsRunningWithAdministratoPrivilege())
@@ -741,6 +737,7 @@ namespace DorreTia.Utility
                     else
                     {
                         Logger.LogLine(LogLevel.Official, "Network KVM CLI command " + "/NetworkKVMIncomingPort" + " not admin...");
+                        return false;
                     }
                 }
 
@@ -776,6 +773,7 @@ namespace DorreTia.Utility
                     else
                     {
                         Logger.LogLine(LogLevel.Official, "Network KVM CLI command " + "/NetworkKVMOutgoingPort" + " not admin...");
+                        return false;
                     }
                 }
 
@@ -811,6 +809,7 @@ namespace DorreTia.Utility
                     else
                     {
                         Logger.LogLine(LogLevel.Official, "Network KVM CLI command " + "/NetworkKVMContentTransferPort" + " not admin...");
+                        return false;
                     }
                 }
 
@@ -1001,9 +1000,9 @@ namespace DorreTia.Utility
         }
 
         /// <summary>
-        /// Writes plain JSON followed by a 4-byte checksum, without encryption. restore cannot
-        /// decrypt that layout and will replace it with defaults on a later cold load. Within this
-        /// process the passed instance becomes the cache directly.
+        /// Writes the JSON encrypted, in the same layout as storeDDMNetworkAppSettings, so restore
+        /// can read it on a later cold load. Within this process the passed instance becomes the
+        /// cache directly.
         /// </summary>
         public static bool importAppSettings(DDMNetworkAppSettings settings)
         {
@@ -1026,7 +1025,7 @@ namespace DorreTia.Utility
                         Buffer.BlockCopy(BitConverter.GetBytes(cscstart), 0, tmpWholeByte, outputB1.Length, 4);
                         outputB1 = tmpWholeByte;
 
-                        File.WriteAllBytes(filePath, outputB1);
+                        File.WriteAllBytes(filePath, TryCacheLogger.Encrypt(outputB1.Take(outputB1.Length - 4).ToArray()));
                         networkappSettings = settings;
                         return true;
                     }
