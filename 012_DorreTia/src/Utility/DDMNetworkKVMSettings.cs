@@ -188,10 +188,7 @@ namespace DorreTia.Utility
 
                 byte[] retBytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(networkkvmSettings));
                 EncryptStoreUserSettings(retBytes, filePath);
-                using (File.Create(filePath))
-                {
-                    return true;
-                }
+                return true;
             }
             catch (Exception ex) {
                 Logger.LogLine(LogLevel.Debug, "restoreDDMNetworkKVMSettings Exception:" + ex.ToString());
