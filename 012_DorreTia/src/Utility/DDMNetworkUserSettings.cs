@@ -138,10 +138,10 @@ namespace DorreTia.Utility
                             if (DDMNetworkUserSettingsVersionControl.IsNeedUpgrade(networkuserSettings.Version))
                             {
                                 DDMNetworkUserSettingsVersionControl.VersionControl(ref networkuserSettings);
-                                // Persists the upgraded object through the cached field, so the
-                                // upgrade is only written when this call is filling the cached
-                                // instance.
-                                storeDDMNetworkUserSettings();
+                                // Persists the upgraded object itself, except when running as
+                                // the system service.
+                                if (!ProgramDataHandler.GetSystmService())
+                                    EncryptStoreUserSettings(Encoding.UTF8.GetBytes(NewtonsoftJson.JsonConvert.SerializeObject(networkuserSettings)), filePath);
                             }
                             return true;
                         }
@@ -584,8 +584,8 @@ namespace DorreTia.Utility
         }
 
         /// <summary>
-        /// Writes plain JSON followed by a 4-byte byte-sum rather than an encrypted payload; it
-        /// also replaces the cached instance, so later stores write it back encrypted.
+        /// Writes the settings encrypted, in the same form restore reads; it also replaces the
+        /// cached instance.
         /// </summary>
         public static Boolean importUserSettings(DDMNetworkUserSettings settings)
         {
@@ -600,7 +600,8 @@ namespace DorreTia.Utility
                         byte[] buffResult1 = new byte[buffResult.Length + 4];
                         Buffer.BlockCopy(buffResult, 0, buffResult1, 0, buffResult.Length);
                         Buffer.BlockCopy(BitConverter.GetBytes(u32CheckSum), 0, buffResult1, buffResult.Length, 4);
-                        File.WriteAllBytes(filePath, buffResult1);
+                        if (!EncryptStoreUserSettings(buffResult, filePath))
+                            return false;
                         networkuserSettings = settings;
                         return true;
                     }
