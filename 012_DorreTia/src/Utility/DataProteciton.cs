@@ -49,8 +49,8 @@ namespace DorreTia.Utility
         }
 
         /// <summary>
-        /// Created once per process when the class is first used.
+        /// No additional entropy, so data protected in one run can be unprotected in a later run.
         /// </summary>
-        private static byte[] s_additionalEntropy = CreateRandomEntropy();
+        private static byte[] s_additionalEntropy = null;
     }
 }
