@@ -511,7 +511,7 @@ namespace DorreTia.Utility
         /// <summary>
         /// Writes to path and truncates an existing report first if it is over 50 lines. It returns
         /// false for empty or null input, a bad path, or a failed step before the write starts.
-        /// Once writing starts it returns res, which stays false.
+        /// Once writing starts it returns res, which is true only if every step completes.
         /// </summary>
         public Boolean saveDiagnosticreport(MonitorInfo[] infos, string path, string cmd)
         {
@@ -672,9 +672,11 @@ namespace DorreTia.Utility
                     outputFile.WriteLine(WindowsEnumDevice());
                     ReadSDKlog(outputFile);
                     ReadDDMlog(outputFile);
+                    res = true;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.LogLine(LogLevel.Debug, "saveDiagnosticreport Exception: " + e.Message);
             }
             finally
             {
