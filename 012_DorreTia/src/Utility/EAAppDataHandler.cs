@@ -121,15 +121,18 @@ namespace DorreTia.Utility
         /// </summary>
         public bool CheckAppDic(string MonitorKey)
         {
-            if (!MonitorAppDataDic.ContainsKey(MonitorKey))
+            lock (lockSave)
             {
-                List<EAModeData> eaData = new List<EAModeData>();
-                MonitorEAModeData MEaData = new MonitorEAModeData(false, eaData);
-                INSTANCE.MonitorAppDataDic.Add(MonitorKey, MEaData);
-                return false;
+                if (!MonitorAppDataDic.ContainsKey(MonitorKey))
+                {
+                    List<EAModeData> eaData = new List<EAModeData>();
+                    MonitorEAModeData MEaData = new MonitorEAModeData(false, eaData);
+                    INSTANCE.MonitorAppDataDic.Add(MonitorKey, MEaData);
+                    return false;
+                }
+                else
+                    return true;
             }
-            else
-                return true;
         }
 
         /// <summary>
@@ -138,15 +141,18 @@ namespace DorreTia.Utility
         /// </summary>
         public void UpdateAppDicstatus(string MonitorKey, bool status)
         {
-            if (MonitorAppDataDic.ContainsKey(MonitorKey))
+            lock (lockSave)
             {
-                INSTANCE.MonitorAppDataDic[MonitorKey].bEAMode = status;
-            }
-            else
-            {
-                List<EAModeData> eaData = new List<EAModeData>();
-                MonitorEAModeData MEaData = new MonitorEAModeData(status, eaData);
-                INSTANCE.MonitorAppDataDic.Add(MonitorKey, MEaData);
+                if (MonitorAppDataDic.ContainsKey(MonitorKey))
+                {
+                    INSTANCE.MonitorAppDataDic[MonitorKey].bEAMode = status;
+                }
+                else
+                {
+                    List<EAModeData> eaData = new List<EAModeData>();
+                    MonitorEAModeData MEaData = new MonitorEAModeData(status, eaData);
+                    INSTANCE.MonitorAppDataDic.Add(MonitorKey, MEaData);
+                }
             }
         }
 
@@ -156,13 +162,16 @@ namespace DorreTia.Utility
         /// </summary>
         public void UpdateAppDic(string MonitorKey, MonitorEAModeData appdata)
         {
-            if (MonitorAppDataDic.ContainsKey(MonitorKey))
+            lock (lockSave)
             {
-                INSTANCE.MonitorAppDataDic[MonitorKey] = appdata;
-            }
-            else
-            {
-                INSTANCE.MonitorAppDataDic.Add(MonitorKey, appdata);
+                if (MonitorAppDataDic.ContainsKey(MonitorKey))
+                {
+                    INSTANCE.MonitorAppDataDic[MonitorKey] = appdata;
+                }
+                else
+                {
+                    INSTANCE.MonitorAppDataDic.Add(MonitorKey, appdata);
+                }
             }
         }
 
@@ -204,11 +213,14 @@ namespace DorreTia.Utility
         {
             try
             {
-                string json = Serialization.Serialize(MonitorAppDataDic);
-                // An empty result never overwrites the file on disk.
-                if (json.Length > 0)
+                lock (lockSave)
                 {
-                    System.IO.File.WriteAllText(AppDatafile, json);
+                    string json = Serialization.Serialize(MonitorAppDataDic);
+                    // An empty result never overwrites the file on disk.
+                    if (json.Length > 0)
+                    {
+                        System.IO.File.WriteAllText(AppDatafile, json);
+                    }
                 }
             }
             catch (Exception ex)
