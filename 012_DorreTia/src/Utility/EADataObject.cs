@@ -72,9 +72,9 @@ namespace DorreTia.Utility
                     EAdata.Status = LayoutStatus.Predefined;
                     EAdata.ImageLocation = "EA-" + id.ToString() + ".png";
 
-                    // This dictionary is keyed by line index, which is one less than LayoutID.
-                    // AddEADataObject and RemoveEADataObject key entries by LayoutID.
-                    EADataDic.Add(ea.Key.ToString(), EAdata);
+                    // This dictionary is keyed by LayoutID, matching the keys used by
+                    // AddEADataObject and RemoveEADataObject.
+                    EADataDic.Add(id.ToString(), EAdata);
                 }
 
                 string HDataFile = "HorizontalEALayout.txt";
@@ -363,8 +363,8 @@ namespace DorreTia.Utility
             {
                 try
                 {
-                    // Only the horizontal source and target are checked for symbolic links before
-                    // both files are copied.
+                    // The horizontal source and target are checked for symbolic links before the
+                    // copy; the vertical pair is checked before its own copy.
                     if (!MISCLibrary.IsSymbolic(Path.Combine(Application.StartupPath, "HorizontalEALayout.txt"), true)
                     && !MISCLibrary.IsSymbolic(Path.Combine(ProgramDataHandler.UserProfilePth, "HorizontalEALayout.txt"), true))
                     {
@@ -372,7 +372,11 @@ namespace DorreTia.Utility
                         // layouts are then merged back before the shared dictionaries are
                         // reloaded.
                         File.Copy(Path.Combine(Application.StartupPath, "HorizontalEALayout.txt"), Path.Combine(ProgramDataHandler.UserProfilePth, "HorizontalEALayout.txt"), true);
-                        File.Copy(Path.Combine(Application.StartupPath, "VerticalEALayout.txt"), Path.Combine(ProgramDataHandler.UserProfilePth, "VerticalEALayout.txt"), true);
+                        if (!MISCLibrary.IsSymbolic(Path.Combine(Application.StartupPath, "VerticalEALayout.txt"), true)
+                        && !MISCLibrary.IsSymbolic(Path.Combine(ProgramDataHandler.UserProfilePth, "VerticalEALayout.txt"), true))
+                        {
+                            File.Copy(Path.Combine(Application.StartupPath, "VerticalEALayout.txt"), Path.Combine(ProgramDataHandler.UserProfilePth, "VerticalEALayout.txt"), true);
+                        }
                         // Must run after the copy, because AddEADataObject only writes into a
                         // store that already has entries.
                         checkCustomObject();
