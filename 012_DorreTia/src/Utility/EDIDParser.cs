@@ -38,6 +38,8 @@ public class EDIDParser
 
         // Search EDID from 0x6C to 0xFF for prefix of 000000FF00
         int index = edid.IndexOf(EDID_SerivceTag_HEADER, StringComparison.Ordinal);
+        if (index < 0)
+            return "";
 
         // Data Offset Range [17 to 31] for the Service tag (ABC1234_01)
         // Service tag is 10 bytes long(ABC1234_01), we check bytes 5 to 14
