@@ -53,12 +53,14 @@ namespace DorreTia.Utility
             if (_window == null) throw new ArgumentNullException(nameof(_window));
 
             var screen = System.Windows.Forms.Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(_window).Handle);
+            // WorkingArea is in physical pixels; window coordinates are device-independent units.
+            var dpi = VisualTreeHelper.GetDpi(_window);
             // Left bound wins over right: a window wider than the working area is pinned to the
             // left edge instead of overflowing it.
-            x = Math.Max(screen.WorkingArea.Left, Math.Min(x, screen.WorkingArea.Right - (int)_window.Width));
+            x = (int)Math.Max(screen.WorkingArea.Left / dpi.DpiScaleX, Math.Min(x, screen.WorkingArea.Right / dpi.DpiScaleX - (int)_window.Width));
             // Same rule vertically: a window taller than the working area stays pinned to the top
             // edge.
-            y = Math.Max(screen.WorkingArea.Top, Math.Min(y, screen.WorkingArea.Bottom - (int)_window.Height));
+            y = (int)Math.Max(screen.WorkingArea.Top / dpi.DpiScaleY, Math.Min(y, screen.WorkingArea.Bottom / dpi.DpiScaleY - (int)_window.Height));
 
             _window.Left = x;
             _window.Top = y;
