@@ -430,15 +430,15 @@ namespace DorreTia.Utility
 
 
         /// <summary>
-        /// Moves hk to newFunc and then clears oldFunc. hk is the same object, so clearing it after
-        /// the first call also changes the key just stored for newFunc.
+        /// Moves hk to newFunc and then clears oldFunc with a separate empty key, so the key just
+        /// stored for newFunc is kept.
         /// </summary>
         public void ChangeHotkeyFunc(Form form, int oldFunc, int newFunc, HotkeyWinform hk)
         {
             Logger.LogLine(LogLevel.Debug, string.Format("Change HotkeyFunc: {0} to {1}", ((HotkeyFunTable)oldFunc).ToString(), ((HotkeyFunTable)newFunc).ToString()));
             Logger.LogLine(LogLevel.Debug, string.Format("SetHotkeyFunc: {0}, [{1}]", ((HotkeyFunTable)newFunc).ToString(), hk.key.ToString()));
             SetHotkeyFunc(form, newFunc, hk);
-            hk.Clear();
+            hk = new HotkeyWinform();
             hk.key = -1;
             Logger.LogLine(LogLevel.Debug, string.Format("SetHotkeyFunc: {0}, [{1}]", ((HotkeyFunTable)oldFunc).ToString(), hk.key.ToString()));
             SetHotkeyFunc(form, oldFunc, hk);
