@@ -115,7 +115,7 @@ namespace DorreTia.Utility
 
         public static void CreateSubKey(string folder)
         {
-            rigKey = rigKey.CreateSubKey(folder, RegistryKeyPermissionCheck.ReadWriteSubTree, rs);
+            rigKey.CreateSubKey(folder, RegistryKeyPermissionCheck.ReadWriteSubTree, rs)?.Close();
         }
 
         public static string[] GetAllValueNames(string path)
