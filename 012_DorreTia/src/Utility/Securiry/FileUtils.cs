@@ -114,7 +114,7 @@ namespace DorreTia.Utility.Securiry
             try
             {
                 byte[] b = new byte[2];
-                using (FileStream fs = File.Open(filePath, FileMode.Open))
+                using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     fs.Read(b, 0, 2);
                     fs.Close();
