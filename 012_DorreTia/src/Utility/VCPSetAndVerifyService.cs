@@ -15,6 +15,7 @@ namespace DorreTia.Utility
         public static readonly object Lock = new object();
         private static BackgroundWorker bw = null;
         private static Queue<VCPItem> q = null;
+        private static readonly object qLock = new object();
         /// <summary>
         /// The queue and worker are static and created only once, so every instance of this service
         /// shares the same pending work and the same completion handler wiring.
@@ -35,7 +36,7 @@ namespace DorreTia.Utility
         }
         public void Clear()
         {
-            q?.Clear();
+            lock (qLock) q?.Clear();
         }
         public int VCPSet(MonitorInfo info, VcpTypes vcp, int newValue, int expectedValue, int bitmask, int tryCount)
         {
@@ -74,7 +75,7 @@ namespace DorreTia.Utility
             // less gives a start of 10 or more, so the item is dequeued once and then discarded
             // without being applied.
             vCPItem.retryTried = 10 - tryCount;
-            q.Enqueue(vCPItem);
+            lock (qLock) q.Enqueue(vCPItem);
 
             // Because the worker is shared and static, a new run is started only when none is
             // active. Items added during a run are picked up by the running loop.
@@ -145,7 +146,12 @@ namespace DorreTia.Utility
                             Logger.LogLine(LogLevel.Official, string.Format("{0} {1} CancellationPending", GetType().Name, MethodBase.GetCurrentMethod().Name));
                             return;
                         }
-                        VCPItem i = q.Dequeue();
+                        VCPItem i;
+                        lock (qLock)
+                        {
+                            if (q.Count == 0) break;
+                            i = q.Dequeue();
+                        }
                         if (i.info != null && i.retryTried < 10)
                         {
                             bool verifyFailed = false;
@@ -207,7 +213,7 @@ namespace DorreTia.Utility
                                                     else
                                                     {
                                                         i.retryTried++;//err
-                                                        q.Enqueue(i);
+                                                        lock (qLock) q.Enqueue(i);
                                                         Logger.LogLine(LogLevel.Warn, string.Format("{0} {1}, set and get VCP not same, vcp = {2}, retryCount = {3}, now = {4}, i.expectedValue = {5}, i.bitmask=0x{6}",
                                                           GetType().Name, MethodBase.GetCurrentMethod().Name,
                                                           i.vcp, i.retryTried, now, i.expectedValue, i.bitmask.ToString("X4")));
@@ -230,7 +236,7 @@ namespace DorreTia.Utility
                                 if (!findTarget)
                                 {
                                     i.retryTried++;//final
-                                    q.Enqueue(i);
+                                    lock (qLock) q.Enqueue(i);
                                     Logger.LogLine(LogLevel.Official, string.Format("{0} {1} can't find monitor, Name = {2}, SetviceTag = {3}, MVID={4}",
                                                   GetType().Name, MethodBase.GetCurrentMethod().Name,
                                                   i.info.name,serviceTag, i.info.MVID));
@@ -243,7 +249,7 @@ namespace DorreTia.Utility
                                 Logger.LogLine(LogLevel.Official, string.Format("{0} {1} infos error, all count +1, sleep 1000ms",
                                              GetType().Name, MethodBase.GetCurrentMethod().Name));
                                 i.retryTried++;//error
-                                q.Enqueue(i);
+                                lock (qLock) q.Enqueue(i);
                                 Thread.Sleep(1000);//infos == null, wait 1000ms
                             }
                             if (!verifyFailed)
