@@ -129,6 +129,20 @@ namespace Torritix.TechHub.Plugins
             {
                 if (_client != null)
                 {
+                    _client.SettingsManager.IsZoomMeetingActiveChanged -= OnIsZoomMeetingActiveChanged;
+                    _client.SettingsManager.IsZoomScreenShareActiveChanged -= OnIsZoomScreenShareActiveChanged;
+                    _client.SettingsManager.ZoomMeetingTypeChanged -= OnZoomMeetingTypeChanged;
+                    _client.SettingsManager.IsCameraSensorCoveredChanged -= OnIsCameraSensorCoveredChanged;
+                    _client.SettingsManager.SnoozeLengthChanged -= OnWALSnoozeTimeLeftInSecondsChanged;
+                    _client.SettingsManager.IsWALLockCountdownStartedChanged -= OnIsWALLockCountdownStartedChanged;
+                    _client.SettingsManager.WALLockCountdownChanged -= OnWALLockCountdownChanged;
+                    _client.SettingsManager.SnoozeChanged -= OnSnoozeChanged;
+                    _client.SettingsManager.SnoozeLengthChanged -= OnSnoozeLengthChanged;
+                    _client.SettingsManager.IsWakeonApproachEnableChanged -= OnIsWakeonApproachEnableChanged;
+                    _client.SettingsManager.IsWalkAwayLockEnableChanged -= OnIsWalkAwayLockEnableChanged;
+                    _client.SettingsManager.IsPrioritizeExternalWebcamChanged -= OnIsPrioritizeExternalWebcamChanged;
+                    _client.SettingsManager.WALTimeChanged -= OnWALTimeChanged;
+                    _client.SettingsManager.IsProximitySensorEnableChanged -= OnIsProximitySensorEnableChanged;
                     _client.SettingsManager.IsZoomMeetingActiveChanged += OnIsZoomMeetingActiveChanged;
                     _client.SettingsManager.IsZoomScreenShareActiveChanged += OnIsZoomScreenShareActiveChanged;
                     _client.SettingsManager.ZoomMeetingTypeChanged += OnZoomMeetingTypeChanged;
