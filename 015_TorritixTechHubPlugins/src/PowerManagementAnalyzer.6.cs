@@ -108,7 +108,7 @@ public partial class PowerManagementAnalyzer : BaseAnalyzerPlugin
 
         result.AddRange(_dependencies.ServiceStatus
             .Select(x => (x.Data.Timestamp?.ToDateTimeOffset(), x.Data.Status, x.Interval))
-            .Where(x => x.Item1 >= fromTime && x.Item1 <= toTime && x.Item2 == ServiceStatus.Types.StatusType.Down)
+            .Where(x => x.Item1 >= fromTime && x.Item1 <= toTime && x.Item2 == ServiceStatus.Types.StatusType.Up)
             .Select(x => (x.Item1.Value, StateTimeEstimationHelper.Event.ServiceUp, x.Interval))
        );
 
