@@ -120,7 +120,7 @@ namespace Torritix.TechHub.Plugins
             list.AddRange(dependencies.ServiceStatus.Select(x => (x.Data.Timestamp?.ToDateTimeOffset(), x.Data.Status, x.Interval)).Where(x => x.Item1 >= fromTime && x.Item1 <= toTime && x.Item2 == StatusType.Running)
                 .Select(x => (x.Item1.Value, StateTimeEstimationHelper.Event.PowerManagerServiceRunning, x.Item3)));
             list.AddRange(dependencies.ServiceStatus.Select(x => (x.Data.Timestamp?.ToDateTimeOffset(), x.Data.Status)).Where(x => x.Item1 >= fromTime && x.Item1 <= toTime && (x.Item2 == StatusType.Stopped || x.Item2 == StatusType.Error))
-                .Select(x => (x.Item1.Value, x.Item2 == StatusType.Stopped ? StateTimeEstimationHelper.Event.SystemStart : StateTimeEstimationHelper.Event.SystemShutDown, (TimeSpan?)null)));
+                .Select(x => (x.Item1.Value, x.Item2 == StatusType.Stopped ? StateTimeEstimationHelper.Event.SystemShutDown : StateTimeEstimationHelper.Event.SystemStart, (TimeSpan?)null)));
 
             // Events are grouped by source in the order added and are not sorted by time.
             return list;
