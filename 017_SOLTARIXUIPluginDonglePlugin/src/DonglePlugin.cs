@@ -67,11 +67,11 @@ namespace SOLTARIX.UI.Plugin.DonglePlugin
             {
                 // PluginsStarted may fire more than once. Returning early keeps the condition
                 // handler from being subscribed twice.
-                if (_deviceManagerPlugin != null)
+                if (_deviceManagerPluginCondition != null)
                 {
                     return;
                 }
-                _deviceManagerPlugin = _pluginManager.FindPluginByType<IDeviceManagerSA>();
+                _deviceManagerPlugin ??= _pluginManager.FindPluginByType<IDeviceManagerSA>();
 
                 if (_deviceManagerPlugin == null)
                 {
@@ -115,7 +115,7 @@ namespace SOLTARIX.UI.Plugin.DonglePlugin
                         {
                             if (e.device_peripherals.ID == _viewModel.CurrentDeviceID)
                             {
-                                if (_viewModel.CurrentInstanceID == _viewModel.CurrentInstanceID.GetHashCode())
+                                if (_viewModel.CurrentInstanceID != (int.TryParse(e.device_peripherals.Properties?.GetValueOrDefault("InstanceId"), out int instanceId) ? instanceId : 0))
                                 {
                                     _viewModel.OnGoBackClicked();
                                     return;
@@ -198,11 +198,11 @@ namespace SOLTARIX.UI.Plugin.DonglePlugin
             _log?.Info($"[{nameof(DonglePlugin)}] {nameof(GetPeripheralsAsync)} ... in");
             try
             {
-                // Blocks the calling thread for up to two minutes until the condition handle is
-                // set in PluginManager_PluginsStarted. That handle stays null when the device
+                // Returns at once while the condition handle has not been set in
+                // PluginManager_PluginsStarted. That handle stays null when the device
                 // manager does not implement IFrameworkPluginConditionNotification, so in that
-                // case this always waits the full timeout and then returns without refreshing.
-                if(!SpinWait.SpinUntil(() => _deviceManagerPluginCondition != null, TimeSpan.FromMinutes(2)))
+                // case this returns without refreshing.
+                if (_deviceManagerPluginCondition == null)
                 {
                     Console.WriteLine("Could not establish communication with SOLTARIX!!");
                     return;
