@@ -58,8 +58,8 @@ namespace Torritix.TechHub.Plugins.CommonPlatformServices
 
 					if (regs.W.Ax != BatteryRemoved)
 					{
-						// 0x21A3 marks an empty slot; it is skipped on this path only, while the
-						// Arm path keeps it.
+						// 0x21A3 marks an empty slot; it is skipped on this path and on the
+						// Arm path.
 						const int BatteryEmpty = 0x21A3;
 						if (regs.W.Ax == BatteryEmpty)
 						{
@@ -177,10 +177,16 @@ namespace Torritix.TechHub.Plugins.CommonPlatformServices
 
 					const int BatteryRemoved = unchecked((int)0xFFFF);
 
-					// Any code other than 0xFFFF counts as present here, including the empty-slot
-					// code.
+					// Any code other than 0xFFFF or the empty-slot code counts as present
+					// here.
 					if (regs.W.Ax != BatteryRemoved)
 					{
+						const int BatteryEmpty = 0x21A3;
+						if (regs.W.Ax == BatteryEmpty)
+						{
+							continue;
+						}
+
 						EcRamAccessBattery.BatteryIndexLUT.TryGetValue(location, out var index);
 						batteries.Add(new BatteryProxy(index, location, null, _methodsSet, handler, _log));
 						totalBatteriesFound++;
