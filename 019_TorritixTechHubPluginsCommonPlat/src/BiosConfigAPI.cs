@@ -199,9 +199,14 @@ namespace Torritix.TechHub.Plugins.CommonPlatformServices
                     biosAttributeSetter["AttributeValue"] = value.ToString();
                     using var returnObject = queryResult.InvokeMethod("SetAttribute", biosAttributeSetter, null);
 
-                    // A missing status, or one that is not boxed as int, becomes null and is
+                    // A missing status, or one that is not boxed as int or uint, becomes null and is
                     // reported as "no status provided".
-                    int? statusCode = returnObject?.Properties["Status"]?.Value as int?;
+                    int? statusCode = returnObject?.Properties["Status"]?.Value switch
+                    {
+                        uint uintStatus => unchecked((int)uintStatus),
+                        int intStatus => intStatus,
+                        _ => (int?)null
+                    };
 
                     if (statusCode == (int)SuccessStatus.Success)
                     {
