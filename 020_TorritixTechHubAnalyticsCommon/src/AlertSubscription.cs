@@ -121,7 +121,7 @@ namespace Torritix.TechHub.Analytics.Common
             DatatypeId = metadata.DatatypeId;
             // A missing item id means the subscription covers every item of the datatype.
             ItemId = datatypeItemSelector.ItemId ?? ItemId.All;
-            Duration = duration == TimeSpan.Zero ? Timeout.InfiniteTimeSpan : duration;
+            Duration = duration <= TimeSpan.Zero ? Timeout.InfiniteTimeSpan : duration;
 
             Parameters = parameters;
             // With no parameters the string is empty rather than null, whereas the JSON path keeps
