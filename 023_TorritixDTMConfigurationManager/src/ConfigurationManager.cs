@@ -231,7 +231,18 @@ public class ConfigurationManager : IAgentPlugin,
         _telemetryConsent.TelemetryConsentChanged += TelemetryConsentChanged;
         // After this read consent is non-null even on failure, so the only remaining
         // initialization condition is the transmission manager.
-        await CheckTelemetryValueAsync().ConfigureAwait(false);
+        try
+        {
+            await CheckTelemetryValueAsync().ConfigureAwait(false);
+        }
+        catch (Exception ex)
+        {
+            _log?.Error(ex);
+            if (_isConsentGiven == null)
+            {
+                _isConsentGiven = false;
+            }
+        }
         if (_notificationSupport.InitializationConditionsMet())
         {
             _notificationSupport.SignalInitialization();
