@@ -158,9 +158,13 @@ namespace Torritix.TechHub.Transmission
             _userDefinedProxySettingsLock.EnterWriteLock();
             try
             {
+                // Invalid host or port input throws here, before the settings are persisted or
+                // kept in memory.
+                if (proxySettings != null)
+                {
+                    ConstructProxyUri(proxySettings.Host, proxySettings.Port);
+                }
                 SaveUserDefinedProxyData(proxySettings);
-                // Invalid host or port input throws here after the settings are already persisted
-                // and kept in memory.
                 InternalRefreshProxy();
             }
             finally
