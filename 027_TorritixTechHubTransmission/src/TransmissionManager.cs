@@ -90,6 +90,7 @@ namespace Torritix.TechHub.Transmission
         private readonly CancellationTokenSource _cts = new CancellationTokenSource();
         private readonly object _queueSync = new object();
         private readonly Dictionary<(ClientAppId, TransmissionId), TransmissionState> _currentTransmissionState = new();
+        private readonly HashSet<ITransmitter> _initializedTransmitters = new();
         private readonly object _proxySync = new object();
         private readonly SemaphoreSlim _offloadSem = new(1, 1);
         private readonly SemaphoreSlim _semaphoreTryTransmit = new(1, 1);
@@ -551,14 +552,18 @@ namespace Torritix.TechHub.Transmission
         {
             await _notificationSupport.WaitForStartAsync(ct).ConfigureAwait(false);
 
-            return _currentTransmissionState
-                .Where(kvp => kvp.Key.Item1 == clientAppId)
-                .Select(kvp =>
-                {
-                    return new TransmissionStatus(
-                        kvp.Key.Item2, _transmissionSettings.TransmitterRoutingConfiguration.TryGetValue(clientAppId, out var t) ? t : Transmitter.Astra,
-                        kvp.Value);
-                });
+            lock (_currentTransmissionState)
+            {
+                return _currentTransmissionState
+                    .Where(kvp => kvp.Key.Item1 == clientAppId)
+                    .Select(kvp =>
+                    {
+                        return new TransmissionStatus(
+                            kvp.Key.Item2, _transmissionSettings.TransmitterRoutingConfiguration.TryGetValue(clientAppId, out var t) ? t : Transmitter.Astra,
+                            kvp.Value);
+                    })
+                    .ToList();
+            }
         }
 
         public async Task<TransmissionStatus> QueryCurrentTransmissionStatusAsync(ClientAppId clientAppId, TransmissionId transmissionId, CancellationToken ct)
@@ -748,9 +753,9 @@ namespace Torritix.TechHub.Transmission
         {
             using var _ = await _initSync.DisposableWaitAsync(ct);
 
-            // Initialization runs once, and only when at least one transmitter exists. If a
+            // Initialization runs once per transmitter, and only when at least one transmitter exists. If a
             // collection below throws, the flag stays false and a later call tries again.
-            if (_transmittersInitialized || !_transmitters.Any() || _collectionManager is null)
+            if (_transmitters.Values.All(_initializedTransmitters.Contains) || !_transmitters.Any() || _collectionManager is null)
             {
                 return;
             }
@@ -772,6 +777,11 @@ namespace Torritix.TechHub.Transmission
             var osInfo = await CollectAsync<OperatingSystemInfo>();
             foreach (var (_, transmitter) in _transmitters)
             {
+                if (!_initializedTransmitters.Add(transmitter))
+                {
+                    continue;
+                }
+
                 try
                 {
                     transmitter.Initialize(new SystemEnvelope(sysInfo, osInfo), _globalNetworkSettings);
@@ -1100,7 +1110,10 @@ namespace Torritix.TechHub.Transmission
         {
             ct.ThrowIfCancellationRequested();
             // The in-memory state is updated even when the client has no observer.
-            _currentTransmissionState[(clientId, transmissionStatus.Id)] = transmissionStatus.State;
+            lock (_currentTransmissionState)
+            {
+                _currentTransmissionState[(clientId, transmissionStatus.Id)] = transmissionStatus.State;
+            }
             if (!_observers.TryGetValue(clientId, out var observer))
             {
                 return;
