@@ -50,8 +50,8 @@ public class Logger
         string regKey = @"LogDirectory";
         string uesrLogDir = $@"{Registry.GetValue($@"HKEY_USERS\{userSid}\Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "AppData", null)}\Dell\Torritix Peripheral Manager\DPeMSDK\Log";
         
-        // Check if we're running with administrator rights
-        if (IsRunningInSystemContext())
+        // Only honour the user's configured directory when not running with administrator rights
+        if (!IsRunningInSystemContext())
         {
             // Try to retrieve the path from the user's log settings
             using RegistryKey? key = Registry.Users.OpenSubKey(settingsRegPath);
