@@ -463,7 +463,7 @@ namespace SOLTARIX.UI.Module.HeadsetAudioSettings
             double minValue = -6;
             double maxValue = 4;
             // Same linear mapping as GetYFromValue: a value of 0 gives 150 * 4 / 10 = 60. The
-            // result is applied as the node's top, and UpdateNodeValuePosition then re-snaps the
+            // result is the node's centre, less half its height for the top, and UpdateNodeValuePosition then re-snaps the
             // top to the gain grid and writes the label text.
             double newY = minY + (maxY - minY) * (maxValue - value) / (maxValue - minValue);
 
@@ -471,7 +471,7 @@ namespace SOLTARIX.UI.Module.HeadsetAudioSettings
             // off the UI thread, and canvas properties can only be set on it.
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                Canvas.SetTop(node, newY);
+                Canvas.SetTop(node, newY - node.Height / 2);
                 UpdateNodeValuePosition(node);
                 UpdateCurve();
             }));
