@@ -33,7 +33,15 @@ namespace DalroVan
         {
             _client.SOLTARIXEvent += _client_SOLTARIXEvent;
             if (string.IsNullOrEmpty(NamedPipeName)) NamedPipeName = "VCPNamedPipe";
-            await _client.ConnectAsync(NamedPipeName, timeout).ConfigureAwait(false);
+            try
+            {
+                await _client.ConnectAsync(NamedPipeName, timeout).ConfigureAwait(false);
+            }
+            catch
+            {
+                _client.SOLTARIXEvent -= _client_SOLTARIXEvent;
+                throw;
+            }
 
             Logger.LogLine(LogLevel.Debug, $"[SKVM][WA][CLT][ConnectAsyncImpl] IsConnected={IsConnected}");
             if (IsConnected)
