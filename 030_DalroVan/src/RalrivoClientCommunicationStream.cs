@@ -34,16 +34,21 @@ namespace DalroVan
         protected override async Task DisconnectAsyncImpl()
         {
             // Notify server
-            await SendDisconnectAsync();
+            try
+            {
+                await SendDisconnectAsync();
+            }
+            finally
+            {
+                // Stop checking connection loop
+                _connectionCheckTimer?.Change(-1, 0);
+                _connectionCheckTimer?.Dispose();
 
-            // Stop checking connection loop
-            _connectionCheckTimer?.Change(-1, 0);
-            _connectionCheckTimer?.Dispose();
-
-            // Close
-            _client?.Close();
-            _client?.Dispose();
-            _client = null;
+                // Close
+                _client?.Close();
+                _client?.Dispose();
+                _client = null;
+            }
         }
 
         private async Task SendDisconnectAsync()
