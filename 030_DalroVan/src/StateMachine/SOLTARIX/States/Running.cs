@@ -61,6 +61,7 @@ namespace DalroVan.StateMachine.SOLTARIX.States
             Logger.LogLine(LogLevel.Normal, $"[SKVM][SOLTARIX] {Name} exit({input})");
             // Cleared on every exit so a later Running entry waits for readiness again.
             _isDDPMisReady = false;
+            _waitDDPMisReadyTimer?.Stop();
             switch (input)
             {
                 // The pipe is closed only when leaving because of DisconnectSOLTARIX; leaving for
