@@ -97,6 +97,17 @@ public class PrivevioHubCommodity : BaseCommoditySupportPlugin
         _log.Info("Client is connected.");
         lock (_lock)
         {
+            if (_deviceFilterManager != null)
+            {
+                if (ReferenceEquals(_client, client))
+                {
+                    return;
+                }
+
+                _deviceFilterManager.PeripheralAdded -= OnPeripheralAdded;
+                _deviceFilterManager.PeripheralRemoved -= OnPeripheralRemoved;
+            }
+
             _client = client;
             // Only HID interfaces of type RTKHUB are tracked. A new filter manager is built on
             // each connect, so devices from a previous client are never reused.
