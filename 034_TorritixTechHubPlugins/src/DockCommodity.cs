@@ -117,6 +117,13 @@ namespace Torritix.TechHub.Plugins
             // this block does not deadlock.
             lock (_lock)
             {
+                // Detach the previous manager so it raises no further peripheral events
+                if (_deviceFilterManager is not null)
+                {
+                    _deviceFilterManager.PeripheralAdded -= OnPeripheralAdded;
+                    _deviceFilterManager.PeripheralRemoved -= OnPeripheralRemoved;
+                }
+
                 // Save the client
                 _client = client;
                 // The manager filters to USB-attached docking stations only. Other device types
@@ -236,7 +243,7 @@ namespace Torritix.TechHub.Plugins
             // comparing the two must allow for this.
             InvokeEvent(device, "FirmwareVersionChanged",
                 new FirmwareVersionChangedArgs(device.Id.ToString(),
-                                                device.FirmwareVersion.ToString("X4"))
+                                                newFirmwareVersion.ToString("X4"))
             );
         }
 
