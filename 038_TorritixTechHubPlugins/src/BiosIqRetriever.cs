@@ -525,8 +525,9 @@ namespace Torritix.TechHub.Plugins
                 }
 
                 // The buffer is always at least one byte longer than the bit count needs: a 16-bit
-                // field gets 3 bytes and a 1-bit field gets 1 byte. The upper bytes stay zero, so
-                // PtrToStructure for a 4-byte integer still reads zeros past the field.
+                // field gets 3 bytes and a 1-bit field gets 1 byte. It is padded with zeros to 8
+                // bytes below, so PtrToStructure for a value of up to 8 bytes reads zeros past the
+                // field.
                 var bytes = new byte[bitArray.Length / 8 + 1];
                 bitArray.CopyTo(bytes, 0);
 
@@ -554,7 +555,9 @@ namespace Torritix.TechHub.Plugins
                 }
                 else
                 {
-                    var handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+                    var padded = new byte[Math.Max(bytes.Length, sizeof(long))];
+                    Array.Copy(bytes, padded, bytes.Length);
+                    var handle = GCHandle.Alloc(padded, GCHandleType.Pinned);
 
                     try
                     {
