@@ -199,10 +199,9 @@ public class DockCollector : BaseCollectorPlugin, IDisposable
                 if (collectedItems.Count > 0)
                 {
                     // Collected items leave the cache, so each cached dock info item is handed to
-                    // the host once. Because the cache list is replaced rather than changed in
-                    // place, the lock object changes too; a caller already waiting on the old list
-                    // can run at the same time as one that locks the new list.
-                    _cachedDockInfoItems = _cachedDockInfoItems.Except(collectedItems).ToList();
+                    // the host once. The cache list is changed in place, so the lock object stays
+                    // the same.
+                    _cachedDockInfoItems.RemoveAll(item => itemId.IsAll || item.ItemId == itemId);
                     return collectedItems;
                 }
 
@@ -254,10 +253,8 @@ public class DockCollector : BaseCollectorPlugin, IDisposable
                 if (collectedItems.Count > 0)
                 {
                     // Collected items leave the cache, so each cached event is handed to the host
-                    // once. Because the cache list is replaced rather than changed in place, the
-                    // lock object changes too; a caller already waiting on the old list can run at
-                    // the same time as one that locks the new list.
-                    _cachedDockStateEventItems = _cachedDockStateEventItems.Except(collectedItems).ToList();
+                    // once. The cache list is changed in place, so the lock object stays the same.
+                    _cachedDockStateEventItems.RemoveAll(item => itemId.IsAll || item.ItemId == itemId);
                     return collectedItems;
                 }
 
