@@ -519,8 +519,8 @@ namespace Torritix.TechHub.Plugins
 
         /// <summary>
         /// Snapshots the connected paths before sleep, recollects, and diffs the two sets. Paths
-        /// only in the new set raise DockInfo; paths only in the old set are recorded as removals,
-        /// but no event is raised for either kind here. ResumeHandlerCompleted fires last.
+        /// only in the new set raise DockInfo; each path that changed raises an Insertion or
+        /// Removal state event. ResumeHandlerCompleted fires last.
         /// </summary>
         private void OnResume(DateTime utcEventOccurrenceTime)
             {
@@ -654,6 +654,26 @@ namespace Torritix.TechHub.Plugins
                                                $"in delivering {nameof(DockInfo)} unexpected error: {ex.Message}");
                                            }
                                        }
+                                   }
+
+                               ItemId itemId = ToDockStateEventItemId(dockDevicePath);
+                               DateTimeOffset eventTime = new DateTimeOffset(DateTime.SpecifyKind(utcEventOccurrenceTime, DateTimeKind.Utc));
+
+                               DockStateEvent dockState = CreateDockStateEvent(
+                                       type,
+                                       dockDevicePath,
+                                       eventTime
+                                       );
+
+                               try
+                                   {
+                                   DockStateEventRaised?.Invoke(this, new IDockRetriever.DockStateEventRaisedEventArgs(itemId, dockState, eventTime));
+                                   _log.Debug($"{nameof(DockRetriever)}.{nameof(OnResume)}.{nameof(Task)}.{nameof(Task.Run)}(): Insert/Remove: {nameof(DockStateEvent)} Raised");
+                                   }
+                               catch (Exception ex)
+                                   {
+                                   _log.Error($"{nameof(DockRetriever)}.{nameof(OnResume)}.{nameof(Task)}.{nameof(Task.Run)}(): Insert/Remove: " +
+                                       $"in delivering {nameof(DockStateEvent)} unexpected error: {ex.Message}");
                                    }
                                }
                            }
