@@ -103,6 +103,13 @@ public class MouseCommodity : BaseCommoditySupportPlugin
         // The DPeM client is required for this commodity to function.
         lock (_lock)
         {
+            // A replaced client and filter manager are released first, so their handlers no
+            // longer call into this plugin.
+            if (_client is not null || _deviceFilterManager is not null)
+            {
+                OnClientDisconnected();
+            }
+
             _client = client;
             // Recording events are global to the client rather than per device. They are removed
             // again in OnClientDisconnected so that a replaced client does not keep calling into
