@@ -218,10 +218,10 @@ public class BiosEventCollector : BaseCollectorPlugin
         var list = new List<CollectionDatatypeItem<ChargerBiosEventInfo>>();
         lock (_cacheForChargerBiosEventInfo)
         {
-            // Items are tagged with _biosEventItemId, while the change notification for this
-            // datatype uses _chargerBiosEventItemId.
+            // Items are tagged with _chargerBiosEventItemId, the same id the change notification
+            // for this datatype uses.
             list = _cacheForChargerBiosEventInfo
-                       .Select(i => new CollectionDatatypeItem<ChargerBiosEventInfo>(i.Item1, _biosEventItemId, i.Item2))
+                       .Select(i => new CollectionDatatypeItem<ChargerBiosEventInfo>(i.Item1, _chargerBiosEventItemId, i.Item2))
                        .ToList();
             _cacheForChargerBiosEventInfo.Clear();
             // Clear the cache after the data is obtained.
