@@ -40,6 +40,7 @@ public class DongleCommodity : BaseCommoditySupportPlugin
 
     private readonly EventHandlerIndex _eventHandlers;
     private object _lock;
+    private readonly Dictionary<Guid, Action> _peripheralListenerRemovers = new();
 
     public DongleCommodity(IAgent agent)
         : base(LogId)
@@ -86,6 +87,12 @@ public class DongleCommodity : BaseCommoditySupportPlugin
         // see a half-built filter manager.
         lock (_lock)
         {
+            // A replaced client and filter manager are released first, so their handlers no
+            // longer call into this plugin.
+            if (_client != null || _deviceFilterManager != null)
+            {
+                OnClientDisconnected();
+            }
             _client = client;
             // Create the DeviceAggregator instance
             _deviceFilterManager = new DeviceAggregator(_log, _client.DeviceManager, DeviceInterfaceType.USB, new List<DeviceType>
@@ -115,6 +122,10 @@ public class DongleCommodity : BaseCommoditySupportPlugin
 
         lock (_lock)
         {
+            if (_client != null)
+            {
+                _client.DeviceManager.IsMultipleAudioDonglesConnectedChanged -= OnIsMultipleAudioDonglesConnectedChanged;
+            }
             _client = null;
             if (_deviceFilterManager != null)
             {
@@ -155,6 +166,10 @@ public class DongleCommodity : BaseCommoditySupportPlugin
     {
         lock (_lock)
         {
+            if (_peripheralListenerRemovers.Remove(guid, out var removeListeners))
+            {
+                removeListeners();
+            }
             // Check whether DeviceAggregator is not null before continuing.
             if (_deviceFilterManager != null)
             {
@@ -178,6 +193,11 @@ public class DongleCommodity : BaseCommoditySupportPlugin
 
     private void AddPeripheralListeners(IDevice device)
     {
+        if (_peripheralListenerRemovers.Remove(device.Id, out var previousRemover))
+        {
+            previousRemover();
+        }
+
         // The input-dongle type is tested first. A device that implements both interfaces gets
         // only these listeners.
         if (device is IPhysicalDeviceDongle physicalDeviceDongle)
@@ -187,12 +207,21 @@ public class DongleCommodity : BaseCommoditySupportPlugin
             // The lambdas capture the dongle, so a change to its logical devices republishes the
             // whole list under that dongle's item. The added or removed device passed in is
             // ignored.
-            physicalDeviceDongle.DeviceAddedEvent += ((ILogicalDevice logicalDevice) => {
+            Action<ILogicalDevice> onDeviceAdded = ((ILogicalDevice logicalDevice) => {
                 RaiseConnectedDeviceInfoChanged(physicalDeviceDongle);
             });
-            physicalDeviceDongle.DeviceRemovedEvent += ((Guid logicalDeviceId) => {
+            Action<Guid> onDeviceRemoved = ((Guid logicalDeviceId) => {
                 RaiseConnectedDeviceInfoChanged(physicalDeviceDongle);
             });
+            physicalDeviceDongle.DeviceAddedEvent += onDeviceAdded;
+            physicalDeviceDongle.DeviceRemovedEvent += onDeviceRemoved;
+            _peripheralListenerRemovers[device.Id] = () =>
+            {
+                physicalDeviceDongle.PairedDeviceCountChanged -= OnPairedDeviceCountChanged;
+                physicalDeviceDongle.PairingStatusChanged -= OnPairingStatusChanged;
+                physicalDeviceDongle.DeviceAddedEvent -= onDeviceAdded;
+                physicalDeviceDongle.DeviceRemovedEvent -= onDeviceRemoved;
+            };
         }
         else if (device is IPhysicalAudioDeviceDongle physicalAudioDevice)
         {
@@ -202,12 +231,23 @@ public class DongleCommodity : BaseCommoditySupportPlugin
             physicalAudioDevice.PairingStatusChanged += OnAudioPairingStatusChanged;
             physicalAudioDevice.IsDongleMgmtSupportedChanged += OnIsDongleMgmtSupportedChanged;
             physicalAudioDevice.ActiveDeviceIdChanged += OnActiveDeviceIdChanged;
-            physicalAudioDevice.DeviceAddedEvent += ((ILogicalDevice logicalDevice) => {
+            Action<ILogicalDevice> onDeviceAdded = ((ILogicalDevice logicalDevice) => {
                 RaiseConnectedDeviceInfoChanged(physicalAudioDevice);
             });
-            physicalAudioDevice.DeviceRemovedEvent += ((Guid logicalDeviceId) => {
+            Action<Guid> onDeviceRemoved = ((Guid logicalDeviceId) => {
                 RaiseConnectedDeviceInfoChanged(physicalAudioDevice);
             });
+            physicalAudioDevice.DeviceAddedEvent += onDeviceAdded;
+            physicalAudioDevice.DeviceRemovedEvent += onDeviceRemoved;
+            _peripheralListenerRemovers[device.Id] = () =>
+            {
+                physicalAudioDevice.PairedDeviceCountChanged -= OnPairedDeviceCountChanged;
+                physicalAudioDevice.PairingStatusChanged -= OnAudioPairingStatusChanged;
+                physicalAudioDevice.IsDongleMgmtSupportedChanged -= OnIsDongleMgmtSupportedChanged;
+                physicalAudioDevice.ActiveDeviceIdChanged -= OnActiveDeviceIdChanged;
+                physicalAudioDevice.DeviceAddedEvent -= onDeviceAdded;
+                physicalAudioDevice.DeviceRemovedEvent -= onDeviceRemoved;
+            };
         }
     }
 
