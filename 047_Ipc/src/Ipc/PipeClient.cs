@@ -178,6 +178,9 @@ namespace Ipc
                 // 依參數決定搜尋，只搜尋一次就離開
                 if (!_autoRestart)
                     break;
+
+                // 重新取得目標程序 id，程序重啟後 pipe 名稱會改變
+                _obscurePipeName = ObscurePipeName(PipeName);
             }
         }
 
