@@ -350,9 +350,16 @@ namespace Ipc
                 byte[] receiveBuffer = new byte[len];
 
                 // read message body
-                bytesRead = _server.Read(receiveBuffer, 0, len);
-                if (bytesRead != len)
-                    throw new Exception($"Read data message fail. Expected {len} byte(s), actual {bytesRead}.");
+                int totalRead = 0;
+                while (totalRead < len)
+                {
+                    bytesRead = _server.Read(receiveBuffer, totalRead, len - totalRead);
+                    if (bytesRead <= 0)
+                        break;
+                    totalRead += bytesRead;
+                }
+                if (totalRead != len)
+                    throw new Exception($"Read data message fail. Expected {len} byte(s), actual {totalRead}.");
                 recvString = Encoding.Default.GetString(receiveBuffer);
             }
 
