@@ -172,6 +172,15 @@ namespace Ipc
                 return true;
             }
 
+            var filename = UwpUtility.GetProcessFilename(process);
+
+            Log.Debug(string.Format("Client exe file path {0}", filename));
+
+            trusted = !string.IsNullOrEmpty(filename)
+                && !string.IsNullOrEmpty(target)
+                && filename.StartsWith(GetClientFolder(ShareMouseUtility.BinaryCheckHelper.GetRegInstallPath(), target), StringComparison.OrdinalIgnoreCase)
+                && BinaryVerifier.SignatureValid(filename);
+
             return trusted;
         }
 
