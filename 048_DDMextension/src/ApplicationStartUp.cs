@@ -86,7 +86,7 @@ namespace DDMExtension
         const int DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2 = -4;
         //Call Native
         [DllImport("user32.dll", EntryPoint = "SetProcessDpiAwarenessContext")]
-        static extern bool SetProcessDpiAwarenessContext(int dpiFlag);
+        static extern bool SetProcessDpiAwarenessContext(IntPtr dpiFlag);
 
         private bool IsDisplayChange = false;
         private int lastDDMLocationMonitorID = -1;
@@ -107,7 +107,7 @@ namespace DDMExtension
             // Per-monitor V2 DPI awareness makes window rectangles and working areas come back in
             // physical pixels per monitor. The later monitor-location checks compare against those
             // values.
-            if (Environment.OSVersion.Version.Major >= 6) SetProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
+            if (Environment.OSVersion.Version.Major >= 6) SetProcessDpiAwarenessContext(new IntPtr(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2));
             KeyboardTimer.Tick += new EventHandler(CheckKeyboardState);
             KeyboardTimer.Interval = 1000; // in miliseconds
             // Reading this.Handle creates the window handle if it does not exist yet. Lid open and
@@ -205,6 +205,7 @@ namespace DDMExtension
                         CommunityDataStruct sendData1 = new CommunityDataStruct();
                         sendData1.AddVal("Job", (byte)TargetJob.OpenBasicMode);
                         sendData1.AddVal(Convert.ToString(CommunityDataEnum.MonitorId), MonitorId);
+                        ClassApp2AppCommunication.GetInstance().Send(sendData1);
 
                         ClassAutoSwitchUSBService.GetInstance()?.InvalidateRegisterCallbackStatus(this);
                         break;
