@@ -134,8 +134,8 @@ namespace DDMextension.BackGroundWorker
             DISPLAY_DEVICE display_device = new DISPLAY_DEVICE(0);
             DISPLAY_DEVICE display_device2 = new DISPLAY_DEVICE(0);
 
-            // The enumeration starts at device index 1, so device 0 is never read.
-            var  devNum = 1;
+            // The enumeration starts at device index 0, the first adapter.
+            var  devNum = 0;
             while (EnumDisplayDevices(null, devNum, ref display_device, 0))
             {
                 var iDevNum2 = 0;
