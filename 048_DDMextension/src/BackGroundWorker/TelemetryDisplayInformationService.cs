@@ -132,10 +132,13 @@ namespace DDMextension.BackGroundWorker {
             Logger.LogLine(LogLevel.ERROR, string.Format("{0} {1}, dtLast={2}, dtNow={3}, subtract={4}", 
                 this.GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name, 
                 lastCheckDateTime.ToString(), now.ToString(), milliseconds));
-            // Sends only when a week has passed since the last check; otherwise nothing starts and
-            // the timer is not restarted here.
+            // Sends only when a week has passed since the last check; otherwise the timer is set
+            // to fire when the week is up.
             if (milliseconds >= DEFAULT_INTERVAL) {
                 bw?.RunWorkerAsync();
+            } else if (timer != null) {
+                timer.Interval = milliseconds < 0 ? DEFAULT_INTERVAL : DEFAULT_INTERVAL - (int)milliseconds;
+                timer.Start();
             }
         }
 
@@ -250,7 +253,6 @@ namespace DDMextension.BackGroundWorker {
             string SmartHDR = "";
             try {
                 int index = info.vcpValues.GetGamingWidgetsControls(0x4f).Now;//read Gaining HDR setting: 0x4f:Smart-HDR
-                index = 0x44;
                 if (DorreTia.Utility.GamingStructure.SHDRName.ContainsKey(index)) {
                     SmartHDR = DorreTia.Utility.GamingStructure.SHDRName[index];
                 }
