@@ -53,7 +53,7 @@ namespace DDMextension.BackGroundWorker
             {
                 // The getter reads the registry on every access, with a default one month back, so
                 // on a fresh install the first check sends a heartbeat.
-                _LastCheckHBDate = Convert.ToDateTime(RegistryHandler.ReadRegistry(PATH_DDMSettingsRegistry, StringLastCheckHBDate, ConvertTo_enUS_Format(DateTime.Today.AddMonths(-1))));
+                _LastCheckHBDate = Convert.ToDateTime(RegistryHandler.ReadRegistry(PATH_DDMSettingsRegistry, StringLastCheckHBDate, ConvertTo_enUS_Format(DateTime.Today.AddMonths(-1))), CultureInfo.GetCultureInfo("en-US"));
                 return _LastCheckHBDate;
             }
             set
@@ -308,8 +308,9 @@ namespace DDMextension.BackGroundWorker
 
         private bool CheckTelemetryScreenTimeInfo(DateTime dtToday)
         {
-            // If today's record is missing, the dictionary lookup throws, and
-            // UpdateTelemetryScreenTimeInfo catches it and skips this update.
+            // If today's record is missing, the records are loaded again so a record for today
+            // is created before the lookup.
+            if (!TelemetryScreenTimeInfo.ContainsKey(dtToday.Date)) LoadTelemetryScreenTimeInfo();
             if (!IsScreenTimeInfoValid(TelemetryScreenTimeInfo[dtToday.Date]))
             {
                 Logger.LogLine(LogLevel.ERROR, " UpdateTelemetryScreenTimeInfo: Invalid ScreenTimeInfo data:" + JsonConvert.SerializeObject(TelemetryScreenTimeInfo[dtToday.Date]));
@@ -566,7 +567,7 @@ namespace DDMextension.BackGroundWorker
                         }
                         TelemetryLogger.LogLine("TelemetryService.BgwMonitorISP(): registry key has changed");
 
-                        eventNotify.Set();
+                        eventNotify.Reset();
 
                         // Sending runs on its own task so the watch loop can register again
                         // without waiting on the network; valueListLock keeps the sender and this
