@@ -121,6 +121,7 @@ namespace DDMExtension
             //Start Register DisplaySettingsChanged event
             initEvents();
 
+            DisplaySettingChangeTimer.Tick += new EventHandler(ConnectTimerEventProcessor);
             DisplaySettingChangeTimer.Interval = 2000;
         }
 
