@@ -151,7 +151,8 @@ namespace DorreTia.Utility
         public void Send(EventTag _tag, object _eValue = null)
         {               
             // Each call starts a new thread and returns at once. Exceptions thrown inside never
-            // reach the caller.
+            // reach the caller. The opt-in is taken as it is at the time of the call.
+            bool isEnabled = _IsEnabled;
             new Thread(() =>
             {
                 lock (lockSend)
@@ -169,7 +170,7 @@ namespace DorreTia.Utility
 
                     // Every other tag needs the opt-in; otherwise listeners get a "disabled"
                     // result and nothing is sent.
-                    if (_IsEnabled)
+                    if (isEnabled)
                     {
                         switch (_tag)
                         {
@@ -278,8 +279,8 @@ namespace DorreTia.Utility
         }
 
         /// <summary>
-        /// Leaves _IsEnabled set so the OFF metric can still go out; DoSendEvent clears it after
-        /// sending OFF.
+        /// The OFF metric is sent with the opt-in as it was at the call; _IsEnabled is then
+        /// cleared.
         /// </summary>
         public void TelemetryOff(bool isFromCLI = false)
         {
@@ -287,6 +288,7 @@ namespace DorreTia.Utility
                 return;
 
             Send(EventTag.app_telemetry, TelemEventData.AppTelemetry.OFF);
+            _IsEnabled = false;
 
             if (isFromCLI)
             {
@@ -325,6 +327,7 @@ namespace DorreTia.Utility
                 return;
 
             Send(EventTag.app_telemetry, TelemEventData.AppTelemetry.OFF);
+            _IsEnabled = false;
 
             personalizeSetting.bAllowTelemetry = false;
             personalizeSetting.bShowTelemetryUI = false;
