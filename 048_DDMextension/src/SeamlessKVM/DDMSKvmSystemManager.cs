@@ -620,14 +620,17 @@ namespace DDMextension.SeamlessKVM
         {
             InputSelectName name = (InputSelectName)source;
             Logger.LogLine(LogLevel.WARN, $"[SKVM][SetPBPosition] set {name} to {position}");
+            int[] pos = GetPBPPosition(source);
             if (!SetPBPosition(position, source))
             {
                 return;
             }
 
-            int[] pos = GetPBPPosition(source);
             // Copy to client's local memory
-            SKvmControl.GetInstance().SwapSingleDisplayPositions(position, pos[0]);
+            if (pos.Length > 0)
+                SKvmControl.GetInstance().SwapSingleDisplayPositions(position, pos[0]);
+            else
+                SKvmControl.GetInstance().SetPipPbpSources(GetInputSources());
             DisplayChanged?.Invoke(this, (DisplayChangedItem)DisplayChangedFlags.SingleDisplayPipAndPbp);
             AllStateMachHandle(new SourcesChanged());
         }
@@ -2167,6 +2170,10 @@ namespace DDMextension.SeamlessKVM
                         switch (command)
                         {
                             case ON_NKVM onNkvm:
+                                lock (_ddmOfflineTimerLock)
+                                {
+                                    _ddmOfflineTimer?.Stop();
+                                }
                                 // start Nkvm engine.
                                 DDMNetworkKVMSettings.setNetowrkKVMOn(true);
                                 DDMNetworkUserSettings.setNetworkKVMOn(true);
