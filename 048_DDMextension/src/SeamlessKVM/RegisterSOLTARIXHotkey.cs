@@ -294,8 +294,9 @@ namespace DDMextension.SeamlessKVM
                 ((DorreTia.Utility.HotkeyFunTable)newFunc).ToString(), hk.key.ToString()));
             SetHotkeyFunc(form, newFunc, hk);
 
-            // This clears the caller's object, which the previous step stored for newFunc, so
-            // newFunc's stored hotkey is emptied as well.
+            // A separate empty object is used for oldFunc, so the object stored for newFunc is
+            // left as it is.
+            hk = new DorreTia.UISetting.HotkeyWinform();
             hk.Clear();
             hk.key = -1;
 
