@@ -53,11 +53,10 @@ namespace DDMExtension.Utility
 			{
 				DisplayConfigStructure.DisplayConfigPathInfo[] pathInfos = new DisplayConfigStructure.DisplayConfigPathInfo[pathArrayCount];
 				DisplayConfigStructure.DisplayConfigModeInfo[] modeInfos = new DisplayConfigStructure.DisplayConfigModeInfo[modeInfoArrayCount];
-				DisplayConfigStructure.DisplayConfigTopologyId currentTopologyId = new DisplayConfigStructure.DisplayConfigTopologyId();
-				// The buffer sizes come from a query of active paths only, while this call passes
-				// a different flag. If the path count changes between the two calls, the query can
+				// The buffer sizes come from a query of active paths only, and this call passes
+				// the same flag. If the path count changes between the two calls, the query can
 				// fail and the method falls back to the internal topology.
-				DisplayConfigStructure.StatusCode scode = NativeMethods.QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags.QDC_INCLUDE_HMD, ref pathArrayCount, pathInfos, ref modeInfoArrayCount, modeInfos, ref currentTopologyId);
+				DisplayConfigStructure.StatusCode scode = NativeMethods.QueryDisplayConfig(DisplayConfigStructure.QueryDisplayFlags.QDC_ONLY_ACTIVE_PATHS, ref pathArrayCount, pathInfos, ref modeInfoArrayCount, modeInfos, IntPtr.Zero);
 				if (scode == DisplayConfigStructure.StatusCode.ERROR_SUCCESS)
 				{
 					// targetIdx is kept after the loop: on a match the break leaves it pointing at
@@ -94,6 +93,11 @@ namespace DDMExtension.Utility
 						}
 					}
 
+					if (targetIdx >= pathArrayCount)
+					{
+						return ret_DisplayConfigTopologyId;
+					}
+
 					Dictionary<UInt32, UInt32> testDictionary = new Dictionary<UInt32, UInt32>();
 					int hitCount = 0;
 					for (int i = 0; i < pathArrayCount; i++)
@@ -103,8 +107,8 @@ namespace DDMExtension.Utility
 						// Counts how many active paths share the matched path's source. More than
 						// one path per source means one desktop is shown on several targets, so
 						// the monitor is mirrored; exactly one means it extends the desktop. If no
-						// path matched, targetIdx equals pathArrayCount here and indexing with it
-						// throws.
+						// path matched, the method has already returned, so targetIdx is valid
+						// here.
 						if (pathInfos[targetIdx].sourceInfo.id == tmp)
 						{
 							hitCount++;
