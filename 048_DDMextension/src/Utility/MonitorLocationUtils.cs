@@ -116,9 +116,9 @@ namespace DDMextension.Utility
                     MoniotrDeviceName = targetScreen.DeviceName;
                     uint dpix, dpiy;
                     targetScreen.GetDpi(out dpix, out dpiy);
-                    // Indexes the table directly, so a DPI missing from it throws and skips the
-                    // boundary and index assignments that follow.
-                    dpi = _dpiMapping[(int)dpix];
+                    // A DPI missing from the table falls back to 1.0, so the boundary and index
+                    // assignments that follow still run.
+                    dpi = _dpiMapping.ContainsKey((int)dpix) ? _dpiMapping[(int)dpix] : 1.0f;
                     Monitor_boundary.X = targetScreen.Bounds.Left;
                     Monitor_boundary.Y = targetScreen.Bounds.Top;
                     monitorIdx = screens.IndexOf(targetScreen);
@@ -142,7 +142,7 @@ namespace DDMextension.Utility
                     MoniotrDeviceName = targetScreen.DeviceName;
                     uint dpix, dpiy;
                     targetScreen.GetDpi(out dpix, out dpiy);
-                    dpi = _dpiMapping[(int)dpix];
+                    dpi = _dpiMapping.ContainsKey((int)dpix) ? _dpiMapping[(int)dpix] : 1.0f;
                     Monitor_boundary.X = targetScreen.Bounds.Left;
                     Monitor_boundary.Y = targetScreen.Bounds.Top;
                     monitorIdx = 0;
