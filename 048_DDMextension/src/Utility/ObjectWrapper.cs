@@ -37,10 +37,10 @@ namespace DDMextension.Utility
         }
 
         /// <summary>
-        /// A new wrapper on every access. It throws ArgumentNullException when the source has no
+        /// A new wrapper on every access. It returns null when the source has no
         /// composition target.
         /// </summary>
-        public ICompositionTargetWrapper CompositionTarget => new CompositionTargetWrapper(_presentationSource.CompositionTarget);
+        public ICompositionTargetWrapper CompositionTarget => _presentationSource.CompositionTarget != null ? new CompositionTargetWrapper(_presentationSource.CompositionTarget) : null;
     }
 
     /// <summary>
