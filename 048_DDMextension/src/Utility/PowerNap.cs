@@ -24,6 +24,8 @@ public class PowerNap
 
 	private static bool bIsTaskRunning { get; set; }
 
+	private static readonly object taskRunningLock = new object();
+
 	private ApplicationStartUp mainForm { get; set; }
 
 	private static System.Timers.Timer timer { get; set; }
@@ -147,9 +149,13 @@ public class PowerNap
 		Logger.LogLine(LogLevel.DEBUG, $"{GetType().Name} {MethodBase.GetCurrentMethod().Name} isReduceOrSuspend={isReduceOrSuspend}, bIsTaskRunning={bIsTaskRunning}");
 		// Requests that arrive while a pass is running are dropped, not queued; only the pass
 		// already running takes effect.
-		if (bIsTaskRunning)
+		lock (taskRunningLock)
 		{
-			return;
+			if (bIsTaskRunning)
+			{
+				return;
+			}
+			bIsTaskRunning = true;
 		}
 		Task.Run(delegate
 		{
