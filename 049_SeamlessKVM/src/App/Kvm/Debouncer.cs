@@ -24,14 +24,20 @@ internal class Debouncer
             {
                 _debounceTimer = new System.Timers.Timer(interval);
                 _debounceTimer.AutoReset = false;
-                _debounceTimer.Elapsed += delegate
+                _debounceTimer.Elapsed += delegate (object o, ElapsedEventArgs args)
                 {
+                    lock (this)
+                    {
+                        if (ReferenceEquals(_debounceTimer, o))
+                        {
+                            _debounceTimer = null;
+                        }
+                    }
+                    ((System.Timers.Timer)o).Stop();
+                    ((System.Timers.Timer)o).Close();
                     // Runs on a thread-pool thread outside the lock, so the action must not need
                     // the UI thread.
                     action?.Invoke();
-                    _debounceTimer?.Stop();
-                    _debounceTimer?.Close();
-                    _debounceTimer = null;
                 };
             }
 
