@@ -322,10 +322,10 @@ internal struct PrivacyValue {
             value = string.Empty;
         }
         else {
-            // Assumes at least three dot-separated parts; an IPv6 endpoint has fewer and GetRange
-            // throws.
+            // Takes up to three dot-separated parts as the subnet; an IPv6 endpoint has fewer and
+            // all of them are used.
             var list = endPoint.ToString().Split(".").ToList();
-            value = "SUBNET_" + string.Join(".", list.GetRange(0, 3)) + " Full_IP_" + endPoint.ToString();
+            value = "SUBNET_" + string.Join(".", list.Take(3)) + " Full_IP_" + endPoint.ToString();
         }
     }
 
@@ -339,7 +339,7 @@ internal struct PrivacyValue {
             // the IP case in BuildPrivacyText logs whole.
             if (privacyType == PrivacyType.IP && data.GetType() == typeof(string)) {
                 var list = data.ToString().Split(".").ToList();
-                value = "SUBNET_" + string.Join(".", list.GetRange(0, 3)) + " Full_IP_" + data.ToString();
+                value = "SUBNET_" + string.Join(".", list.Take(3)) + " Full_IP_" + data.ToString();
             }
             else {
                 value = data.ToString();
