@@ -386,9 +386,9 @@ namespace App.Kvm
 
         private void SetupRestartTask()
         {
-            // A live task is reused; a faulted or cancelled one is replaced by a new queue and
-            // token.
-            if (_restartTask != null && !_restartTask.IsFaulted && !_restartTask.IsCanceled)
+            // A live task is reused; a faulted, cancelled or exited one is replaced by a new queue
+            // and token.
+            if (_restartTask != null && !_restartTask.IsFaulted && !_restartTask.IsCanceled && !_restartQueue.IsAddingCompleted)
                 return;
 
             _restartQueue = new BlockingCollection<ShareMouseUtility.ServiceCommand>();
@@ -438,6 +438,7 @@ namespace App.Kvm
                 {
                     Logger2.Warning($"Get restart commands failed, {ex.Message}");
                 }
+                queue.CompleteAdding();
                 Logger2.Debug($"{_pipeName} restart task exited");
             }, cts.Token);
         }
