@@ -144,7 +144,7 @@ namespace AuthHandlers
 
         /// <summary>
         /// Clears the per-run state so each start begins in INIT with empty found and failed lists;
-        /// _currentMdrc is not cleared here.
+        /// _currentMdrc is cleared too, so each run starts at the first cluster.
         /// </summary>
         private void ResumeCommonParamReset()
         {
@@ -156,6 +156,7 @@ namespace AuthHandlers
             _phase = ResumePhase.MULTIPLE_DISPLAYS_RESUME_PHASE_INIT;
             _connected = false;
             _helloQueue = new List<Task>();
+            _currentMdrc = null;
         }
 
         public Task<SeamlessKVM.Common.AutoConnectResult> StartWithRecentClusters(List<SeamlessKVM.Common.SkvmRecentCluster> mdrcs, string networkInterfaceId, CancellationTokenSource cts)
@@ -308,9 +309,9 @@ namespace AuthHandlers
             _ct.ThrowIfCancellationRequested();
 
 
-            // The found list is copied so invites can remove entries while _foundClients stays
-            // complete for the reconnect checks.
-            _pendingClients = _foundClients.ToList();
+            // The found members of this cluster are copied so invites can remove entries while
+            // _foundClients stays complete for the reconnect checks.
+            _pendingClients = _foundClients.Where(c => _currentMdrc.RecentClusterClients.Any(m => m.ClientId == c.ClientId)).ToList();
 
             if (_pendingClients.Count == 0)
             {
