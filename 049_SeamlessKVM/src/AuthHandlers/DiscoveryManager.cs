@@ -236,13 +236,15 @@ namespace AuthHandlers
         /// </summary>
         private void SendDiscoveryRequest(string? subnetId, byte[] command)
         {
-            if (subnetId == null)
-                _reportCollector.ClearReports();
-            else {
-                if (_subnets.TryGetValue(subnetId, out var i))
-                    i.Send(command);
-                else
+            lock (_pendingListenerChange) {
+                if (subnetId == null)
                     _reportCollector.ClearReports();
+                else {
+                    if (_subnets.TryGetValue(subnetId, out var i))
+                        i.Send(command);
+                    else
+                        _reportCollector.ClearReports();
+                }
             }
         }
 
