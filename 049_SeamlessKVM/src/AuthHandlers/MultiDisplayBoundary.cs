@@ -60,12 +60,12 @@ namespace AuthHandlers {
 
             //Look for left neighbors who bound to local client
             var neighborPos = localPos - 1;
-            // The loop only moves on when the client is offline; an online client with a blank id
-            // is never skipped, so the loop does not end.
+            // The loop moves on when the client is offline or its id is blank, and stops at the
+            // first online client with an id.
             while (neighborPos >= 0) {
                 MultiDisplayNode item = new MultiDisplayNode(neighborPos);
                 item.ClientId = c.GetClientIdByMultipleDisplaysPosition(neighborPos);
-                if (!c.IsClientOnline(item.ClientId)) {
+                if (!c.IsClientOnline(item.ClientId) || string.IsNullOrWhiteSpace(item.ClientId)) {
                     item = null;
                     neighborPos--;
                 } else if (!string.IsNullOrWhiteSpace(item.ClientId)) {
@@ -80,7 +80,7 @@ namespace AuthHandlers {
             while (neighborPos <= 3) {
                 MultiDisplayNode item = new MultiDisplayNode(neighborPos);
                 item.ClientId = c.GetClientIdByMultipleDisplaysPosition(neighborPos);
-                if (!c.IsClientOnline(item.ClientId)) {
+                if (!c.IsClientOnline(item.ClientId) || string.IsNullOrWhiteSpace(item.ClientId)) {
                     Logger2.Debug($"[{neighborPos}] is not online");
                     item = null;
                     neighborPos++;
@@ -123,12 +123,12 @@ namespace AuthHandlers {
         public ClusterHost.CrossingResult GetCrossing(int x, int y) {
             // With no screen bounds the side is not tested: the left neighbour wins whenever one
             // exists, then the right.
-            if (_screenBounds.Count <= 0) {
+            if (_screenBounds.Count <= 0 && _localItem != null) {
                 if (_localItem.Left != null) return CreateCrossing(_localItem.Left, true, y);
                 if (_localItem.Right != null) return CreateCrossing(_localItem.Right, false, y);
             }
 
-            // Before this check _localItem is dereferenced when the screen list is empty.
+            // With no local slot or no screen seen yet there is no crossing.
             if (_localItem == null
                 || _lastScreenRect.Width == 0
                 || _lastScreenRect.Height == 0)
@@ -186,7 +186,7 @@ namespace AuthHandlers {
         public override string ToString() {
             var s = new StringBuilder();
             s.Append(
-                $"MultiDisplay boundary position={_localItem.Position} _lastScreenRect={_lastScreenRect.Location},{_lastScreenRect.Size} _screenBounds=");
+                $"MultiDisplay boundary position={_localItem?.Position} _lastScreenRect={_lastScreenRect.Location},{_lastScreenRect.Size} _screenBounds=");
             s.AppendJoin(",", _screenBounds);
             return s.ToString();
         }
