@@ -73,9 +73,8 @@ namespace AuthHandlers {
         }
 
         public ClusterHost.CrossingResult GetCrossing(int x, int y) {
-            // With no screen bounds the left neighbour wins whenever one exists, and _localItem is
-            // dereferenced before the null check below.
-            if (_screenBounds.Count <= 0) {
+            // With no screen bounds the left neighbour wins whenever one exists.
+            if (_screenBounds.Count <= 0 && _localItem != null) {
                 if (_localItem.Left != null) return CreateCrossing(_localItem.Left, true, y);
                 if (_localItem.Right != null) return CreateCrossing(_localItem.Right, false, y);
             }
@@ -186,12 +185,12 @@ namespace AuthHandlers {
                     }
                 }
                 
-                // An online, valid client with a blank id neither links nor moves the position, so
-                // the loop repeats.
+                // An online, valid client with a blank id is not linked, and the search moves on.
                 if (!string.IsNullOrWhiteSpace(item.ClientId)) {
                     item.LinkTo(_localItem);
                     break;
                 }
+                neighborPos--;
             }
 
             //Look for right neighbors who bound to local client
@@ -236,13 +235,14 @@ namespace AuthHandlers {
                     _localItem.LinkTo(item);
                     break;
                 }
+                neighborPos++;
             }
 
             Logger2.Debug($"Refresh single displays map [{_localItem.Left?.Position}]-[{_localItem.Position}]-[{_localItem.Right?.Position}]");
         }
         
         public override string ToString() {
-            return $"SingleDisplay boundary position={_localItem.Position} _screenBounds.count={_screenBounds.Count} _lastScreenRect.loc={_lastScreenRect.Location} .size={_lastScreenRect.Size}";
+            return $"SingleDisplay boundary position={_localItem?.Position} _screenBounds.count={_screenBounds.Count} _lastScreenRect.loc={_lastScreenRect.Location} .size={_lastScreenRect.Size}";
         }
 
         private bool HasScreenOnLeft(Rectangle screen) {
