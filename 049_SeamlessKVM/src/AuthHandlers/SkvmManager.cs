@@ -326,6 +326,11 @@ namespace AuthHandlers
             _discoveryManager.Stop();
             _cluster.Clear();
 
+            _systemManager.Disconnect -= _internalEventsHandler.OnClusterRefreshRequested;
+            _systemManager.DisplayChanged -= _internalEventsHandler.OnDisplayChanged;
+            _systemManager.UpdateAll -= _internalEventsHandler.OnUpdateAllPositions;
+            _systemManager.NetworkChanged -= OnNetworkChanged;
+
             // The cursor may have been hidden while another machine was active, so it is shown
             // again locally on stop.
             NativeMouse.ShowMouseCursor();
@@ -1009,7 +1014,7 @@ namespace AuthHandlers
             }
 
             _dragHandler.Enable = false;
-            WindowsClipboard.Allow = false;
+            WindowsClipboard.Allow = true;
         }
 
         public void RestartNetwork2()
