@@ -46,8 +46,10 @@ namespace ClusterHost {
                         }
                     }
 
-                    // The backup is removed after a successful read, whichever file was used.
-                    FileHelper.DeleteFile(backupFile);
+                    // The backup is removed after a successful read of the main file; if it was the
+                    // only copy, it is kept.
+                    if (filePath != backupFile)
+                        FileHelper.DeleteFile(backupFile);
                 } catch (Exception ex) {
                     Logger2.Error(ex, "Import authorized keys failed.");
                 }
