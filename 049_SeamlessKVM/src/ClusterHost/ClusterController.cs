@@ -361,8 +361,6 @@ internal class ClusterController : IAppController
         _systemManager.NetworkChanged += this.OnNetworkItemChanged;
         _systemManager.SOLTARIXConnectChanged += this.OnSOLTARIXConnectChanged;
         _systemManager.SOLTARIXMonitorInfoGot += this.OnSOLTARIXMonitorInfoGot;
-        // SOLTARIXReady is subscribed here but RemoveInternalEvents does not unsubscribe it, so the
-        // count in the log goes up with each restart.
         _systemManager.SOLTARIXReady += this.OnSOLTARIXReady;
 
         var reportCollector = new ReportCollector();
@@ -431,6 +429,7 @@ internal class ClusterController : IAppController
         {
             Logger2.Error(ex, "SKVM Start error");
             this.DoStop();
+            this.RemoveInternalEvents();
             Logger2.Shutdown();
             throw;
         }
@@ -709,6 +708,7 @@ internal class ClusterController : IAppController
 
         _systemManager.SOLTARIXConnectChanged -= this.OnSOLTARIXConnectChanged;
         _systemManager.SOLTARIXMonitorInfoGot -= this.OnSOLTARIXMonitorInfoGot;
+        _systemManager.SOLTARIXReady -= this.OnSOLTARIXReady;
 
         _discoveryManager.OnSecurityLockChanged -= _securityManager.OnSecurityLockChanged;
 
