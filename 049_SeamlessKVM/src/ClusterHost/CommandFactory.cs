@@ -297,11 +297,11 @@ namespace ClusterHost
             return command;
         }
         /// <summary>
-        /// The command type set here is Disconnect while the payload is Notify.
+        /// The command type set here is Notify, matching the payload.
         /// </summary>
         public static BaseClusterCommand CreateNotify(string clusterId, string notificationKey, string sourceClientId, Dictionary<string, string> extraInfo)
         {
-            BaseClusterCommand command = NewCommand(BaseClusterCommand.Types.Type.Disconnect);
+            BaseClusterCommand command = NewCommand(BaseClusterCommand.Types.Type.Notify);
             command.Notify = new CommandNotify
             {
                 ClusterId = clusterId,
