@@ -110,7 +110,13 @@ internal class DiscoveryListener
 
                 // Only an error recorded by an earlier datagram's task is seen here, since the new
                 // task may not have run yet.
-                if (_hasError && taskException != null) throw taskException;
+                if (_hasError && taskException != null)
+                {
+                    var pending = taskException;
+                    _hasError = false;
+                    taskException = null;
+                    throw pending;
+                }
             }
             catch (SKvmException.UDPFloodException ex)
             {
@@ -125,6 +131,7 @@ internal class DiscoveryListener
             }
             catch (Exception ex)
             {
+                if (token.IsCancellationRequested) break;
                 Logger2.Error(ex, "Discovery listener error ep=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
                 ErrorRestart?.Invoke(this, null); //通知上层
             }
