@@ -102,7 +102,7 @@ namespace ClusterHost
             }
 
             // move mouse
-            mouse_event(MOUSEEVENTF_MOVE, relativeX, relativeY, 0, 0);
+            SetCursorPos(x, y);
 
             // update the cursor boundry
             CursorTracker.Update(x, y);
