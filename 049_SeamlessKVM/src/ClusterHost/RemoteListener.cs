@@ -80,6 +80,11 @@ namespace ClusterHost
                 return true;
             }
 
+            if (_cts.IsCancellationRequested)
+            {
+                _cts = new CancellationTokenSource();
+            }
+
             try
             {
                 _securedListenerRX = new DevTunnelsSshListener(IPAddress.Any, _core.NetworkPort, _core.GetSessionState(), null);
