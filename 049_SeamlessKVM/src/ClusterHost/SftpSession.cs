@@ -495,7 +495,7 @@ namespace ClusterHost
             SshDataWriter writer = CreateSshDataWriter();
             var reqid = reader.ReadUInt32();
             var handle = reader.ReadString(Encoding.UTF8);
-            if (HandleToPathDictionary.ContainsKey(handle))
+            if (HandleToFileStreamDictionary.ContainsKey(handle))
             {
                 FileStream fs = HandleToFileStreamDictionary[handle];
                 long offset = (long)reader.ReadUInt64();
@@ -505,7 +505,7 @@ namespace ClusterHost
                     ReturnStatus(reqid, SftpStatusCode.SSH_FX_INVALID_PARAMETER);
                     return;
                 }
-                if ((fs.Length - offset) < 0)
+                if ((fs.Length - offset) <= 0)
                 {
                     ReturnStatus(reqid, SftpStatusCode.SSH_FX_EOF);
                     return;
@@ -656,8 +656,18 @@ namespace ClusterHost
             } 
             catch (IOException)
             {
-                FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                HandleToFileStreamDictionary.Add(guid, fs);
+                try
+                {
+                    FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                    HandleToFileStreamDictionary.Add(guid, fs);
+                }
+                catch (Exception e)
+                {
+                    Logger2.Error(e, "HandleFileOpen " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) }) + " failed");
+                    HandleToPathDictionary.Remove(guid);
+                    ReturnStatus(reqid, e is FileNotFoundException ? SftpStatusCode.SSH_FX_NO_SUCH_FILE : SftpStatusCode.SSH_FX_FAILURE);
+                    return;
+                }
             } 
             catch (Exception e)
             {
