@@ -108,7 +108,7 @@ namespace SeamlessKVM.Common
         {
             var flag = new ClientFlag()
             {
-                IsSystemMode = IsSystem || !_systemManager.IsSOLTARIXMonitorInfoGot,
+                IsSystemMode = IsSystem || !(_systemManager?.IsSOLTARIXMonitorInfoGot ?? false),
             };
             return flag;
         }
