@@ -510,8 +510,8 @@ public sealed class CommandSyncFull : IMessage<CommandSyncFull>, IBufferMessage
 		StringBuilder sb = new StringBuilder();
 		sb.Append("{ ");
 		sb.Append($"clusterId:{idStr}, ");
-		sb.Append($"clusterState:{ClusterState.GetDisplayString()}, ");
-		sb.Append($"clusterData:{ClusterData.GetDisplayString()}");
+		sb.Append($"clusterState:{ClusterState?.GetDisplayString()}, ");
+		sb.Append($"clusterData:{ClusterData?.GetDisplayString()}");
 		sb.Append(" }");
 		return sb.ToString();
 	}
@@ -714,7 +714,7 @@ public sealed class CommandSyncState : IMessage<CommandSyncState>, IBufferMessag
 		StringBuilder sb = new StringBuilder();
 		sb.Append("{ ");
 		sb.Append($"clusterId:{idStr}, ");
-		sb.Append($"clusterState:{ClusterState.GetDisplayString()}");
+		sb.Append($"clusterState:{ClusterState?.GetDisplayString()}");
 		sb.Append(" }");
 		return sb.ToString();
 	}
