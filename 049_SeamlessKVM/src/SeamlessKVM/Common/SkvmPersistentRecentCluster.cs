@@ -90,9 +90,9 @@ namespace SeamlessKVM.Common
         }
 
         /// <summary>
-        /// Adds remotes that are not saved yet. Returns false on another cluster ID, on the first
-        /// remote that is already saved, or once the list is full, and stops there. So a false
-        /// result can still mean some remotes were added.
+        /// Adds remotes that are not saved yet. Returns false on another cluster ID, when any
+        /// remote was already saved, or once the list is full, and stops only when the list is
+        /// full. So a false result can still mean some remotes were added.
         /// </summary>
         public bool UpdateFromCluster(Cluster cluster)
         {
@@ -100,6 +100,7 @@ namespace SeamlessKVM.Common
                 return false;
             }
 
+            bool result = true;
             List<string> clusterid = cluster.GetRemoteClientIds();
             foreach (string remoteClientId in clusterid) {
                 // find new remote.
@@ -113,7 +114,10 @@ namespace SeamlessKVM.Common
                     }
                 }
                 if (DbHasRemoteClientInfo)
-                    return false;
+                {
+                    result = false;
+                    continue;
+                }
 
                 // store new remote.
                 if (RecentClusterClients.Count >= maxRecentClusterClient)
@@ -124,7 +128,7 @@ namespace SeamlessKVM.Common
                     continue;
                 RecentClusterClients.Add(new SkvmRecentClusterClient(remote1));
             }
-            return true;
+            return result;
         }
 
         public override string ToString()
