@@ -272,17 +272,23 @@ public class SshDownloadManager: IDownloadManager, IContext
 
             Logger2.Debug($"Stop SshDownloadManager");
             _requestsManager.Clear();
-            try
+            lock (_skvmSftpClientsLock)
             {
-                // One failing client stops the loop, so the clients after it are not cancelled,
-                // but the list is cleared anyway.
-                foreach (var sftp in _skvmSftpClients) sftp.CancelAll();
+                // Each client is cancelled on its own, so one failing client does not stop the
+                // others from being cancelled.
+                foreach (var sftp in _skvmSftpClients)
+                {
+                    try
+                    {
+                        sftp.CancelAll();
+                    }
+                    catch (Exception e)
+                    {
+                        Logger2.Error(e, $"Exception in _skvmSftpClients CancelAndDisconnect {e.Message}");
+                    }
+                }
+                _skvmSftpClients.Clear();
             }
-            catch (Exception e)
-            {
-                Logger2.Error(e, $"Exception in _skvmSftpClients CancelAndDisconnect {e.Message}");
-            }
-            _skvmSftpClients.Clear();
             _inDownloading.Clear();
             // Cancelling wakes workers blocked in Take, which then return null and leave their
             // loop.
@@ -362,14 +368,15 @@ public class SshDownloadManager: IDownloadManager, IContext
         }
         lock (_inDownloadingLock)
         {
-            // The check and the later add use separate locks, so two workers may both pass the
-            // check for the same target before either adds it.
+            // The check and the claim happen under one lock, so only one worker can claim a
+            // target.
             if (_inDownloading.Contains(dstPath))
             {
                 Logger2.Debug($"{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dstPath) })} is been written constantly");
                 Notify_DownloadStatus(id, host, srcPath, dstPath, SKvmFileDownloadForUi.DownloadStatus.ConcurrentWrite);
                 return false;
             }
+            _inDownloading.Add(dstPath);
         }
         lock (_overwriteAllRequestIdsLock)
         {
@@ -390,17 +397,13 @@ public class SshDownloadManager: IDownloadManager, IContext
                     if (arg.Result == SKvmFileOverwritePromptArg.OverwriteResult.All) _overwriteAllRequestIds.Add(id);
                     if (arg.Result == SKvmFileOverwritePromptArg.OverwriteResult.No)
                     {
+                        DeleteInDownloading(id, host, srcPath, dstPath);
                         Notify_DownloadStatus(id, host, srcPath, dstPath, SKvmFileDownloadForUi.DownloadStatus.Canceled);
                         return false;
                     }
                 }
                 
         }
-        lock (_inDownloadingLock)
-        {
-            _inDownloading.Add(dstPath);
-        }
-
         return true;
     }
 
