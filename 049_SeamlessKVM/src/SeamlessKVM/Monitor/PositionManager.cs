@@ -24,6 +24,10 @@ public class PositionManager
   public static extern StatusCode
     ChangeDisplaySettingsEx(string? devName, ref DEVMODE devMode, nint hwnd, uint flags, nint lParam);
 
+  [DllImport("gdi32.dll")]
+  [DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+  private static extern bool DeleteDC(nint hdc);
+
   /// <summary>
   /// Explicit layout mirrors the ANSI DEVMODE; offsets must match the native struct byte for byte
   /// or the call reads the wrong fields.
@@ -344,6 +348,7 @@ public class PositionManager
     var hdcScreen = DeviceCapsNative.CreateDC(info.DeviceName, "", "", nint.Zero);
     int desktopVertRes = DeviceCapsNative.GetDeviceCaps(hdcScreen, 117);
     int desktopHorzRes = DeviceCapsNative.GetDeviceCaps(hdcScreen, 118);
+    if (hdcScreen != nint.Zero) DeleteDC(hdcScreen);
     // A zero Bounds height gives infinity or NaN rather than an exception.
     float dpi = (float)desktopVertRes / info.Bounds.Height;
     return dpi;
