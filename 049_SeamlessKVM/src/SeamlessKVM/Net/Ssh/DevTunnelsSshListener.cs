@@ -84,7 +84,17 @@ namespace SeamlessKVM.Net.Ssh
             DevTunnelsSshStream secureStream = new DevTunnelsSshStream(networkStream, _credentials, _securityManager.IsSessionLocked(), _traceSource);
             secureStream.Authenticating += OnSecureStreamAuthenticating;
             secureStream.CloseReceived += OnSecureStreamClosed;
-            await secureStream.ConnectAsync(_cts.Token);
+            try
+            {
+                await secureStream.ConnectAsync(_cts.Token);
+            }
+            catch
+            {
+                secureStream.Authenticating -= OnSecureStreamAuthenticating;
+                secureStream.CloseReceived -= OnSecureStreamClosed;
+                networkStream.Dispose();
+                throw;
+            }
             return secureStream;
         }
 
