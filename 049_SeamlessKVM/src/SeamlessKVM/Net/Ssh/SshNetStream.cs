@@ -87,6 +87,8 @@ namespace SeamlessKVM.Net.Ssh
             // still return fewer than count bytes.
             if (_stream!.Length < count) {
                 _dataReceived!.WaitOne();
+                if (_errorReceivedOrClosedOrDisconnected)
+                    throw new IOException();
             }
             return _stream.Read(buffer, offset, count);
         }
@@ -143,6 +145,7 @@ namespace SeamlessKVM.Net.Ssh
             _stream.DataReceived -= OnDataReceived;
             _stream!.Closed -= OnDisconnected;
             _stream.Closed -= OnChannelClosed;
+            _dataReceived?.Set();
             _dataReceived?.Close();
             _dataReceived = null;
             _stream!.Close();
