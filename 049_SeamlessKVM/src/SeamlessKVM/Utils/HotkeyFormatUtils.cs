@@ -336,7 +336,7 @@ namespace SeamlessKVM.Utils
         }
 
         /// <summary>
-        /// Every non-null DDMHotkey is reported usable, whatever its key.
+        /// An empty DDMHotkey counts as usable; otherwise the key must be set and not special.
         /// </summary>
         public static bool IsUsableHotkey(DDMHotkey ddmHotkey)
         {
@@ -347,7 +347,7 @@ namespace SeamlessKVM.Utils
             Keys keyOut;
             if ((ddmHotkey.key != Keys.None) && GetWinKeyExclusiveSpecial(ddmHotkey.key, out keyOut))
                 return true;
-            return true;
+            return false;
         }
     }
 }
