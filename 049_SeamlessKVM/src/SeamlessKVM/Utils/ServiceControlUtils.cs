@@ -17,7 +17,7 @@ namespace SeamlessKVM.Utils
 
         public ServiceControllerStatus Status{
             get {
-                // Reads the last cached status; only Start and Stop refresh it.
+                // Reads the last cached status; only Start, Stop and Restart refresh it.
                 return _service.Status;
             }
         }
@@ -39,12 +39,13 @@ namespace SeamlessKVM.Utils
                 Stop();
                 Start();
 
-                // The status is not refreshed in this loop, so it depends on the status Start read
-                // when it finished waiting.
+                // The status is refreshed on each pass, so the loop sees the service reach Running.
+                _service.Refresh();
                 while (_service.Status != ServiceControllerStatus.Running)
                 {
                     Logger2.Debug("wait service start!!");
                     Thread.Sleep(1000);
+                    _service.Refresh();
                 }
 
                 // Releases callers blocked in WaitUntilStarted; only Restart sets this, and Stop
