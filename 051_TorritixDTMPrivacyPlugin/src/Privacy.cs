@@ -375,14 +375,15 @@ namespace Torritix.DTM.PrivacyPlugin
         {
             var items = new List<DatatypeItem>();
 
-            try
-            {
-                _log.Trace((string)$"Anonymizing Payload Unit. Count: {payloadUnit.Content.Count()}");
+            _log.Trace((string)$"Anonymizing Payload Unit. Count: {payloadUnit.Content.Count()}");
 
-                // Any item whose datatype kind does not match, or which fails to deserialize, is
-                // left out of the returned list. That item is dropped from the rebuilt payload
-                // unit rather than passed through unprivatized.
-                foreach (var i in payloadUnit.Content)
+            // Any item whose datatype kind does not match, which fails to deserialize, or whose
+            // transformation throws, is left out of the returned list. That item is dropped from
+            // the rebuilt payload unit rather than passed through unprivatized; the other items
+            // are kept.
+            foreach (var i in payloadUnit.Content)
+            {
+                try
                 {
                     IMessage? deserializedValue = null;
                     DatatypeId datatypeId = payloadUnit.DatatypeId;
@@ -494,10 +495,10 @@ namespace Torritix.DTM.PrivacyPlugin
                         _log.Error((string)$"{nameof(AnonymizePayloadUnit)} cannot deserialize or anonymize {datatypeId}{(i!.ItemId.IsAll ? "." : $", item \"{i!.ItemId}\".")}");
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                _log?.Trace(ex, $"Exception while anonymizing payload for datatype \"{payloadUnit.DatatypeId}\"");
+                catch (Exception ex)
+                {
+                    _log?.Error(ex, $"Exception while anonymizing an item of datatype \"{payloadUnit.DatatypeId}\"; the item is left out");
+                }
             }
 
             return items;
@@ -508,8 +509,8 @@ namespace Torritix.DTM.PrivacyPlugin
             foreach (var valueToMask in valuesToMask)
             {
                 // Each name in valuesToMask must exist on the message descriptor. If it does not,
-                // FindFieldByName returns null, the next line throws, and the exception ends
-                // processing for the whole payload unit.
+                // FindFieldByName returns null, the next line throws, and the current item is left
+                // out of the payload unit.
                 var fieldDescriptor = deserializedValue.Descriptor.FindFieldByName(valueToMask);
                 var valueBeforeAnonymizing = fieldDescriptor.Accessor.GetValue(deserializedValue);
 
@@ -563,7 +564,14 @@ namespace Torritix.DTM.PrivacyPlugin
                             // below and logged, and the field keeps its original value. A
                             // transformed string shorter than 8 bytes makes BitConverter throw
                             // ArgumentException, which is handled the same way.
-                            fieldDescriptor.Accessor.SetValue(deserializedValue, ExtractFirst8BytesToInt64(anonymizedValue));
+                            long hashedNumber = ExtractFirst8BytesToInt64(anonymizedValue);
+                            fieldDescriptor.Accessor.SetValue(deserializedValue, valueBeforeAnonymizing switch
+                            {
+                                ulong => (object)(ulong)hashedNumber,
+                                uint => (uint)(hashedNumber & uint.MaxValue),
+                                int => (int)(hashedNumber & int.MaxValue),
+                                _ => hashedNumber
+                            });
                         }
 
                         static long ExtractFirst8BytesToInt64(string value)
@@ -603,8 +611,8 @@ namespace Torritix.DTM.PrivacyPlugin
 
             // Get the members contained in that layer
             var property = deserializedValue.GetType().GetProperty(propertyName);
-            // A misspelled chain entry throws here. That exception ends anonymization for the
-            // whole payload unit, not just the current item.
+            // A misspelled chain entry throws here. That exception leaves the current item out
+            // of the payload unit.
             if (property == null)
             {
                 throw new Exception($"Error when parsing Datatype, property {propertyName} does not exist in provided Datatype {deserializedValue}");
