@@ -28,6 +28,8 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             List<byte[]> currentMnoitorByteArr = GetCurrentMonitorEdid();
             for (int i = 0; i < currentMnoitorByteArr.Count; i++)
             {
+                if (currentMnoitorByteArr[i] == null)
+                    continue;
                 var eDID = CommonFun.getEDID(currentMnoitorByteArr[i]);
                 byte[] currentEDIDByte = currentMnoitorByteArr[i];
                 var (maxWidthInMM, maxHeightInMM, refreshRate) = EDIDReader.Preferred_Detailed_Timing.GetResolutionAndRefreshRate(currentEDIDByte);
@@ -164,10 +166,14 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             CultureInfo myCI = CultureInfo.CurrentCulture;
             Calendar myCal = myCI.Calendar;
             // This finds the first day of week 1 under the current culture's week rule and first
-            // day of week. It steps back from 1 January by (week number of 1 January - 1) weeks.
+            // day of week. It moves from 1 January by (1 - week number of 1 January) weeks, where a
+            // 1 January that falls in the previous year's last week counts as week 0.
             // The result is culture-dependent, so the same EDID can report a different age on
             // machines with different regional settings.
-            DateTime weekstart = myCal.AddWeeks(new DateTime(year, 1, 1), 1 - myCal.GetWeekOfYear(new DateTime(year, 01, 01), myCI.DateTimeFormat.CalendarWeekRule, myCI.DateTimeFormat.FirstDayOfWeek));
+            int jan1Week = myCal.GetWeekOfYear(new DateTime(year, 01, 01), myCI.DateTimeFormat.CalendarWeekRule, myCI.DateTimeFormat.FirstDayOfWeek);
+            if (jan1Week > 1)
+                jan1Week = 0;
+            DateTime weekstart = myCal.AddWeeks(new DateTime(year, 1, 1), 1 - jan1Week);
             // Example: weekOfYear 10 gives weekstart + 63 days. Week 0 moves one week before
             // weekstart. The EDID week is used as-is, with no range check.
             DateTime targetWeekStart = weekstart.AddDays((weekOfYear - 1) * 7);
