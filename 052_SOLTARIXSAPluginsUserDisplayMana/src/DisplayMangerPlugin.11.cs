@@ -390,7 +390,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                                 if (!string.IsNullOrEmpty(itemVisionEngineType))
                                 {
                                     var tempEngineType = Convert.ToUInt32(itemVisionEngineType, 16);
-                                    if (Enum.IsDefined(typeof(Gaming_VisionEngineType), tempEngineType))
+                                    if (Enum.IsDefined(typeof(Gaming_VisionEngineType), (int)tempEngineType))
                                     {
                                         gamingDisplayPropertiesInfo.IsSupported_VisionEngineType = true;
                                         gamingDisplayPropertiesInfo.Supported_VisionEngineType.Add((Gaming_VisionEngineType)(int)tempEngineType);
@@ -508,12 +508,8 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 return;
             }
 
-            // The capabilities JSON is fetched once and kept; later calls reuse it even when the
-            // event is for a different monitor.
-            if (_getVCPCapabilities == string.Empty)
-            {
-                _getVCPCapabilities = this.GetVCPCapabilities(vcpchangedEventArgs.monitor).Result;
-            }
+            // The capabilities JSON is fetched for the monitor that raised the event.
+            _getVCPCapabilities = this.GetVCPCapabilities(vcpchangedEventArgs.monitor).Result;
 
             if (string.IsNullOrEmpty(_getVCPCapabilities))
             {
