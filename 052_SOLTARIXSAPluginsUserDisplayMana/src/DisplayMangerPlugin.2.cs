@@ -68,11 +68,11 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                             getUSB = GetVCPCapability(monitorInfo, (byte)0xEE, new Guid(), 0, Priority.required, false).Result;
                             if (getUSB.result == true)
                             {
-                                // The binary string is not padded, so the first four-bit group
-                                // starts at the highest set bit. Example: 0x8421 gives
+                                // The binary string is padded to 16 bits, so the first four-bit
+                                // group holds bits 15-12. Example: 0x8421 gives
                                 // "1000010000100001", which splits into "1000", "0100", "0010" and
                                 // "0001".
-                                string strUSBBits = Convert.ToString((long)(uint)getUSB.value, 2);
+                                string strUSBBits = Convert.ToString((long)(uint)getUSB.value, 2).PadLeft(16, '0');
                                 if (strUSBBits.Length >= 4)
                                 {
                                     USBUpstreamDict.Clear();
