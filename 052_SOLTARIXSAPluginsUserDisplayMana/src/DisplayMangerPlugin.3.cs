@@ -335,8 +335,8 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
         public Task<bool> USBSwitch(MonitorInfo monitorInfo, string inputsource1, string upstream1, string inputsource2, string upstream2)
         {
             int valnum = 0;
-            int option1 = 0;
-            int option2 = 0;
+            int option1 = -1;
+            int option2 = -1;
             ObjGetVCP objCapability = new ObjGetVCP();
             objCapability = GetVCPCapability(monitorInfo, (byte)0xE7).Result;
             if (objCapability.result)
@@ -361,9 +361,9 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                         }
                         valnum += 1;
                     }
-                    // A position of 0 is treated as "not found", so an input listed first in Input
-                    // Select can never be switched by this method.
-                    if ((option1 != 0) && (option2 != 0))
+                    // A position of -1 means "not found", so both inputs must be listed in Input
+                    // Select for this method to switch them.
+                    if ((option1 >= 0) && (option2 >= 0))
                     {
                         string tmpString = Convert.ToString((long)(uint)objCapability.value, 2).PadLeft(16, '0');
                         // The two inputs' 2-bit fields are replaced one after the other, each
