@@ -74,7 +74,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 {
                     _logs.DebugMsg("[DisplayMangerPlugin] UpdateImportAlsValueAsync RangeLevelValue is empty or null.");
                 }
-                _logs.DebugMsg("[DisplayMangerPlugin] UpdateImportAlsValueAsync RangeLevelValue = " + tempmm.AutoBrightnessRangeLevel.level_value.ToString());
+                _logs.DebugMsg("[DisplayMangerPlugin] UpdateImportAlsValueAsync RangeLevelValue = " + tempmm.AutoBrightnessRangeLevel?.level_value.ToString());
                 _logs.DebugMsg("[DisplayMangerPlugin] UpdateImportAlsValueAsync  PrimaryMonitor = " + tempmm.isPrimaryMonitorSync.ToString());
                 _logs.DebugMsg("[DisplayMangerPlugin] UpdateImportAlsValueAsync ... out");
 
@@ -178,12 +178,10 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             //globalconfig  里面所有的monitorinfo
             for (int i = 0; i < AllALSConfig.Count; i++)
             {
-                    // Every entry is overwritten with monitorALS's Edid, capabilities, raw value,
+                    // Every entry is overwritten with monitorALS's raw value,
                     // both auto flags and its range-level object. The range-level object is
                     // shared, not copied. Only isPrimaryMonitorSync differs per entry. It is true
                     // just for the entry whose DisplayName and serialNumber both match monitorALS.
-                    AllALSConfig[i].Edid = monitorALS.Edid;
-                    AllALSConfig[i].CapDict = monitorALS.CapDict;
                     AllALSConfig[i].AllValue = monitorALS.AllValue;
                     AllALSConfig[i].isAutoBrightness = monitorALS.isAutoBrightness;
                  AllALSConfig[i].isAutoColorTemp = monitorALS.isAutoColorTemp;
@@ -611,9 +609,9 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     var vcpvaluenum = SetBitsValue((UInt32)objgetvcp.value, 6, int.Parse(value));
                     if (SetVCPCapability(monitorInfos, 0x66, vcpvaluenum).Result)
                     {
-                        // After a successful write only level_name is filled in. level_value on
-                        // the stored object keeps its default, and a value other than "0", "1" or
-                        // "2" leaves the name unset too.
+                        // After a successful write level_value and level_name are filled in. A
+                        // value other than "0", "1" or "2" leaves the name unset.
+                        tmepWidgights.level_value = GetBitsValue(vcpvaluenum, 6);
                         switch (value)
                         {
                             case "0":
