@@ -372,7 +372,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     // isBusy afterwards re-enables the 0x67/0x68 sync further down, which is
                     // blocked while any monitor is busy.
                     ALSConfig alSConfig = UpdateALSFeatureByValue(e.monitor, out_rt66Value);
-                    Trace.WriteLine("[DisplayMangerPlugin] show_VCPchangedEventArgs 0x66 " + out_rt66Value.ToString() + "|| AllValue = " + alSConfig.AllValue.ToString());
+                    Trace.WriteLine("[DisplayMangerPlugin] show_VCPchangedEventArgs 0x66 " + out_rt66Value.ToString() + "|| AllValue = " + alSConfig?.AllValue.ToString());
 
                     if (alSConfig != null)
                     {
