@@ -22,7 +22,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
         public Task<bool> SetHDRStatus(MonitorInfo monitorInfos, bool onoff)
         {
             bool isSuccess = false;
-            bool vcpRet = false;
+            bool vcpRet = true;
 
             _logs.DebugMsg("[DisplayMangerPlugin] SetHDRStatus start");
             if (_DisplayPropertiesPlugin == null)
@@ -103,11 +103,12 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
 
             _logs.DebugMsg("[DisplayMangerPlugin] _DisplayPropertiesPlugin.SetHDRStatus go");
             int retryTimes = 0;
+            if (_DisplayPropertiesPlugin != null)
             do
             {
                 // Retries up to 10 attempts with a 3 s pause after each failure, so a monitor that
-                // never accepts the change blocks this call for about 30 s. Runs even when
-                // _DisplayPropertiesPlugin is null, in which case this line throws.
+                // never accepts the change blocks this call for about 30 s. Skipped when
+                // _DisplayPropertiesPlugin is null, leaving isSuccess false.
                 isSuccess = _DisplayPropertiesPlugin.SetHDRStatus(monitorInfos.edid, onoff).Result;
                 if (!isSuccess)
                 {
@@ -137,9 +138,9 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
 
 
             _logs.DebugMsg("[DisplayMangerPlugin] SetHDRStatus done");
-            // The result needs both the OS HDR switch and the 0xF0 VCP write to succeed. vcpRet is
-            // set only on the E2 path when turning on, so turning off, an F4 monitor or a short
-            // capability string always returns false here, even when HDR itself was switched.
+            // The result needs the OS HDR switch to succeed and, when the 0xF0 VCP write is made on
+            // the E2 path while turning on, that write as well. vcpRet stays true when no write
+            // is made, so turning off, an F4 monitor or a short capability string follow the switch.
             return Task.FromResult(isSuccess && vcpRet);
         }
 
