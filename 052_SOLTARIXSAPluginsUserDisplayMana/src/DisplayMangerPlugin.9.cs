@@ -331,15 +331,16 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     {
                         _logs.DebugMsg($"[DisplayMangerPlugin] GetCurrentDisplayPropertiesCondition - Display Properties Plugin is in a started condition");
                         _DisplayPropertiesPluginCondition = condition;
-                        // There is no guard here. Each Started or Running notification adds
-                        // another HDRChangeEvent subscription, so OnHDRStatusChangeHandler can run
-                        // several times per event.
+                        // The handler is removed before it is added, so repeated Started or Running
+                        // notifications keep a single HDRChangeEvent subscription.
+                        _DisplayPropertiesPlugin.HDRChangeEvent -= OnHDRStatusChangeHandler;
                         _DisplayPropertiesPlugin.HDRChangeEvent += OnHDRStatusChangeHandler;
                     }
                     else if (condition is PluginRunningCondition)
                     {
                         _logs.DebugMsg($"[DisplayMangerPlugin] GetCurrentDisplayPropertiesCondition - Display Properties Plugin is in a running condition");
                         _DisplayPropertiesPluginCondition = condition;
+                        _DisplayPropertiesPlugin.HDRChangeEvent -= OnHDRStatusChangeHandler;
                         _DisplayPropertiesPlugin.HDRChangeEvent += OnHDRStatusChangeHandler;
                     }
                 }
