@@ -292,9 +292,9 @@ namespace Torritix.TechHub.Plugins {
                 return DeviceConnection.UnknownDevice;
             }
 
-            // This reads the key without checking that it exists, so a device lacking it throws. A
+            // A device lacking this key is treated as not local to the machine. A
             // value that is missing or false is read as not local to the machine.
-            if (Convert.ToBoolean(device.AvailableProperties["DevicePropKeyDeviceInLocalMachineContainer"]) == false)
+            if (!device.AvailableProperties.ContainsKey("DevicePropKeyDeviceInLocalMachineContainer") || Convert.ToBoolean(device.AvailableProperties["DevicePropKeyDeviceInLocalMachineContainer"]) == false)
             {
                 // Among non-local devices, only a configuration id containing "NO_DRV_LOCAL" marks
                 // the device as virtual; every other one counts as external.
