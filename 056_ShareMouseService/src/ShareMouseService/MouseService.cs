@@ -58,12 +58,12 @@ namespace ShareMouseService
         }
 
         /// <summary>
-        /// Returns true at the first process that WMI reports with a non-empty ExecutablePath.
-        /// Returns false only when no such process is listed.
+        /// Returns true at the first explorer.exe process (a user shell) that WMI reports with a
+        /// non-empty ExecutablePath. Returns false only when no such process is listed.
         /// </summary>
         private bool IsInteractiveUserSessionLogin()
         {
-            ObjectQuery objectQuery = new ObjectQuery("select * from win32_process");
+            ObjectQuery objectQuery = new ObjectQuery("select * from win32_process where Name = 'explorer.exe'");
             using (var searcher = new ManagementObjectSearcher(new ManagementScope("ROOT\\CIMV2"), objectQuery))
             {
                 foreach(ManagementObject managementObject in searcher.Get())
