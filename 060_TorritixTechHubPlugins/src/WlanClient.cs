@@ -107,9 +107,14 @@ namespace Torritix.TechHub.Plugins
                     uint dataSize = 0;
                     IntPtr message = IntPtr.Zero;
                     IntPtr refParam = IntPtr.Zero;
-                    // The return code is not checked, so a failed query leaves message zero before
-                    // it is marshalled.
-                    WlanQueryInterface(_wlanclient._clientHandle, ref InterfaceInfo.InterfaceGuid, WlanIntfOpcode.RadioState, IntPtr.Zero, out dataSize, ref message, refParam);
+                    // A failed query leaves message zero, so it is logged and a default state returned.
+                    var result = WlanQueryInterface(_wlanclient._clientHandle, ref InterfaceInfo.InterfaceGuid, WlanIntfOpcode.RadioState, IntPtr.Zero, out dataSize, ref message, refParam);
+                    if (result != ERROR_SUCCESS || message == IntPtr.Zero)
+                    {
+                        _wlanclient._log.Error("Failure during the collection of Wireless Local Area Network information.")
+                            .Debug($"Failed to query WLAN radio state, error = {result}");
+                        return default;
+                    }
                     WlanRadioState radioState = (WlanRadioState)Marshal.PtrToStructure(message, typeof(WlanRadioState))!;
                     WlanFreeMemory(message);
 
