@@ -147,6 +147,16 @@ namespace Torritix.TechHub.Plugins
             if (_client != null)
             {
                 _log.Info($"Client is disconnected.");
+                SettingsManager.IsLockKeyNotificationsEnabledChanged -= OnIsLockKeyNotificationsEnabledChanged;
+                SettingsManager.IsBatteryNotificationsEnabledChanged -= OnIsBatteryNotificationsEnabledChanged;
+                SettingsManager.IsPresenceDetectionSensnorStateNotificationsEnabledChanged -= OnIsPresenceDetectionSensnorStateNotificationsEnabledChanged;
+                SettingsManager.IsMuteStatusNotificationsEnabledChanged -= OnIsMuteStatusNotificationsEnabledChanged;
+                SettingsManager.IsAnalyticsEnabledChanged -= OnIsAnalyticsEnabledChanged;
+                SettingsManager.IsQuickAccessMenuEnabledChanged -= OnIsQuickAccessMenuEnabledChanged;
+                SettingsManager.IsQuickAccessMenuOSDEnabledChanged -= OnIsQuickAccessMenuOSDEnabledChanged;
+                SettingsManager.TelemetryEvent -= SettingsManager_TelemetryEvent;
+                SettingsManager.IsZoomMeetingActiveChanged -= OnIsZoomMeetingActiveChanged;
+                SettingsManager.IsTeamsMeetingActiveChanged -= OnIsTeamsMeetingActiveChanged;
                 // Once the client is cleared, the getters fall back to their defaults and the
                 // setters do nothing until a client connects again.
                 _client = null;
