@@ -282,8 +282,8 @@ namespace NGA.ThickClient.PreferencesPlugin
     public void OnActivated()
     {
       // The view model is looked up lazily because the container is only filled by
-      // ConfigureServices, which runs in OnShown. Until then, the lookup yields null.
-      if (_preferencesViewModel == null)
+      // ConfigureServices, which runs in OnShown. Until then, the lookup is skipped and the view model stays null.
+      if (_preferencesViewModel == null && _isConfigured)
       {
         _preferencesViewModel = PreferencesPluginIoc.GetService<IPreferencesViewModel>();
       }
@@ -303,7 +303,10 @@ namespace NGA.ThickClient.PreferencesPlugin
     /// </summary>
     public void OnDeactivated()
     {
-      (PreferencesPluginIoc.GetService<IPreferencesViewModel>() as PreferencesViewModel)?.UnloadPreferencesCustomContentUI();
+      if (_isConfigured)
+      {
+        (PreferencesPluginIoc.GetService<IPreferencesViewModel>() as PreferencesViewModel)?.UnloadPreferencesCustomContentUI();
+      }
     }
 
     /// <summary>
