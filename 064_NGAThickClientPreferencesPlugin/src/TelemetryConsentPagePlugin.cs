@@ -129,9 +129,9 @@ namespace NGA.ThickClient.PreferencesPlugin
     /// </summary>
     public void OnActivated()
     {
-      // This returns null until OnShown has built the container, so activation before the first
-      // show does nothing.
-      var telemetryConsentPageViewModel = TelemetryConsentPagePluginIoc.GetService<ITelemetryConsentViewModel>();
+      // The container is not built until OnShown runs, so activation before the first show does
+      // nothing.
+      var telemetryConsentPageViewModel = _isConfigured ? TelemetryConsentPagePluginIoc.GetService<ITelemetryConsentViewModel>() : null;
       if (telemetryConsentPageViewModel == null)
       {
         return;
@@ -148,7 +148,7 @@ namespace NGA.ThickClient.PreferencesPlugin
     /// </summary>
     public void OnDeactivated()
     {
-      var telemetryConsentPageViewModel = TelemetryConsentPagePluginIoc.GetService<ITelemetryConsentViewModel>();
+      var telemetryConsentPageViewModel = _isConfigured ? TelemetryConsentPagePluginIoc.GetService<ITelemetryConsentViewModel>() : null;
       if (telemetryConsentPageViewModel == null)
       {
         return;
