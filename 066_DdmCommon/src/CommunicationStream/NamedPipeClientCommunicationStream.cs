@@ -60,7 +60,15 @@ namespace DdmCommon.CommunicationStream
         protected override async Task<string> ReadMessageAsyncImpl(CancellationToken cancellationToken)
         {
             // structure Length:4Bytes; Data;
-            var lengthBytes = new byte[4]; await _client.ReadAsync(lengthBytes, 0, 4, cancellationToken).ConfigureAwait(false);
+            var lengthBytes = new byte[4];
+            var headerRead = 0;
+            while (headerRead < 4)
+            {
+                var n = await _client.ReadAsync(lengthBytes, headerRead, 4 - headerRead, cancellationToken).ConfigureAwait(false);
+                if (n == 0)
+                    throw new EndOfStreamException("Pipe closed before the message length was read");
+                headerRead += n;
+            }
             var dataLength = BitConverter.ToInt32(lengthBytes, 0);
             if (dataLength < 0)
                 throw new InvalidDataException($"Invalid message length {dataLength}");
