@@ -12,6 +12,7 @@ namespace DdmCommon.CommunicationStream
     public abstract class NamedPipeCommunicationStream : ICommunicationStream
     {
         CancellationTokenSource _cancellationTokenSource;
+        CancellationToken _readToken;
         protected Task ReadMessagesTask;
 
         public event EventHandler<bool> ConnectionChanged;
@@ -38,6 +39,7 @@ namespace DdmCommon.CommunicationStream
                 // old one.
                 _cancellationTokenSource = new CancellationTokenSource();
                 await ConnectAsyncImpl(timeout, _cancellationTokenSource.Token).ConfigureAwait(false);
+                _readToken = _cancellationTokenSource.Token;
                 ReadMessagesTask = Task.Run(() => ReadMessagesLoop());
                 ConnectionChanged?.Invoke(this, IsConnected);
             }
@@ -109,12 +111,17 @@ namespace DdmCommon.CommunicationStream
         /// </summary>
         protected async Task ReadMessagesLoop()
         {
-            while (IsConnected == true)
+            var token = _readToken;
+            while (IsConnected == true && !token.IsCancellationRequested)
             {
                 try
                 {
-                    var msg = await ReadMessageAsyncImpl(_cancellationTokenSource.Token).ConfigureAwait(false);
+                    var msg = await ReadMessageAsyncImpl(token).ConfigureAwait(false);
                     OnMessageReceived(msg);
+                }
+                catch (Exception) when (token.IsCancellationRequested)
+                {
+                    break;
                 }
                 catch (Exception ex)
                 {
