@@ -29,6 +29,7 @@ namespace DdmCommon.CommunicationStream
         protected override async Task ConnectAsyncImpl(int timeout, CancellationToken cancellationToken)
         {
             // At most one instance, in byte mode, so frames rely on the length prefix.
+            _server?.Dispose();
             _server = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.WriteThrough | PipeOptions.Asynchronous);
             await _server.WaitForConnectionAsync(cancellationToken).ConfigureAwait(false);
         }
@@ -36,7 +37,8 @@ namespace DdmCommon.CommunicationStream
         protected override Task DisconnectAsyncImpl()
         {
             // Disconnect runs before Close so the client end sees the pipe break.
-            _server?.Disconnect();
+            if (_server?.IsConnected == true)
+                _server.Disconnect();
             _server?.Close();
             _server?.Dispose();
             _server = null;
@@ -62,7 +64,14 @@ namespace DdmCommon.CommunicationStream
         {
             // structure Length:4Bytes; Data;
             var lengthBytes = new byte[4]; 
-            await _server.ReadAsync(lengthBytes, 0, 4, cancellationToken).ConfigureAwait(false);
+            var headerRead = 0;
+            while (headerRead < 4)
+            {
+                var n = await _server.ReadAsync(lengthBytes, headerRead, 4 - headerRead, cancellationToken).ConfigureAwait(false);
+                if (n == 0)
+                    throw new EndOfStreamException("Pipe closed while reading message length");
+                headerRead += n;
+            }
             var dataLength = BitConverter.ToInt32(lengthBytes, 0);
             if (dataLength < 0)
                 throw new InvalidDataException($"Invalid message length {dataLength}");
