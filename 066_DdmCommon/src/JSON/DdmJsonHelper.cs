@@ -114,10 +114,10 @@ namespace DdmCommon.JSON
                         }
                         braceCount++;
                     }
-                    else if (jsonString[i] == '}')
+                    else if (jsonString[i] == '}' && braceCount > 0)
                     {
-                        // A stray '}' drives the count negative and later objects are never
-                        // emitted.
+                        // A stray '}' outside any object is ignored like other text between
+                        // objects.
                         braceCount--;
                         if (braceCount == 0)
                         {
