@@ -86,9 +86,18 @@ namespace DdmCommon.JsonCommunicationStream
                 List<string> jsonStrings = DdmJsonHelper.SplitJsonObjects(message);
                 foreach (string jsonString in jsonStrings)
                 {
-                    // Deserialize throws rather than returning null, so one bad object aborts the
-                    // rest of this batch in the catch below.
-                    var data = DdmJsonHelper.Deserialize(jsonString);
+                    // Deserialize throws rather than returning null, so a bad object is caught here
+                    // and skipped without aborting the rest of this batch.
+                    object data;
+                    try
+                    {
+                        data = DdmJsonHelper.Deserialize(jsonString);
+                    }
+                    catch (Exceptions.InvalidJsonContent)
+                    {
+                        Logger.LogLine(LogLevel.ERROR, $"[SKVM][JCS][CommunicationStream_MessageReceived] invalid json string:{jsonString}");
+                        continue;
+                    }
                     if (data == null)
                     {
                         Logger.LogLine(LogLevel.ERROR, $"[SKVM][JCS][CommunicationStream_MessageReceived] null data");
