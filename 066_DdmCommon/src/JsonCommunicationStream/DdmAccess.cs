@@ -72,6 +72,10 @@ namespace DdmCommon.JsonCommunicationStream
 
                     // Fresh queues and a fresh token are built on every start because Cleanup
                     // disposes and nulls the previous ones.
+                    if (_cancellationTokenSource != null)
+                    {
+                        Cleanup();
+                    }
                     _pendingResponses.Clear();
                     _cancellationTokenSource = new CancellationTokenSource();
                     _commandQueue = new BlockingCollection<IDDM_COMMAND>();
