@@ -115,6 +115,12 @@ namespace DdmCommon
             uint dwCapabilitiesStringLengthInCharacters       // Length of pszASCIICapabilitiesString buffer
         );
 
+        [DllImport("dxva2.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        [DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+        private static extern bool DestroyPhysicalMonitors(uint dwPhysicalMonitorArraySize,
+            PHYSICAL_MONITOR[] pPhysicalMonitorArray);
+
         /// <summary>
         /// Display device state flags.
         /// </summary>
@@ -345,6 +351,7 @@ namespace DdmCommon
 
                 values.Add(capabilitiesStringBuilder.ToString());
             }
+            DestroyPhysicalMonitors(physicalMonitorCount, physicalMonitors);
             return values;
         }
 
