@@ -77,6 +77,8 @@ public class FreefallCollector : BaseCollectorPlugin
 			try
 			{
 				_sensor = await FreefallSensor.CreateAsync(_log, _cts.Token).ConfigureAwait(false);
+				if (_activated)
+					Activate(_cts.Token);
 			}
 			catch (Exception e)
 			{
@@ -230,12 +232,13 @@ public class FreefallCollector : BaseCollectorPlugin
 	{
 		_activated = true;
 		// The 10 ms fallback is used only when activation happens before the sensor exists; the
-		// handler is then not attached.
+		// handler is then attached once initialization creates the sensor.
 		_initialOngoingReadingTimerInterval = SensorIsValid ? Sensor.MinimumReportInterval : TimeSpan.FromMilliseconds(10);
 		if (!SensorIsValid)
 			return;
 
 		Sensor.ReportInterval = Sensor.MinimumReportInterval;
+		Sensor.ReadingChanged -= OnReadingChanged;
 		Sensor.ReadingChanged += OnReadingChanged;
 	}
 
