@@ -62,6 +62,7 @@ namespace BRANOVIO._0_UX
                     Logger.LogLine(LogLevel.Debug, string.Format("[Publish_GetSetVcp] VcpCommand: mode:Set, vcptype:{0}, setval:{1}", vcp.vcptype, vcp.Value));
                     // The worker sets task back to null once the queue is empty, so the next
                     // request starts a fresh worker.
+                    lock (locker)
                     if (task == null)
                     {
                         task = Task.Factory.StartNew(new Action(() => VcpDequeue()));
@@ -72,6 +73,7 @@ namespace BRANOVIO._0_UX
                     vcp.controlmode = GetSetMode.VCP_GET;
                     CheckQueue(vcp);
                     Logger.LogLine(LogLevel.Debug, string.Format("[Publish_GetSetVcp] VcpCommand: mode:Get, vcptype:{0}", vcp.vcptype));
+                    lock (locker)
                     if (task == null)
                     {
                         task = Task.Factory.StartNew(new Action(() => VcpDequeue()));
@@ -95,6 +97,7 @@ namespace BRANOVIO._0_UX
             Logger.LogLine(LogLevel.Debug, string.Format("[Publish_SetVcp] mode:Set, vcptype:{0}, setval:{1}", vcptype_, setval));
 
             CheckQueue(vcp);
+            lock (locker)
             if (task == null)
             {
                 task = Task.Factory.StartNew(new Action(() => VcpDequeue()));
@@ -111,6 +114,7 @@ namespace BRANOVIO._0_UX
             Logger.LogLine(LogLevel.Debug, string.Format("[Publish_GetVcp] mode:Set, vcptype:{0}, SendId:{1}, retry:{2}", vcptype_, SendId, Retry));
 
             CheckQueue(vcp);
+            lock (locker)
             if (task == null)
             {
                 task = Task.Factory.StartNew(new Action(() => VcpDequeue()));
@@ -124,7 +128,7 @@ namespace BRANOVIO._0_UX
         /// </summary>
         public static void CheckQueue(VcpStruct _vcp)
         {
-            lock (CheckQueueLocker)
+            lock (locker)
             {
                 bool exist = false;
                 // Check if vcpQueue contains same item, if exist, replace newer vcp..
@@ -201,14 +205,18 @@ namespace BRANOVIO._0_UX
                 while (!exit)
                 {
                     VcpStruct _vcp = new VcpStruct();
-                    if (vcpQueue.Count > 0)
+                    lock (locker)
                     {
-                        exit = false;
-                        _vcp = DeQueue();
-                    }
-                    else
-                    {
-                        exit = true;
+                        if (vcpQueue.Count > 0)
+                        {
+                            exit = false;
+                            _vcp = DeQueue();
+                        }
+                        else
+                        {
+                            exit = true;
+                            task = null;
+                        }
                     }
 
                     if (!exit)
@@ -241,10 +249,13 @@ namespace BRANOVIO._0_UX
             }
             catch
             {
+                // A failed drain clears task too, so it does not stop later requests from
+                // starting a worker.
+                lock (locker)
+                {
+                    task = null;
+                }
             }
-            // This runs after the catch too, so a failed drain does not stop later requests from
-            // starting a worker.
-            task = null;
         }
 
         public static void Publish_SetMonitorIndex2Winform(int MonitorIndex)
@@ -253,7 +264,8 @@ namespace BRANOVIO._0_UX
             // Both the handler and the monitor info get the same index so they agree on the
             // selected monitor.
             DDMExtension.DDMHandler.DDMHandler.GetInstance().iCurrMonitorIndex = ClassMonitorInfo.GetInstance().iCurrentMonitorSelectIndex = MonitorIndex;
-            DDMExtension.DDMHandler.DDMHandler.GetInstance().sCurrMonitorKey = ClassMonitorInfo.GetInstance().monitorInfos[MonitorIndex].DeviceID;
+            if (MonitorIndex >= 0)
+                DDMExtension.DDMHandler.DDMHandler.GetInstance().sCurrMonitorKey = ClassMonitorInfo.GetInstance().monitorInfos[MonitorIndex].DeviceID;
 
 
             // The service is told about the selection only for a non-negative index.
