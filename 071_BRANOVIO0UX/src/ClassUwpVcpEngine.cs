@@ -135,7 +135,7 @@ namespace BRANOVIO._0_UX
                     {
                         if (IsSuccess)
                         {
-                            GetVCPDataEvent(target.vcptype, val, max);
+                            GetVCPDataEvent?.Invoke(target.vcptype, val, max);
                             // A SendID of -1 means the caller wants no ID-tagged event.
                             if (SendID != -1 && GetVCPDataWidEvent != null)
                                 GetVCPDataWidEvent(target.vcptype, val, max, SendID, currMoniIdx);
