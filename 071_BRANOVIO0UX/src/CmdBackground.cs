@@ -35,10 +35,12 @@ namespace BRANOVIO._0_UX
         /// handlers to this same worker.
         /// </summary>
         private static readonly BackgroundWorker cmdService = new BackgroundWorker();
+        private static readonly object startLock = new object();
+        private static readonly object queueLock = new object();
         /// <summary>
         /// Commands waiting to run, kept in ascending Ticks order. Only the worker thread takes
-        /// from this queue, while StartService adds to it from its caller's thread, and nothing
-        /// locks the two against each other.
+        /// from this queue, while StartService adds to it from its caller's thread, and both
+        /// lock queueLock while doing so.
         /// </summary>
         private static Queue<CliCmd> qCmds { get; set; }
         /// <summary>
@@ -112,6 +114,7 @@ namespace BRANOVIO._0_UX
                 x.Ticks > y.Ticks ? 1 :
                 x.Ticks < y.Ticks ? -1 : 0);
 
+            lock (queueLock)
             foreach (CliCmd cmd in cmds)
             {
                 // A command counts as a duplicate only when both its text and its Ticks match a
@@ -185,8 +188,11 @@ namespace BRANOVIO._0_UX
                     // IsBusy is checked again because the loop can also end on the retry limit.
                     // RunWorkerAsync throws if the worker is still busy, and that exception would
                     // be unhandled on this thread.
-                    if (!cmdService.IsBusy)
-                        cmdService?.RunWorkerAsync();
+                    lock (startLock)
+                    {
+                        if (!cmdService.IsBusy)
+                            cmdService?.RunWorkerAsync();
+                    }
                 }
             });
             t.Start();
@@ -476,10 +482,10 @@ namespace BRANOVIO._0_UX
                 {
                     try
                     {
-                        // Dequeue can throw if StartService empties or modifies the queue at the
-                        // same moment, since nothing locks it. On failure cmd stays null and the
-                        // loop ends.
-                        cmd = qCmds.Dequeue();
+                        // Dequeue is locked against StartService adding to the queue. On failure
+                        // cmd stays null and the loop ends.
+                        lock (queueLock)
+                            cmd = qCmds.Dequeue();
                     }
                     catch (Exception ex)
                     {
@@ -494,7 +500,8 @@ namespace BRANOVIO._0_UX
                     {
                         try
                         {
-                            cmd = qCmdsRequiredMonitorConnect.Dequeue();
+                            lock (queueLock)
+                                cmd = qCmdsRequiredMonitorConnect.Dequeue();
                         }
                         catch (Exception ex)
                         {
@@ -567,7 +574,8 @@ namespace BRANOVIO._0_UX
                         
                         // The command moves to the back of the parked queue, behind older parked
                         // ones, and keeps its Ticks so a later merge restores the right order.
-                        qCmdsRequiredMonitorConnect.Enqueue(cmd);
+                        lock (queueLock)
+                            qCmdsRequiredMonitorConnect.Enqueue(cmd);
 
                         // Other ready commands still get their own check. Only when none remain
                         // does the run end, so the loop does not spin on parked commands.
@@ -584,34 +592,37 @@ namespace BRANOVIO._0_UX
                     {
                         // If it's ready to execute commands, then the commands in qCmds and qCmdsRequiredMonitorConnect
                         // need to be combined and sorted, put them into qCmds, and clear qCmdsRequiredMonitorConnect.
-                        qCmdsRequiredMonitorConnect.Enqueue(cmd);
-
-                        // Only cmd needs re-queuing here; the dequeued items are already removed
-                        // and everything else is still in the queues.
-                        List<CliCmd> combinedCmdList =
-                            Combine2QueueAndSort(qCmds, qCmdsRequiredMonitorConnect);
-
-                        if (combinedCmdList != null && combinedCmdList.Count > 0)
+                        lock (queueLock)
                         {
-                            Logger.LogLine(
-                                LogLevel.Trace, 
-                                string.Format("{0} {1} monitor connected and qCmdsRequiredMonitorConnect.Count > 0. qCmds={2}, qCmdsRequiredMonitorConnect={3}",
-                                GetType().Name, MethodBase.GetCurrentMethod().Name, qCmds.Count, qCmdsRequiredMonitorConnect.Count));
+                            qCmdsRequiredMonitorConnect.Enqueue(cmd);
 
-                            // Both queues are rebuilt from the sorted list. continue then takes
-                            // the oldest command from the new qCmds.
-                            qCmds.Clear();
-                            qCmdsRequiredMonitorConnect.Clear();
-                            
-                            foreach (var item in combinedCmdList)
+                            // Only cmd needs re-queuing here; the dequeued items are already removed
+                            // and everything else is still in the queues.
+                            List<CliCmd> combinedCmdList =
+                                Combine2QueueAndSort(qCmds, qCmdsRequiredMonitorConnect);
+
+                            if (combinedCmdList != null && combinedCmdList.Count > 0)
                             {
-                                qCmds.Enqueue(item);
-                            }
+                                Logger.LogLine(
+                                    LogLevel.Trace, 
+                                    string.Format("{0} {1} monitor connected and qCmdsRequiredMonitorConnect.Count > 0. qCmds={2}, qCmdsRequiredMonitorConnect={3}",
+                                    GetType().Name, MethodBase.GetCurrentMethod().Name, qCmds.Count, qCmdsRequiredMonitorConnect.Count));
 
-                            // If the merged list were empty, the code would fall through and run
-                            // cmd directly, but cmd was just added, so the list always holds at
-                            // least one item.
-                            continue;
+                                // Both queues are rebuilt from the sorted list. continue then takes
+                                // the oldest command from the new qCmds.
+                                qCmds.Clear();
+                                qCmdsRequiredMonitorConnect.Clear();
+                                
+                                foreach (var item in combinedCmdList)
+                                {
+                                    qCmds.Enqueue(item);
+                                }
+
+                                // If the merged list were empty, the code would fall through and run
+                                // cmd directly, but cmd was just added, so the list always holds at
+                                // least one item.
+                                continue;
+                            }
                         }
                     }
                 }
