@@ -639,7 +639,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                                     delayVCPs.Add(VCP);
                                     break;
                                 // Writes four selector/value pairs in this fixed order: 0x1F then
-                                // Value[0], 0x2F then Value[1], 0x3F then Value[2], 0x3F then
+                                // Value[0], 0x2F then Value[1], 0x3F then Value[2], 0x4F then
                                 // Value[3]. Value needs at least four entries. Fewer throws, and
                                 // the outer catch ends the thread. Failures here are logged only
                                 // and never change result.
@@ -687,10 +687,10 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                                         }
                                     }
                                     {
-                                        bool SetVcpOk = MISCEX.SetVCP(processInfo,VcpTypes.UpstreamCtrl, 0x3F);
+                                        bool SetVcpOk = MISCEX.SetVCP(processInfo,VcpTypes.UpstreamCtrl, 0x4F);
                                         if (!SetVcpOk)
                                         {
-                                            Logger.LogLine(LogLevel.Error, String.Format("{0} {1} failed, vcp = {2}, value = {3}", this.GetType().Name, MethodInfo.GetCurrentMethod().Name, VcpTypes.UpstreamCtrl, 0x3F));
+                                            Logger.LogLine(LogLevel.Error, String.Format("{0} {1} failed, vcp = {2}, value = {3}", this.GetType().Name, MethodInfo.GetCurrentMethod().Name, VcpTypes.UpstreamCtrl, 0x4F));
                                         }
                                     }
                                     {
