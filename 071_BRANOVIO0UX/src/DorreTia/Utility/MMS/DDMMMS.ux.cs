@@ -382,7 +382,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility.MMS
             {
                 // With no path given, a file-picking dialog supplies the source file; cancelling
                 // skips the import.
-                result = MISC.CreateFileToExport(ref filePath, MMSConfig.BIN_FILE_FILTER);
+                result = OpenFileToImport(ref filePath);
             }
 
             if (result == System.Windows.Forms.DialogResult.OK)
