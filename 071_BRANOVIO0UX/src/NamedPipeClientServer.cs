@@ -609,9 +609,9 @@ namespace BRANOVIO._0_UX
                     });
                     t.Start();
 
-                    // Joined at once, so the network KVM results are in npti.consoles before npti
-                    // is serialized below.
-                    t.Join();
+                    // Waits until the network KVM step is done, so its results are in
+                    // npti.consoles before npti is serialized below.
+                    mreNKVMCMD.WaitOne();
                 }
                 else
                 {
@@ -895,6 +895,7 @@ namespace BRANOVIO._0_UX
                 Logger.LogLine(LogLevel.Verbose, $"{GetType().Name} {MethodInfo.GetCurrentMethod().Name} exception, e = {e.Message}");
                 return;
             }
+            if (npti == null) return;
 
             bool bIsCmdsContainsPrioritizeSpecialCliCmds = IsCmdsContainsPrioritizeSpecialCliCmds(npti.cmds);
             // Log and Console from the client run in this instance before the reply is sent.
