@@ -87,7 +87,7 @@ namespace BRANOVIO._0_UX
 
             // A curDPI of -1 means no DPI has been read yet, so the scale of monitor 0 is fetched
             // once and shared through UISetting.ResizedScale.
-            if (menu.curDPI == -1)
+            if (menu != null && menu.curDPI == -1)
             {
                 menu.curDPI = _IMonitorLocationUtils.GetMonitorDpi(0);
                 UISetting.ResizedScale = menu.curDPI;
@@ -95,6 +95,10 @@ namespace BRANOVIO._0_UX
            
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
+                if (menu == null)
+                {
+                    return;
+                }
                 // The window is kept transparent while it is moved and resized, so it is not seen
                 // jumping between positions.
                 menu.Opacity = 0;
