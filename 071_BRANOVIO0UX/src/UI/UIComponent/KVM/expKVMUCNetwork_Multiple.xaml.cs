@@ -37,6 +37,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
             _items = new NetworkKvmMultipleDisplaysItemView[4] { Item1, Item2, Item3, Item4 };
             
             _skvmControl = SKvmControl.GetInstance();
+            Unloaded += (s, e) => _skvmControl.StatusUpdated -= SKvm_StatusUpdated;
         }
 
         private void onLoaded(object sender, RoutedEventArgs e)
@@ -50,8 +51,9 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
                 item.Position = i;
                 i++;
             }
-            // Subscribes on every Loaded; a control that is unloaded and loaded again gets this
-            // handler attached once more.
+            // Subscribes on every Loaded and detaches on Unloaded, so the handler is attached at
+            // most once.
+            _skvmControl.StatusUpdated -= SKvm_StatusUpdated;
             _skvmControl.StatusUpdated += SKvm_StatusUpdated;
             // Asks for a status push right away, so the panel fills without waiting for the next
             // change.
@@ -119,8 +121,8 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
 
 
 
-            // With 0 or 1 client neither button nor text visibility is changed, so both keep
-            // whatever a previous update left.
+            // With 0 or 1 client the swap button is hidden and the text keeps whatever a previous
+            // update left.
             if (clients.Count == 2)
             {
                 btnSwapScreen.Visibility = Visibility.Visible;
@@ -139,6 +141,11 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
                 Set4ItemWidthMargin();
                 btnSwapScreen.Visibility = Visibility.Collapsed;
                 expKVMNetworkMultipleText.Visibility = Visibility.Visible;
+            }
+
+            else
+            {
+                btnSwapScreen.Visibility = Visibility.Collapsed;
             }
         }
 
