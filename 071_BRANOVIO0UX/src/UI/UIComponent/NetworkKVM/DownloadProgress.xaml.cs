@@ -78,7 +78,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                 SrcPath = e.SrcPath,
                 DestPath = e.DestPath,
                 Status = e.Status,
-                ProgressBarValue = (int)(e.Downloaded * 100 / e.Size),
+                ProgressBarValue = e.Size == 0 ? 100 : (int)(e.Downloaded * 100 / e.Size),
             });
 
             // If the row already has another status, such as CANCELLING, that status is written
@@ -92,7 +92,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                 {
                     if (e.Status != item.Status)
                     {
-                        Logger.LogLine(LogLevel.INFO, $"[DLP] return: {item.Host}:{item.SrcPath} -> {item.DestPath} {item.Percentage} {e.Status}->{item.Status} {(int)(e.Downloaded * 100 / e.Size)}%");
+                        Logger.LogLine(LogLevel.INFO, $"[DLP] return: {item.Host}:{item.SrcPath} -> {item.DestPath} {item.Percentage} {e.Status}->{item.Status} {(e.Size == 0 ? 100 : (int)(e.Downloaded * 100 / e.Size))}%");
                         e.Status = item.Status;
                     }
                 }
