@@ -124,6 +124,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
 
             // Attempt connection
             var result = await ConnectIP(this.address, this._setup);
+            if (PresentationSource.FromVisual(this) == null) return;
             // Exceptionally takes the same steps as the listed refusals below: look up the message
             // key for the result, show it, and return the dialog to a retryable state.
             if (result == ConnectResult.Exceptionally)
