@@ -336,9 +336,25 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                                 dislog2.CloseDialog();
                                 return;
                             }
-                            _connectHelper.Notified += ReconnectNotified;
-                            DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult retCode = _connectHelper.Reconnect(_client.Id, true, true);
-                            _connectHelper.Notified -= ReconnectNotified;
+                            await Task.Run(() =>
+                            {
+                                _connectHelper.Notified += ReconnectNotified;
+                                DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult retCode = _connectHelper.Reconnect(_client.Id, true, true);
+                                _connectHelper.Notified -= ReconnectNotified;
+                                if (retCode == DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult.PasswordRequired)
+                                {
+                                    try
+                                    {
+                                        string[] s = _client.Ip.Split(":");
+                                        IPAddress ipAddress = IPAddress.Parse(s[0]);
+                                        ReconnectWithPinCode(ipAddress, _client.Name, _client.Id);
+                                    }
+                                    catch
+                                    {
+
+                                    }
+                                }
+                            });
                         }));
                     }
                 });
