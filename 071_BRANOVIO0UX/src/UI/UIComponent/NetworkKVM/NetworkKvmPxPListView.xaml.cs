@@ -105,9 +105,8 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
             for (int i = 0; i < pxpLists.Count; i++)
             {
                 var pxpList = pxpLists[i];
-                // Only three row controls exist. From a fourth row on, lastListView still points
-                // to PBPListView3, which then gets the later row and is added to _allListViews
-                // again.
+                // Only three row controls exist. The third row takes every mode from its start
+                // on, so the modes of a fourth or later row are shown there too.
                 switch (i)
                 {
                     case 0:
@@ -118,6 +117,10 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                         break;
                     case 2:
                         lastListView = PBPListView3;
+                        pxpList = pxpInputs.Skip(i * MaxColumns).ToList();
+                        break;
+                    default:
+                        lastListView = null;
                         break;
                 }
                 if (lastListView != null)
