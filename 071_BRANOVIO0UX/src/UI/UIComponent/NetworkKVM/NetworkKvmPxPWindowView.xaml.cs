@@ -1045,7 +1045,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
         private async void showWarning(string error)
         {
             dialog = new ShowMsgDialog();
-            String content = FindResource(error) as string;
+            String content = TryFindResource(error) as string;
             if (error == "ERRAuthenticationFailure" || error == "ERRSdpNotTheSameMonitor" || error == "ERRDifferentSetup" || error == "ERRSingleDisplayUnsupport")
                 content = content?.Replace("xxx", _clientName);
             else
