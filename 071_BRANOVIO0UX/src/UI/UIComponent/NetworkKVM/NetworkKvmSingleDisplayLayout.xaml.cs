@@ -423,6 +423,11 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
             {
                 ConfigureScreenButton.Visibility = Visibility.Collapsed;
             }
+
+            if (ConfigureScreenButton.Visibility == Visibility.Visible && DDMSKvmSystemManager.GetInstance().IsHybridPBP())
+            {
+                ConfigureScreenButton.Visibility = Visibility.Collapsed;
+            }
         }
 
         private void initBackgroundColor()
@@ -508,20 +513,28 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
 		/// </summary>
 		private Semaphore semaphore = new Semaphore(0, 1);
 		private Thread _thread = null;
+		private volatile bool _closed = false;
 		public SKvmNotification()
 		{
 			InitializeComponent();			
-			// The worker loops for the lifetime of the process, waiting on the semaphore between
+			// The worker loops until the window closes, waiting on the semaphore between
 			// toasts.
 			_thread = new Thread(ShowNotificationTask);
+			_thread.IsBackground = true;
 			_thread.Start();
+			Closed += (s, e) =>
+			{
+				_closed = true;
+				try { semaphore.Release(); } catch (SemaphoreFullException) { }
+			};
 		}
 		
 		private void ShowNotificationTask()
         {			
-			while (true)
+			while (!_closed)
             {
 				semaphore.WaitOne();
+				if (_closed) break;
 				Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate
 				{								
 					// Reads _notice when the dispatcher runs this, not when the semaphore was
