@@ -578,7 +578,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent
             this.InitText(HotkeyFunTable.FN_Switch_ToShortcuMenu, false);
             this.hkDDM = ClassDDMHotKeySetting.GetInstance().DDMHotKeySettings;
             this.hkCur = this.hkDDM.GetKey(this.HotkeyType);
-            if ((!this.hk.CompareKey(this.hkCur) || this.hkCur.isControl || this.hkCur.isShift) && !this.hk.CompareKey(this.hkSend))
+            if (!this.hk.CompareKey(this.hkCur) || this.hkCur.isControl || this.hkCur.isShift)
             {
                 if (!res.bRegistryResult)
                 {
