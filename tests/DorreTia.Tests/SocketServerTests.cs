@@ -1,0 +1,35 @@
+using System.Net.Sockets;
+using System.Text;
+using DorreTia.Communication;
+using Xunit;
+
+namespace DorreTia.Tests
+{
+    public class SocketServerTests
+    {
+        [Fact]
+        public async Task A_message_sent_in_two_delayed_parts_reaches_the_handler_whole()
+        {
+            var server = new SocketServer();
+            var received = new StringBuilder();
+            server.RecvhandlerEvent += part => received.Append(part);
+            server.StartServer();
+
+            var client = Task.Run(async () =>
+            {
+                using var tcp = new TcpClient();
+                await tcp.ConnectAsync(SocketSettings.SocketIp, Convert.ToInt32(SocketSettings.Socketport));
+                var stream = tcp.GetStream();
+                await stream.WriteAsync(Encoding.Default.GetBytes("first part,"));
+                await Task.Delay(300);
+                await stream.WriteAsync(Encoding.Default.GetBytes("second part"));
+            });
+
+            server.Listening();
+            server.Recieve_data();
+            await client;
+
+            Assert.Equal("first part,second part", received.ToString());
+        }
+    }
+}
