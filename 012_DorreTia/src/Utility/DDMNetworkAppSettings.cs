@@ -631,14 +631,8 @@ namespace DorreTia.Utility
 
                 byte[] outputB1 = UTF8Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(networkappSettings));
 
-                // The encrypted defaults are written first. File.Create then opens the same path
-                // and truncates it to zero bytes. The next process therefore finds a file under 4
-                // bytes and goes through this default path again.
                 EncryptStoreUserSettings(outputB1, filePath);
-                using (File.Create(filePath))
-                {
-                    return true;
-                }
+                return true;
             }
             catch (Exception ex)
             {
