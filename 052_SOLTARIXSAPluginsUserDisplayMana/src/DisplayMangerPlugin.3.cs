@@ -38,13 +38,8 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 objCapability = GetVCPCapability(monitorInfo, (byte)0xE7).Result;
                 if (objCapability.result)
                 {
-                    // The capability string is cached in a field and fetched only once. An empty
-                    // result is re-fetched on the next call, while a null result is never
-                    // re-fetched.
-                    if (_getVCPCapabilities == string.Empty)
-                    {
-                        _getVCPCapabilities = GetVCPCapabilities(monitorInfo).Result;
-                    }
+                    // The capabilities JSON is fetched for the monitor being set.
+                    _getVCPCapabilities = GetVCPCapabilities(monitorInfo).Result;
                     if (!string.IsNullOrEmpty(_getVCPCapabilities))
                     {
                         // 拿到USB列表
@@ -341,10 +336,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             objCapability = GetVCPCapability(monitorInfo, (byte)0xE7).Result;
             if (objCapability.result)
             {
-                if (_getVCPCapabilities == string.Empty)
-                {
-                    _getVCPCapabilities = GetVCPCapabilities(monitorInfo).Result;
-                }
+                _getVCPCapabilities = GetVCPCapabilities(monitorInfo).Result;
                 if (!string.IsNullOrEmpty(_getVCPCapabilities))
                 {
                     JArray jsonArray_Upstream = (JArray)JObject.Parse(_getVCPCapabilities)["CapsDataMap"]["Input Select"];
