@@ -282,7 +282,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
             await Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(async () =>
             {
                 dialog = new ShowMsgDialog();
-                var content = FindResource(error) as string;
+                var content = TryFindResource(error) as string;
                 if (error == "ERRAuthenticationFailure" || error == "ERRSdpNotTheSameMonitor" || error == "ERRDifferentSetup" || error == "ERRSingleDisplayUnsupport")
                     content = content?.Replace("xxx", _client.Name);
                 else

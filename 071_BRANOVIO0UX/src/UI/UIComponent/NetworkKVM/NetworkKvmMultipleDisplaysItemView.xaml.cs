@@ -481,7 +481,7 @@ public partial class NetworkKvmMultipleDisplaysItemView : Border
         dialog = new ShowMsgDialog();
         // The message text is a resource keyed by the error name. These four errors put the client
         // name at "xxx"; the rest replace "PC".
-        var content = this.FindResource(error) as string;
+        var content = this.TryFindResource(error) as string;
         if (error == "ERRAuthenticationFailure" || error == "ERRSdpNotTheSameMonitor" || error == "ERRDifferentSetup" || error == "ERRSingleDisplayUnsupport")
             content = content?.Replace("xxx", this._clientName);
         else content = content?.Replace("PC", this._clientName);
