@@ -71,4 +71,16 @@ public class TrustTests : IDisposable
         Assert.True(restarted.IsKeyAuthorized("SKvm_Multiple", "ssh-rsa", other));
         Assert.False(restarted.SendDataPacket("127.0.0.1", 7002, "ssh-rsa", Convert.FromBase64String(key)));
     }
+
+    [Fact]
+    public void KeysLeftOnlyInTheBackupSurviveAnotherRestart()
+    {
+        string key = NewPublicKey();
+        File.WriteAllText(Path.Combine(_systemFolder, "authorized_keys.bak"), $"ssh-rsa {key} {{client-1}}\n");
+
+        Handler((core, system, settings) => new SshKeyAuthHandler(core, system, settings));
+        var restarted = Handler((core, system, settings) => new SshKeyAuthHandler(core, system, settings));
+
+        Assert.True(restarted.IsKeyAuthorized("SKvm_Multiple", "ssh-rsa", key));
+    }
 }
