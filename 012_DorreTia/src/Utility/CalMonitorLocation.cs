@@ -63,7 +63,7 @@ namespace DorreTia.Utility
             return MonitorLocation;
         }
 
-        private static bool ContainsWholeNumber(string text, string number)
+        internal static bool ContainsWholeNumber(string text, string number)
         {
             for (int i = text.IndexOf(number); i >= 0; i = text.IndexOf(number, i + 1))
             {

@@ -333,7 +333,7 @@ namespace DDMextension.BackGroundWorker
 
                     foreach (MonitorInfo mi in ClassMonitorControllerBase.GetInstance().MonitorInfos)
                     {                            
-                        if (szDevice.Contains(mi.Index.ToString()))
+                        if (CalMonitorLocation.ContainsWholeNumber(szDevice, mi.Index.ToString()))
                         {
                             Rectangle r1 = new Rectangle(scrInfo.rcMonitor.left, scrInfo.rcMonitor.top, scrInfo.rcMonitor.right - scrInfo.rcMonitor.left, scrInfo.rcMonitor.bottom - scrInfo.rcMonitor.top);
                             if (rBig.IntersectsWith(r1))
