@@ -90,7 +90,7 @@ namespace NGA.ThickClient.PreferencesPlugin
     {
       // Before OnShown runs, the container is empty and nothing is saved. Leaving the page is what
       // stores the user's consent choice.
-      var telemetryConsentViewModel = TelemetryConsentFirstLaunchPluginIoc.GetService<ITelemetryConsentViewModel>();
+      var telemetryConsentViewModel = _isConfigured ? TelemetryConsentFirstLaunchPluginIoc.GetService<ITelemetryConsentViewModel>() : null;
       if (telemetryConsentViewModel != null)
       {
         telemetryConsentViewModel.SaveTelemetryPreferences();
