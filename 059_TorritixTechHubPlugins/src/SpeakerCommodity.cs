@@ -102,6 +102,12 @@ public class SpeakerCommodity : BaseCommoditySupportPlugin
         // this block, which works only because C# lock (Monitor) is reentrant on the same thread.
         lock (_lock)
         {
+            // A replaced client and filter manager are released first, so their handlers no
+            // longer call into this plugin.
+            if (_client is not null || _deviceFilterManager is not null)
+            {
+                OnClientDisconnected();
+            }
             _client = client;
             // Limited to audio-interface devices of type Speakers. A new manager is built on every
             // connect, and the previous one is dropped on disconnect.
