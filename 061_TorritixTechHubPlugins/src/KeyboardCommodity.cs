@@ -105,6 +105,12 @@ namespace Torritix.TechHub.Plugins
 
             lock (_lock)
             {
+                // A replaced client and filter manager are released first, so their handlers no
+                // longer call into this plugin.
+                if (null != _client || null != _deviceFilterManager)
+                {
+                    OnClientDisconnected();
+                }
                 _client = client;
 
                 _client.RawInputManager.IsRecordingInProgressChanged += OnKeystrokeRecordingStateChanged;
