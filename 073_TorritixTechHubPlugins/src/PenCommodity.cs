@@ -118,6 +118,12 @@ public class PenCommodity : BaseCommoditySupportPlugin
         _log.Info("Client is connected.");
         lock (_lock)
         {
+            // A replaced client and filter manager are released first, so their handlers no
+            // longer call into this plugin.
+            if (_client != null || _deviceFilterManager != null)
+            {
+                OnClientDisconnected();
+            }
             _client = client;
             // The filter manager is created anew on every connect and is tied to this client's
             // device manager. Every later lookup relies on it being non-null.
