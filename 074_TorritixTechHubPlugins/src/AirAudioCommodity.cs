@@ -79,6 +79,12 @@ namespace Torritix.TechHub.Plugins
 			_log.Info("Client is connected.");
 			lock (_lock)
 			{
+				// A replaced client and filter manager are released first, so their handlers no
+				// longer call into this plugin.
+				if (_client is not null || _deviceFilterManager is not null)
+				{
+					OnClientDisconnected();
+				}
 				_client = client;
 				// Only software-interface devices of this single type are tracked. Other headsets
 				// on the same device manager raise no events here.
