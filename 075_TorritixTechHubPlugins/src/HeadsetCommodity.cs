@@ -68,6 +68,12 @@ public class HeadsetCommodity : BaseCommoditySupportPlugin
         _log.Info("Client is connected.");
         lock (_lock)
         {
+            // A replaced client and filter manager are released first, so their handlers no
+            // longer call into this plugin.
+            if (_client != null || _deviceFilterManager != null)
+            {
+                OnClientDisconnected();
+            }
             _client = client;
             _deviceFilterManager = new(_log, _client.DeviceManager, DeviceInterfaceType.Usb, [DeviceType.Headset]);
             _deviceFilterManager.PeripheralAdded += OnPeripheralAdded;
