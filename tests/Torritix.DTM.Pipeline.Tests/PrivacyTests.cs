@@ -66,4 +66,31 @@ public class PrivacyTests
         Assert.NotEqual(infos[0].MacAddress, infos[1].MacAddress);
         Assert.Equal("Headset", infos[0].Name);
     }
+
+    [Fact]
+    public async Task Privacy_keeps_the_items_after_one_whose_nested_message_is_unset()
+    {
+        using var agent = new PipelineAgent("Torritix.DTM.PrivacyPlugin.dll");
+        var privacy = agent.Plugin<IPrivacy>();
+        var id = new PeripheralInfo().Metadata.DatatypeId;
+        var unset = new PeripheralInfo();
+        unset.ConnectedBluetoothPeripheralData.Add(new ConnectedBluetoothPeripheralData());
+        var set = new PeripheralInfo();
+        set.ConnectedBluetoothPeripheralData.Add(new ConnectedBluetoothPeripheralData { ConnectedBluetoothStaticData = new() { ConnectedBluetoothInfo = new() { Name = "Headset", MacAddress = "001A7DDA7113" } } });
+        CollectionDatatypeItem Item(IMessage message) => new() { DatatypeId = id, ItemId = ItemId.System, Timestamp = DateTimeOffset.UtcNow, SerializedBlob = message.ToByteArray() };
+        var data = new TransmissionData(new ClientInformation(ApplicationContracts.ApplicationGuid("DDVLite"), "DDVLite", "1.0"),
+            new TransmissionConfiguration(7, "1.0", DataClassificationId.Pseudo, Priority.Normal, null, TransmissionOptions.None),
+            [new PayloadUnit(id, [Item(unset), Item(set)]) { Status = new PayloadUnit.Success() }]);
+
+        var unit = await privacy.AnonymizeAsync(TransmissionDataUnit.Create(data, DateTimeOffset.UtcNow));
+
+        var infos = Assert.Single(((TransmissionData)unit.Data).PayloadUnits).Content
+            .Select(i => i.SerializedBlob.Deserialize<PeripheralInfo>())
+            .SelectMany(p => p.ConnectedBluetoothPeripheralData)
+            .Where(b => b.ConnectedBluetoothStaticData != null)
+            .Select(b => b.ConnectedBluetoothStaticData.ConnectedBluetoothInfo).ToList();
+        var info = Assert.Single(infos);
+        Assert.Equal("Headset", info.Name);
+        Assert.Matches("^[0-9a-f]{64}$", info.MacAddress);
+    }
 }
