@@ -93,6 +93,15 @@ public class PeripheralInfoTests
     }
 
     [Fact]
+    public void Connection_of_a_device_without_the_local_machine_container_key_is_not_local()
+    {
+        var retriever = RetrieverOver([Dev(@"USB\VID_9&PID_9\1"), Dev(@"USB\VID_9&PID_9\2", configurationId: "NO_DRV_LOCAL")]);
+
+        Assert.Equal(DeviceConnection.ExternalDevice, Call(retriever, "GetDeviceConnection", @"USB\VID_9&PID_9\1"));
+        Assert.Equal(DeviceConnection.VirtualDevice, Call(retriever, "GetDeviceConnection", @"USB\VID_9&PID_9\2"));
+    }
+
+    [Fact]
     public async Task Collector_offers_peripheral_info_and_reads_the_device_list_through_setupapi_on_windows_only()
     {
         var collector = new PluginHost().Start(agent => new PeripheralInfoCollector(agent));
