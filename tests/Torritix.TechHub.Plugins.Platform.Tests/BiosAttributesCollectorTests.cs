@@ -34,4 +34,19 @@ public class BiosAttributesCollectorTests
 
         await Assert.ThrowsAnyAsync<UnavailablePluginDependencyException>(() => collector.CollectAsync(collector.SupportedDatatypes.Single(), ItemId.All, CancellationToken.None));
     }
+
+    [Fact]
+    public async Task Collection_succeeds_once_platform_services_register_after_a_failed_first_try()
+    {
+        var host = new PluginHost();
+        var collector = host.Start(agent => new BiosAttributesCollector(agent));
+        await Assert.ThrowsAnyAsync<UnavailablePluginDependencyException>(() => collector.CollectAsync(collector.SupportedDatatypes.Single(), ItemId.All, CancellationToken.None));
+
+        var cps = new FakePlatformServices();
+        cps.Attributes.Add(new CommonPlatformServices.Interfaces.StringAttribute("AssetTag", "Asset tag", "", false, "", "", "A-17", 0, 64));
+        host.Add(cps);
+        var items = (await collector.CollectAsync(collector.SupportedDatatypes.Single(), ItemId.All, CancellationToken.None)).ToList();
+
+        Assert.Equal("A-17", BiosAttributes.Parser.ParseFrom(Assert.Single(items).SerializedBlob).StringAttributes[0].CurrentValue);
+    }
 }
