@@ -74,6 +74,13 @@ namespace Torritix.TechHub.Plugins
             // are re-entrant on one thread, so this nesting does not deadlock.
             lock (_lock)
             {
+                // Detach the previous manager so it raises no further peripheral events
+                if (_deviceFilterManager is not null)
+                {
+                    _deviceFilterManager.PeripheralAdded -= OnPeripheralAdded;
+                    _deviceFilterManager.PeripheralRemoved -= OnPeripheralRemoved;
+                }
+
                 _client = client;
                 // Only USB devices of type Webcam pass this filter; other peripherals never reach
                 // the add and remove handlers.
