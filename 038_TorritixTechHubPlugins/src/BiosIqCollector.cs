@@ -35,7 +35,7 @@ public class BiosIqCollector : BaseCollectorPlugin
                 throw new UnavailablePluginDependencyException("CollectData is not ready - the CPS cannot be resolved.");
             }
             return new BiosIqRetriever(_log, cps);
-        });
+        }, LazyThreadSafetyMode.PublicationOnly);
     }
 
     [CollectionMethod]
