@@ -74,6 +74,13 @@ namespace Torritix.TechHub.Plugins
             // are re-entrant on one thread, so this nesting does not deadlock.
             lock (_lock)
             {
+                // Detach the previous manager so it raises no further peripheral events
+                if (_deviceFilterManager is not null)
+                {
+                    _deviceFilterManager.PeripheralAdded -= OnPeripheralAdded;
+                    _deviceFilterManager.PeripheralRemoved -= OnPeripheralRemoved;
+                }
+
                 _client = client;
                 // Only USB devices of type Webcam pass this filter; other peripherals never reach
                 // the add and remove handlers.
@@ -129,6 +136,20 @@ namespace Torritix.TechHub.Plugins
             {
                 if (_client != null)
                 {
+                    _client.SettingsManager.IsZoomMeetingActiveChanged -= OnIsZoomMeetingActiveChanged;
+                    _client.SettingsManager.IsZoomScreenShareActiveChanged -= OnIsZoomScreenShareActiveChanged;
+                    _client.SettingsManager.ZoomMeetingTypeChanged -= OnZoomMeetingTypeChanged;
+                    _client.SettingsManager.IsCameraSensorCoveredChanged -= OnIsCameraSensorCoveredChanged;
+                    _client.SettingsManager.SnoozeLengthChanged -= OnWALSnoozeTimeLeftInSecondsChanged;
+                    _client.SettingsManager.IsWALLockCountdownStartedChanged -= OnIsWALLockCountdownStartedChanged;
+                    _client.SettingsManager.WALLockCountdownChanged -= OnWALLockCountdownChanged;
+                    _client.SettingsManager.SnoozeChanged -= OnSnoozeChanged;
+                    _client.SettingsManager.SnoozeLengthChanged -= OnSnoozeLengthChanged;
+                    _client.SettingsManager.IsWakeonApproachEnableChanged -= OnIsWakeonApproachEnableChanged;
+                    _client.SettingsManager.IsWalkAwayLockEnableChanged -= OnIsWalkAwayLockEnableChanged;
+                    _client.SettingsManager.IsPrioritizeExternalWebcamChanged -= OnIsPrioritizeExternalWebcamChanged;
+                    _client.SettingsManager.WALTimeChanged -= OnWALTimeChanged;
+                    _client.SettingsManager.IsProximitySensorEnableChanged -= OnIsProximitySensorEnableChanged;
                     _client.SettingsManager.IsZoomMeetingActiveChanged += OnIsZoomMeetingActiveChanged;
                     _client.SettingsManager.IsZoomScreenShareActiveChanged += OnIsZoomScreenShareActiveChanged;
                     _client.SettingsManager.ZoomMeetingTypeChanged += OnZoomMeetingTypeChanged;

@@ -38,13 +38,8 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 objCapability = GetVCPCapability(monitorInfo, (byte)0xE7).Result;
                 if (objCapability.result)
                 {
-                    // The capability string is cached in a field and fetched only once. An empty
-                    // result is re-fetched on the next call, while a null result is never
-                    // re-fetched.
-                    if (_getVCPCapabilities == string.Empty)
-                    {
-                        _getVCPCapabilities = GetVCPCapabilities(monitorInfo).Result;
-                    }
+                    // The capabilities JSON is fetched for the monitor being set.
+                    _getVCPCapabilities = GetVCPCapabilities(monitorInfo).Result;
                     if (!string.IsNullOrEmpty(_getVCPCapabilities))
                     {
                         // 拿到USB列表
@@ -335,16 +330,13 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
         public Task<bool> USBSwitch(MonitorInfo monitorInfo, string inputsource1, string upstream1, string inputsource2, string upstream2)
         {
             int valnum = 0;
-            int option1 = 0;
-            int option2 = 0;
+            int option1 = -1;
+            int option2 = -1;
             ObjGetVCP objCapability = new ObjGetVCP();
             objCapability = GetVCPCapability(monitorInfo, (byte)0xE7).Result;
             if (objCapability.result)
             {
-                if (_getVCPCapabilities == string.Empty)
-                {
-                    _getVCPCapabilities = GetVCPCapabilities(monitorInfo).Result;
-                }
+                _getVCPCapabilities = GetVCPCapabilities(monitorInfo).Result;
                 if (!string.IsNullOrEmpty(_getVCPCapabilities))
                 {
                     JArray jsonArray_Upstream = (JArray)JObject.Parse(_getVCPCapabilities)["CapsDataMap"]["Input Select"];
@@ -361,9 +353,9 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                         }
                         valnum += 1;
                     }
-                    // A position of 0 is treated as "not found", so an input listed first in Input
-                    // Select can never be switched by this method.
-                    if ((option1 != 0) && (option2 != 0))
+                    // A position of -1 means "not found", so both inputs must be listed in Input
+                    // Select for this method to switch them.
+                    if ((option1 >= 0) && (option2 >= 0))
                     {
                         string tmpString = Convert.ToString((long)(uint)objCapability.value, 2).PadLeft(16, '0');
                         // The two inputs' 2-bit fields are replaced one after the other, each
