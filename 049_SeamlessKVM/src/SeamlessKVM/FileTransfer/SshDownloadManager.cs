@@ -131,6 +131,16 @@ public class SshDownloadManager: IDownloadManager, IContext
         // Queued requests are cancelled first so a worker cannot take one of them and start a new
         // client after the running clients are cleared.
         CancelNonStartedRequest();
+        CancelAndClearClients();
+    }
+
+    /// <summary>
+    /// Cancels each running client on its own, so one failing client does not stop the others
+    /// from being cancelled, then clears the list; a later removal by the worker that owns a
+    /// client finds nothing to remove.
+    /// </summary>
+    private void CancelAndClearClients()
+    {
         lock (_skvmSftpClientsLock)
         {
             foreach (var sftp in _skvmSftpClients)
@@ -144,8 +154,6 @@ public class SshDownloadManager: IDownloadManager, IContext
                     Logger2.Error(e, $"Exception in _skvmSftpClients CancelAndDisconnect {e.Message}");
                 }
             }
-            // The list is cleared here, so a later removal by the worker that owns a client finds
-            // nothing to remove.
             _skvmSftpClients.Clear();
         }
     }
@@ -272,23 +280,7 @@ public class SshDownloadManager: IDownloadManager, IContext
 
             Logger2.Debug($"Stop SshDownloadManager");
             _requestsManager.Clear();
-            lock (_skvmSftpClientsLock)
-            {
-                // Each client is cancelled on its own, so one failing client does not stop the
-                // others from being cancelled.
-                foreach (var sftp in _skvmSftpClients)
-                {
-                    try
-                    {
-                        sftp.CancelAll();
-                    }
-                    catch (Exception e)
-                    {
-                        Logger2.Error(e, $"Exception in _skvmSftpClients CancelAndDisconnect {e.Message}");
-                    }
-                }
-                _skvmSftpClients.Clear();
-            }
+            CancelAndClearClients();
             _inDownloading.Clear();
             // Cancelling wakes workers blocked in Take, which then return null and leave their
             // loop.
