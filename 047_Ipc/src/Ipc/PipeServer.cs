@@ -350,14 +350,8 @@ namespace Ipc
                 byte[] receiveBuffer = new byte[len];
 
                 // read message body
-                int totalRead = 0;
-                while (totalRead < len)
-                {
-                    bytesRead = _server.Read(receiveBuffer, totalRead, len - totalRead);
-                    if (bytesRead <= 0)
-                        break;
-                    totalRead += bytesRead;
-                }
+                // Reads on past a partial read, and stops early only at the end of the stream.
+                int totalRead = _server.ReadAtLeast(receiveBuffer, len, throwOnEndOfStream: false);
                 if (totalRead != len)
                     throw new Exception($"Read data message fail. Expected {len} byte(s), actual {totalRead}.");
                 recvString = Encoding.Default.GetString(receiveBuffer);

@@ -61,14 +61,8 @@ namespace DdmCommon.CommunicationStream
         {
             // structure Length:4Bytes; Data;
             var lengthBytes = new byte[4];
-            var headerRead = 0;
-            while (headerRead < 4)
-            {
-                var n = await _client.ReadAsync(lengthBytes, headerRead, 4 - headerRead, cancellationToken).ConfigureAwait(false);
-                if (n == 0)
-                    throw new EndOfStreamException("Pipe closed before the message length was read");
-                headerRead += n;
-            }
+            // A partial read is continued, and a closed pipe throws EndOfStreamException.
+            await _client.ReadExactlyAsync(lengthBytes, 0, 4, cancellationToken).ConfigureAwait(false);
             var dataLength = BitConverter.ToInt32(lengthBytes, 0);
             if (dataLength < 0)
                 throw new InvalidDataException($"Invalid message length {dataLength}");
