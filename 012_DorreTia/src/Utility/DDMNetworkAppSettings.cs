@@ -674,8 +674,8 @@ namespace DorreTia.Utility
 
         /// <summary>
         /// The filename parameter is ignored. The write always goes to filePath. It refuses to
-        /// write through a symbolic link. The result is ignored by both callers, so a failed write
-        /// still reports success.
+        /// write through a symbolic link. Restore and store ignore the result, so there a failed
+        /// write still reports success; import returns it.
         /// </summary>
         private static bool EncryptStoreUserSettings(byte[] content, string filename)
         {
@@ -1009,17 +1009,8 @@ namespace DorreTia.Utility
                         // For saving with minimum space usage, do not use "Indent".
                         // Indent will generate and insert many "space" and "\n".
                         byte[] outputB1 = UTF8Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(settings));
-                        uint cscstart = DDMSettings.calCheckSum(outputB1, outputB1.Length);
-
-                        byte[] tmpWholeByte = new byte[outputB1.Length + 4];
-                        Buffer.BlockCopy(outputB1, 0, tmpWholeByte, 0, outputB1.Length);
-                        // BitConverter uses the machine's byte order, which is little-endian on
-                        // the usual platforms. For example, a checksum of 0x01020304 is stored as
-                        // the bytes 04 03 02 01.
-                        Buffer.BlockCopy(BitConverter.GetBytes(cscstart), 0, tmpWholeByte, outputB1.Length, 4);
-                        outputB1 = tmpWholeByte;
-
-                        File.WriteAllBytes(filePath, TryCacheLogger.Encrypt(outputB1.Take(outputB1.Length - 4).ToArray()));
+                        if (!EncryptStoreUserSettings(outputB1, filePath))
+                            return false;
                         networkappSettings = settings;
                         return true;
                     }

@@ -596,10 +596,6 @@ namespace DorreTia.Utility
                     if (!MISCLibrary.IsSymbolic(filePath))
                     {
                         byte[] buffResult = Encoding.UTF8.GetBytes(NewtonsoftJson.JsonConvert.SerializeObject(settings));
-                        UInt32 u32CheckSum = DDMSettings.calCheckSum(buffResult, buffResult.Length);
-                        byte[] buffResult1 = new byte[buffResult.Length + 4];
-                        Buffer.BlockCopy(buffResult, 0, buffResult1, 0, buffResult.Length);
-                        Buffer.BlockCopy(BitConverter.GetBytes(u32CheckSum), 0, buffResult1, buffResult.Length, 4);
                         if (!EncryptStoreUserSettings(buffResult, filePath))
                             return false;
                         networkuserSettings = settings;
