@@ -40,6 +40,8 @@ namespace BRANOVIO._0_UX.UIComponent
             // that removal the static events keep closed windows reachable.
             MainMenu.onDelegate += onChhildTask;
             ClassMessageBroker.UIEvent += UIEvent;
+            Loaded += Window_Loaded;
+            Closed += Window_Closed;
         }
 
         void UIEvent(TargetJob job)
