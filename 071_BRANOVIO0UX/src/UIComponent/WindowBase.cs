@@ -49,7 +49,12 @@ namespace BRANOVIO._0_UX.UIComponent
             {
                 // Sets per-monitor-v2 DPI awareness for the whole process; the call only succeeds
                 // if the process has not already chosen an awareness mode.
-                SetProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
+                try
+                {
+                    SetProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
+                }
+                catch (EntryPointNotFoundException)
+                { }
             }
 
             _IMonitorLocationUtils = iMonitorLocationUtils;
@@ -61,6 +66,7 @@ namespace BRANOVIO._0_UX.UIComponent
             DDMExtension.DDMHandler.DDMHandler.GetInstance().RecieveEvent += BasicRecieveEvent;
 
             this.Closing += WindowBase_Closing;
+            this.Closed += Window_Closed;
 
             // 인스턴스 생성 후 타이머를 설정
             _resizeTimer = new System.Threading.Timer(ResetResizePending, null, Timeout.Infinite, Timeout.Infinite);
