@@ -304,7 +304,8 @@ namespace BRANOVIO._0_UX.ViewPage
             {
                 blockHandlers = true;
                 tsAlwaysInExtendMode.Toggled -= ts_Toggled;
-                tsAlwaysInExtendMode.IsOn = setting.displayAlwaysInExtendMode;
+                if (setting != null)
+                    tsAlwaysInExtendMode.IsOn = setting.displayAlwaysInExtendMode;
                 tsAlwaysInExtendMode.Toggled += ts_Toggled;
                 blockHandlers = false;
             }));
