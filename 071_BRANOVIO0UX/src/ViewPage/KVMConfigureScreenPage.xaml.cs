@@ -402,9 +402,11 @@ namespace BRANOVIO._0_UX.ViewPage
         }
         private void LvPBP_GotFocus(object sender, RoutedEventArgs e)
         {
-            // The focused element is treated as a ListViewItem whose Content is a mode. This is
+            // Only focus landing on a ListViewItem, whose Content is a mode, is handled. This is
             // how focus moving into a row feeds the selection tracking.
-            PIPPBPStructure sSelectedItem = (PIPPBPStructure)((ListViewItem)e.OriginalSource).Content;
+            ListViewItem focusedItem = e.OriginalSource as ListViewItem;
+            if (focusedItem == null) return;
+            PIPPBPStructure sSelectedItem = (PIPPBPStructure)focusedItem.Content;
             UpdatePBPListTabSelectedItem(sender, sSelectedItem);
         }
         private void onLVSelectionChanged(object sender, SelectionChangedEventArgs e)
