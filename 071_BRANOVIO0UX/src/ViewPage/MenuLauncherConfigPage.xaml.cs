@@ -299,7 +299,12 @@ namespace BRANOVIO._0_UX.ViewPage
 			//------get current menu func idx
 			for (int i = 0; i < MonitorCategoryTable.totalFuncs.Length; i++)
 			{
-				if (LanguageLibrary.FindResourceString(MonitorCategoryTable.totalFuncs[i]) == sComboBoxSelectedItem)
+				string sItemName = MonitorCategoryTable.totalFuncs[i];
+				if (MonitorCategoryTable.IsUPSeries(sModelName) && sItemName == "lbBrightnessAndContrast")
+				{
+					sItemName = "lbLuminance";
+				}
+				if (LanguageLibrary.FindResourceString(sItemName) == sComboBoxSelectedItem)
 				{
 					iSelectedItemIdx = i;
 					break;
@@ -367,6 +372,8 @@ namespace BRANOVIO._0_UX.ViewPage
 					{
 						stpFunctionConfig.Children.Remove(grid);
 						MenuOrderSetting.MenuFuncOrder.RemoveAt(iClickedGridIndex);
+						MenuOrderSetting.SavePreference();
+						InitSpInput();
 						break;
 					}
 				}
