@@ -231,10 +231,12 @@ namespace BRANOVIO._0_UX.ViewPage.NetworkKVM
                     // The retry sends no PIN and is never in resume mode. If the device is
                     // reported awake and redundant, a new PIN page is opened for the same address.
                     var newFlag = await ConnectIp(IpToConnect, null, false);
+                    if (newFlag == DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult.Success)
+                        Connected?.Invoke(this, null);
                     if (newFlag == DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult.ErrorDeviceRedundancyAlreadyExistsAwake)
                     {
 
-                        ConnectWithPinCode(IpToConnect, null);
+                        ConnectWithPinCode(IpToConnect, Connected);
                     }
                     Close();
                 }));
