@@ -375,11 +375,11 @@ namespace BRANOVIO._0_UX.ViewPage
                 if (focusControl is System.Windows.Controls.Button)
                 {
                     System.Windows.Controls.Button btn = focusControl as System.Windows.Controls.Button;
-                    // Compares the button text with "Yes"/"No"; a localized caption matches
-                    // neither and leaves Result as it was.
-                    if (btn.Content.ToString() == "Yes")
+                    // Compares the focused button with btnYes/btnNo; any other button
+                    // leaves Result as it was.
+                    if (btn == btnYes)
                     { Result = MyResult.Yes; }
-                    else if (btn.Content.ToString() == "No")
+                    else if (btn == btnNo)
                     { Result = MyResult.No; }
                 }
                 else
