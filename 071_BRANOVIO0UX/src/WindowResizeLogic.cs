@@ -26,9 +26,8 @@ public class WindowResizeLogic
 		int initUIWW = UISetting.MainUIWidth;
 		int initUIHH = UISetting.MainUIHeight;
 		float _scaleDPI = scaleDPI;
-		// At exactly 1.0 DPI no fit check is done, so a work area smaller than the design size
-		// still returns 1.
-		if (scaleDPI == 1.0f)
+		// At exactly 1.0 DPI a work area that holds the design size returns 1 directly.
+		if (scaleDPI == 1.0f && Monitor_WH.X >= initUIWW && Monitor_WH.Y >= initUIHH)
 		{
 			return 1f;
 		}
