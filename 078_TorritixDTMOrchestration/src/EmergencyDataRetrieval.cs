@@ -177,6 +177,9 @@ internal class EmergencyDataRetrieval
     {
         ct.ThrowIfCancellationRequested();
 
+        _finalResultSet.Clear();
+        _transmissionDataCollections.Clear();
+
         await CancelPendingTransmissionsAsync(dailyBundleTransmissions, ct).ConfigureAwait(false);
 
         var validAndIncompletedDailyBundleTransmissions = await RetrieveValidAndMissingTransmissionsAsync(loopbackDays, dailyBundleTransmissions, ct).ConfigureAwait(false);
@@ -361,8 +364,7 @@ internal class EmergencyDataRetrieval
         // Add failed transmissions (Nightly report not available)
         _finalResultSet.AddRange(GetDailyBundleTransmissionDetailsForMissingBundles());
 
-        // Newest day first. _finalResultSet is never cleared, so a second run on the same instance
-        // also returns the earlier results.
+        // Newest day first. _finalResultSet is cleared at the start of each run.
         return _finalResultSet.OrderByDescending(x => x.LocalDate).ToList().AsReadOnly();
     }
 
@@ -431,16 +433,15 @@ internal class EmergencyDataRetrieval
             _currentWorkflowCompletion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             var tempWorkflowId = await _workflowManager.CreateWorkflowAsync(_clientAppId, _clientInformation, missingDayWorkflowInfo.WorkflowJson, ct).ConfigureAwait(false);
             _currentWorkflowId = tempWorkflowId;
-            await _workflowManager.SubscribeForNotificationAsync(_clientAppId, _currentWorkflowId, ct).ConfigureAwait(false);
-            await _workflowManager.StartWorkflowAsync(_clientAppId, _currentWorkflowId, ct).ConfigureAwait(false);
 
-            // The mapping is added after StartWorkflowAsync returns, so a final status that
-            // arrives before this line finds no date and is recorded as a failure for the default
-            // date.
+            // The mapping is added before the workflow starts, so any final status finds its date.
             if (!_workflowIdMapping.TryAdd(_currentWorkflowId, date))
             {
                 _dtpLog.Warning($"Workflow ID {_currentWorkflowId} is already mapped.");
             }
+
+            await _workflowManager.SubscribeForNotificationAsync(_clientAppId, _currentWorkflowId, ct).ConfigureAwait(false);
+            await _workflowManager.StartWorkflowAsync(_clientAppId, _currentWorkflowId, ct).ConfigureAwait(false);
 
             _dtpLog.Info("Waiting for signal of workflow completion");
             await _currentWorkflowCompletion.Task.WaitAsync(ct).ConfigureAwait(false);
@@ -585,8 +586,8 @@ internal class EmergencyDataRetrieval
                                                               .ToDictionary(g => g.Key, _ => _allBundleTypes);
 
         // Today is always added, so a partial-day workflow runs on every call even when every past
-        // day succeeded; Add throws if an incomplete transmission is already dated today.
-        failedBundleTypesPerDate.Add(Today, _allBundleTypes);
+        // day succeeded, including when an incomplete transmission is already dated today.
+        failedBundleTypesPerDate[Today] = _allBundleTypes;
         return failedBundleTypesPerDate;
     }
     private IEnumerable<System.DateOnly> GetDatesWithNoRecords(HashSet<System.DateOnly> targetDates, IEnumerable<DailyBundleTransmissions> availableDailyBundleTransmissions)
