@@ -401,7 +401,7 @@ public class Executor : DebugExProperty
     private bool _isEnabledTransmissionStatusLog;
     private void EnableTransmissionStatusLog()
     {
-        if (_isEnabledTransmissionStatusLog)
+        if (_isEnabledTransmissionStatusLog || _transmissionExecutor is null)
         {
             return;
         }
