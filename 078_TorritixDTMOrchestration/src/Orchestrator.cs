@@ -99,7 +99,7 @@ public class Orchestrator : IAgentPlugin, IOrchestrator, IInitializationNotifica
     private IMarshalableDisposable? _suspendResumeEventObserver;
     private Task? _suspendedResumeEventRescheduledTask;
     private Scheduler? _schedulerWrapper;
-    private bool _isSchedulerRunning;
+    private volatile bool _isSchedulerRunning;
 
     /// <summary>
     /// This is used by Plugin-Host. Best not change the signature.
@@ -189,8 +189,8 @@ public class Orchestrator : IAgentPlugin, IOrchestrator, IInitializationNotifica
 
             var isAvailable = await _executor.IsAvailableAsync().ConfigureAwait(false);
             // Both the executor availability and the scheduler running condition must hold before
-            // startup is signalled; a notification that arrives while the scheduler is not yet
-            // running is dropped.
+            // startup is signalled; when the scheduler is not yet running, its running condition
+            // signals it later.
             if (isAvailable && _isSchedulerRunning)
             {
                 _notificationSupport.SignalInitialization();
@@ -238,9 +238,15 @@ public class Orchestrator : IAgentPlugin, IOrchestrator, IInitializationNotifica
                 if (frameworkPluginCondition is IScheduler)
                 {
                     // Only the scheduler's condition updates this flag; it is written from
-                    // condition callbacks without synchronization and read in
-                    // InitializationStateNotificationRaised.
+                    // condition callbacks and read in InitializationStateNotificationRaised.
                     _isSchedulerRunning = c is PluginRunningCondition;
+
+                    if (_isSchedulerRunning
+                        && await _executor.IsTransmissionExecutorAvailableAsync().ConfigureAwait(false)
+                        && await _executor.IsAvailableAsync().ConfigureAwait(false))
+                    {
+                        _notificationSupport.SignalInitialization();
+                    }
                 }
             }
             catch (Exception ex)
@@ -443,11 +449,10 @@ public class Orchestrator : IAgentPlugin, IOrchestrator, IInitializationNotifica
                     })
                     .Select(dataItem => (dataItem.SerializedBlob).Deserialize<SuspendResumeEvent>()).FirstOrDefault();
 
-                // our prior action is rescheduled but if the previous action finished or
-                // if the previous action was never rescheduled but didnt finish then its ok to unsubscribe and return
+                // A sleep event keeps the subscription so that the following resume events still arrive.
                 if (suspendResumeEvent != null)
                 {
-                    _suspendResumeEventObserver?.Dispose();
+                    _log?.Debug("Sleep event received.");
                 }
 
                 // Only the first item of the batch decides whether this is a resume; a batch whose
