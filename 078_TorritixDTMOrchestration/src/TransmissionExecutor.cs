@@ -337,16 +337,27 @@ namespace Torritix.DTM.Orchestration
         public async Task<bool> RegisterAsync(ClientAppId clientAppId, CancellationToken ct)
         {
             // The id is stored before the remote registration is attempted. If
-            // RequestHandler.RegisterAsync returns false or throws, RegisteredAppId stays set, and
-            // later calls return false until UnregisterAsync clears it.
+            // RequestHandler.RegisterAsync returns false or throws, RegisteredAppId is cleared
+            // again.
             if (RegisteredAppId is null)
             {
                 RegisteredAppId = clientAppId;
-                if (await RequestHandler.RegisterAsync(clientAppId, ct).ConfigureAwait(false))
+                bool registered;
+                try
+                {
+                    registered = await RequestHandler.RegisterAsync(clientAppId, ct).ConfigureAwait(false);
+                }
+                catch
+                {
+                    RegisteredAppId = null;
+                    throw;
+                }
+                if (registered)
                 {
                     await RequestHandler.RegisterObserverAsync(clientAppId, new TransmissionStateObserver(this), ct).ConfigureAwait(false);
                     return true;
                 }
+                RegisteredAppId = null;
             }
 
             return false;
