@@ -55,7 +55,7 @@ public class AboutPlugin : IConsoleTakeoverPagePlugin, IConsolePluginSupportsAct
     private readonly IConsole _console;
     private readonly string _applicationName;
 
-    private bool _isConfigured = false;
+    private static bool _isConfigured = false;
     public string HeaderText { get; }
 
     public Type PageType { get { return typeof(AboutView); } }
