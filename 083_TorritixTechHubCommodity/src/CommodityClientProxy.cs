@@ -68,6 +68,10 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
     /// ids.
     /// </summary>
     private readonly Dictionary<CommodityEventSubscriptionId, (string EventName, CommodityObserver Observer)> _observers = new ();
+    /// <summary>
+    /// The caller's delegate for each subscription id, kept next to _observers under the same guard.
+    /// </summary>
+    private readonly Dictionary<CommodityEventSubscriptionId, Delegate?> _handlers = new ();
     
     private readonly string InterfaceName = typeof(T).Name;
     
@@ -86,6 +90,13 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
         }
 
         GetAndSetMembersToInterface(type);
+        foreach (var inheritedType in type.GetInterfaces())
+        {
+            if (!inheritedType.IsAssignableFrom(typeof(ICommodity)))
+            {
+                GetAndSetMembersToInterface(inheritedType);
+            }
+        }
 
         return;
 
@@ -344,6 +355,7 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
             using (_observersAccess.DisposableWait(CancellationToken.None))
             {
                 _ = _observers.TryAdd(subscriptionId, (member.Name, observer));
+                _ = _handlers.TryAdd(subscriptionId, eventHandler);
             }
 
             return null;
@@ -358,10 +370,11 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
 
             try
             {
-                // Matches by event name only, not by handler, so the oldest subscription to that
-                // event is removed whatever delegate is passed. With no subscription, First throws
-                // and the catch reports a DtpException.
-                var subscriptionId = _observers.First(o=> o.Value.EventName == member.Name).Key;
+                // Matches by event name and by handler, so the subscription made with the passed
+                // delegate is removed. With no matching subscription, First throws and the catch
+                // reports a DtpException.
+                var subscriptionId = _observers.First(o=> o.Value.EventName == member.Name
+                    && Equals(_handlers.GetValueOrDefault(o.Key), args[0])).Key;
 
                 RequestHandler
                     .UnsubscribeAsync(ClientAppId, CommodityInterfaceId, ItemId, subscriptionId, CancellationToken)
@@ -370,6 +383,7 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
                 using (_observersAccess.DisposableWait(CancellationToken.None))
                 {
                     _ = _observers.Remove(subscriptionId);
+                    _ = _handlers.Remove(subscriptionId);
                 }
 
                 return null;
