@@ -41,7 +41,7 @@ namespace NGA.ThickClient.PreferencesPlugin
     /// <summary>
     /// Is our services configured
     /// </summary>
-    private bool _isConfigured;
+    private static bool _isConfigured;
 
     /// <summary>
     /// Client framework logger

@@ -50,7 +50,7 @@ namespace NGA.ThickClient.PreferencesPlugin
     /// <summary>
     /// Is our services configured
     /// </summary>
-    private bool _isConfigured;
+    private static bool _isConfigured;
 
     /// <summary>
     /// Is disposed
