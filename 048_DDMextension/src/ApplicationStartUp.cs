@@ -107,7 +107,15 @@ namespace DDMExtension
             // Per-monitor V2 DPI awareness makes window rectangles and working areas come back in
             // physical pixels per monitor. The later monitor-location checks compare against those
             // values.
-            if (Environment.OSVersion.Version.Major >= 6) SetProcessDpiAwarenessContext(new IntPtr(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2));
+            if (Environment.OSVersion.Version.Major >= 6)
+            {
+                try
+                {
+                    SetProcessDpiAwarenessContext(new IntPtr(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2));
+                }
+                catch (EntryPointNotFoundException)
+                { }
+            }
             KeyboardTimer.Tick += new EventHandler(CheckKeyboardState);
             KeyboardTimer.Interval = 1000; // in miliseconds
             // Reading this.Handle creates the window handle if it does not exist yet. Lid open and

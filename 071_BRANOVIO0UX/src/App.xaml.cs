@@ -60,7 +60,12 @@ namespace BRANOVIO._0_UX
             bool isWin7 = System.Environment.OSVersion.Version.Major < 6;
             if (!isWin7)
             {
-                SetProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
+                try
+                {
+                    SetProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
+                }
+                catch (EntryPointNotFoundException)
+                { }
             }
             //check ProgramData folder.
             ProgramDataHandler.CheckPth();

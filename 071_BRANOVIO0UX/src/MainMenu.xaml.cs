@@ -107,7 +107,12 @@ namespace BRANOVIO._0_UX
             {
                 // Per-monitor-v2 awareness is set before InitializeComponent and before the handle
                 // is created, because it must be in effect before the first window exists.
-                SetProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
+                try
+                {
+                    SetProcessDpiAwarenessContext(DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
+                }
+                catch (EntryPointNotFoundException)
+                { }
 
                 ///  Handling DPI change will require re-design of the UI layout or resizing UI and that could take long time
             }
