@@ -80,6 +80,21 @@ public class OrchestratorTests
     }
 
     [Fact]
+    public async Task EmergencyRetrievalRunsWhenTodayAlreadyHasAFailedBundle()
+    {
+        using var agent = new PipelineAgent(Pipeline);
+        // A failed bundle dated today's midnight, which the run's range still takes in.
+        await agent.Plugin<IDataManager>().CreateBundleTransmissionRecordAsync(new BundleTransmissionRecord(GuidIdentifier<TransmissionId>.New(),
+            GuidIdentifier<BundleId>.New(), BundleType.CollectionsAndAnalysesResults, new DateTimeOffset(DateTime.Today),
+            (int)TransmissionExecutor.SchemaId.DTMStandardBundleId, NonTransmissionReasonKind.Failed), CancellationToken.None);
+
+        var days = await agent.Plugin<IOrchestrator>().RunEmergencyDataRetrievalAsync(2, CancellationToken.None);
+
+        Assert.Single(days, d => d.LocalDate.Date == DateTime.Today);
+        Assert.Equal(2, days.Count(d => d.LocalDate.Date < DateTime.Today));
+    }
+
+    [Fact]
     public void UploadIsRefusedWhenTheOrchestratorsSignatureDoesNotVerify()
     {
         // The build here is not signed, so its Authenticode signature does not verify.
