@@ -139,6 +139,28 @@ public class CommodityPluginTests(DeviceServiceFixture fixture)
         Assert.True(Await(reported));
     }
 
+    /// <summary>
+    /// Of two handlers of one event, removing the second leaves the first one receiving.
+    /// </summary>
+    [Fact]
+    public void Removing_the_second_handler_of_an_event_keeps_the_first_one_receiving()
+    {
+        var commodity = fixture.AddAndFind<IAirAudioCommodity>("TorritixPeripheral.AirAudio", () =>
+            fixture.AddDevice(DeviceType.PhysicalBluetoothAudio, DeviceType.SoftwareAirAudioAltadOohma, DeviceInterfaceType.Software, "Made-up earbuds with two listeners"));
+        var first = new TaskCompletionSource<bool>();
+        var second = new TaskCompletionSource<bool>();
+        EventHandler<MicNoiseCancellationChangedArgs> a = (_, e) => first.TrySetResult(e.MicNoiseCancellation);
+        EventHandler<MicNoiseCancellationChangedArgs> b = (_, e) => second.TrySetResult(e.MicNoiseCancellation);
+        commodity.MicNoiseCancellationChanged += a;
+        commodity.MicNoiseCancellationChanged += b;
+
+        commodity.MicNoiseCancellationChanged -= b;
+        commodity.MicNoiseCancellation = true;
+
+        Assert.True(first.Task.Wait(TimeSpan.FromSeconds(20)), "the first handler no longer receives the event");
+        Assert.False(second.Task.IsCompleted);
+    }
+
     [Fact]
     public void A_receiver_that_the_service_removes_is_reported_gone_and_its_item_refused()
     {
