@@ -300,13 +300,13 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
         {
             if (this.ReconnectAndDisconnectTask == null || this.ReconnectAndDisconnectTask.IsCompleted)
             {
-                ReconnectAndDisconnectTask = new Task(() =>
+                // One reconnect attempt. A client that needs a PIN is reconnected by address; an
+                // address that does not parse ends the attempt silently.
+                DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult ReconnectOrAskPin(bool joinAnyway)
                 {
                     _connectHelper.Notified += ReconnectNotified;
-                    DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult ret = _connectHelper.Reconnect(_client.Id, true, false);
+                    DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult ret = _connectHelper.Reconnect(_client.Id, true, joinAnyway);
                     _connectHelper.Notified -= ReconnectNotified;
-                    // A client that needs a PIN is reconnected by address; an address that does
-                    // not parse ends the attempt silently.
                     if (ret == DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult.PasswordRequired)
                     {
                         try
@@ -320,7 +320,12 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
 
                         }
                     }
-                    else if (ret == DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult.ErrorDeviceAlreadyInCluster)
+                    return ret;
+                }
+
+                ReconnectAndDisconnectTask = new Task(() =>
+                {
+                    if (ReconnectOrAskPin(false) == DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult.ErrorDeviceAlreadyInCluster)
                     {
                         // The cluster question needs the UI thread; on Yes the reconnect is
                         // repeated with the last flag set to true.
@@ -336,25 +341,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                                 dislog2.CloseDialog();
                                 return;
                             }
-                            await Task.Run(() =>
-                            {
-                                _connectHelper.Notified += ReconnectNotified;
-                                DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult retCode = _connectHelper.Reconnect(_client.Id, true, true);
-                                _connectHelper.Notified -= ReconnectNotified;
-                                if (retCode == DDMextension.SeamlessKVM.SKvmConnectHelper.ConnectResult.PasswordRequired)
-                                {
-                                    try
-                                    {
-                                        string[] s = _client.Ip.Split(":");
-                                        IPAddress ipAddress = IPAddress.Parse(s[0]);
-                                        ReconnectWithPinCode(ipAddress, _client.Name, _client.Id);
-                                    }
-                                    catch
-                                    {
-
-                                    }
-                                }
-                            });
+                            await Task.Run(() => ReconnectOrAskPin(true));
                         }));
                     }
                 });
