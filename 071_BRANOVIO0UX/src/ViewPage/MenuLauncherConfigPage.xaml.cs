@@ -279,14 +279,9 @@ namespace BRANOVIO._0_UX.ViewPage
 
 						// MenuFuncOrder still holds this row's old value here, so the other row
 						// receives the function being replaced.
-						string sFuncName = MonitorCategoryTable.totalFuncs[MenuOrderSetting.MenuFuncOrder[iComboBoxIndexTag]];
 						// UP series models show brightness and contrast under the luminance label,
-						// so that resource name is used for matching text.
-						if (MonitorCategoryTable.IsUPSeries(sModelName) && sFuncName == "lbBrightnessAndContrast")
-						{
-							sFuncName = "lbLuminance";
-						}
-						string localStr = LanguageLibrary.FindResourceString(sFuncName);
+						// and the row's text is matched by that label.
+						string localStr = MenuLauncherConfigGrid.FuncName(sModelName, MonitorCategoryTable.totalFuncs[MenuOrderSetting.MenuFuncOrder[iComboBoxIndexTag]]);
 						grid.SetFuncItem(localStr);
 
 						grid.cbFunctionItem.SelectionChanged += cbFunctionItem_SelectionChanged;
@@ -299,12 +294,7 @@ namespace BRANOVIO._0_UX.ViewPage
 			//------get current menu func idx
 			for (int i = 0; i < MonitorCategoryTable.totalFuncs.Length; i++)
 			{
-				string sItemName = MonitorCategoryTable.totalFuncs[i];
-				if (MonitorCategoryTable.IsUPSeries(sModelName) && sItemName == "lbBrightnessAndContrast")
-				{
-					sItemName = "lbLuminance";
-				}
-				if (LanguageLibrary.FindResourceString(sItemName) == sComboBoxSelectedItem)
+				if (MenuLauncherConfigGrid.FuncName(sModelName, MonitorCategoryTable.totalFuncs[i]) == sComboBoxSelectedItem)
 				{
 					iSelectedItemIdx = i;
 					break;

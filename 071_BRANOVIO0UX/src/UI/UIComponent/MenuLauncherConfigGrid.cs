@@ -48,7 +48,11 @@ namespace BRANOVIO._0_UX.UI.UIComponent
             }
         }
 
-        private static string FuncName(string modelName, string funcName)
+        /// <summary>
+        /// The text a function is shown under; UP series models show brightness and contrast
+        /// under the luminance label.
+        /// </summary>
+        internal static string FuncName(string modelName, string funcName)
         {
             if (MonitorCategoryTable.IsUPSeries(modelName) && funcName == "lbBrightnessAndContrast")
                 funcName = "lbLuminance";
