@@ -64,14 +64,10 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
     /// </summary>
     private readonly SemaphoreSlim _observersAccess = new (1, 1);
     /// <summary>
-    /// One entry per service subscription, so the same event can appear under several subscription
-    /// ids.
+    /// One entry per service subscription, with the caller's delegate, so the same event can appear
+    /// under several subscription ids.
     /// </summary>
-    private readonly Dictionary<CommodityEventSubscriptionId, (string EventName, CommodityObserver Observer)> _observers = new ();
-    /// <summary>
-    /// The caller's delegate for each subscription id, kept next to _observers under the same guard.
-    /// </summary>
-    private readonly Dictionary<CommodityEventSubscriptionId, Delegate?> _handlers = new ();
+    private readonly Dictionary<CommodityEventSubscriptionId, (string EventName, CommodityObserver Observer, Delegate? Handler)> _observers = new ();
     
     private readonly string InterfaceName = typeof(T).Name;
     
@@ -354,8 +350,7 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
                 
             using (_observersAccess.DisposableWait(CancellationToken.None))
             {
-                _ = _observers.TryAdd(subscriptionId, (member.Name, observer));
-                _ = _handlers.TryAdd(subscriptionId, eventHandler);
+                _ = _observers.TryAdd(subscriptionId, (member.Name, observer, eventHandler));
             }
 
             return null;
@@ -374,7 +369,7 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
                 // delegate is removed. With no matching subscription, First throws and the catch
                 // reports a DtpException.
                 var subscriptionId = _observers.First(o=> o.Value.EventName == member.Name
-                    && Equals(_handlers.GetValueOrDefault(o.Key), args[0])).Key;
+                    && Equals(o.Value.Handler, args[0])).Key;
 
                 RequestHandler
                     .UnsubscribeAsync(ClientAppId, CommodityInterfaceId, ItemId, subscriptionId, CancellationToken)
@@ -383,7 +378,6 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
                 using (_observersAccess.DisposableWait(CancellationToken.None))
                 {
                     _ = _observers.Remove(subscriptionId);
-                    _ = _handlers.Remove(subscriptionId);
                 }
 
                 return null;
