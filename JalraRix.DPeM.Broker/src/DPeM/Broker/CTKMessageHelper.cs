@@ -64,22 +64,22 @@ namespace JalraRix.DPeM.Broker
         }
 
         /// <summary>
-        /// arg2 is the setting name and arg3 its new value as text; arg1 is only logged.
+        /// key is the setting name and value its new value as text; isGlobal is only logged.
         /// </summary>
-        private void OnVolatileSettingsChanged(bool arg1, string arg2, string arg3)
+        private void OnVolatileSettingsChanged(bool isGlobal, string key, string value)
         {
             // After Dispose, notifications still arrive but are dropped.
             if (_disposed)
                 return;
             
-            Logger.LogInformation($"Enter arg1: {arg1}, arg2: {arg2}, arg3: {arg3}");
+            Logger.LogInformation($"Enter arg1: {isGlobal}, arg2: {key}, arg3: {value}");
 
-            switch (arg2)
+            switch (key)
             {
                 case "ZoomSDK_isClientInstalled":
                     // Convert.ToBoolean accepts "True" or "False" in any case, returns false for
                     // null, and throws FormatException on other text.
-                    var isZoomClientInstalled = Convert.ToBoolean(arg3);
+                    var isZoomClientInstalled = Convert.ToBoolean(value);
                     // The event fires only when the value actually differs.
                     if (IsZoomClientInstalled != isZoomClientInstalled)
                     {
@@ -90,7 +90,7 @@ namespace JalraRix.DPeM.Broker
                     break;
 
                 case "ZoomSDK_isVersionSupported":
-                    var isZoomVersionSupported = Convert.ToBoolean(arg3);
+                    var isZoomVersionSupported = Convert.ToBoolean(value);
                     if (IsZoomVersionSupported != isZoomVersionSupported)
                     {
                         IsZoomVersionSupported = isZoomVersionSupported;
@@ -100,7 +100,7 @@ namespace JalraRix.DPeM.Broker
                     break;
 
                 case "ZoomSDK_isCallbacksRegistered":
-                    var isZoomCallbacksRegistered = Convert.ToBoolean(arg3);
+                    var isZoomCallbacksRegistered = Convert.ToBoolean(value);
                     if (IsZoomCallbacksRegistered != isZoomCallbacksRegistered)
                     {
                         IsZoomCallbacksRegistered = isZoomCallbacksRegistered;
@@ -110,7 +110,7 @@ namespace JalraRix.DPeM.Broker
                     break;
 
                 case "ZoomSDK_isMultipleCallsDetected":
-                    // Reads the stored value back instead of parsing arg3, and raises the event on
+                    // Reads the stored value back instead of parsing value, and raises the event on
                     // every notification without comparing to the previous value.
                     var isZoomMultipleCallsDetected = _settingsManager.GetVolatileSetting<bool>(false, "ZoomSDK_isMultipleCallsDetected",false);
                     IsZoomMultipleCallsDetected = isZoomMultipleCallsDetected;
@@ -138,7 +138,7 @@ namespace JalraRix.DPeM.Broker
                     break;
 
                 default:
-                    Logger.LogInformation("Unhandled setting change: " + arg2);
+                    Logger.LogInformation("Unhandled setting change: " + key);
                     // Returning here skips UpdateCTKflag, so unrelated settings never raise
                     // CollaborationMsgChanged.
                     return;

@@ -149,7 +149,7 @@ namespace JalraRix.DPeM.Broker
  			Logger.LogDebug("Exit");
         }
 
-        private void OnVolatileSettingsChanged(bool arg1, string setting, string value)
+        private void OnVolatileSettingsChanged(bool isGlobal, string setting, string value)
         {
             // Only this key triggers renaming, and the new value is used as the GeoID.
             if (setting == "GeoID_ForUltraSharpDeviceNames")

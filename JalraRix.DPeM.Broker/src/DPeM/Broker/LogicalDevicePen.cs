@@ -107,9 +107,9 @@ namespace JalraRix.DPeM.Broker
             Logger.LogDebug("Exit");
         }
 
-        private void OnVolatileSettingsChanged(bool arg1, string arg2, string arg3)
+        private void OnVolatileSettingsChanged(bool isGlobal, string key, string value)
         {
-            Logger.LogInformation($"Enter parameters: {arg1}, {arg2}, {arg3}");
+            Logger.LogInformation($"Enter parameters: {isGlobal}, {key}, {value}");
 
             // After disposal, incoming notifications are ignored so no events reach subscribers of
             // a torn-down device.
@@ -121,103 +121,103 @@ namespace JalraRix.DPeM.Broker
             // Keys arrive from the service with a "Helper" prefix, while setters write keys with
             // an "App" prefix. A change made through a setter therefore only shows up locally when
             // the service echoes it back under the matching Helper key.
-            if (arg2 is "HelperWacomISDTipSensitivitySettingChanged")
+            if (key is "HelperWacomISDTipSensitivitySettingChanged")
             {
                 // Convert.ToInt32 throws FormatException when the text is not a number, and the
                 // exception leaves this handler.
-                int newValue = Convert.ToInt32(arg3);
+                int newValue = Convert.ToInt32(value);
                 if (newValue != _tipSensitivity)
                 {
                     _tipSensitivity = newValue;
                     PenSettingChanged?.Invoke(this, nameof(TipSensitivity));
                 }
             }
-            else if (arg2 is "HelperWacomISDTipSensitivityAllowedValuesChanged")
+            else if (key is "HelperWacomISDTipSensitivityAllowedValuesChanged")
             {
                 // List and action payloads arrive as text and are stored as their UTF-8 bytes, the
                 // same form the setters turn back into text.
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _tipSensitivityValues)
                 {
                     _tipSensitivityValues = newValue;
                     PenSettingChanged?.Invoke(this, nameof(TipSensitivityValues));
                 }
             }
-            else if (arg2 is "HelperWacomISDTiltSensitivitySettingChanged")
+            else if (key is "HelperWacomISDTiltSensitivitySettingChanged")
             {
-                int newValue = Convert.ToInt32(arg3);
+                int newValue = Convert.ToInt32(value);
                 if (newValue != _tiltSensitivity)
                 {
                     _tiltSensitivity = newValue;
                     PenSettingChanged?.Invoke(this, nameof(TiltSensitivity));
                 }
             }
-            else if (arg2 is "HelperWacomISDTiltSensitivityAllowedValuesChanged")
+            else if (key is "HelperWacomISDTiltSensitivityAllowedValuesChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _tiltSensitivityValues)
                 {
                     _tiltSensitivityValues = newValue;
                     PenSettingChanged?.Invoke(this, nameof(TiltSensitivityValues));
                 }
             }
-            else if (arg2 is "HelperWacomISDEraserSinglePressSettingChanged")
+            else if (key is "HelperWacomISDEraserSinglePressSettingChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _eraserSinglePressSetting)
                 {
                     _eraserSinglePressSetting = newValue;
                     PenSettingChanged?.Invoke(this, nameof(EraserSinglePressSetting));
                 }
             }
-            else if (arg2 is "HelperWacomISDEraserSinglePressAllowedValuesChanged")
+            else if (key is "HelperWacomISDEraserSinglePressAllowedValuesChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _eraserSinglePressValues)
                 {
                     _eraserSinglePressValues = newValue;
                     PenSettingChanged?.Invoke(this, nameof(EraserSinglePressValues));
                 }
             }
-            else if (arg2 is "HelperWacomISDEraserDoublePressSettingChanged")
+            else if (key is "HelperWacomISDEraserDoublePressSettingChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _eraserDoublePressSetting)
                 {
                     _eraserDoublePressSetting = newValue;
                     PenSettingChanged?.Invoke(this, nameof(EraserDoublePressSetting));
                 }
             }
-            else if (arg2 is "HelperWacomISDEraserDoublePressAllowedValuesChanged")
+            else if (key is "HelperWacomISDEraserDoublePressAllowedValuesChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _eraserDoublePressValues)
                 {
                     _eraserDoublePressValues = newValue;
                     PenSettingChanged?.Invoke(this, nameof(EraserDoublePressValues));
                 }
             }
-            else if (arg2 is "HelperWacomISDEraserLongPressSettingChanged")
+            else if (key is "HelperWacomISDEraserLongPressSettingChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _eraserLongPressSetting)
                 {
                     _eraserLongPressSetting = newValue;
                     PenSettingChanged?.Invoke(this, nameof(EraserLongPressSetting));
                 }
             }
-            else if (arg2 is "HelperWacomISDEraserLongPressAllowedValuesChanged")
+            else if (key is "HelperWacomISDEraserLongPressAllowedValuesChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _eraserLongPressValues)
                 {
                     _eraserLongPressValues = newValue;
                     PenSettingChanged?.Invoke(this, nameof(EraserLongPressValues));
                 }
             }
-            else if (arg2 is "HelperWacomISDSideTopSwitchSinglePressSettingChanged")
+            else if (key is "HelperWacomISDSideTopSwitchSinglePressSettingChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _sideTopSwitchSinglePressSetting)
                 {
                     _sideTopSwitchSinglePressSetting = newValue;
@@ -234,9 +234,9 @@ namespace JalraRix.DPeM.Broker
                     }
                 }
             }
-            else if (arg2 is "HelperWacomISDSideBottomSwitchSinglePressSettingChanged")
+            else if (key is "HelperWacomISDSideBottomSwitchSinglePressSettingChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _sideBottomSwitchSinglePressSetting)
                 {
                     _sideBottomSwitchSinglePressSetting = newValue;
@@ -252,80 +252,80 @@ namespace JalraRix.DPeM.Broker
                     }
                 }
             }
-            else if (arg2 is "HelperWacomISDSideSwitchSinglePressAllowedValuesChanged")
+            else if (key is "HelperWacomISDSideSwitchSinglePressAllowedValuesChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _sideSwitchSinglePressValues)
                 {
                     _sideSwitchSinglePressValues = newValue;
                     PenSettingChanged?.Invoke(this, nameof(SideSwitchSinglePressValues));
                 }
             }
-            else if (arg2 is "HelperWacomISDMenuSinglePressSettingChanged")
+            else if (key is "HelperWacomISDMenuSinglePressSettingChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _menuSinglePressSetting)
                 {
                     _menuSinglePressSetting = newValue;
                     PenSettingChanged?.Invoke(this, nameof(MenuSinglePressSetting));
                 }
             }
-            else if (arg2 is "HelperWacomISDMenuSinglePressAllowedValuesChanged")
+            else if (key is "HelperWacomISDMenuSinglePressAllowedValuesChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _menuSinglePressValues)
                 {
                     _menuSinglePressValues = newValue;
                     PenSettingChanged?.Invoke(this, nameof(MenuSinglePressValues));
                 }
             }
-            else if (arg2 is "HelperWacomISDdMenuCenterRightClickSettingChanged")
+            else if (key is "HelperWacomISDdMenuCenterRightClickSettingChanged")
             {
                 // Convert.ToBoolean accepts "True" or "False" in any case and throws
                 // FormatException on other text.
-                var newValue = Convert.ToBoolean(arg3);
+                var newValue = Convert.ToBoolean(value);
                 if (newValue != _menuCenterRightClickSetting)
                 {
                     _menuCenterRightClickSetting = newValue;
                     PenSettingChanged?.Invoke(this, nameof(MenuCenterRightClickSetting));
                 }
             }
-            else if (arg2 is "HelperWacomISDLaunchableAppAllowedValuesChanged")
+            else if (key is "HelperWacomISDLaunchableAppAllowedValuesChanged")
             {
-                var newValue = System.Text.Encoding.UTF8.GetBytes(arg3);
+                var newValue = System.Text.Encoding.UTF8.GetBytes(value);
                 if (newValue != _launchableAppValues)
                 {
                     _launchableAppValues = newValue;
                     PenSettingChanged?.Invoke(this, nameof(LaunchableAppValues));
                 }
             }
-            else if (arg2 is "HelperWacomISDKeyCaptureStarted")
+            else if (key is "HelperWacomISDKeyCaptureStarted")
             {
                 // Start and finish are pure signals with no payload. The service decides when a
                 // capture session begins or ends.
                 KeyCaptureStarted?.Invoke(this);
             }
-            else if (arg2 is "HelperWacomISDKeyCaptureDataChanged")
+            else if (key is "HelperWacomISDKeyCaptureDataChanged")
             {
                 // The payload is JSON, and only its keyCaptureData property is kept as text. An
                 // empty or unparsable payload becomes an empty string.
-                var newValue = GetKeyCaptureData(System.Text.Encoding.UTF8.GetBytes(arg3));
+                var newValue = GetKeyCaptureData(System.Text.Encoding.UTF8.GetBytes(value));
                 if (_keyCaptureData != newValue)
                 {
                     _keyCaptureData = newValue;
                     KeyCaptureDataChanged?.Invoke(this, _keyCaptureData);
                 }
             }
-            else if (arg2 is "HelperWacomISDKeyCaptureProgressSettingChanged")
+            else if (key is "HelperWacomISDKeyCaptureProgressSettingChanged")
             {
                 // Progress text is stored as received, without parsing.
-                if (_keyCaptureProgressData != arg3)
+                if (_keyCaptureProgressData != value)
                 {
-                    _keyCaptureProgressData = arg3;
+                    _keyCaptureProgressData = value;
                     KeyCaptureProgressDataChanged?.Invoke(this, _keyCaptureProgressData);
                 }
             }
-            else if (arg2 is "HelperWacomISDKeyCaptureFinished")
+            else if (key is "HelperWacomISDKeyCaptureFinished")
             {
                 KeyCaptureFinished?.Invoke(this);
             }
