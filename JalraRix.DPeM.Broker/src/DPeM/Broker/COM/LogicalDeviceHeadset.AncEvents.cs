@@ -13,16 +13,14 @@ namespace JalraRix.DPeM.Broker.COM
             add
             {
                 // Here we delegate the event subscription to the underlying COM object
-                var comEvent = _comObject as dynamic;
-                comEvent.ancModeChanged += value;
+                _comObject.ancModeChanged += value;
             }
             // Unsubscribing goes through the same dynamic member, so the COM object's
             // ancModeChanged must accept removal of the very delegate instance that was added; a
             // different but equal-looking lambda may not detach.
             remove
             {
-                var comEvent = _comObject as dynamic;
-                comEvent.ancModeChanged -= value;
+                _comObject.ancModeChanged -= value;
             }
         }
 
@@ -31,13 +29,11 @@ namespace JalraRix.DPeM.Broker.COM
             add
             {
                 // Here we delegate the event subscription to the underlying COM object
-                var comEvent = _comObject as dynamic;
-                comEvent.ancGainChanged += value;
+                _comObject.ancGainChanged += value;
             }
             remove
             {
-                var comEvent = _comObject as dynamic;
-                comEvent.ancGainChanged -= value;
+                _comObject.ancGainChanged -= value;
             }
         }
 

@@ -12,14 +12,12 @@ namespace JalraRix.DPeM.Broker.COM
         {
             add
             {
-                dynamic comEvent = _comObject;
                 // Resolved at run time; a missing member throws RuntimeBinderException.
-                comEvent.busyLightChanged += value;
+                _comObject.busyLightChanged += value;
             }
             remove
             {
-                dynamic comEvent = _comObject;
-                comEvent.busyLightChanged -= value;
+                _comObject.busyLightChanged -= value;
             }
         }
 
@@ -27,13 +25,11 @@ namespace JalraRix.DPeM.Broker.COM
         {
             add
             {
-                dynamic comEvent = _comObject;
-                comEvent.voiceGuidanceChanged += value;
+                _comObject.voiceGuidanceChanged += value;
             }
             remove
             {
-                dynamic comEvent = _comObject;
-                comEvent.voiceGuidanceChanged -= value;
+                _comObject.voiceGuidanceChanged -= value;
             }
         }
     }

@@ -13,13 +13,13 @@ internal partial class LogicalDeviceHeadset : ILogicalDeviceHeadset
     {
         // Binding is resolved at run time, so a missing event member fails only when a listener
         // subscribes.
-        add => ((dynamic)_comObject).chargingStatusAndStateRightChanged += value;
-        remove => ((dynamic)_comObject).chargingStatusAndStateRightChanged -= value;
+        add => _comObject.chargingStatusAndStateRightChanged += value;
+        remove => _comObject.chargingStatusAndStateRightChanged -= value;
     }
 
     public event Action<int> ChargingStatusAndStateCaseChanged
     {
-        add => ((dynamic)_comObject).chargingStatusAndStateCaseChanged += value;
-        remove => ((dynamic)_comObject).chargingStatusAndStateCaseChanged -= value;
+        add => _comObject.chargingStatusAndStateCaseChanged += value;
+        remove => _comObject.chargingStatusAndStateCaseChanged -= value;
     }
 }

@@ -8,11 +8,11 @@ namespace JalraRix.DPeM.Broker.COM
         /// Each member binds late through dynamic, so a missing or renamed member fails only at run
         /// time.
         /// </summary>
-        public bool IsGestureControlDirtyRight => ((dynamic)_comObject).isGestureControlDirtyRight;
+        public bool IsGestureControlDirtyRight => _comObject.isGestureControlDirtyRight;
 
-        public void ResetGestureControlActions() => ((dynamic)_comObject).resetGestureControlActions();
-        public void ResetGestureControlActionsLeft() => ((dynamic)_comObject).resetGestureControlActionsLeft();
-        public void ResetGestureControlActionsRight() => ((dynamic)_comObject).resetGestureControlActionsRight();
+        public void ResetGestureControlActions() => _comObject.resetGestureControlActions();
+        public void ResetGestureControlActionsLeft() => _comObject.resetGestureControlActionsLeft();
+        public void ResetGestureControlActionsRight() => _comObject.resetGestureControlActionsRight();
 
         /// <summary>
         /// Subscribing and unsubscribing go straight to the component's serialNumberCaseChanged
@@ -21,14 +21,14 @@ namespace JalraRix.DPeM.Broker.COM
         /// </summary>
         public event Action<string>? SerialNumberCaseChanged
         {
-            add => ((dynamic)_comObject).serialNumberCaseChanged += value;
-            remove => ((dynamic)_comObject).serialNumberCaseChanged -= value;
+            add => _comObject.serialNumberCaseChanged += value;
+            remove => _comObject.serialNumberCaseChanged -= value;
         }
 
         public event Action<uint>? FirmwareVersionCaseChanged
         {
-            add => ((dynamic)_comObject).firmwareVersionCaseChanged += value;
-            remove => ((dynamic)_comObject).firmwareVersionCaseChanged -= value;
+            add => _comObject.firmwareVersionCaseChanged += value;
+            remove => _comObject.firmwareVersionCaseChanged -= value;
         }
     }
 }

@@ -8,10 +8,8 @@ namespace JalraRix.DPeM.Broker.COM
         {
             // Subscription binds late through the dynamic runtime, so a misspelled or missing
             // event name fails only at run time, not at compile time.
-            add{ dynamic obj = this._comObject;
-obj.isGestureControlDirtyChanged += value; }
-            remove{ dynamic obj = this._comObject;
-obj.isGestureControlDirtyChanged -= value; }
+            add{ _comObject.isGestureControlDirtyChanged += value; }
+            remove{ _comObject.isGestureControlDirtyChanged -= value; }
         }
         
         /// <summary>
@@ -20,10 +18,8 @@ obj.isGestureControlDirtyChanged -= value; }
         /// </summary>
         public event Action<bool> IsGestureControlDirtyLeftChanged
         {
-            add{ dynamic obj = this._comObject;
-obj.isGestureControlDirtyLeftChanged += value; }
-            remove{ dynamic obj = this._comObject;
-obj.isGestureControlDirtyLeftChanged -= value; }
+            add{ _comObject.isGestureControlDirtyLeftChanged += value; }
+            remove{ _comObject.isGestureControlDirtyLeftChanged -= value; }
         }
     }
 }

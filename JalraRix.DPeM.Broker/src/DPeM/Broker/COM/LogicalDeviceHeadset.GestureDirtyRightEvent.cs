@@ -13,13 +13,11 @@ namespace JalraRix.DPeM.Broker.COM
             {
                 // Going through dynamic lets the runtime binder resolve the COM event by name at
                 // call time, so a missing member only fails when subscribing.
-                dynamic comObject = _comObject;
-                comObject.isGestureControlDirtyRightChanged += value;
+                _comObject.isGestureControlDirtyRightChanged += value;
             }
             remove
             {
-                dynamic comObject = _comObject;
-                comObject.isGestureControlDirtyRightChanged -= value;
+                _comObject.isGestureControlDirtyRightChanged -= value;
             }
         }
     }

@@ -13,13 +13,13 @@ internal partial class LogicalDeviceHeadset : ILogicalDeviceHeadset
     {
         // The dynamic binder resolves the event name at run time; a wrong name surfaces only as a
         // runtime binder exception.
-        add { ((dynamic)_comObject).isDirtyChanged += value; }
-        remove { ((dynamic)_comObject).isDirtyChanged -= value; }
+        add { _comObject.isDirtyChanged += value; }
+        remove { _comObject.isDirtyChanged -= value; }
     }
 
     public event Action<bool> MicNoiseCancellationChanged
     {
-        add { ((dynamic)_comObject).micNoiseCancellationChanged += value; }
-        remove { ((dynamic)_comObject).micNoiseCancellationChanged -= value; }
+        add { _comObject.micNoiseCancellationChanged += value; }
+        remove { _comObject.micNoiseCancellationChanged -= value; }
     }
 }

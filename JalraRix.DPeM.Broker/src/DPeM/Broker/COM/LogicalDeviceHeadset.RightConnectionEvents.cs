@@ -13,28 +13,24 @@ namespace JalraRix.DPeM.Broker.COM
                 // Binding through dynamic resolves the event on the underlying component object at
                 // run time, so a missing or renamed member fails only when a handler is attached
                 // or removed.
-                dynamic comObject = _comObject;
-                comObject.isConnectedRightChanged += value;
+                _comObject.isConnectedRightChanged += value;
             }
             remove
             {
-                dynamic comObject = _comObject;
                 // Removal has to pass the same delegate instance that was added, or the handler
                 // stays subscribed.
-                comObject.isConnectedRightChanged -= value;
+                _comObject.isConnectedRightChanged -= value;
             }
         }
         public event Action<bool> IsAutoPowerOffSupportedChanged
         {
             add
             {
-                dynamic comObject = _comObject;
-                comObject.isAutoPowerOffSupportedChanged += value;
+                _comObject.isAutoPowerOffSupportedChanged += value;
             }
             remove
             {
-                dynamic comObject = _comObject;
-                comObject.isAutoPowerOffSupportedChanged -= value;
+                _comObject.isAutoPowerOffSupportedChanged -= value;
             }
         }
     }
