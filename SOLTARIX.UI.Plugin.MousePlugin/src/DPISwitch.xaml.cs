@@ -256,7 +256,7 @@ namespace SOLTARIX.UI.Plugin.MousePlugin
 
                 var slot = bottomArea.DataContext as DPIButtonSlot;
 
-                if (slot != null && (bool)(slot?.IsEmpty == false))
+                if (slot != null && slot?.IsEmpty == false)
                 {
                     bottomArea.ClearValue(Border.BackgroundProperty);
                     if (bottomArea.FindName("TopArea") is Border topArea && topArea != null)
