@@ -82,7 +82,7 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam
         /// </summary>
         public bool Consume(WebcamPresetArgs args)
         {
-            bool flag = false;
+            bool isChanged = false;
 
             if (args != null)
             {
@@ -92,13 +92,13 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam
                 {
                     var newName = args.Name;
                     // Reference equality is never the issue here; string != compares contents, so
-                    // an identical name leaves the flag false and logs nothing.
+                    // an identical name leaves isChanged false and logs nothing.
                     if (this.Name != newName)
                     {
                         Logger.LogInformation($"Updating preset Name : {newName}");
 
                         this.Name = newName;
-                        flag = true;
+                        isChanged = true;
                     }
                 }
 
@@ -111,16 +111,16 @@ namespace JalraRix.DPeM.Broker.Metadata.Webcam
                         Logger.LogInformation($"Updating preset Description : {newDescription}"); 
 
                         this.Description = newDescription;
-                        flag = true;
+                        isChanged = true;
                     }
                 }
                 /* 
                  * Part 2: Consume children objects */
-                flag |= this.Properties?.Consume(args.Properties) ?? false;
+                isChanged |= this.Properties?.Consume(args.Properties) ?? false;
             }
             // True only when at least one field actually changed; null args, null fields and equal
             // values all return false.
-            return flag;
+            return isChanged;
         }
     }
 
