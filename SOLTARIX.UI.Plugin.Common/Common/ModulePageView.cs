@@ -18,7 +18,7 @@ public class ModulePageView : UserControl
     {
         _vm = vm;
         DataContext = vm;
-        var vbar = new ListBox { Width = 220, DisplayMemberPath = nameof(VbarItem1.Text), ItemsSource = vm?.VbarItems };
+        var vbar = new ListBox { Width = 220, DisplayMemberPath = nameof(VbarItem.Text), ItemsSource = vm?.VbarItems };
         vbar.SelectionChanged += (sender, e) =>
         {
             _vm.VbarSelectedIndex = vbar.SelectedIndex;

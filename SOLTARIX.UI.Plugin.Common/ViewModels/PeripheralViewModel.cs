@@ -57,7 +57,7 @@ public abstract partial class PeripheralViewModel : ObservableObject, IPeriphera
 
     public ICommand GoBackClickedCommand { get; }
 
-    public ObservableCollection<VbarItem1> VbarItems { get; } = new ObservableCollection<VbarItem1>();
+    public ObservableCollection<VbarItem> VbarItems { get; } = new ObservableCollection<VbarItem>();
 
     /// <summary>
     /// The headers of the selected group's modules.
@@ -84,7 +84,7 @@ public abstract partial class PeripheralViewModel : ObservableObject, IPeriphera
         VbarItems.Clear();
         for (int i = 0; i < _moduleGroups.Count; i++)
         {
-            VbarItems.Add(new VbarItem1 { Id = i, Text = _moduleGroups[i].GroupName, Icon = _moduleGroups[i].GroupIcon, IconCanvas = _moduleGroups[i].GroupIconCanvas });
+            VbarItems.Add(new VbarItem { Id = i, Text = _moduleGroups[i].GroupName, Icon = _moduleGroups[i].GroupIcon, IconCanvas = _moduleGroups[i].GroupIconCanvas });
         }
     }
 

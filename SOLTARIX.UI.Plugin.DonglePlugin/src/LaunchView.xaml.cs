@@ -44,7 +44,7 @@ public partial class LaunchView : UserControl
             DataContext = _vm;
 
             // vbar item click
-            _vm.VbarItemClickCommand = new RelayCommand<VbarItem1>(OnVbarItemClicked);
+            _vm.VbarItemClickCommand = new RelayCommand<VbarItem>(OnVbarItemClicked);
             _vm.ConnectionType = "Wired";
             BuildModuleGroups();
             InitializeButtonImage();
@@ -226,7 +226,7 @@ public partial class LaunchView : UserControl
         }
     }
 
-    private void OnVbarItemClicked(VbarItem1? newItem)
+    private void OnVbarItemClicked(VbarItem? newItem)
     {
         SoltarixCommonHelper.WriteUILog("[Dongle_LaunchView] OnVbarItemClicked ... in");
         try

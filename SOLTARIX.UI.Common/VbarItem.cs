@@ -8,7 +8,7 @@ namespace SOLTARIX.UI.Common;
 /// <summary>
 /// A side-bar item made from a module group; Id is the group's index.
 /// </summary>
-public partial class VbarItem1 : ObservableObject
+public partial class VbarItem : ObservableObject
 {
     [ObservableProperty]
     private int _id;
