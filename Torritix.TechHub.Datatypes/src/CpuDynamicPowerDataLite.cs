@@ -107,18 +107,18 @@ namespace Torritix.TechHub.Datatypes
         [GeneratedCode("protoc", null)]
         public override int GetHashCode()
         {
-            int num = 1;
+            int hash = 1;
             if (packagePowerLimit1_.HasValue)
             {
-                num ^= ProtobufEqualityComparers.BitwiseNullableSingleEqualityComparer.GetHashCode(PackagePowerLimit1);
+                hash ^= ProtobufEqualityComparers.BitwiseNullableSingleEqualityComparer.GetHashCode(PackagePowerLimit1);
             }
 
             if (_unknownFields != null)
             {
-                num ^= _unknownFields.GetHashCode();
+                hash ^= _unknownFields.GetHashCode();
             }
 
-            return num;
+            return hash;
         }
 
         [DebuggerNonUserCode]
@@ -154,18 +154,18 @@ namespace Torritix.TechHub.Datatypes
         [GeneratedCode("protoc", null)]
         public int CalculateSize()
         {
-            int num = 0;
+            int size = 0;
             if (packagePowerLimit1_.HasValue)
             {
-                num += _single_packagePowerLimit1_codec.CalculateSizeWithTag(PackagePowerLimit1);
+                size += _single_packagePowerLimit1_codec.CalculateSizeWithTag(PackagePowerLimit1);
             }
 
             if (_unknownFields != null)
             {
-                num += _unknownFields.CalculateSize();
+                size += _unknownFields.CalculateSize();
             }
 
-            return num;
+            return size;
         }
 
         [DebuggerNonUserCode]
@@ -199,25 +199,25 @@ namespace Torritix.TechHub.Datatypes
         [GeneratedCode("protoc", null)]
         void IBufferMessage.InternalMergeFrom(ref ParseContext input)
         {
-            uint num;
-            while ((num = input.ReadTag()) != 0)
+            uint tag;
+            while ((tag = input.ReadTag()) != 0)
             {
-                if ((num & 7u) == 4)
+                if ((tag & 7u) == 4)
                 {
                     break;
                 }
 
-                switch (num)
+                switch (tag)
                 {
                     default:
                         _unknownFields = UnknownFieldSet.MergeFieldFrom(_unknownFields, ref input);
                         break;
                     case 10u:
                     {
-                        float? num2 = _single_packagePowerLimit1_codec.Read(ref input);
-                        if (!packagePowerLimit1_.HasValue || num2 != 0f)
+                        float? value = _single_packagePowerLimit1_codec.Read(ref input);
+                        if (!packagePowerLimit1_.HasValue || value != 0f)
                         {
-                            PackagePowerLimit1 = num2;
+                            PackagePowerLimit1 = value;
                         }
 
                         break;
