@@ -17,14 +17,14 @@ namespace Torritix.TechHub.Transmission
                 return;
             }
 
-            IntPtr text = Marshal.SecureStringToGlobalAllocUnicode(value);
+            IntPtr textPointer = Marshal.SecureStringToGlobalAllocUnicode(value);
             try
             {
-                writer.WriteValue(Marshal.PtrToStringUni(text));
+                writer.WriteValue(Marshal.PtrToStringUni(textPointer));
             }
             finally
             {
-                Marshal.ZeroFreeGlobalAllocUnicode(text);
+                Marshal.ZeroFreeGlobalAllocUnicode(textPointer);
             }
         }
 
