@@ -667,8 +667,7 @@ public class Orchestrator : IAgentPlugin, IOrchestrator, IInitializationNotifica
         cancellationToken.ThrowIfCancellationRequested();
 
         var bundleIdGenerator = new BundleIdGenerator(_instrumentationCRH);
-        var bundleId = await bundleIdGenerator.RetrieveBundleIdAsync(dateTime, cancellationToken).ConfigureAwait(false);
-        return bundleId;
+        return await bundleIdGenerator.RetrieveBundleIdAsync(dateTime, cancellationToken).ConfigureAwait(false);
     }
 
     /// <summary>
