@@ -55,8 +55,8 @@ public partial class WorkflowManager : IAgentPlugin, IFrameworkPlugin, IWorkflow
         // The using scope lasts until enumeration ends or the enumerator is disposed, so this
         // token stays valid across every yield.
         using var cancellationTokenSource = _tokenSource.LinkToken(cancellationToken);
-        var cancellationToken1 = cancellationTokenSource.Token;
-        var record = await _dataManager.GetWorkflowAsync(workflowId, cancellationToken1).ConfigureAwait(false);
+        var linkedToken = cancellationTokenSource.Token;
+        var record = await _dataManager.GetWorkflowAsync(workflowId, linkedToken).ConfigureAwait(false);
         if (record is null) throw new WorkflowException($"Workflow {
             workflowId} does not exist");
         // Only a completed workflow passes. Each check throws before any data type is read, so a
@@ -72,7 +72,7 @@ public partial class WorkflowManager : IAgentPlugin, IFrameworkPlugin, IWorkflow
         await foreach (var request in _dataManager
                                      .GetRequestedAlertDatatypesAsync(
                                          rowId.Value,
-                                         cancellationToken1)
+                                         linkedToken)
                                      .ConfigureAwait(false))
         {
             var datatypeId = request.Item1;
