@@ -24,7 +24,7 @@ using Torritix.TechHub.Sdk.Exceptions;
 using Torritix.TechHub.Sdk.Metadata;
 using Newtonsoft.Json;
 using StreamJsonRpc;
-using DatatypesId       =   System.ValueTuple<Torritix.TechHub.Sdk.Common.Identifiers.DatatypeId, System.ValueTuple<Torritix.TechHub.Common.PluginInterfaces.Analytics.IAlertDatatypeItem, string>>;
+using DatatypeAlert     =   System.ValueTuple<Torritix.TechHub.Sdk.Common.Identifiers.DatatypeId, System.ValueTuple<Torritix.TechHub.Common.PluginInterfaces.Analytics.IAlertDatatypeItem, string>>;
 
 namespace Torritix.TechHub.Analytics;
 
@@ -50,11 +50,11 @@ public partial class ClientRequestHandler : BaseClientRequestHandler<IDataManage
 {
     #region AlertClientRequestHandler Public Methods
 
-    public async IAsyncEnumerable<DatatypesId> RetrieveAlertDataAsync(ClientAppId clientAppId,
-                                                                      ISet<DatatypeItemSelector> datatypes,
-                                                                      TimeRange range,
-                                                                      [EnumeratorCancellation]
-                                                                      CancellationToken ct)
+    public async IAsyncEnumerable<DatatypeAlert> RetrieveAlertDataAsync(ClientAppId clientAppId,
+                                                                        ISet<DatatypeItemSelector> datatypes,
+                                                                        TimeRange range,
+                                                                        [EnumeratorCancellation]
+                                                                        CancellationToken ct)
     {
         // The caller's token is swapped for a linked one so the enumeration also stops when the
         // token from LinkToken is cancelled, not only when the client cancels.
@@ -82,9 +82,9 @@ public partial class ClientRequestHandler : BaseClientRequestHandler<IDataManage
             // Only fault alerts are fetched with the range split into start and end; every other
             // alert kind passes the whole TimeRange to the other overload, so changing this test
             // changes which retrieval route a datatype takes.
-            var                   isAlertType  =   metadata.AlertType == Torritix.TechHub.Metadata.Interfaces.AlertType.FaultAlert;
+            var                   isFaultAlert =   metadata.AlertType == Torritix.TechHub.Metadata.Interfaces.AlertType.FaultAlert;
             var                   dataItems    =   ResultFilterAsync (
-                (isAlertType
+                (isFaultAlert
                     ? DataManager.RetrieveSavedAlertDataWithIdsAsync ( metadata.DatatypeId, selector.ItemId, range.Start, range.End, ct)
                     : DataManager.RetrieveSavedAlertDataWithIdsAsync ( metadata.DatatypeId, selector.ItemId, range,              ct)).Select ( x => (x.Item2, x.Item3) ));
 
@@ -92,7 +92,7 @@ public partial class ClientRequestHandler : BaseClientRequestHandler<IDataManage
             {
                 // Each record is paired with its datatype so the caller can tell which selector it
                 // came from in the flattened stream.
-                yield return new DatatypesId(metadata.DatatypeId, item);
+                yield return new DatatypeAlert(metadata.DatatypeId, item);
             }
         }
     }
