@@ -370,7 +370,7 @@ internal class EmergencyDataRetrieval
 
     private IEnumerable<DailyBundleTransmissions> GetDailyBundleTransmissionDetailsForMissingBundles()
     {
-        var failedResults = _failedTransmissionsByDate
+        return _failedTransmissionsByDate
         .Where(x => x.Key != Today)
         .SelectMany(
             x => x.Value.Where(b => b.NonTransmissionReasonKind is NonTransmissionReasonKind.NightlyReportNotAvailable),
@@ -378,7 +378,6 @@ internal class EmergencyDataRetrieval
                 x.Key.ToDateTime(TimeOnly.MinValue),
                 b.BundleId,
                 [new BundleTransmissionDetail(b.BundleType, GetSchemaId(b.BundleType), null, new Torritix.TechHub.Common.NonTransmissionReasons.NightlyReportNotAvailable())])).ToList();
-        return failedResults;
     }
 
     private DailyBundleTransmissions GetDailyBundleTransmission(System.DateOnly date, BundleId bundleId, IEnumerable<BundleTransmissionDetail> bundleDetails)

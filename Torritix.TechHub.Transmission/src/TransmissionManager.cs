@@ -1171,9 +1171,8 @@ namespace Torritix.TechHub.Transmission
             // This filter is lazy over an endless sequence. If AllowedUploadHours is empty, or
             // never matches a bucket hour, anything that enumerates it, such as AddToQueue's
             // First, never returns.
-            var normalPriorityBuckets = highPriorityBuckets.Where(x =>
+            return highPriorityBuckets.Where(x =>
                 allowedUploadHours.Contains(x.Hour));
-            return normalPriorityBuckets;
         }
 
         // Data Queue Maintenance

@@ -183,7 +183,7 @@ namespace Torritix.DTM.Workflow
                 schedule, ct);
             try
             {
-                var tdu = await _transmissionHelper.PrepareTransmissionDataUnitAsync(
+                return await _transmissionHelper.PrepareTransmissionDataUnitAsync(
                     clientInformation,
                     supplementalClientAppIds,
                     TransmissionHelper.CreateTduConfiguration(
@@ -197,7 +197,6 @@ namespace Torritix.DTM.Workflow
                     customPayloadMetadata,
                     transmissionScheduleRequest.TransmissionId,
                     ct).ConfigureAwait(false);
-                return tdu;
             }
             catch (Exception ex)
             {
