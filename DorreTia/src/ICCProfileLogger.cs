@@ -51,15 +51,15 @@ namespace DorreTia
         {
             try
             {
-                string generalResult = Validator.PathFilter(ProgramDataHandler.ProgramDataRootPth);
-                string generalResult2 = Validator.PathFilter(ProgramDataHandler.UserProfilePth);
-                if (!Directory.Exists(generalResult))
+                string programDataRootPath = Validator.PathFilter(ProgramDataHandler.ProgramDataRootPth);
+                string userProfilePath = Validator.PathFilter(ProgramDataHandler.UserProfilePth);
+                if (!Directory.Exists(programDataRootPath))
                 {
-                    var f = Directory.CreateDirectory(generalResult);
+                    var f = Directory.CreateDirectory(programDataRootPath);
                 }
-                if (!Directory.Exists(generalResult2))
+                if (!Directory.Exists(userProfilePath))
                 {
-                    var f = Directory.CreateDirectory(generalResult2);
+                    var f = Directory.CreateDirectory(userProfilePath);
                 }
             }
             catch (Exception ex)

@@ -580,15 +580,15 @@ namespace DDMextension.BackGroundWorker
 
             DorreTia.Utility.DisplayConfigStructure.DisplayConfigTopologyId topologyId = default;
 
-            if (NativeMethods.GetDisplayConfigBufferSizes(DorreTia.Utility.DisplayConfigStructure.QueryDisplayFlags.QDC_ONLY_ACTIVE_PATHS, out var levels, out var levels2) == DorreTia.Utility.DisplayConfigStructure.StatusCode.Success)
+            if (NativeMethods.GetDisplayConfigBufferSizes(DorreTia.Utility.DisplayConfigStructure.QueryDisplayFlags.QDC_ONLY_ACTIVE_PATHS, out var pathCount, out var modeCount) == DorreTia.Utility.DisplayConfigStructure.StatusCode.Success)
             {
-                DorreTia.Utility.DisplayConfigStructure.DisplayConfigPathInfo[] pathInfos = new DorreTia.Utility.DisplayConfigStructure.DisplayConfigPathInfo[levels];
-                DorreTia.Utility.DisplayConfigStructure.DisplayConfigModeInfo[] modeInfos = new DorreTia.Utility.DisplayConfigStructure.DisplayConfigModeInfo[levels2];
+                DorreTia.Utility.DisplayConfigStructure.DisplayConfigPathInfo[] pathInfos = new DorreTia.Utility.DisplayConfigStructure.DisplayConfigPathInfo[pathCount];
+                DorreTia.Utility.DisplayConfigStructure.DisplayConfigModeInfo[] modeInfos = new DorreTia.Utility.DisplayConfigStructure.DisplayConfigModeInfo[modeCount];
                 DorreTia.Utility.DisplayConfigStructure.StatusCode err = 0;
 
                 // The array sizes come from an ACTIVE_PATHS size query, but the fill uses
                 // QDC_DATABASE_CURRENT.
-                err = NativeMethods.QueryDisplayConfig(DorreTia.Utility.DisplayConfigStructure.QueryDisplayFlags.QDC_DATABASE_CURRENT, ref levels, pathInfos, ref levels2, modeInfos, ref topologyId);
+                err = NativeMethods.QueryDisplayConfig(DorreTia.Utility.DisplayConfigStructure.QueryDisplayFlags.QDC_DATABASE_CURRENT, ref pathCount, pathInfos, ref modeCount, modeInfos, ref topologyId);
                 
                 if (err == DorreTia.Utility.DisplayConfigStructure.StatusCode.Success)
                 {
