@@ -2683,8 +2683,7 @@ namespace DorreTia
             lResult = NativeMethods.SetDisplayConfig(0, null, 0, null, DisplayConfigStructure.SdcFlags.UseSuppliedDisplayConfig | DisplayConfigStructure.SdcFlags.Apply | DisplayConfigStructure.SdcFlags.AllowChanges);
 
 
-            DisplayConfigStructure.StatusCode retValue = lResult;
-            return retValue;
+            return lResult;
         }
 
 

@@ -55,11 +55,11 @@ namespace DorreTia
                 string userProfilePath = Validator.PathFilter(ProgramDataHandler.UserProfilePth);
                 if (!Directory.Exists(programDataRootPath))
                 {
-                    var f = Directory.CreateDirectory(programDataRootPath);
+                    Directory.CreateDirectory(programDataRootPath);
                 }
                 if (!Directory.Exists(userProfilePath))
                 {
-                    var f = Directory.CreateDirectory(userProfilePath);
+                    Directory.CreateDirectory(userProfilePath);
                 }
             }
             catch (Exception ex)

@@ -609,8 +609,7 @@ namespace DorreTia.Utility
                         try
                         {
                             byte[] key = TryCacheLogger.GetAESKeyFromKeyContainer();
-                            var decryptData = TryCacheLogger.Decrypt(encryptData, key);
-                            encryptData = decryptData;
+                            encryptData = TryCacheLogger.Decrypt(encryptData, key);
                             string dataString = System.Text.Encoding.UTF8.GetString(encryptData, 0, encryptData.Length);
                             // If the JSON is the literal null, the deserializer returns null and
                             // the method still returns true. The getters would then dereference a
@@ -683,8 +682,7 @@ namespace DorreTia.Utility
             {
                 if (!MISCLibrary.IsSymbolic(filePath, true))
                 {
-                    var encryptData = TryCacheLogger.Encrypt(content);
-                    content = encryptData;
+                    content = TryCacheLogger.Encrypt(content);
                     File.WriteAllBytes(filePath, content);
                     return true;
                 }

@@ -171,8 +171,7 @@ namespace DorreTia.Utility
                         try
                         {
                             var key = TryCacheLogger.GetAESKeyFromKeyContainer();
-                            var Bytesx = TryCacheLogger.Decrypt(Bytes, key);
-                            Bytes = Bytesx;
+                            Bytes = TryCacheLogger.Decrypt(Bytes, key);
                             string dewAppJsonSettingString = Encoding.UTF8.GetString(Bytes, 0, Bytes.Length);
                             networkkvmSettings = JsonConvert.DeserializeObject<DDMNetworkKVMSettings>(dewAppJsonSettingString);
                             return true;
@@ -537,8 +536,7 @@ namespace DorreTia.Utility
             try
             {
                 if (!MISCLibrary.IsSymbolic(filePath, true)) {
-                    var encrypt = TryCacheLogger.Encrypt(content);
-                    content = encrypt;
+                    content = TryCacheLogger.Encrypt(content);
                     File.WriteAllBytes(filePath, content);
                     return true;
                 }

@@ -126,8 +126,7 @@ namespace DorreTia.Utility
                         {
                             // Load the AES key from the key container.
                             byte[] key = TryCacheLogger.GetAESKeyFromKeyContainer();
-                            byte[] buffResult1 = TryCacheLogger.Decrypt(buffResult, key);
-                            buffResult = buffResult1;
+                            buffResult = TryCacheLogger.Decrypt(buffResult, key);
 
                             String fileContent = Encoding.UTF8.GetString(buffResult, 0, buffResult.Length);
 
@@ -208,8 +207,7 @@ namespace DorreTia.Utility
             {
                 if (!MISCLibrary.IsSymbolic(filePath))
                 {
-                    byte[] buffResult1 = TryCacheLogger.Encrypt(content);
-                    content = buffResult1;
+                    content = TryCacheLogger.Encrypt(content);
                     File.WriteAllBytes(filePath, content);
                     return true;
                 }

@@ -211,8 +211,7 @@ namespace DDMextension.Utility.Cli
                             // Reached when the key-container attempt threw or its checksum did not
                             // match; the result is checked against the same trailing checksum just
                             // below.
-                            byte[] ddmcache = TryCacheLogger.Decrypt(byteA);
-                            byteA = ddmcache;
+                            byteA = TryCacheLogger.Decrypt(byteA);
                         }
 
                         // File layout after decryption is JSON text followed by a 4-byte checksum
@@ -275,8 +274,7 @@ namespace DDMextension.Utility.Cli
                     // minus four).
                     System.Buffer.BlockCopy(byteChecksum, 0, byteWhole, byteA.Length, byteChecksum.Length);
 
-                    byte[] ddmhash = TryCacheLogger.Encrypt(byteWhole);
-                    byteWhole = ddmhash;
+                    byteWhole = TryCacheLogger.Encrypt(byteWhole);
 
                     if (!File.Exists(filePath))
                     {
