@@ -149,7 +149,7 @@ namespace DDMExtension
                 // The job code sits in the args dictionary under the name of
                 // CommunityDataEnum.Job. A missing key or a wrong type throws here, and the catch
                 // at the end logs it.
-                var job = (TargetJob)((Dictionary<string, object>)(args.Value))[Convert.ToString(CommunityDataEnum.Job)];
+                var job = (TargetJob)args.Value[Convert.ToString(CommunityDataEnum.Job)];
                 // Every job except Ping needs the monitor list, so nothing is handled until
                 // MonitorInfos has been filled.
                 if (!job.Equals(TargetJob.Ping))
@@ -163,7 +163,7 @@ namespace DDMExtension
                         // so the IsDuringDisplayChange check below can see it.
                         Thread.Sleep(2000);
                         bool bDisplayChange = worker.IsDuringDisplayChange();
-                        MonitorInfo DDCCIOFFmInfo = (MonitorInfo)(((Dictionary<string, object>)(args.Value))["MonitorInfo"]);                        
+                        MonitorInfo DDCCIOFFmInfo = (MonitorInfo)(args.Value["MonitorInfo"]);                        
                         bool showToast = worker.ChangetoLimitedSW(DDCCIOFFmInfo);
                         
                         // The toast is sent only when the monitor actually changed to limited mode
@@ -396,7 +396,7 @@ namespace DDMExtension
 
         private void hook_KeyDown(object sender, KeyEventArgs e)
         {
-            int num = (int)e.KeyValue;
+            int num = e.KeyValue;
         }
 
         private void hook_KeyUp(object sender, KeyEventArgs e)
@@ -561,7 +561,7 @@ namespace DDMExtension
             if(response == null) response = new CommunityDataStruct();  // Creat response, if not exist.
             try
             {
-                var job = (TargetJob)((Dictionary<string, object>)(args.Value))[Convert.ToString(CommunityDataEnum.Job)];
+                var job = (TargetJob)args.Value[Convert.ToString(CommunityDataEnum.Job)];
                 DDMHandler.DDMHandler ddmHandler = DDMHandler.DDMHandler.GetInstance();
                 CommunityDataStruct sendData;
                 String strFGApp;
@@ -588,8 +588,8 @@ namespace DDMExtension
                         break;
                     case TargetJob.ModifyResolution:
                         {
-                            string devName = (string)((Dictionary<string, object>)(args.Value))["devName"];
-                            int modeNum = Convert.ToInt32(((Dictionary<string, object>)(args.Value))["modeNum"]);
+                            string devName = (string)args.Value["devName"];
+                            int modeNum = Convert.ToInt32(args.Value["modeNum"]);
                             
                             DorreTia.Utility.DisplayConfigStructure.StatusCode statusCode = DorreTia.Monitor.ClassMonitorControllerBase.GetInstance().ChangeMonitorResolution(devName, modeNum);
                             
@@ -597,15 +597,15 @@ namespace DDMExtension
                         break;
                     case TargetJob.ChangeDpi:
                         {
-                            string devName = (string)((Dictionary<string, object>)(args.Value))["devName"];
-                            string monitorID = (string)((Dictionary<string, object>)(args.Value))["monitorID"];
-                            int dpiValue = Convert.ToInt32(((Dictionary<string, object>)(args.Value))["dpiValue"]);
+                            string devName = (string)args.Value["devName"];
+                            string monitorID = (string)args.Value["monitorID"];
+                            int dpiValue = Convert.ToInt32(args.Value["dpiValue"]);
                             DorreTia.Monitor.ClassMonitorControllerBase.GetInstance().ChangeMonitorDpi(devName, monitorID, dpiValue);
                         }
                         break;
                     case TargetJob.ChangeMirrorMode:
                         {
-                            string topologyId = (string)((Dictionary<string, object>)(args.Value))["TopologyId"];
+                            string topologyId = (string)args.Value["TopologyId"];
                             DorreTia.Utility.DisplayConfigStructure.DisplayConfigTopologyId value = (DorreTia.Utility.DisplayConfigStructure.DisplayConfigTopologyId)Enum.Parse(typeof(DorreTia.Utility.DisplayConfigStructure.DisplayConfigTopologyId), topologyId);
                             DorreTia.Monitor.ClassMonitorControllerBase.GetInstance().ChangeProjectionMode(value);
                         }
@@ -619,7 +619,7 @@ namespace DDMExtension
                         break;
                     case TargetJob.BackToHomePage:
                         // Throws if the value is not a boxed int, and the catch logs it.
-                        lastDDMLocationMonitorID = (int)((Dictionary<string, object>)(args.Value))["MonitorLocationIndex"];
+                        lastDDMLocationMonitorID = (int)args.Value["MonitorLocationIndex"];
                         break;
                     case TargetJob.GetForeGroundApp:
                         strFGApp = GetActiveWindowTitle();
@@ -644,27 +644,27 @@ namespace DDMExtension
                         break;
                     case TargetJob.ResetAllSetting:
 
-                        string Type = (string)((Dictionary<string, object>)(args.Value))["Type"];
+                        string Type = (string)args.Value["Type"];
                         new DDMextension.Utility.ReadIniFile().LoadIni(Type);
                         break;
                     case TargetJob.HotkeyConflict:
                         // "replace" moves the hotkey from the old function to the new one. Any
                         // other answer restores the hotkey of the new function.
-                        if (((Dictionary<string, object>)(args.Value))["res"].ToString() == "replace")
+                        if (args.Value["res"].ToString() == "replace")
                         {
                             Logger.LogLine(LogLevel.Info, "The Hotkey is Conflict. Change HotkeyFunc");
                             RegisterSOLTARIXHotkey.GetInstance().ChangeHotkeyFunc(
                                                             this, 
-                                                            (int)((Dictionary<string, object>)(args.Value))["old"], 
-                                                            (int)((Dictionary<string, object>)(args.Value))["new"],
-                                                            (HotkeyWinform)((Dictionary<string, object>)(args.Value))["hk"]);
+                                                            (int)args.Value["old"], 
+                                                            (int)args.Value["new"],
+                                                            (HotkeyWinform)args.Value["hk"]);
                         }
                         else
                         {
                             Logger.LogLine(LogLevel.Info, "The Hotkey is Conflict. Restore");
                             RegisterSOLTARIXHotkey.GetInstance().RestoreHotkeyFunc(
                                                             this, 
-                                                            (int)((Dictionary<string, object>)(args.Value))["new"]);
+                                                            (int)args.Value["new"]);
                         }
                         // After either answer the UI is told to drop key focus from the hotkey
                         // textbox.
@@ -1339,10 +1339,10 @@ namespace DDMExtension
                     if (title == Logger.Assemblytitle || title == "SOLTARIX-NKVM")
                     {
                         IntPtr h = NativeMethods.GetForegroundWindow();
-                        string name = ClassVcpEngine.GetWindowTitle((IntPtr)h);
+                        string name = ClassVcpEngine.GetWindowTitle(h);
                         if (name == Logger.Assemblytitle + "_Basic" || name == Logger.Assemblytitle + "_Full")
                         {
-                            NativeMethods.GetWindowRect((IntPtr)h, out DdmRECT);
+                            NativeMethods.GetWindowRect(h, out DdmRECT);
                         }
 
                         bDDMforegroundApp = true;

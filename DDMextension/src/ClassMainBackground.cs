@@ -170,7 +170,7 @@ namespace DDMExtension
                     for (int monitorIdx = 0; monitorIdx < ClassMonitorControllerBase.GetInstance().MonitorInfos.Length; monitorIdx++)
                     {
                         hotkeySetting = DorreTia.UISetting.ClassInputSelect.GetInstance().GetInputSelectSetting(ClassMonitorControllerBase.GetInstance().MonitorInfos[monitorIdx]).hotkeySetting;
-                        if ((DDMMonitorSettings.getPowerNap(((ClassSetting)hotkeySetting).dsp.model, ((ClassSetting)hotkeySetting).dsp.serviceTag) & 1) > 0)
+                        if ((DDMMonitorSettings.getPowerNap(hotkeySetting.dsp.model, hotkeySetting.dsp.serviceTag) & 1) > 0)
                         {
                             DDMExtension.Utility.ClassPowerNap.RegisterTimer();
                             break;
@@ -1536,17 +1536,17 @@ namespace DDMExtension
                 response = new CommunityDataStruct();
             try
             {
-                DorreTia.Communication.TargetJob Target = (DorreTia.Communication.TargetJob)((Dictionary<string, object>)args.Value)["Job"];
+                DorreTia.Communication.TargetJob Target = (DorreTia.Communication.TargetJob)args.Value["Job"];
                 switch (Target)
                 {
                     case DorreTia.Communication.TargetJob.VcpStatusChangeRequest:
-                        int monitorId = int.Parse(((Dictionary<string, object>)args.Value)["MonitorID"].ToString());
+                        int monitorId = int.Parse(args.Value["MonitorID"].ToString());
                         int iReVal = 0;
                         int iMax = 0;
-                        VcpTypes vcptype = (VcpTypes)byte.Parse(((Dictionary<string, object>)args.Value)["VCPTYPE"].ToString());
-                        GetSetMode getset = (GetSetMode)byte.Parse(((Dictionary<string, object>)args.Value)["GETSET"].ToString());
+                        VcpTypes vcptype = (VcpTypes)byte.Parse(args.Value["VCPTYPE"].ToString());
+                        GetSetMode getset = (GetSetMode)byte.Parse(args.Value["GETSET"].ToString());
                         int set = 0;
-                        if (((Dictionary<string, object>)args.Value).ContainsKey("SetVal")) set = Convert.ToInt32(((Dictionary<string, object>)args.Value)["SetVal"].ToString());
+                        if (args.Value.ContainsKey("SetVal")) set = Convert.ToInt32(args.Value["SetVal"].ToString());
                         if (getset == GetSetMode.Set)
                         {
                             // Changing PIP/PBP to any value other than 1 or 2 closes the UI. The
@@ -1568,7 +1568,7 @@ namespace DDMExtension
                             // The UI's get or set of one VCP code (ClassUwpVcpEngine); a set with
                             // MatrixControl goes to each listed monitor too. The answer carries NOW,
                             // MAX and IsSuccess.
-                            var values = (Dictionary<string, object>)args.Value;
+                            var values = args.Value;
                             VcpTypes vcp = (VcpTypes)Convert.ToByte(values["VCPTYPE"]);
                             GetSetMode mode = (GetSetMode)Convert.ToByte(values["GETSET"]);
                             int setVal = values.ContainsKey("SetVal") ? Convert.ToInt32(values["SetVal"]) : 0;
@@ -1595,7 +1595,7 @@ namespace DDMExtension
                     case DorreTia.Communication.TargetJob.OnHDRModeChange:
                         try
                         {
-                            int iTestMonitorId = int.Parse(((Dictionary<string, object>)args.Value)["nowMonitorId"].ToString());
+                            int iTestMonitorId = int.Parse(args.Value["nowMonitorId"].ToString());
                             CheckHDRMode(iTestMonitorId);
                         }
                         catch (System.Exception ex)
@@ -1691,12 +1691,12 @@ namespace DDMExtension
                 if (!DisplaySettingChangeTimer.Enabled)
                 {
                     Logger.LogLine(LogLevel.Error, "DisplaySettingChangeTimer start");
-                    ((Control)mainForm).Invoke(new MethodInvoker(() => { if (DisplaySettingChangeTimer.Interval > 0 && DisplaySettingChangeTimer.Interval < Int32.MaxValue) DisplaySettingChangeTimer.Start(); }));
+                    mainForm.Invoke(new MethodInvoker(() => { if (DisplaySettingChangeTimer.Interval > 0 && DisplaySettingChangeTimer.Interval < Int32.MaxValue) DisplaySettingChangeTimer.Start(); }));
                 }
                 else
                 {
                     Logger.LogLine(LogLevel.Error, "DisplaySettingChangeTimer Restart");
-                    ((Control)mainForm).Invoke(new MethodInvoker(() =>
+                    mainForm.Invoke(new MethodInvoker(() =>
                     {
                         if (DisplaySettingChangeTimer.Interval > 0 && DisplaySettingChangeTimer.Interval < int.MaxValue)
                         {

@@ -3694,7 +3694,7 @@ namespace DorreTia
                         //you need to get AA VCP to check if support write or only read. 
                         //Write:DDMSMonitorCommand:VCP:AA:xx , eg. DDMSMonitorCommand:VCP:AA:01 (Not support on 25xx since AA only support read.)
                         VCPSetAndVerifyService iService = new VCPSetAndVerifyService();
-                        iService.VCPSet(info, VcpTypes.OrientationDefault, (int)degree, degree);
+                        iService.VCPSet(info, VcpTypes.OrientationDefault, degree, degree);
                     }
                 }
             }
@@ -5195,7 +5195,7 @@ namespace DorreTia
                         {
                             succeed = true;
 
-                            MISCLibrary.SyncALS2AllALSMonitors(info, (int)data);
+                            MISCLibrary.SyncALS2AllALSMonitors(info, data);
                         }
                         else
                         {

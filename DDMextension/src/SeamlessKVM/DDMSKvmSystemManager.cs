@@ -875,7 +875,7 @@ namespace DDMextension.SeamlessKVM
                     {
                         result += _monitorUtilities.GetPhysicalMonitorCount(handle);
                     }
-                    return (uint)(result > 0 ? result : 1);
+                    return result > 0 ? result : 1;
                 }
                 catch (Exception e)
                 {
@@ -1124,7 +1124,7 @@ namespace DDMextension.SeamlessKVM
         {
             // args.Value must be a Dictionary<string, object> with a TargetJob under "Job".
             // Anything else throws here. Only logs.
-            TargetJob job = ((TargetJob)(((Dictionary<string, object>)(args.Value))["Job"]));
+            TargetJob job = ((TargetJob)(args.Value["Job"]));
             Logger.LogLine(LogLevel.WARN, "[SKVM] +systemmanager start: other?" + job.ToString());
         }
 
@@ -1409,7 +1409,7 @@ namespace DDMextension.SeamlessKVM
                     break;
                 case InputSelect inputSelect:
                     Logger.LogLine(LogLevel.DEBUG, $"[SKVM] receive InputSelect. main source={inputSelect.MainSource}");
-                    SKvmControl.GetInstance().SetMainSource((int)inputSelect.MainSource);
+                    SKvmControl.GetInstance().SetMainSource(inputSelect.MainSource);
                     DisplayChangedItem flag = (DisplayChangedItem)DisplayChangedFlags.SingleDisplayMainSource;
                     DisplayChanged?.Invoke(this, flag);
                     AllStateMachHandle(new SourcesChanged());

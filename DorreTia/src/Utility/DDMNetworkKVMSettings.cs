@@ -165,7 +165,7 @@ namespace DorreTia.Utility
                     if (Length >= 4)
                     {
                         byte[] Bytes = File.ReadAllBytes(filePath);
-                        fromFileCheckSum = DDMSettings.calCheckSum(Bytes, Length - (int)(sizeof(uint)));
+                        fromFileCheckSum = DDMSettings.calCheckSum(Bytes, Length - sizeof(uint));
                         // If decryption or JSON parsing fails, the exception is logged and the
                         // code falls through to rebuild defaults from ddm.ini.
                         try

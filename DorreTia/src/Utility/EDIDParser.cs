@@ -378,7 +378,7 @@ public class EDIDParser
     private string recursiveFindDataBlock(int tag, string blockData)
     {
         string result = "";
-        uint Ctag = ((uint)(this.HexString2Uint(blockData.Substring(0, 1)) >> 1));
+        uint Ctag = this.HexString2Uint(blockData.Substring(0, 1)) >> 1;
         int length = ((this.HexString2Int(blockData.Substring(0, 1)) & 1) << 4);
         length |= this.HexString2Int(blockData.Substring(1, 1));
         length++;

@@ -104,7 +104,7 @@ namespace DorreTia.Utility
                     ushort ML = 0;
                     // Over USB the value is read through the SDK; a failed read means not
                     // supported.
-                    if (ClassVcpEngine.SDKGetCurrentDDCCI((int)0xF1, ref MH, ref ML, 0))
+                    if (ClassVcpEngine.SDKGetCurrentDDCCI(0xF1, ref MH, ref ML, 0))
                     {
                         // Only bit 0 of the high byte decides support, e.g. MH 0b11 gives true.
                         bF1 = ((MH & 0x1) != 0);
@@ -154,7 +154,7 @@ namespace DorreTia.Utility
 
                 // The serial is split on dots and the third part is checked; fewer parts keep the
                 // tag valid.
-                if (Tmp.Length > (int)2 && Tmp[2][0] == '#')
+                if (Tmp.Length > 2 && Tmp[2][0] == '#')
                 {
                     bServiceTag = false;
                     Logger.LogLine(LogLevel.Debug, string.Format("[CheckEVRANO15support] ServiceTag:{0}, {1}", Tmp[2], bServiceTag.ToString()));

@@ -1742,7 +1742,7 @@ namespace DDMextension.Utility.Cli
                 SendData.Value = new Dictionary<string, object>();
             }
 
-            ((Dictionary<string, object>)SendData.Value).Add(key, val);
+            SendData.Value.Add(key, val);
         }
 
         /// <summary>

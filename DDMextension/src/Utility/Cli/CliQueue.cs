@@ -43,7 +43,7 @@ namespace DDMextension.Utility.Cli
             {
                 // A new entry gets order number 1 when none is given, so an added command never
                 // holds 0.
-                cmd.OrderNumber = (uint)(OrderNumber>0? OrderNumber:1);
+                cmd.OrderNumber = OrderNumber>0? OrderNumber:1;
                 cmd.LogPath = CLI.GetCLILogPathFromRegistry();
                 Commands.Add(cmd);
             }
