@@ -857,7 +857,7 @@ namespace DDMExtension
                             KeyboardTimer.Start();
                         }
                         break;
-                    case 0x0219: // WM_DEVICECHANGE
+                    case NativeConstants.WM_DEVICECHANGE:
                         switch (wParam)
                         {
                             case NativeConstants.DBT_DEVICEARRIVAL:

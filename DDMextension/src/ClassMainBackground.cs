@@ -2018,7 +2018,7 @@ namespace DDMExtension
                         DorreTia.Monitor.DEVMODE dm = new DorreTia.Monitor.DEVMODE();
                         dm.dmSize = (short)System.Runtime.InteropServices.Marshal.SizeOf(typeof(DorreTia.Monitor.DEVMODE));
                         // The mode index -1 reads the current display mode.
-                        EnumDisplaySettings(screen.DeviceName, -1, ref dm);
+                        EnumDisplaySettings(screen.DeviceName, NativeConstants.ENUM_CURRENT_SETTINGS, ref dm);
                         decimal scale = Math.Round(decimal.Multiply(decimal.Divide(dm.dmPelsWidth, screen.Bounds.Width), winScale), 2);
                         if (screen.DeviceName.Equals(resolution.devName))
                         {

@@ -92,7 +92,7 @@ namespace DorreTia.Data
             DEVMODE devMode = default(DEVMODE);
             // Mode index -1 is ENUM_CURRENT_SETTINGS, which makes Windows return the mode in use
             // now rather than one of the enumerated modes.
-            NativeMethods.EnumDisplaySettings(mi.deviceName, -1, ref devMode);
+            NativeMethods.EnumDisplaySettings(mi.deviceName, NativeConstants.ENUM_CURRENT_SETTINGS, ref devMode);
             Resolution res = new Resolution();
             // Marks this Resolution as the live current mode instead of an entry from the
             // supported-mode list.
