@@ -67,12 +67,12 @@ namespace DorreTia.Monitor
         /// <summary>
         /// The value is written under the lock, but the public property setter goes around it.
         /// </summary>
-        public static void SetVCPAviable(bool tmp)
+        public static void SetVCPAviable(bool available)
         {
             lock (lockVCPAviable)
             {
-                isVCPAviable = tmp;
-                Logger.LogLine(LogLevel.Official, "[SetVCPAviable]: " + tmp);
+                isVCPAviable = available;
+                Logger.LogLine(LogLevel.Official, "[SetVCPAviable]: " + available);
             }
         }
 
@@ -97,12 +97,12 @@ namespace DorreTia.Monitor
         /// While this flag is true, sets are skipped and failures are not treated as a lost DDC/CI
         /// link.
         /// </summary>
-        public static void SetDisplaySettingsChanged(bool tmp)
+        public static void SetDisplaySettingsChanged(bool changed)
         {
             lock (lockDisplaySettingsChanged)
             {
-                isDisplaySettingsChanged = tmp;
-                Logger.LogLine(LogLevel.Official, "[SetDisplaySettingsChanged]: " + tmp);
+                isDisplaySettingsChanged = changed;
+                Logger.LogLine(LogLevel.Official, "[SetDisplaySettingsChanged]: " + changed);
             }
         }
 
@@ -196,8 +196,8 @@ namespace DorreTia.Monitor
             {
                 // This compares against the cached value in info, not a fresh read, so a stale
                 // cache can make an unforced set return true without writing anything.
-                int tmp = info.vcpValues.GetVCPValue(vcpcode).Now;
-                if (tmp == value)
+                int cachedValue = info.vcpValues.GetVCPValue(vcpcode).Now;
+                if (cachedValue == value)
                     return true;
             }
 
@@ -317,8 +317,8 @@ namespace DorreTia.Monitor
                     // random sleep moves each retry into a different time slot.
                     while (res == false && cnt > 0)
                     {
-                        int tmp = MISCLibrary.GenerateRandomRetryValue(); //sleep to another timeslot
-                        Thread.Sleep(tmp);
+                        int retryDelay = MISCLibrary.GenerateRandomRetryValue(); //sleep to another timeslot
+                        Thread.Sleep(retryDelay);
                         res = ddc_set(hMonitor, (byte)vcpcode, (uint)value);
 
                         cnt = cnt - 1;
@@ -426,8 +426,8 @@ namespace DorreTia.Monitor
                     // monitor is declared lost.
                     while (res == false && cnt > 0)
                     {
-                        int tmp = MISCLibrary.GenerateRandomRetryValue(); //sleep to another timeslot
-                        Thread.Sleep(tmp);
+                        int retryDelay = MISCLibrary.GenerateRandomRetryValue(); //sleep to another timeslot
+                        Thread.Sleep(retryDelay);
                         res = ddc_get(hMonitor, (byte)vcpcode, ref now, ref max);
                         cnt = cnt - 1;
 
