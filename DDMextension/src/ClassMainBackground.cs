@@ -1292,7 +1292,7 @@ namespace DDMExtension
             {
                 Logger.LogLine(LogLevel.Debug, "CheckPxPModeChange");
                 Dictionary<string, Int32> newPxPModes = new Dictionary<string, Int32>();
-                Int32 data1 = -1;
+                Int32 pxpMode = -1;
                 Int32 data2 = -1;
 
                 Thread PxPModeThread = new Thread(() =>
@@ -1308,17 +1308,17 @@ namespace DDMExtension
                                 if (infos[monitorIndex].bLimitedSW == LimitedSWType.fullaccess)
                                 {
                                     Logger.LogLine(LogLevel.Debug, "VCP GET PIPPBPMode");
-                                    data1 = infos[monitorIndex].vcpValues.GetVCPValue(VcpTypes.PIP_BPIPMode).Now;
+                                    pxpMode = infos[monitorIndex].vcpValues.GetVCPValue(VcpTypes.PIP_BPIPMode).Now;
                                     Logger.LogLine(LogLevel.Debug, "GET Finish");
 
                                     if (newPxPModes.ContainsKey(infos[monitorIndex].DeviceID))
-                                        newPxPModes[infos[monitorIndex].DeviceID] = data1;
+                                        newPxPModes[infos[monitorIndex].DeviceID] = pxpMode;
                                     else
-                                        newPxPModes.Add(infos[monitorIndex].DeviceID, data1);
+                                        newPxPModes.Add(infos[monitorIndex].DeviceID, pxpMode);
 
                                     if (PxPModeDic.ContainsKey(infos[monitorIndex].DeviceID))
                                     {
-                                        if (PxPModeDic[infos[monitorIndex].DeviceID] != data1)
+                                        if (PxPModeDic[infos[monitorIndex].DeviceID] != pxpMode)
                                         {
                                             //Only update CurrentMonitor
                                             if (sCurrentMonitorSelectDeviceId == infos[monitorIndex].DeviceID)

@@ -302,9 +302,9 @@ namespace DorreTia.Utility
                                     // shows target 2, swapping the two windows is enough.
                                     if (targetInputID1 == curInputID && targetInputID2 == subInput1)
                                     {
-                                        int data2 = (int)PIPPBPVideoSwapUpLoadModelValue.SwapPIP;
-                                        BlackWhiteList.SetVCPValueForSpecialCase(VcpTypes.PIPPBPVideoSwap, ref data2, CurrentMonitorIdx);
-                                        verifyVCPService.VCPSet(info, VcpTypes.PIPPBPVideoSwap, data2);
+                                        int swapValue = (int)PIPPBPVideoSwapUpLoadModelValue.SwapPIP;
+                                        BlackWhiteList.SetVCPValueForSpecialCase(VcpTypes.PIPPBPVideoSwap, ref swapValue, CurrentMonitorIdx);
+                                        verifyVCPService.VCPSet(info, VcpTypes.PIPPBPVideoSwap, swapValue);
                                     }
                                     else if (targetInputID1 == curInputID)
                                     {
@@ -382,9 +382,9 @@ namespace DorreTia.Utility
                     // Only two-window layouts are swapped. Other layouts are left alone.
                     if (PIPPBPNode.windowCount == 2)
                     {
-                        int data2 = (int)PIPPBPVideoSwapUpLoadModelValue.SwapPIP;
-                        BlackWhiteList.SetVCPValueForSpecialCase(VcpTypes.PIPPBPVideoSwap, ref data2, CurrentMonitorIdx);
-                        this.VcpSetCmd(CurrentMonitorIdx, GetSetMode.Set, VcpTypes.PIPPBPVideoSwap, ref data, ref max, data2);
+                        int swapValue = (int)PIPPBPVideoSwapUpLoadModelValue.SwapPIP;
+                        BlackWhiteList.SetVCPValueForSpecialCase(VcpTypes.PIPPBPVideoSwap, ref swapValue, CurrentMonitorIdx);
+                        this.VcpSetCmd(CurrentMonitorIdx, GetSetMode.Set, VcpTypes.PIPPBPVideoSwap, ref data, ref max, swapValue);
                         Thread.Sleep(3000);
                         ClassMessage.sendMessage2WPF(TargetJob.RefreshUI, 0, 0, null);
                     }
