@@ -564,9 +564,9 @@ namespace DDMExtension
                     else
                         Logger.LogLine(String.Format("[CheckLimitedSWMonitor] mo:{0}, check connection fail.", idx), LogLevel.Debug);
                 }
-                catch (Exception ex1)
+                catch (Exception ex)
                 {
-                    Logger.LogLine(String.Format("[CheckLimitedSWMonitor] exception:{0}", ex1.ToString()), LogLevel.Debug);
+                    Logger.LogLine(String.Format("[CheckLimitedSWMonitor] exception:{0}", ex.ToString()), LogLevel.Debug);
                 }
 
                 // The flag is reset outside the inner try, so a failed probe still allows later

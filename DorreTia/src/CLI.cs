@@ -802,8 +802,8 @@ namespace DorreTia
             // This scans keys with lower-case comparison, so "E5" and "e5" both count.
             foreach (KeyValuePair<string, List<string>> data in info.CapsDataMap)
             {
-                string key1 = data.Key.ToLower();
-                if (key1.Equals("e5"))
+                string key = data.Key.ToLower();
+                if (key.Equals("e5"))
                 {
                     IsNoE5Support = true;
                     break;

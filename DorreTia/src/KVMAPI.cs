@@ -628,10 +628,10 @@ namespace DorreTia
 
                 foreach (string e in es)
                 {
-                    string e2 = e.Trim();
-                    if (e2.Length > 0)
+                    string token = e.Trim();
+                    if (token.Length > 0)
                     {
-                        result.Add(int.Parse(e2, System.Globalization.NumberStyles.HexNumber));
+                        result.Add(int.Parse(token, System.Globalization.NumberStyles.HexNumber));
                     }
                 }
             }

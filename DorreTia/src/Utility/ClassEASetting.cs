@@ -172,9 +172,9 @@ namespace DorreTia.Utility
                 }
 
             }
-            catch (Exception ex3)
+            catch (Exception ex)
             {
-                Logger.LogLine(LogLevel.Official, "[MoveActiveWindow]" + ex3.ToString());
+                Logger.LogLine(LogLevel.Official, "[MoveActiveWindow]" + ex.ToString());
             }
         }
 
