@@ -37,12 +37,12 @@ namespace FortifyUtils.BrokenAccess
             StringBuilder builderString = new StringBuilder();
             foreach (char c in chars)
             {
-                string str1;
+                string allowedChar;
                 // Matching is ordinal and case-sensitive, because the dictionary uses the default
                 // string comparer.
-                if (pathCharWhiteList.TryGetValue(c.ToString(), out str1))
+                if (pathCharWhiteList.TryGetValue(c.ToString(), out allowedChar))
                 {
-                    builderString.Append(str1);
+                    builderString.Append(allowedChar);
                 }
             }
             return builderString.ToString();
