@@ -29,16 +29,16 @@ namespace Platinum_DirectApi_Sample.Helper
             return ComputeHash(secretKey, message);
         }
 
-        public static string ComputeHash(string secretKey, string hash)
+        public static string ComputeHash(string secretKey, string message)
         {
             // The secret is upper-cased before use, so the verifier must do the same. Secrets that
             // differ only in case produce equal signatures.
             byte[] key = Encoding.UTF8.GetBytes(secretKey.ToUpper());
-            byte[] msgsh = Encoding.UTF8.GetBytes(hash);
+            byte[] messageBytes = Encoding.UTF8.GetBytes(message);
             string token = string.Empty;
             using (HMACSHA512 hmacsha512 = new HMACSHA512(key))
             {
-                byte[] hashBytes = hmacsha512.ComputeHash(msgsh);
+                byte[] hashBytes = hmacsha512.ComputeHash(messageBytes);
                 // 64 hash bytes become an 88-character Base64 string.
                 token = Convert.ToBase64String(hashBytes);
             }
