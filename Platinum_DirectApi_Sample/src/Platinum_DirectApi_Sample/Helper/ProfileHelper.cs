@@ -96,7 +96,7 @@ namespace Platinum_DirectApi_Sample.Helper
 
             string subKey = path.Substring(separatorIndex + 1, path.Length - separatorIndex - 1);
 
-            RegistryAccess access = (RegistryAccess)((writable ? RegistryAccess.KeyWrite : RegistryAccess.KeyRead) | (hive == RegistryView.Registry32 ? RegistryAccess.KeyWow6432Key : RegistryAccess.KeyWow6464Key));
+            RegistryAccess access = (writable ? RegistryAccess.KeyWrite : RegistryAccess.KeyRead) | (hive == RegistryView.Registry32 ? RegistryAccess.KeyWow6432Key : RegistryAccess.KeyWow6464Key);
 
             IntPtr subKeyHandle = IntPtr.Zero;
             int result = RegOpenKeyEx(hKey, subKey, 0, access, ref subKeyHandle);
@@ -116,8 +116,7 @@ namespace Platinum_DirectApi_Sample.Helper
                 var regKey = GetRegistryKey(key, RegistryView.Registry64, false) ?? GetRegistryKey(key, RegistryView.Registry32, false);
                 if (regKey != null)
                 {
-                    object result = regKey.GetValue(value);
-                    return result;
+                    return regKey.GetValue(value);
                 }
 
             }
