@@ -86,7 +86,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent
             }));
         }
 
-        private void lt()
+        private void DisableOtherHotkeyTextBoxes()
         {
             this.ChangeFocusabilityOfOtherHotkeyTextBoxes(false);
         }
@@ -237,11 +237,11 @@ namespace BRANOVIO._0_UX.UI.UIComponent
         /// </summary>
         void setTextboxValue(object sender, HotkeyWinform hkWinf)
         {
-            string str = hkWinf.getDisplayString();
+            string displayString = hkWinf.getDisplayString();
             this.blockHandlers = true;
-            (sender as TextBox).Text = str;
+            (sender as TextBox).Text = displayString;
             this.blockHandlers = false;
-            Logger.LogLine(LogLevel.INFO, string.Format("setTextboxValue, sTbHotkey={0}", str));
+            Logger.LogLine(LogLevel.INFO, string.Format("setTextboxValue, sTbHotkey={0}", displayString));
         }
 
         private void tbHotkey_LostFocus(object sender, RoutedEventArgs e)
@@ -338,8 +338,8 @@ namespace BRANOVIO._0_UX.UI.UIComponent
                 {
                     while (enumerator.MoveNext())
                     {
-                        HotkeyTextbox tbox2 = enumerator.Current;
-                        tbox2.IsHitTestVisible = canFocus;
+                        HotkeyTextbox hotkeyTextbox = enumerator.Current;
+                        hotkeyTextbox.IsHitTestVisible = canFocus;
                     }
                 }
             }
@@ -356,15 +356,15 @@ namespace BRANOVIO._0_UX.UI.UIComponent
                 for (int i = 0; i < VisualTreeHelper.GetChildrenCount(depObj); i++)
                 {
                     DependencyObject child = VisualTreeHelper.GetChild(depObj, i);
-                    T t = child as T;
-                    bool flag = t != null;
+                    T typedChild = child as T;
+                    bool flag = typedChild != null;
                     if (flag)
                     {
-                        yield return t;
+                        yield return typedChild;
                     }
-                    foreach (T t2 in HotkeyTextbox.FindVisualChildren<T>(child))
+                    foreach (T descendant in HotkeyTextbox.FindVisualChildren<T>(child))
                     {
-                        yield return t2;
+                        yield return descendant;
                     }
                 }
             }
