@@ -39,7 +39,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         internal delegate void OnImportStatusChangeHandler(ImportStatus status, MonitorInfo info, int arg1, int arg2, string msg);
         internal static event OnImportStatusChangeHandler OnImportStatusChangeEvent;
         public const string JSON_FILE_FILTER = "JSON files (*.json)|*.json";
-        private DDMSettings ass = null;
+        private DDMSettings importedSettings = null;
         private List<MonitorInfo> infos = null;
         private MonitorInfo processInfo {  get; set; } = null;
         private string filePath = "";
@@ -85,7 +85,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         /// </summary>
         internal void Reset()
         {
-            ass = null;
+            importedSettings = null;
             infos = null;
             processInfo = null;
             bIsApplicationSettingsApplied = false;
@@ -232,16 +232,16 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                 Thread t = new Thread(() => {
                     lock (lockImportExportThread)
                     {
-                        // Parses the file into ass. A non-empty errorMsg means parsing failed, and
-                        // ass must not be trusted.
-                        errorMsg = GetCli().ImportFromFile(filePath, ref ass);
+                        // Parses the file into importedSettings. A non-empty errorMsg means parsing failed, and
+                        // importedSettings must not be trusted.
+                        errorMsg = GetCli().ImportFromFile(filePath, ref importedSettings);
 
-                        MonitorInfo[] infos1 = ClassMonitorControllerBase.GetInstance().MonitorInfos;
+                        MonitorInfo[] monitorInfos = ClassMonitorControllerBase.GetInstance().MonitorInfos;
                         int monitorIndex = -1;
                         MonitorInfo info = null;
-                        if (infos1 != null)
+                        if (monitorInfos != null)
                         {
-                            this.infos = new List<MonitorInfo>(infos1);
+                            this.infos = new List<MonitorInfo>(monitorInfos);
                             monitorIndex = ClassMonitorControllerBase.GetInstance().CurrentMonitorIdx;
                             // The model check compares against the currently selected monitor, not
                             // against every connected one.
@@ -254,7 +254,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
                         if (errorMsg.Length == 0)
                         {
-                            string modelName = ass.MonitorSettings.Model;
+                            string modelName = importedSettings.MonitorSettings.Model;
                             bool anyMonitorConnected = MISCLibrary.IsAnyMonitorConnected();
                             // Clears earlier imported markers for this model, so each connected
                             // monitor of the model is considered again by Loop.
@@ -336,7 +336,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         /// </summary>
         private bool MonitorModelJsonExist(MonitorInfo info)
         {
-            bool bIsSameServiceTagInModelImportTxt = false;
+            bool bIsModelJsonExist = false;
 
             try
             {
@@ -346,14 +346,14 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                 string progressDataDir = Path.Combine(ProgramDataHandler.UserProfilePth, "ApplicationSettingsImport");
                 string monitorSettingsjson = Path.Combine(progressDataDir, modelName + ".json");
 
-                bIsSameServiceTagInModelImportTxt=File.Exists(monitorSettingsjson);
+                bIsModelJsonExist=File.Exists(monitorSettingsjson);
             }
             catch (Exception ex)
             {
                 Log(String.Format("{0} {1} exception, e = {2}", this.GetType().Name, MethodInfo.GetCurrentMethod().Name, ex.Message));
             }
 
-            return bIsSameServiceTagInModelImportTxt;
+            return bIsModelJsonExist;
         }
 
         /// <summary>
@@ -365,12 +365,12 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         {
             try
             {
-                MonitorInfo[] infos1 = MISCEX.GetMonitorInfos();
-                if (infos1 != null && ass != null)
+                MonitorInfo[] monitorInfos = MISCEX.GetMonitorInfos();
+                if (monitorInfos != null && importedSettings != null)
                 {
                     // The queue is built only once per run. Later calls keep consuming the same
                     // list, and each call removes one entry.
-                    if (infos==null) infos = new List<MonitorInfo>(infos1);
+                    if (infos==null) infos = new List<MonitorInfo>(monitorInfos);
                     if (infos.Count == 0)
                     {
                         IsSettingsChange();
@@ -397,7 +397,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
                         if (processInfo != null)
                         {
-                            if (ass.MonitorSettings.Model.Equals(processInfo.name))
+                            if (importedSettings.MonitorSettings.Model.Equals(processInfo.name))
                             {
                                 // Without permission mode the saved settings are applied at once,
                                 // with no prompt and no stored answer consulted.
@@ -409,7 +409,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
                                 // A per-model "do not prompt" flag. When it is set, the answer
                                 // stored by an earlier prompt is reused instead of asking again.
-                                bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(ass.MonitorSettings.Model, "");
+                                bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(importedSettings.MonitorSettings.Model, "");
 
                                 // On a monitor-arrival run, every matching monitor gets the "new
                                 // monitor" prompt, whatever its service tag.
@@ -439,7 +439,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                                     // On a manual import, a monitor whose service tag equals the
                                     // one in the file gets the "same monitor" prompt. Other units
                                     // of the model get the "new monitor" prompt.
-                                    if (serviceTag.Equals(ass.MonitorSettings.ServiceTag))
+                                    if (serviceTag.Equals(importedSettings.MonitorSettings.ServiceTag))
                                     {
                                         if (!importModelWithoutPrompt)
                                         {
@@ -499,7 +499,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         /// </summary>
         internal void HasNotifiedTheSameServiceTag(bool? isYes)
         {
-            if (ass == null)
+            if (importedSettings == null)
             {
                 string msg = LanguageLibrary.FindResourceString("ApplicationSettingsImportToFails");
                 msg = msg?.Replace("xxxx", processInfo.name);
@@ -519,13 +519,13 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
             {
                 // Declining still records the pair as imported, which suppresses future prompts
                 // for this exact monitor.
-                DDMSettings.setMonitorSetttingsImported(ass.MonitorSettings.Model, serviceTag, false);
+                DDMSettings.setMonitorSetttingsImported(importedSettings.MonitorSettings.Model, serviceTag, false);
                 Loop();
             }
             else if(isYes == true)
             {
                 bIsMonitorSettngsApplied = true;
-                DDMSettings.setMonitorSetttingsImported(ass.MonitorSettings.Model, serviceTag, false);
+                DDMSettings.setMonitorSetttingsImported(importedSettings.MonitorSettings.Model, serviceTag, false);
                 ApplyVCPs();
             }
         }
@@ -544,7 +544,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
             Thread t = new Thread(() => {
                 try
                 {
-                    if (ass == null)
+                    if (importedSettings == null)
                     {
                         string msg = LanguageLibrary.FindResourceString("ApplicationSettingsImportToFails");
                         msg = msg?.Replace("xxxx", processInfo.name);
@@ -555,7 +555,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
                     if (processInfo == null) Loop();
 
-                    List<VCP> VCPs = ass.MonitorSettings.VCPs;
+                    List<VCP> VCPs = importedSettings.MonitorSettings.VCPs;
                     List<VCP> delayVCPs = new List<VCP>();
                     bool result = true;
                     int VCPB2Value = 0;
@@ -808,16 +808,16 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
             bool result = true;
 
-            if (ass == null)
+            if (importedSettings == null)
             {
                 result = false;
             }
 
-            // ass is known to be non-null here, because result is false whenever ass is null.
+            // importedSettings is known to be non-null here, because result is false whenever importedSettings is null.
             if (result && !bIsApplicationSettingsApplied)
             {
-                result = importSpecificAppSettings(ass.AppSettings);
-                result &= DDMAppSettings.importAppSettings(ass.AppSettings);
+                result = importSpecificAppSettings(importedSettings.AppSettings);
+                result &= DDMAppSettings.importAppSettings(importedSettings.AppSettings);
             }
 
             if(result)
@@ -848,7 +848,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
             // stays false when user settings were already applied earlier in the run.
             showEAMMessage = false;
 
-            if (ass == null)
+            if (importedSettings == null)
             {
                 result = false;
             }
@@ -858,8 +858,8 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                 // The Easy Memory note is shown only when profiles existed before the import and
                 // the import succeeded. importSpecificUserSettings clears the imported profiles.
                 showEAMMessage = DDMUserSettings.getProfiles().Count > 0;
-                result = importSpecificUserSettings(ass.UserSettings);
-                result &= DDMUserSettings.importUserSettings(ass.UserSettings);
+                result = importSpecificUserSettings(importedSettings.UserSettings);
+                result &= DDMUserSettings.importUserSettings(importedSettings.UserSettings);
                 showEAMMessage &= result;
             }
 
@@ -887,7 +887,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
             bool result = true;
 
-            if (ass == null)
+            if (importedSettings == null)
             {
                 result = false;
             }
@@ -897,11 +897,11 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                 // The variable name says model, but it holds the service tag from the file. The
                 // tag is swapped to the connected monitor's tag only for the store call. It is
                 // then restored, because Loop compares later monitors against the file's tag.
-                string modelNameInJson = ass.MonitorSettings.ServiceTag;
-                ass.MonitorSettings.ServiceTag = new EDIDParser().GetServiceTag(processInfo.edid);
-                result = DDMMonitorSettings.importMonitorSettings(ass.MonitorSettings);
-                ass.MonitorSettings.ServiceTag = modelNameInJson;
-                result &= importSpecificMonitorSettings(processInfo, ass.MonitorSettings);
+                string serviceTagInJson = importedSettings.MonitorSettings.ServiceTag;
+                importedSettings.MonitorSettings.ServiceTag = new EDIDParser().GetServiceTag(processInfo.edid);
+                result = DDMMonitorSettings.importMonitorSettings(importedSettings.MonitorSettings);
+                importedSettings.MonitorSettings.ServiceTag = serviceTagInJson;
+                result &= importSpecificMonitorSettings(processInfo, importedSettings.MonitorSettings);
                 // Runs even when the monitor settings import failed. The chosen branch still
                 // depends on result.
                 afterImport();
@@ -935,14 +935,14 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
             List<int> IdOfCustLayouts = new List<int>();
 
-            foreach(CustLayout cl in ass.UserSettings.CustLayouts)
+            foreach(CustLayout cl in importedSettings.UserSettings.CustLayouts)
             {
                 IdOfCustLayouts.Add(cl.ID);
             }
 
             List<int> IdOfProfiles = new List<int>();
 
-            foreach(EAProfile ep in ass.UserSettings.Profiles)
+            foreach(EAProfile ep in importedSettings.UserSettings.Profiles)
             {
                 IdOfProfiles.Add(ep.ID);
             }
@@ -958,7 +958,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         {
             bool result= true;
 
-            if (ass == null)
+            if (importedSettings == null)
             {
                 result= false;
             }
@@ -973,7 +973,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
             {
                 ClassMessageBroker.Publish_CloseUI();
 
-                bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(ass.MonitorSettings.Model, "");
+                bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(importedSettings.MonitorSettings.Model, "");
 
                 // Non-short-circuit OR; both operands are plain reads, so the result equals ||.
                 if (!isImportRequirePermission | importModelWithoutPrompt)
@@ -1012,7 +1012,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         {
             if(bIsApplicationSettingsApplied && bIsUserSettingsApplied)
             {
-                bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(ass.MonitorSettings.Model, "");
+                bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(importedSettings.MonitorSettings.Model, "");
 
                 if (!isImportRequirePermission | importModelWithoutPrompt)
                 {
@@ -1401,9 +1401,9 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                     // Button 1 (Yes) sits on the right and is the default.
                     cd.SetDefault(1); // right as default
 
-                    FrameworkElement fe2 = cd as FrameworkElement;
-                    DependencyObject obj2 = fe2.Parent;
-                    obj2?.SetValue(ContentPresenter.ContentProperty, null);
+                    FrameworkElement newDialogElement = cd as FrameworkElement;
+                    DependencyObject newDialogParent = newDialogElement.Parent;
+                    newDialogParent?.SetValue(ContentPresenter.ContentProperty, null);
 
                     BringoutUI();
                     MISC.ClosePreviousPopup();
@@ -1488,8 +1488,8 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
         private void ShowApplicationSettingsImportCleanEasyMemorySettings(MonitorInfo info = null)
         {
-            // ass must be non-null here.
-            bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(ass.MonitorSettings.Model, "");
+            // importedSettings must be non-null here.
+            bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(importedSettings.MonitorSettings.Model, "");
 
             if (isImportRequirePermission && !importModelWithoutPrompt)
             {
@@ -1537,11 +1537,11 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
             string content = msg + (String.IsNullOrEmpty(cleanEM) ? "" : "\r\n" + cleanEM) + "\r\n" + restart;
             // Fills the "xxx" placeholder with the model from the file, not the connected
             // monitor's name.
-            content = content.Replace("xxx", ass.MonitorSettings.Model);
+            content = content.Replace("xxx", importedSettings.MonitorSettings.Model);
 
             string title = "";
 
-            bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(ass.MonitorSettings.Model, "");
+            bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(importedSettings.MonitorSettings.Model, "");
 
             if (!isImportRequirePermission | importModelWithoutPrompt)
             {
@@ -1552,7 +1552,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                 if (bIsCommandFromCli || bIsTriggerFromNewMonitorConnected)
                 {
                     string serviceTagInfo = (ClassMonitorControllerBase.GetInstance()?.ddmConfig.bTestMode ?? false) ? " " + info?.ServiceTag : "";
-                    title = ass.MonitorSettings.Model + serviceTagInfo;
+                    title = importedSettings.MonitorSettings.Model + serviceTagInfo;
                     var button1 = new ToastButtonEx
                     {
                         content = LanguageLibrary.FindResourceString("OK"),
@@ -1693,14 +1693,14 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         internal void OnCLIApplicationSettingsExportFinish(string errorMsg)
         {
             string filePath = getFilePath();
-            CLI cli1 = GetCli();
+            CLI cli = GetCli();
             if (errorMsg.Length == 0)
             {
-                cli1?.ConsoleWriteLine("ExportSettings " + filePath + " = Ok.", LogLevel.Info, false);
+                cli?.ConsoleWriteLine("ExportSettings " + filePath + " = Ok.", LogLevel.Info, false);
             }
             else
             {
-                cli1?.ConsoleWriteLine("ExportSettings " + filePath + " = Failed.", LogLevel.Info, false);
+                cli?.ConsoleWriteLine("ExportSettings " + filePath + " = Failed.", LogLevel.Info, false);
             }
         }
 
@@ -1782,25 +1782,25 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         {
             ApplicationSettings.OnImportStatusChangeEvent -= OnCLIApplicationSettingsImportStatusChange;
             string filePath = getFilePath();
-            CLI cli1 = GetCli();
+            CLI cli = GetCli();
 
             switch (status)
             {
                 case ImportStatus.ImportFailed:
-                    cli1?.ConsoleWriteLine("ImportSettings " + filePath + " = Failed.", LogLevel.Info, false);
+                    cli?.ConsoleWriteLine("ImportSettings " + filePath + " = Failed.", LogLevel.Info, false);
                     break;
                 case ImportStatus.ImportSucessed:
                     if (msg.Length == 0)
                     {
-                        cli1?.ConsoleWriteLine("ImportSettings " + filePath + " = Ok.", LogLevel.Info, false);
+                        cli?.ConsoleWriteLine("ImportSettings " + filePath + " = Ok.", LogLevel.Info, false);
                     }
                     else
                     {
-                        cli1?.ConsoleWriteLine("ImportSettings " + filePath + " = Failed.", LogLevel.Info, false);
+                        cli?.ConsoleWriteLine("ImportSettings " + filePath + " = Failed.", LogLevel.Info, false);
                     }
                     break;
                 case ImportStatus.ImportNoMonitorImported:
-                    cli1?.ConsoleWriteLine("ImportSettings " + filePath + " = Failed. No monitor imported.", LogLevel.Info, false);
+                    cli?.ConsoleWriteLine("ImportSettings " + filePath + " = Failed. No monitor imported.", LogLevel.Info, false);
                     break;
                 default:
                     break;
@@ -1866,9 +1866,9 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
                 cd.SetDefault(setBtnDefault);
 
-                FrameworkElement fe2 = cd as FrameworkElement;
-                DependencyObject obj2 = fe2.Parent;
-                obj2?.SetValue(ContentPresenter.ContentProperty, null);
+                FrameworkElement newDialogElement = cd as FrameworkElement;
+                DependencyObject newDialogParent = newDialogElement.Parent;
+                newDialogParent?.SetValue(ContentPresenter.ContentProperty, null);
 
                 BringoutUI();
                 
@@ -1939,10 +1939,10 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         private void FindMonitorModelJsonExist()
         {
 
-            MonitorInfo[] infos1 = MISCEX.GetMonitorInfos();
-            if (infos1 != null)
+            MonitorInfo[] monitorInfos = MISCEX.GetMonitorInfos();
+            if (monitorInfos != null)
             {
-                this.infos = new List<MonitorInfo>(infos1);
+                this.infos = new List<MonitorInfo>(monitorInfos);
                 if (this.infos != null && this.infos.Count > 0)
                 {
                     while (this.infos.Count > 0)
@@ -1967,8 +1967,8 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                                 {
                                     // Built from the saved file for this model, so later Loop
                                     // steps compare other monitors against it.
-                                    ass = new DDMSettings(das, dus, dms);
-                                    bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(ass.MonitorSettings.Model, "");
+                                    importedSettings = new DDMSettings(das, dus, dms);
+                                    bool importModelWithoutPrompt = DDMMonitorSettings.isApplicationSettingsImportDoNotPrompt(importedSettings.MonitorSettings.Model, "");
                                     if (isImportRequirePermission)
                                     {
                                         if (importModelWithoutPrompt)
