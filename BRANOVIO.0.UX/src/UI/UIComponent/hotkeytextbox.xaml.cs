@@ -357,8 +357,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent
                 {
                     DependencyObject child = VisualTreeHelper.GetChild(depObj, i);
                     T typedChild = child as T;
-                    bool flag = typedChild != null;
-                    if (flag)
+                    if (typedChild != null)
                     {
                         yield return typedChild;
                     }
@@ -747,15 +746,12 @@ namespace BRANOVIO._0_UX.UI.UIComponent
         private bool IsConflictWithOthers(HotkeyWinform hk, out HotkeyFunTable conflictFunc)
         {
             conflictFunc = HotkeyFunTable.FN_Switch_ToShortcuMenu;
-            foreach (object obj in Enum.GetValues(typeof(HotkeyFunTable)))
+            foreach (HotkeyFunTable hkTable in Enum.GetValues(typeof(HotkeyFunTable)))
             {
-                HotkeyFunTable hkTable = (HotkeyFunTable)obj;
-                bool flag = hkTable == this.HotkeyType;
-                if (!flag)
+                if (hkTable != this.HotkeyType)
                 {
                     HotkeyWinform hkBackground = this.hkDDM.GetKey(hkTable);
-                    bool flag2 = hk.CompareKey(hkBackground);
-                    if (flag2)
+                    if (hk.CompareKey(hkBackground))
                     {
                         conflictFunc = hkTable;
                         return true;
