@@ -85,7 +85,7 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		_lastOnlineStatus = false;
 		_loaded = false;
 		_waitingDialog.SetOwner(FormHandler.GetInstance()?.GetCurrentShowWindow());
-		((System.Windows.Controls.Primitives.ButtonBase)(object)_waitingDialog.btnCancel_NetworkKVMSpinnerDialog).Click += cancelResume;
+		_waitingDialog.btnCancel_NetworkKVMSpinnerDialog.Click += cancelResume;
 		_waitingDialog255?.SetOwner(FormHandler.GetInstance()?.GetCurrentShowWindow());
 		// The debounce timer runs UpdateUiAction once, after one second with no restart.
 		_debounceTimer = new DispatcherTimer();
@@ -120,18 +120,18 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 			list.Add(expKVMModeComboItem);
 		}
 		KvmModeComboBox.ItemsSource = list;
-		((System.Windows.Controls.Primitives.Selector)(object)KvmModeComboBox).SelectedValuePath = "mode";
+		KvmModeComboBox.SelectedValuePath = "mode";
 		KvmModeComboBox.DisplayMemberPath = "displayString";
-		((System.Windows.Controls.Primitives.Selector)(object)KvmModeComboBox).SelectedValue = global::DorreTia.Utility.KVM.KVMType.NetowrkKVM;
+		KvmModeComboBox.SelectedValue = global::DorreTia.Utility.KVM.KVMType.NetowrkKVM;
 		if (list.Count <= 1)
 		{
-			((UIElement)(object)KvmModeComboBox).IsEnabled = false;
+			KvmModeComboBox.IsEnabled = false;
 			KvmModeComboBox.IsEditable = true;
-			((Control)(object)KvmModeComboBox).FontSize = 16.0;
+			KvmModeComboBox.FontSize = 16.0;
 		}
 		else
 		{
-			((UIElement)(object)KvmModeComboBox).IsEnabled = true;
+			KvmModeComboBox.IsEnabled = true;
 		}
 	}
 
@@ -189,24 +189,24 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		_skvmControl.UpdateMultipleDisplaysRecentClusterUI();
 		Application.Current.Dispatcher.Invoke(delegate
 		{
-			((UIElement)(object)_waitingDialog.btnCancel_NetworkKVMSpinnerDialog).Visibility = Visibility.Visible;
+			_waitingDialog.btnCancel_NetworkKVMSpinnerDialog.Visibility = Visibility.Visible;
 		}, DispatcherPriority.Normal);
 		_loaded = true;
 		_execAskStopKvmIfIsOn = 0;
 		_skvmControl.RefreshLocalClientIP();
 		_skvmControl.ResumeFinish += CloseSpinner;
 		_skvmControl.ResumeStart += OpenSpinner;
-		((UIElement)(object)this).IsVisibleChanged += IsShowSpinner;
-		((UIElement)(object)_waitingDialog).IsVisibleChanged += DoubleCheckSpinner;
+		this.IsVisibleChanged += IsShowSpinner;
+		_waitingDialog.IsVisibleChanged += DoubleCheckSpinner;
 		// If a resume is already running when the page appears, the spinner is shown at once.
 		// isspinneron keeps the dialog from being opened twice when ResumeStart or a visibility
 		// change also fires.
-		if (((UIElement)(object)this).IsVisible && _skvmControl.IsinResume() && !isspinneron)
+		if (this.IsVisible && _skvmControl.IsinResume() && !isspinneron)
 		{
 			isspinneron = true;
 			_waitingDialog.ShowWaitDialog(Application.Current.FindResource("ResumeCluster") as string, 0);
 		}
-		if (((UIElement)(object)this).IsVisible)
+		if (this.IsVisible)
 		{
 			_waitingDialog255?.ShowWaitDialog(Application.Current.FindResource("PleaseWait") as string, 10);
 		}
@@ -230,7 +230,7 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 	/// </summary>
 	private void IsShowSpinner(object sender, DependencyPropertyChangedEventArgs e)
 	{
-		if (_skvmControl.IsinResume() && ((UIElement)(object)this).IsVisible)
+		if (_skvmControl.IsinResume() && this.IsVisible)
 		{
 			if (isspinneron)
 			{
@@ -253,19 +253,19 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 	public void SetKvmEnabled(bool enabled)
 	{
 		KvmToggleButton.SetToggle(enabled);
-		((UIElement)(object)SingleDisplayLayout).IsEnabled = enabled;
-		((UIElement)(object)MultipleDisplaysLayout).IsEnabled = enabled;
-		((UIElement)(object)ClientListView).IsEnabled = enabled;
-		((UIElement)(object)SingleDisplayRadioButton).IsEnabled = enabled;
-		((UIElement)(object)MultipleDisplaysRadioButton).IsEnabled = enabled;
-		((UIElement)(object)SetupWizardLink).IsEnabled = enabled;
-		((UIElement)(object)RepositionScreenLink).IsEnabled = enabled;
-		((UIElement)(object)RecentClusterComboBox).IsEnabled = enabled;
+		SingleDisplayLayout.IsEnabled = enabled;
+		MultipleDisplaysLayout.IsEnabled = enabled;
+		ClientListView.IsEnabled = enabled;
+		SingleDisplayRadioButton.IsEnabled = enabled;
+		MultipleDisplaysRadioButton.IsEnabled = enabled;
+		SetupWizardLink.IsEnabled = enabled;
+		RepositionScreenLink.IsEnabled = enabled;
+		RecentClusterComboBox.IsEnabled = enabled;
 	}
 
 	private void SetKvmToggleButtonEnabled(bool enabled)
 	{
-		((UIElement)(object)KvmToggleButton).IsEnabled = enabled;
+		KvmToggleButton.IsEnabled = enabled;
 	}
 
 	private void SKvm_Started(object sender, EventArgs e)
@@ -380,12 +380,12 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 			// clients are placed per PxP area. Mode 0 shows them full screen.
 			if (status.PxPMode != 0)
 			{
-				((UIElement)(object)RepositionScreenLink).Visibility = Visibility.Hidden;
+				RepositionScreenLink.Visibility = Visibility.Hidden;
 				SingleDisplayLayout.SetClients(status.Clients);
 			}
 			else
 			{
-				((UIElement)(object)RepositionScreenLink).Visibility = Visibility.Visible;
+				RepositionScreenLink.Visibility = Visibility.Visible;
 				SingleDisplayLayout.SetFullClients(status.Clients);
 			}
 			bool updateMultipleDisplays = status.Setup == SKvmSetup.AutoSetup || status.Setup == SKvmSetup.MultipleDisplay;
@@ -510,16 +510,16 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 			System.Windows.Controls.ComboBoxItem comboBoxItem = (System.Windows.Controls.ComboBoxItem)((Selector)comboBox).SelectedItem;
 			if (((ContentControl)comboBoxItem).Content.Equals("None"))
 			{
-				((UIElement)(object)ClientListView.AddPC_Tooltip).Visibility = Visibility.Visible;
+				ClientListView.AddPC_Tooltip.Visibility = Visibility.Visible;
 				ClusterNameNone = true;
 				DDMNetworkKVMSettings.setNetworkKVMHintShowed(true);
 				string text = LanguageLibrary.FindResourceString("ClusterNameNone");
 				text = ((text == null) ? "" : text);
-				((ContentControl)(object)ClientListView.AddPC_Tooltip).Content = text;
+				ClientListView.AddPC_Tooltip.Content = text;
 			}
 			else
 			{
-				((UIElement)(object)ClientListView.AddPC_Tooltip).Visibility = Visibility.Collapsed;
+				ClientListView.AddPC_Tooltip.Visibility = Visibility.Collapsed;
 				ClusterNameNone = false;
 			}
 		}
@@ -584,12 +584,12 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 			_skvmControl.ServiceStatusUpdated -= SKvm_ServiceStatusUpdated;
 			_skvmControl.ResumeFinish -= CloseSpinner;
 			_skvmControl.ResumeStart -= OpenSpinner;
-			((UIElement)(object)this).IsVisibleChanged -= IsShowSpinner;
+			this.IsVisibleChanged -= IsShowSpinner;
 			_skvmControl.DisplayChanged -= SKvm_DisplayChanged;
 			ClientListView.AddPCClick -= ClientList_AddPCClick;
 			MultipleDisplaysLayout.ClusterName -= ClusterName_Changed;
 			_skvmControl.MultiDisplayRecentClusterUpdated -= SKvm_RecentClusterUpdated;
-			if (((UIElement)(object)_waitingDialog).IsVisible)
+			if (_waitingDialog.IsVisible)
 			{
 				_waitingDialog.CloseDialog();
 			}
@@ -684,12 +684,12 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 			return;
 		}
 		_setup = SKvmSetup.SingleDisplay;
-		((UIElement)(object)SingleDisplayLayout).Visibility = Visibility.Visible;
-		((UIElement)(object)MultipleDisplaysLayout).Visibility = Visibility.Hidden;
+		SingleDisplayLayout.Visibility = Visibility.Visible;
+		MultipleDisplaysLayout.Visibility = Visibility.Hidden;
 		ClientListView.SetDragEnabled(enabled: true);
 		SingleDisplayRadioButton.IsChecked = true;
 		_previousSetupButton = SingleDisplayRadioButton;
-		((UIElement)(object)SettingLink).Visibility = Visibility.Visible;
+		SettingLink.Visibility = Visibility.Visible;
 		if (!setting.IsLastSetupSingleDisplay)
 		{
 			setting.SetLastSetupSingleDisplay();
@@ -698,7 +698,7 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		setting.NetworkKVMSetupType_IsChecked = true;
 		if (ClusterNameNone && DDMNetworkKVMSettings.isNetworkKVMHintShowed())
 		{
-			((UIElement)(object)ClientListView.AddPC_Tooltip).Visibility = Visibility.Collapsed;
+			ClientListView.AddPC_Tooltip.Visibility = Visibility.Collapsed;
 			DDMNetworkKVMSettings.setNetworkKVMHintShowed(false);
 		}
 	}
@@ -778,10 +778,10 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		}
 		Application.Current.Dispatcher.BeginInvoke((Action)delegate
 		{
-			((Selector)(object)RecentClusterComboBox).SelectionChanged -= RecentCluster_SelectionChanged;
+			RecentClusterComboBox.SelectionChanged -= RecentCluster_SelectionChanged;
             RecentClusterComboBox.Items.Clear();
 			PopulateRecentClusterList(recentclusters);
-			((Selector)(object)RecentClusterComboBox).SelectionChanged += RecentCluster_SelectionChanged;
+			RecentClusterComboBox.SelectionChanged += RecentCluster_SelectionChanged;
 		}, DispatcherPriority.Normal);
 	}
 
@@ -792,11 +792,11 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		{
 			return;
 		}
-		((Selector)(object)RecentClusterComboBox).SelectionChanged -= RecentCluster_SelectionChanged;
+		RecentClusterComboBox.SelectionChanged -= RecentCluster_SelectionChanged;
         RecentClusterComboBox.Items.Clear();
 		List<SkvmRecentCluster> recentClusters = _skvmControl.GetRecentClusters();
 		PopulateRecentClusterList(recentClusters);
-		((Selector)(object)RecentClusterComboBox).SelectionChanged += RecentCluster_SelectionChanged;
+		RecentClusterComboBox.SelectionChanged += RecentCluster_SelectionChanged;
 
 	}
 
@@ -825,7 +825,7 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		}
 		((ContentControl)noneItem).Content = "None";
         RecentClusterComboBox.Items.Add(noneItem);
-		((Selector)(object)RecentClusterComboBox).SelectedItem = selectedItem;
+		RecentClusterComboBox.SelectedItem = selectedItem;
 	}
 
 	private void MultipleDisplaysRadioButton_Click(object sender, RoutedEventArgs e)
@@ -852,13 +852,13 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 	public void SwitchToMultipleDisplays()
 	{
 		_setup = SKvmSetup.MultipleDisplay;
-		((UIElement)(object)SingleDisplayLayout).Visibility = Visibility.Hidden;
-		((UIElement)(object)MultipleDisplaysLayout).Visibility = Visibility.Visible;
+		SingleDisplayLayout.Visibility = Visibility.Hidden;
+		MultipleDisplaysLayout.Visibility = Visibility.Visible;
 		ClientListView.SetDragEnabled(enabled: false);
 		MultipleDisplaysRadioButton.IsChecked = true;
 		_previousSetupButton = MultipleDisplaysRadioButton;
-		((UIElement)(object)SettingLink).Visibility = Visibility.Visible;
-		((UIElement)(object)RepositionScreenLink).Visibility = Visibility.Hidden;
+		SettingLink.Visibility = Visibility.Visible;
+		RepositionScreenLink.Visibility = Visibility.Hidden;
 		NetworkKvmSetting setting = GetSetting();
 		if (setting == null)
 		{
@@ -932,7 +932,7 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 		}
 		Application.Current.Dispatcher.Invoke(delegate
 		{
-			((UIElement)(object)_waitingDialog.btnCancel_NetworkKVMSpinnerDialog).Visibility = Visibility.Visible;
+			_waitingDialog.btnCancel_NetworkKVMSpinnerDialog.Visibility = Visibility.Visible;
 		}, DispatcherPriority.Normal);
 		try
 		{
@@ -1114,7 +1114,7 @@ public partial class NetworkKvmMain : System.Windows.Controls.UserControl, IComp
 
 	public void OpenSpinner(object sender, EventArgs e)
 	{
-		if (((UIElement)(object)this).IsVisible && !isspinneron)
+		if (this.IsVisible && !isspinneron)
 		{
 			isspinneron = true;
 			_waitingDialog.ShowWaitDialog(Application.Current.FindResource("ResumeCluster") as string, 0);

@@ -127,10 +127,10 @@ namespace BRANOVIO._0_UX.UI.UIComponent.KVM
         public void SetPxPLayout_exp(InputSelectStructure.PxPModeNames pxpMode, MonitorRotation rotation)
         {
             var pbpWindows = _pbpWindows;
-            var pw_1 = (NetworkKvmPxPWindowView)PxPWindow1;
-            var pw_2 = (NetworkKvmPxPWindowView)PxPWindow2;
-            var pw_3 = (NetworkKvmPxPWindowView)PxPWindow3;
-            var pw_4 = (NetworkKvmPxPWindowView)PxPWindow4;
+            var pw_1 = PxPWindow1;
+            var pw_2 = PxPWindow2;
+            var pw_3 = PxPWindow3;
+            var pw_4 = PxPWindow4;
             pw_1.getNetworkKvmPxPMode = pxpMode;
             pw_2.getNetworkKvmPxPMode = pxpMode;
             pw_3.getNetworkKvmPxPMode = pxpMode;

@@ -1013,7 +1013,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                     return;
                 // Any PIN window held in this field is closed before a new one opens.
                 EnterPinPageWindow?.Close();
-                CustomWindow DeviceSimidWindow = (CustomWindow)(object)MISC.InitCustomWindowForShowDialog("NetworkKvmEnterPinPage1");
+                CustomWindow DeviceSimidWindow = (CustomWindow)MISC.InitCustomWindowForShowDialog("NetworkKvmEnterPinPage1");
                 NetworkKvmEnterPinPage networkKvmEnterPinPage = new NetworkKvmEnterPinPage(DeviceSimidWindow);
                 // Marks the page as resuming this client, so it shows this client's name and id.
                 networkKvmEnterPinPage.IsResume(ClientName,ClientId);
