@@ -1157,15 +1157,15 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         /// Returns false when nothing is subscribed. In that case the status is silently dropped
         /// and the chain stops at this point.
         /// </summary>
-        private bool TriggerOnImportStatusChangeEvent(ImportStatus importNoMonitorImported, MonitorInfo info, int v1, int v2, string p)
+        private bool TriggerOnImportStatusChangeEvent(ImportStatus status, MonitorInfo info, int arg1, int arg2, string msg)
         {
-            bool r = false;
+            bool raised = false;
             if (OnImportStatusChangeEvent != null)
             {
-                OnImportStatusChangeEvent(importNoMonitorImported, info, v1, v2, p);
-                r= true;
+                OnImportStatusChangeEvent(status, info, arg1, arg2, msg);
+                raised= true;
             }
-            return r;
+            return raised;
         }
 
         private static void Log(string msg)
