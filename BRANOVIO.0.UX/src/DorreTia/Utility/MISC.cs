@@ -272,14 +272,14 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
             {
                 List<string> pipEnableList = info.CapsDataMap["E9"];
 
-                foreach (string str in pipEnableList)
+                foreach (string modeCode in pipEnableList)
                 {
                     // Accepts only codes from "23" to "2F" as text, so "2A" through "2F" are
                     // included and "30" and above are not. The loop keeps going after a match, but
                     // the result can only change from false to true.
-                    if (str.CompareTo("23") >= 0)
+                    if (modeCode.CompareTo("23") >= 0)
                     {
-                        if (str.CompareTo("2F") <= 0)
+                        if (modeCode.CompareTo("2F") <= 0)
                         {
                             bRet = true;
                         }
@@ -372,10 +372,10 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
         /// <returns>true: support, false: Not support</returns>
         public bool isCapabilityStringContainVCPTypes(VcpTypes t)
         {
-            int temp = (int)t;
+            int vcpCode = (int)t;
             // Formats as uppercase hex with no padding. 0x60 becomes "60", but a value of 10
             // becomes "A", not "0A", so it only matches capability keys stored in that form.
-            string key = temp.ToString("X");
+            string key = vcpCode.ToString("X");
             return isCapabilityStringContainKey(key);
         }
 
@@ -883,12 +883,12 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
 
                     // Only keys present in a merged dictionary are rewritten. Keys defined
                     // directly in the application resources are not touched.
-                    for (int aaa = 0; aaa < myResourceDictionary.Count; aaa++)
+                    for (int dictIndex = 0; dictIndex < myResourceDictionary.Count; dictIndex++)
                     {
-                        foreach (object key in myResourceDictionary[aaa].Keys)
+                        foreach (object key in myResourceDictionary[dictIndex].Keys)
                         {
-                            string str = key.ToString();
-                            switch (str)
+                            string keyName = key.ToString();
+                            switch (keyName)
                             {
                                 case "SystemBackgroundColor":
                                 case "MenuLauncherBackgroundColor":
@@ -899,11 +899,11 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                                 case "SplashBackground":
                                 case "CustomWindowBackground":
                                 case "AppsListBackgroundColor":
-                                    myResourceDictionary[aaa][key] = System.Windows.SystemColors.WindowBrush;
+                                    myResourceDictionary[dictIndex][key] = System.Windows.SystemColors.WindowBrush;
                                     break;
                                 case "SplitLineColor":
                                 case "AppsListBorderColor":
-                                    myResourceDictionary[aaa][key] = System.Windows.SystemColors.WindowTextBrush;
+                                    myResourceDictionary[dictIndex][key] = System.Windows.SystemColors.WindowTextBrush;
                                     break;
                             }
                         }
@@ -915,41 +915,41 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                     // Outside high contrast, each key is given back its fixed dark-theme colour.
                     Collection<ResourceDictionary> myResourceDictionary = Application.Current.Resources.MergedDictionaries;
 
-                    for (int aaa = 0; aaa < myResourceDictionary.Count; aaa++)
+                    for (int dictIndex = 0; dictIndex < myResourceDictionary.Count; dictIndex++)
                     {
-                        foreach (object key in myResourceDictionary[aaa].Keys)
+                        foreach (object key in myResourceDictionary[dictIndex].Keys)
                         {
-                            string str = key.ToString();
-                            switch (str)
+                            string keyName = key.ToString();
+                            switch (keyName)
                             {
                                 case "SystemBackgroundColor":
-                                    myResourceDictionary[aaa][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#191919")));
+                                    myResourceDictionary[dictIndex][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#191919")));
                                     break;
                                 case "MenuLauncherBackgroundColor":
                                 case "SplashBackground":
-                                    myResourceDictionary[aaa][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#282D32")));
+                                    myResourceDictionary[dictIndex][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#282D32")));
                                     break;
                                 case "myExpanderBackground":
-                                    myResourceDictionary[aaa][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#22252a")));
+                                    myResourceDictionary[dictIndex][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#22252a")));
                                     break;
                                 case "SilderBackground":
                                 case "CustomWindowBackground":
-                                    myResourceDictionary[aaa][key] = System.Windows.Media.Brushes.Black;
+                                    myResourceDictionary[dictIndex][key] = System.Windows.Media.Brushes.Black;
                                     break;
                                 case "AnalyticsPageBackground":
-                                    myResourceDictionary[aaa][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#2f2f2f")));
+                                    myResourceDictionary[dictIndex][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#2f2f2f")));
                                     break;
                                 case "menuLeftBackground":
-                                    myResourceDictionary[aaa][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#2A2A2A")));
+                                    myResourceDictionary[dictIndex][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#2A2A2A")));
                                     break;
                                 case "SplitLineColor":
-                                    myResourceDictionary[aaa][key] = System.Windows.Media.Brushes.White;
+                                    myResourceDictionary[dictIndex][key] = System.Windows.Media.Brushes.White;
                                     break;
                                 case "AppsListBackgroundColor":
-                                    myResourceDictionary[aaa][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#282D32")));
+                                    myResourceDictionary[dictIndex][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#282D32")));
                                     break;
                                 case "AppsListBorderColor":
-                                    myResourceDictionary[aaa][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#4E4E4E")));
+                                    myResourceDictionary[dictIndex][key] = new SolidColorBrush((System.Windows.Media.Color)(ColorConverter.ConvertFromString("#4E4E4E")));
                                     break;
                             }
                         }
@@ -980,7 +980,7 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
             // Split(null) splits on whitespace. Only the first two words are used, and anything
             // after the second word is dropped.
             string[] arr = modelName.Split(null);
-            string str = string.Empty;
+            string spelledName = string.Empty;
             // Spells out the second word so a screen reader reads it in pieces. Digits are paired,
             // and letters and single digits stand alone. For example, "Model AB1234" becomes
             // "Model A B 12 34 ", with a trailing space.
@@ -993,21 +993,21 @@ namespace BRANOVIO._0_UX.DorreTia.Utility
                     {
                         if (i + 1 < nameArray.Length && Char.IsDigit(nameArray[i + 1]))
                         {
-                            str += new string(nameArray, i, 2) + " ";
+                            spelledName += new string(nameArray, i, 2) + " ";
                             i++;
                         }
                         else
                         {
-                            str += nameArray[i] + " ";
+                            spelledName += nameArray[i] + " ";
                         }
                     }
                     else
                     {
-                        str += nameArray[i] + " ";
+                        spelledName += nameArray[i] + " ";
                     }
                 }
                 // Names with fewer than two words are returned unchanged.
-                return arr[0] + " " + str;
+                return arr[0] + " " + spelledName;
             }
             else
                 return modelName;
