@@ -111,10 +111,10 @@ namespace BRANOVIO._0_UX
             {
                 if (IsRunningWithAdministratoPrivilege)
                 {
-                    NamedPipeTransferItem npti2 = null;
+                    NamedPipeTransferItem noTransferItem = null;
                     // Passing null for the transfer item makes results go straight to the console
                     // through CliCmdHandler.OutputStatus instead of being collected.
-                    ExecuteNKVMCLIFunction(cmdsAdmin, ref npti2, out lastResult);
+                    ExecuteNKVMCLIFunction(cmdsAdmin, ref noTransferItem, out lastResult);
 
                     CliQueueHandlerAdmin q = new CliQueueHandlerAdmin();
                     q.Restore();

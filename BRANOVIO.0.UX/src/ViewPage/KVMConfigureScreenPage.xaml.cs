@@ -96,11 +96,11 @@ namespace BRANOVIO._0_UX.ViewPage
                             // The mode is set on a separate thread so the monitor call does not
                             // block the UI thread. The thread is not joined, so the click returns
                             // before the monitor changes.
-                            Thread apply2 = new Thread(() =>
+                            Thread applyThread = new Thread(() =>
                             {
                                 MISCEX.SetPIPPBPMode(MISCEX.GetMonitorInfo(int.MinValue), 2);
                             });
-                            apply2.Start();
+                            applyThread.Start();
                         }
                         break;
                     case "btnClose":
@@ -474,7 +474,7 @@ namespace BRANOVIO._0_UX.ViewPage
 
                         // The monitor lookup runs again inside the thread, so the mode is sent
                         // only if a monitor is found at that moment.
-                        Thread apply2 = new Thread(() =>
+                        Thread applyThread = new Thread(() =>
                         {
                             var monitorInfo = MISCEX.GetMonitorInfo(int.MinValue);
                             if (monitorInfo != null)
@@ -482,7 +482,7 @@ namespace BRANOVIO._0_UX.ViewPage
                                 MISCEX.SetPIPPBPMode(MISCEX.GetMonitorInfo(int.MinValue), item.mode);
                             }
                         });
-                        apply2.Start();
+                        applyThread.Start();
 
                     }
                 }
@@ -577,11 +577,11 @@ namespace BRANOVIO._0_UX.ViewPage
                         // it reports, so pressing Enter on the active mode causes no write.
                         if (curMode != s.mode)
                         {
-                            Thread apply2 = new Thread(() =>
+                            Thread applyThread = new Thread(() =>
                             {
                                 MISCEX.SetPIPPBPMode(MISCEX.GetMonitorInfo(int.MinValue), s.mode);
                             });
-                            apply2.Start();
+                            applyThread.Start();
                         }
                     }
                 }
