@@ -86,7 +86,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                     {
                         InvalidIPAddress.Text = errorMessage;
                     }
-                    // 201831_WA-5934:Set the retry button to normal
+                    // Set the retry button to normal
                     SpinnerAddingPC.Visibility = Visibility.Hidden;
                     UnableConnect.Visibility = Visibility.Collapsed;
 
@@ -105,7 +105,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                 {
                     InvalidIPAddress.Text = errorMessage;
                 }
-                // 201831_WA-5934:Set the retry button to normal
+                // Set the retry button to normal
                 SpinnerAddingPC.Visibility = Visibility.Hidden;
                 UnableConnect.Visibility = Visibility.Collapsed;
 
@@ -140,9 +140,9 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                 {
                     UnableConnect.Text = errorMessage;
                 }
-                // 201931_WA-5934:Set the retry button to normal
+                // Set the retry button to normal
                 SpinnerAddingPC.Visibility = Visibility.Hidden;
-                // 201931_WA-5934:Set the retry button to normal
+                // Set the retry button to normal
                 InvalidIPAddress.Visibility = Visibility.Collapsed;
                 btn_IPOK.Style = (Style)System.Windows.Application.Current.Resources["BlueRoundedButton"];
 
@@ -162,9 +162,9 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                 {
                     UnableConnect.Text = errorMessage;
                 }
-                // 201931_WA-5934:Set the retry button to normal
+                // Set the retry button to normal
                 SpinnerAddingPC.Visibility = Visibility.Hidden;
-                // 201931_WA-5934:Set the retry button to normal
+                // Set the retry button to normal
                 InvalidIPAddress.Visibility = Visibility.Collapsed;
                 btn_IPOK.Style = (Style)System.Windows.Application.Current.Resources["BlueRoundedButton"];
                 btn_IPOK.IsEnabled = true;
@@ -197,9 +197,9 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                 {
                     UnableConnect.Text = errorMessage;
                 }
-                // 201931_WA-5934:Set the retry button to normal
+                // Set the retry button to normal
                 SpinnerAddingPC.Visibility = Visibility.Hidden;
-                // 201931_WA-5934:Set the retry button to normal
+                // Set the retry button to normal
                 InvalidIPAddress.Visibility = Visibility.Collapsed;
                 btn_IPOK.Style = (Style)System.Windows.Application.Current.Resources["BlueRoundedButton"];
 

@@ -79,7 +79,7 @@ namespace BRANOVIO._0_UX.UI.UIComponent.NetworkKVM
                 ConfigureScreenButton.Visibility = (DDMSKvmSystemManager.GetInstance().GetPIPPBPSupported()) ? Visibility.Visible : Visibility.Collapsed;
             }
 
-            // Bug 488688 - [NKVM][CBYU140UH][UI] The configure screens button should be grayed out on the status page when the daisy Parts Label bit is ON on the host PC，but hotkey pbp toggle still can function
+            // The configure screens button should be grayed out on the status page when the daisy Parts Label bit is ON on the host PC，but hotkey pbp toggle still can function
             if (ConfigureScreenButton.Visibility == Visibility.Visible && IsiMSTOn())
             {
                ConfigureScreenButton.Visibility = Visibility.Collapsed;
