@@ -227,7 +227,7 @@ namespace ModernWpf.SampleApp.ControlPages
         /// </summary>
         /// <param name="sender">觸發事件的物件</param>
         /// <param name="e">鍵盤事件相關資訊</param>
-        private void ContentDialog_PreviewKeyDown_1(object sender, KeyEventArgs e)
+        private void ContentDialog_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Enter)
             {

@@ -205,7 +205,7 @@ namespace ModernWpf.SampleApp.ControlPages
         #endregion
 
         #region  不處理按Enter
-        private void ContentDialog_PreviewKeyDown_1(object sender, KeyEventArgs e)
+        private void ContentDialog_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Enter)
             {
