@@ -315,7 +315,7 @@ namespace DalroVan
                     throw new FetchMonitorInfoException();
                 }
 
-                // [SKVM-431] Debug SOLTARIX cmd/resp version control exception
+                // Debug SOLTARIX cmd/resp version control exception
                 // Ex: when changing to new WXD9572BukS.exe(v2.11.1.1) from old WXD9572BukS.exe(v2.7.1.2), 
                 // "GET_CURRENT_MONITOR_INDEX" cmd will be sent using soltarix protocol v1.0 (expected using v2.0) 
                 // so the return index is only 1, which not correct.

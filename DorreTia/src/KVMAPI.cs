@@ -470,12 +470,12 @@ namespace DorreTia
                     int command = (sub3Source << 10) | (sub2Source << 5) | sub1Source;
                     // If the main source is unchanged and the mode has sub windows, only WindowPos
                     // is rewritten, with no input switch.
-                    if (mainSource == sources[0] && widowCount > 1)//CS-957: no refresh Windpos, due to performance issue
+                    if (mainSource == sources[0] && widowCount > 1)// no refresh Windpos, due to performance issue
                     {
                         ClassMonitorControllerBase.GetInstance().VcpSetCmd(monitorIdx, GetSetMode.Set, VcpTypes.WindowPos, ref value, ref delayTimeMS, command);
                     }
                     else
-                    {//CS-900: only inputselect can switch sub inputs                    
+                    {// only inputselect can switch sub inputs                    
                         // If the requested main source is already shown in a sub window and the
                         // current main is moving into that slot, a video swap (0xF00n) replaces
                         // the slower input switch.

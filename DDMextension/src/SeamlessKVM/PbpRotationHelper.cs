@@ -490,9 +490,6 @@ namespace DDMextension.SeamlessKVM
             }
         }
 
-        /// <summary>
-        /// Ref to ticket #13376 & #9883
-        /// </summary>
         private void Init3Windows1Row3Col(MonitorRotation rotation)
         {
             var rows = Rows(3);

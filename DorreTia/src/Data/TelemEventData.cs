@@ -600,7 +600,7 @@ namespace DorreTia.Data
         }
 
         #endregion
-        #region Display screen time info. SYS-5208
+        #region Display screen time info.
         /// <summary>
         /// Screen-time record with one comma-separated entry per monitor, in MonitorInfos order.
         /// </summary>
@@ -670,7 +670,7 @@ namespace DorreTia.Data
             }
         }
         #endregion
-        #region Monitor FW update SYS-4705
+        #region Monitor FW update
         /// <summary>
         /// Firmware update outcome. Every field is set by the caller, so nothing here runs on a
         /// background thread.

@@ -273,7 +273,7 @@ namespace DorreTia.Utility
             if (isFromCLI)
             {
                 personalizeSetting.bAllowTelemetry = true;
-                personalizeSetting.bShowTelemetryUI = true; //EDC-1043
+                personalizeSetting.bShowTelemetryUI = true;
                 UpdateSettingFromCLI();
             }            
         }
