@@ -13,6 +13,3 @@ public class SmarterWmiHelper(string wmiNamespace, string className)
         return new DisposableEnumerable<ManagementObject>(searcher.Get().OfType<ManagementObject>());
     }
 }
-
-/// <summary>The same query under the name some callers use.</summary>
-public class SmarterWmiHelper2(string wmiNamespace, string className) : SmarterWmiHelper(wmiNamespace, className);

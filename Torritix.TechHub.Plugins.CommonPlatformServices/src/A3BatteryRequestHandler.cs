@@ -108,7 +108,7 @@ namespace Torritix.TechHub.Plugins.CommonPlatformServices
 			try
 			{
 				// Use Windows classes to see if a battery is present/populated.
-				using var instances = new SmarterWmiHelper2("root\\wmi", "BatteryStaticData").Get();
+				using var instances = new SmarterWmiHelper("root\\wmi", "BatteryStaticData").Get();
 				return instances.Count();
 			}
 			catch (Exception ex)
