@@ -352,7 +352,7 @@ public class MouseCommodity : BaseCommoditySupportPlugin
         InvokeEvent(device, "DPILevelChanged", new DPILevelChangedArgs(device.Id.ToString(), newDpiLevel));
     }
 
-    private void OnMousePrimaryButtonChanged(ILogicalDevice3 device, MouseButton arg2)
+    private void OnMousePrimaryButtonChanged(ILogicalDevice3 device, MouseButton newPrimaryButton)
     {
     }
 
