@@ -292,7 +292,7 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
             throw new DtpException(errMessage);
         }
 
-        object? ProcessProxyAdditionMethods(string methodName1) => methodName1 switch
+        object? ProcessProxyAdditionMethods(string name) => name switch
         {
             "get_" + nameof(ItemId) => ItemId,
             "get_InterfaceId" => CommodityInterfaceId,
