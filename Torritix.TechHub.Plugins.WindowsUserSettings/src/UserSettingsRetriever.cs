@@ -231,7 +231,7 @@ public class UserSettingsRetriever : DebugExProperty, IUserSettingsRetriever
     {
         // A missing key or value yields the "0" default, and unparsable text also becomes 0, so
         // every option then reads as off.
-        var flagsValue = int.TryParse(Registry.GetValue(StickyKeysPath, Flags, "0")?.ToString(), out var value0) ? value0 : 0;
+        var flagsValue = int.TryParse(Registry.GetValue(StickyKeysPath, Flags, "0")?.ToString(), out var parsedFlags) ? parsedFlags : 0;
 
         bool isEnabled = (flagsValue & SKF_STICKYKEYSON) != 0;
         bool shortcutEnabled = (flagsValue & SKF_HOTKEYACTIVE) != 0;
@@ -311,7 +311,7 @@ public class UserSettingsRetriever : DebugExProperty, IUserSettingsRetriever
 
         // Same fallback as sticky keys: missing or unparsable flags read as 0, so Mouse Keys
         // reports off.
-        var flagsValue = int.TryParse(Registry.GetValue(MouseKeysPath, Flags, "0")?.ToString(), out var value0) ? value0 : 0;
+        var flagsValue = int.TryParse(Registry.GetValue(MouseKeysPath, Flags, "0")?.ToString(), out var parsedFlags) ? parsedFlags : 0;
         
         isEnabled = (flagsValue & MKF_MOUSEKEYSON) != 0;
         // The flag is inverted: a clear MKF_REPLACENUMBERS bit means the numpad drives the mouse
@@ -321,9 +321,9 @@ public class UserSettingsRetriever : DebugExProperty, IUserSettingsRetriever
         holdCtrlToSlowDown = (flagsValue & MKF_MODIFIERS) != 0;
         
         // Missing or unparsable speed and acceleration become 0.
-        mouseSpeed = int.TryParse(Registry.GetValue(MouseKeysPath, "MaximumSpeed", "0")?.ToString(), out var value1) ? value1 : 0;
+        mouseSpeed = int.TryParse(Registry.GetValue(MouseKeysPath, "MaximumSpeed", "0")?.ToString(), out var parsedSpeed) ? parsedSpeed : 0;
 
-        mouseAcceleration = int.TryParse(Registry.GetValue(MouseKeysPath, "TimeToMaximumSpeed", "0")?.ToString(), out var value2) ? value2 : 0;
+        mouseAcceleration = int.TryParse(Registry.GetValue(MouseKeysPath, "TimeToMaximumSpeed", "0")?.ToString(), out var parsedAcceleration) ? parsedAcceleration : 0;
 
         return new MouseKeysSettings
         {
