@@ -91,28 +91,28 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                                             returnusbUpstreamList.Add(uplinktype);
 
 
-                                            string b_0 = string.Empty;
+                                            string upstreamCode = string.Empty;
                                             if (sub == 0)
                                             {
-                                                b_0 = "11";
+                                                upstreamCode = "11";
                                             }
                                             else if (sub == 4)
                                             {
-                                                b_0 = "10";
+                                                upstreamCode = "10";
                                             }
                                             else if (sub == 8)
                                             {
-                                                b_0 = "01";
+                                                upstreamCode = "01";
                                             }
                                             else if (sub == 12)
                                             {
-                                                b_0 = "00";
+                                                upstreamCode = "00";
                                             }
                                             // Dictionary.Add throws if two groups map to the same
                                             // uplink name. The exception is not caught here
                                             // because this code runs before the try block.
-                                            USBUpstreamDict.Add(uplinktype, b_0);
-                                            Trace.WriteLine("USBUpstream : " + uplinktype + "," + b_0);
+                                            USBUpstreamDict.Add(uplinktype, upstreamCode);
+                                            Trace.WriteLine("USBUpstream : " + uplinktype + "," + upstreamCode);
                                         }
                                     }
                                     // SubInputType may rename entries. The key fixes below check

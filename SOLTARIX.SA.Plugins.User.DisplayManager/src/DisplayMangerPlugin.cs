@@ -565,22 +565,22 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             // querying the monitor. Passing isVCP as true forces a live read.
             if (!isVCP && _displayDataManger != null)
             {
-                uint v1;
+                uint cachedValue;
                 switch (code)
                 {
                     case 0xE2:
-                        if (_displayDataManger.GetMonitorE2(monitorInfo, out v1))
+                        if (_displayDataManger.GetMonitorE2(monitorInfo, out cachedValue))
                         {
                             result.result = true;
-                            result.value = v1;
+                            result.value = cachedValue;
                             return Task.FromResult(result);
                         }
                         break;
                     case 0xE9:
-                        if (_displayDataManger.GetMonitorE9(monitorInfo, out v1))
+                        if (_displayDataManger.GetMonitorE9(monitorInfo, out cachedValue))
                         {
                             result.result = true;
-                            result.value = v1;
+                            result.value = cachedValue;
                             return Task.FromResult(result);
                         }
                         break;
