@@ -323,7 +323,7 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
             }
 
             RequestHandler.SetPropertyAsync(ClientAppId, CommodityInterfaceId, ItemId, member.Name,
-                (object)args[0]!, CancellationToken).Synchronize();
+                args[0]!, CancellationToken).Synchronize();
 
             return null;
         }
