@@ -54,7 +54,7 @@ namespace Torritix.TechHub.Plugins.CommonPlatformServices
 					}
 
 					// 0xFFFF marks a removed battery, and that location is skipped.
-					const int BatteryRemoved = unchecked((int)0xFFFF);
+					const int BatteryRemoved = 0xFFFF;
 
 					if (regs.W.Ax != BatteryRemoved)
 					{
@@ -175,7 +175,7 @@ namespace Torritix.TechHub.Plugins.CommonPlatformServices
 						throw new DtpException("The buffer was not large enough to store all the data.");
 					}
 
-					const int BatteryRemoved = unchecked((int)0xFFFF);
+					const int BatteryRemoved = 0xFFFF;
 
 					// Any code other than 0xFFFF or the empty-slot code counts as present
 					// here.

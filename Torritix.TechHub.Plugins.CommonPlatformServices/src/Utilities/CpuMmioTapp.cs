@@ -19,7 +19,7 @@ public class CpuMmioTapp : ICpuMmioTapp, ITappMarker
 	/// <summary>
 	/// Only the low byte of the 32-bit register is kept; the upper 24 bits are masked off.
 	/// </summary>
-	public uint PrimaryPlane0Temperature => (uint)(mmioCaller.ReadCpuMmio32(22908) & 0xFF);
+	public uint PrimaryPlane0Temperature => mmioCaller.ReadCpuMmio32(22908) & 0xFF;
 
 	public PackagePowerLimit PackagePowerLimit => new PackagePowerLimit((ulong)mmioCaller.ReadCpuMmio64(22944));
 
