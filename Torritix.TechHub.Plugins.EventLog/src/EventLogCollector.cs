@@ -169,7 +169,7 @@ namespace Torritix.TechHub.Plugins {
                 EventTime = sample.System.TimeCreated.SystemTime
             };
 
-            if (EventLogHandler<ApplicationCrashEvent>.ServerityLUT.TryGetValue((byte)sample.System.Level, out var severity))
+            if (EventLogHandler<ApplicationCrashEvent>.ServerityLUT.TryGetValue(sample.System.Level, out var severity))
             {
                 record.Severity = severity;
             }
@@ -296,7 +296,7 @@ namespace Torritix.TechHub.Plugins {
             {
                 EventTime = sample.System.TimeCreated.SystemTime
             };
-            if (EventLogHandler<ApplicationHangEvent>.ServerityLUT.TryGetValue((byte)sample.System.Level, out var severity))
+            if (EventLogHandler<ApplicationHangEvent>.ServerityLUT.TryGetValue(sample.System.Level, out var severity))
             {
                 record.Severity = severity;
             }
