@@ -353,7 +353,7 @@ internal class RawInputUsageProvider : BaseEventNotificationProvider<RawInputUsa
                 var bytesCopied = _user32Wrapper.GetRawInputData(
                     (nint)lParam,
                     (uint)PInvoke.User32.RawInputCommand.RID_INPUT,
-                    (IntPtr)pBuffer,
+                    pBuffer,
                     ref size,
                     (uint)Marshal.SizeOf(typeof(PInvoke.RawInputStructures.RAWINPUTHEADER))
                 );

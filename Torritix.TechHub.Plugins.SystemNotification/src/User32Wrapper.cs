@@ -9,7 +9,7 @@ public class User32Wrapper : IUser32Wrapper
     /// </summary>
     public uint GetRawInputData(IntPtr hRawInput, uint command, IntPtr pData, ref uint pcbSize, uint cbSizeHeader)
     {
-        return PInvoke.User32.GetRawInputData(hRawInput, command, (IntPtr)pData, ref pcbSize, cbSizeHeader);
+        return PInvoke.User32.GetRawInputData(hRawInput, command, pData, ref pcbSize, cbSizeHeader);
     }
 
     public uint GetRawInputDeviceInfo(IntPtr hDevice, uint command, IntPtr pData, ref uint pcbSize)
