@@ -274,7 +274,7 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
         {
             // Failures inside the handlers are logged and rethrown as DtpException, so callers see
             // only the message and not the inner exception.
-            var rv = member.Kind switch
+            return member.Kind switch
             {
                 MemberKind.Get => ProcessGet(member),
                 MemberKind.Set => ProcessSet(member),
@@ -282,8 +282,6 @@ internal class CommodityClientProxy<T> : DispatchProxy, ICommodityMemberSupport
                 MemberKind.Remove => ProcessRemove(member),
                 _ => throw new NotSupportedException($"Unknown {member.Kind} member kind value.")
             };
-
-            return rv;
         }
         catch (Exception ex)
         {
