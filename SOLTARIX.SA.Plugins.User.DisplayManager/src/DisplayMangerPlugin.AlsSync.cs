@@ -27,10 +27,10 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 _logs.DebugMsg("[DisplayMangerPlugin] CheckisPrimaryMonitorSyncOnOff ... in");
                 System.Diagnostics.Trace.WriteLine("[DisplayMangerPlugin] CheckisPrimaryMonitorSyncOnOff ... in");
                 System.Diagnostics.Trace.WriteLine(monitorInfoMain.modelName.ToString() + " ||" + value.isPrimaryMonitorSync.ToString());
-                System.Diagnostics.Trace.WriteLine(value.ModelName + " || AllValue = " + value.AllValue + " || GetBit = " + GetBitValue((uint)value.AllValue, 5));
+                System.Diagnostics.Trace.WriteLine(value.ModelName + " || AllValue = " + value.AllValue + " || GetBit = " + GetBitValue(value.AllValue, 5));
                 // Everything below runs only when bit 5 of AllValue is 1. With the bit clear, the
                 // method returns true and leaves AllALSConfig unchanged.
-                if (GetBitValue((uint)value.AllValue, 5) == 1)
+                if (GetBitValue(value.AllValue, 5) == 1)
                 {
                     _logs.DebugMsg($"[DisplayMangerPlugin] CheckisPrimaryMonitorSyncOnOff ModelName {monitorInfoMain.edid.ModelName}, AllValue {value.AllValue}, isAutoBrightness {value.isAutoBrightness}, isAutoColorTemp {value.isAutoColorTemp}, isPrimaryMonitorSync {value.isPrimaryMonitorSync}");
                     System.Diagnostics.Trace.WriteLine($"[DisplayMangerPlugin] CheckisPrimaryMonitorSyncOnOff ModelName {monitorInfoMain.edid.ModelName}, AllValue {value.AllValue}, isAutoBrightness {value.isAutoBrightness}, isAutoColorTemp {value.isAutoColorTemp}, isPrimaryMonitorSync {value.isPrimaryMonitorSync}");
@@ -339,7 +339,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 // If the stored brightness already equals the value, skip the write. Otherwise the
                 // stored value is updated before the write, so it changes even if the write then
                 // fails.
-                if (value.BrightnessValue == (long)eVal)
+                if (value.BrightnessValue == eVal)
                     return true;
                 else
                     value.BrightnessValue = (int)eVal;

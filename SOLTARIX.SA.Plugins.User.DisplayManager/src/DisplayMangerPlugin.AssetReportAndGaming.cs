@@ -414,7 +414,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     {
                         if (monitorGamingDisplayPropertiesInfo.Current_GameEnhancementMode != null)
                         {
-                            tmpRet = (Gaming_GameEnhancementMode)(monitorGamingDisplayPropertiesInfo.Current_GameEnhancementMode);
+                            tmpRet = monitorGamingDisplayPropertiesInfo.Current_GameEnhancementMode;
                             return Task.FromResult(tmpRet);
                         }
                     }
@@ -471,7 +471,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     {
                         if (monitorGamingDisplayPropertiesInfo.Current_ResponseTime != null)
                         {
-                            tmpRet = (Gaming_ResponseTime)(monitorGamingDisplayPropertiesInfo.Current_ResponseTime);
+                            tmpRet = monitorGamingDisplayPropertiesInfo.Current_ResponseTime;
                             return Task.FromResult(tmpRet);
                         }
                     }
@@ -524,7 +524,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     {
                         if (monitorGamingDisplayPropertiesInfo.Current_DarkStabilizer != null)
                         {
-                            tmpRet = (Gaming_DarkStabilizer)(monitorGamingDisplayPropertiesInfo.Current_DarkStabilizer);
+                            tmpRet = monitorGamingDisplayPropertiesInfo.Current_DarkStabilizer;
                             return Task.FromResult(tmpRet);
                         }
                     }
@@ -575,7 +575,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     {
                         if (monitorGamingDisplayPropertiesInfo.Current_HDRType != null)
                         {
-                            tmpRet = (Gaming_HDRType)(monitorGamingDisplayPropertiesInfo.Current_HDRType);
+                            tmpRet = monitorGamingDisplayPropertiesInfo.Current_HDRType;
                             return Task.FromResult(tmpRet);
                         }
                     }
@@ -645,7 +645,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     {
                         if (monitorGamingDisplayPropertiesInfo.Current_DualResolutionType != null)
                         {
-                            tmpRet = (Gaming_DualResolutionType)(monitorGamingDisplayPropertiesInfo.Current_DualResolutionType);
+                            tmpRet = monitorGamingDisplayPropertiesInfo.Current_DualResolutionType;
                             return Task.FromResult(tmpRet);
                         }
                     }
@@ -657,10 +657,10 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 _logs.DebugMsg($"[DisplayMangerPlugin] {nameof(GetCurrentGaming_DualResolutionType)} GetVCPCapability ObjGetVCP.result : {res.result}");
                 if (res.result)
                 {
-                    _logs.DebugMsg($"[DisplayMangerPlugin] {nameof(GetCurrentGaming_DualResolutionType)} GetVCPCapability ObjGetVCP.result : {((object)res.value)}");
+                    _logs.DebugMsg($"[DisplayMangerPlugin] {nameof(GetCurrentGaming_DualResolutionType)} GetVCPCapability ObjGetVCP.result : {res.value}");
                     // Only the exact text "4K" maps to TYPE_4K. Any other successful value,
                     // including an empty one, becomes TYPE_2K.
-                    tmpRet = ((object)res.value).ToString() == "4K" ?  Gaming_DualResolutionType.TYPE_4K : Gaming_DualResolutionType.TYPE_2K;
+                    tmpRet = res.value.ToString() == "4K" ?  Gaming_DualResolutionType.TYPE_4K : Gaming_DualResolutionType.TYPE_2K;
                 }
             }
             catch (Exception ex)

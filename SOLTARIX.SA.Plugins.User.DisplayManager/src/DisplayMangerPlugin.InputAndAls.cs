@@ -80,7 +80,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                                             // are counted from the left. For example, i_num = 1
                                             // replaces characters 2 and 3 of the 16-character
                                             // string.
-                                            strsetUpstream = strsetUpstream.Substring(0, (int)i_num * 2) + usbPorts[index].USBPort + strsetUpstream.Substring((int)(i_num + 1) * 2, strsetUpstream.Length - ((int)((i_num + 1) * 2)));
+                                            strsetUpstream = strsetUpstream.Substring(0, i_num * 2) + usbPorts[index].USBPort + strsetUpstream.Substring((i_num + 1) * 2, strsetUpstream.Length - ((i_num + 1) * 2));
                                             Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                         }
                                         else if (tmp.ToString() == input2)
@@ -121,25 +121,25 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                                             // the first listed input owns the two lowest bits. For
                                             // example, i_num = 0 replaces the last two characters
                                             // of the string.
-                                            strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - (int)(i_num + 1) * 2) + usbPorts[index].USBPort + strsetUpstream.Substring(strsetUpstream.Length - ((int)i_num) * 2);
+                                            strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - (i_num + 1) * 2) + usbPorts[index].USBPort + strsetUpstream.Substring(strsetUpstream.Length - i_num * 2);
                                             Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                         }
                                         else if (tmp.ToString() == input2)
                                         {
                                             index = usbPorts.FindIndex(x => x.USBName == usb2);
-                                            strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + usbPorts[index].USBPort + strsetUpstream.Substring(strsetUpstream.Length - (int)i_num * 2);
+                                            strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + usbPorts[index].USBPort + strsetUpstream.Substring(strsetUpstream.Length - i_num * 2);
                                             Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                         }
                                         else if (tmp.ToString() == input3)
                                         {
                                             index = usbPorts.FindIndex(x => x.USBName == usb3);
-                                            strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + usbPorts[index].USBPort + strsetUpstream.Substring(strsetUpstream.Length - (int)i_num * 2);
+                                            strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + usbPorts[index].USBPort + strsetUpstream.Substring(strsetUpstream.Length - i_num * 2);
                                             Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                         }
                                         else if (tmp.ToString() == input4)
                                         {
                                             index = usbPorts.FindIndex(x => x.USBName == usb4);
-                                            strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + usbPorts[index].USBPort + strsetUpstream.Substring(strsetUpstream.Length - (int)i_num * 2);
+                                            strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + usbPorts[index].USBPort + strsetUpstream.Substring(strsetUpstream.Length - i_num * 2);
                                             Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                         }
                                         i_num++;
@@ -153,7 +153,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                                 {
                                     UInt16 setUpstream = Convert.ToUInt16(strsetUpstream, 2);
                                     Trace.WriteLine("strsetUpstream:" + setUpstream.ToString());
-                                    var isSuccess = SetVCPCapability(monitorInfo, (byte)0xE7, (UInt16)setUpstream).Result;
+                                    var isSuccess = SetVCPCapability(monitorInfo, (byte)0xE7, setUpstream).Result;
                                     if (isSuccess == true)
                                     {
                                         // The stored input-to-USB mapping is updated only after
@@ -207,7 +207,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                                         // the indexer throws. Its value is spliced in as two
                                         // binary characters, so it must be exactly two characters
                                         // long to keep the string at 16 bits.
-                                        strsetUpstream = strsetUpstream.Substring(0, (int)i_num * 2) + USBUpstream[usb1] + strsetUpstream.Substring((int)(i_num + 1) * 2, strsetUpstream.Length - ((int)((i_num + 1) * 2)));
+                                        strsetUpstream = strsetUpstream.Substring(0, i_num * 2) + USBUpstream[usb1] + strsetUpstream.Substring((i_num + 1) * 2, strsetUpstream.Length - ((i_num + 1) * 2));
                                         Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                     }
                                     else if (tmp.ToString() == input2)
@@ -240,25 +240,25 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                                     if (tmp.ToString() == input1)
                                     {
                                         _logs.DebugMsg("[SetAllUSBUpstream] USBUpstream " + tmp.ToString() + " : " + USBUpstream[usb1]);
-                                        strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - (int)(i_num + 1) * 2) + USBUpstream[usb1] + strsetUpstream.Substring(strsetUpstream.Length - ((int)i_num) * 2);
+                                        strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - (i_num + 1) * 2) + USBUpstream[usb1] + strsetUpstream.Substring(strsetUpstream.Length - i_num * 2);
                                         Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                     }
                                     else if (tmp.ToString() == input2)
                                     {
                                         _logs.DebugMsg("[SetAllUSBUpstream] USBUpstream " + tmp.ToString() + " : " + USBUpstream[usb2]);
-                                        strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + USBUpstream[usb2] + strsetUpstream.Substring(strsetUpstream.Length - (int)i_num * 2);
+                                        strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + USBUpstream[usb2] + strsetUpstream.Substring(strsetUpstream.Length - i_num * 2);
                                         Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                     }
                                     else if (tmp.ToString() == input3)
                                     {
-                                        _logs.DebugMsg("[SetAllUSBUpstream] USBUpstream " + ((object)tmp).ToString() + " : " + USBUpstream[usb3]);
-                                        strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + USBUpstream[usb3] + strsetUpstream.Substring(strsetUpstream.Length - (int)i_num * 2);
+                                        _logs.DebugMsg("[SetAllUSBUpstream] USBUpstream " + tmp.ToString() + " : " + USBUpstream[usb3]);
+                                        strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + USBUpstream[usb3] + strsetUpstream.Substring(strsetUpstream.Length - i_num * 2);
                                         Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                     }
                                     else if (tmp.ToString() == input4)
                                     {
-                                        _logs.DebugMsg("[SetAllUSBUpstream] USBUpstream " + ((object)tmp).ToString() + " : " + USBUpstream[usb4]);
-                                        strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + USBUpstream[usb4] + strsetUpstream.Substring(strsetUpstream.Length - (int)i_num * 2);
+                                        _logs.DebugMsg("[SetAllUSBUpstream] USBUpstream " + tmp.ToString() + " : " + USBUpstream[usb4]);
+                                        strsetUpstream = strsetUpstream.Substring(0, strsetUpstream.Length - ((i_num + 1) * 2)) + USBUpstream[usb4] + strsetUpstream.Substring(strsetUpstream.Length - i_num * 2);
                                         Trace.WriteLine("strsetUpstream:" + strsetUpstream);
                                     }
                                     i_num++;
@@ -269,7 +269,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                             {
                                 UInt16 setUpstream = Convert.ToUInt16(strsetUpstream, 2);
                                 Trace.WriteLine("strsetUpstream:" + setUpstream.ToString());
-                                var isSuccess = SetVCPCapability(monitorInfo, (byte)0xE7, (UInt16)setUpstream).Result;
+                                var isSuccess = SetVCPCapability(monitorInfo, (byte)0xE7, setUpstream).Result;
 
                                 return Task.FromResult(isSuccess);
                             }
@@ -305,7 +305,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
         public Task<string> GetCurrentInput(MonitorInfo monitorInfo, System.Guid guid = default(System.Guid), Priority priority = Priority.High)
         {
             ObjGetVCP objCapability = new ObjGetVCP();
-            objCapability = GetVCPCapability(monitorInfo, "input select", guid, (int)0, priority).Result;
+            objCapability = GetVCPCapability(monitorInfo, "input select", guid, 0, priority).Result;
             if (objCapability != null)
             {
                 if (objCapability.result == true)
@@ -360,10 +360,10 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                         string tmpString = Convert.ToString((long)(uint)objCapability.value, 2).PadLeft(16, '0');
                         // The two inputs' 2-bit fields are replaced one after the other, each
                         // counted from the left, on the same 16-character string.
-                        string strsetUpstream = tmpString.Substring(0, (int)option1 * 2) + USBUpstream[upstream1] + tmpString.Substring((int)(option1 + 1) * 2, tmpString.Length - ((int)((option1 + 1) * 2)));
+                        string strsetUpstream = tmpString.Substring(0, option1 * 2) + USBUpstream[upstream1] + tmpString.Substring((option1 + 1) * 2, tmpString.Length - ((option1 + 1) * 2));
                         strsetUpstream = strsetUpstream.Substring(0, option2 * 2) + USBUpstream[upstream2] + strsetUpstream.Substring((option2 + 1) * 2, strsetUpstream.Length - (((option2 + 1) * 2)));
                         UInt16 setUpstream = Convert.ToUInt16(strsetUpstream, 2);
-                        var isSuccess = SetVCPCapability(monitorInfo, (byte)0xE7, (UInt16)setUpstream).Result;
+                        var isSuccess = SetVCPCapability(monitorInfo, (byte)0xE7, setUpstream).Result;
                         return Task.FromResult(isSuccess);
                     }
                 }
@@ -374,7 +374,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
         public Task<bool> isScreenPartition(MonitorInfo monitorInfo, System.Guid guid = default(System.Guid), Priority priority = Priority.High)
         {
             ObjGetVCP objGetVCP = new ObjGetVCP();
-            objGetVCP = GetVCPCapability(monitorInfo, (byte)0xF2, guid, (int)0, priority).Result;
+            objGetVCP = GetVCPCapability(monitorInfo, (byte)0xF2, guid, 0, priority).Result;
             if (objGetVCP != null)
             {
                 if (objGetVCP.result == true)
@@ -400,7 +400,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
         public Task<bool> isHybridPBP(MonitorInfo monitorInfo, System.Guid guid = default(System.Guid), Priority priority = Priority.High)
         {
             ObjGetVCP objGetVCP = new ObjGetVCP();
-            objGetVCP = GetVCPCapability(monitorInfo, (byte)0xEF, guid, (int)0, priority).Result;
+            objGetVCP = GetVCPCapability(monitorInfo, (byte)0xEF, guid, 0, priority).Result;
             if (objGetVCP != null)
             {
                 if (objGetVCP.result == true)

@@ -295,7 +295,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             }
 
             //get display properties plugin
-            _DisplayPropertiesPlugin = ((IPluginManagerExposer)_agent).PluginManager.FindPluginByType<IDisplayProperties>(PluginResolution.PreferDebug);
+            _DisplayPropertiesPlugin = _agent.PluginManager.FindPluginByType<IDisplayProperties>(PluginResolution.PreferDebug);
 
             //register for display properties plugin condition notification
             IFrameworkPluginConditionNotification? framework_plugin_condition = _DisplayPropertiesPlugin as IFrameworkPluginConditionNotification;
@@ -364,7 +364,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 return;
             }
 
-            _pipPbpService = ((IPluginManagerExposer)_agent).PluginManager.FindPluginByType<IPipPbpService>(PluginResolution.PreferDebug);
+            _pipPbpService = _agent.PluginManager.FindPluginByType<IPipPbpService>(PluginResolution.PreferDebug);
             IFrameworkPluginConditionNotification? framework_plugin_condition = _pipPbpService as IFrameworkPluginConditionNotification;
             if (framework_plugin_condition != null)
             {
@@ -663,7 +663,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 return;
             }
 
-            _eaService = ((IPluginManagerExposer)_agent).PluginManager.FindPluginByType<IEasyArrangeService>(PluginResolution.PreferDebug);
+            _eaService = _agent.PluginManager.FindPluginByType<IEasyArrangeService>(PluginResolution.PreferDebug);
             IFrameworkPluginConditionNotification? framework_plugin_condition = _eaService as IFrameworkPluginConditionNotification;
             if (framework_plugin_condition != null)
             {

@@ -152,13 +152,13 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
         /// </summary>
         private uint GetBitsValue(uint number, int startBitPosition)
         {
-            uint bits = (uint)(number >> startBitPosition) & 0b11;
+            uint bits = (number >> startBitPosition) & 0b11;
 
             return bits;
         }
         private uint GetBitValue(uint number, int startBitPosition)
         {
-            uint bit = (uint)(number >> startBitPosition) & 0b01;
+            uint bit = (number >> startBitPosition) & 0b01;
 
             return bit;
         }
@@ -296,7 +296,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             {
                 return;
             }
-            _VcpCorePlugin = ((IPluginManagerExposer)_agent).PluginManager.FindPluginByType<IVcpCoreService>(PluginResolution.SingleInstance);
+            _VcpCorePlugin = _agent.PluginManager.FindPluginByType<IVcpCoreService>(PluginResolution.SingleInstance);
             // Condition tracking and event subscription happen only when the core plugin exposes
             // condition notifications. Otherwise no VCP events are ever received.
             if (_VcpCorePlugin is IFrameworkPluginConditionNotification)

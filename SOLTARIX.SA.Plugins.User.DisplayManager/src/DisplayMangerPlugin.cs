@@ -212,7 +212,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             {
                 if (disposing)
                 {
-                    ((IPluginManagerExposer)_agent).PluginManager.PluginsStarted -= PluginManagerOnPluginsStarted;
+                    _agent.PluginManager.PluginsStarted -= PluginManagerOnPluginsStarted;
 
                     this._agent = null;
                     this._displayDataManger?.Dispose();
@@ -235,7 +235,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             // The VcpCore plugin is set up before the helpers are created, and the other plugins
             // after them.
             this.PluginCondition = new PluginStartedCondition();
-            ((IPluginManagerExposer)_agent).PluginManager.PluginsStarted += PluginManagerOnPluginsStarted;
+            _agent.PluginManager.PluginsStarted += PluginManagerOnPluginsStarted;
 
             InitializeVcpCorePlugin();
             _displayVCPMethod = new DisplayVCPMethod(Log);
