@@ -35,16 +35,16 @@ namespace App.Kvm
             // 縮小 5 個 pixel，以免移動到螢幕邊緣無法回來
             dpiCoordinate.Inflate(-5, -5);
 
-            int num2 = (int)(dpiCoordinate.X + dpiCoordinate.Width * xPer);
-            int num3 = (int)(dpiCoordinate.Y + dpiCoordinate.Height * yPer);
+            int x = (int)(dpiCoordinate.X + dpiCoordinate.Width * xPer);
+            int y = (int)(dpiCoordinate.Y + dpiCoordinate.Height * yPer);
 
-            Logger2.Debug("MoveMouseToStartPositionSingleMonitor " + num2.ToString() + " " + num3.ToString() + " " + dpiCoordinate.ToString());
+            Logger2.Debug("MoveMouseToStartPositionSingleMonitor " + x.ToString() + " " + y.ToString() + " " + dpiCoordinate.ToString());
             // A remote connection takes priority. Without one, the local native mouse is moved
             // directly.
             if (connection != null)
-                connection.SetCursor(num2, num3);
+                connection.SetCursor(x, y);
             else
-                ClusterHost.NativeMouse.MoveTo(num2, num3);
+                ClusterHost.NativeMouse.MoveTo(x, y);
         }
 
         // 多螢幕切換模式，移動滑鼠到指定螢幕的比例位置
@@ -303,7 +303,7 @@ namespace App.Kvm
         {
             List<Rectangle> dpiMonitorRectangles = GetDpiMonitorRectangles();
 
-            double num = double.MaxValue;
+            double minDistance = double.MaxValue;
             Point result = default(Point);
 
             // 判斷當前座標是否在任一螢幕範圍內
@@ -350,11 +350,11 @@ namespace App.Kvm
                         point.Y = dpiMonitorRectangle.Bottom - 1;
                     }
 
-                    double num2 = GetDistance(center, point);
-                    if (num2 < num)
+                    double distance = GetDistance(center, point);
+                    if (distance < minDistance)
                     {
                         result = point;
-                        num = num2;
+                        minDistance = distance;
                     }
                 }
 
@@ -367,7 +367,7 @@ namespace App.Kvm
         {
             List<Rectangle> dpiMonitorRectangles = GetDpiMonitorRectangles();
 
-            int num = int.MaxValue;
+            int minDistance = int.MaxValue;
             Point result = new Point(center.X, center.Y);
 
             // 判斷當前座標是否在任一螢幕範圍內
@@ -404,11 +404,11 @@ namespace App.Kvm
                         continue;
                     }
                     // 計算 X 軸的距離，距離越小，則代表中心點與螢幕最近。
-                    int num2 = Math.Abs(center.X - candidatePoint.X);
-                    if (num2 < num)
+                    int distance = Math.Abs(center.X - candidatePoint.X);
+                    if (distance < minDistance)
                     {
                         result = candidatePoint;
-                        num = num2;
+                        minDistance = distance;
                     }
                 }
                 // The center lies on no monitor, so an unchanged result means no monitor covers
@@ -535,7 +535,7 @@ namespace App.Kvm
         {
             List<Rectangle> dpiMonitorRectangles = GetDeviceDpiMonitorRectangles(deviceName);
 
-            double num = double.MaxValue;
+            double minDistance = double.MaxValue;
             Point result = default(Point);
 
             // 判斷當前座標是否在任一螢幕範圍內
@@ -580,11 +580,11 @@ namespace App.Kvm
                         point.Y = dpiMonitorRectangle.Bottom - 1;
                     }
 
-                    double num2 = GetDistance(center, point);
-                    if (num2 < num)
+                    double distance = GetDistance(center, point);
+                    if (distance < minDistance)
                     {
                         result = point;
-                        num = num2;
+                        minDistance = distance;
                     }
                 }
 
@@ -600,7 +600,7 @@ namespace App.Kvm
         {
             List<Rectangle> dpiMonitorRectangles = GetDeviceDpiMonitorRectangles(deviceName);
 
-            int num = int.MaxValue;
+            int minDistance = int.MaxValue;
             Point result = new Point(center.X, center.Y);
 
             // 判斷當前座標是否在任一螢幕範圍內
@@ -635,11 +635,11 @@ namespace App.Kvm
                         continue;
                     }
                     // 計算 X 軸的距離，距離越小，則代表中心點與螢幕最近。
-                    int num2 = Math.Abs(center.X - candidatePoint.X);
-                    if (num2 < num)
+                    int distance = Math.Abs(center.X - candidatePoint.X);
+                    if (distance < minDistance)
                     {
                         result = candidatePoint;
-                        num = num2;
+                        minDistance = distance;
                     }
                 }
                 if (result == center)
@@ -740,15 +740,15 @@ namespace App.Kvm
             // 縮小 5 個 pixel，以免移動到螢幕邊緣無法回來
             pbp2Coordinate.Inflate(-5, -5);
 
-            int num2 = (int)(pbp2Coordinate.X + pbp2Coordinate.Width * xPer);
-            int num3 = (int)(pbp2Coordinate.Y + pbp2Coordinate.Height * yPer);
+            int x = (int)(pbp2Coordinate.X + pbp2Coordinate.Width * xPer);
+            int y = (int)(pbp2Coordinate.Y + pbp2Coordinate.Height * yPer);
 
-            Logger2.Debug("MoveMouseToStartPositionPrimaryMonitor to " + num2.ToString() + "," + num3.ToString() + " in " + pbp2Coordinate.ToString() + " by MouseInput.MoveTo");
+            Logger2.Debug("MoveMouseToStartPositionPrimaryMonitor to " + x.ToString() + "," + y.ToString() + " in " + pbp2Coordinate.ToString() + " by MouseInput.MoveTo");
 
             if (connection != null)
-                connection.SetCursor(num2, num3);
+                connection.SetCursor(x, y);
             else
-                ClusterHost.NativeMouse.MoveTo(num2, num3);
+                ClusterHost.NativeMouse.MoveTo(x, y);
         }
 
         /// <summary>
