@@ -21,24 +21,24 @@ namespace SeamlessKVM
         {
             get
             {
-                string str = ModelName;
+                string modelName = ModelName;
                 // Strips the first four characters only when the name is longer than four and
                 // starts with the prefix, case-insensitively.
-                if (str.Length > 4 && str.StartsWith("torritix", StringComparison.OrdinalIgnoreCase))
-                    str = str.Substring(4);
+                if (modelName.Length > 4 && modelName.StartsWith("torritix", StringComparison.OrdinalIgnoreCase))
+                    modelName = modelName.Substring(4);
 
-                string str1 = ServiceTag;
+                string serviceTag = ServiceTag;
                 // Caps the tag at seven characters, so tags differing only after the seventh give
                 // the same identifier.
-                if (str1.Length > 7)
-                    str1 = str1.Substring(0, 7);
+                if (serviceTag.Length > 7)
+                    serviceTag = serviceTag.Substring(0, 7);
 
                 // Checked after trimming to length but before Trim, so a whitespace-only part
                 // still yields a hash.
-                if (string.IsNullOrEmpty(str) || string.IsNullOrEmpty(str1))
+                if (string.IsNullOrEmpty(modelName) || string.IsNullOrEmpty(serviceTag))
                     return string.Empty;
 
-                string xid = str.Trim() + str1.Trim();
+                string xid = modelName.Trim() + serviceTag.Trim();
                 return HashUtils.ComputeSha256Hex(xid);
             }
             set
