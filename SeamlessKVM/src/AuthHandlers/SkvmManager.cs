@@ -85,7 +85,7 @@ namespace AuthHandlers
         //
         // SKVM
         //
-        public void Start2()
+        public void Start()
         {
             if (Running)
             {
@@ -99,7 +99,7 @@ namespace AuthHandlers
             _networkWritePort = _settings.NetworkWritePort;
             _contentTransferPort = _settings.ContentTransferPort;
 
-            // On invalid ports the logger worker started just above is shut down and Start2
+            // On invalid ports the logger worker started just above is shut down and Start
             // returns without throwing, leaving Running false.
             if (!ValidatePorts())
             {
@@ -294,11 +294,11 @@ namespace AuthHandlers
         private void StartUi()
         {
             // Hooks are installed through the WPF dispatcher because the hook form has to be
-            // created and shown on the UI thread. Start2 does not wait for it.
+            // created and shown on the UI thread. Start does not wait for it.
             System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(InstallHotkey));
         }
 
-        public void Stop2()
+        public void Stop()
         {
             if (!Running)
             {
@@ -828,7 +828,7 @@ namespace AuthHandlers
         public void StartNetwork()
         {
             Logger2.Debug("Force Stop SKVM");
-            Stop2();
+            Stop();
         }
 
         public void AddEndpointClient(IPEndPoint ep, string id)
@@ -1017,14 +1017,14 @@ namespace AuthHandlers
             WindowsClipboard.Allow = true;
         }
 
-        public void RestartNetwork2()
+        public void StartListeningAndDiscovery()
         {
             _remoteConnectionManager?.StartListen(_networkPort);
             if (!_securityManager.IsSecurityLocked()) 
                 _discoveryManager?.Start(_networkPort);
         }
 
-        public void StopNetwork2()
+        public void StopListeningAndDiscovery()
         {
             _discoveryManager?.Stop();
             _remoteConnectionManager?.StopListen();

@@ -108,11 +108,11 @@ public class SKvmLogonControl {
     public void Start() {
         if (_core.Running) return;
         _systemManager.RefreshBoundarys();
-        _core.Start2();
+        _core.Start();
     }
 
     public void Stop() {
-        _core.Stop2();
+        _core.Stop();
     }
 
     /// <summary>
@@ -181,10 +181,10 @@ public class SKvmLogonControl {
     }
 
     public void StartListen() {
-        _core.RestartNetwork2();
+        _core.StartListeningAndDiscovery();
     }
 
     public void StopListen() {
-        _core.StopNetwork2();
+        _core.StopListeningAndDiscovery();
     }
 }
