@@ -148,7 +148,7 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
     }
 
     /// <summary>
-    /// Idempotent: a listener is stored only when Start3 succeeds, so a failed start can be retried
+    /// Idempotent: a listener is stored only when Start succeeds, so a failed start can be retried
     /// by a later call.
     /// </summary>
     public bool StartListen(int port) {
@@ -159,7 +159,7 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
             }
             try {
                 var listener = new RemoteListener(_core, port, _joinHandler, this);
-                var started = listener.Start3();
+                var started = listener.Start();
                 if (started) _listener = listener;
                 return started;
             }
@@ -171,7 +171,7 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
     }
 
     public void StopListen() {
-        _listener?.Stop3();
+        _listener?.Stop();
         _listener = null;
     }
     

@@ -73,7 +73,7 @@ namespace ClusterHost
             _remoteConnectionManager = r;
         }
 
-        public bool Start3()
+        public bool Start()
         {
             if (_running)
             {
@@ -242,7 +242,7 @@ namespace ClusterHost
             Logger2.Debug($"Start-PendingConnection task status={t.Status}");
         }
 
-        public void Stop3()
+        public void Stop()
         {
             _cts?.Cancel();
             _listener?.Stop();
