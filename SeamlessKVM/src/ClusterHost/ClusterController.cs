@@ -309,7 +309,7 @@ internal class ClusterController : IAppController
     /// <summary>
     /// Starts SeamlessKVM client.
     /// </summary>
-    public void Start4()
+    public void Start()
     {
         // Running becomes true only at the end, after every step has worked; a failure inside the
         // try block runs DoStop, shuts down the logger and rethrows, so a later call can try
@@ -346,7 +346,7 @@ internal class ClusterController : IAppController
 
         // Every subscription made here must be removed in RemoveInternalEvents. Otherwise a stop
         // followed by a start adds handlers twice. The subscription count logged at the end of
-        // Start4 makes this visible.
+        // Start makes this visible.
         _cluster.OnActiveClientChanged += _internalEventsHandler.OnActiveChanged;
         _cluster.OnRemoteClientRemoved += _internalEventsHandler.OnRemoteClientRemoved;
         _cluster.OnArrangementChanged += _internalEventsHandler.OnArrangementChanged;
@@ -461,7 +461,7 @@ internal class ClusterController : IAppController
     }
 
     /// <summary>
-    /// Returns false, after logging, on the first rule broken; Start4 then shuts down the logger
+    /// Returns false, after logging, on the first rule broken; Start then shuts down the logger
     /// and does not start.
     /// </summary>
     private bool CheckSkvmPort()
@@ -667,7 +667,7 @@ internal class ClusterController : IAppController
     /// <summary>
     /// Stop SeamlessKVM client.
     /// </summary>
-    public void Stop4()
+    public void Stop()
     {
         // Running is cleared before RemoveInternalEvents, so handlers still running see the
         // stopped state.
@@ -1956,7 +1956,7 @@ internal class ClusterController : IAppController
     public void StartNetwork()
     {
         Logger2.Debug("Force Stop SKVM");
-        this.Stop4();
+        this.Stop();
     }
 
     public void AddEndpointClient(IPEndPoint ip, string clientID)

@@ -266,12 +266,12 @@ namespace SeamlessKVM
                 return;
 
             _systemManager.RefreshBoundarys();
-            this._core.Start4();
+            this._core.Start();
         }
 
         public void Stop()
         {
-            this._core.Stop4();
+            this._core.Stop();
         }
 
         public void UpdateUI()
@@ -539,8 +539,8 @@ namespace SeamlessKVM
                 _systemManager.RefreshBoundarys();
                 try
                 {
-                    _core.Start4();
-                    // Set only after Start4 returns without throwing, so a failed start keeps the
+                    _core.Start();
+                    // Set only after Start returns without throwing, so a failed start keeps the
                     // previous flag value.
                     BindPortFailed = false;  // 成功启动 Core 之后，设置 BindPortFailed 为 false
                 }
@@ -557,7 +557,7 @@ namespace SeamlessKVM
         }
 
         /// <summary>
-        /// Recent clusters are saved before Stop4 so the current group can still be resumed later.
+        /// Recent clusters are saved before Stop so the current group can still be resumed later.
         /// Both steps run only when network KVM is on.
         /// </summary>
         private void OnDDMOffline(object sender, EventArgs e)
@@ -568,7 +568,7 @@ namespace SeamlessKVM
             if (isNetworkKVMOn())
             {
                 _core.UpdateRecentClusters();
-                _core.Stop4();
+                _core.Stop();
             }
         }
 
