@@ -825,7 +825,7 @@ namespace AuthHandlers
             return _remoteConnectionManager.SendAndWaitResponse(id, cmd);
         }
 
-        public void StartNetwork()
+        public void ForceStop()
         {
             Logger2.Debug("Force Stop SKVM");
             Stop();

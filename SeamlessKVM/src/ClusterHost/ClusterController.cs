@@ -1953,7 +1953,7 @@ internal class ClusterController : IAppController
         return _remoteConnectionManager.SendAndWaitResponse(target, cmd);
     }
 
-    public void StartNetwork()
+    public void ForceStop()
     {
         Logger2.Debug("Force Stop SKVM");
         this.Stop();

@@ -47,7 +47,7 @@ namespace App.Kvm
         BaseClusterCommand ExchangeClusterCommand(string clientId, BaseClusterCommand command);
         void RemoveClient(string clientId);
         void DisconnectClient(string clientId);
-        void StartNetwork();
+        void ForceStop();
         void HandleRemoteDisconnect(string clientId);
         List<FoundClient> ScanForClients();
         int NetworkPort { get; }
