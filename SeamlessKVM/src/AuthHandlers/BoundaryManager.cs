@@ -4,7 +4,7 @@ using SeamlessKVM;
 
 namespace AuthHandlers
 {
-    class BoundaryManager : Boundary2
+    class BoundaryManager : IBoundary
     {
         private SeamlessKVM.ISKvmSystemManager _systemManager;
 
@@ -254,6 +254,6 @@ namespace AuthHandlers
             return ret;
         }
         readonly object _boundaryLock = new object();
-        Boundary2 _boundary = new NullBoundary();
+        IBoundary _boundary = new NullBoundary();
     }
 }

@@ -16,7 +16,7 @@ using System.Linq;
 /// Two-position split-screen crossing: position 0 exits through the bottom to position 1, and
 /// position 1 exits through the top to position 0.
 /// </summary>
-internal class HybridPbpCrossing : Boundary2
+internal class HybridPbpCrossing : IBoundary
 {
   private const float GRID_SIZE = 100f;
   private PbpRotationHelper _pbpRotationHelper;

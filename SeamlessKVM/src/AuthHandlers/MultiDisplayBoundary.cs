@@ -12,7 +12,7 @@ namespace AuthHandlers {
     /// Maps the pointer on the local display set to a left or right neighbour among positions 0 to
     /// 3, keeping at most one online neighbour on each side.
     /// </summary>
-    internal class MultiDisplayBoundary : ClusterHost.Boundary2 {
+    internal class MultiDisplayBoundary : ClusterHost.IBoundary {
         private SeamlessKVM.Mouse.Boundary.CrossRule _crossRule;
         private List<Rectangle> _screenBounds = new List<Rectangle>();
         private MultiDisplayNode _localItem;

@@ -7,7 +7,7 @@ namespace AuthHandlers
     /// <summary>
     /// Boundary that never reports a crossing, so the pointer stays on the local machine.
     /// </summary>
-    internal class NullBoundary : ClusterHost.Boundary2
+    internal class NullBoundary : ClusterHost.IBoundary
     {
         public bool IsInBoundary(int x, int y) {
             return false; 

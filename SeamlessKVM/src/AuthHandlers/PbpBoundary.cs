@@ -8,7 +8,7 @@ using App.Kvm;
 
 namespace AuthHandlers
 {
-    internal class PbpBoundary : ClusterHost.Boundary2
+    internal class PbpBoundary : ClusterHost.IBoundary
     {
         /// <summary>
         /// Layout cells are built on a 100 by 100 virtual grid, so every cell rect is in grid units

@@ -11,7 +11,7 @@ namespace AuthHandlers {
     /// Like the multi-display boundary, but neighbours must also have a usable monitor, and the
     /// bounds can leave out the screen this client shows in another machine's layout.
     /// </summary>
-    internal class SingleDisplayBoundary : ClusterHost.Boundary2 {
+    internal class SingleDisplayBoundary : ClusterHost.IBoundary {
         private SeamlessKVM.Mouse.Boundary.CrossRule _crossRule;
         private List<Rectangle> _screenBounds = new List<Rectangle>();
         private SingleDisplayNode _localItem;

@@ -4,7 +4,7 @@ namespace ClusterHost
     /// The screen edges of one cluster layout: whether a cursor position reaches an edge that leads
     /// to another client, and where it lands there.
     /// </summary>
-    internal interface Boundary2
+    internal interface IBoundary
     {
         bool IsInBoundary(int x, int y);
         CrossingResult GetCrossing(int x, int y);
