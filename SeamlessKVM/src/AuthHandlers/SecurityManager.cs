@@ -133,7 +133,7 @@ namespace AuthHandlers
         /// </summary>
         public override void SetRemoteState(string clientId, bool relay)
         {
-            var response = _core.ExchangeClusterCommand(clientId, CommandFactory.CreateSshCopyId(KeyInitializer.a(true), _core.GetLocalClient().ClientId, relay));
+            var response = _core.ExchangeClusterCommand(clientId, CommandFactory.CreateSshCopyId(KeyInitializer.IdentityPublicKeyLine(true), _core.GetLocalClient().ClientId, relay));
             if (response?.Type == BaseClusterCommand.Types.Type.SshCopyIdResponse) AddIdentities(response.SshCopyIdResponse.DestIdentities);
         }
 
@@ -151,7 +151,7 @@ namespace AuthHandlers
         public override BaseClusterCommand CreateClusterCommand(ulong id, string identities)
         {
             AddIdentities(identities);
-            return CommandFactory.CreateSshCopyIdResponse(id, KeyInitializer.a(true));
+            return CommandFactory.CreateSshCopyIdResponse(id, KeyInitializer.IdentityPublicKeyLine(true));
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace AuthHandlers
         private string OwnKnownHosts()
         {
             string address = _core.GetLocalClient().PreferredEp?.Address.ToString();
-            string hostKey = KeyInitializer.A(true);
+            string hostKey = KeyInitializer.HostPublicKeyLine(true);
             return $"[{address}]:{_core.NetworkWritePort} {hostKey}\n[{address}]:{_core.NetworkPort} {hostKey}";
         }
 
@@ -204,7 +204,7 @@ namespace AuthHandlers
         {
             if (string.IsNullOrEmpty(identities)) return;
             _authorizedKeysStore.RemoveKeysByClientId(Lines(identities).Select(line => new IdentityKeyFile(line)).ToList());
-            _authorizedKeysStore.ExportKeys(KeyPathManager.b());
+            _authorizedKeysStore.ExportKeys(KeyPathManager.AuthorizedKeysFile());
             ApplyPairResponse(string.Empty);
         }
 
@@ -213,7 +213,7 @@ namespace AuthHandlers
         {
             if (string.IsNullOrEmpty(knownHosts)) return;
             _knownHostsStore.RemoveClients(Lines(knownHosts).Select(line => new KnownHostEntry(line)).ToList());
-            _knownHostsStore.ExportToFile(KeyPathManager.B());
+            _knownHostsStore.ExportToFile(KeyPathManager.KnownHostsFile());
         }
 
         private static string[] Lines(string text) => text.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
@@ -225,9 +225,9 @@ namespace AuthHandlers
         public void ReinitializeKeys()
         {
             _authorizedKeysStore.ClearKeys();
-            _authorizedKeysStore.ExportKeys(KeyPathManager.b());
+            _authorizedKeysStore.ExportKeys(KeyPathManager.AuthorizedKeysFile());
             _knownHostsStore.Clear();
-            _knownHostsStore.ExportToFile(KeyPathManager.B());
+            _knownHostsStore.ExportToFile(KeyPathManager.KnownHostsFile());
             KeyExporter.DeleteKeys(KeyDefaults.MachineLevelKeyParameters);
         }
 
@@ -236,9 +236,9 @@ namespace AuthHandlers
         {
             if (clientIds == null || clientIds.Count == 0) return;
             _authorizedKeysStore.RemoveKeysByClientId(clientIds);
-            _authorizedKeysStore.ExportKeys(KeyPathManager.b());
+            _authorizedKeysStore.ExportKeys(KeyPathManager.AuthorizedKeysFile());
             _knownHostsStore.RemoveClients(clientIds);
-            _knownHostsStore.ExportToFile(KeyPathManager.B());
+            _knownHostsStore.ExportToFile(KeyPathManager.KnownHostsFile());
         }
     }
 }

@@ -29,20 +29,20 @@ namespace AuthHandlers
         public override void RefreshSecurityState()
         {
             base.RefreshSecurityState();
-            KeyInitializer.A(KeyInitializer.a(true), KeyPathManager.C());
-            KeyInitializer.A(KeyInitializer.A(true), KeyPathManager.c());
+            KeyInitializer.WritePublicKeyFile(KeyInitializer.IdentityPublicKeyLine(true), KeyPathManager.IdentityPublicKeyFile());
+            KeyInitializer.WritePublicKeyFile(KeyInitializer.HostPublicKeyLine(true), KeyPathManager.HostPublicKeyFile());
             _userAuthAccount = new Tuple<string, string>(USERNAME_MD, string.Empty);
 
             _authorizedKeysStore.ClearKeys();
-            _authorizedKeysStore.ImportKeyFile(KeyPathManager.b());
+            _authorizedKeysStore.ImportKeyFile(KeyPathManager.AuthorizedKeysFile());
             _knownHostsStore.Clear();
-            _knownHostsStore.ImportFile(KeyPathManager.B());
+            _knownHostsStore.ImportFile(KeyPathManager.KnownHostsFile());
         }
         public override void PrepareKeys()
         {
             base.PrepareKeys();
-            KeyInitializer.A(KeyInitializer.a(true), KeyPathManager.C());
-            KeyInitializer.A(KeyInitializer.A(true), KeyPathManager.c());
+            KeyInitializer.WritePublicKeyFile(KeyInitializer.IdentityPublicKeyLine(true), KeyPathManager.IdentityPublicKeyFile());
+            KeyInitializer.WritePublicKeyFile(KeyInitializer.HostPublicKeyLine(true), KeyPathManager.HostPublicKeyFile());
         }
 
         public override void ApplySetup(SetupType setupType)

@@ -27,10 +27,10 @@ namespace ClusterHost
         };
 
         private readonly ISKvmSettings _settings;
-        private readonly KeyPathManager2 _paths;
+        private readonly KeyPathManager _paths;
         private readonly KeyDescriptor[] _keys;
 
-        public KeyDefaults(ISKvmSettings settings, KeyPathManager2 paths, KeyDescriptor[] keys)
+        public KeyDefaults(ISKvmSettings settings, KeyPathManager paths, KeyDescriptor[] keys)
         {
             _settings = settings;
             _paths = paths;
@@ -49,7 +49,7 @@ namespace ClusterHost
         /// <summary>Creates empty authorized keys and known hosts files where there are none.</summary>
         public void GenerateAuthorizedKeys()
         {
-            foreach (var file in new[] { _paths.b(), _paths.B() })
+            foreach (var file in new[] { _paths.AuthorizedKeysFile(), _paths.KnownHostsFile() })
             {
                 if (File.Exists(file)) continue;
                 FileHelper.CheckDirectoryOrCreate(file);
@@ -58,10 +58,10 @@ namespace ClusterHost
         }
 
         /// <summary>The identity public key line, tagged with the local client id.</summary>
-        public string GetPrivateKeyContents() => a(true);
+        public string GetPrivateKeyContents() => IdentityPublicKeyLine(true);
 
         /// <summary>The host public key line, tagged with the local client id.</summary>
-        public string GetAuthorizedKeysContents() => A(true);
+        public string GetAuthorizedKeysContents() => HostPublicKeyLine(true);
 
         /// <summary>The host key the listener presents.</summary>
         public RSAParameters GetPublicRsaKey() => KeyExporter.GetKeyParameters(HostKey);
@@ -74,8 +74,8 @@ namespace ClusterHost
         {
             KeyExporter.DeleteKeys(_keys);
             GeneratePrivateKey();
-            A(a(true), _paths.C());
-            A(A(true), _paths.c());
+            WritePublicKeyFile(IdentityPublicKeyLine(true), _paths.IdentityPublicKeyFile());
+            WritePublicKeyFile(HostPublicKeyLine(true), _paths.HostPublicKeyFile());
         }
 
         /// <summary>An expired key is replaced.</summary>
@@ -86,13 +86,13 @@ namespace ClusterHost
         }
 
         /// <summary>The identity public key line; with the client id when withClientId is set.</summary>
-        public string a(bool withClientId) => PublicKeyLine(IdentityKey, withClientId);
+        public string IdentityPublicKeyLine(bool withClientId) => PublicKeyLine(IdentityKey, withClientId);
 
         /// <summary>The host public key line; with the client id when withClientId is set.</summary>
-        public string A(bool withClientId) => PublicKeyLine(HostKey, withClientId);
+        public string HostPublicKeyLine(bool withClientId) => PublicKeyLine(HostKey, withClientId);
 
         /// <summary>Writes a public key line to a file; an empty line leaves the file as it is.</summary>
-        public void A(string contents, string path)
+        public void WritePublicKeyFile(string contents, string path)
         {
             if (string.IsNullOrEmpty(contents)) return;
             try

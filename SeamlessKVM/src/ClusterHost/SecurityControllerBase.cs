@@ -23,7 +23,7 @@ namespace ClusterHost {
         public static string USERNAME_SD = "SKvm_Single";
         public static string USERNAME_MD = "SKvm_Multiple";
 
-        public KeyPathManager2 KeyPathManager { get; }
+        public KeyPathManager KeyPathManager { get; }
         public KeyDefaults KeyInitializer { get; }
 
         private bool _sessionLocked;
@@ -32,7 +32,7 @@ namespace ClusterHost {
             _core = core;
             _systemManager = systemMgr;
             _skvmSettings = skvmSettings;
-            KeyPathManager = new KeyPathManager2(_skvmSettings);
+            KeyPathManager = new KeyPathManager(_skvmSettings);
             KeyInitializer = new KeyDefaults(_skvmSettings, KeyPathManager, allowUnauthorizedConnectionFilus);
 
             _securityLockTimer.AutoReset = false;
