@@ -28,12 +28,12 @@ namespace ClusterHost {
 
         private bool _sessionLocked;
 
-        public SecurityControllerBase(IAppController core, ISKvmSystemManager systemMgr, ISKvmSettings skvmSettings, KeyDescriptor[] allowUnauthorizedConnectionFilus) {
+        public SecurityControllerBase(IAppController core, ISKvmSystemManager systemMgr, ISKvmSettings skvmSettings, KeyDescriptor[] keys) {
             _core = core;
             _systemManager = systemMgr;
             _skvmSettings = skvmSettings;
             KeyPathManager = new KeyPathManager(_skvmSettings);
-            KeyInitializer = new KeyDefaults(_skvmSettings, KeyPathManager, allowUnauthorizedConnectionFilus);
+            KeyInitializer = new KeyDefaults(_skvmSettings, KeyPathManager, keys);
 
             _securityLockTimer.AutoReset = false;
             _securityLockTimer.Elapsed += TimeIsUpPleaseUnlock;
