@@ -30,7 +30,7 @@ namespace AuthHandlers
             {
                 lock (_boundaryLock)
                 {
-                    Logger2.Debug(clusterData.ToString());
+                    SKvmLogger.Debug(clusterData.ToString());
 
                     // Setup types not listed keep the previous boundary.
                     switch (clusterData.Setup)
@@ -54,11 +54,11 @@ namespace AuthHandlers
                     }
                 }
 
-                Logger2.Debug(_boundary.ToString());
+                SKvmLogger.Debug(_boundary.ToString());
             }
             catch (Exception e)
             {
-                Logger2.Error(e, $"Setup boundary failed");
+                SKvmLogger.Error(e, $"Setup boundary failed");
                 _boundary = new NullBoundary();
             }
         }
@@ -66,13 +66,13 @@ namespace AuthHandlers
         private void SetUpPbp(SeamlessKVM.Common.ClusterDataForBoundary clusterData, int layout)
         {
             var rotation = GetLocalRotation(clusterData);
-            Logger2.Debug($"Set up PBP layout: 0x{layout:X} Rotation:{rotation}");
+            SKvmLogger.Debug($"Set up PBP layout: 0x{layout:X} Rotation:{rotation}");
             try
             {
                 var info = SeamlessKVM.Monitor.PositionManager.GetInstance().GetSelectedMonitorDpiInfos();
                 if (info == null)
                 {
-                    Logger2.Error("Can't GetSelectedMonitorDpiInfos yet");
+                    SKvmLogger.Error("Can't GetSelectedMonitorDpiInfos yet");
                     _boundary = new NullBoundary();
                     return;
                 }
@@ -90,12 +90,12 @@ namespace AuthHandlers
                 // the boundary is still installed.
                 if (clusterData.Local.MonitorWindows.Count > 0)
                 {
-                    Logger2.Debug($"Set PBP boundary(local): position={clusterData.Local.MonitorWindows[0]} rect={rect.Location},{rect.Size}");
+                    SKvmLogger.Debug($"Set PBP boundary(local): position={clusterData.Local.MonitorWindows[0]} rect={rect.Location},{rect.Size}");
                     boundary.SetLocal(clusterData.Local.MonitorWindows[0], clusterData.Local.ClientId, rect);
                 }
                 else
                 {
-                    Logger2.Debug($"Set PBP boundary(local) error: MonitorWindows.Count={clusterData.Local.MonitorWindows.Count}");
+                    SKvmLogger.Debug($"Set PBP boundary(local) error: MonitorWindows.Count={clusterData.Local.MonitorWindows.Count}");
                 }
 
                 foreach (var (IDCombination, client, isConnected) in clusterData.ClientsInOrder)
@@ -113,12 +113,12 @@ namespace AuthHandlers
                     // logged.
                     if (remote.MonitorWindows.Count > 0 && remote.MonitorWindows[0] >= 0)
                     {
-                        Logger2.Debug($"PBP boundary add: {remote.MonitorWindows[0]} -> {Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) })}");
+                        SKvmLogger.Debug($"PBP boundary add: {remote.MonitorWindows[0]} -> {SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) })}");
                         boundary.SetClientAt(remote.MonitorWindows[0], remote.ClientId);
                     }
                     else
                     {
-                        Logger2.Debug($"PBP boundary add remote error: {Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) })}: MonitorWindows.Count={remote.MonitorWindows.Count} MonitorWindows[0]={(remote.MonitorWindows.Count > 0 ? remote.MonitorWindows[0] : -1)}");
+                        SKvmLogger.Debug($"PBP boundary add remote error: {SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) })}: MonitorWindows.Count={remote.MonitorWindows.Count} MonitorWindows[0]={(remote.MonitorWindows.Count > 0 ? remote.MonitorWindows[0] : -1)}");
                     }
                 }
 
@@ -126,7 +126,7 @@ namespace AuthHandlers
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, $"Set up PBP layout(0x{layout:X}) failed");
+                SKvmLogger.Error(ex, $"Set up PBP layout(0x{layout:X}) failed");
                 _boundary = new NullBoundary();
             }
         }
@@ -151,7 +151,7 @@ namespace AuthHandlers
         private void SetUpHybridPbp(SeamlessKVM.Common.ClusterDataForBoundary clusterData, int layout)
         {
             var rotation = GetLocalRotation(clusterData);
-            Logger2.Debug($"Set up Hybrid PBP layout: 0x{layout:X} Rotation:{rotation}");
+            SKvmLogger.Debug($"Set up Hybrid PBP layout: 0x{layout:X} Rotation:{rotation}");
             try
             {
                 var boundary = new HybridPbpCrossing(_systemManager);
@@ -160,12 +160,12 @@ namespace AuthHandlers
 
                 if (clusterData.Local.MonitorWindows.Count > 0)
                 {
-                    Logger2.Debug($"Set Hybrid PBP boundary(local): position={clusterData.Local.MonitorWindows[0]}");
+                    SKvmLogger.Debug($"Set Hybrid PBP boundary(local): position={clusterData.Local.MonitorWindows[0]}");
                     boundary.SetLocalClient(clusterData.Local.MonitorWindows[0], clusterData.Local.ClientId);
                 }
                 else
                 {
-                    Logger2.Debug($"Set Hybrid PBP boundary(local) error: MonitorWindows.Count={clusterData.Local.MonitorWindows.Count}");
+                    SKvmLogger.Debug($"Set Hybrid PBP boundary(local) error: MonitorWindows.Count={clusterData.Local.MonitorWindows.Count}");
                 }
 
                 foreach (var (IDCombination, client, isConnected) in clusterData.ClientsInOrder)
@@ -179,12 +179,12 @@ namespace AuthHandlers
                     var remote = client;
                     if (remote.MonitorWindows.Count > 0 && remote.MonitorWindows[0] >= 0)
                     {
-                        Logger2.Debug($"Hybrid PBP boundary add: {remote.MonitorWindows[0]} -> {Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) })}");
+                        SKvmLogger.Debug($"Hybrid PBP boundary add: {remote.MonitorWindows[0]} -> {SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) })}");
                         boundary.MapPositionClient(remote.MonitorWindows[0], remote.ClientId);
                     }
                     else
                     {
-                        Logger2.Debug($"Hybrid PBP boundary add remote error: {Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) })}: MonitorWindows.Count={remote.MonitorWindows.Count} MonitorWindows[0]={(remote.MonitorWindows.Count > 0 ? remote.MonitorWindows[0] : -1)}");
+                        SKvmLogger.Debug($"Hybrid PBP boundary add remote error: {SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) })}: MonitorWindows.Count={remote.MonitorWindows.Count} MonitorWindows[0]={(remote.MonitorWindows.Count > 0 ? remote.MonitorWindows[0] : -1)}");
                     }
                 }
 
@@ -192,7 +192,7 @@ namespace AuthHandlers
             }
             catch (Exception)
             {
-                Logger2.Error($"Set up Hybrid PBP layout(0x{layout:X}) failed");
+                SKvmLogger.Error($"Set up Hybrid PBP layout(0x{layout:X}) failed");
                 _boundary = new NullBoundary();
             }
         }

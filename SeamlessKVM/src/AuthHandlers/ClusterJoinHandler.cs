@@ -101,8 +101,8 @@ internal class ClusterJoinHandler : JoinHandler
             // reports about itself.
             if (remoteTcpEp != null && remoteTcpEp.Address != null && message.Client.IpAddress != remoteTcpEp.Address.ToString())
             {
-                Logger2.Debug(
-                    $"remoteEp({Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, remoteTcpEp.Address) })}) != join client ip({Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, message.Client.IpAddress) })})");
+                SKvmLogger.Debug(
+                    $"remoteEp({SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, remoteTcpEp.Address) })}) != join client ip({SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, message.Client.IpAddress) })})");
                 message.Client.IpAddress = remoteTcpEp.Address.ToString();
             }
 
@@ -173,19 +173,19 @@ internal class ClusterJoinHandler : JoinHandler
     //集群内Hotkeys需要批量设置只能中断设置
     public void SetPauseHotkey(IAppController core, bool hasMoreHotkeyInfo)
     {
-        Logger2.Debug($"PauseSetHotkey: {hasMoreHotkeyInfo}");
+        SKvmLogger.Debug($"PauseSetHotkey: {hasMoreHotkeyInfo}");
         // 当暂停设置的状态发生变化，且变为可以设置时
         if (hasMoreHotkeyInfo != _pauseSetHotkey && !hasMoreHotkeyInfo)
         {
             try
             {
-                Logger2.Debug("PauseSetHotkey: Updating hotkeys after pause");
+                SKvmLogger.Debug("PauseSetHotkey: Updating hotkeys after pause");
                 ApplyHotkeys(core, _hotkeyInfos);
                 _hotkeyInfos.Clear();
             }
             catch (Exception ex)
             {
-                Logger2.Error("Error in PauseSetHotkey: " + ex.Message);
+                SKvmLogger.Error("Error in PauseSetHotkey: " + ex.Message);
             }
         }
 
@@ -285,13 +285,13 @@ internal class ClusterJoinHandler : JoinHandler
     //暂不阻塞插拔hotkey的时机， 由set_hotkey的时机来管理，而不是集群层
     private void TryUpdateHotkeys(IAppController core, List<HotkeyInfo> hotkeyInfos)
     {
-        Logger2.Debug($"TryToUpdateHotkeys: _pauseSetHotkey={_pauseSetHotkey}, hotkeyInfos.Count={hotkeyInfos?.Count ?? 0}");
+        SKvmLogger.Debug($"TryToUpdateHotkeys: _pauseSetHotkey={_pauseSetHotkey}, hotkeyInfos.Count={hotkeyInfos?.Count ?? 0}");
         // Debug: Print each HotkeyInfo if there are any
         if (hotkeyInfos != null)
         {
             foreach (var hotkeyInfo in hotkeyInfos)
             {
-                Logger2.Debug("HotkeyInfo: " + hotkeyInfo.GetDisplayString());
+                SKvmLogger.Debug("HotkeyInfo: " + hotkeyInfo.GetDisplayString());
             }
         }
         // While paused, only the latest list is kept; an earlier stored list is replaced, not

@@ -196,7 +196,7 @@ namespace AuthHandlers
                         }
                         catch
                         {
-                            Logger2.Error("something wrong showing resumesuccess");
+                            SKvmLogger.Error("something wrong showing resumesuccess");
                         }
                     }
                     else
@@ -208,7 +208,7 @@ namespace AuthHandlers
                         }
                         catch
                         {
-                            Logger2.Error("something wrong showing resumesuccess");
+                            SKvmLogger.Error("something wrong showing resumesuccess");
                         }
                     }
                     return result;
@@ -245,12 +245,12 @@ namespace AuthHandlers
                 // pass over the list ends the resume, and the wait loop below never runs.
                 if (_retryCount > 1)
                 {
-                    Logger2.Error("Retry count exceeds max time, stop resume");
+                    SKvmLogger.Error("Retry count exceeds max time, stop resume");
                     Thread.Sleep(50);
                     return FinishResume();
                 }
 
-                Logger2.Debug($"Resume pause {ConnectionConstants.RESUME_RETRY_INTERVAL.TotalSeconds} seconds");
+                SKvmLogger.Debug($"Resume pause {ConnectionConstants.RESUME_RETRY_INTERVAL.TotalSeconds} seconds");
                 // Sleeps in one-second steps so Cancel is noticed within about a second; "<="
                 // gives one step more than the interval's seconds.
                 for (int i = 0; i <= ConnectionConstants.RESUME_RETRY_INTERVAL.TotalSeconds; ++i)
@@ -259,7 +259,7 @@ namespace AuthHandlers
                     if (_isCancelled)
                         return CancelResume();
                 }
-                Logger2.Debug($"Resume loop {_retryCount}");
+                SKvmLogger.Debug($"Resume loop {_retryCount}");
             }
 
             return OnResume(_mdrcs[indexOfCurrentMdrc]);
@@ -278,7 +278,7 @@ namespace AuthHandlers
             // NULL 예외처리
             if (currentMdrc == null)
             {
-                Logger2.Error("Recent cluster is null, stop resume");
+                SKvmLogger.Error("Recent cluster is null, stop resume");
                 return FinishResume();
             }
 
@@ -289,18 +289,18 @@ namespace AuthHandlers
             // A cluster with one or no members has no one else to reach and is skipped.
             if (_currentMdrc.RecentClusterClients.Count <= 1)
             {
-                Logger2.Error("Recent cluster is empty, skip. name=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
+                SKvmLogger.Error("Recent cluster is empty, skip. name=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
                 return OnResume();
             }
 
             // Clusters with auto-connect turned off are skipped only during a resume-all run.
             if (!_currentMdrc.AutoConnect && ResumeHelper.GetInstance().IsResumeAll())
             {
-                Logger2.Info("Recent cluster auto connect is false, ski. name=$" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
+                SKvmLogger.Info("Recent cluster auto connect is false, ski. name=$" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
                 return OnResume();
             }
 
-            Logger2.Debug("Try resume cluster name=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
+            SKvmLogger.Debug("Try resume cluster name=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
             CheckClientsStatus();
 
             if (_isCancelled)
@@ -315,13 +315,13 @@ namespace AuthHandlers
 
             if (_pendingClients.Count == 0)
             {
-                Logger2.Error("Resume can't find any client");
+                SKvmLogger.Error("Resume can't find any client");
                 return OnResume();
             }
 
 
 
-            Logger2.Debug($"Resume found {_pendingClients.Count} clients");
+            SKvmLogger.Debug($"Resume found {_pendingClients.Count} clients");
 
             // If any online member still reports the saved cluster id, that cluster still exists,
             // so rejoin it; otherwise rebuild it from the saved members.
@@ -373,7 +373,7 @@ namespace AuthHandlers
             // Skips members already found or already failed in this run, so nobody is contacted
             // twice.
             List<SkvmRecentClusterClient> candidates = GetClientsNeedVisit();
-            Logger2.Debug("Resume check clients status start, clusterName=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
+            SKvmLogger.Debug("Resume check clients status start, clusterName=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
 
             try
             {
@@ -405,10 +405,10 @@ namespace AuthHandlers
             }
             catch (Exception e)
             {
-                Logger2.Error("Resume check clients status failed, " + e.Message);
+                SKvmLogger.Error("Resume check clients status failed, " + e.Message);
             }
 
-            Logger2.Debug("Resume check clients status end, clusterName=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
+            SKvmLogger.Debug("Resume check clients status end, clusterName=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, _currentMdrc.ClusterName) }));
         }
 
         private void RequestClientHello(SkvmRecentClusterClient client)
@@ -429,13 +429,13 @@ namespace AuthHandlers
                         if (addr.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                         {
                             ipAddress = addr;
-                            Logger2.Debug("Request client info from ip=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, addr) }));
+                            SKvmLogger.Debug("Request client info from ip=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, addr) }));
                         }
                     }
                 }
                 catch(Exception e)
                 {
-                    Logger2.Error(e,"Request client info from dns fail");
+                    SKvmLogger.Error(e,"Request client info from dns fail");
                 }
 
                 IPEndPoint ip = null;
@@ -449,7 +449,7 @@ namespace AuthHandlers
                 {
                     ip = new IPEndPoint(ipAddress, _port);
                 }
-                Logger2.Debug("Request client info from " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }));
+                SKvmLogger.Debug("Request client info from " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }));
                 BaseClusterCommand cmd = _remoteConnectionManager.GetHelloResponse(ip, SetupType.MultipleDisplays);
                 lock (_helloLock)
                 {
@@ -472,7 +472,7 @@ namespace AuthHandlers
             {
                 // This write is not under _helloLock, unlike the add inside the try.
                 _helloFailedClients.Add(client.ClientId);
-                Logger2.Error(e, "Failed get hello response from " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, client.Ip) }));
+                SKvmLogger.Error(e, "Failed get hello response from " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, client.Ip) }));
             }
         }
 
@@ -495,7 +495,7 @@ namespace AuthHandlers
 
         private SeamlessKVM.Common.AutoConnectResult TryReconnect()
         {
-            Logger2.Debug("Resume try reconnect cluster");
+            SKvmLogger.Debug("Resume try reconnect cluster");
             _phase = ResumePhase.MULTIPLE_DISPLAYS_RESUME_PHASE_RECONNECT;
 
 
@@ -534,7 +534,7 @@ namespace AuthHandlers
                     }
                     catch (ClientNotExistException)
                     {
-                        Logger2.Debug("ClientNotExist Remove Cluster");
+                        SKvmLogger.Debug("ClientNotExist Remove Cluster");
                         // The remote side no longer knows this cluster, so the user is told it was
                         // removed; the run then ends or moves on.
                         _core.HandleRemoteDisconnect("NetworkKVMClusterRemovedByTimestamps");
@@ -548,7 +548,7 @@ namespace AuthHandlers
                     }
                     catch (ConnectAuthFailedException)
                     {
-                        Logger2.Debug("ConnectAuthFailedException");
+                        SKvmLogger.Debug("ConnectAuthFailedException");
                         return SendFinishResumeManager();
                     }
                     catch (Exception)
@@ -564,7 +564,7 @@ namespace AuthHandlers
 
         private SeamlessKVM.Common.AutoConnectResult TryRecreate()
         {
-            Logger2.Debug("Resume try recreate cluster");
+            SKvmLogger.Debug("Resume try recreate cluster");
             _phase = ResumePhase.MULTIPLE_DISPLAYS_RESUME_PHASE_RECREATE;
 
             try
@@ -578,7 +578,7 @@ namespace AuthHandlers
                     foreach (var client in clients)
                     {
                         mdrcc.Ip = client.IpAddress.ToString();
-                        Logger2.Debug("Change client IP address of " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, client.ClientId) }) + " : " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, client.IpAddress) }));
+                        SKvmLogger.Debug("Change client IP address of " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, client.ClientId) }) + " : " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, client.IpAddress) }));
                     }
                 }
 
@@ -593,7 +593,7 @@ namespace AuthHandlers
             }
             catch (Exception ee)
             {
-                Logger2.Error("Recreate cluster exception = " + ee.Message);
+                SKvmLogger.Error("Recreate cluster exception = " + ee.Message);
                 return SendFinishResumeManager();
             }
         }
@@ -602,7 +602,7 @@ namespace AuthHandlers
         {
             if (_pendingClients.Count == 0)
             {
-                Logger2.Debug("Resume invite complete");
+                SKvmLogger.Debug("Resume invite complete");
                 return SendFinishResumeManager();
             }
 
@@ -614,7 +614,7 @@ namespace AuthHandlers
             FoundClient foundClient = _pendingClients[0];
             _pendingClients.Remove(foundClient);
 
-            Logger2.Debug($"Resume invite {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, foundClient.IpAddress) })}:{_port}");
+            SKvmLogger.Debug($"Resume invite {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, foundClient.IpAddress) })}:{_port}");
             IPEndPoint ip = new IPEndPoint(foundClient.IpAddress, _port);
 
             try
@@ -638,7 +638,7 @@ namespace AuthHandlers
             }
             catch (ClientNotExistException)
             {
-                Logger2.Debug("ClientNotExist Remove Cluster");
+                SKvmLogger.Debug("ClientNotExist Remove Cluster");
                 _core.HandleRemoteDisconnect("NetworkKVMClusterRemovedByTimestamps");
                 _core.ShowMessage(_core.GetCluster().ClusterId);
                 return SendFinishResumeManager();
@@ -693,7 +693,7 @@ namespace AuthHandlers
                 return RequestToNextClient();
             }
 
-            Logger2.Error("Resume in unknown state, stop");
+            SKvmLogger.Error("Resume in unknown state, stop");
             return FinishResume();
         }
 
@@ -713,7 +713,7 @@ namespace AuthHandlers
 
         private SeamlessKVM.Common.AutoConnectResult CancelResume()
         {
-            Logger2.Debug("Resume cancelled");
+            SKvmLogger.Debug("Resume cancelled");
             return FinishResume();
         }
 

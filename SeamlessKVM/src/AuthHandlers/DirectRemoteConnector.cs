@@ -51,7 +51,7 @@ namespace AuthHandlers
                             throw new Exception($"RemoteStartDirect connect failed {sshClientWrite}");
                         }
 
-                        Logger2.Debug($"RemoteStartDirect secure connected {sshClientWrite}");
+                        SKvmLogger.Debug($"RemoteStartDirect secure connected {sshClientWrite}");
 
                         _streamServerRead = new SshNetStream(sshClientWrite);
                         _streamServerRead.ChannelClosed += OnChannelClosed;
@@ -67,7 +67,7 @@ namespace AuthHandlers
                             throw new Exception($"RemoteStartDirect connect failed {sshClientRead}");
                         }
 
-                        Logger2.Debug($"RemoteStartDirect secure connected {sshClientRead}");
+                        SKvmLogger.Debug($"RemoteStartDirect secure connected {sshClientRead}");
 
                         _streamClientRead = new SshNetStream(sshClientRead);
                         _streamClientRead.ChannelClosed += OnChannelClosed;
@@ -80,7 +80,7 @@ namespace AuthHandlers
                     }
                     catch (Exception ex)
                     {
-                        Logger2.Error(ex, "RemoteStartDirect connect remote client failed. " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
+                        SKvmLogger.Error(ex, "RemoteStartDirect connect remote client failed. " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
                         _streamClientRead?.Close();
                         _streamServerRead?.Close();
 
@@ -93,17 +93,17 @@ namespace AuthHandlers
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "Connect remote client failed. " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
+                SKvmLogger.Error(ex, "Connect remote client failed. " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
             }
         }
 
         private void SendHello(System.IO.Stream readStream, System.IO.Stream writeStream)
         {
-            Logger2.Debug($"RemoteStartDirect send Hello {writeStream}");
+            SKvmLogger.Debug($"RemoteStartDirect send Hello {writeStream}");
 
             MessageFramer.WriteCommand(writeStream, HelloCommands.BuildHello(_core, string.Empty, 0L));
 
-            Logger2.Debug($"RemoteStartDirect receive Hello Response {readStream}");
+            SKvmLogger.Debug($"RemoteStartDirect receive Hello Response {readStream}");
             BaseClusterCommand? res = MessageFramer.ReadCommand(readStream);
 
             // Just let Hello throw exception if failed
@@ -125,11 +125,11 @@ namespace AuthHandlers
                 monitorId = _core.GetLocalClient().MonitorId;
             }
 
-            Logger2.Debug($"RemoteStartDirect send Start Direct {writeStream}");
+            SKvmLogger.Debug($"RemoteStartDirect send Start Direct {writeStream}");
             BaseClusterCommand cmd = CommandFactory.CreateStartDirect(clusterId, clientId, setup, monitorId);
             MessageFramer.WriteCommand(writeStream, cmd);
 
-            Logger2.Debug($"RemoteStartDirect receive Start Direct Response {readStream}");
+            SKvmLogger.Debug($"RemoteStartDirect receive Start Direct Response {readStream}");
             BaseClusterCommand res = MessageFramer.ReadCommand(readStream);
 
             if (res.Type == BaseClusterCommand.Types.Type.Success)
@@ -160,7 +160,7 @@ namespace AuthHandlers
 
         private void OnChannelClosed(object sender, EventArgs e)
         {
-            Logger2.Debug("RemoteStartDirect received channel close event from SshNetStream");
+            SKvmLogger.Debug("RemoteStartDirect received channel close event from SshNetStream");
             Task.Run(ClientReadStreamClose);
             Task.Run(ClientWriteStreamClose);
         }

@@ -42,7 +42,7 @@ namespace AuthHandlers
         {
             if (_started) return;
             lock (_pendingListenerChange) {
-                Logger2.Debug("Start Discovery");
+                SKvmLogger.Debug("Start Discovery");
                 _port = port;
                 _started = true;
                 StartListeners();
@@ -55,7 +55,7 @@ namespace AuthHandlers
         {
             var interfaces = NetworkUtils.GetInstance().GetAvailableNetworks();
             foreach (var item in interfaces) {
-                Logger2.Verbose(" StartListeners  " + item.Name);
+                SKvmLogger.Verbose(" StartListeners  " + item.Name);
                 IPEndPoint localEp = new(item.IpAddress!, _port);
                 IPEndPoint broadcastEp = new(item.BroadcastAddress!, _port);
 
@@ -74,7 +74,7 @@ namespace AuthHandlers
             if (!_started) return;
 
             lock (_pendingListenerChange) {
-                Logger2.Debug("Refresh Discovery");
+                SKvmLogger.Debug("Refresh Discovery");
                 StopListeners();
                 StartListeners();
             }
@@ -128,7 +128,7 @@ namespace AuthHandlers
 
         private Task<DiscoveryReport> GetReportTask(string tag, CancellationToken ct, bool excludeAdded = true)
         {
-            Logger2.Debug("GetReportTask : " + tag);
+            SKvmLogger.Debug("GetReportTask : " + tag);
             return Task.Run(async () => {
                 // Replies are collected for the full REPORT_TIMEOUT before the report is read.
                 await Task.Delay(DiscoveryConstants.REPORT_TIMEOUT, ct);
@@ -141,7 +141,7 @@ namespace AuthHandlers
                 // Drops the local client and already-connected remote clients, so only new peers
                 // remain.
                 if (report != null && excludeAdded) RemoveLocalAndTrustedReport(report);
-                if (Logger2.VERBOSE_DISCOVERY) Logger2.Verbose("GetReport done");
+                if (SKvmLogger.VERBOSE_DISCOVERY) SKvmLogger.Verbose("GetReport done");
 
                 // This can be null if the report was cleared, for example by Stop or an unknown
                 // interface Id.
@@ -251,7 +251,7 @@ namespace AuthHandlers
         public void Stop()
         {
             if (!_started) return;
-            Logger2.Debug("Stop Discovery");
+            SKvmLogger.Debug("Stop Discovery");
 
             lock (_pendingListenerChange) {
                 _started = false;
@@ -269,7 +269,7 @@ namespace AuthHandlers
         private void SubnetErrorRestart(object? item, EventArgs e)
         {
             if (!_started) return;
-            Logger2.Debug("Subnet restart Refresh Discovery");
+            SKvmLogger.Debug("Subnet restart Refresh Discovery");
 
             lock (_pendingListenerChange) {
                 foreach (var i in _subnets) {
@@ -299,7 +299,7 @@ namespace AuthHandlers
         {
             if (!_started) return;
 
-            Logger2.Debug("SubnetErrorLock Lock Security before " + e.ToString("dd/MM/yyyy H:mm:ss"));
+            SKvmLogger.Debug("SubnetErrorLock Lock Security before " + e.ToString("dd/MM/yyyy H:mm:ss"));
             OnSecurityLockChanged?.Invoke(this, e);
         }
 
@@ -308,7 +308,7 @@ namespace AuthHandlers
             // Only the cached interface list is updated here. Listeners are rebuilt when the next
             // scan calls Refresh.
             if (!_started) return;
-            Logger2.Debug("NetworkAddressChanged, Refresh Discovery");
+            SKvmLogger.Debug("NetworkAddressChanged, Refresh Discovery");
             NetworkUtils.GetInstance().CheckNetworkChange(networks);
             networks = NetworkUtils.GetInstance().GetAvailableNetworks();
         }
@@ -338,7 +338,7 @@ namespace AuthHandlers
 
                     eventHandlers.Add(eventInfo.Name, eventDelegate?.GetInvocationList()?.Length ?? 0);
                 } catch (Exception ex) {
-                    Logger2.Error(ex, "list EventHandler failed");
+                    SKvmLogger.Error(ex, "list EventHandler failed");
                 }
             }
 

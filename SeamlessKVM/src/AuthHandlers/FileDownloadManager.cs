@@ -50,11 +50,11 @@ namespace AuthHandlers
         // this method is called only after request() but considering concurrency, use dicitonary anyway
         private void OnDownloadResponse(ulong cId, byte[] data)
         {
-            Logger2.Debug($"Start process download response cId={cId}");
+            SKvmLogger.Debug($"Start process download response cId={cId}");
 
             if (!_dstPaths.TryGetValue(cId, out string? dp))
             {
-                Logger2.Error($"Can't process download response because dst path not exist cId={cId}");
+                SKvmLogger.Error($"Can't process download response because dst path not exist cId={cId}");
                 return;
             }
 
@@ -64,11 +64,11 @@ namespace AuthHandlers
             {
                 File.WriteAllBytes(dp, data);
                 ShellNotifier.NotifyUpdateItem(dp);
-                Logger2.Info($"Downloaded cId={cId} dstPath={dp}");
+                SKvmLogger.Info($"Downloaded cId={cId} dstPath={dp}");
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, $"Can't process download response because failed to write file cId={cId} dstPath={dp}");
+                SKvmLogger.Error(ex, $"Can't process download response because failed to write file cId={cId} dstPath={dp}");
             }
         }
 
@@ -95,7 +95,7 @@ namespace AuthHandlers
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, "list EventHandler failed");
+                    SKvmLogger.Error(ex, "list EventHandler failed");
                 }
             }
             return counts;
@@ -138,20 +138,20 @@ namespace AuthHandlers
             // again, this is FromClientId
             if (!Enable)
             {
-                Logger2.Warning("DownloadManager is disabled");
+                SKvmLogger.Warning("DownloadManager is disabled");
                 return null;
             }
 
             try
             {
-                Logger2.Debug($"Start get download response cId={cId} requestClientId={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, requestClientId) })} filePath={filePath}");
+                SKvmLogger.Debug($"Start get download response cId={cId} requestClientId={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, requestClientId) })} filePath={filePath}");
                 var data = System.IO.File.ReadAllBytes(filePath);
-                Logger2.Debug($"End get download response cId={cId} requestClientId={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, requestClientId) })} filePath={filePath}");
+                SKvmLogger.Debug($"End get download response cId={cId} requestClientId={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, requestClientId) })} filePath={filePath}");
                 return CommandFactory.CreateDownloadResponse(cId, ByteString.CopyFrom(data));
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, $"Can't reply download request cId={cId} requestClientId={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, requestClientId) })} filePath={filePath}");
+                SKvmLogger.Error(ex, $"Can't reply download request cId={cId} requestClientId={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, requestClientId) })} filePath={filePath}");
                 return CommandFactory.CreateError(cId, ErrorType.UnknownError);
             }
 

@@ -48,7 +48,7 @@ namespace AuthHandlers
                     }
                     catch (Exception ex)
                     {
-                        Logger2.Warning(ex, "Watch drive failed " + drive.Name);
+                        SKvmLogger.Warning(ex, "Watch drive failed " + drive.Name);
                     }
                 }
             }
@@ -78,7 +78,7 @@ namespace AuthHandlers
             }
             catch (Exception ex)
             {
-                Logger2.Warning(ex, "Remove placeholder failed");
+                SKvmLogger.Warning(ex, "Remove placeholder failed");
             }
             _onDropPath?.Invoke(folder);
         }

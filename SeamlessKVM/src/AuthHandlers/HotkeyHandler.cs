@@ -40,7 +40,7 @@ internal class HotkeyHandler : IHotkeyHandler
     var hotkey = _specialKey.GetHitHotkey(key);
     if (hotkey != HotkeyFuncTable.None)
     {
-      Logger2.Info($"KeyDown Hotkey pressed: {hotkey}");
+      SKvmLogger.Info($"KeyDown Hotkey pressed: {hotkey}");
       // Held modifiers are released on the remote side first, so they are not left stuck after
       // input switches away.
       ReleaseSpecialDownKey();
@@ -66,7 +66,7 @@ internal class HotkeyHandler : IHotkeyHandler
     var hotkey = _specialKey.GetHitHotkey(key);
     if (hotkey != HotkeyFuncTable.None)
     {
-      Logger2.Info($"SysKeyDown Hotkey pressed: {hotkey}");
+      SKvmLogger.Info($"SysKeyDown Hotkey pressed: {hotkey}");
       ReleaseSpecialDownKey();
       HotkeyPressed?.Invoke(this, hotkey);
       if (Enable) DoHotkey?.Invoke(this, hotkey);
@@ -160,7 +160,7 @@ internal class HotkeyHandler : IHotkeyHandler
   private void ReleaseSpecialDownKey()
   {
     var specialDownKeys = _specialKey.getDownSpecialKeys();
-    Logger2.Info("Release special down keys: " + string.Join(",", specialDownKeys));
+    SKvmLogger.Info("Release special down keys: " + string.Join(",", specialDownKeys));
     foreach (var singleKey in specialDownKeys)
     {
       _remoteOperation?.SendKeyboardCommand(CommandKeyboard.Types.SubType.Keyup, singleKey);

@@ -179,10 +179,10 @@ internal class HybridPbpCrossing : IBoundary
   /// </summary>
   private CrossingResult GenerateCrossedResult(int position, int screenX, float startPercentY)
   {
-    Logger2.Debug($"[GenerateCrossedResult] position={position}, screenX={screenX}, startPercentY={startPercentY}");
+    SKvmLogger.Debug($"[GenerateCrossedResult] position={position}, screenX={screenX}, startPercentY={startPercentY}");
     if (!_posToClientId.ContainsKey(position))
     {
-      Logger2.Error($"[GenerateCrossedResult] _posToClientId does not contain position {position}");
+      SKvmLogger.Error($"[GenerateCrossedResult] _posToClientId does not contain position {position}");
       return GenerateNotCrossedResult();
     }
 
@@ -198,12 +198,12 @@ internal class HybridPbpCrossing : IBoundary
     var allScreens = PositionManager.GetInstance().GetDpiInfos().Select(d => d.GetRealCoordinate()).ToList();
     int leftMost = allScreens.Min(c => c.Left);
     int rightMost = allScreens.Max(c => c.Right);
-    Logger2.Debug($"[GenerateCrossedResult] allScreens.Count={allScreens.Count}, leftMost={leftMost}, rightMost={rightMost}");
+    SKvmLogger.Debug($"[GenerateCrossedResult] allScreens.Count={allScreens.Count}, leftMost={leftMost}, rightMost={rightMost}");
 
     for (int i = 0; i < allScreens.Count; i++)
     {
       var s = allScreens[i];
-      Logger2.Debug($"[GenerateCrossedResult] allScreens[{i}]: Left={s.Left}, Right={s.Right}, Top={s.Top}, Bottom={s.Bottom}");
+      SKvmLogger.Debug($"[GenerateCrossedResult] allScreens[{i}]: Left={s.Left}, Right={s.Right}, Top={s.Top}, Bottom={s.Bottom}");
     }
 
     // Base screens are the two leftmost displays whose name matches the model name.
@@ -217,17 +217,17 @@ internal class HybridPbpCrossing : IBoundary
 
     if (baseScreens.Count < 2)
     {
-      Logger2.Error($"[GenerateCrossedResult] Less than 2 base monitors for hybrid pbp calculation. baseScreens.Count={baseScreens.Count}");
+      SKvmLogger.Error($"[GenerateCrossedResult] Less than 2 base monitors for hybrid pbp calculation. baseScreens.Count={baseScreens.Count}");
       if (baseScreens.Count == 1)
       {
-          Logger2.Error($"[GenerateCrossedResult] by baseScreens[0]: {baseScreens[0]}");
+          SKvmLogger.Error($"[GenerateCrossedResult] by baseScreens[0]: {baseScreens[0]}");
           // This divides the absolute screenX, not an offset from the screen's Left.
           if (baseScreens[0].Width > 0) result.StartPercentX = (float) screenX / (float) baseScreens[0].Width;
           else result.StartPercentX = 0f;
       }
       else
       {
-          Logger2.Error($"[GenerateCrossedResult] by _lastScreenRect: {_lastScreenRect}");
+          SKvmLogger.Error($"[GenerateCrossedResult] by _lastScreenRect: {_lastScreenRect}");
           if (_lastScreenRect.Width > 0) result.StartPercentX = (float) screenX / (float) _lastScreenRect.Width;
           else result.StartPercentX = 0f;
       }
@@ -238,8 +238,8 @@ internal class HybridPbpCrossing : IBoundary
 
     var leftScreen = baseScreens[0];
     var rightScreen = baseScreens[1];
-    Logger2.Debug($"[GenerateCrossedResult] leftScreen: Left={leftScreen.Left}, Right={leftScreen.Right}, Width={leftScreen.Width}");
-    Logger2.Debug($"[GenerateCrossedResult] rightScreen: Left={rightScreen.Left}, Right={rightScreen.Right}, Width={rightScreen.Width}");
+    SKvmLogger.Debug($"[GenerateCrossedResult] leftScreen: Left={leftScreen.Left}, Right={leftScreen.Right}, Width={leftScreen.Width}");
+    SKvmLogger.Debug($"[GenerateCrossedResult] rightScreen: Left={rightScreen.Left}, Right={rightScreen.Right}, Width={rightScreen.Width}");
 
     float startPercentX = 0f;
     string section = "";
@@ -279,17 +279,17 @@ internal class HybridPbpCrossing : IBoundary
     // clamp startPercentX
     if (startPercentX < -1f)
     {
-      Logger2.Error($"[GenerateCrossedResult] startPercentX({startPercentX}) < -1, clamp to -1");
+      SKvmLogger.Error($"[GenerateCrossedResult] startPercentX({startPercentX}) < -1, clamp to -1");
       startPercentX = -1f;
     }
     if (startPercentX > 2f)
     {
-      Logger2.Error($"[GenerateCrossedResult] startPercentX({startPercentX}) > 2, clamp to 2");
+      SKvmLogger.Error($"[GenerateCrossedResult] startPercentX({startPercentX}) > 2, clamp to 2");
       startPercentX = 2f;
     }
     result.StartPercentX = startPercentX;
     result.StartPercentY = startPercentY;
-    Logger2.Debug($"[GenerateCrossedResult] section={section}, startPercentX={result.StartPercentX}, startPercentY={result.StartPercentY}, NewPosition={result.NewPosition}, NewClientId={result.NewClientId}");
+    SKvmLogger.Debug($"[GenerateCrossedResult] section={section}, startPercentX={result.StartPercentX}, startPercentY={result.StartPercentY}, NewPosition={result.NewPosition}, NewClientId={result.NewClientId}");
 
     return result;
   }

@@ -33,10 +33,10 @@ namespace AuthHandlers {
             // An empty rect makes GetCrossing report no crossing until IsInBoundary has
             // seen the pointer inside a screen.
             _lastScreenRect = new Rectangle();
-            Logger2.Debug($"{_screenBounds.Count} screens: ");
+            SKvmLogger.Debug($"{_screenBounds.Count} screens: ");
             int i = 0;
             foreach (var sc in _screenBounds) {
-                Logger2.Debug($"[{i}]:{sc.Location},{sc.Size}");
+                SKvmLogger.Debug($"[{i}]:{sc.Location},{sc.Size}");
                 i++;
             }
         }
@@ -51,7 +51,7 @@ namespace AuthHandlers {
             int localPos = c.GetMultipleDisplaysPosition(c.Local.ClientId);
             if (localPos < 0) {
                 _localItem = null;
-                Logger2.Error($"Failed to generate multiple displays map localPos={localPos}");
+                SKvmLogger.Error($"Failed to generate multiple displays map localPos={localPos}");
                 return;
             }
 
@@ -81,7 +81,7 @@ namespace AuthHandlers {
                 MultiDisplayNode item = new MultiDisplayNode(neighborPos);
                 item.ClientId = c.GetClientIdByMultipleDisplaysPosition(neighborPos);
                 if (!c.IsClientOnline(item.ClientId) || string.IsNullOrWhiteSpace(item.ClientId)) {
-                    Logger2.Debug($"[{neighborPos}] is not online");
+                    SKvmLogger.Debug($"[{neighborPos}] is not online");
                     item = null;
                     neighborPos++;
                 } else if (!string.IsNullOrWhiteSpace(item.ClientId)) {
@@ -92,7 +92,7 @@ namespace AuthHandlers {
 
             // Only the nearest online neighbour on each side is linked; clients further out are
             // never reachable from here.
-            Logger2.Debug($"Generated multiple displays map [{_localItem.Left?.Position}]-[{_localItem.Position}]-[{_localItem.Right?.Position}]");
+            SKvmLogger.Debug($"Generated multiple displays map [{_localItem.Left?.Position}]-[{_localItem.Position}]-[{_localItem.Right?.Position}]");
         }
 
         public bool IsInBoundary(int x, int y) {

@@ -31,11 +31,11 @@ internal class RemoteConnectTask : IRemoteConnectTask
     //  agent --> CommandHello  服务端
     private HelloCommands.HelloResult SendHello(Stream read, Stream write, string clusterId = "", long clusterTimeStamp = 0L)
     {
-        Logger2.Debug($"RemoteHello send Hello {write}");
+        SKvmLogger.Debug($"RemoteHello send Hello {write}");
         // Hello is written on the write stream and the reply read from the read stream; a parse
         // failure throws to the caller.
         MessageFramer.WriteCommand(write, HelloCommands.BuildHello(_core, clusterId, clusterTimeStamp));
-        Logger2.Debug($"RemoteHello receive Hello Response {read}");
+        SKvmLogger.Debug($"RemoteHello receive Hello Response {read}");
         Response = MessageFramer.ReadCommand(read);
         return HelloCommands.ParseHelloResponse(Response);
     }
@@ -44,7 +44,7 @@ internal class RemoteConnectTask : IRemoteConnectTask
     // 处理关闭连接的逻辑 客户端情况
     private void OnChannelClosed(object sender, EventArgs e)
     {
-        Logger2.Debug("RemoteHello received channel close event from SshNetStream");
+        SKvmLogger.Debug("RemoteHello received channel close event from SshNetStream");
         Task.Run(CloseClientRead);
         Task.Run(CloseServerRead);
     }

@@ -13,7 +13,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using static App.Kvm.Logger2;
+using static App.Kvm.SKvmLogger;
 using static SeamlessKVM.Common.Proto.BaseClusterCommand.Types;
 using static SeamlessKVM.Common.SKvmException;
 

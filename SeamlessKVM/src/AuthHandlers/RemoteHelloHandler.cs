@@ -46,12 +46,12 @@ internal class RemoteHelloHandler : RemoteEndpointInfo, IConnectionHandler
         {
             // Rethrows SSH login refusal as ConnectAuthFailedException so callers can report it.
             // Other errors are rethrown unchanged.
-            Logger2.Error(ex, $"RemoteHello SshAuthenticationException {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}, throw ConnectAuthFailedException");
+            SKvmLogger.Error(ex, $"RemoteHello SshAuthenticationException {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}, throw ConnectAuthFailedException");
             throw new ConnectAuthFailedException();
         }
         catch(Exception ex)
         {
-            Logger2.Error(ex, $"RemoteHello secure connect remote client failed. {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}");
+            SKvmLogger.Error(ex, $"RemoteHello secure connect remote client failed. {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}");
             throw;
         }
         finally
@@ -67,18 +67,18 @@ internal class RemoteHelloHandler : RemoteEndpointInfo, IConnectionHandler
 
     private HelloCommands.HelloResult _doHello(Stream? clientRead, Stream? serverRead)
     {
-        Logger2.Debug($"RemoteHello send Hello {serverRead}");
+        SKvmLogger.Debug($"RemoteHello send Hello {serverRead}");
         MessageFramer.WriteCommand(serverRead, HelloCommands.BuildHello(_core, _options.ResumeClusterId
             , _options.ResumeClusterTimestamp));
 
-        Logger2.Debug($"RemoteHello receive Hello Response {clientRead}");
+        SKvmLogger.Debug($"RemoteHello receive Hello Response {clientRead}");
         this.Response = MessageFramer.ReadCommand(clientRead);
         return HelloCommands.ParseHelloResponse(this.Response);
     }
 
     private void _localChannelClosed(object? sender, EventArgs e)
     {
-        Logger2.Debug("RemoteHello received channel close event from SshNetStream");
+        SKvmLogger.Debug("RemoteHello received channel close event from SshNetStream");
         // Closes both channels on separate tasks, so closing them does not block the event raiser
         // or each other.
         Task.Run(_localOver);

@@ -46,7 +46,7 @@ internal class RemoteInviteHandler : RemoteEndpointInfo, IConnectionHandler
         }
         catch (Renci.SshNet.Common.SshAuthenticationException ex)
         {
-            Logger2.Error(ex, $"RemoteInvite SshAuthenticationException {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}, throw ConnectAuthFailedException");
+            SKvmLogger.Error(ex, $"RemoteInvite SshAuthenticationException {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}, throw ConnectAuthFailedException");
             _streamClientRead?.Close();
             _streamServerRead?.Close();
             throw new ConnectAuthFailedException();
@@ -65,7 +65,7 @@ internal class RemoteInviteHandler : RemoteEndpointInfo, IConnectionHandler
         }
         catch (Exception ex)
         {
-            Logger2.Error(ex, $"RemoteInvite secure connect remote client failed. {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}");
+            SKvmLogger.Error(ex, $"RemoteInvite secure connect remote client failed. {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}");
             _streamClientRead?.Close();
             _streamServerRead?.Close();
             throw;
@@ -78,7 +78,7 @@ internal class RemoteInviteHandler : RemoteEndpointInfo, IConnectionHandler
 
     internal void _doHelloJoin(Stream? clientRead, Stream? serverRead)
     {
-        Logger2.Debug($"RemoteInvite send Invite {serverRead}");
+        SKvmLogger.Debug($"RemoteInvite send Invite {serverRead}");
         LocalClient loc = _core.GetCluster().Local;
         Cluster c = _core.GetCluster();
         // Sends every system id and client id in the cluster so the peer can detect duplicates on
@@ -87,7 +87,7 @@ internal class RemoteInviteHandler : RemoteEndpointInfo, IConnectionHandler
             , loc.MonitorId, c.getAllSystemClientIds(), c.getAllClientIds());
 
         MessageFramer.WriteCommand(serverRead, req);
-        Logger2.Debug($"RemoteInvite receive Invite response {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, clientRead) })}");
+        SKvmLogger.Debug($"RemoteInvite receive Invite response {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, clientRead) })}");
         this.Response = MessageFramer.ReadCommand(clientRead);
         if (this.Response.Type == BaseClusterCommand.Types.Type.Success)
         {
@@ -99,19 +99,19 @@ internal class RemoteInviteHandler : RemoteEndpointInfo, IConnectionHandler
         }
         else
         {
-            Logger2.Debug($"RemoteInvite receive Invite invalid {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, clientRead) })} CmdType={Response.Type}");
+            SKvmLogger.Debug($"RemoteInvite receive Invite invalid {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, clientRead) })} CmdType={Response.Type}");
             throw ErrorMapper.ToException(this.Response.Error);
         }
     }
 
     void _processInviteSuccess(CommandSuccess success)
     {
-        Logger2.Debug($"RemoteInvite receive Invite Success {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
+        SKvmLogger.Debug($"RemoteInvite receive Invite Success {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
     }
 
     void _proccessInviteError(CommandError error)
     {
-        Logger2.Debug($"RemoteInvite receive Invite Error {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })} error={error.Error}");
+        SKvmLogger.Debug($"RemoteInvite receive Invite Error {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })} error={error.Error}");
         throw ErrorMapper.ToException(error);
     }
 
@@ -122,11 +122,11 @@ internal class RemoteInviteHandler : RemoteEndpointInfo, IConnectionHandler
         BaseClusterCommand startTunCmd = MessageFramer.ReadCommand(clientRead);
         if (startTunCmd.Type == BaseClusterCommand.Types.Type.Join)
         {
-            Logger2.Debug($"RemoteInvite receive Invite-Join {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, clientRead) })}");
+            SKvmLogger.Debug($"RemoteInvite receive Invite-Join {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, clientRead) })}");
             var joinUpdatedCmd = _joinHandler
                 .HandleJoin(startTunCmd.Id, startTunCmd.Join, _core, _localEp!, RemoteEp, clientRead, serverRead);
 
-            Logger2.Debug($"RemoteInvite send Invite-Join response {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, serverRead) })}");
+            SKvmLogger.Debug($"RemoteInvite send Invite-Join response {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, serverRead) })}");
             MessageFramer.WriteCommand(serverRead, joinUpdatedCmd);
 
             // Only ClusterFull is raised as an exception here. Other join errors have already been
@@ -141,17 +141,17 @@ internal class RemoteInviteHandler : RemoteEndpointInfo, IConnectionHandler
         }
         else
         {
-            Logger2.Debug($"RemoteInvite receive Invite-NotJoin {clientRead}");
+            SKvmLogger.Debug($"RemoteInvite receive Invite-NotJoin {clientRead}");
             BaseClusterCommand errCmd = CommandFactory
                 .CreateError(startTunCmd.Id, ErrorType.BadProtocol);
-            Logger2.Debug($"RemoteInvite send Invite-NotJoin response {serverRead}");
+            SKvmLogger.Debug($"RemoteInvite send Invite-NotJoin response {serverRead}");
             MessageFramer.WriteCommand(serverRead, errCmd);
         }
     }
 
     private void _localChannelClosed(object? sender, EventArgs e)
     {
-        Logger2.Debug("RemoteInvite received channel close event from SshNetStream");
+        SKvmLogger.Debug("RemoteInvite received channel close event from SshNetStream");
         Task.Run(_localOver);
         Task.Run(_remoteOver);
     }

@@ -47,14 +47,14 @@ internal class RemoteJoinHandler : RemoteEndpointInfo, IConnectionHandler
         }
         catch(Renci.SshNet.Common.SshAuthenticationException ex)
         {
-            Logger2.Error(ex, $"RemoteJoin SshAuthenticationException {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}, throw ConnectAuthFailedException");
+            SKvmLogger.Error(ex, $"RemoteJoin SshAuthenticationException {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}, throw ConnectAuthFailedException");
             _streamClientRead?.Close();
             _streamServerRead?.Close();
             throw new ConnectAuthFailedException();
         }
         catch(Exception ex)
         {
-            Logger2.Error(ex, $"RemoteJoin secure connect remote client failed. {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}");
+            SKvmLogger.Error(ex, $"RemoteJoin secure connect remote client failed. {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_options.EndPoint) })}");
             _streamClientRead?.Close();
             _streamServerRead?.Close();
             throw;
@@ -67,11 +67,11 @@ internal class RemoteJoinHandler : RemoteEndpointInfo, IConnectionHandler
 
     private void _readAndHandleRemoteReplyAsync(Stream? clientRead, Stream? serverRead)
     {
-        Logger2.Debug($"RemoteJoin send Join {serverRead}");
+        SKvmLogger.Debug($"RemoteJoin send Join {serverRead}");
         var request = _joinHandler.CreateJoinCommand(_core, _localEp!, _options.Setup, true, _options.ResumeClusterId);
         MessageFramer.WriteCommand(serverRead, request);
 
-        Logger2.Debug($"RemoteJoin receive Join Response {clientRead}");
+        SKvmLogger.Debug($"RemoteJoin receive Join Response {clientRead}");
         this.Response = MessageFramer.ReadCommand(clientRead);
         // The server stream is passed before the client stream, which is the reverse of the order
         // PendingConnection uses for this call.
@@ -83,7 +83,7 @@ internal class RemoteJoinHandler : RemoteEndpointInfo, IConnectionHandler
     /// </summary>
     private void _localChannelClosed(object? sender, EventArgs e)
     {
-        Logger2.Debug("RemoteJoin received channel close event from SshNetStream");
+        SKvmLogger.Debug("RemoteJoin received channel close event from SshNetStream");
         Task.Run(_localOver);
         Task.Run(_remoteOver);
     }

@@ -162,7 +162,7 @@ namespace AuthHandlers
                 // at first construction are the local monitor id and null.
                 _currentState = new InitState(_resumehandler, _MonitorId, _Network, CancellationTokenSourceinside);
                 _isRunning = true;
-                Logger2.Debug("[ResumeHelper] start");
+                SKvmLogger.Debug("[ResumeHelper] start");
             }
         }
 
@@ -174,7 +174,7 @@ namespace AuthHandlers
                 // OFF only leaves on SkvmOn; every other transition is ignored there.
                 _currentState = new OffState(null);
                 _isRunning = false;
-                Logger2.Debug("[ResumeHelper] stop");
+                SKvmLogger.Debug("[ResumeHelper] stop");
             }
         }
 
@@ -187,7 +187,7 @@ namespace AuthHandlers
 
             if (IsResumeActive())
             {
-                Logger2.Debug("[ResumeHelper] Resumecancel");
+                SKvmLogger.Debug("[ResumeHelper] Resumecancel");
                 CancellationTokenSourceinside.Cancel();
                 // The two-argument overload replaces the state without the _isRunning check.
                 instance.SwitchState(new OnState(_currentState), null);
@@ -197,7 +197,7 @@ namespace AuthHandlers
         }
         public void CancelResumeInner()
         {
-            Logger2.Debug("[ResumeHelper] Resumecancel Inner");
+            SKvmLogger.Debug("[ResumeHelper] Resumecancel Inner");
             CancellationTokenSourceinside.Cancel();
         }
         /// <summary>
@@ -211,8 +211,8 @@ namespace AuthHandlers
             // needs the Monitor lock to be reentrant on the same thread, which C# lock is.
             lock (_lock)
             {
-                if (!_isRunning) { Logger2.Debug("[ResumeHelper]not running"); return null; }
-                if (i == null) { Logger2.Debug("[ResumeHelper] not valid input"); return null; }
+                if (!_isRunning) { SKvmLogger.Debug("[ResumeHelper]not running"); return null; }
+                if (i == null) { SKvmLogger.Debug("[ResumeHelper] not valid input"); return null; }
                 try
                 {
 
@@ -220,12 +220,12 @@ namespace AuthHandlers
                     // The timestamp is recorded even when Process returns null, so it marks the
                     // last accepted request rather than the last started run.
                     _timestamp = i.Timestamp;
-                    Logger2.Debug($"[ResumeHelper]Resume Transation {i.transition}, resume {r}");
+                    SKvmLogger.Debug($"[ResumeHelper]Resume Transation {i.transition}, resume {r}");
                     return r;
                 }
                 catch (Exception e)
                 {
-                    Logger2.Error(e, "[ResumeHelper]ResumeHelper.Handle " + e.Message);
+                    SKvmLogger.Error(e, "[ResumeHelper]ResumeHelper.Handle " + e.Message);
                 }
                 return null;
             }
@@ -251,7 +251,7 @@ namespace AuthHandlers
             bool ismonitorchange = _MonitorId == input.MonitorId;
             bool isnetworkchange = _Network == input.Network;
             bool ischange = !(ismonitorchange && isnetworkchange);
-            Logger2.Debug($"[ResumeHelper] isinfochange {ischange}");
+            SKvmLogger.Debug($"[ResumeHelper] isinfochange {ischange}");
             return ischange;
         }
 
@@ -324,7 +324,7 @@ namespace AuthHandlers
                 Input param = input;
                 Task<AutoConnectResult> ret = null;
 
-                if (param == null) { Logger2.Debug("[ResumeHelper] not valid input"); return null; }
+                if (param == null) { SKvmLogger.Debug("[ResumeHelper] not valid input"); return null; }
 
                 switch (param.transition)
                 {
@@ -370,11 +370,11 @@ namespace AuthHandlers
             /// </summary>
             public override Task<AutoConnectResult> Process(Input input)
             {
-                Logger2.Error($"[ResumeHelper]ResumeOnState.Handle + ,{input.transition}");
+                SKvmLogger.Error($"[ResumeHelper]ResumeOnState.Handle + ,{input.transition}");
                 ResumeState newRState = null;
                 Input param = input;
 
-                if (param == null) { Logger2.Debug("[ResumeHelper] not valid input"); return null; }
+                if (param == null) { SKvmLogger.Debug("[ResumeHelper] not valid input"); return null; }
 
                 switch (param.transition)
                 {
@@ -387,7 +387,7 @@ namespace AuthHandlers
                         // different casing, lets auto resume run.
                         if (ResumeHelper.instance._settings.AutoConnectFunctionEnable.Equals("disabled"))
                         {
-                            Logger2.Debug("[ResumeHelper] AutoConnect disabled");
+                            SKvmLogger.Debug("[ResumeHelper] AutoConnect disabled");
                             return null;
                         };
                         newRState = new ResumeAllState(this, param);
@@ -407,7 +407,7 @@ namespace AuthHandlers
                         param.transition = Transition.ResumeSelect;
                         return ResumeHelper.instance.Handle(param);
                 }
-                Logger2.Error($"[ResumeHelper]ResumeOnState.Handle invalid transition");
+                SKvmLogger.Error($"[ResumeHelper]ResumeOnState.Handle invalid transition");
                 return null;
 
             }
@@ -443,11 +443,11 @@ namespace AuthHandlers
 
             public override Task<AutoConnectResult> Process(Input input)
             {
-                Logger2.Debug($"[ResumeHelper]ResumeAllState.Handle + ,{input.transition}");
+                SKvmLogger.Debug($"[ResumeHelper]ResumeAllState.Handle + ,{input.transition}");
                 ResumeState newRState = null;
                 Input param = input;
 
-                if (param == null) { Logger2.Debug("[ResumeHelper] not valid input"); return null; }
+                if (param == null) { SKvmLogger.Debug("[ResumeHelper] not valid input"); return null; }
 
                 switch (param.transition)
                 {
@@ -520,7 +520,7 @@ namespace AuthHandlers
                 }
                 // Reached by Finish and by unchanged-info events. It returns the task of the run
                 // in progress, or null after Finish if none was started.
-                Logger2.Error($"[ResumeHelper]ResumeAllState.Handle {input.transition} return result?");
+                SKvmLogger.Error($"[ResumeHelper]ResumeAllState.Handle {input.transition} return result?");
                 return result;
             }
         }
@@ -544,11 +544,11 @@ namespace AuthHandlers
             /// </summary>
             public override Task<AutoConnectResult> Process(Input input)
             {
-                Logger2.Debug($"[ResumeHelper]ResumeSelectState.Handle +{input.transition}");
+                SKvmLogger.Debug($"[ResumeHelper]ResumeSelectState.Handle +{input.transition}");
                 ResumeState newRState = null;
                 Input param = input;
 
-                if (param == null) { Logger2.Debug("[ResumeHelper] not valid input"); return null; }
+                if (param == null) { SKvmLogger.Debug("[ResumeHelper] not valid input"); return null; }
 
                 switch (param.transition)
                 {
@@ -599,7 +599,7 @@ namespace AuthHandlers
                         return task;
 
                 }
-                Logger2.Error($"[ResumeHelper]ResumeSelectState.Handle invalid transition");
+                SKvmLogger.Error($"[ResumeHelper]ResumeSelectState.Handle invalid transition");
                 return null;
             }
         }

@@ -26,7 +26,7 @@ namespace AuthHandlers
         {
             // GetStage is virtual and runs before the derived constructor body. That is fine here
             // only because every override returns a constant.
-            Logger2.Debug($"Resume State{this.GetStage()}");
+            SKvmLogger.Debug($"Resume State{this.GetStage()}");
 
             if (prevstate == null) return;
             _CancellationTokenSourceinside = prevstate._CancellationTokenSourceinside;
@@ -94,7 +94,7 @@ namespace AuthHandlers
                 if (!_isRunning) return;
                 if (newState != null)
                 {
-                    Logger2.Error($"Retry count exceeds max time, stop resume");
+                    SKvmLogger.Error($"Retry count exceeds max time, stop resume");
                     _currentState.Exit(input);
                     _currentState = newState;
                     _currentState.Enter(input);

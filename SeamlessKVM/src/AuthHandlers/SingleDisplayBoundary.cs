@@ -25,17 +25,17 @@ namespace AuthHandlers {
             // When the first monitor window is 0 every local screen counts; otherwise the screen
             // named by the device name is dropped unless it is mirroring.
             if (c.Local.MonitorWindows.Count > 0 && c.Local.MonitorWindows[0] == 0) {
-                Logger2.Debug("Primary input");
+                SKvmLogger.Debug("Primary input");
                 _screenBounds.AddRange(PositionManager.GetInstance().GetDpiInfos().Select(c => c.GetRealCoordinate()).ToList());
             }
             else {
                 var deviceName = c.MonitorDeviceName;
-                Logger2.Debug($"Not primary input. _screenBounds does not add the screen whose deviceName is {deviceName}, if {deviceName} is not mirroring");
+                SKvmLogger.Debug($"Not primary input. _screenBounds does not add the screen whose deviceName is {deviceName}, if {deviceName} is not mirroring");
                 foreach (var m in PositionManager.GetInstance().GetDpiInfos()) {
                     // A mirroring screen copies another display, so it stays in the bounds even
                     // when its name matches.
                     if (m.deviceName == deviceName && !m.mirroring) {
-                       Logger2.Debug($"Not add {m.deviceName}:{m.GetRealCoordinate()}");
+                       SKvmLogger.Debug($"Not add {m.deviceName}:{m.GetRealCoordinate()}");
                         continue;
                     }
                     _screenBounds.Add(m.GetRealCoordinate());
@@ -138,7 +138,7 @@ namespace AuthHandlers {
             int localPos = c.GetMultipleDisplaysPosition(c.Local.ClientId);
             if (localPos < 0) {
                 _localItem = null;
-                Logger2.Error($"Failed to generate single displays map localPos={localPos}");
+                SKvmLogger.Error($"Failed to generate single displays map localPos={localPos}");
                 return;
             }
             
@@ -151,7 +151,7 @@ namespace AuthHandlers {
                 SingleDisplayNode item = new SingleDisplayNode(neighborPos);
                 item.ClientId = c.GetClientIdByMultipleDisplaysPosition(neighborPos);
                 if (!c.IsClientOnline(item.ClientId)) {
-                    Logger2.Debug($"[{neighborPos}] is not online");
+                    SKvmLogger.Debug($"[{neighborPos}] is not online");
                     item = null;
                     neighborPos--;
                     continue;
@@ -163,7 +163,7 @@ namespace AuthHandlers {
                 if (client != null) {
                     bool isValidClient = true;
                     if (client.MonitorWindows.Count <= 0) {
-                        Logger2.Debug("[" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(SeamlessKVM.PrivacyType.ClientID, client.ClientId) }) + "] has no pbp position. It can't happen!");
+                        SKvmLogger.Debug("[" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(SeamlessKVM.PrivacyType.ClientID, client.ClientId) }) + "] has no pbp position. It can't happen!");
                         isValidClient = false;
                     }
                     else if (client.Os.StartsWith("WIN")) {
@@ -178,7 +178,7 @@ namespace AuthHandlers {
                     }
                     
                     if (!isValidClient) {
-                        Logger2.Debug($"[{neighborPos}] has no monitor");
+                        SKvmLogger.Debug($"[{neighborPos}] has no monitor");
                         item = null;
                         neighborPos--;
                         continue;
@@ -200,7 +200,7 @@ namespace AuthHandlers {
                 SingleDisplayNode item = new SingleDisplayNode(neighborPos);
                 item.ClientId = c.GetClientIdByMultipleDisplaysPosition(neighborPos);
                 if (!c.IsClientOnline(item.ClientId)) {
-                    Logger2.Debug($"[{neighborPos}] is not online");
+                    SKvmLogger.Debug($"[{neighborPos}] is not online");
                     item = null;
                     neighborPos++;
                     continue;
@@ -210,7 +210,7 @@ namespace AuthHandlers {
                 if (client != null) {
                     bool isValidClient = true;
                     if (client.MonitorWindows.Count <= 0) {
-                        Logger2.Debug("[" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(SeamlessKVM.PrivacyType.ClientID, client.ClientId) }) + "] has no pbp position");
+                        SKvmLogger.Debug("[" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(SeamlessKVM.PrivacyType.ClientID, client.ClientId) }) + "] has no pbp position");
                         isValidClient = false;
                     }
                     else if (client.Os.StartsWith("WIN")) {
@@ -223,7 +223,7 @@ namespace AuthHandlers {
                     }
                     
                     if (!isValidClient) {
-                        Logger2.Debug($"[{neighborPos}] has no monitor");
+                        SKvmLogger.Debug($"[{neighborPos}] has no monitor");
                         item = null;
                         neighborPos++;
                         continue;
@@ -238,7 +238,7 @@ namespace AuthHandlers {
                 neighborPos++;
             }
 
-            Logger2.Debug($"Refresh single displays map [{_localItem.Left?.Position}]-[{_localItem.Position}]-[{_localItem.Right?.Position}]");
+            SKvmLogger.Debug($"Refresh single displays map [{_localItem.Left?.Position}]-[{_localItem.Position}]-[{_localItem.Right?.Position}]");
         }
         
         public override string ToString() {

@@ -78,8 +78,8 @@ namespace AuthHandlers
             _localKeyboardHooker = new LocalKeyboardHooker(_localKeyboardHandler, null);
             _systemMouseKeyboardHooker = new InputHookForm(_localKeyboardHooker, _localMouseHooker, _systemRawMouseHooker);
 
-            Logger2.SetLogFolder(settings.LogFolder);
-            Logger2.SetLogFilePrefix(settings.LogFilePrefix);
+            SKvmLogger.SetLogFolder(settings.LogFolder);
+            SKvmLogger.SetLogFilePrefix(settings.LogFilePrefix);
         }
 
         //
@@ -89,12 +89,12 @@ namespace AuthHandlers
         {
             if (Running)
             {
-                Logger2.Debug("SKVM already started");
+                SKvmLogger.Debug("SKVM already started");
                 return;
             }
 
-            Logger2.IsPrivacyLog = _isPrivacyLog;
-            Logger2.StartWorker();
+            SKvmLogger.IsPrivacyLog = _isPrivacyLog;
+            SKvmLogger.StartWorker();
             _networkPort = _settings.NetworkPort;
             _networkWritePort = _settings.NetworkWritePort;
             _contentTransferPort = _settings.ContentTransferPort;
@@ -103,7 +103,7 @@ namespace AuthHandlers
             // returns without throwing, leaving Running false.
             if (!ValidatePorts())
             {
-                Logger2.Shutdown();
+                SKvmLogger.Shutdown();
                 return;
             }
 
@@ -141,14 +141,14 @@ namespace AuthHandlers
             }
             catch (Exception e)
             {
-                Logger2.Error(e, $"SKVM Start error");
+                SKvmLogger.Error(e, $"SKVM Start error");
                 StopUi();
-                Logger2.Shutdown();
+                SKvmLogger.Shutdown();
                 throw;
             }
             CloseWizard();
             Running = true;
-            Logger2.Info($"SKVM started with networkPort={_networkPort} networkWritePort={_networkWritePort} contentTransferPort={_contentTransferPort}");
+            SKvmLogger.Info($"SKVM started with networkPort={_networkPort} networkWritePort={_networkWritePort} contentTransferPort={_contentTransferPort}");
             Started?.Invoke(this, null);
         }
 
@@ -160,7 +160,7 @@ namespace AuthHandlers
             }
             catch (Exception)
             {
-                Logger2.Error($"An error occurred while finding the resource string: {key}");
+                SKvmLogger.Error($"An error occurred while finding the resource string: {key}");
                 return key;
             }
         }
@@ -172,22 +172,22 @@ namespace AuthHandlers
             // 49151 inclusive. The first failing rule is the only one logged.
             if (_networkPort == _networkWritePort || _networkPort == _contentTransferPort || _networkWritePort == _contentTransferPort)
             {
-                Logger2.Error($"Network Port {_networkPort}, Network Write Port {_networkWritePort}, and Content Transfer Port {_contentTransferPort} must be different");
+                SKvmLogger.Error($"Network Port {_networkPort}, Network Write Port {_networkWritePort}, and Content Transfer Port {_contentTransferPort} must be different");
                 return false;
             }
             else if (_networkPort < 1024 || _networkPort > 49151)
             {
-                Logger2.Error($"Network port {_networkPort} must be 1024 to 49151");
+                SKvmLogger.Error($"Network port {_networkPort} must be 1024 to 49151");
                 return false;
             }
             else if (_networkWritePort < 1024 || _networkWritePort > 49151)
             {
-                Logger2.Error($"Network write port {_networkWritePort} must be 1024 to 49151");
+                SKvmLogger.Error($"Network write port {_networkWritePort} must be 1024 to 49151");
                 return false;
             }
             else if (_contentTransferPort < 1024 || _contentTransferPort > 49151)
             {
-                Logger2.Error($"Content Transfer port {_contentTransferPort} must be 1024 to 49151");
+                SKvmLogger.Error($"Content Transfer port {_contentTransferPort} must be 1024 to 49151");
                 return false;
             }
             return true;
@@ -302,15 +302,15 @@ namespace AuthHandlers
         {
             if (!Running)
             {
-                Logger2.Debug("SKVM already stopped");
+                SKvmLogger.Debug("SKVM already stopped");
                 return;
             }
 
             StopUi();
             CloseWizard();
             Running = false;
-            Logger2.Info("SKVM stopped");
-            Logger2.Shutdown();
+            SKvmLogger.Info("SKVM stopped");
+            SKvmLogger.Shutdown();
             Stopped?.Invoke(this, null);
         }
 
@@ -351,7 +351,7 @@ namespace AuthHandlers
         {
             lock(SyncLocks.CLUSTER)
             {
-                Logger2.Debug($"Set remote connection clientId={Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, id))}");
+                SKvmLogger.Debug($"Set remote connection clientId={SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, id))}");
                 // The cast throws InvalidCastException for any other IRemoteConnection
                 // implementation. Handlers are wired before the connection is stored so that no
                 // request reaches it unobserved.
@@ -375,7 +375,7 @@ namespace AuthHandlers
                     } 
                     else
                     {
-                        Logger2.Warning($"Try parse version {client.ProtocolMajorVersion}.{client.ProtocolMinorVersion} failed");
+                        SKvmLogger.Warning($"Try parse version {client.ProtocolMajorVersion}.{client.ProtocolMinorVersion} failed");
                     }
                 }
                 _remoteConnectionManager.SetConnection(id, connection);
@@ -469,7 +469,7 @@ namespace AuthHandlers
         {
             lock (SyncLocks.CLUSTER)
             {
-                Logger2.Debug("Handle Identify");
+                SKvmLogger.Debug("Handle Identify");
                 SKvmStatusForUi status = BuildUiStatus();
                 Identify?.Invoke(this, status);
             }
@@ -477,7 +477,7 @@ namespace AuthHandlers
 
         public void ReportError(ErrorType type)
         {
-            Logger2.Debug("Handle notify error");
+            SKvmLogger.Debug("Handle notify error");
             if (type == ErrorType.ClipboardDataExceededMaxSize)
             {
                 HandleRemoteDisconnect("ERRClipboardSizeExceed");
@@ -488,11 +488,11 @@ namespace AuthHandlers
         {
             lock (SyncLocks.CLUSTER)
             {
-                Logger2.Debug("Update UI");
+                SKvmLogger.Debug("Update UI");
                 SKvmStatusForUi status = new SKvmStatusForUi();
                 if (_cluster != null)
                 {
-                    Logger2.Debug(_cluster.ToString());
+                    SKvmLogger.Debug(_cluster.ToString());
                     status = _cluster.GetUiStatus();
                 }
                 status.PxPMode = _systemManager.PbpLayout;
@@ -505,8 +505,8 @@ namespace AuthHandlers
                         onlines.Add(client.Id);
                     }
                 }
-                List<string> privacyStrings = onlines.ConvertAll(item => { return Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, item)); });
-                Logger2.Debug("Online remotes = [" + string.Join(", ", privacyStrings) + "]");
+                List<string> privacyStrings = onlines.ConvertAll(item => { return SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, item)); });
+                SKvmLogger.Debug("Online remotes = [" + string.Join(", ", privacyStrings) + "]");
                 return status;
             }
         }
@@ -533,7 +533,7 @@ namespace AuthHandlers
                 }
                 else
                 {
-                    Logger2.Error($"Failed to map win key to kvm key winKey={key}");
+                    SKvmLogger.Error($"Failed to map win key to kvm key winKey={key}");
                 }
             }
         }
@@ -555,7 +555,7 @@ namespace AuthHandlers
                 if (!_cluster.IsActive() || string.IsNullOrWhiteSpace(newActiveId))
                     return;
 
-                Logger2.Debug($"Change active by Mouse crossing newActiveId={Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, newActiveId))}");
+                SKvmLogger.Debug($"Change active by Mouse crossing newActiveId={SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, newActiveId))}");
                 ChangeActive(ActiveReason.MouseCrossing, newActiveId, centerX, centerY);
             }
         }
@@ -579,7 +579,7 @@ namespace AuthHandlers
             alreadyActive = (reason == ActiveReason.ChangeSource) ? false : alreadyActive;
             if (nonExistedTarget || alreadyActive)
             {
-                Logger2.Error("ChangeActive: target offline or target already active");
+                SKvmLogger.Error("ChangeActive: target offline or target already active");
                 return;
             }
 
@@ -609,19 +609,19 @@ namespace AuthHandlers
             if (isHeldLeftControlKey)
             {
                 KeyboardInjector.ReleaseKey((int)Keys.ControlKey);
-                Logger2.Debug($"Force release control key before mouse crossing");
+                SKvmLogger.Debug($"Force release control key before mouse crossing");
             }
 
             if (isHeldLeftAltKey)
             {
                 KeyboardInjector.ReleaseKey((int)Keys.Menu);
-                Logger2.Debug($"Force release alt key before mouse crossing");
+                SKvmLogger.Debug($"Force release alt key before mouse crossing");
             }
 
             if (isHeldLeftShiftKey)
             {
                 KeyboardInjector.ReleaseKey((int)Keys.ShiftKey);
-                Logger2.Debug($"Force release shift key before mouse crossing");
+                SKvmLogger.Debug($"Force release shift key before mouse crossing");
             }
         }
 
@@ -644,7 +644,7 @@ namespace AuthHandlers
                 if (string.IsNullOrWhiteSpace(newActiveId))
                     return;
 
-                Logger2.Debug($"Change active by hotkey newActiveId={Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, newActiveId))}");
+                SKvmLogger.Debug($"Change active by hotkey newActiveId={SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, newActiveId))}");
 
                 ChangeActive(ActiveReason.Hotkey, newActiveId, 0.5f, 0.5f);
 
@@ -685,7 +685,7 @@ namespace AuthHandlers
             {
                 if (!_cluster.compare(id, exceptRemoteId))
                 {
-                    Logger2.Debug($"Notify {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, id))} to ask {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, exceptRemoteId))} to disconnect");
+                    SKvmLogger.Debug($"Notify {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, id))} to ask {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, exceptRemoteId))} to disconnect");
                     _remoteConnectionManager.Send(id, cmd);
                 }
             }
@@ -693,14 +693,14 @@ namespace AuthHandlers
 
         public bool IsClientOnline(string removeClientId)
         {
-            Logger2.Info($"Ask {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, removeClientId))} to disconnect");
+            SKvmLogger.Info($"Ask {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, removeClientId))} to disconnect");
             BaseClusterCommand disconnectCmd = CommandFactory.CreateDisconnect(_cluster.ClusterId, removeClientId, CommandDisconnect.Types.DisconnectReason.UserRequest, _cluster.Local.ClientId);
             BaseClusterCommand disconnectResponse = ExchangeClusterCommand(removeClientId, disconnectCmd);
             // The client counts as online only when it answers the disconnect with Success. A null
             // reply or any other type gives false.
             if (disconnectResponse != null && disconnectResponse.Type == BaseClusterCommand.Types.Type.Success)
             {
-                Logger2.Verbose($"Receive {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, removeClientId))} disconnect response");
+                SKvmLogger.Verbose($"Receive {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, removeClientId))} disconnect response");
                 return true;
             }
             return false;
@@ -754,7 +754,7 @@ namespace AuthHandlers
         {
             if (_cluster.GetRemoteClientIds().Count == 0)
             {
-                Logger2.Debug("Dismiss cluster because all remote left");
+                SKvmLogger.Debug("Dismiss cluster because all remote left");
                 ResumeNetwork();
             }
         }
@@ -827,7 +827,7 @@ namespace AuthHandlers
 
         public void ForceStop()
         {
-            Logger2.Debug("Force Stop SKVM");
+            SKvmLogger.Debug("Force Stop SKVM");
             Stop();
         }
 
@@ -899,17 +899,17 @@ namespace AuthHandlers
         {
             if (!Running) return;
 
-            Logger2.Debug("Sync single display positions");
+            SKvmLogger.Debug("Sync single display positions");
             // Both tasks run in parallel without waiting. The local update and the request for
             // others' monitor windows may finish in either order.
             Task.Run(() =>
             {
-                Logger2.Debug("Update myself, send my position to others");
+                SKvmLogger.Debug("Update myself, send my position to others");
                 _systemManager.Update();
             });
             Task.Run(() =>
             {
-                Logger2.Debug("Ask others to update themself");
+                SKvmLogger.Debug("Ask others to update themself");
                 BaseClusterCommand updateCmd = CommandFactory.CreateGetMonitorWindow(_cluster.ClusterId);
                 _remoteConnectionManager.SendAll(updateCmd);
             });
@@ -997,7 +997,7 @@ namespace AuthHandlers
         {
             if (!Running)
             {
-                Logger2.Debug("SKVM is stopped. Not necessary to suspend");
+                SKvmLogger.Debug("SKVM is stopped. Not necessary to suspend");
                 return;
             }
 
@@ -1009,7 +1009,7 @@ namespace AuthHandlers
         {
             if (!Running)
             {
-                Logger2.Debug("SKVM is stopped. Not necessary to resume");
+                SKvmLogger.Debug("SKVM is stopped. Not necessary to resume");
                 return;
             }
 

@@ -49,7 +49,7 @@ namespace AuthHandlers
             get => _enable;
             set
             {
-                Logger2.Debug($"Set WindowsClipboard.Enable={value}");
+                SKvmLogger.Debug($"Set WindowsClipboard.Enable={value}");
                 _enable = value;
                 // Subscribers run on the setter's thread. The instance uses this to expire cached
                 // file paths when the feature is turned off.
@@ -64,7 +64,7 @@ namespace AuthHandlers
             get => _allow;
             set
             {
-                Logger2.Debug($"Set WindowsClipboard.Allow={value}");
+                SKvmLogger.Debug($"Set WindowsClipboard.Allow={value}");
                 _allow = value;
             }
         }
@@ -103,7 +103,7 @@ namespace AuthHandlers
                 {
                     return _instance;
                 }
-                Logger2.Debug($"Allow={Allow} Enable={Enable}. No clipbaord func");
+                SKvmLogger.Debug($"Allow={Allow} Enable={Enable}. No clipbaord func");
                 return null;
             }
         }
@@ -147,7 +147,7 @@ namespace AuthHandlers
         {
             if (!Enable || !Allow)
             {
-                Logger2.Debug($"Clipboard GetData() Enable={Enable} Allow={Allow}");
+                SKvmLogger.Debug($"Clipboard GetData() Enable={Enable} Allow={Allow}");
                 return null;
             }
 
@@ -160,7 +160,7 @@ namespace AuthHandlers
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, $"System.Windows.Forms.Clipboard.GetDataObject failed");
+                    SKvmLogger.Error(ex, $"System.Windows.Forms.Clipboard.GetDataObject failed");
                     dataObj = null;
                 }
             });
@@ -210,7 +210,7 @@ namespace AuthHandlers
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, $"System.Windows.Forms.Clipboard.SetDataObject failed");
+                    SKvmLogger.Error(ex, $"System.Windows.Forms.Clipboard.SetDataObject failed");
                 }
             });
             HasChangedByExternalApp = false;
@@ -218,7 +218,7 @@ namespace AuthHandlers
 
         public void StartHook()
         {
-            Logger2.Debug("Clipboard hook start");
+            SKvmLogger.Debug("Clipboard hook start");
             try
             {
                 // Reuses the listener window unless there is none yet or it has been disposed by
@@ -235,7 +235,7 @@ namespace AuthHandlers
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "WindowsClipboard.StartHook failed");
+                SKvmLogger.Error(ex, "WindowsClipboard.StartHook failed");
             }
         }
 
@@ -248,14 +248,14 @@ namespace AuthHandlers
         {
             if (_hasChangedByMyself)
             {
-                Logger2.Debug("OnClipboardChanged by _hasChangeedByMyself?");
+                SKvmLogger.Debug("OnClipboardChanged by _hasChangeedByMyself?");
                 _hasChangedByMyself = false;
 
-                Logger2.Debug("Clipboard format after ToClipboard:");
+                SKvmLogger.Debug("Clipboard format after ToClipboard:");
                 var obj = GetData();
                 if (obj == null)
                 {
-                    Logger2.Debug($"GetData() return null");
+                    SKvmLogger.Debug($"GetData() return null");
                 }
                 else
                 {
@@ -265,26 +265,26 @@ namespace AuthHandlers
                     // notification. Comparing the content catches that case.
                     if (AreSameDataObject(_setData, obj))
                     {
-                        Logger2.Debug("Yes. _hasChangeedByMyself");
+                        SKvmLogger.Debug("Yes. _hasChangeedByMyself");
                         HasChangedByExternalApp = false;
                     }
                     else
                     {
-                        Logger2.Debug("No. Not _hasChangeedByMyself");
+                        SKvmLogger.Debug("No. Not _hasChangeedByMyself");
                         HasChangedByExternalApp = true;
                     }
                 }
             }
             else
             {
-                Logger2.Debug("OnClipboardChanged");
+                SKvmLogger.Debug("OnClipboardChanged");
                 HasChangedByExternalApp = true;
             }
         }
 
         public void StopHook()
         {
-            Logger2.Debug("Clipboard hook stop");
+            SKvmLogger.Debug("Clipboard hook stop");
             if (System.Windows.Application.Current != null)
             {
                 // Send priority runs this ahead of other queued dispatcher work. BeginInvoke
@@ -303,7 +303,7 @@ namespace AuthHandlers
                     }
                     catch (Exception ex)
                     {
-                        Logger2.Error(ex, "WindowsClipboard.StopHook failed");
+                        SKvmLogger.Error(ex, "WindowsClipboard.StopHook failed");
                     }
                 }, DispatcherPriority.Send);
             }
@@ -321,7 +321,7 @@ namespace AuthHandlers
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, "WindowsClipboard.StopHook failed");
+                    SKvmLogger.Error(ex, "WindowsClipboard.StopHook failed");
                 }
             }
         }
@@ -340,7 +340,7 @@ namespace AuthHandlers
         {
             if (!Enable)
             {
-                Logger2.Debug("Context transfer is disabled");
+                SKvmLogger.Debug("Context transfer is disabled");
                 _downloadManager?.ErrorRequest(_sourceClientId, _sourceFilePaths, dropPath,
                     SKvmFileDownloadForUi.DownloadStatus.ContentTransferDisabled);
             }
@@ -348,7 +348,7 @@ namespace AuthHandlers
             {
                 if (_isExpiredFilePaths)
                 {
-                    Logger2.Debug("Expired file paths");
+                    SKvmLogger.Debug("Expired file paths");
                     _downloadManager?.ErrorRequest(_sourceClientId, _sourceFilePaths, dropPath, 
                         SKvmFileDownloadForUi.DownloadStatus.Error);
                 }
@@ -367,7 +367,7 @@ namespace AuthHandlers
             {
                 if (obj1 == null || obj2 == null)
                 {
-                    Logger2.Debug($"null object. obj1 == null?({obj1 == null}), obj2 == null?({obj2 == null})");
+                    SKvmLogger.Debug($"null object. obj1 == null?({obj1 == null}), obj2 == null?({obj2 == null})");
                     return false;
                 }
 
@@ -380,7 +380,7 @@ namespace AuthHandlers
                     .SequenceEqual(formats2.OrderBy(a => a));
                 if (!sameContent)
                 {
-                    Logger2.Debug($"Formats are different. [{String.Join(",", formats1)}] and [{String.Join(",", formats2)}]");
+                    SKvmLogger.Debug($"Formats are different. [{String.Join(",", formats1)}] and [{String.Join(",", formats2)}]");
                     return false;
                 }
 
@@ -400,7 +400,7 @@ namespace AuthHandlers
                             // lines short.
                             int len1 = Math.Min(rtf1.Length, 16);
                             int len2 = Math.Min(rtf2.Length, 16);
-                            Logger2.Debug($"RTF are different. {rtf1.Substring(0,len1)}... and {rtf2.Substring(0, len2)}...");
+                            SKvmLogger.Debug($"RTF are different. {rtf1.Substring(0,len1)}... and {rtf2.Substring(0, len2)}...");
                             return false;
                         }
                     }
@@ -420,7 +420,7 @@ namespace AuthHandlers
                         {
                             int len1 = Math.Min(str1.Length, 16);
                             int len2 = Math.Min(str2.Length, 16);
-                            Logger2.Debug($"StringFormat are different. {str1.Substring(0, len1)}... and {str2.Substring(0, len2)}...");
+                            SKvmLogger.Debug($"StringFormat are different. {str1.Substring(0, len1)}... and {str2.Substring(0, len2)}...");
                             return false;
                         }
                     }
@@ -436,7 +436,7 @@ namespace AuthHandlers
                         .OrderBy(a => a)
                         .SequenceEqual(filepaths2.OrderBy(a => a)))
                     {
-                        Logger2.Debug($"FileDrop are different. [{String.Join(",", filepaths1)}] and [{String.Join(",", filepaths2)}]");
+                        SKvmLogger.Debug($"FileDrop are different. [{String.Join(",", filepaths1)}] and [{String.Join(",", filepaths2)}]");
                         return false;
                     }
                 }
@@ -450,7 +450,7 @@ namespace AuthHandlers
                     // already differ.
                     if ((bitmap1.Width != bitmap2.Width) || (bitmap1.Height != bitmap2.Height))
                     {
-                        Logger2.Debug($"Bitmap size are different. {bitmap1.Width}x{bitmap1.Height} and {bitmap2.Width}x{bitmap2.Height}");
+                        SKvmLogger.Debug($"Bitmap size are different. {bitmap1.Width}x{bitmap1.Height} and {bitmap2.Width}x{bitmap2.Height}");
                         return false;
                     }
                     // The bitmaps are compared through their encoded bytes, so two images with the
@@ -465,7 +465,7 @@ namespace AuthHandlers
 
                         if (!sha1.SequenceEqual(sha2))
                         {
-                            Logger2.Debug($"Bitmap are different.");
+                            SKvmLogger.Debug($"Bitmap are different.");
                             return false;
                         }
                     }
@@ -475,7 +475,7 @@ namespace AuthHandlers
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "AreSameDataObject exception");
+                SKvmLogger.Error(ex, "AreSameDataObject exception");
                 return false;
             }
         }

@@ -51,7 +51,7 @@ namespace ClusterHost {
                     if (filePath != backupFile)
                         FileHelper.DeleteFile(backupFile);
                 } catch (Exception ex) {
-                    Logger2.Error(ex, "Import authorized keys failed.");
+                    SKvmLogger.Error(ex, "Import authorized keys failed.");
                 }
             }
         }
@@ -131,7 +131,7 @@ namespace ClusterHost {
             lock (_storeLock) {
                 try {
                     if (!File.Exists(filePath)) {
-                        Logger2.Debug(filePath + " not exist, create it");
+                        SKvmLogger.Debug(filePath + " not exist, create it");
                     }
 
                     FileHelper.CheckDirectoryOrCreate(filePath);
@@ -145,7 +145,7 @@ namespace ClusterHost {
                     // file and rethrows on failure.
                     FileHelper.DeleteFile(backupFileName);
                 } catch (Exception ex) {
-                    Logger2.Error(ex, "Export authorized keys failed.");
+                    SKvmLogger.Error(ex, "Export authorized keys failed.");
                 }
             }
         }
@@ -159,7 +159,7 @@ namespace ClusterHost {
                     sw.Flush();
                 }
             } catch (Exception ex) {
-                Logger2.Error(ex, "Write authorized keys failed.");
+                SKvmLogger.Error(ex, "Write authorized keys failed.");
                 FileHelper.DeleteFile(filename);
                 throw;
             }

@@ -132,7 +132,7 @@ namespace ClusterHost
             if (!boundary.IsInBoundary(x, y)) return false;
             var result = boundary.GetCrossing(x, y);
             if (result == null || !result.Crossed) return false;
-            Logger2.Debug("Mouse crossing " + result);
+            SKvmLogger.Debug("Mouse crossing " + result);
             _core.SetPointerPosition(result.NewClientId, result.StartPercentX, result.StartPercentY);
             return true;
         }

@@ -253,8 +253,8 @@ internal class ClusterController : IAppController
 
         ResumeHelper.CreateInstance(this, _settings, _discoveryManager, _remoteConnectionManager, NetworkPort, null);
 
-        Logger2.SetLogFolder(settings.LogFolder);
-        Logger2.SetLogFilePrefix(settings.LogFilePrefix);
+        SKvmLogger.SetLogFolder(settings.LogFolder);
+        SKvmLogger.SetLogFilePrefix(settings.LogFilePrefix);
 
         if (UiUpdateTask.GetInstance() == null)
             UiUpdateTask.CreateInstance(this, 100d);
@@ -289,7 +289,7 @@ internal class ClusterController : IAppController
         }
         catch (Exception)
         {
-            Logger2.Error($"An error occurred while finding the resource string: {name}");
+            SKvmLogger.Error($"An error occurred while finding the resource string: {name}");
             return name;
         }
     }
@@ -316,18 +316,18 @@ internal class ClusterController : IAppController
         // again.
         if (Running)
         {
-            Logger2.Debug("SKVM already started");
+            SKvmLogger.Debug("SKVM already started");
             return;
         }
 
-        Logger2.IsPrivacyLog = _isPrivacyLog;
-        Logger2.StartWorker();
+        SKvmLogger.IsPrivacyLog = _isPrivacyLog;
+        SKvmLogger.StartWorker();
 
         // The port check runs before anything binds or subscribes, so invalid settings leave no
         // handlers attached.
         if (!CheckSkvmPort())
         {
-            Logger2.Shutdown();
+            SKvmLogger.Shutdown();
             return;
         }
 
@@ -427,10 +427,10 @@ internal class ClusterController : IAppController
         }
         catch (Exception ex)
         {
-            Logger2.Error(ex, "SKVM Start error");
+            SKvmLogger.Error(ex, "SKVM Start error");
             this.DoStop();
             this.RemoveInternalEvents();
-            Logger2.Shutdown();
+            SKvmLogger.Shutdown();
             throw;
         }
 
@@ -446,10 +446,10 @@ internal class ClusterController : IAppController
        
         Running = true;
 
-        Logger2.Info($"SKVM started with networkPort={this.NetworkPort} networkWritePort={this.NetworkWritePort} contentTransferPort={this.ContentTransferPort}");
+        SKvmLogger.Info($"SKVM started with networkPort={this.NetworkPort} networkWritePort={this.NetworkWritePort} contentTransferPort={this.ContentTransferPort}");
 
         this.Started?.Invoke(this, null);
-        Logger2.Debug("subscribe or listener count of delegate/event handler");
+        SKvmLogger.Debug("subscribe or listener count of delegate/event handler");
         var sb = new System.Text.StringBuilder();
         var evenHandlerCount = this.GetEventHandlerSubscribeCounts();
         foreach (var hk in evenHandlerCount)
@@ -457,7 +457,7 @@ internal class ClusterController : IAppController
             sb.Append($"{hk.Key}={string.Join(",", hk.Value)} ");
         }
 
-        Logger2.Debug(sb.ToString());
+        SKvmLogger.Debug(sb.ToString());
     }
 
     /// <summary>
@@ -473,7 +473,7 @@ internal class ClusterController : IAppController
             this.NetworkWritePort == this.ContentTransferPort)
         {
             invalidPortCheckResult = $"Network Port {this.NetworkPort}, Network Write Port {this.NetworkWritePort}, and Content Transfer Port {this.ContentTransferPort} must be different";
-            Logger2.Error(invalidPortCheckResult);
+            SKvmLogger.Error(invalidPortCheckResult);
             return false;
         }
 
@@ -482,21 +482,21 @@ internal class ClusterController : IAppController
         if (this.NetworkPort < 1024 || this.NetworkPort > 49151)
         {
             invalidPortCheckResult = $"Network port {this.NetworkPort} must be 1024 to 49151";
-            Logger2.Error(invalidPortCheckResult);
+            SKvmLogger.Error(invalidPortCheckResult);
             return false;
         }
 
         if (this.NetworkWritePort < 1024 || this.NetworkWritePort > 49151)
         {
             invalidPortCheckResult = $"Network write port {this.NetworkWritePort} must be 1024 to 49151";
-            Logger2.Error(invalidPortCheckResult);
+            SKvmLogger.Error(invalidPortCheckResult);
             return false;
         }
 
         if (this.ContentTransferPort < 1024 || this.ContentTransferPort > 49151)
         {
             invalidPortCheckResult = $"Content Transfer port {this.ContentTransferPort} must be 1024 to 49151";
-            Logger2.Error(invalidPortCheckResult);
+            SKvmLogger.Error(invalidPortCheckResult);
             return false;
         }
 
@@ -673,7 +673,7 @@ internal class ClusterController : IAppController
         // stopped state.
         if (!Running)
         {
-            Logger2.Debug("SKVM already stopped");
+            SKvmLogger.Debug("SKVM already stopped");
             return;
         }
 
@@ -687,8 +687,8 @@ internal class ClusterController : IAppController
         ResumeHelper.GetInstance().Stop();
         this.Stopped?.Invoke(this, null);
 
-        Logger2.Info("SKVM stopped");
-        Logger2.Shutdown();
+        SKvmLogger.Info("SKVM stopped");
+        SKvmLogger.Shutdown();
     }
 
     private void RemoveInternalEvents()
@@ -877,7 +877,7 @@ internal class ClusterController : IAppController
         {
             if (_cluster.isLocalClient(clientId))
             {
-                Logger2.Warning("No need to reconnect local id, request ignored");
+                SKvmLogger.Warning("No need to reconnect local id, request ignored");
                 return null;
             }
 
@@ -923,15 +923,15 @@ internal class ClusterController : IAppController
                     if (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                     {
                         peerAddress = address;
-                        Logger2.Debug("Request client info from ip=" +
-                            Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, address) }));
+                        SKvmLogger.Debug("Request client info from ip=" +
+                            SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, address) }));
                     }
                 }
             }
         }
         catch (Exception ex)
         {
-            Logger2.Error(ex, "Request client info from dns fail");
+            SKvmLogger.Error(ex, "Request client info from dns fail");
         }
 
         IPEndPoint endpoint = null;
@@ -951,7 +951,7 @@ internal class ClusterController : IAppController
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "Try Dns get " + client.ClientName + " Ip fail");
+                SKvmLogger.Error(ex, "Try Dns get " + client.ClientName + " Ip fail");
             }
         }
 
@@ -1014,7 +1014,7 @@ internal class ClusterController : IAppController
         }
         catch (ClientNotExistException)
         {
-            Logger2.Debug("ClientNotExist Remove Cluster");
+            SKvmLogger.Debug("ClientNotExist Remove Cluster");
             this.ShowMessage(clusterId);
             this.HandleRemoteDisconnect("NetworkKVMClusterRemovedByTimestamps");
             this.ResumeNetwork();
@@ -1022,7 +1022,7 @@ internal class ClusterController : IAppController
         }
         catch (TimeoutException ex)
         {
-            Logger2.Error(ex, "Reconnect fail");
+            SKvmLogger.Error(ex, "Reconnect fail");
             return null;
         }
 
@@ -1038,8 +1038,8 @@ internal class ClusterController : IAppController
     {
         lock (SyncLocks.CLUSTER)
         {
-            Logger2.Debug("Set remote connection clientId=" +
-                Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, id) }));
+            SKvmLogger.Debug("Set remote connection clientId=" +
+                SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, id) }));
             // Only the concrete RemoteConnection type carries the request and closed events; any
             // other implementation is ignored and is not registered with the manager either.
             if (!(conn is RemoteConnection remoteconn)) return;
@@ -1060,7 +1060,7 @@ internal class ClusterController : IAppController
                 }
                 else
                 {
-                    Logger2.Warning($"Try parse version {client.ProtocolMajorVersion}.{client.ProtocolMinorVersion} failed");
+                    SKvmLogger.Warning($"Try parse version {client.ProtocolMajorVersion}.{client.ProtocolMinorVersion} failed");
                 }
             }
 
@@ -1078,7 +1078,7 @@ internal class ClusterController : IAppController
         var invotedTime = _settings.ClusterOnlineNotificationTime;
         if (invotedTime != default(DateTime))
         {
-            Logger2.Debug($"Skip notify cluster online notification, invoked time {invotedTime}");
+            SKvmLogger.Debug($"Skip notify cluster online notification, invoked time {invotedTime}");
             return;
         }
 
@@ -1205,7 +1205,7 @@ internal class ClusterController : IAppController
             // returns null otherwise, and callers skip raising their events.
             if (!DDMRunning) return;
 
-            Logger2.Debug("Handle Identify");
+            SKvmLogger.Debug("Handle Identify");
             var uiStatus = this.BuildUiStatus();
             Identify?.Invoke(this, uiStatus);
         }
@@ -1217,7 +1217,7 @@ internal class ClusterController : IAppController
     /// <param name="errorType">error type.</param>
     public void ReportError(ErrorType errorType)
     {
-        Logger2.Debug("Handle notify error");
+        SKvmLogger.Debug("Handle notify error");
         if (errorType == ErrorType.ClipboardDataExceededMaxSize)
         {
             this.HandleRemoteDisconnect("ERRClipboardSizeExceed");
@@ -1229,7 +1229,7 @@ internal class ClusterController : IAppController
     /// </summary>
     public void SendIdentify()
     {
-        Logger2.Debug("send identify");
+        SKvmLogger.Debug("send identify");
 
         var identificationCommand = CommandFactory.CreateIdentify();
 
@@ -1252,11 +1252,11 @@ internal class ClusterController : IAppController
         {
             if (!DDMRunning) return null;
 
-            Logger2.Debug("Update UI");
+            SKvmLogger.Debug("Update UI");
             var status = new SKvmStatusForUi();
             if (_cluster != null)
             {
-                Logger2.Debug(_cluster.ToString());
+                SKvmLogger.Debug(_cluster.ToString());
                 // Replaces the empty status with the cluster's own status; when there is no
                 // cluster the empty one is kept.
                 status = _cluster.GetUiStatus();
@@ -1277,9 +1277,9 @@ internal class ClusterController : IAppController
 
             status.MonitorRotation = this.GetMonitorRotation();
             var omr = onlineRemotes.ConvertAll((input) =>
-                Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, input) }));
-            Logger2.Debug("Online remotes = [" + string.Join(", ", omr) + "]");
-            Logger2.Debug($"MonitorRotation={status.MonitorRotation}");
+                SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, input) }));
+            SKvmLogger.Debug("Online remotes = [" + string.Join(", ", omr) + "]");
+            SKvmLogger.Debug($"MonitorRotation={status.MonitorRotation}");
             return status;
         }
     }
@@ -1315,7 +1315,7 @@ internal class ClusterController : IAppController
             }
             else
             {
-                Logger2.Error($"Failed to map win key to kvm key winKey={key}");
+                SKvmLogger.Error($"Failed to map win key to kvm key winKey={key}");
             }
         }
     }
@@ -1350,8 +1350,8 @@ internal class ClusterController : IAppController
             // Mouse crossings are ignored while the cluster is inactive and for empty target ids.
             if (!_cluster.IsActive() || string.IsNullOrWhiteSpace(newActiveId)) return;
 
-            Logger2.Debug("Change active by Mouse crossing newActiveId=" +
-                Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, newActiveId) }));
+            SKvmLogger.Debug("Change active by Mouse crossing newActiveId=" +
+                SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, newActiveId) }));
             this.ChangeActive(CommandSetActive.Types.ActiveReason.MouseCrossing, newActiveId, hitRatioX, hitRatioY);
         }
     }
@@ -1373,7 +1373,7 @@ internal class ClusterController : IAppController
         // ||.
         if (isTargetClientIdOffline | isTargetDeviceAlreadyActive)
         {
-            Logger2.Error("ChangeActive: target offline or target already active");
+            SKvmLogger.Error("ChangeActive: target offline or target already active");
             return;
         }
 
@@ -1427,19 +1427,19 @@ internal class ClusterController : IAppController
         {
             // Windows virtual-key codes: 17 is VK_CONTROL, 18 is VK_MENU (Alt), 16 is VK_SHIFT.
             KeyboardInjector.ReleaseKey(17);
-            Logger2.Debug("Force release control key before mouse crossing");
+            SKvmLogger.Debug("Force release control key before mouse crossing");
         }
 
         if (altKeyPressed)
         {
             KeyboardInjector.ReleaseKey(18);
-            Logger2.Debug("Force release alt key before mouse crossing");
+            SKvmLogger.Debug("Force release alt key before mouse crossing");
         }
 
         if (shiftKeyPressed)
         {
             KeyboardInjector.ReleaseKey(16);
-            Logger2.Debug("Force release shift key before mouse crossing");
+            SKvmLogger.Debug("Force release shift key before mouse crossing");
         }
     }
 
@@ -1465,8 +1465,8 @@ internal class ClusterController : IAppController
         }
 
         if (string.IsNullOrWhiteSpace(newActiveId)) return;
-        Logger2.Debug("Change active by hotkey newActiveId=" +
-            Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, newActiveId) }));
+        SKvmLogger.Debug("Change active by hotkey newActiveId=" +
+            SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, newActiveId) }));
 
         // The lock is released between the lookup and ChangeActive, so the cluster may change in
         // between; ChangeActive checks again that the target is online.
@@ -1493,14 +1493,14 @@ internal class ClusterController : IAppController
                 var dpiInfos = PositionManager.GetInstance().GetDpiInfos();
                 if (dpiInfos == null || dpiInfos.Count <= 0)
                 {
-                    Logger2.Debug($"ChangeActiveByHotkey null dpiInfos");
+                    SKvmLogger.Debug($"ChangeActiveByHotkey null dpiInfos");
                     return;
                 }
 
                 var primary = dpiInfos.FirstOrDefault(x => x.primary);
                 if (primary == null)
                 {
-                    Logger2.Debug($"ChangeActiveByHotkey no primary, use dpiInfos[0]");
+                    SKvmLogger.Debug($"ChangeActiveByHotkey no primary, use dpiInfos[0]");
                     primary = dpiInfos[0];
                 }
 
@@ -1508,7 +1508,7 @@ internal class ClusterController : IAppController
                 var now = PositionManager.GetInstance().GetSelectedMonitorDpiInfos();
                 if (now == null)
                 {
-                    Logger2.Debug($"ChangeActiveByHotkey no selected, use dpiInfos[0]");
+                    SKvmLogger.Debug($"ChangeActiveByHotkey no selected, use dpiInfos[0]");
                     now = dpiInfos[0];
                 }
 
@@ -1529,7 +1529,7 @@ internal class ClusterController : IAppController
         // change is offered to peers at most once.
         if (!WindowsClipboard.Enable || !WindowsClipboard.HasChangedByExternalApp)
         {
-            Logger2.Debug($"SyncClipboard: WindowsClipboard.Enable={WindowsClipboard.Enable} WindowsClipboard.HasChangedByExternalApp={WindowsClipboard.HasChangedByExternalApp} do nothing");
+            SKvmLogger.Debug($"SyncClipboard: WindowsClipboard.Enable={WindowsClipboard.Enable} WindowsClipboard.HasChangedByExternalApp={WindowsClipboard.HasChangedByExternalApp} do nothing");
             WindowsClipboard.HasChangedByExternalApp = false;
             return;
         }
@@ -1540,7 +1540,7 @@ internal class ClusterController : IAppController
             var command = data.CreateSyncClipboardCommand(_cluster.Local.ClientId);
             if (command != null)
             {
-                Logger2.Debug($"BaseClusterCommand.SyncClipboard.Content size={command.SyncClipboard.Content.CalculateSize()}");
+                SKvmLogger.Debug($"BaseClusterCommand.SyncClipboard.Content size={command.SyncClipboard.Content.CalculateSize()}");
                 // 26214400 bytes is 25 MiB (25 × 1024 × 1024). Larger clipboard content is not
                 // sent; the target is told about the size error instead.
                 if (command.SyncClipboard.Content.CalculateSize() > 26214400)
@@ -1555,7 +1555,7 @@ internal class ClusterController : IAppController
                 }
                 else
                 {
-                    Logger2.Debug("Update clipboard to other nodes");
+                    SKvmLogger.Debug("Update clipboard to other nodes");
                     _remoteConnectionManager.SendAll(command);
                     WindowsClipboard.HasChangedByExternalApp = false;
                     if (command.SyncClipboard != null
@@ -1636,7 +1636,7 @@ internal class ClusterController : IAppController
         {
             if (id != clientId)
             {
-                Logger2.Debug($"Notify {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, id) })} to ask {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId) })} to disconnect");
+                SKvmLogger.Debug($"Notify {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, id) })} to ask {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId) })} to disconnect");
                 _remoteConnectionManager.Send(id, leaveClusterCmd);
             }
         }
@@ -1649,7 +1649,7 @@ internal class ClusterController : IAppController
     /// <returns>Whether remote client accept.</returns>
     public bool IsClientOnline(string clientId)
     {
-        Logger2.Info("Ask " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId) }) + " to disconnect");
+        SKvmLogger.Info("Ask " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId) }) + " to disconnect");
 
         var leaveClusterCmd = CommandFactory.CreateDisconnect(
             _cluster.ClusterId,
@@ -1660,7 +1660,7 @@ internal class ClusterController : IAppController
 
         if (responseCmd != null && responseCmd.Type == BaseClusterCommand.Types.Type.Success)
         {
-            Logger2.Verbose("Receive " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId) }) + " disconnect response");
+            SKvmLogger.Verbose("Receive " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId) }) + " disconnect response");
             return true;
         }
 
@@ -1753,7 +1753,7 @@ internal class ClusterController : IAppController
         // local-only cluster.
         if (_cluster.GetRemoteClientIds().Count == 0)
         {
-            Logger2.Debug("Dismiss cluster because all remote left");
+            SKvmLogger.Debug("Dismiss cluster because all remote left");
             _settings.RecentClusterManager.RecClusterRemoveClusterWithId(_cluster.ClusterId);
             this.ResumeNetwork();
         }
@@ -1802,8 +1802,8 @@ internal class ClusterController : IAppController
         lock (SyncLocks.CLUSTER)
         {
             if (!_cluster.IsClientExist(clientId1) || !_cluster.IsClientExist(clientId2)) return;
-            Logger2.Debug("Swap client id1=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId1) }) +
-                " id2=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId2) }));
+            SKvmLogger.Debug("Swap client id1=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId1) }) +
+                " id2=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, clientId2) }));
             _cluster.Swap(clientId1, clientId2);
             _cluster.updateClusterTimestamp();
 
@@ -1820,11 +1820,11 @@ internal class ClusterController : IAppController
         if (!(position1 >= 0 && 3 >= position1) ||
             (position2 < 0 || 3 < position2))
         {
-            Logger2.Debug($"Incorrect positions: X={position1} Y={position2}");
+            SKvmLogger.Debug($"Incorrect positions: X={position1} Y={position2}");
             return;
         }
 
-        Logger2.Debug($"Swap positions: {position1} <-> {position2}");
+        SKvmLogger.Debug($"Swap positions: {position1} <-> {position2}");
 
         _cluster.SwapSingleDisplayClientPositions(position1, position2);
 
@@ -1875,10 +1875,10 @@ internal class ClusterController : IAppController
     /// <returns>Task that represents the discovery.</returns>
     public Task<DiscoveryReport> ScanDiscovery(SetupType setup, string interfaceId, DiscoveryReportHandler reportHandler, CancellationToken cancellationToken)
     {
-        Logger2.Debug($"Discovery scan setup={setup} interfaceId={interfaceId}");
+        SKvmLogger.Debug($"Discovery scan setup={setup} interfaceId={interfaceId}");
         if (NetworkUtils.GetInstance().GetAvailableNetworks().Count == 0)
         {
-            Logger2.Debug("No network available, return null result");
+            SKvmLogger.Debug("No network available, return null result");
             // Returns null instead of a task, both here and when the interface has no address;
             // callers that take Result from it must handle null.
             return null;
@@ -1955,7 +1955,7 @@ internal class ClusterController : IAppController
 
     public void ForceStop()
     {
-        Logger2.Debug("Force Stop SKVM");
+        SKvmLogger.Debug("Force Stop SKVM");
         this.Stop();
     }
 
@@ -2022,7 +2022,7 @@ internal class ClusterController : IAppController
             return;
         }
 
-        Logger2.Debug("Update renewed keys to clients: " + string.Join(", ", remoteClientKeysToUpdate));
+        SKvmLogger.Debug("Update renewed keys to clients: " + string.Join(", ", remoteClientKeysToUpdate));
         foreach (var item in remoteClientKeysToUpdate)
         {
             _securityManager.SetRemoteState(item, false);
@@ -2075,15 +2075,15 @@ internal class ClusterController : IAppController
     public void CheckAuthentication()
     {
         if (!Running) return;
-        Logger2.Debug("Sync single display positions");
+        SKvmLogger.Debug("Sync single display positions");
         Task.Run(() =>
         {
-            Logger2.Debug("Update myself, send my position to others");
+            SKvmLogger.Debug("Update myself, send my position to others");
             _systemManager.Update();
         });
         Task.Run(() =>
         {
-            Logger2.Debug("Ask others to update themself");
+            SKvmLogger.Debug("Ask others to update themself");
             var command = CommandFactory.CreateGetMonitorWindow(_cluster.ClusterId);
             _remoteConnectionManager.SendAll(command);
         });
@@ -2092,7 +2092,7 @@ internal class ClusterController : IAppController
     public void QuickSyncSingleDisplayPositions()
     {
         if (!Running || !this.IsSetupComplete()) return;
-        Logger2.Debug("Quick sync single display positions");
+        SKvmLogger.Debug("Quick sync single display positions");
         lock (SyncLocks.CLUSTER)
         {
             this.ReloadSettings();
@@ -2115,8 +2115,8 @@ internal class ClusterController : IAppController
 
         if (_cluster.Local.MonitorSource == _systemManager.PrimarySource)
         {
-            Logger2.Debug("Change active to primary input newActiveId=" +
-                Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, _cluster.Local.ClientId) }));
+            SKvmLogger.Debug("Change active to primary input newActiveId=" +
+                SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, _cluster.Local.ClientId) }));
             this.ChangeActive(CommandSetActive.Types.ActiveReason.ChangeSource, _cluster.Local.ClientId, 0.5f, 0.5f);
             CursorPositioner.MoveToCenterPositionSingleDisplay(this.GetAuthenticationKey(), _shareMouseServiceConnection);
         }
@@ -2143,8 +2143,8 @@ internal class ClusterController : IAppController
 
                 if (activeclient != null)
                 {
-                    Logger2.Debug("Change active to primary input newActiveId=" +
-                        Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, activeclient) }));
+                    SKvmLogger.Debug("Change active to primary input newActiveId=" +
+                        SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, activeclient) }));
                     this.ChangeActive(CommandSetActive.Types.ActiveReason.ChangeSource, activeclient, 0.5f, 0.5f);
                 }
             }
@@ -2156,7 +2156,7 @@ internal class ClusterController : IAppController
         lock (SyncLocks.CLUSTER)
         {
             if (_cluster == null) return;
-            Logger2.Debug($"Update local client position to {_systemManager.PbpWindow}");
+            SKvmLogger.Debug($"Update local client position to {_systemManager.PbpWindow}");
             _cluster.UpdateSingleDisplayLocalClientPosition(_systemManager.PbpWindow);
             var remoteIds = _cluster.GetRemoteClientIds();
             foreach (var id in remoteIds)
@@ -2296,14 +2296,14 @@ internal class ClusterController : IAppController
         if (newName.Length > 0) tempName = newName.Trim();
         if (string.IsNullOrEmpty(tempName))
         {
-            Logger2.Error("Stop set current cluster name, reason: empty cluster name");
+            SKvmLogger.Error("Stop set current cluster name, reason: empty cluster name");
             throw new EmptyClusterNameException();
         }
 
         if (tempName.Length > 20)
         {
-            Logger2.Error("Stop set current cluster name, reason: too long cluster name " +
-                Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, tempName) }));
+            SKvmLogger.Error("Stop set current cluster name, reason: too long cluster name " +
+                SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, tempName) }));
             throw new TooLongClusterNameException();
         }
 
@@ -2313,8 +2313,8 @@ internal class ClusterController : IAppController
             var result = _settings.RecentClusterManager.RecClusterIsClusterNameExist(newName);
             if (result)
             {
-                Logger2.Error("Stop set current cluster name, reason: duplicate cluster name " +
-                    Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, newName) }));
+                SKvmLogger.Error("Stop set current cluster name, reason: duplicate cluster name " +
+                    SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, newName) }));
                 throw new DuplicateClusterNameException();
             }
 
@@ -2346,8 +2346,8 @@ internal class ClusterController : IAppController
     {
         if (_cluster.ClusterId.Equals(clusterId))
         {
-            Logger2.Error("Load recent cluster failed because it is same cluster, id=" +
-                Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, clusterId) }));
+            SKvmLogger.Error("Load recent cluster failed because it is same cluster, id=" +
+                SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, clusterId) }));
             return;
         }
 
@@ -2363,8 +2363,8 @@ internal class ClusterController : IAppController
 
         if (recentCluster == null)
         {
-            Logger2.Error("Load recent cluster failed because can't find target recent cluster, id=" +
-                Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, clusterId) }));
+            SKvmLogger.Error("Load recent cluster failed because can't find target recent cluster, id=" +
+                SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, clusterId) }));
             throw new Exception($"Can't find the recent cluster {clusterId}");
         }
 
@@ -2379,7 +2379,7 @@ internal class ClusterController : IAppController
     {
         if (recentCluste == null)
         {
-            Logger2.Error("Load recent cluster failed because recent cluster is null");
+            SKvmLogger.Error("Load recent cluster failed because recent cluster is null");
             throw new Exception("The recent cluster is empty");
         }
 
@@ -2396,8 +2396,8 @@ internal class ClusterController : IAppController
 
         if (localClient == null)
         {
-            Logger2.Error("Load recent cluster failed because can't find local client, id=" +
-                Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, recentCluste.ClusterId) }));
+            SKvmLogger.Error("Load recent cluster failed because can't find local client, id=" +
+                SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, recentCluste.ClusterId) }));
             throw new Exception("The recent cluster can't find local client");
         }
 
@@ -2406,9 +2406,9 @@ internal class ClusterController : IAppController
         lock (SyncLocks.CLUSTER)
         {
             IPAddress localIp = _cluster.Local.PreferredEp.Address;
-            Logger2.Debug("Load recent cluster id=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, recentCluste.ClusterId) }));
-            Logger2.Debug("Recent cluster local client ip=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, localClient.Ip) }));
-            Logger2.Debug("mew local client ip=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, localIp) }));
+            SKvmLogger.Debug("Load recent cluster id=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, recentCluste.ClusterId) }));
+            SKvmLogger.Debug("Recent cluster local client ip=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, localClient.Ip) }));
+            SKvmLogger.Debug("mew local client ip=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, localIp) }));
             this.StopDiscovery();
             this.ApplyClusterState(clusterState, data, new IPEndPoint(localIp, NetworkPort));
             _cluster.preferMonitor = recentCluste.ClusterPreferMonitor;
@@ -2418,8 +2418,8 @@ internal class ClusterController : IAppController
         // id, loading fails.
         if (!_cluster.ClusterId.Equals(clusterState.ClusterId))
         {
-            Logger2.Error("Load recent cluster failed when set cluster, id=" +
-                Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, recentCluste.ClusterId) }));
+            SKvmLogger.Error("Load recent cluster failed when set cluster, id=" +
+                SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, recentCluste.ClusterId) }));
             throw new Exception("Failed to set cluster");
         }
     }
@@ -2471,7 +2471,7 @@ internal class ClusterController : IAppController
         // returned.
         if (_cluster.GetRemoteClientIds().Count == 0)
         {
-            Logger2.Debug("No remote client exist, stop resume");
+            SKvmLogger.Debug("No remote client exist, stop resume");
             return Task.FromResult(new AutoConnectResult(false, 0, 0));
         }
 
@@ -2621,7 +2621,7 @@ internal class ClusterController : IAppController
 
             Action callback = () =>
             {
-                Logger2.Debug("Network changed, start scan");
+                SKvmLogger.Debug("Network changed, start scan");
                 DiscoveryReportHandler scanCallback = ScanCallBack;
                 Task<DiscoveryReport> taskAll = this.ScanDiscovery(SetupType.SingleDisplay, interfaceid, scanCallback, CancellationTokenSource.Token);
                 DiscoveryReport result = taskAll.Result;
@@ -2685,7 +2685,7 @@ internal class ClusterController : IAppController
     {
         if (!Running)
         {
-            Logger2.Debug("GetNextSourceInSingleDisplayFull: SKVM is not running");
+            SKvmLogger.Debug("GetNextSourceInSingleDisplayFull: SKVM is not running");
             return 0;
         }
 
@@ -2693,26 +2693,26 @@ internal class ClusterController : IAppController
         {
             if (_cluster == null)
             {
-                Logger2.Debug("GetNextSourceInSingleDisplayFull: null cluster");
+                SKvmLogger.Debug("GetNextSourceInSingleDisplayFull: null cluster");
                 return -1;
             }
 
             if (_cluster.Setup != SetupType.SingleDisplay && _cluster.Setup != SetupType.Pbp)
             {
-                Logger2.Debug($"GetNextSourceInSingleDisplayFull: unsuported SetupType({_cluster.Setup})");
+                SKvmLogger.Debug($"GetNextSourceInSingleDisplayFull: unsuported SetupType({_cluster.Setup})");
                 return -2;
             }
         }
 
         if (_systemManager.LimitedSW)
         {
-            Logger2.Debug("GetNextSourceInSingleDisplayFull: limited SW");
+            SKvmLogger.Debug("GetNextSourceInSingleDisplayFull: limited SW");
             return -21;
         }
 
         if (_systemManager.PbpLayout != 0)
         {
-            Logger2.Debug($"GetNextSourceInSingleDisplayFull: unsuported pbp mode({_systemManager.PbpLayout})");
+            SKvmLogger.Debug($"GetNextSourceInSingleDisplayFull: unsuported pbp mode({_systemManager.PbpLayout})");
             return -3;
         }
 
@@ -2726,7 +2726,7 @@ internal class ClusterController : IAppController
 
         if (count <= 0)
         {
-            Logger2.Debug($"GetNextSourceInSingleDisplayFull: ({count})<=0");
+            SKvmLogger.Debug($"GetNextSourceInSingleDisplayFull: ({count})<=0");
             return -4;
         }
 
@@ -2797,7 +2797,7 @@ internal class ClusterController : IAppController
 
             if (nextsource < 0)
             {
-                Logger2.Debug("GetNextSourceInSingleDisplayFull: can't find next source");
+                SKvmLogger.Debug("GetNextSourceInSingleDisplayFull: can't find next source");
                 return -5;
             }
         }
@@ -2818,7 +2818,7 @@ internal class ClusterController : IAppController
     {
         if (pipPbpSources == null || pipPbpSources.Length < 4)
         {
-            Logger2.Debug("pipPbpSources is null or length < 4");
+            SKvmLogger.Debug("pipPbpSources is null or length < 4");
             return;
         }
 
@@ -2833,11 +2833,11 @@ internal class ClusterController : IAppController
     {
         if (!Running)
         {
-            Logger2.Debug("SKVM is stopped. Not necessary to suspend");
+            SKvmLogger.Debug("SKVM is stopped. Not necessary to suspend");
             return;
         }
 
-        Logger2.Debug("SKVM suspend");
+        SKvmLogger.Debug("SKVM suspend");
 
         _downloadServer.Lock();
         _dragHandler.Enable = false;
@@ -2849,11 +2849,11 @@ internal class ClusterController : IAppController
     {
         if (!Running)
         {
-            Logger2.Debug("SKVM is stopped. Not necessary to resume");
+            SKvmLogger.Debug("SKVM is stopped. Not necessary to resume");
             return;
         }
 
-        Logger2.Debug("SKVM resume");
+        SKvmLogger.Debug("SKVM resume");
 
         this.UnlockDownloadServer();
         _dragHandler.Enable = true;
@@ -3044,7 +3044,7 @@ internal class ClusterController : IAppController
 
     public void OnSOLTARIXMonitorInfoGot(object sender, EventArgs e)
     {
-        Logger2.Debug("ddpminfogot");
+        SKvmLogger.Debug("ddpminfogot");
         _cluster.UpdateSingleDisplayLocalClientPosition(_systemManager?.PbpWindow ?? 0);
         this.ClearErrors();
         this.StopClient();
@@ -3059,12 +3059,12 @@ internal class ClusterController : IAppController
 
     public void OnSOLTARIXConnectChanged(object sender, bool e)
     {
-        Logger2.Debug($"ddpmconnectChange:{e}");
+        SKvmLogger.Debug($"ddpmconnectChange:{e}");
     }
 
     public void OnSOLTARIXReady(object sender, EventArgs e)
     {
-        Logger2.Debug("OnSOLTARIXReady");
+        SKvmLogger.Debug("OnSOLTARIXReady");
         _joinHandler.SetPauseHotkey(this, false);
     }
 
@@ -3079,14 +3079,14 @@ internal class ClusterController : IAppController
             // local monitor count is still 0 (not yet known).
             if (_cluster.Setup == SetupType.Invalid || _cluster.Setup == SetupType.Offline)
             {
-                Logger2.Debug($"updateClusterSetupType _cluster.Setup={_cluster.Setup}");
+                SKvmLogger.Debug($"updateClusterSetupType _cluster.Setup={_cluster.Setup}");
                 return;
             }
 
             var local = _cluster.Local;
             if (local.SupportMoniterCount == 0)
             {
-                Logger2.Debug($"updateClusterSetupType local.SupportMoniterCount={local.SupportMoniterCount}");
+                SKvmLogger.Debug($"updateClusterSetupType local.SupportMoniterCount={local.SupportMoniterCount}");
                 return;
             }
 
@@ -3100,12 +3100,12 @@ internal class ClusterController : IAppController
             bool isHybridPbp = this.IsClusterOnline();
             if (!local.IsDdcciConnected)
             {
-                Logger2.Debug($"LocalisDDCCIConnect:{local.IsDdcciConnected}");
-                Logger2.Debug(Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, local.ClientId) }) + "," + local.ClientName);
+                SKvmLogger.Debug($"LocalisDDCCIConnect:{local.IsDdcciConnected}");
+                SKvmLogger.Debug(SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, local.ClientId) }) + "," + local.ClientName);
                 hasNoDdcci = true;
             }
 
-            Logger2.Debug($"IsiMSTOn:{this.IsNetworkReady()}");
+            SKvmLogger.Debug($"IsiMSTOn:{this.IsNetworkReady()}");
             var remoteIds = _cluster.GetRemoteClientIds();
             bool hasOnlineRemote = false;
             foreach (var id in remoteIds)
@@ -3121,21 +3121,21 @@ internal class ClusterController : IAppController
 
                 if (remote.supported_monitor_count > 1)
                 {
-                    Logger2.Debug($"RemoteSupportMonitorCount:{remote.supported_monitor_count}");
-                    Logger2.Debug(Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) }) + "," + remote.ClientName);
+                    SKvmLogger.Debug($"RemoteSupportMonitorCount:{remote.supported_monitor_count}");
+                    SKvmLogger.Debug(SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) }) + "," + remote.ClientName);
                     allOneSupportedMonitor = false;
                 }
 
                 if (!remote.IsDdcciConnected)
                 {
-                    Logger2.Debug($"RemoteIsDDCCIConnected:{remote.IsDdcciConnected}");
-                    Logger2.Debug(Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) }) + "," + remote.ClientName);
+                    SKvmLogger.Debug($"RemoteIsDDCCIConnected:{remote.IsDdcciConnected}");
+                    SKvmLogger.Debug(SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) }) + "," + remote.ClientName);
                     hasNoDdcci = true;
                 }
 
                 if (remote.isSystemMode)
                 {
-                    Logger2.Debug($"RemoteIsSystemMode:{remote.isSystemMode}");
+                    SKvmLogger.Debug($"RemoteIsSystemMode:{remote.isSystemMode}");
                     hasSystemMode = true;
                 }
 
@@ -3144,8 +3144,8 @@ internal class ClusterController : IAppController
                 var remoteRotation = remote.ScreenRotation == ClientInfo.Types.ScreenRotation.None ? ClientInfo.Types.ScreenRotation.Landscape : remote.ScreenRotation;
                 if (local.ScreenRotation != remoteRotation)
                 {
-                    Logger2.Debug($"RemoteNotSameRotation remote{remote.ScreenRotation},local{local.ScreenRotation}");
-                    Logger2.Debug(Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) }) + "," + remote.ClientName);
+                    SKvmLogger.Debug($"RemoteNotSameRotation remote{remote.ScreenRotation},local{local.ScreenRotation}");
+                    SKvmLogger.Debug(SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, remote.ClientId) }) + "," + remote.ClientName);
                     allSameRotation = false;
                 }
             }
@@ -3154,7 +3154,7 @@ internal class ClusterController : IAppController
             // realigned, and a machine outside a cluster is marked offline.
             if (!hasOnlineRemote)
             {
-                Logger2.Debug("Reset SingleDisplaySetupAllowed");
+                SKvmLogger.Debug("Reset SingleDisplaySetupAllowed");
                 _cluster.IsSingleDisplaySetupAllowed = true;
                 this.TrySetupSingleDisplay();
                 if (!_cluster.InCluster)
@@ -3165,7 +3165,7 @@ internal class ClusterController : IAppController
             }
             else if (!(this.IsAllSameMonitor() && allOneSupportedMonitor) || this.IsNetworkReady() || localNoDdcci)
             {
-                Logger2.Debug("NotAllowSingleDisplaySetup");
+                SKvmLogger.Debug("NotAllowSingleDisplaySetup");
                 _cluster.IsSingleDisplaySetupAllowed = false;
             }
 
@@ -3176,31 +3176,31 @@ internal class ClusterController : IAppController
             {
                 if (_systemManager.PbpLayout == 0)
                 {
-                    Logger2.Debug("Cluster setup: " + _cluster.Setup.ToString() + " -> single");
+                    SKvmLogger.Debug("Cluster setup: " + _cluster.Setup.ToString() + " -> single");
                     _cluster.Setup = SetupType.SingleDisplay;
                 }
                 else if (allDisplayInPbp)
                 {
                     if (_systemManager.IsHybridPBP() && !this.IsClusterOnline())
                     {
-                        Logger2.Debug("Monitor in hybrid pbp but SKVMCore not in hybrid pbp : setup " + _cluster.Setup.ToString() + "  -> multi ");
+                        SKvmLogger.Debug("Monitor in hybrid pbp but SKVMCore not in hybrid pbp : setup " + _cluster.Setup.ToString() + "  -> multi ");
                         _cluster.Setup = SetupType.MultipleDisplays;
                     }
                     else
                     {
-                        Logger2.Debug("Cluster setup: " + _cluster.Setup.ToString() + "  -> pbp");
+                        SKvmLogger.Debug("Cluster setup: " + _cluster.Setup.ToString() + "  -> pbp");
                         _cluster.Setup = SetupType.Pbp;
                     }
                 }
                 else
                 {
-                    Logger2.Debug("Cluster setup: " + _cluster.Setup.ToString() + "  -> multi pbp not show");
+                    SKvmLogger.Debug("Cluster setup: " + _cluster.Setup.ToString() + "  -> multi pbp not show");
                     _cluster.Setup = SetupType.MultipleDisplays;
                 }
             }
             else
             {
-                Logger2.Debug($"Cluster setup: {_cluster.Setup.ToString()} -> multi isSOLTARIXConnected{isSoltarixConnected} IsAllSameMonitor={this.IsAllSameMonitor()},allOneSupportedMonitor={allOneSupportedMonitor},hasSystemMode={hasSystemMode},IsiMSTOn={this.IsNetworkReady()},hasNoDDCCI={hasNoDdcci},allSameRotation={allSameRotation}");
+                SKvmLogger.Debug($"Cluster setup: {_cluster.Setup.ToString()} -> multi isSOLTARIXConnected{isSoltarixConnected} IsAllSameMonitor={this.IsAllSameMonitor()},allOneSupportedMonitor={allOneSupportedMonitor},hasSystemMode={hasSystemMode},IsiMSTOn={this.IsNetworkReady()},hasNoDDCCI={hasNoDdcci},allSameRotation={allSameRotation}");
                 _cluster.Setup = SetupType.MultipleDisplays;
             }
         }
@@ -3238,7 +3238,7 @@ internal class ClusterController : IAppController
         if (onClusters.Count > 0)
         {
             this.ResumeNetwork();
-            Logger2.Debug("Resume PreferMonitor");
+            SKvmLogger.Debug("Resume PreferMonitor");
             this.ConnectWithTransition(scanNetworkInterfaceId, default(CancellationToken), Transition.MonitorChanged);
         }
         else if (!_cluster.InCluster)
@@ -3309,7 +3309,7 @@ internal class ClusterController : IAppController
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, $"SKvmCore.GetSubscribedEventHandlerCount");
+                    SKvmLogger.Error(ex, $"SKvmCore.GetSubscribedEventHandlerCount");
                 }
             }
         }
@@ -3327,13 +3327,13 @@ internal class ClusterController : IAppController
         // reaching that check.
         if (_cluster.Setup == SetupType.Invalid)
         {
-            Logger2.Debug("SKvmCore.IsAllSameMonitor: Invalid");
+            SKvmLogger.Debug("SKvmCore.IsAllSameMonitor: Invalid");
             return false;
         }
 
         if (_cluster == null || _cluster.Local == null)
         {
-            Logger2.Debug("SKvmCore.IsAllSameMonitor: Cluster or Local is null");
+            SKvmLogger.Debug("SKvmCore.IsAllSameMonitor: Cluster or Local is null");
             return false;
         }
 
@@ -3345,7 +3345,7 @@ internal class ClusterController : IAppController
             var remoteClient = _cluster.GetRemote(remote);
             if (remoteClient != null && remoteClient.monitor_id != monitorId)
             {
-                Logger2.Debug("SKvmCore.IsAllSameMonitor: Remote monitor " + remoteClient.monitor_id + " is not same as local " + monitorId);
+                SKvmLogger.Debug("SKvmCore.IsAllSameMonitor: Remote monitor " + remoteClient.monitor_id + " is not same as local " + monitorId);
                 return false;
             }
         }
@@ -3361,7 +3361,7 @@ internal class ClusterController : IAppController
     {
         if (_systemManager.IsHybridPBP())
         {
-            Logger2.Debug("SKvmCore.IsiMSTOn: Hybrid PBP is enabled, returning false");
+            SKvmLogger.Debug("SKvmCore.IsiMSTOn: Hybrid PBP is enabled, returning false");
             return false;
         }
 
@@ -3378,12 +3378,12 @@ internal class ClusterController : IAppController
         // 0x41.
         if (_systemManager.IsHybridPBP() && this.IsAllSameMonitor() && this.AllDisplayInPbp() && _systemManager.PbpLayout == 65)
         {
-            Logger2.Debug("SKvmCore.IsHybridPBP: Hybrid PBP mode is enabled");
+            SKvmLogger.Debug("SKvmCore.IsHybridPBP: Hybrid PBP mode is enabled");
             return true;
         }
         else
         {
-            Logger2.Debug($"SKvmCore.IsHybridPBP: Hybrid PBP mode is not enabled, _systemManager.IsHybridPBP()={_systemManager.IsHybridPBP()}, IsAllSameMonitor()={IsAllSameMonitor()}, AllDisplayInPbp()={AllDisplayInPbp()}, PbpLayout=0x{_systemManager.PbpLayout:X}");
+            SKvmLogger.Debug($"SKvmCore.IsHybridPBP: Hybrid PBP mode is not enabled, _systemManager.IsHybridPBP()={_systemManager.IsHybridPBP()}, IsAllSameMonitor()={IsAllSameMonitor()}, AllDisplayInPbp()={AllDisplayInPbp()}, PbpLayout=0x{_systemManager.PbpLayout:X}");
             return false;
         }
     }
@@ -3416,7 +3416,7 @@ internal class ClusterController : IAppController
         hotkeys.Append("SKvmCore.TryToUpdateHotkeys: hotkeyInfos:");
         hotkeys.Append(string.Join(", ", hotkeyInfos.Select(x => x.GetDisplayString())));
 
-        Logger2.Debug(hotkeys.ToString());
+        SKvmLogger.Debug(hotkeys.ToString());
 
         // Skip occuppied hotkeys on other applications
         hotkeyInfos = _systemManager.SkipOcuppiedHotkeys(hotkeyInfos);
@@ -3428,7 +3428,7 @@ internal class ClusterController : IAppController
             _systemManager.HotkeyInfoToDDMHotkey(info, out var fn, out var ddmhotkey);
             HotkeyInfo.Types.HotkeyFuncTable hotkeyfunc = (HotkeyInfo.Types.HotkeyFuncTable)fn;
 
-            Logger2.Debug($"SKvmCore.TryToUpdateHotkeys set local hotkey: {hotkeyfunc}: {ddmhotkey}");
+            SKvmLogger.Debug($"SKvmCore.TryToUpdateHotkeys set local hotkey: {hotkeyfunc}: {ddmhotkey}");
             _hotkeyHandler?.SetHotkey(hotkeyfunc, ddmhotkey);
         }
 
@@ -3462,8 +3462,8 @@ internal class ClusterController : IAppController
         // Same address as the current preferred one: nothing changes and no network-change event
         // is raised.
         if (ip.Address.Equals(_cluster.Local.PreferredEp.Address)) return;
-        Logger2.Debug("SKvmCore.CheckNetworkChanged " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_cluster.Local.PreferredEp) }) +
-            " -> " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }));
+        SKvmLogger.Debug("SKvmCore.CheckNetworkChanged " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_cluster.Local.PreferredEp) }) +
+            " -> " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }));
         _cluster.Local.PreferredEp = new IPEndPoint(ip.Address, NetworkPort);
         Task.Run(() =>
         {
@@ -3474,7 +3474,7 @@ internal class ClusterController : IAppController
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, $"SKvmCore.CheckNetworkChanged {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_cluster.Local.PreferredEp) })} -> {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) })} exception {ex}");
+                SKvmLogger.Error(ex, $"SKvmCore.CheckNetworkChanged {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(_cluster.Local.PreferredEp) })} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) })} exception {ex}");
             }
         });
     }
@@ -3492,13 +3492,13 @@ internal class ClusterController : IAppController
         var address = ip.Address;
         if (address.Equals(IPAddress.Loopback))
         {
-            Logger2.Debug("SKvmCore.InvalidIP " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }) + " is loopback ip");
+            SKvmLogger.Debug("SKvmCore.InvalidIP " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }) + " is loopback ip");
             return true;
         }
 
         if (address.Equals(_cluster.Local.PreferredEp.Address))
         {
-            Logger2.Debug("SKvmCore.InvalidIP " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }) + " is duplicate to local client");
+            SKvmLogger.Debug("SKvmCore.InvalidIP " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }) + " is duplicate to local client");
             return true;
         }
 
@@ -3509,7 +3509,7 @@ internal class ClusterController : IAppController
             if (net == null || net.IpAddress == null) continue;
             if (address.Equals(net.IpAddress))
             {
-                Logger2.Debug("SKvmCore.InvalidIP " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }) + " is duplicate to one interface of localhost");
+                SKvmLogger.Debug("SKvmCore.InvalidIP " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ip) }) + " is duplicate to one interface of localhost");
                 return true;
             }
         }
@@ -3726,12 +3726,12 @@ internal class ClusterController : IAppController
         {
             _hotkeyHandler?.ClearHotkey(fn);
             isSuccessful = true;
-            Logger2.Debug($"SetLocalHotKey by ClearHotkey: {fn}: {keydata}. success={isSuccessful}");
+            SKvmLogger.Debug($"SetLocalHotKey by ClearHotkey: {fn}: {keydata}. success={isSuccessful}");
         }
         else
         {
             isSuccessful = _hotkeyHandler?.SetHotkey(fn, keydata) ?? true;
-            Logger2.Debug($"SetLocalHotKey: {fn}: {keydata}. success={isSuccessful}");
+            SKvmLogger.Debug($"SetLocalHotKey: {fn}: {keydata}. success={isSuccessful}");
         }
 
         if (isSuccessful)
@@ -3749,7 +3749,7 @@ internal class ClusterController : IAppController
     /// <param name="fn">the function of hot key</param>
     public void ClearLocalHotkey(HotkeyInfo.Types.HotkeyFuncTable fn)
     {
-        Logger2.Debug($"ClearLocalHotkey: {fn}");
+        SKvmLogger.Debug($"ClearLocalHotkey: {fn}");
         _hotkeyHandler?.ClearHotkey(fn);
     }
 
@@ -3818,7 +3818,7 @@ internal class ClusterController : IAppController
         logHotkeys.Append("SyncHotkey: ");
         logHotkeys.Append(string.Join(", ", hotkeyInfos.Select(x => x.GetDisplayString())));
 
-        Logger2.Debug(logHotkeys.ToString());
+        SKvmLogger.Debug(logHotkeys.ToString());
 
         var cmd = CommandFactory.CreateSyncHotkey(_cluster.ClusterId, _cluster.Local.ClientId, hotkeyInfos);
 
@@ -3833,13 +3833,13 @@ internal class ClusterController : IAppController
 
     private void OnHotkeyPressed(object sender, HotkeyInfo.Types.HotkeyFuncTable e)
     {
-        Logger2.Debug($"OnHotkeyPressed func={e}");
+        SKvmLogger.Debug($"OnHotkeyPressed func={e}");
         HotkeyPressed?.Invoke(this, e);
     }
 
     private void OnDoHotkey(object sender, HotkeyInfo.Types.HotkeyFuncTable e)
     {
-        Logger2.Debug($"OnDoHotkey func={e}");
+        SKvmLogger.Debug($"OnDoHotkey func={e}");
 
         switch (e)
         {
@@ -3852,11 +3852,11 @@ internal class ClusterController : IAppController
                 var nextsource = this.GetNextSourceInSingleDisplay();
                 if (nextsource < 0)
                 {
-                    Logger2.Debug($"OnHotkeyPressed invalid nextSource={nextsource}");
+                    SKvmLogger.Debug($"OnHotkeyPressed invalid nextSource={nextsource}");
                     break;
                 }
 
-                Logger2.Debug($"OnHotkeyPressed change main source to nextSource={nextsource}");
+                SKvmLogger.Debug($"OnHotkeyPressed change main source to nextSource={nextsource}");
                 _systemManager.SetMainSource(nextsource);
                 break;
         }
@@ -3868,7 +3868,7 @@ internal class ClusterController : IAppController
         // Requests are refused from clients that are not online and from the local client itself.
         if (!this.HasClient(client))
         {
-            Logger2.Warning("Requests: " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, client) }) + " is not online");
+            SKvmLogger.Warning("Requests: " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, client) }) + " is not online");
             return false;
         }
 
@@ -3880,7 +3880,7 @@ internal class ClusterController : IAppController
 
         if (localClientId == client)
         {
-            Logger2.Warning("Requests: Same client, stop download request");
+            SKvmLogger.Warning("Requests: Same client, stop download request");
             return false;
         }
 
@@ -3949,7 +3949,7 @@ internal class ClusterController : IAppController
 
     private void OnPortOccupied(int port)
     {
-        Logger2.Debug($"Port({port}) is occupied");
+        SKvmLogger.Debug($"Port({port}) is occupied");
         var noticeMessage = GetResourceText("NetworkKVMPortUsed");
         if (!string.IsNullOrEmpty(noticeMessage))
         {

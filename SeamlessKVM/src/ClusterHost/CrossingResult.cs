@@ -11,7 +11,7 @@ namespace ClusterHost
         public override string ToString()
         {
             // The client id goes through the privacy text builder rather than into the log as is.
-            return $"{Crossed} {NewPosition} {Logger2.BuildPrivacyText(new[] { new PrivacyValue(SeamlessKVM.PrivacyType.ClientID, NewClientId) })} {StartPercentX} {StartPercentY}";
+            return $"{Crossed} {NewPosition} {SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(SeamlessKVM.PrivacyType.ClientID, NewClientId) })} {StartPercentX} {StartPercentY}";
         }
 
         public bool Crossed = false;

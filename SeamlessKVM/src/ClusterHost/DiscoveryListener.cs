@@ -62,18 +62,18 @@ internal class DiscoveryListener
     {
         try
         {
-            Logger2.Debug($"ListenerTask_CmdPcs local={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) })} remote={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) })} length={data.Length}");
+            SKvmLogger.Debug($"ListenerTask_CmdPcs local={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) })} remote={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) })} length={data.Length}");
             // Datagrams whose source is our own endpoint are logged and not decoded, so the host
             // never answers itself.
             if (LocalEp.Equals(remoteEp))
             {
-                if (Logger2.VERBOSE_DISCOVERY)
-                    Logger2.Verbose($"Discovery receive local={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) })} remote={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) })} length={data.Length}");
+                if (SKvmLogger.VERBOSE_DISCOVERY)
+                    SKvmLogger.Verbose($"Discovery receive local={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) })} remote={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) })} length={data.Length}");
             }
             else
             {
-                if (Logger2.VERBOSE_DISCOVERY)
-                    Logger2.Verbose($"Discovery receive local={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) })} remote={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) })} length={data.Length}");
+                if (SKvmLogger.VERBOSE_DISCOVERY)
+                    SKvmLogger.Verbose($"Discovery receive local={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) })} remote={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) })} length={data.Length}");
 
                 var message = DiscoveryMessageCodec.Decode(data);
                 // Undecodable datagrams are dropped silently.
@@ -95,7 +95,7 @@ internal class DiscoveryListener
 
     private void ListenLoop(CancellationToken token)
     {
-        Logger2.Info("Discovery listener start ep=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
+        SKvmLogger.Info("Discovery listener start ep=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
         var _hasError = false;
         Exception taskException = null;
         // One datagram per pass; each is handled on its own task so a slow handler does not hold
@@ -120,7 +120,7 @@ internal class DiscoveryListener
             }
             catch (SKvmException.UDPFloodException ex)
             {
-                Logger2.Error(ex, "UDP flood ep=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
+                SKvmLogger.Error(ex, "UDP flood ep=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
                 Stop();
                 // A flood locks discovery for one day: the lock ends at now plus one day, and that
                 // time is passed both to the security layer and to ErrorLock subscribers.
@@ -132,17 +132,17 @@ internal class DiscoveryListener
             catch (Exception ex)
             {
                 if (token.IsCancellationRequested) break;
-                Logger2.Error(ex, "Discovery listener error ep=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
+                SKvmLogger.Error(ex, "Discovery listener error ep=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
                 ErrorRestart?.Invoke(this, null); //通知上层
             }
 
-        Logger2.Info("Discovery listener stop ep=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
+        SKvmLogger.Info("Discovery listener stop ep=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
     }
 
 
     private void HandlePing(string tag, CommandPing ping, IPEndPoint remoteEp)
     {
-        Logger2.Debug("Receive ping remote=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) }));
+        SKvmLogger.Debug("Receive ping remote=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) }));
 
         BaseDiscoveryCommand response = null;
         // The cluster lock covers only the reading of local state; the reply is encoded and sent
@@ -163,18 +163,18 @@ internal class DiscoveryListener
         try
         {
             var data = DiscoveryMessageCodec.Encode(response);
-            Logger2.Debug("Reply pong remote=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) }));
+            SKvmLogger.Debug("Reply pong remote=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) }));
             _udpClient.Send(data, data.Length, remoteEp);
         }
         catch (SKvmException.UDPFloodException ex)
         {
-            Logger2.Error(ex, "UDP flood ep=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
+            SKvmLogger.Error(ex, "UDP flood ep=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
             Stop();
             ErrorRestart?.Invoke(this, null); //通知上层
         }
         catch (Exception ex)
         {
-            Logger2.Error(ex, "Discovery listener error ep=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
+            SKvmLogger.Error(ex, "Discovery listener error ep=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) }));
             ErrorRestart?.Invoke(this, null); //通知上层
         }
     }
@@ -210,7 +210,7 @@ internal class DiscoveryListener
 
     private void HandlePong(string tag, CommandPong pong, IPEndPoint remoteEp)
     {
-        Logger2.Debug("Receive pong tag=" + tag + " remote =" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) }));
+        SKvmLogger.Debug("Receive pong tag=" + tag + " remote =" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(remoteEp) }));
 
         // The pong's address comes from the datagram source, not the payload, so the report shows
         // the address the reply actually came from.
@@ -238,7 +238,7 @@ internal class DiscoveryListener
         }
         catch (Exception ex)
         {
-            Logger2.Error(ex, "Discovery send error ep=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(BroadcastEp) }));
+            SKvmLogger.Error(ex, "Discovery send error ep=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(BroadcastEp) }));
             ErrorRestart?.Invoke(this, null); //通知上层
         }
     }

@@ -42,7 +42,7 @@ namespace ClusterHost
                 counter_exception++;
                 // Message 2501 within one window throws and starts a new window.
                 if (counter_exception > DiscoveryConstants.UDP_FLOOD_LIMIT) {
-                    Logger2.Error($"Discovery flood occurs, {DiscoveryConstants.UDP_FLOOD_LIMIT} occurrence since {last_udp_handle_time}");
+                    SKvmLogger.Error($"Discovery flood occurs, {DiscoveryConstants.UDP_FLOOD_LIMIT} occurrence since {last_udp_handle_time}");
                     counter_exception = 0;
                     last_udp_handle_time = DateTime.Now;
                     throw new UDPFloodException();
@@ -50,7 +50,7 @@ namespace ClusterHost
 
                 // Shorter than the 16-byte header, so the magic words and length cannot be read.
                 if (data.Length < 16) {
-                    Logger2.Error($"Discovery message data length too short, length={data.Length}");
+                    SKvmLogger.Error($"Discovery message data length too short, length={data.Length}");
                     return null;
                 }
 
@@ -63,13 +63,13 @@ namespace ClusterHost
                 // which the general catch turns into null.
                 cmd = BaseDiscoveryCommand.Parser.ParseFrom(data, 16, length);
             } catch (BadProtocolException e) {
-                Logger2.Error(e, "Discovery message parse failed");
+                SKvmLogger.Error(e, "Discovery message parse failed");
                 cmd = null;
             } catch (UDPFloodException) {
                 // Flood is the only error passed to the caller; every other failure returns null.
                 throw new UDPFloodException();
             } catch (Exception e) {
-                Logger2.Error(e, "Discovery message parse failed");
+                SKvmLogger.Error(e, "Discovery message parse failed");
                 cmd = null;
             }
             return cmd;

@@ -53,7 +53,7 @@ namespace ClusterHost
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, "Fake drag failed");
+                    SKvmLogger.Error(ex, "Fake drag failed");
                 }
                 finally
                 {

@@ -66,7 +66,7 @@ internal class HelloCommands
             return remoteClient.Ep.Address.ToString();
         }
 
-        Logger2.Error("Failed to get active client ip");
+        SKvmLogger.Error("Failed to get active client ip");
         return string.Empty;
     }
 

@@ -102,7 +102,7 @@ namespace ClusterHost
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "Write public key file failed");
+                SKvmLogger.Error(ex, "Write public key file failed");
             }
         }
 

@@ -50,7 +50,7 @@ namespace ClusterHost
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "Request public key error");
+                SKvmLogger.Error(ex, "Request public key error");
             }
 
             return text;
@@ -77,7 +77,7 @@ namespace ClusterHost
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "Request private key file error");
+                SKvmLogger.Error(ex, "Request private key file error");
             }
 
             return result;
@@ -99,7 +99,7 @@ namespace ClusterHost
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "Request key blob error");
+                SKvmLogger.Error(ex, "Request key blob error");
             }
 
             return result;
@@ -121,7 +121,7 @@ namespace ClusterHost
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "Request key parameters error");
+                SKvmLogger.Error(ex, "Request key parameters error");
             }
 
             return result;
@@ -143,7 +143,7 @@ namespace ClusterHost
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, "Delete key error");
+                    SKvmLogger.Error(ex, "Delete key error");
                 }
             }
         }

@@ -67,7 +67,7 @@ namespace ClusterHost
                 }
                 catch (System.Exception ex)
                 {
-                    Logger2.Error(ex, "Import known hosts failed.");
+                    SKvmLogger.Error(ex, "Import known hosts failed.");
                 }
             }
         }
@@ -115,7 +115,7 @@ namespace ClusterHost
         {
             lock (_storeLock)
             {
-                Logger2.Warning("knownHosts count:" + _knownHosts.Count.ToString());
+                SKvmLogger.Warning("knownHosts count:" + _knownHosts.Count.ToString());
                 if (string.IsNullOrEmpty(host))
                 {
                     return false;
@@ -236,7 +236,7 @@ namespace ClusterHost
                 {
                     if (!System.IO.File.Exists(path))
                     {
-                        Logger2.Debug(path + " not exist, create it");
+                        SKvmLogger.Debug(path + " not exist, create it");
                     }
 
                     FileHelper.CheckDirectoryOrCreate(path);
@@ -247,7 +247,7 @@ namespace ClusterHost
                 }
                 catch (System.Exception ex)
                 {
-                    Logger2.Error(ex, "Export known hosts failed.");
+                    SKvmLogger.Error(ex, "Export known hosts failed.");
                 }
             }
         }
@@ -270,7 +270,7 @@ namespace ClusterHost
                 // The partial file is passed to FileHelper.DeleteFile and the error is rethrown, so
                 // ExportToFile skips the backup removal and the .bak stays as the copy to recover
                 // from.
-                Logger2.Error(ex, "Write known hosts failed.");
+                SKvmLogger.Error(ex, "Write known hosts failed.");
                 FileHelper.DeleteFile(path);
                 throw;
             }

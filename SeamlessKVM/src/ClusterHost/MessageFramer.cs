@@ -103,7 +103,7 @@ namespace ClusterHost {
             if (mouseCommands.Count == 1) {
                 handler(mouseCommands[0]);
             } else if (mouseCommands.Count > 1) {
-                Logger2.Debug($"mouseCommands.Count:{mouseCommands.Count},bytesCnt:{cnt}");
+                SKvmLogger.Debug($"mouseCommands.Count:{mouseCommands.Count},bytesCnt:{cnt}");
                 int sumDx = 0, sumDy = 0, sumDelta = 0;
                 foreach (var x in mouseCommands) {
                     sumDx += x.Mouse.Dx;
@@ -135,7 +135,7 @@ namespace ClusterHost {
                     }
                     pendingLength = BitConverter.ToInt32(buffer.GetRange(0, 4).ToArray(), 0);
                     if (pendingLength < 0 || pendingLength > MaxMessageBytes) {
-                        Logger2.Debug($"Read stream error(Length:{pendingLength} exceeds the limit)");
+                        SKvmLogger.Debug($"Read stream error(Length:{pendingLength} exceeds the limit)");
                         throw new Exception($"Read stream error(Length exceeds the limit)");
                     }
                     buffer.RemoveRange(0, 4);
@@ -194,10 +194,10 @@ namespace ClusterHost {
         /// </summary>
         private static byte[] ReadBytes(Stream stream, int length) {
             if (length < 0 || length > MaxMessageBytes) {
-                Logger2.Debug($"Read stream error(Length:{length} exceeds the limit)");
+                SKvmLogger.Debug($"Read stream error(Length:{length} exceeds the limit)");
                 throw new InvalidDataException("Read stream error(Length exceeds the limit)");
             }
-            if (length >= TenMbBytes) Logger2.Debug($"Reading message larger than 10MB, full length={length}");
+            if (length >= TenMbBytes) SKvmLogger.Debug($"Reading message larger than 10MB, full length={length}");
 
             byte[] data = new byte[length];
             int offset = 0;
@@ -207,7 +207,7 @@ namespace ClusterHost {
                 if (read <= 0) throw new EndOfStreamException("Read stream error(stream ended before the message was complete)");
                 offset += read;
 
-                if (length >= TenMbBytes && Logger2.VERBOSE_RECEIVE) Logger2.Verbose($"Reading message {offset} / {length}");
+                if (length >= TenMbBytes && SKvmLogger.VERBOSE_RECEIVE) SKvmLogger.Verbose($"Reading message {offset} / {length}");
             }
 
             return data;

@@ -40,7 +40,7 @@ namespace ClusterHost
         void StartTracking()
         {
             var cursor = NativeMouse.GetCursorPosition();
-            Logger2.Verbose($"Mouse move start x={cursor.x} y={cursor.y}");
+            SKvmLogger.Verbose($"Mouse move start x={cursor.x} y={cursor.y}");
             _timer.Start();
         }
 
@@ -62,7 +62,7 @@ namespace ClusterHost
         void StopTracking()
         {
             _timer.Stop();
-            Logger2.Verbose($"Mouse move stop dx={_totalDx} dy={_totalDy} count={_count}");
+            SKvmLogger.Verbose($"Mouse move stop dx={_totalDx} dy={_totalDy} count={_count}");
             _count = 0;
             _totalDx = _totalDy = 0;
         }

@@ -97,7 +97,7 @@ namespace ClusterHost
             var isInScreens = IsInScreens(x, y);
             if (!isInScreens)
             {
-                Logger2.Error($"MoveBy: new position ({x}, {y}) is outside of all screens.");
+                SKvmLogger.Error($"MoveBy: new position ({x}, {y}) is outside of all screens.");
                 return;
             }
 
@@ -113,14 +113,14 @@ namespace ClusterHost
             var isInScreens = IsInScreens(absoluteX, absoluteY);
             if (!isInScreens)
             {
-                Logger2.Error($"MoveTo: ({absoluteX}, {absoluteY}) is outside of all screens.");
+                SKvmLogger.Error($"MoveTo: ({absoluteX}, {absoluteY}) is outside of all screens.");
                 return;
             }
 
             // Only used for logging; the awareness result does not change how the call below
             // behaves.
             var result = GetProcessDpiAwareness(Process.GetCurrentProcess().Handle, out var awareness);
-            Logger2.Debug($"GetProcessDpiAwareness={awareness}, result=0x{result:X}");
+            SKvmLogger.Debug($"GetProcessDpiAwareness={awareness}, result=0x{result:X}");
 
             var success = false;
             int retryTimes = 3;
@@ -132,7 +132,7 @@ namespace ClusterHost
                 {
                     var errorCode = Marshal.GetLastWin32Error();
                     var error = GetLastError();
-                    Logger2.Error($"SetCursorPos({absoluteX}, {absoluteY}) failed. Error={error} ErrorCode={errorCode}");
+                    SKvmLogger.Error($"SetCursorPos({absoluteX}, {absoluteY}) failed. Error={error} ErrorCode={errorCode}");
                 }
                 retryTimes--;
             }
@@ -148,7 +148,7 @@ namespace ClusterHost
             // result.
             if (listScreen == null)
             {
-                Logger2.Error($"No screens detected.");
+                SKvmLogger.Error($"No screens detected.");
                 return false;
             }
             foreach (var screen in listScreen)
@@ -161,7 +161,7 @@ namespace ClusterHost
                     return true;
                 }
             }
-            Logger2.Error($"({x}, {y}) is outside of all screens.");
+            SKvmLogger.Error($"({x}, {y}) is outside of all screens.");
             return false;
         }
 
@@ -204,7 +204,7 @@ namespace ClusterHost
             // A zero delta is skipped, since it would scroll nothing.
             if (relativeDelta == 0)
             {
-                Logger2.Error($"MoveWheel: delta is zero, no wheel movement to perform.");
+                SKvmLogger.Error($"MoveWheel: delta is zero, no wheel movement to perform.");
                 return;
             }
             // The delta goes in dwData; a positive value scrolls away from the user.
@@ -224,20 +224,20 @@ namespace ClusterHost
 
         public static void ShowMouseCursor()
         {
-            Logger2.Verbose("Show cursor");
+            SKvmLogger.Verbose("Show cursor");
             // ShowCursor works on a display counter, and the cursor shows only while the counter
             // is zero or above, so calls repeat until it is.
             while (ShowCursor(true) < 0) { }
             var showResult = ShowSystemCursor(true);
             if (!showResult)
             {
-                Logger2.Error("ShowSystemCursor failed");
+                SKvmLogger.Error("ShowSystemCursor failed");
             }
         }
 
         public static void HideMouseCursor()
         {
-            Logger2.Verbose("Hide cursor");
+            SKvmLogger.Verbose("Hide cursor");
             ShowSystemCursor(false);
             // Keeps lowering the counter until it is negative, whatever its starting depth.
             while (ShowCursor(false) >= 0) { }

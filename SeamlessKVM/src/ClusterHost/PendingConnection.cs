@@ -50,7 +50,7 @@ internal class PendingConnection
     {
         try
         {
-            Logger2.Info($"[{_no}]PendingConnection accept {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
+            SKvmLogger.Info($"[{_no}]PendingConnection accept {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
             bool done = false;
             // Loops while the hello reply is an Error, so a peer may retry hello on the same
             // streams. It only ends on a non-error reply or when a read throws.
@@ -69,7 +69,7 @@ internal class PendingConnection
         }
         catch (Exception ex)
         {
-            Logger2.Error(ex, $"[{_no}]Pending connection error in task {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
+            SKvmLogger.Error(ex, $"[{_no}]Pending connection error in task {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
             Stop();
         }
     }
@@ -133,7 +133,7 @@ internal class PendingConnection
         }
         catch (Exception ex)
         {
-            Logger2.Error(ex, $"[{_no}]Pending connection error {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
+            SKvmLogger.Error(ex, $"[{_no}]Pending connection error {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
             Stop();
             return ex;
         }
@@ -142,10 +142,10 @@ internal class PendingConnection
 
     private bool _helloAsync()
     {
-        Logger2.Debug($"[{_no}]Receive Hello {_streamServerRead}");
+        SKvmLogger.Debug($"[{_no}]Receive Hello {_streamServerRead}");
         BaseClusterCommand clErc = MessageFramer.ReadCommand(_streamServerRead);
 
-        Logger2.Debug($"[{_no}]Send Hello response {_streamClientRead}");
+        SKvmLogger.Debug($"[{_no}]Send Hello response {_streamClientRead}");
         var cmd = HelloCommands.HandleHello(clErc, _core);
         MessageFramer.WriteCommand(_streamClientRead, cmd);
 
@@ -162,7 +162,7 @@ internal class PendingConnection
         _core.ConnectToEndpoint(_localEp!);
 
         BaseClusterCommand cmd = MessageFramer.ReadCommand(clientRead);
-        Logger2.Debug($"[{_no}]Received connect cmd {clientRead}, cmd={cmd}");
+        SKvmLogger.Debug($"[{_no}]Received connect cmd {clientRead}, cmd={cmd}");
         if (cmd.Type == BaseClusterCommand.Types.Type.Join)
         {
             _join(clientRead, serverRead, cmd.Id, cmd.Join);
@@ -183,7 +183,7 @@ internal class PendingConnection
 
     private void _invite(Stream? clientRead, Stream? serverRead, ulong id, CommandInvite invite)
     {
-        Logger2.Debug($"[{_no}]Receive Invite {clientRead}");
+        SKvmLogger.Debug($"[{_no}]Receive Invite {clientRead}");
         bool existClient = _core.HasClient(invite.ClientId);
         // The duplicate check only applies when the local cluster is not a system cluster. A
         // matching client id means it is the same client, not a duplicate system.
@@ -211,7 +211,7 @@ internal class PendingConnection
         _core.StopDiscovery();
 
         BaseClusterCommand inviteSuccessCmd = CommandFactory.CreateSuccess(id);
-        Logger2.Debug($"[{_no}]Send Invite success {serverRead}");
+        SKvmLogger.Debug($"[{_no}]Send Invite success {serverRead}");
         MessageFramer.WriteCommand(serverRead, inviteSuccessCmd);
 
         // After accepting the invite, this side becomes the joiner. It sends Join with an empty
@@ -221,37 +221,37 @@ internal class PendingConnection
 
     private void _replyError(Stream? stream, ulong id, ErrorType error)
     {
-        Logger2.Debug($"[{_no}]Reply error {stream} error={(int)error}");
+        SKvmLogger.Debug($"[{_no}]Reply error {stream} error={(int)error}");
         BaseClusterCommand cmd = CommandFactory.CreateError(id, error);
         MessageFramer.WriteCommand(stream, cmd);
     }
 
     private void _join(Stream? clientRead, Stream? serverRead, SetupType setup)
     {
-        Logger2.Debug($"[{_no}]Send Join {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, serverRead) })}");
+        SKvmLogger.Debug($"[{_no}]Send Join {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, serverRead) })}");
         var joinCmd = _joinHandler.CreateJoinCommand(_core, _localEp!, setup, true, string.Empty);
         MessageFramer.WriteCommand(serverRead, joinCmd);
 
-        Logger2.Debug($"[{_no}]Receive Join response {clientRead}");
+        SKvmLogger.Debug($"[{_no}]Receive Join response {clientRead}");
         BaseClusterCommand cmd = MessageFramer.ReadCommand(clientRead);
 
-        Logger2.Debug($"[{_no}]JoinHandler.HandleResponse");
+        SKvmLogger.Debug($"[{_no}]JoinHandler.HandleResponse");
         _joinHandler.HandleJoinResponse(cmd, _core, _localEp!, RemoteEp, clientRead, serverRead);
     }
 
     private void _join(Stream? clientRead, Stream? serverRead, ulong id, CommandJoin join)
     {
-        Logger2.Debug($"[{_no}]Receive Join {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, clientRead) })}");
+        SKvmLogger.Debug($"[{_no}]Receive Join {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, clientRead) })}");
 
         BaseClusterCommand cmd = _joinHandler.HandleJoin(id, join, _core, _localEp!, RemoteEp, serverRead, clientRead);
 
-        Logger2.Debug($"[{_no}]Send Join response {serverRead}");
+        SKvmLogger.Debug($"[{_no}]Send Join response {serverRead}");
         MessageFramer.WriteCommand(serverRead, cmd);
     }
 
     private void _startDirectTunnel(ulong id, CommandStartDirect startDirect)
     {
-        Logger2.Debug($"[{_no}]Receive Start Direct {_streamServerRead}");
+        SKvmLogger.Debug($"[{_no}]Receive Start Direct {_streamServerRead}");
         BaseClusterCommand cmd;
         // Holds the cluster lock across the check and the registration, so two direct starts for
         // the same client cannot both pass the AlreadyConnected test.
@@ -287,7 +287,7 @@ internal class PendingConnection
             }
         }
 
-        Logger2.Debug($"[{_no}]Send Start Direct response {_streamClientRead}");
+        SKvmLogger.Debug($"[{_no}]Send Start Direct response {_streamClientRead}");
         MessageFramer.WriteCommand(_streamClientRead, cmd);
     }
 
@@ -301,14 +301,14 @@ internal class PendingConnection
         {
             if(_stopped)
             {
-                Logger2.Debug($"[{_no}] is stopping or stopped");
+                SKvmLogger.Debug($"[{_no}] is stopping or stopped");
                 return;
             }
             _stopped = true;
         }
 
 
-        Logger2.Debug($"[{_no}]Stopping");
+        SKvmLogger.Debug($"[{_no}]Stopping");
         if (__streamServerRead != null)
             __streamServerRead.CloseReceived -= _closeReceived;
         if (__streamClientRead != null)
@@ -325,7 +325,7 @@ internal class PendingConnection
         }
         catch (Exception ex)
         {
-            Logger2.Error(ex, $"[{_no}]Stop: close _streamServerRead failed");
+            SKvmLogger.Error(ex, $"[{_no}]Stop: close _streamServerRead failed");
         }
         try
         {
@@ -333,11 +333,11 @@ internal class PendingConnection
         }
         catch (Exception ex)
         {
-            Logger2.Error(ex, $"[{_no}]Stop: close _streamClientRead failed");
+            SKvmLogger.Error(ex, $"[{_no}]Stop: close _streamClientRead failed");
         }
 
         OnComplete?.Invoke(this, null);
-        Logger2.Debug($"[{_no}]Stopped");
+        SKvmLogger.Debug($"[{_no}]Stopped");
     }
 
     /// <summary>
@@ -346,7 +346,7 @@ internal class PendingConnection
     /// </summary>
     private void _closeReceived(object? sender, EventArgs e)
     {
-        Logger2.Debug($"[{_no}]Received close event from stream");
+        SKvmLogger.Debug($"[{_no}]Received close event from stream");
 
         if (!_cts.IsCancellationRequested)
             _cts.Cancel();

@@ -39,7 +39,7 @@ namespace ClusterHost
                   string.IsNullOrEmpty(cluster.ClusterId))
                         return;
 
-                    Logger2.Debug("Save " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, cluster.ClusterId) }) + " to multiple displays recent clusters");
+                    SKvmLogger.Debug("Save " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, cluster.ClusterId) }) + " to multiple displays recent clusters");
                     List<SkvmRecentCluster> recentClusters = _settingsSource.getRecentClusters();
                     if (recentClusters == null) recentClusters = new List<SkvmRecentCluster>();
 
@@ -75,7 +75,7 @@ namespace ClusterHost
             }
             catch (System.Exception)
             {
-                Logger2.Debug("Save Cluster error");
+                SKvmLogger.Debug("Save Cluster error");
             }
         }
 
@@ -89,7 +89,7 @@ namespace ClusterHost
                 List<SkvmRecentCluster> recentClusters = _settingsSource.getRecentClusters();
                 if (recentClusters == null)
                 {
-                    Logger2.Debug("[UpdateUI] Recent clusters = null, return");
+                    SKvmLogger.Debug("[UpdateUI] Recent clusters = null, return");
                     return new List<SkvmRecentCluster>();
                 }
                 return recentClusters;
@@ -104,7 +104,7 @@ namespace ClusterHost
             List<SkvmRecentCluster> recentClusters = _settingsSource.getRecentClusters();
             if (recentClusters == null)
             {
-                Logger2.Debug("[UpdateUI] Recent clusters = null, return");
+                SKvmLogger.Debug("[UpdateUI] Recent clusters = null, return");
                 return;
             }
 
@@ -124,7 +124,7 @@ namespace ClusterHost
 
                 if (recentClusters == null)
                 {
-                    Logger2.Debug("[IsClusterNameExist] recentClusters = null, return the cluster not exist?");
+                    SKvmLogger.Debug("[IsClusterNameExist] recentClusters = null, return the cluster not exist?");
                     return false;
                 }
 

@@ -100,7 +100,7 @@ namespace ClusterHost
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "Remote listener Start() error");
+                SKvmLogger.Error(e, "Remote listener Start() error");
                 return false;
             }
 
@@ -108,7 +108,7 @@ namespace ClusterHost
 
         private void AddMonitor()
         {
-            Logger2.Debug("Remote secure listener start");
+            SKvmLogger.Debug("Remote secure listener start");
             _streamPairAdded.Reset();
 
             //repeatedly accept tcp connections until cancellation is requested
@@ -124,7 +124,7 @@ namespace ClusterHost
                 try
                 {
                     var streamClientRead = _securedListenerRX.AcceptSocket();
-                    Logger2.Debug($"Add streamClientRead {streamClientRead}");
+                    SKvmLogger.Debug($"Add streamClientRead {streamClientRead}");
 
                     lock (_streamPairPoolLock)
                     {
@@ -143,7 +143,7 @@ namespace ClusterHost
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, "excetpion in Add-streamClientRead task");
+                    SKvmLogger.Error(ex, "excetpion in Add-streamClientRead task");
                 }
             }
         }
@@ -154,7 +154,7 @@ namespace ClusterHost
                 try
                 {
                     var streamServerRead = _securedListenerTX.AcceptSocket();
-                    Logger2.Debug($"Add streamServerRead {streamServerRead}");
+                    SKvmLogger.Debug($"Add streamServerRead {streamServerRead}");
 
                     lock (_streamPairPoolLock)
                     {
@@ -173,7 +173,7 @@ namespace ClusterHost
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, "excetpion in Add-streamServerRead task");
+                    SKvmLogger.Error(ex, "excetpion in Add-streamServerRead task");
                 }
             }
         }
@@ -197,7 +197,7 @@ namespace ClusterHost
 
                 foreach(var p in l)
                 {
-                    Logger2.Debug("Start PendingConnection " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, p.Key) }));
+                    SKvmLogger.Debug("Start PendingConnection " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, p.Key) }));
 
                     PendingConnection pc = new PendingConnection(p.Value.StreamClientRead, p.Value.StreamServerRead, _core, _joinhandler);
                     pc.OnComplete += OnPendingConnectionComplete;
@@ -215,12 +215,12 @@ namespace ClusterHost
 
         private void LogClientReadStatus(Task t)
         {
-            Logger2.Debug($"Add-streamClientRead task status={t.Status}");
+            SKvmLogger.Debug($"Add-streamClientRead task status={t.Status}");
         }
 
         private void LogServerReadStatus(Task t)
         {
-            Logger2.Debug($"Add-streamServerRead task status={t.Status}");
+            SKvmLogger.Debug($"Add-streamServerRead task status={t.Status}");
         }
 
         private void OnPendingConnectionComplete(object sender, EventArgs e)
@@ -231,7 +231,7 @@ namespace ClusterHost
                 p.OnComplete -= OnPendingConnectionComplete;
                 lock (_pendingConnectionLock)
                 {
-                    Logger2.Debug("Pending connection complete " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(p.RemoteEp) }));
+                    SKvmLogger.Debug("Pending connection complete " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(p.RemoteEp) }));
                     _pendingConnections.Remove(p);
                 }
             }
@@ -239,7 +239,7 @@ namespace ClusterHost
 
         private void LogPendingStatus(Task t)
         {
-            Logger2.Debug($"Start-PendingConnection task status={t.Status}");
+            SKvmLogger.Debug($"Start-PendingConnection task status={t.Status}");
         }
 
         public void Stop()
@@ -252,7 +252,7 @@ namespace ClusterHost
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "Remote secure listener error on stop _securedListenerRX");
+                SKvmLogger.Error(e, "Remote secure listener error on stop _securedListenerRX");
             }
 
             try
@@ -261,7 +261,7 @@ namespace ClusterHost
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "Remote secure listener error on stop _securedListenerTX");
+                SKvmLogger.Error(e, "Remote secure listener error on stop _securedListenerTX");
             }
 
             lock (_pendingConnectionLock)
@@ -286,10 +286,10 @@ namespace ClusterHost
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "Remote secure listener error");
+                SKvmLogger.Error(e, "Remote secure listener error");
             }
 
-            Logger2.Debug("Remote secure listener end");
+            SKvmLogger.Debug("Remote secure listener end");
             _running = false;
         }
     }

@@ -55,7 +55,7 @@ namespace ClusterHost {
         /// </summary>
         public void OnSecurityLockChanged(object arg, DateTime lockDate) {
             DateTime currentTime = DateTime.Now;
-            Logger2.Debug("Security lock changed, valid time=" + lockDate.ToString("dd/MM/yyyy H:mm:ss"));
+            SKvmLogger.Debug("Security lock changed, valid time=" + lockDate.ToString("dd/MM/yyyy H:mm:ss"));
             lock (_securityLockLock) {
                 // A past date is treated as a clear, so a stale lock is never re-armed.
                 if (lockDate == default || DateTime.Compare(currentTime, lockDate) >= 0) {
@@ -97,7 +97,7 @@ namespace ClusterHost {
             try {
                 interval = lockTime.Subtract(DateTime.Now);
             } catch (OverflowException) {
-                Logger2.Debug("Interval set to TimeSpan.MaxValue");
+                SKvmLogger.Debug("Interval set to TimeSpan.MaxValue");
             }
 
             // Timer intervals must not exceed Int32.MaxValue ms, which is about 24.8 days. Longer
@@ -114,7 +114,7 @@ namespace ClusterHost {
         }
 
         private void TimeIsUpPleaseUnlock(object? sender, ElapsedEventArgs e) {
-            Logger2.Debug("Security lock elapsed, unlock it");
+            SKvmLogger.Debug("Security lock elapsed, unlock it");
             // Passing default routes through the normal path and clears the lock.
             OnSecurityLockChanged(this, default);
         }

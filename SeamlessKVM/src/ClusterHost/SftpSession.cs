@@ -197,35 +197,35 @@ namespace ClusterHost
             switch (sftp_command)
             {
                 case SftpPacketType.SSH_FXP_INIT:
-                    Logger2.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
+                    SKvmLogger.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
                     HandleInit(reader);
                     break;
                 case SftpPacketType.SSH_FXP_REALPATH:
-                    Logger2.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
+                    SKvmLogger.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
                     HandleRealPath(reader);
                     break;
                 case SftpPacketType.SSH_FXP_READDIR:
                     HandleReadDir(reader);
                     break;
                 case SftpPacketType.SSH_FXP_OPENDIR:
-                    Logger2.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
+                    SKvmLogger.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
                     HandleDirectoryOpen(reader);
                     break;
                 case SftpPacketType.SSH_FXP_LSTAT:
                 case SftpPacketType.SSH_FXP_STAT:
-                    Logger2.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
+                    SKvmLogger.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
                     HandleStat(reader);
                     break;
                 case SftpPacketType.SSH_FXP_FSTAT:
-                    Logger2.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
+                    SKvmLogger.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
                     HandleFStat(reader);
                     break;
                 case SftpPacketType.SSH_FXP_CLOSE:
-                    Logger2.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
+                    SKvmLogger.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
                     HandleCloseFile(reader);
                     break;
                 case SftpPacketType.SSH_FXP_OPEN:
-                    Logger2.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
+                    SKvmLogger.Debug($"sftp command {sftp_command.ToString()} on channel: {channel}");
                     HandleFileOpen(reader);
                     break;
                 case SftpPacketType.SSH_FXP_READ:
@@ -249,7 +249,7 @@ namespace ClusterHost
                     break;
                 default:
                     String err = System.Text.Encoding.ASCII.GetString(x);
-                    Logger2.Debug($"Unsupported sftp command {sftp_command.ToString()} input: \"{err}\". on channel: {channel}");
+                    SKvmLogger.Debug($"Unsupported sftp command {sftp_command.ToString()} input: \"{err}\". on channel: {channel}");
                     uint reqid = reader.ReadUInt32();
                     ReturnStatus(reqid, SftpStatusCode.SSH_FX_OP_UNSUPPORTED);
                     break;
@@ -266,7 +266,7 @@ namespace ClusterHost
             var oldpath = reader.ReadString(Encoding.UTF8);
             var newpath = reader.ReadString(Encoding.UTF8);
 
-            Logger2.Debug("Unsupported HandleRename: oldpath=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, oldpath) }) + " newpath=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, newpath) }));
+            SKvmLogger.Debug("Unsupported HandleRename: oldpath=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, oldpath) }) + " newpath=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, newpath) }));
             ReturnStatus(reqid, SftpStatusCode.SSH_FX_OP_UNSUPPORTED);
         }
 
@@ -279,7 +279,7 @@ namespace ClusterHost
             var reqid = reader.ReadUInt32();
             var pathtoremove = reader.ReadString(Encoding.UTF8);
 
-            Logger2.Debug("Unsupported HandleRemoveDir: pathtoremove=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, pathtoremove) }));
+            SKvmLogger.Debug("Unsupported HandleRemoveDir: pathtoremove=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, pathtoremove) }));
             ReturnStatus(reqid, SftpStatusCode.SSH_FX_OP_UNSUPPORTED);
             return;
         }
@@ -292,7 +292,7 @@ namespace ClusterHost
         {
             uint reqid = reader.ReadUInt32();
             string newpath = reader.ReadString(Encoding.UTF8);
-            Logger2.Debug("Unsupported HandleMakeDir: newpath=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, newpath) }));
+            SKvmLogger.Debug("Unsupported HandleMakeDir: newpath=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, newpath) }));
             ReturnStatus(reqid, SftpStatusCode.SSH_FX_OP_UNSUPPORTED);
             return;
         }
@@ -306,7 +306,7 @@ namespace ClusterHost
             var reqid = reader.ReadUInt32();
             var filename = reader.ReadString(Encoding.UTF8);
 
-            Logger2.Debug("Unsupported HandleRemoveFile: filename=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filename) }));
+            SKvmLogger.Debug("Unsupported HandleRemoveFile: filename=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filename) }));
             ReturnStatus(reqid, SftpStatusCode.SSH_FX_OP_UNSUPPORTED);
         }
 
@@ -322,7 +322,7 @@ namespace ClusterHost
             if (!_downloadServer.IsInWhiteListPaths(path,out int lowerFlagsStatus))
             {
                 SftpStatusCode status_code = (SftpStatusCode)lowerFlagsStatus;
-                Logger2.Debug($"HandleStat: {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) })} not in white list ({status_code})");
+                SKvmLogger.Debug($"HandleStat: {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) })} not in white list ({status_code})");
                 ReturnStatus(reqid, status_code);
                 return;
             }
@@ -374,7 +374,7 @@ namespace ClusterHost
             }
             else
             {
-                Logger2.Debug("GetAttributes: " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) }) + " neither directory nor file");
+                SKvmLogger.Debug("GetAttributes: " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) }) + " neither directory nor file");
                 writer.Write((UInt32)0);
                 throw new FileNotFoundException(filepath);
             }
@@ -453,7 +453,7 @@ namespace ClusterHost
                 SendAttributes(reqid, thepath);
                 return;
             }
-            Logger2.Debug($"HandleFStat: SSH_FX_INVALID_HANDLE");
+            SKvmLogger.Debug($"HandleFStat: SSH_FX_INVALID_HANDLE");
             ReturnStatus(reqid, SftpStatusCode.SSH_FX_INVALID_HANDLE);
         }
 
@@ -525,7 +525,7 @@ namespace ClusterHost
                 }
                 catch (Exception e)
                 {
-                    Logger2.Error(e, "HandleReadFile failed");
+                    SKvmLogger.Error(e, "HandleReadFile failed");
                     SftpStatusCode status_code = SftpStatusCode.SSH_FX_FAILURE;
                     switch (e)
                     {
@@ -539,7 +539,7 @@ namespace ClusterHost
                     return;
                 }
             }
-            Logger2.Debug($"HandleReadFile no handle");
+            SKvmLogger.Debug($"HandleReadFile no handle");
             ReturnStatus(reqid, SftpStatusCode.SSH_FX_INVALID_HANDLE);
         }
 
@@ -549,7 +549,7 @@ namespace ClusterHost
             var reqid = reader.ReadUInt32();
             var handle = reader.ReadString(Encoding.UTF8);
 
-            Logger2.Debug("Unsupported HandleWriteFile");
+            SKvmLogger.Debug("Unsupported HandleWriteFile");
             ReturnStatus(reqid, SftpStatusCode.SSH_FX_OP_UNSUPPORTED);
             return;
         }
@@ -567,7 +567,7 @@ namespace ClusterHost
             if (!_downloadServer.IsInWhiteListPaths(dirpath, out int lowerFlagsStatus))
             {
                 SftpStatusCode status_code = (SftpStatusCode)lowerFlagsStatus;
-                Logger2.Debug($"HandleOpenDir: {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dirpath) })} not in white list ({status_code})");
+                SKvmLogger.Debug($"HandleOpenDir: {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dirpath) })} not in white list ({status_code})");
                 ReturnStatus(reqid, status_code);
                 return;
             }
@@ -577,7 +577,7 @@ namespace ClusterHost
                 DirectoryInfo dir = new DirectoryInfo(dirpath);
                 if (!dir.Exists)
                 {
-                    Logger2.Debug("HandleOpenDir " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dirpath) }) + " no found");
+                    SKvmLogger.Debug("HandleOpenDir " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dirpath) }) + " no found");
                     ReturnStatus(reqid, SftpStatusCode.SSH_FX_NO_SUCH_FILE);
                     return;
                 }
@@ -591,7 +591,7 @@ namespace ClusterHost
             } 
             catch (Exception e)
             {
-                Logger2.Error(e, "HandleOpenDir " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dirpath) }) + " failed");
+                SKvmLogger.Error(e, "HandleOpenDir " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dirpath) }) + " failed");
                 SftpStatusCode status_code = SftpStatusCode.SSH_FX_FAILURE;
                 switch (e)
                 {
@@ -631,7 +631,7 @@ namespace ClusterHost
             if (!_downloadServer.IsInWhiteListPaths(filepath, out int lowerFlagsStatus))
             {
                 SftpStatusCode status_code = (SftpStatusCode)lowerFlagsStatus;
-                Logger2.Debug($"HandleFileOpen: {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) })} not in white list ({status_code})");
+                SKvmLogger.Debug($"HandleFileOpen: {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) })} not in white list ({status_code})");
                 ReturnStatus(reqid, status_code);
                 return;
             }
@@ -663,7 +663,7 @@ namespace ClusterHost
                 }
                 catch (Exception e)
                 {
-                    Logger2.Error(e, "HandleFileOpen " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) }) + " failed");
+                    SKvmLogger.Error(e, "HandleFileOpen " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) }) + " failed");
                     HandleToPathDictionary.Remove(guid);
                     ReturnStatus(reqid, e is FileNotFoundException ? SftpStatusCode.SSH_FX_NO_SUCH_FILE : SftpStatusCode.SSH_FX_FAILURE);
                     return;
@@ -671,7 +671,7 @@ namespace ClusterHost
             } 
             catch (Exception e)
             {
-                Logger2.Error(e, "HandleFileOpen " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) }) + " failed");
+                SKvmLogger.Error(e, "HandleFileOpen " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) }) + " failed");
                 SftpStatusCode status_code = SftpStatusCode.SSH_FX_FAILURE;
                 switch (e)
                 {
@@ -769,7 +769,7 @@ namespace ClusterHost
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "ReturnReadDir " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dir) }) + " failed");
+                SKvmLogger.Error(e, "ReturnReadDir " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dir) }) + " failed");
                 SftpStatusCode status_code = SftpStatusCode.SSH_FX_FAILURE;
                 switch (e)
                 {
@@ -835,7 +835,7 @@ namespace ClusterHost
             } 
             catch (Exception e) 
             {
-                Logger2.Error(e, "HandleRealPath " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) }) + " parsing failed");
+                SKvmLogger.Error(e, "HandleRealPath " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) }) + " parsing failed");
                 ReturnStatus(reqid, SftpStatusCode.SSH_FX_INVALID_FILENAME);
                 return;
             }
@@ -854,7 +854,7 @@ namespace ClusterHost
                 }
                 else
                 {
-                    Logger2.Debug("HandleRealPath " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) }) + " not found");
+                    SKvmLogger.Debug("HandleRealPath " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) }) + " not found");
                     ReturnStatus(reqid, SftpStatusCode.SSH_FX_NO_SUCH_FILE);
                     return;
                 }
@@ -870,7 +870,7 @@ namespace ClusterHost
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "HandleRealPath " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) }) + " opening failed");
+                SKvmLogger.Error(e, "HandleRealPath " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) }) + " opening failed");
                 SftpStatusCode status_code = SftpStatusCode.SSH_FX_FAILURE;
                 switch (e)
                 {
@@ -923,7 +923,7 @@ namespace ClusterHost
                 SendPacket(writer.ToBuffer().ToArray());
             } catch (Exception e)
             {
-                Logger2.Error(e, "SendAttributes " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) }) + " failed");
+                SKvmLogger.Error(e, "SendAttributes " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filepath) }) + " failed");
                 SftpStatusCode status_code = SftpStatusCode.SSH_FX_FAILURE;
                 switch (e)
                 {

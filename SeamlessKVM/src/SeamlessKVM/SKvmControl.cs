@@ -530,7 +530,7 @@ namespace SeamlessKVM
         /// start error is only logged, so neither reaches the event source.
         /// </summary>
         public void OnDDMOnline(object sender, EventArgs e) {
-            Logger2.Debug("OnDDMOnline");
+            SKvmLogger.Debug("OnDDMOnline");
             _core.DDMRunning = true;
 
             if (isNetworkKVMOn())
@@ -547,11 +547,11 @@ namespace SeamlessKVM
                 catch (BindPortFailedException ex)
                 {
                     BindPortFailed = true;
-                    Logger2.Error(ex, "SKvmCore.Start() BindPortFailedException " + ex.Message);
+                    SKvmLogger.Error(ex, "SKvmCore.Start() BindPortFailedException " + ex.Message);
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Error(ex, "SKvmCore.Start() error " + ex.Message);
+                    SKvmLogger.Error(ex, "SKvmCore.Start() error " + ex.Message);
                 }
             }
         }
@@ -562,7 +562,7 @@ namespace SeamlessKVM
         /// </summary>
         private void OnDDMOffline(object sender, EventArgs e)
         {
-            Logger2.Debug("OnDDMOffline");
+            SKvmLogger.Debug("OnDDMOffline");
             _core.DDMRunning = false;
 
             if (isNetworkKVMOn())
@@ -581,7 +581,7 @@ namespace SeamlessKVM
 
         public void SetDDMRunning(bool running)
         {
-            Logger2.Debug($"SetDDMRunning running={running}");
+            SKvmLogger.Debug($"SetDDMRunning running={running}");
             this._core.DDMRunning = running;
         }
 
@@ -668,7 +668,7 @@ namespace SeamlessKVM
                 // Runs only when the resume finishes without throwing.
                 this.SetPreferMonitor();
             } catch (Exception e) {
-                Logger2.Error(e, "switch cluster error");
+                SKvmLogger.Error(e, "switch cluster error");
             }
         }
 

@@ -77,7 +77,7 @@ namespace App.Kvm
         /// </summary>
         public void OnActiveChanged(object sender, Cluster cluster)
         {
-            Logger2.Debug($"Active Changed clientId={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, cluster.ActiveClientId) })} term={cluster.ActiveTerm}");
+            SKvmLogger.Debug($"Active Changed clientId={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, cluster.ActiveClientId) })} term={cluster.ActiveTerm}");
             // DisableRedirect comes before Init so local input is not still being redirected while
             // the boundaries for the new arrangement are set up.
             if (cluster.IsActive())
@@ -123,8 +123,8 @@ namespace App.Kvm
         {
             // Each client id is wrapped as privacy text before logging, so raw ids never reach the
             // log.
-            System.Collections.Generic.List<string> clientIdList = cluster.GetArrangement().ConvertAll(b => Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, b) }));
-            Logger2.Debug($"New arrangement={clientIdList}");
+            System.Collections.Generic.List<string> clientIdList = cluster.GetArrangement().ConvertAll(b => SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, b) }));
+            SKvmLogger.Debug($"New arrangement={clientIdList}");
             if (cluster.IsActive())
             {
                 _localMouseHandler.UpdateArrangement(cluster, _systemManager.PbpLayout);
@@ -166,13 +166,13 @@ namespace App.Kvm
             {
                 if (_core.IsClientConnected(newActiveClientId))
                 {
-                    Logger2.Debug("Change active because current active is offline, newActiveClientId=" + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, newActiveClientId) }));
+                    SKvmLogger.Debug("Change active because current active is offline, newActiveClientId=" + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, newActiveClientId) }));
                     _cluster.SetActive(_cluster.ActiveTerm, newActiveClientId);
                     return;
                 }
             }
 
-            Logger2.Debug("Something wrong, Change active local");
+            SKvmLogger.Debug("Something wrong, Change active local");
             _cluster.SetActive(_cluster.ActiveTerm, _core.GetLocalClient().ClientId);
         }
 
@@ -201,7 +201,7 @@ namespace App.Kvm
             _core.StopClient();
             _core.CloseWizard();
             _core.ShowWizard();
-            Logger2.Debug($"[reconnect] Close Connection IsDissconnect={conn.IsDisconnect}");
+            SKvmLogger.Debug($"[reconnect] Close Connection IsDissconnect={conn.IsDisconnect}");
             if (_cluster != null &&
                 !conn.IsDisconnect &&
                 _cluster.AutoConnect)
@@ -227,7 +227,7 @@ namespace App.Kvm
 
             // True only when every bit in the first argument is also set in the second.
             Func<DisplayChangedItem, DisplayChangedItem, bool> ChangedItemsIs = (querys, changed) => (querys & changed) == querys;
-            Logger2.Debug($"OnDisplayChanged: {changedItems}");
+            SKvmLogger.Debug($"OnDisplayChanged: {changedItems}");
             _systemManager.RefreshBoundarys();
             if (ChangedItemsIs(DisplayChangedItem.PipPbpSourcesChanged, changedItems) ||
                 ChangedItemsIs(DisplayChangedItem.MainSourceChanged, changedItems))
@@ -306,14 +306,14 @@ namespace App.Kvm
             }
             if (info?.GetMonitorWindowResponse != null)
             {
-                Logger2.Debug($"OnUpdateAll send my position: {info.GetMonitorWindowResponse} to others");
+                SKvmLogger.Debug($"OnUpdateAll send my position: {info.GetMonitorWindowResponse} to others");
                 _remoteConnectionManager.SendAll(info);
             }
 
             // The lock is taken a second time so the setup change does not overlap the send.
             lock (SyncLocks.CLUSTER)
             {
-                Logger2.Debug($"PBP_MODE=0x{_systemManager.PbpLayout:X}, _cluster.Setup={_cluster?.Setup}");
+                SKvmLogger.Debug($"PBP_MODE=0x{_systemManager.PbpLayout:X}, _cluster.Setup={_cluster?.Setup}");
                 if (_systemManager.PbpLayout == 0)
                 {
                     if (_cluster != null &&

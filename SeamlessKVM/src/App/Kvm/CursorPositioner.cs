@@ -38,7 +38,7 @@ namespace App.Kvm
             int x = (int)(dpiCoordinate.X + dpiCoordinate.Width * xPer);
             int y = (int)(dpiCoordinate.Y + dpiCoordinate.Height * yPer);
 
-            Logger2.Debug("MoveMouseToStartPositionSingleMonitor " + x.ToString() + " " + y.ToString() + " " + dpiCoordinate.ToString());
+            SKvmLogger.Debug("MoveMouseToStartPositionSingleMonitor " + x.ToString() + " " + y.ToString() + " " + dpiCoordinate.ToString());
             // A remote connection takes priority. Without one, the local native mouse is moved
             // directly.
             if (connection != null)
@@ -66,7 +66,7 @@ namespace App.Kvm
             // 如果不在，則將點移動到最近的高度螢幕內
             // 如果在，則直接移動滑鼠到該點
 
-            Logger2.Debug("MoveMouseToStartPositionMultipleMonitor " + xPer + " " + yPer + " " + point.X + " " + point.Y);
+            SKvmLogger.Debug("MoveMouseToStartPositionMultipleMonitor " + xPer + " " + yPer + " " + point.X + " " + point.Y);
             if (dpiMonitorRectangles.Any(rect => rect.Contains(point.X, point.Y)))
             {
                 // When monitors overlap, the first one in list order is chosen. The inflated area
@@ -76,7 +76,7 @@ namespace App.Kvm
                 if (area.Width > 0 && area.Height > 0)
                     area.Inflate(-5, -5);
 
-                Logger2.Debug("MoveMouseToStartPositionMultipleMonitor " + point.X + " " + point.Y + " " + area);
+                SKvmLogger.Debug("MoveMouseToStartPositionMultipleMonitor " + point.X + " " + point.Y + " " + area);
                 if (connection != null)
                     connection.SetCursor(point.X, point.Y);
                 else
@@ -84,7 +84,7 @@ namespace App.Kvm
             }
             else
             {
-                Logger2.Debug("MoveMouseToStartPositionMultipleMonitor no screen contain " + point.X + " " + point.Y + ", move to nearst height screen");
+                SKvmLogger.Debug("MoveMouseToStartPositionMultipleMonitor no screen contain " + point.X + " " + point.Y + ", move to nearst height screen");
                 // The row is searched first so the cursor keeps its height. A free search in both
                 // directions is only the fallback inside that method.
                 point = FindNearestPointOnSameRow(point);
@@ -95,7 +95,7 @@ namespace App.Kvm
                 if (area.Width > 0 && area.Height > 0)
                     area.Inflate(-5, -5);
 
-                Logger2.Debug("MoveMouseToStartPositionMultipleMonitor new point " + point.X + " " + point.Y + " " + area);
+                SKvmLogger.Debug("MoveMouseToStartPositionMultipleMonitor new point " + point.X + " " + point.Y + " " + area);
                 if (connection != null)
                     connection.SetCursor(point.X, point.Y);
                 else
@@ -142,7 +142,7 @@ namespace App.Kvm
             // 沒有螢幕
             if (dpiMonitorRectangles == null || dpiMonitorRectangles.Count <= 0)
             {
-                Logger2.Debug("[CalculatePosition] No screens found!");
+                SKvmLogger.Debug("[CalculatePosition] No screens found!");
                 // With no monitors there is nothing to scale against, so the origin is returned.
                 return new Point(0, 0);
             }
@@ -161,13 +161,13 @@ namespace App.Kvm
                 List<MonitorDpiInfo> monitorDpiInfos = positionManager.GetDpiInfos();
 
                 // 找出所有螢幕，選出型號相符的螢幕
-                Logger2.Debug("[CalculatePosition] inhybridpbp: modelName=" + modelName);
+                SKvmLogger.Debug("[CalculatePosition] inhybridpbp: modelName=" + modelName);
 
                 // 所有螢幕的位置座標列出
                 foreach (var item in monitorDpiInfos)
                 {
                     Rectangle coordinates = item.GetDpiCoordinate();
-                    Logger2.Debug($"[CalculatePosition] AllScreen: deviceName={item.name}, Left={coordinates.Left}, Right={coordinates.Right}, Top={coordinates.Top}, Bottom={coordinates.Bottom}");
+                    SKvmLogger.Debug($"[CalculatePosition] AllScreen: deviceName={item.name}, Left={coordinates.Left}, Right={coordinates.Right}, Top={coordinates.Top}, Bottom={coordinates.Bottom}");
                 }
 
                 // Base screens are the monitors whose name equals modelName, ordered left to
@@ -182,11 +182,11 @@ namespace App.Kvm
                 // 判斷是否有兩個螢幕 baseScreens.Count == 2
                 if (baseScreens.Count < 2)
                 {
-                    Logger2.Error("[CalculatePosition] Not enough base monitors for hybrid pbp! baseScreens.Count=" + baseScreens.Count);
+                    SKvmLogger.Error("[CalculatePosition] Not enough base monitors for hybrid pbp! baseScreens.Count=" + baseScreens.Count);
                     if (baseScreens.Count == 1)
                     {
                         // 5.1.0.13 修正單螢幕模式支援 (可以是 pbp1 或 pbp2)
-                        Logger2.Error("[CalculatePosition] Only one base monitors for hybrid pbp!");
+                        SKvmLogger.Error("[CalculatePosition] Only one base monitors for hybrid pbp!");
                         // With one base screen, the whole 0 to 1 range maps onto that screen
                         // alone, without halving.
                         point.X = (int)(baseScreens[0].Left + baseScreens[0].Width * xPer);
@@ -196,7 +196,7 @@ namespace App.Kvm
                     else
                     {
                         // 找不到兩個螢幕，直接回傳(0,0)
-                        Logger2.Error("[CalculatePosition] No base monitors for hybrid pbp!");
+                        SKvmLogger.Error("[CalculatePosition] No base monitors for hybrid pbp!");
                         return new Point(0, 0);
                     }
                 }
@@ -205,9 +205,9 @@ namespace App.Kvm
                 Rectangle rightScreen = baseScreens[1];
 
                 // 計算滑鼠的 X 與 Y 的位置
-                Logger2.Debug($"[CalculatePosition] leftScreen: Left={leftScreen.Left}, Right={leftScreen.Right}, Width={leftScreen.Width}");
-                Logger2.Debug($"[CalculatePosition] rightScreen: Left={rightScreen.Left}, Right={rightScreen.Right}, Width={rightScreen.Width}");
-                Logger2.Debug($"[CalculatePosition] leftMost={leftMost}, rightMost={rightMost}, xPer={xPer}, yPer={yPer}");
+                SKvmLogger.Debug($"[CalculatePosition] leftScreen: Left={leftScreen.Left}, Right={leftScreen.Right}, Width={leftScreen.Width}");
+                SKvmLogger.Debug($"[CalculatePosition] rightScreen: Left={rightScreen.Left}, Right={rightScreen.Right}, Width={rightScreen.Width}");
+                SKvmLogger.Debug($"[CalculatePosition] leftMost={leftMost}, rightMost={rightMost}, xPer={xPer}, yPer={yPer}");
 
                 string section = "";
                 if (xPer < 0f)
@@ -261,14 +261,14 @@ namespace App.Kvm
                     point.Y = (int)(topMost + (bottomMost - topMost) * yPer);
                 }
 
-                Logger2.Debug($"[CalculatePosition] section={section}, x={point.X}, y={point.Y}, xPer={xPer}, yPer={yPer}");
+                SKvmLogger.Debug($"[CalculatePosition] section={section}, x={point.X}, y={point.Y}, xPer={xPer}, yPer={yPer}");
 
                 // 檢查結果座標是否在任一螢幕範圍內，若不在則印出debug資訊
                 bool inAnyScreen = dpiMonitorRectangles.Any(screen => screen.Contains(point.X, point.Y));
-                Logger2.Debug($"[CalculatePosition] Result in any screen: {inAnyScreen}");
+                SKvmLogger.Debug($"[CalculatePosition] Result in any screen: {inAnyScreen}");
                 if (!inAnyScreen)
                 {
-                    Logger2.Error($"[CalculatePosition] Result ({point.X},{point.Y}) not in any screen! xPer={xPer}, yPer={yPer}, section={section}");
+                    SKvmLogger.Error($"[CalculatePosition] Result ({point.X},{point.Y}) not in any screen! xPer={xPer}, yPer={yPer}, section={section}");
                 }
 
                 return new Point(point.X, point.Y);
@@ -440,7 +440,7 @@ namespace App.Kvm
                 ? GetDpiMonitorRectangles()
                 : GetDeviceDpiMonitorRectangles(deviceName);
 
-            Logger2.Debug("MoveMouseToStartPositionSingleDisplay " + xPer.ToString() + " " + yPer.ToString() + " " + point.X.ToString() + " " + point.Y.ToString());
+            SKvmLogger.Debug("MoveMouseToStartPositionSingleDisplay " + xPer.ToString() + " " + yPer.ToString() + " " + point.X.ToString() + " " + point.Y.ToString());
             if (dpiMonitorRectangles.Any(rect => rect.Contains(point.X, point.Y)))
             {
                 Rectangle area = dpiMonitorRectangles.FirstOrDefault(rect => rect.Contains(point.X, point.Y));
@@ -448,7 +448,7 @@ namespace App.Kvm
                 if (area.Width > 0 && area.Height > 0)
                     area.Inflate(-5, -5);
 
-                Logger2.Debug("MoveMouseToStartPositionSingleDisplay " + point.X + " " + point.Y + " " + area);
+                SKvmLogger.Debug("MoveMouseToStartPositionSingleDisplay " + point.X + " " + point.Y + " " + area);
                 if (connection != null)
                     connection.SetCursor(point.X, point.Y);
                 else
@@ -456,7 +456,7 @@ namespace App.Kvm
             }
             else
             {
-                Logger2.Debug("MoveMouseToStartPositionSingleDisplay no screen contain " + point.X + " " + point.Y + ", move to nearst height screen");
+                SKvmLogger.Debug("MoveMouseToStartPositionSingleDisplay no screen contain " + point.X + " " + point.Y + ", move to nearst height screen");
                 // The fallback uses the same monitor set as the containment check above, so both
                 // agree on which screens count.
                 point = ContainLocal 
@@ -468,7 +468,7 @@ namespace App.Kvm
                 if (area.Width > 0 && area.Height > 0)
                     area.Inflate(-5, -5);
 
-                Logger2.Debug("MoveMouseToStartPositionSingleDisplay new point " + point.X + " " + point.Y + " " + area);
+                SKvmLogger.Debug("MoveMouseToStartPositionSingleDisplay new point " + point.X + " " + point.Y + " " + area);
                 if (connection != null)
                     connection.SetCursor(point.X, point.Y);
                 else
@@ -658,14 +658,14 @@ namespace App.Kvm
             var mirroringScreen = monitorDpiInfos.FirstOrDefault(info => info.deviceName == deviceName);
             if (mirroringScreen == null)
             {
-                Logger2.Error("MoveMouseToCenterPositionSingleDisplay: null primary monitor");
+                SKvmLogger.Error("MoveMouseToCenterPositionSingleDisplay: null primary monitor");
                 return;
             }
             Rectangle pbp2Coordinate = mirroringScreen.GetDpiCoordinate();
 
             int x = pbp2Coordinate.X + pbp2Coordinate.Width / 2;
             int y = pbp2Coordinate.Y + pbp2Coordinate.Height / 2;
-            Logger2.Debug($"MoveMouseToCenterPositionSingleDisplay to {x},{y} in {pbp2Coordinate}");
+            SKvmLogger.Debug($"MoveMouseToCenterPositionSingleDisplay to {x},{y} in {pbp2Coordinate}");
             if (connection != null)
                 connection.SetCursor(x, y);
             else
@@ -686,7 +686,7 @@ namespace App.Kvm
             int newY = CrossRule.GetInstance().GetBoundTotalHeight(xPer <= 0.5, yPer);
             int newX = CrossRule.GetInstance().GetBoundMappingX(xPer <= 0.5, newY);
 
-            Logger2.Debug($"MoveMouseToStartPositionSingleDisplayWithStartPercentX: xPer={xPer}, yPer={yPer}, adjustedX={newX}, adjustedY={newY}");
+            SKvmLogger.Debug($"MoveMouseToStartPositionSingleDisplayWithStartPercentX: xPer={xPer}, yPer={yPer}, adjustedX={newX}, adjustedY={newY}");
 
             if (connection != null)
                 connection.SetCursor(newX, newY);
@@ -706,7 +706,7 @@ namespace App.Kvm
             int newY = CrossRule.GetInstance().GetBoundTotalHeight(xPer <= 0.5, yPer);
             int newX = CrossRule.GetInstance().GetBoundMappingX(xPer <= 0.5, newY);
 
-            Logger2.Debug($"MoveMouseToStartPositionMultipleMonitorsWithStartPercentX: xPer={xPer}, yPer={yPer}, adjustedX={newX}, adjustedY={newY}");
+            SKvmLogger.Debug($"MoveMouseToStartPositionMultipleMonitorsWithStartPercentX: xPer={xPer}, yPer={yPer}, adjustedX={newX}, adjustedY={newY}");
 
             if (connection != null)
                 connection.SetCursor(newX, newY);
@@ -726,14 +726,14 @@ namespace App.Kvm
             // 沒有螢幕
             if (dpiMonitorRectangles == null || dpiMonitorRectangles.Count <= 0)
             {
-                Logger2.Debug("MoveMouseToStartPositionPrimaryMonitor null dpiInfos");
+                SKvmLogger.Debug("MoveMouseToStartPositionPrimaryMonitor null dpiInfos");
                 return;
             }
 
             var primaryMonitor = dpiMonitorRectangles.FirstOrDefault(info => info.primary);
             if (primaryMonitor == null)
             {
-                Logger2.Debug("MoveMouseToStartPositionPrimaryMonitor no primary, use dpiInfos[0]");
+                SKvmLogger.Debug("MoveMouseToStartPositionPrimaryMonitor no primary, use dpiInfos[0]");
                 primaryMonitor = dpiMonitorRectangles[0];
             }
             Rectangle pbp2Coordinate = primaryMonitor.GetDpiCoordinate();
@@ -743,7 +743,7 @@ namespace App.Kvm
             int x = (int)(pbp2Coordinate.X + pbp2Coordinate.Width * xPer);
             int y = (int)(pbp2Coordinate.Y + pbp2Coordinate.Height * yPer);
 
-            Logger2.Debug("MoveMouseToStartPositionPrimaryMonitor to " + x.ToString() + "," + y.ToString() + " in " + pbp2Coordinate.ToString() + " by MouseInput.MoveTo");
+            SKvmLogger.Debug("MoveMouseToStartPositionPrimaryMonitor to " + x.ToString() + "," + y.ToString() + " in " + pbp2Coordinate.ToString() + " by MouseInput.MoveTo");
 
             if (connection != null)
                 connection.SetCursor(x, y);

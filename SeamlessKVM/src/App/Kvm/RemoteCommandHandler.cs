@@ -122,13 +122,13 @@ namespace App.Kvm
                             HandleNotify(cmd.Notify);
                             return null!;
                         default:
-                            Logger2.Debug($"Ignore command type={cmd.Type}");
+                            SKvmLogger.Debug($"Ignore command type={cmd.Type}");
                             return HandleBadProtocol(cmd.Id);
                     }
                 }
                 catch (Exception e)
                 {
-                    Logger2.Error(e, "Remote request handle error");
+                    SKvmLogger.Error(e, "Remote request handle error");
                 }
             }
             return null;
@@ -153,7 +153,7 @@ namespace App.Kvm
 
         private BaseClusterCommand HandleSyncFull(ulong id, CommandSyncFull syncCmd)
         {
-            Logger2.Debug("HandleSyncFull: " + syncCmd.GetDisplayString());
+            SKvmLogger.Debug("HandleSyncFull: " + syncCmd.GetDisplayString());
             _core.ApplyClusterState(syncCmd.ClusterState, syncCmd.ClusterData);
             _core.CloseWizard();
             if (this._core is ClusterController am)
@@ -163,7 +163,7 @@ namespace App.Kvm
 
         private BaseClusterCommand HandleSyncState(ulong id, CommandSyncState syncCmd)
         {
-            Logger2.Debug("HandleSyncState: " + syncCmd.GetDisplayString());
+            SKvmLogger.Debug("HandleSyncState: " + syncCmd.GetDisplayString());
             _core.SetClusterState(syncCmd.ClusterState);
             _core.ClearErrors();
             _core.CloseWizard();
@@ -174,7 +174,7 @@ namespace App.Kvm
 
         private BaseClusterCommand HandleSyncData(ulong id, CommandSyncData syncCmd)
         {
-            Logger2.Debug("HandleSyncData: " + syncCmd.GetDisplayString());
+            SKvmLogger.Debug("HandleSyncData: " + syncCmd.GetDisplayString());
             _core.SetClusterData(syncCmd.ClusterData);
             _core.CloseWizard();
             if (this._core is ClusterController am)
@@ -196,7 +196,7 @@ namespace App.Kvm
             {
                 if (setActive.Term < _cluster.ActiveTerm)
                 {
-                    Logger2.Debug($"Received set active term is older, ignored. cmdTerm={setActive.Term}");
+                    SKvmLogger.Debug($"Received set active term is older, ignored. cmdTerm={setActive.Term}");
                     return null!;
                 }
                 localClientId = _cluster.Local.ClientId;
@@ -206,7 +206,7 @@ namespace App.Kvm
                 {
                     if(_core.IsClusterOnline())
                     {
-                        Logger2.Debug("IsHybridpbp");
+                        SKvmLogger.Debug("IsHybridpbp");
                         CursorPositioner.MoveToStartPositionMultipleMonitors(setActive.StartPercentX, setActive.StartPercentY, _shareMouseServiceConnection, true, _systemManager.ModelName);
                     }
                     else
@@ -253,7 +253,7 @@ namespace App.Kvm
             var winKey = _keyMapper.ToWinKey(keyboardCmd.VkCode);
             if (winKey == Keys.None)
             {
-                Logger2.Error($"Failed to map kvm key to win key kvmKey={keyboardCmd.VkCode}");
+                SKvmLogger.Error($"Failed to map kvm key to win key kvmKey={keyboardCmd.VkCode}");
             }
             else if (keyboardCmd.Type == CommandKeyboard.Types.SubType.Keydown)
             {
@@ -271,7 +271,7 @@ namespace App.Kvm
             var winKey = _keyMapper.ToWinKey(keyboardCmd.VkCode);
             if (winKey == Keys.None)
             {
-                Logger2.Error($"Failed to map kvm key to win key kvmKey={keyboardCmd.VkCode}");
+                SKvmLogger.Error($"Failed to map kvm key to win key kvmKey={keyboardCmd.VkCode}");
                 return;
             }
             _shareMouseServiceConnection.Send(keyboardCmd, winKey);
@@ -323,11 +323,11 @@ namespace App.Kvm
 
         private BaseClusterCommand HandleDisconnect(ulong id, CommandDisconnect disconnectCmd)
         {
-            Logger2.Info("Notified Disconnect " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, disconnectCmd.DisconnectClientId) })
-                            + " from " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, disconnectCmd.SourceClientId) }));
+            SKvmLogger.Info("Notified Disconnect " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, disconnectCmd.DisconnectClientId) })
+                            + " from " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, disconnectCmd.SourceClientId) }));
             if (_cluster.isLocalClient(disconnectCmd.DisconnectClientId, null))
             {
-                Logger2.Verbose($"Disconnect client is me, response then do disconnect");
+                SKvmLogger.Verbose($"Disconnect client is me, response then do disconnect");
                 _remoteConnectionManager.cancelretry();
                 _remoteConnectionManager.RemoveAll();
                 return CommandFactory.CreateSuccess(id);
@@ -347,7 +347,7 @@ namespace App.Kvm
 
         private BaseClusterCommand HandleLeave(ulong id, CommandLeave leaveCmd)
         {
-            Logger2.Info("Notified Leave " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, leaveCmd.LeaveClientId) }));
+            SKvmLogger.Info("Notified Leave " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, leaveCmd.LeaveClientId) }));
             _core.DisconnectClient(leaveCmd.LeaveClientId!);
             return null!;
         }
@@ -357,7 +357,7 @@ namespace App.Kvm
             var data = DragData.From(cmd!);
             if (data != null)
             {
-                Logger2.Debug("Start fake drag");
+                SKvmLogger.Debug("Start fake drag");
                 _dragHandler.StartFakeDrag(data);
             }
         }
@@ -369,8 +369,8 @@ namespace App.Kvm
 
         private void HandleSyncClipboard(CommandSyncClipboard cmd)
         {
-            Logger2.Debug("Sync clipboard");
-            Logger2.Debug($"CommandSyncClipboard.Content size={cmd.Content.CalculateSize()}");
+            SKvmLogger.Debug("Sync clipboard");
+            SKvmLogger.Debug($"CommandSyncClipboard.Content size={cmd.Content.CalculateSize()}");
             SeamlessKVM.Clipboard.ClipboardData clip = null;
             try
             {
@@ -378,11 +378,11 @@ namespace App.Kvm
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "Sync clipboard failed");
+                SKvmLogger.Error(e, "Sync clipboard failed");
             }
             if (clip == null)
             {
-                Logger2.Error("Unsupported update clipboard cmd");
+                SKvmLogger.Error("Unsupported update clipboard cmd");
             }
             else
             {
@@ -392,7 +392,7 @@ namespace App.Kvm
                 }
                 catch (Exception e)
                 {
-                    Logger2.Error(e, "Update clipboard failed");
+                    SKvmLogger.Error(e, "Update clipboard failed");
                 }
             }
         }
@@ -413,11 +413,11 @@ namespace App.Kvm
 
         private BaseClusterCommand HandleGetMonitorWindow(ulong id)
         {
-            Logger2.Debug("HandleGetMonitorWindow");
+            SKvmLogger.Debug("HandleGetMonitorWindow");
             _systemManager.Update();
             var local = _cluster.Local;
             var response = CommandFactory.CreateGetMonitorWindowResponse(id, _cluster.ClusterId, local.ClientId, local.MonitorWindow);
-            Logger2.Debug($"local.MonitorWindow={local.MonitorWindow}");
+            SKvmLogger.Debug($"local.MonitorWindow={local.MonitorWindow}");
             return response;
         }
 
@@ -429,7 +429,7 @@ namespace App.Kvm
 
         private void HandleGetMonitorWindowResponse(CommandGetMonitorWindowResponse rsp)
         {
-            Logger2.Debug($"HandleGetMonitorWindowResponse: cluster={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, rsp.ClusterId) })}, client={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, rsp.ClientId) })}, position={(rsp.Positions.Count > 0 ? rsp.Positions[0] : -1)}");
+            SKvmLogger.Debug($"HandleGetMonitorWindowResponse: cluster={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, rsp.ClusterId) })}, client={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, rsp.ClientId) })}, position={(rsp.Positions.Count > 0 ? rsp.Positions[0] : -1)}");
             var cluster = _core.GetCluster();
             if (rsp.ClusterId != cluster.ClusterId)
                 return;
@@ -442,7 +442,7 @@ namespace App.Kvm
 
         private void HandleUpdatePbpPositions(CommandUpdatePbpPositions rsp)
         {
-            Logger2.Debug($"HandleUpdatePbpPositions: cluster={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, rsp.ClusterId) })}, inputSources={rsp.InputSources}");
+            SKvmLogger.Debug($"HandleUpdatePbpPositions: cluster={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, rsp.ClusterId) })}, inputSources={rsp.InputSources}");
             var cluster = _core.GetCluster();
             if (rsp.ClusterId != cluster.ClusterId)
                 return;
@@ -452,7 +452,7 @@ namespace App.Kvm
 
         private void HandleUpdatePbpMode(CommandUpdatePbpMode rsp)
         {
-            Logger2.Debug($"HandleUpdatePbpMode: cluster={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, rsp.ClusterId) })}, PbpMode=0x{rsp.PbpMode:X}");
+            SKvmLogger.Debug($"HandleUpdatePbpMode: cluster={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, rsp.ClusterId) })}, PbpMode=0x{rsp.PbpMode:X}");
             var cluster = _core.GetCluster();
             if (rsp.ClusterId != cluster.ClusterId)
                 return;
@@ -461,7 +461,7 @@ namespace App.Kvm
 
         private void HandleSyncHotkey(CommandSyncHotkey cmd)
         {
-            Logger2.Debug($"HandleSyncHotkey: cluster={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, cmd.ClusterId) })}, new hotkeys=[{string.Join(", ", cmd.Hotkeys.Select(h => h.GetDisplayString()))}]");
+            SKvmLogger.Debug($"HandleSyncHotkey: cluster={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, cmd.ClusterId) })}, new hotkeys=[{string.Join(", ", cmd.Hotkeys.Select(h => h.GetDisplayString()))}]");
             var cluster = _core.GetCluster();
             if (cmd.ClusterId != cluster.ClusterId)
                 return;
@@ -469,7 +469,7 @@ namespace App.Kvm
             StringBuilder sb = new StringBuilder();
             sb.Append("HandleSyncHotkey: current hotkeys=");
             sb.Append(string.Join(", ", cluster!.Hotkeys.Values.Select(h => h.GetDisplayString())));
-            Logger2.Debug(sb.ToString());
+            SKvmLogger.Debug(sb.ToString());
 
             List<HotkeyInfo> usableHotkeys = new List<HotkeyInfo>();
             if (cmd?.Hotkeys != null)
@@ -505,7 +505,7 @@ namespace App.Kvm
         {
             try
             {
-                Logger2.Debug($"HandleNotify: cluster={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, cmd.ClusterId) })}, notificationKey={cmd.NotificationKey}, clientId={cmd.SourceClientId}, extraInfo={cmd.ExtraInfo}");
+                SKvmLogger.Debug($"HandleNotify: cluster={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, cmd.ClusterId) })}, notificationKey={cmd.NotificationKey}, clientId={cmd.SourceClientId}, extraInfo={cmd.ExtraInfo}");
                 if (cmd.NotificationKey == "other_client_show_pin")
                 {
                     var cluster = _core.GetCluster();
@@ -521,7 +521,7 @@ namespace App.Kvm
             }
             catch (Exception)
             {
-                Logger2.Debug("HandleNotify: error");
+                SKvmLogger.Debug("HandleNotify: error");
             }
         }
     }

@@ -15,7 +15,7 @@ using SeamlessKVM.Utils;
 /// Static-only logger: callers enqueue entries and a single background task started by StartWorker
 /// hands them to Serilog, so callers never wait on file output.
 /// </summary>
-internal class Logger2 {
+internal class SKvmLogger {
     private static readonly FileLogger _logHelper = new("SeamlessKVM");
     private static ConcurrentQueue<LogEntry> LogObjCollect = new();
     private static bool IsStop = false;
@@ -37,7 +37,7 @@ internal class Logger2 {
 
     public static string LogFolder => _logHelper.LogFolder;
 
-    private Logger2() { }
+    private SKvmLogger() { }
 
     public static void SetLogFolder(string folder) {
         _logHelper.LogFolder = folder;

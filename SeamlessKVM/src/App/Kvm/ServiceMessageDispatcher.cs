@@ -62,7 +62,7 @@ namespace App.Kvm
             var match = regex.Match(message);
             if (!match.Success)
             {
-                Logger2.Error("Unrecognized message " + message);
+                SKvmLogger.Error("Unrecognized message " + message);
                 return;
             }
 
@@ -122,7 +122,7 @@ namespace App.Kvm
                     // Absolute moves stamped with an older term than the active one are dropped;
                     // they run on the WPF dispatcher thread and wait for it.
                     if (term != 0 && term < _core.GetCluster().ActiveTerm)
-                        Logger2.Warning($"Ignore older mouse move from service {term}:({dx},{dy})");
+                        SKvmLogger.Warning($"Ignore older mouse move from service {term}:({dx},{dy})");
                     else
                         System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {

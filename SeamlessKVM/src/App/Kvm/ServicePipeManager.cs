@@ -67,7 +67,7 @@ namespace App.Kvm
 
         private void Initialize(string pipeName)
         {
-            Logger2.Error("Initialize internal server " + pipeName);
+            SKvmLogger.Error("Initialize internal server " + pipeName);
             _internalServer = new PipeServer(pipeName, true, true);
             _internalServer.MessageHandler += OnInternalServerMessageReceived;
             _internalServer.Disconnected += OnException;
@@ -107,12 +107,12 @@ namespace App.Kvm
             var installPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location).ToLower();
             var processName = currentProcess.ProcessName;
 
-            Logger2.Debug($"Installed path: {installPath}, ProcessName: {processName}, ProcessId: {currentProcessId}");
+            SKvmLogger.Debug($"Installed path: {installPath}, ProcessName: {processName}, ProcessId: {currentProcessId}");
 
             var installedPathHash = installPath.Trim() + processName.Trim() + currentProcessId.ToString();
             var hashValue = HashUtils.ComputeSha256Hex(installedPathHash);
 
-            Logger2.Debug("Hash value of Installed path: " + hashValue);
+            SKvmLogger.Debug("Hash value of Installed path: " + hashValue);
 
             _pipeClient.Send(hashValue);
             _clientConnected = true;
@@ -158,7 +158,7 @@ namespace App.Kvm
                         // again treated as a key.
                         if (handler.SetKey(Convert.FromBase64String(message), _rsaKey.ToXmlString(true)))
                         {
-                            Logger2.Debug("Received a session key");
+                            SKvmLogger.Debug("Received a session key");
                             _aesHandler = handler;
                         }
                     }
@@ -175,7 +175,7 @@ namespace App.Kvm
             {
                 // Bad Base64, decrypt failures and handler exceptions are all logged here and the
                 // message is dropped.
-                Logger2.Error(ex.Message ?? "");
+                SKvmLogger.Error(ex.Message ?? "");
             }
         }
 
@@ -183,7 +183,7 @@ namespace App.Kvm
         {
             if (!_started || !_clientConnected)
             {
-                Logger2.Error("Client " + _pipeName + " not connected");
+                SKvmLogger.Error("Client " + _pipeName + " not connected");
                 throw new InvalidOperationException();
             }
         }
@@ -202,7 +202,7 @@ namespace App.Kvm
                 if (string.IsNullOrEmpty(pipeName))
                     return;
 
-                Logger2.Debug("Pipe client " + pipeName + " disconnected");
+                SKvmLogger.Debug("Pipe client " + pipeName + " disconnected");
                 _clientConnected = false;
             }
             else if (sender is PipeServer)
@@ -212,7 +212,7 @@ namespace App.Kvm
                 if (string.IsNullOrEmpty(pipeName))
                     return;
 
-                Logger2.Debug("Pipe server " + pipeName + " disconnected");
+                SKvmLogger.Debug("Pipe server " + pipeName + " disconnected");
             }
 
             // The restart command depends on which known pipe name failed; any other name is
@@ -241,7 +241,7 @@ namespace App.Kvm
             if (string.IsNullOrEmpty(pipeName))
                 return;
 
-            Logger2.Debug("Pipe " + pipeName + " error");
+            SKvmLogger.Debug("Pipe " + pipeName + " error");
             EnqueueRestart(ShareMouseUtility.ServiceCommand.StopProcess);
         }
 
@@ -322,7 +322,7 @@ namespace App.Kvm
             }
             catch (Exception ex)
             {
-                Logger2.Error(_pipeName + " send failed, " + ex.Message);
+                SKvmLogger.Error(_pipeName + " send failed, " + ex.Message);
             }
         }
 
@@ -405,7 +405,7 @@ namespace App.Kvm
         {
             return Task.Factory.StartNew(async () =>
             {
-                Logger2.Debug($"{_pipeName} restart task start");
+                SKvmLogger.Debug($"{_pipeName} restart task start");
                 try
                 {
                     foreach (var command in queue.GetConsumingEnumerable(cts.Token))
@@ -414,11 +414,11 @@ namespace App.Kvm
                         // on them.
                         if (queue.IsAddingCompleted)
                         {
-                            Logger2.Debug($"Adding completed, skip command {command}");
+                            SKvmLogger.Debug($"Adding completed, skip command {command}");
                             continue;
                         }
 
-                        Logger2.Debug("Restart pipe " + _pipeName);
+                        SKvmLogger.Debug("Restart pipe " + _pipeName);
                         // Stopping the client first keeps its events from queueing more restarts
                         // during the delay.
                         Stop(true);
@@ -431,15 +431,15 @@ namespace App.Kvm
                             Start();
                         }
 
-                        Logger2.Debug("Restart pipe " + _pipeName + " completed");
+                        SKvmLogger.Debug("Restart pipe " + _pipeName + " completed");
                     }
                 }
                 catch (Exception ex)
                 {
-                    Logger2.Warning($"Get restart commands failed, {ex.Message}");
+                    SKvmLogger.Warning($"Get restart commands failed, {ex.Message}");
                 }
                 queue.CompleteAdding();
-                Logger2.Debug($"{_pipeName} restart task exited");
+                SKvmLogger.Debug($"{_pipeName} restart task exited");
             }, cts.Token);
         }
 
@@ -456,20 +456,20 @@ namespace App.Kvm
                 var lastCommand = _restartQueue.LastOrDefault();
                 if (lastCommand == command)
                 {
-                    Logger2.Debug($"Command {command} already enqueued");
+                    SKvmLogger.Debug($"Command {command} already enqueued");
                     return;
                 }
                 _restartQueue.TryAdd(command);
             }
             catch (Exception ex)
             {
-                Logger2.Error($"Enqueue restart command {command} failed, {ex.Message}");
+                SKvmLogger.Error($"Enqueue restart command {command} failed, {ex.Message}");
             }
         }
 
         private void StopRestartTask()
         {
-            Logger2.Debug("Stop restart task " + _pipeName);
+            SKvmLogger.Debug("Stop restart task " + _pipeName);
             if (_restartTask is null) return;
             try
             {
@@ -481,13 +481,13 @@ namespace App.Kvm
             }
             catch (Exception ex)
             {
-                Logger2.Error($"Stop restart task failed, current status {_restartTask.Status}, {ex.Message}");
+                SKvmLogger.Error($"Stop restart task failed, current status {_restartTask.Status}, {ex.Message}");
             }
             finally
             {
                 _restartTask = null;
             }
-            Logger2.Debug("Stop restart task " + _pipeName + " completed");
+            SKvmLogger.Debug("Stop restart task " + _pipeName + " completed");
         }
     }
 }

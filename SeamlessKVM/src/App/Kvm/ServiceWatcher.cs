@@ -43,7 +43,7 @@ namespace App.Kvm {
                 if (!IsTaskInProcess() && ServiceStatus.Status != SKvmServiceStatusForUi.ServiceStatus.Unknown)
                     _task.Start();
             } catch (Exception ex) {
-                Logger2.Debug(ex, "Start service watcher failed");
+                SKvmLogger.Debug(ex, "Start service watcher failed");
             }
         }
 
@@ -56,9 +56,9 @@ namespace App.Kvm {
                         await Task.Delay(Interval * 1000, ct);
                         RefreshServiceStatus();
                     } catch (TaskCanceledException) {
-                        Logger2.Warning("Service waitcher task exited");
+                        SKvmLogger.Warning("Service waitcher task exited");
                     } catch (Exception ex) {
-                        Logger2.Error(ex, "Service watcher task errors");
+                        SKvmLogger.Error(ex, "Service watcher task errors");
                     }
                 }
             });
@@ -89,7 +89,7 @@ namespace App.Kvm {
                     return new SKvmServiceStatusForUi(SKvmServiceStatusForUi.ServiceStatus.Stopped);
                 }
             } catch (Exception ex) {
-                Logger2.Debug(ex, "Get service status failed");
+                SKvmLogger.Debug(ex, "Get service status failed");
                 return new SKvmServiceStatusForUi(SKvmServiceStatusForUi.ServiceStatus.Unknown);
             }
         }
@@ -140,7 +140,7 @@ namespace App.Kvm {
                 await Task.Delay(SERVICE_CHECK_INTERVAL_SEC * 50);
                 CheckServiceStatus();
             } catch (Exception ex) {
-                Logger2.Debug(ex, "Restart service watcher failed");
+                SKvmLogger.Debug(ex, "Restart service watcher failed");
             }
         }
     }

@@ -93,7 +93,7 @@ namespace SeamlessKVM.Clipboard
         public static void LogClipboardFormat(IDataObject obj)
         {
             if (obj == null) return;
-            Logger2.Debug("Clipboard formats: " + string.Join(", ", obj.GetFormats(false)));
+            SKvmLogger.Debug("Clipboard formats: " + string.Join(", ", obj.GetFormats(false)));
         }
     }
 }

@@ -20,12 +20,12 @@ namespace SeamlessKVM.Clipboard
         /// </summary>
         private void ClipboardHandle_Load(object sender, EventArgs e)
         {
-            Logger2.Debug("ClipboardHandle start");
+            SKvmLogger.Debug("ClipboardHandle start");
             bool success = ClipboardUser32.AddClipboardFormatListener(this.Handle);
             if (!success)
             {
                 var errno = ClipboardUser32.GetLastError();
-                Logger2.Debug($"AddClipboardFormatListener failed. errno={errno}.");
+                SKvmLogger.Debug($"AddClipboardFormatListener failed. errno={errno}.");
             }
         }
 
@@ -35,7 +35,7 @@ namespace SeamlessKVM.Clipboard
             base.WndProc(ref m);
             if (m.Msg == ClipboardUser32.WM_CLIPBOARDUPDATE)
             {
-                Logger2.Debug("Clipboard Updated: WM_CLIPBOARDUPDATE");
+                SKvmLogger.Debug("Clipboard Updated: WM_CLIPBOARDUPDATE");
                 // The bool argument is always true.
                 ClipboardChanged?.Invoke(this, true);
             }
@@ -46,12 +46,12 @@ namespace SeamlessKVM.Clipboard
         /// </summary>
         private void WindowsClipboardListenerHandle_FormClosed(object sender, FormClosedEventArgs e)
         {
-            Logger2.Debug("ClipboardHandle stop");
+            SKvmLogger.Debug("ClipboardHandle stop");
             bool success = ClipboardUser32.RemoveClipboardFormatListener(this.Handle);
             if (!success)
             {
                 var errno = ClipboardUser32.GetLastError();
-                Logger2.Debug($"RemoveClipboardFormatListener failed. errno={errno}.");
+                SKvmLogger.Debug($"RemoveClipboardFormatListener failed. errno={errno}.");
             }
         }
     }

@@ -34,14 +34,14 @@ public class Cluster
             // An out-of-range stored value is reset to Offline on read, so callers never see an
             // undefined enum value.
             if (!Enum.IsDefined(typeof(SetupType), _setupType)) {
-                Logger2.Debug($"Cluster.Setup get value invalid({_setupType}), set to {SetupType.Offline}");
+                SKvmLogger.Debug($"Cluster.Setup get value invalid({_setupType}), set to {SetupType.Offline}");
                 _setupType = SetupType.Offline;
             }
             return _setupType;
         }
         set {
             if (!Enum.IsDefined(typeof(SetupType), value)) {
-                Logger2.Debug($"Cluster.Setup set value invalid({value}), do nothing");
+                SKvmLogger.Debug($"Cluster.Setup set value invalid({value}), do nothing");
                 return;
             }
             // Setting the same value again raises no event, so OnSetupTypeChanged only fires on a
@@ -600,7 +600,7 @@ public class Cluster
         // A lower term is stale and ignored; an equal term is accepted and replaces the active
         // client.
         if (newClusterState.ActiveTerm < ActiveTerm) {
-            Logger2.Debug($"New cluster ActiveTerm {newClusterState.ActiveTerm} is less than current {ActiveTerm}, ignored");
+            SKvmLogger.Debug($"New cluster ActiveTerm {newClusterState.ActiveTerm} is less than current {ActiveTerm}, ignored");
             return;
         }
         SetActive(newClusterState.ActiveTerm, newClusterState.ActiveClientId);
@@ -695,7 +695,7 @@ public class Cluster
                     if(SystemIdtoClientId.ContainsKey(clientId) && SystemIdtoClientId[clientId] != null && SystemIdtoClientId[clientId].Count > 0)
                         position = _clientArrangement.IndexOf(SystemIdtoClientId[clientId][0]);
                 } catch (Exception e) {
-                    Logger2.Error(e, $"GetMultipleDisplaysPosition failed");
+                    SKvmLogger.Error(e, $"GetMultipleDisplaysPosition failed");
                     position = -1;
                 }
             }
@@ -799,11 +799,11 @@ public class Cluster
 
 
         var ret = new StringBuilder();
-        ret.AppendLine($"Cluster ID={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) })} Name={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, ClusterName) })} Setup={Setup}");
-        ret.AppendLine($"ActiveClientId={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, ActiveClientId) })}({monitorSource}, {monitorInput}, {activeIndex}) ActiveTerm={ActiveTerm}");
-        var joinedSequence = _clientJoinedSequence.ConvertAll(i => Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, i) }));
+        ret.AppendLine($"Cluster ID={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) })} Name={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClusterName, ClusterName) })} Setup={Setup}");
+        ret.AppendLine($"ActiveClientId={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, ActiveClientId) })}({monitorSource}, {monitorInput}, {activeIndex}) ActiveTerm={ActiveTerm}");
+        var joinedSequence = _clientJoinedSequence.ConvertAll(i => SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, i) }));
         ret.AppendLine($"JoinedSequence=[{string.Join(", ", joinedSequence)}]");
-        var arrangement = _clientArrangement.ConvertAll(i => Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, i) }));
+        var arrangement = _clientArrangement.ConvertAll(i => SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, i) }));
         ret.AppendLine($"Arrangement=[{string.Join(", ", arrangement)}]");
         ret.AppendLine(Local.ToString());
         foreach (var remote in _remotes.Values)
@@ -943,11 +943,11 @@ public class Cluster
         var _sb = new StringBuilder();
         _sb.Append("Cluster.TryToUpdateHotkeys current:");
         _sb.Append(string.Join(", ", Hotkeys.Select(i => i.Value.GetDisplayString())));
-        Logger2.Debug(_sb.ToString());
+        SKvmLogger.Debug(_sb.ToString());
         _sb.Clear();
         _sb.Append("Cluster.TryToUpdateHotkeys update:");
         _sb.Append(string.Join(", ", hotkeyInfos.Select(i => i.GetDisplayString())));
-        Logger2.Debug(_sb.ToString());
+        SKvmLogger.Debug(_sb.ToString());
 
         foreach (var hotkey in hotkeyInfos) {
             HotkeyInfo.Types.HotkeyFuncTable hotkeyFuncTable = hotkey.HotkeyFunc;
@@ -964,12 +964,12 @@ public class Cluster
                 }
                 else {
                     if (hotkey.Timestamp < Hotkeys[hotkeyFuncTable].Timestamp) {
-                        Logger2.Debug($"TryToUpdateHotkeys need re sync hotkey");
+                        SKvmLogger.Debug($"TryToUpdateHotkeys need re sync hotkey");
                         needReSyncHotkey = true;
                         continue;
                     }
 
-                    Logger2.Debug($"TryToUpdateHotkeys update " + hotkey.GetDisplayString());
+                    SKvmLogger.Debug($"TryToUpdateHotkeys update " + hotkey.GetDisplayString());
                     // The stored timestamp is set first, so a hotkey that differs only by
                     // timestamp counts as equal below and raises no callback.
                     Hotkeys[hotkeyFuncTable].Timestamp = hotkey.Timestamp;
@@ -1018,7 +1018,7 @@ public class Cluster
                 var eventDelegate = (Delegate)fieldInfo.GetValue(this);
                 result.Add(eventInfo.Name, eventDelegate != null ? eventDelegate.GetInvocationList().Length : 0);
             } catch (Exception e) {
-                Logger2.Error(e, "list EventHandler failed");
+                SKvmLogger.Error(e, "list EventHandler failed");
             }
         }
         return result;

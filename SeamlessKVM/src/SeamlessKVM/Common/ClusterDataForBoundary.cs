@@ -59,7 +59,7 @@ namespace SeamlessKVM.Common
                 if (clientInfo != null)
                     data.ClientsInOrder.Add((localClientId, clientInfo, isOnline));
                 else
-                    Logger2.Debug(Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, clientId)) + " has null client data");
+                    SKvmLogger.Debug(SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, clientId)) + " has null client data");
             }
 
             return data;
@@ -124,22 +124,22 @@ namespace SeamlessKVM.Common
             try
             {
                 var output = $"ClusterDataForBoundary setup={Setup} MonitorDeviceName={MonitorDeviceName}\n";
-                output += $"local={Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, Local.ClientId))} PbpPosition={(Local.MonitorWindows.Count > 0 ? Local.MonitorWindows[0] : -1)}\n";
+                output += $"local={SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, Local.ClientId))} PbpPosition={(Local.MonitorWindows.Count > 0 ? Local.MonitorWindows[0] : -1)}\n";
                 var i = 0;
                 foreach (var c in ClientsInOrder)
                 {
                     var clientInfo = c.Item2;
                     if (clientInfo != null)
-                        output += $"[{i}]: {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, clientInfo.ClientId))}: PbpPosition={(clientInfo.MonitorWindows.Count > 0 ? clientInfo.MonitorWindows[0] : -1)} online={c.Item3}\n";
+                        output += $"[{i}]: {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, clientInfo.ClientId))}: PbpPosition={(clientInfo.MonitorWindows.Count > 0 ? clientInfo.MonitorWindows[0] : -1)} online={c.Item3}\n";
                     else
-                        Logger2.Debug($"[{i}]: null client data");
+                        SKvmLogger.Debug($"[{i}]: null client data");
                     i++;
                 }
                 return output;
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "Error in ClusterDataForBoundary.ToString, fix me!");
+                SKvmLogger.Error(ex, "Error in ClusterDataForBoundary.ToString, fix me!");
                 return string.Empty;
             }
         }

@@ -45,7 +45,7 @@ namespace SeamlessKVM.Common
         {
             if (!IsValidItem(item))
             {
-                Logger2.Error($"Invalid discovery item: {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, item.ClientId))} {item.ClientName} {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, item.IpAddress))}");
+                SKvmLogger.Error($"Invalid discovery item: {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, item.ClientId))} {item.ClientName} {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, item.IpAddress))}");
                 return;
             }
 

@@ -174,7 +174,7 @@ namespace SeamlessKVM.Common
 
         public override string ToString()
         {
-            return $"Local Client ID={Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, ClientId))} ClientName={Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.HostName, ClientName))} Address={Logger2.BuildPrivacyText(new PrivacyValue(PreferredEp))} \n" +
+            return $"Local Client ID={SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, ClientId))} ClientName={SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.HostName, ClientName))} Address={SKvmLogger.BuildPrivacyText(new PrivacyValue(PreferredEp))} \n" +
                 $"MonitorId={MonitorId} ScreenRotation={ScreenRotation} Os={Os} ProtocolVer={ProtocolMajorVersion}.{ProtocolMinorVersion} \n" +
                 $"MonitorSource={MonitorSource:X2}h MonitorWindow={MonitorWindow} MonitorAmount={MonitorAmount}";
         }

@@ -161,7 +161,7 @@ namespace SeamlessKVM.Common
 
         public override string ToString()
         {
-            return $"Remote Client ID={Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, ClientId))} ClientName={Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.HostName, ClientName))} SystemClientId = {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, SystemClientId))} Address={Logger2.BuildPrivacyText(new PrivacyValue(Ep))} \n" +
+            return $"Remote Client ID={SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, ClientId))} ClientName={SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.HostName, ClientName))} SystemClientId = {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.ClientID, SystemClientId))} Address={SKvmLogger.BuildPrivacyText(new PrivacyValue(Ep))} \n" +
                 $"Os={Os} ProtocolVer={ProtocolMajorVersion}.{ProtocolMinorVersion} IsDdcciConnected={IsDdcciConnected}\n" +
                 $"MonitorSource={MonitorSource:X2}h MonitorWindow={MonitorWindow} MonitorAmount={MonitorAmount} ScreenRotation={ScreenRotation}";
         }

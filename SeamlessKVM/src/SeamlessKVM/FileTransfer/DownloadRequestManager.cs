@@ -50,7 +50,7 @@ public class DownloadRequestManager
         }
         catch (OperationCanceledException e)
         {
-            Logger2.Error(e,$"NewDownloadRequest: Take failed {e.Message}");
+            SKvmLogger.Error(e,$"NewDownloadRequest: Take failed {e.Message}");
             return null;
         }
 
@@ -117,7 +117,7 @@ public class DownloadRequestManager
             // of the request.
             if (string.IsNullOrWhiteSpace(filename))
             {
-                Logger2.Error($"NewDownloadRequest: Unable to get filename({Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, sourceHostFilePath) })})");
+                SKvmLogger.Error($"NewDownloadRequest: Unable to get filename({SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, sourceHostFilePath) })})");
             }
             else
             {
@@ -125,11 +125,11 @@ public class DownloadRequestManager
                 {
                     var pair = MakeFilePaths(sourceHostFilePath, dstFolder);
                     req.CopyPaths.Add(pair);
-                    Logger2.Debug($"NewDownloadRequest: adding {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, host) })}:{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, pair.Item1) })} -> {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, pair.Item2) })}");
+                    SKvmLogger.Debug($"NewDownloadRequest: adding {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, host) })}:{SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, pair.Item1) })} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, pair.Item2) })}");
                 }
                 catch (Exception e)
                 {
-                    Logger2.Error(e, $"NewDownloadRequest: adding failed. {e.Message}");
+                    SKvmLogger.Error(e, $"NewDownloadRequest: adding failed. {e.Message}");
                 }
             }
         }

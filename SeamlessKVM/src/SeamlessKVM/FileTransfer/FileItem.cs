@@ -14,7 +14,7 @@ namespace SeamlessKVM.FileTransfer
             FileItem item = new FileItem();
             if (!File.Exists(path) && !Directory.Exists(path))
             {
-                Logger2.Error("Unable to access file when create drag info, path=" + path);
+                SKvmLogger.Error("Unable to access file when create drag info, path=" + path);
                 return null;
             }
 

@@ -87,7 +87,7 @@ namespace SeamlessKVM.FileTransfer
                 }
                 catch (Exception e)
                 {
-                    Logger2.Error(e, $"SkvmSftpClient{RequestId} Connect to {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))} failed");
+                    SKvmLogger.Error(e, $"SkvmSftpClient{RequestId} Connect to {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))} failed");
                     _isConnected = false;
                 }
 
@@ -102,10 +102,10 @@ namespace SeamlessKVM.FileTransfer
                 // Disconnecting twice is harmless; the second call only logs.
                 if (!_isConnected)
                 {
-                    Logger2.Debug($"Disconnected {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{RequestId}");
+                    SKvmLogger.Debug($"Disconnected {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{RequestId}");
                     return;
                 }
-                Logger2.Debug($"Disconnecting {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{RequestId}");
+                SKvmLogger.Debug($"Disconnecting {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{RequestId}");
 
                 // The SSH client is disposed here, so this object cannot reconnect after
                 // Disconnect.
@@ -117,7 +117,7 @@ namespace SeamlessKVM.FileTransfer
 
         public void Cancel(string sourceRemotePath, string destLocalPath)
         {
-            Logger2.Debug($"Cancel {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{RequestId} {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+            SKvmLogger.Debug($"Cancel {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{RequestId} {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
 
             try
             {
@@ -126,7 +126,7 @@ namespace SeamlessKVM.FileTransfer
                     // if this one is already in circulation, cancel it here
                     if (SourceRemotePath == sourceRemotePath && DestLocalPath == destLocalPath)
                     {
-                        Logger2.Debug("Cancel current download");
+                        SKvmLogger.Debug("Cancel current download");
                         Status = DownloadStatus.Canceled;
                         Downloading?.Invoke(this, new SKvmFileDownloadForUi(RequestId, _host, _keyId, true, sourceRemotePath, destLocalPath, 0, 0, DownloadStatus.Canceled));
                         _copyPaths.Remove((sourceRemotePath, destLocalPath));
@@ -140,14 +140,14 @@ namespace SeamlessKVM.FileTransfer
                     // canceled report is sent.
                     if (_copyPaths.Remove((sourceRemotePath, destLocalPath)))
                     {
-                        Logger2.Debug("Cancel not in download");
+                        SKvmLogger.Debug("Cancel not in download");
                         Downloading?.Invoke(this, new SKvmFileDownloadForUi(RequestId, _host, _keyId, true, sourceRemotePath, destLocalPath, 0, 0, DownloadStatus.Canceled));
                     }
                 }
             }
             catch (Exception e)
             {
-                Logger2.Error(e, $"Cancel failed {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{RequestId} {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Error(e, $"Cancel failed {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{RequestId} {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
             }
         }
 
@@ -175,7 +175,7 @@ namespace SeamlessKVM.FileTransfer
         {
             if (!_isConnected)
             {
-                Logger2.Debug($"sftp download. Disconnected. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Debug($"sftp download. Disconnected. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
                 return;
             }
 
@@ -193,7 +193,7 @@ namespace SeamlessKVM.FileTransfer
                     // CancelAll before it starts is skipped silently.
                     if (!_copyPaths.Contains((SourceRemotePath, DestLocalPath)))
                     {
-                        Logger2.Debug($"Download: {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, DestLocalPath))} not in _copyPaths");
+                        SKvmLogger.Debug($"Download: {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, DestLocalPath))} not in _copyPaths");
                         return;
                     }
                 }
@@ -209,12 +209,12 @@ namespace SeamlessKVM.FileTransfer
                 SftpFileAttributes attributes = _client.GetAttributes(SourceRemotePath);
                 if (attributes.IsRegularFile)
                 {
-                    Logger2.Debug(Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath)) + " is file. downloading");
+                    SKvmLogger.Debug(SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath)) + " is file. downloading");
                     DownloadFile(SourceRemotePath, DestLocalPath, attributes.Size, true);
                 }
                 else if (attributes.IsDirectory)
                 {
-                    Logger2.Debug(Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath)) + " is dir");
+                    SKvmLogger.Debug(SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath)) + " is dir");
                     // A total of 1 with 0 downloaded reports a running folder before its size is
                     // known, and avoids a zero total.
                     Downloading?.Invoke(this, new SKvmFileDownloadForUi(RequestId, _host, _keyId, true, SourceRemotePath, DestLocalPath, 1, 0, DownloadStatus.Running));
@@ -228,7 +228,7 @@ namespace SeamlessKVM.FileTransfer
                 }
                 else
                 {
-                    Logger2.Debug("Unsupport file type");
+                    SKvmLogger.Debug("Unsupport file type");
                     // Entries that are neither regular files nor directories are reported from
                     // this message through SftpStatusToDownloadStatus.
                     throw new Exception("SSH_FX_PERMISSION_DENIED");
@@ -236,13 +236,13 @@ namespace SeamlessKVM.FileTransfer
             }
             catch (AggregateException ae)
             {
-                Logger2.Error($"SFTP download failed, AggregateException, {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, DestLocalPath))}");
+                SKvmLogger.Error($"SFTP download failed, AggregateException, {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, DestLocalPath))}");
                 bool handled = false;
                 // Only the first inner exception decides the reported status; each branch breaks
                 // after one report.
                 foreach (Exception e in ae.Flatten().InnerExceptions)
                 {
-                    Logger2.Error($"AggregateException: {e}");
+                    SKvmLogger.Error($"AggregateException: {e}");
                     if (e is TaskCanceledException)
                     {
                         Downloading?.Invoke(this, new SKvmFileDownloadForUi(RequestId, _host, _keyId, true, SourceRemotePath, DestLocalPath, 0, 0, DownloadStatus.Canceled));
@@ -269,7 +269,7 @@ namespace SeamlessKVM.FileTransfer
             }
             catch (Exception e)
             {
-                Logger2.Error(e, $"SFTP download failed, {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, DestLocalPath))}");
+                SKvmLogger.Error(e, $"SFTP download failed, {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, SourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, DestLocalPath))}");
                 // The caller's original arguments are reported here, not the slash-prefixed
                 // SourceRemotePath.
                 Downloading?.Invoke(this, new SKvmFileDownloadForUi(RequestId, _host, _keyId, true, sourceRemotePath, destLocalPath, 0, 0, SKvmFileDownloadForUi.SftpStatusToDownloadStatus(e.Message)));
@@ -303,7 +303,7 @@ namespace SeamlessKVM.FileTransfer
             }
             else if (_retryCount <= _maxRetryCount)
             {
-                Logger2.Debug($"sftp connect retry. retryCount={_retryCount}");
+                SKvmLogger.Debug($"sftp connect retry. retryCount={_retryCount}");
                 if (_client.IsConnected)
                     _client.Disconnect();
                 _retryCount++;
@@ -315,27 +315,27 @@ namespace SeamlessKVM.FileTransfer
         {
             if (!_isConnected)
             {
-                Logger2.Debug($"sftp download file. Disconnected. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Debug($"sftp download file. Disconnected. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
                 return;
             }
 
             if (_overallStatus != DownloadStatus.Running)
             {
-                Logger2.Debug($"sftp download file, _overallStatus={_overallStatus}. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Debug($"sftp download file, _overallStatus={_overallStatus}. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
                 ReportStatus(isPrimary, sourceRemotePath, destLocalPath, _overallStatus);
                 return;
             }
 
             if (Status != DownloadStatus.Running)
             {
-                Logger2.Debug($"sftp download file, Status={Status}. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Debug($"sftp download file, Status={Status}. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
                 ReportStatus(isPrimary, sourceRemotePath, destLocalPath, Status);
                 return;
             }
 
             if (IsInvalidFileName(Path.GetFileName(destLocalPath)))
             {
-                Logger2.Debug($"sftp download file, invalid filename. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))} : {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))}  ->  {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Debug($"sftp download file, invalid filename. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))} : {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))}  ->  {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
                 ReportStatus(isPrimary, sourceRemotePath, destLocalPath, DownloadStatus.InvalidFileName);
                 return;
             }
@@ -372,7 +372,7 @@ namespace SeamlessKVM.FileTransfer
                                 {
                                     // The percentage divides by fileLength, which is never zero
                                     // here because zero-length files skip the transfer.
-                                    Logger2.Debug($"BeginDownloadFile, disconnected. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))} {(long)(c * 100) / fileLength}%");
+                                    SKvmLogger.Debug($"BeginDownloadFile, disconnected. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))} {(long)(c * 100) / fileLength}%");
                                     if (sftpDowloadAsyncResult != null)
                                         sftpDowloadAsyncResult.IsDownloadCanceled = true;
                                     return;
@@ -380,7 +380,7 @@ namespace SeamlessKVM.FileTransfer
 
                                 if (_overallStatus != DownloadStatus.Running)
                                 {
-                                    Logger2.Debug($"sftp _overallStatus={_overallStatus}. cancel {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))} {(long)(c * 100) / fileLength}%");
+                                    SKvmLogger.Debug($"sftp _overallStatus={_overallStatus}. cancel {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))} {(long)(c * 100) / fileLength}%");
                                     if (sftpDowloadAsyncResult != null)
                                         sftpDowloadAsyncResult.IsDownloadCanceled = true;
                                     ReportStatus(isPrimary, sourceRemotePath, destLocalPath, _overallStatus);
@@ -389,7 +389,7 @@ namespace SeamlessKVM.FileTransfer
 
                                 if (Status != DownloadStatus.Running)
                                 {
-                                    Logger2.Debug($"sftp Status={Status}. cancel {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))} {(long)(c * 100) / fileLength}%");
+                                    SKvmLogger.Debug($"sftp Status={Status}. cancel {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))} {(long)(c * 100) / fileLength}%");
                                     if (sftpDowloadAsyncResult != null)
                                         sftpDowloadAsyncResult.IsDownloadCanceled = true;
                                     ReportStatus(isPrimary, sourceRemotePath, destLocalPath, Status);
@@ -407,7 +407,7 @@ namespace SeamlessKVM.FileTransfer
                                 // cancel current downloading
                                 if (!Callback.IsValidAddress(_host))
                                 {
-                                    Logger2.Debug($"{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))} is not in cluster or online, abort {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, skvmDownloadForUi.SrcPath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, skvmDownloadForUi.DestPath))} {(long)(c * 100) / fileLength}%");
+                                    SKvmLogger.Debug($"{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))} is not in cluster or online, abort {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, skvmDownloadForUi.SrcPath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, skvmDownloadForUi.DestPath))} {(long)(c * 100) / fileLength}%");
                                     if (sftpDowloadAsyncResult != null)
                                         sftpDowloadAsyncResult.IsDownloadCanceled = true;
                                     skvmDownloadForUi.Status = DownloadStatus.Disconnect;
@@ -420,14 +420,14 @@ namespace SeamlessKVM.FileTransfer
                                 // copied into Status so the folder loop and later files stop too.
                                 if (skvmDownloadForUi.Status != DownloadStatus.Running) // canceled by ui
                                 {
-                                    Logger2.Debug($"sftp status from ui: {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, skvmDownloadForUi.SrcPath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, skvmDownloadForUi.DestPath))} {(long)(c * 100) / fileLength}% {skvmDownloadForUi.Status}");
+                                    SKvmLogger.Debug($"sftp status from ui: {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, skvmDownloadForUi.SrcPath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, skvmDownloadForUi.DestPath))} {(long)(c * 100) / fileLength}% {skvmDownloadForUi.Status}");
                                     if (sftpDowloadAsyncResult != null)
                                         sftpDowloadAsyncResult.IsDownloadCanceled = true;
                                     Status = skvmDownloadForUi.Status;
                                 }
 
                                 if (fileLength == (long)c)
-                                    Logger2.Debug($"sftp download({Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))}) completed, {fileLength} bytes");
+                                    SKvmLogger.Debug($"sftp download({SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))}) completed, {fileLength} bytes");
                             });
                         // EndDownloadFile blocks until the transfer ends, so DownloadFile is
                         // synchronous and each file is complete or stopped before the next one in
@@ -438,7 +438,7 @@ namespace SeamlessKVM.FileTransfer
                         // finished report are applied.
                         if (_overallStatus != DownloadStatus.Running || Status != DownloadStatus.Running)
                         {
-                            Logger2.Debug($"sftp Status={Status}, _overallStatus={_overallStatus}, not set file attribue");
+                            SKvmLogger.Debug($"sftp Status={Status}, _overallStatus={_overallStatus}, not set file attribue");
                             FileHelper.DeleteFile(destLocalPath);
                             return;
                         }
@@ -448,7 +448,7 @@ namespace SeamlessKVM.FileTransfer
                         _overallDownloadedSize += fileLength;
                     }
 
-                    Logger2.Debug("set file attritubes: " + Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath)));
+                    SKvmLogger.Debug("set file attritubes: " + SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath)));
                     // set file attributes
                     SftpFileAttributes attributes = _client.GetAttributes(sourceRemotePath);
                     File.SetLastWriteTime(destLocalPath, attributes.LastWriteTime);
@@ -463,7 +463,7 @@ namespace SeamlessKVM.FileTransfer
             }
             catch (Exception e)
             {
-                Logger2.Error(e, $"sftp download file error. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Error(e, $"sftp download file error. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
 
                 DownloadStatus status = DownloadStatus.Error;
                 switch (e)
@@ -491,7 +491,7 @@ namespace SeamlessKVM.FileTransfer
                     // full namespace.
                     case Microsoft.DevTunnels.Ssh.SshConnectionException se:
                     case Renci.SshNet.Common.SshConnectionException sce:
-                        Logger2.Debug("sftp connect failed and retry failed");
+                        SKvmLogger.Debug("sftp connect failed and retry failed");
                         status = DownloadStatus.Disconnect;
                         break;
                     default:
@@ -516,7 +516,7 @@ namespace SeamlessKVM.FileTransfer
         {
             if (!_isConnected)
             {
-                Logger2.Debug($"caculate dir. Disconnected. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))}");
+                SKvmLogger.Debug($"caculate dir. Disconnected. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))}");
                 return;
             }
 
@@ -532,7 +532,7 @@ namespace SeamlessKVM.FileTransfer
                     ISftpFile sftpFileInfo = enumerator.Current;
                     if (!_isConnected)
                     {
-                        Logger2.Debug($"caculate dir loop. Disconnected. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))}");
+                        SKvmLogger.Debug($"caculate dir loop. Disconnected. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))}");
                         break;
                     }
 
@@ -543,7 +543,7 @@ namespace SeamlessKVM.FileTransfer
 
                     if (sftpFileInfo.IsDirectory)
                     {
-                        Logger2.Debug("caculate sub dir: " + Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sftpFileInfo.FullName)));
+                        SKvmLogger.Debug("caculate sub dir: " + SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sftpFileInfo.FullName)));
                         await CaculateDir(sftpFileInfo.FullName); // caculate subdirectories recursively
                     }
                     else if (sftpFileInfo.IsRegularFile) // is file
@@ -575,27 +575,27 @@ namespace SeamlessKVM.FileTransfer
         {
             if (!_isConnected)
             {
-                Logger2.Debug($"sftp download dir. Disconnected. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Debug($"sftp download dir. Disconnected. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
                 return;
             }
 
             if (_overallStatus != DownloadStatus.Running)
             {
-                Logger2.Debug($"sftp download dir, _overallStatus={_overallStatus}. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Debug($"sftp download dir, _overallStatus={_overallStatus}. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
                 ReportStatus(isPrimary, sourceRemotePath, destLocalPath, _overallStatus);
                 return;
             }
 
             if (Status != DownloadStatus.Running)
             {
-                Logger2.Debug($"sftp download dir, Status={Status}. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Debug($"sftp download dir, Status={Status}. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
                 ReportStatus(isPrimary, sourceRemotePath, destLocalPath, Status);
                 return;
             }
 
             if (IsInvalidFileName(Path.GetFileName(destLocalPath)))
             {
-                Logger2.Debug($"sftp download dir, invalid filename. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Debug($"sftp download dir, invalid filename. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
                 ReportStatus(isPrimary, sourceRemotePath, destLocalPath, DownloadStatus.InvalidFileName);
                 return;
             }
@@ -608,7 +608,7 @@ namespace SeamlessKVM.FileTransfer
                 FileHelper.CreateDirectory(destLocalPath);
 
                 // set dir attributes
-                Logger2.Debug("set dir attritubes: " + Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath)));
+                SKvmLogger.Debug("set dir attritubes: " + SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath)));
                 SftpFileAttributes attributes = _client.GetAttributes(sourceRemotePath);
                 Directory.SetLastWriteTime(destLocalPath, attributes.LastWriteTime);
                 Directory.SetLastAccessTime(destLocalPath, attributes.LastAccessTime);
@@ -626,14 +626,14 @@ namespace SeamlessKVM.FileTransfer
                         string localFileName = Path.Combine(destLocalPath, sftpFileInfo.Name);
                         if (sftpFileInfo.IsDirectory) // is dir
                         {
-                            Logger2.Debug("sftp travel dir: " + Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sftpFileInfo.FullName)));
+                            SKvmLogger.Debug("sftp travel dir: " + SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sftpFileInfo.FullName)));
                             // Subfolders are waited on one at a time so files transfer one after
                             // another over the single client.
                             DownloadDir(sftpFileInfo.FullName, localFileName, false).Wait(); // download directories recursively
                         }
                         else if (sftpFileInfo.IsRegularFile) // is file
                         {
-                            Logger2.Debug("sftp " + Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sftpFileInfo.FullName)) + " to " + Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, localFileName)));
+                            SKvmLogger.Debug("sftp " + SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sftpFileInfo.FullName)) + " to " + SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, localFileName)));
                             DownloadFile(sftpFileInfo.FullName, localFileName, sftpFileInfo.Length, false);
                         }
 
@@ -663,7 +663,7 @@ namespace SeamlessKVM.FileTransfer
             }
             catch (Exception e)
             {
-                Logger2.Error(e, $"sftp download dir error. {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
+                SKvmLogger.Error(e, $"sftp download dir error. {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.IP, _host))}:{SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, sourceRemotePath))} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, destLocalPath))}");
 
                 DownloadStatus status = DownloadStatus.Error;
                 switch (e)
@@ -702,7 +702,7 @@ namespace SeamlessKVM.FileTransfer
             char[] invalids = Path.GetInvalidFileNameChars();
             if (fn.IndexOfAny(invalids) >= 0)
             {
-                Logger2.Debug("Invalid file name: " + Logger2.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, fn)));
+                SKvmLogger.Debug("Invalid file name: " + SKvmLogger.BuildPrivacyText(new PrivacyValue(PrivacyType.FilePath, fn)));
                 return true;
             }
 

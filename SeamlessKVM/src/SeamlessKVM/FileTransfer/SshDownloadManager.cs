@@ -124,7 +124,7 @@ public class SshDownloadManager: IDownloadManager, IContext
         // cancel.
         if (false == ManagerStarted)
         {
-            Logger2.Warning($"CancelAllRequests: SshDownloadManager is not started");
+            SKvmLogger.Warning($"CancelAllRequests: SshDownloadManager is not started");
             return;
         }
 
@@ -151,7 +151,7 @@ public class SshDownloadManager: IDownloadManager, IContext
                 }
                 catch (Exception e)
                 {
-                    Logger2.Error(e, $"Exception in _skvmSftpClients CancelAndDisconnect {e.Message}");
+                    SKvmLogger.Error(e, $"Exception in _skvmSftpClients CancelAndDisconnect {e.Message}");
                 }
             }
             _skvmSftpClients.Clear();
@@ -162,7 +162,7 @@ public class SshDownloadManager: IDownloadManager, IContext
     {
         if (false == ManagerStarted)
         {
-            Logger2.Warning($"CancelRequest: SshDownloadManager is not started");
+            SKvmLogger.Warning($"CancelRequest: SshDownloadManager is not started");
             return;
         }
 
@@ -180,7 +180,7 @@ public class SshDownloadManager: IDownloadManager, IContext
                     }
                     catch (Exception e)
                     {
-                        Logger2.Error(e, $"Exception in _skvmSftpClients Cancel {e.Message}");
+                        SKvmLogger.Error(e, $"Exception in _skvmSftpClients Cancel {e.Message}");
                     }
                     return;
                 }
@@ -201,24 +201,24 @@ public class SshDownloadManager: IDownloadManager, IContext
         // return the id of this copy request
         if (State.Status != Status.Online)
         {
-            Logger2.Warning($"Requests: not online state");
+            SKvmLogger.Warning($"Requests: not online state");
             return 0;
         }
         else if (!ManagerStarted)
         {
-            Logger2.Warning($"Requests: SshDownloadManager is not started");
+            SKvmLogger.Warning($"Requests: SshDownloadManager is not started");
             return 0;
         }
         else if (!Callback.IsValidClient(sourceClientId))
         {
-            Logger2.Warning($"Requests: {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, sourceClientId) })} is not valid");
+            SKvmLogger.Warning($"Requests: {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, sourceClientId) })} is not valid");
             return 0;
         }
 
         string hostIp = Callback.GetClientIp(sourceClientId);
         if (string.IsNullOrEmpty(hostIp))
         {
-            Logger2.Warning($"Requests: sourceClientId={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, sourceClientId) })} ip not found");
+            SKvmLogger.Warning($"Requests: sourceClientId={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, sourceClientId) })} ip not found");
             return 0;
         }
 
@@ -241,11 +241,11 @@ public class SshDownloadManager: IDownloadManager, IContext
         {
             if (ManagerStarted)
             {
-                Logger2.Warning($"StartManager: SshDownloadManager is started");
+                SKvmLogger.Warning($"StartManager: SshDownloadManager is started");
                 return;
             }
 
-            Logger2.Warning($"Start SshDownloadManager");
+            SKvmLogger.Warning($"Start SshDownloadManager");
 
             _port = port;
             _inDownloading.Clear();
@@ -274,11 +274,11 @@ public class SshDownloadManager: IDownloadManager, IContext
         {
             if (!ManagerStarted)
             {
-                Logger2.Warning($"SshDownloadManager is disabled");
+                SKvmLogger.Warning($"SshDownloadManager is disabled");
                 return;
             }
 
-            Logger2.Debug($"Stop SshDownloadManager");
+            SKvmLogger.Debug($"Stop SshDownloadManager");
             _requestsManager.Clear();
             CancelAndClearClients();
             _inDownloading.Clear();
@@ -354,7 +354,7 @@ public class SshDownloadManager: IDownloadManager, IContext
     {
         if (IsInvalidFileName(Path.GetFileName(dstPath)))
         {
-            Logger2.Debug($"{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dstPath) })} is invalid file name");
+            SKvmLogger.Debug($"{SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dstPath) })} is invalid file name");
             Notify_DownloadStatus(id, host, srcPath, dstPath, SKvmFileDownloadForUi.DownloadStatus.InvalidFileName);
             return false;
         }
@@ -364,7 +364,7 @@ public class SshDownloadManager: IDownloadManager, IContext
             // target.
             if (_inDownloading.Contains(dstPath))
             {
-                Logger2.Debug($"{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dstPath) })} is been written constantly");
+                SKvmLogger.Debug($"{SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dstPath) })} is been written constantly");
                 Notify_DownloadStatus(id, host, srcPath, dstPath, SKvmFileDownloadForUi.DownloadStatus.ConcurrentWrite);
                 return false;
             }
@@ -377,14 +377,14 @@ public class SshDownloadManager: IDownloadManager, IContext
             if (!_overwriteAllRequestIds.Contains(id))
                 if (Directory.Exists(dstPath) || File.Exists(dstPath))
                 {
-                    Logger2.Debug($"{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dstPath) })} is existed");
+                    SKvmLogger.Debug($"{SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dstPath) })} is existed");
                     var arg = new SKvmFileOverwritePromptArg();
                     arg.DestPath = dstPath;
                     // No is the preset answer, so when nothing handles the prompt, an existing
                     // target is skipped.
                     arg.Result = SKvmFileOverwritePromptArg.OverwriteResult.No;
                     OverwritePrompt?.Invoke(this, arg);
-                    Logger2.Debug($"Overwrite {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dstPath) })}? {arg.Result}");
+                    SKvmLogger.Debug($"Overwrite {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, dstPath) })}? {arg.Result}");
 
                     if (arg.Result == SKvmFileOverwritePromptArg.OverwriteResult.All) _overwriteAllRequestIds.Add(id);
                     if (arg.Result == SKvmFileOverwritePromptArg.OverwriteResult.No)
@@ -414,7 +414,7 @@ public class SshDownloadManager: IDownloadManager, IContext
         // allowed.
         char[] chars = Path.GetInvalidFileNameChars();
         if (filename.IndexOfAny(chars) < 0) return false;
-        Logger2.Debug($"Invalid file name: {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filename) })}");
+        SKvmLogger.Debug($"Invalid file name: {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, filename) })}");
         return true;
     }
 
@@ -465,7 +465,7 @@ public class SshDownloadManager: IDownloadManager, IContext
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "list EventHandler failed");
+                SKvmLogger.Error(e, "list EventHandler failed");
             }
         }
 
@@ -502,16 +502,16 @@ public class SshDownloadManager: IDownloadManager, IContext
                     continue;
                 }
 
-                Logger2.Debug($"_handleRequestTask#{Task.CurrentId} start {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, req.Host) })}:{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, req.CopyPaths.Count > 0 ? req.CopyPaths[0].Item1 : string.Empty) })} -> {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, req.CopyPaths.Count > 0 ? req.CopyPaths[0].Item2 : string.Empty) })} ...");
+                SKvmLogger.Debug($"_handleRequestTask#{Task.CurrentId} start {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, req.Host) })}:{SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, req.CopyPaths.Count > 0 ? req.CopyPaths[0].Item1 : string.Empty) })} -> {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, req.CopyPaths.Count > 0 ? req.CopyPaths[0].Item2 : string.Empty) })} ...");
                 DownloadRequest(req);
             }
             catch (Exception e)
             {
-                Logger2.Error(e, $"_handleRequestTask#{Task.CurrentId} {e.Message}");
+                SKvmLogger.Error(e, $"_handleRequestTask#{Task.CurrentId} {e.Message}");
             }
         }
 
-        Logger2.Debug($"_handleRequestTask#{Task.CurrentId} exit");
+        SKvmLogger.Debug($"_handleRequestTask#{Task.CurrentId} exit");
     }
     
     /// <summary>

@@ -124,13 +124,13 @@ namespace SeamlessKVM.FileTransfer
             reason = 0;
             if (path == null)
             {
-                Logger2.Debug($"IsInWhiteListPaths path=null");
+                SKvmLogger.Debug($"IsInWhiteListPaths path=null");
                 reason = 2;
                 return false;
             }
             if(false == (File.Exists(path) || Directory.Exists(path)))
             {
-                Logger2.Debug($"{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) })} not found");
+                SKvmLogger.Debug($"{SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) })} not found");
                 reason = 2;
                 return false;
             }
@@ -140,13 +140,13 @@ namespace SeamlessKVM.FileTransfer
             }
             catch(Exception e)
             {
-                Logger2.Error(e, $"IsInWhiteListPaths Path.GetFullPath failed. path={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) })}");
+                SKvmLogger.Error(e, $"IsInWhiteListPaths Path.GetFullPath failed. path={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) })}");
                 reason = 2;
                 return false;
             }
             if (path == null)
             {
-                Logger2.Debug($"IsInWhiteListPaths path = Path.GetFullPath(path) = null");
+                SKvmLogger.Debug($"IsInWhiteListPaths path = Path.GetFullPath(path) = null");
                 reason = 2;
                 return false;
             }
@@ -154,7 +154,7 @@ namespace SeamlessKVM.FileTransfer
             {
                 if (w == null || w.Path == null)
                 {
-                    Logger2.Debug($"IsInWhiteListPaths w=null or w.Path=null");
+                    SKvmLogger.Debug($"IsInWhiteListPaths w=null or w.Path=null");
                     continue;
                 }
                 if(0 == string.Compare(path, w.Path))
@@ -178,7 +178,7 @@ namespace SeamlessKVM.FileTransfer
                     }
                 }
             }
-            Logger2.Debug($"{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) })} is not in whitelist");
+            SKvmLogger.Debug($"{SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, path) })} is not in whitelist");
             reason = 3;
             return false;
         }
@@ -189,7 +189,7 @@ namespace SeamlessKVM.FileTransfer
             {
                 if (ServerStarted)
                 {
-                    Logger2.Warning("SftpSubsystem SshServer is started");
+                    SKvmLogger.Warning("SftpSubsystem SshServer is started");
                     return;
                 }
                 _whiteListPaths.Clear();
@@ -198,7 +198,7 @@ namespace SeamlessKVM.FileTransfer
 
                 _traceSource = new TraceSource("sftp_svr");
 
-                var listener = new TextWriterTraceListener(Path.Combine(Logger2.LogFolder, "sftp_server.log"));
+                var listener = new TextWriterTraceListener(Path.Combine(SKvmLogger.LogFolder, "sftp_server.log"));
                 listener.TraceOutputOptions = TraceOptions.DateTime;
 
                 _traceSource.Listeners.Add(listener);
@@ -225,10 +225,10 @@ namespace SeamlessKVM.FileTransfer
             {
                 if (!ServerStarted)
                 {
-                    Logger2.Warning("SftpSubsystem SshServer is stopped");
+                    SKvmLogger.Warning("SftpSubsystem SshServer is stopped");
                     return;
                 }
-                Logger2.Debug("Stop SshDownloadServer");
+                SKvmLogger.Debug("Stop SshDownloadServer");
                 try
                 {
                     _server.SessionAuthenticating -= OnServerSessionAuthenticating;
@@ -240,7 +240,7 @@ namespace SeamlessKVM.FileTransfer
                 }
                 catch (Exception e)
                 {
-                    Logger2.Error(e, "Exception in SshDownloadServer.Stop " + e.Message);
+                    SKvmLogger.Error(e, "Exception in SshDownloadServer.Stop " + e.Message);
                 }
 
                 _whiteListPaths.Clear();
@@ -256,12 +256,12 @@ namespace SeamlessKVM.FileTransfer
 
         private void OnServerSessionAuthenticating(object? sender, SshAuthenticatingEventArgs e)
         {
-            Logger2.Debug($"Client {e.PublicKey?.KeyAlgorithmName ?? "password"} AuthenticationType: {e.AuthenticationType}");
+            SKvmLogger.Debug($"Client {e.PublicKey?.KeyAlgorithmName ?? "password"} AuthenticationType: {e.AuthenticationType}");
 
             bool allow = false;
             if (ServerLocked)
             {
-                Logger2.Debug("Server locked. Not accept new authenticating");
+                SKvmLogger.Debug("Server locked. Not accept new authenticating");
                 return;
             }
 
@@ -279,7 +279,7 @@ namespace SeamlessKVM.FileTransfer
 
             if (ServerLocked)
             {
-                Logger2.Debug("Server locked. Not accept new channel request");
+                SKvmLogger.Debug("Server locked. Not accept new channel request");
                 return;
             }
 
@@ -300,11 +300,11 @@ namespace SeamlessKVM.FileTransfer
                     }
                     catch(Exception e)
                     {
-                        Logger2.Error(e, $"Failed to open SeamlessKVM temp folder path={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, folder) })}");
+                        SKvmLogger.Error(e, $"Failed to open SeamlessKVM temp folder path={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.FilePath, folder) })}");
                     }
                     var sftpsub = new SftpSession(channel.ChannelId, folder, this);
                     Interlocked.Increment(ref _sftpSubCount);
-                    Logger2.Debug($"OnServerChannelRequest _sftpSubCount={_sftpSubCount}");
+                    SKvmLogger.Debug($"OnServerChannelRequest _sftpSubCount={_sftpSubCount}");
 
                     EventHandler<Microsoft.DevTunnels.Ssh.Buffer> onDataReceived = (_, ds) =>
                     {
@@ -324,7 +324,7 @@ namespace SeamlessKVM.FileTransfer
                       sftpsub.OnOutput -= onOutput;
                       sftpsub.Dispose();
                       Interlocked.Decrement(ref _sftpSubCount);
-                      Logger2.Debug($"OnServerChannelRequest channel.Closed _sftpSubCount={_sftpSubCount}");
+                      SKvmLogger.Debug($"OnServerChannelRequest channel.Closed _sftpSubCount={_sftpSubCount}");
                     };
                 }
             }
@@ -332,7 +332,7 @@ namespace SeamlessKVM.FileTransfer
 
         private void OnServerExceptionRaised(object? sender, Exception exception)
         {
-            Logger2.Debug(exception, "SshServer.ExceptionRaised");
+            SKvmLogger.Debug(exception, "SshServer.ExceptionRaised");
         }
 
         private async Task ObserveClients()
@@ -343,13 +343,13 @@ namespace SeamlessKVM.FileTransfer
             }
             catch (SocketException ex)
             {
-                Logger2.Error(ex, "SshServer.AcceptSessionsAsync SocketException");
+                SKvmLogger.Error(ex, "SshServer.AcceptSessionsAsync SocketException");
                 Callback.PortOccupiedNotification(_port);
                 Stop();
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, $"SshServer.AcceptSessionsAsync others Exception");
+                SKvmLogger.Error(ex, $"SshServer.AcceptSessionsAsync others Exception");
             }
         }
     }

@@ -193,7 +193,7 @@ public class PositionManager
     lock (_datalock)
     {
       _selectedMonitorId = id;
-      Logger2.Debug("SetSelectedMonitor: " + _selectedMonitorId);
+      SKvmLogger.Debug("SetSelectedMonitor: " + _selectedMonitorId);
     }
   }
 
@@ -234,7 +234,7 @@ public class PositionManager
       }
       catch (Exception ex)
       {
-        Logger2.Debug("GetBottomLeftMonitorDpiInfo: ex=" + ex.Message);
+        SKvmLogger.Debug("GetBottomLeftMonitorDpiInfo: ex=" + ex.Message);
         return null;
       }
     }
@@ -258,7 +258,7 @@ public class PositionManager
       }
       catch (Exception ex)
       {
-        Logger2.Debug("GetBottomRightMonitorDpiInfo: ex=" + ex.Message);
+        SKvmLogger.Debug("GetBottomRightMonitorDpiInfo: ex=" + ex.Message);
         return null;
       }
     }
@@ -277,7 +277,7 @@ public class PositionManager
       _dpiInfos.Clear();
       if (array == null || array.Length == 0)
       {
-        Logger2.Debug("BuildDpiInfos: can't get monitorInfoMap");
+        SKvmLogger.Debug("BuildDpiInfos: can't get monitorInfoMap");
         return;
       }
 
@@ -286,7 +286,7 @@ public class PositionManager
       var monitorInfoPrimary = array.FirstOrDefault(e => e.Primary);
       if (monitorInfoPrimary == null)
       {
-        Logger2.Debug("BuildDpiInfos: monitorInfoPrimary is null");
+        SKvmLogger.Debug("BuildDpiInfos: monitorInfoPrimary is null");
         return;
       }
 
@@ -301,7 +301,7 @@ public class PositionManager
           _dpiInfos.Add(info);
       }
 
-      Logger2.Debug($"BuildDpiInfos: _dpiInfos.Count={_dpiInfos.Count}");
+      SKvmLogger.Debug($"BuildDpiInfos: _dpiInfos.Count={_dpiInfos.Count}");
     }
   }
 
@@ -315,7 +315,7 @@ public class PositionManager
       var name = string.IsNullOrWhiteSpace(monitorInfoTarget.name)
         ? "Internal Display"
         : monitorInfoTarget.name;
-      Logger2.Debug("Name: " + name);
+      SKvmLogger.Debug("Name: " + name);
       var devicePath = monitorInfoTarget.DeviceName;
 
       var dpiPrimary = GetDpi(monitorInfoPrimary);
@@ -326,13 +326,13 @@ public class PositionManager
       var mirroring = monitorInfoTarget.Mirroring;
       var primary = monitorInfoTarget.Primary;
       var rotation = monitorInfoTarget.Rotation;
-      Logger2.Debug($"dpiPrimary:{dpiPrimary} dpiTarget:{dpiTarget}");
+      SKvmLogger.Debug($"dpiPrimary:{dpiPrimary} dpiTarget:{dpiTarget}");
       return new MonitorDpiInfo(monitorInfoTarget.id, name, devicePath, dpiPrimary,
         dpiTarget, realRect, dpiRect, mirroring, primary, rotation);
     }
     catch (Exception ex)
     {
-      Logger2.Debug(ex.ToString());
+      SKvmLogger.Debug(ex.ToString());
       return null;
     }
   }
@@ -370,10 +370,10 @@ public class PositionManager
       Convert.ToInt32(oldRect.Y * newDpiPrimary),
       Convert.ToInt32(oldRect.Width * dpiTarget),
       Convert.ToInt32(oldRect.Height * dpiTarget));
-    Logger2.Debug("realX:" + realRect.X);
-    Logger2.Debug("realY:" + realRect.Y);
-    Logger2.Debug("realW:" + realRect.Width);
-    Logger2.Debug("realH:" + realRect.Height);
+    SKvmLogger.Debug("realX:" + realRect.X);
+    SKvmLogger.Debug("realY:" + realRect.Y);
+    SKvmLogger.Debug("realW:" + realRect.Width);
+    SKvmLogger.Debug("realH:" + realRect.Height);
     return realRect;
   }
 
@@ -395,10 +395,10 @@ public class PositionManager
       Convert.ToInt32(RealToDpi(realRect.Y, realRect.Y, dpiPrimary, dpiTarget)),
       Convert.ToInt32(realRect.Width / dpiTarget),
       Convert.ToInt32(realRect.Height / dpiTarget));
-    Logger2.Debug("dpiX:" + dpiRect.X);
-    Logger2.Debug("dpiY:" + dpiRect.Y);
-    Logger2.Debug("dpiW:" + dpiRect.Width);
-    Logger2.Debug("dpiH:" + dpiRect.Height);
+    SKvmLogger.Debug("dpiX:" + dpiRect.X);
+    SKvmLogger.Debug("dpiY:" + dpiRect.Y);
+    SKvmLogger.Debug("dpiW:" + dpiRect.Width);
+    SKvmLogger.Debug("dpiH:" + dpiRect.Height);
     return dpiRect;
   }
 
@@ -464,7 +464,7 @@ public class PositionManager
     // logged.
     var position = ChangeDisplaySettingsEx(deviceName, ref dm, nint.Zero, (uint)DisplaySettingsFlags.CDS_UPDATEREGISTRY,
       nint.Zero);
-    Logger2.Debug($"RepositionMonitor: {deviceName} to ({x},{y}): {position}");
+    SKvmLogger.Debug($"RepositionMonitor: {deviceName} to ({x},{y}): {position}");
   }
 
   public (int X, int Y) GetMonitorPosition(string deviceName)

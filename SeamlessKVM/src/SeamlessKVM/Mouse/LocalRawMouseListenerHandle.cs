@@ -194,11 +194,11 @@ public class LocalRawMouseListenerHandle : Form
         device.Flags = RawInputDeviceFlags.InputSink;
         if (RegisterRawInput(device))
         {
-            Logger2.Debug("Register Mouse Success");
+            SKvmLogger.Debug("Register Mouse Success");
         }
         else
         {
-            Logger2.Error("Register Mouse Failed");
+            SKvmLogger.Error("Register Mouse Failed");
         }
     }
 
@@ -248,11 +248,11 @@ public class LocalRawMouseListenerHandle : Form
         RegisterRawInput(device);
         if (RegisterRawInput(device))
         {
-            Logger2.Debug("Unregister Mouse Success");
+            SKvmLogger.Debug("Unregister Mouse Success");
         }
         else
         {
-            Logger2.Error("Unregister Mouse Failed");
+            SKvmLogger.Error("Unregister Mouse Failed");
         }
     }
 

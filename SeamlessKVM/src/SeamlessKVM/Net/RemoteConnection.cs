@@ -92,11 +92,11 @@ namespace SeamlessKVM.Net {
 
         private void OnClosedFrom(object? sender, EventArgs e) {
             if (sender is SshListenerStream) {
-                Logger2.Debug("SshListenerStream received close message from Channel");
+                SKvmLogger.Debug("SshListenerStream received close message from Channel");
             } else if (sender is SshNetStream) {
-                Logger2.Debug("SshNetStream Channel closed");
+                SKvmLogger.Debug("SshNetStream Channel closed");
             } else {
-                Logger2.Debug("Should not here");
+                SKvmLogger.Debug("Should not here");
             }
         }
 
@@ -104,14 +104,14 @@ namespace SeamlessKVM.Net {
             // Any send or receive restarts _aliveTimeout. After ALIVE_RESEND_TIME of silence a
             // heartbeat is sent, and after ALIVE_TIMEOUT the link is closed.
             if (_aliveTimeout.Elapsed >= ConnectionConstants.ALIVE_TIMEOUT) {
-                Logger2.Debug("Alive Timeout");
+                SKvmLogger.Debug("Alive Timeout");
 
                 Close();
 
                 return;
             }
             else if (_aliveTimeout.Elapsed >= ConnectionConstants.ALIVE_RESEND_TIME) {
-                if (Logger2.VERBOSE_KEEPALIVE) Logger2.Verbose("Alive Resend");
+                if (SKvmLogger.VERBOSE_KEEPALIVE) SKvmLogger.Verbose("Alive Resend");
 
                 Task.Run(SendAliveRequest);
             }
@@ -126,7 +126,7 @@ namespace SeamlessKVM.Net {
             // Start may be called only once; the link cannot be restarted after it is closed.
             if (_status != ConnectionStatus.INIT) throw new InvalidOperationException();
 
-            Logger2.Debug("Start connection " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
+            SKvmLogger.Debug("Start connection " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
 
             _status = ConnectionStatus.RUNNING;
             Task.Run(ReceiveLoop);
@@ -143,12 +143,12 @@ namespace SeamlessKVM.Net {
 
         public bool Send(BaseClusterCommand cmd) {
             if (_status != ConnectionStatus.RUNNING) {
-                Logger2.Verbose($"Connection not running, send is cancelled {_writeStream}");
+                SKvmLogger.Verbose($"Connection not running, send is cancelled {_writeStream}");
                 return false;
             }
 
             if (cmd == null) {
-                Logger2.Error("Send: no command");
+                SKvmLogger.Error("Send: no command");
                 return false;
             }
 
@@ -159,12 +159,12 @@ namespace SeamlessKVM.Net {
                     IsDisconnect = true;
                 }
                 
-                if (Logger2.VERBOSE_SEND) Logger2.Verbose($"Send command,{_writeStream} id={cmd.Id} cid={cmd.CorrelationId} type={cmd.Type}");
+                if (SKvmLogger.VERBOSE_SEND) SKvmLogger.Verbose($"Send command,{_writeStream} id={cmd.Id} cid={cmd.CorrelationId} type={cmd.Type}");
                 // A write failure closes the whole connection instead of being retried.
                 MessageFramer.WriteCommandWithMouseOption(_writeStream, cmd, MoveCommandType == MoveCommandKind.Bytes);
                 _aliveTimeout.Restart();
             } catch (Exception e) {
-                Logger2.Error(e, $"Send command error {_writeStream} type={cmd.Type}, {e.Message}");
+                SKvmLogger.Error(e, $"Send command error {_writeStream} type={cmd.Type}, {e.Message}");
 
                 Close();
 
@@ -176,12 +176,12 @@ namespace SeamlessKVM.Net {
 
         public BaseClusterCommand? SendAndWaitResponse(BaseClusterCommand cmd) {
             if (_status != ConnectionStatus.RUNNING) {
-                Logger2.Verbose($"Connection not running, send is cancelled {_writeStream}");
+                SKvmLogger.Verbose($"Connection not running, send is cancelled {_writeStream}");
                 return null;
             }
 
             if (cmd == null) {
-                Logger2.Error("SendAndWaitResponse: no command");
+                SKvmLogger.Error("SendAndWaitResponse: no command");
                 return null;
             }
 
@@ -192,7 +192,7 @@ namespace SeamlessKVM.Net {
                     IsDisconnect = true;
                 }
 
-                if (Logger2.VERBOSE_SEND) Logger2.Verbose($"SendAndWaitResponse command, {_writeStream} id={cmd.Id} cid={cmd.CorrelationId} type={cmd.Type}");
+                if (SKvmLogger.VERBOSE_SEND) SKvmLogger.Verbose($"SendAndWaitResponse command, {_writeStream} id={cmd.Id} cid={cmd.CorrelationId} type={cmd.Type}");
                 // The waiter is armed before writing, so a reply that arrives before
                 // WaitResponse() is called is still caught.
                 WaitResponse(cmd);
@@ -201,7 +201,7 @@ namespace SeamlessKVM.Net {
                 MessageFramer.WriteCommand(_writeStream, cmd);
                 return WaitResponse();
             } catch (Exception e) {
-                Logger2.Error(e, $"SendAndWaitResponse command error {_writeStream} type={cmd.Type}, {e.Message}");
+                SKvmLogger.Error(e, $"SendAndWaitResponse command error {_writeStream} type={cmd.Type}, {e.Message}");
 
                 Close();
 
@@ -210,7 +210,7 @@ namespace SeamlessKVM.Net {
         }
 
         private void WaitResponse(BaseClusterCommand cmd) {
-            if (Logger2.VERBOSE_SEND) Logger2.Verbose($"Wait response,{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })} id={cmd.Id}");
+            if (SKvmLogger.VERBOSE_SEND) SKvmLogger.Verbose($"Wait response,{SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })} id={cmd.Id}");
 
             lock (_responseLock) {
                 _waitingResponseId = cmd.Id;
@@ -241,24 +241,24 @@ namespace SeamlessKVM.Net {
                 // A nonzero CorrelationId marks a reply. Zero marks a request, which goes to
                 // OnRequestReceived, and any answer is written back straight away.
                 if (cmd.CorrelationId != 0) {
-                    if (Logger2.VERBOSE_RECEIVE) Logger2.Verbose($"Receive response, ip={_readStream} id={cmd.Id} cid={cmd.CorrelationId} type={cmd.Type}");
+                    if (SKvmLogger.VERBOSE_RECEIVE) SKvmLogger.Verbose($"Receive response, ip={_readStream} id={cmd.Id} cid={cmd.CorrelationId} type={cmd.Type}");
 
                     ReceiveResponse(cmd);
                 } else {
-                    if (Logger2.VERBOSE_RECEIVE) Logger2.Verbose($"Receive request, ip={_readStream} id={cmd.Id} cid={cmd.CorrelationId} type={cmd.Type}");
+                    if (SKvmLogger.VERBOSE_RECEIVE) SKvmLogger.Verbose($"Receive request, ip={_readStream} id={cmd.Id} cid={cmd.CorrelationId} type={cmd.Type}");
 
                     var resp = OnRequestReceived?.Invoke(cmd, null, RemoteEp);
                     if (resp != null) MessageFramer.WriteCommand(_writeStream, resp);
                 }
             } catch (Exception e) {
-                Logger2.Error(e, $"Receive command error {_readStream}, {e.Message}");
+                SKvmLogger.Error(e, $"Receive command error {_readStream}, {e.Message}");
 
                 Close();
             }
         }
 
         private void ReceiveLoop() {
-            Logger2.Debug($"Receive loop start,{_readStream}");
+            SKvmLogger.Debug($"Receive loop start,{_readStream}");
 
             MessageFramer.CommandHandler handler = ProcessReceive;
 
@@ -272,7 +272,7 @@ namespace SeamlessKVM.Net {
                 try {
                     MessageFramer.ReadAndDispatch(_readStream, handler, ref cmdByteStore, ref pendingLength, MoveCommandType == MoveCommandKind.Bytes);
                 } catch (Exception e) {
-                    Logger2.Error(e, $"Receive command error {_readStream}, {e.ToString()}");
+                    SKvmLogger.Error(e, $"Receive command error {_readStream}, {e.ToString()}");
 
                     Close();
 
@@ -282,7 +282,7 @@ namespace SeamlessKVM.Net {
 
             Close();
 
-            Logger2.Debug($"Receive loop end,{_readStream}");
+            SKvmLogger.Debug($"Receive loop end,{_readStream}");
         }
 
         private void ReceiveResponse(BaseClusterCommand cmd) {
@@ -300,14 +300,14 @@ namespace SeamlessKVM.Net {
             // receive loop, send failure) run the teardown only once.
             lock (_statusLock) {
                 if (_status == ConnectionStatus.CLOSED) {
-                    Logger2.Debug("connection is closing or closed " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
+                    SKvmLogger.Debug("connection is closing or closed " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
                     return;
                 } else {
                     _status = ConnectionStatus.CLOSED;
                 }
             }
 
-            Logger2.Debug("Closing connection " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
+            SKvmLogger.Debug("Closing connection " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
 
             // The request handler is detached first, so requests still being dispatched do not
             // reach the owner once closing has begun.
@@ -322,13 +322,13 @@ namespace SeamlessKVM.Net {
             OnClosed?.Invoke(this);
 
             OnClosed = null;
-            Logger2.Debug("Closed connection " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
+            SKvmLogger.Debug("Closed connection " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
         }
 
         public void DoDisconnect() {
             lock (_statusLock) {
                 if (_status == ConnectionStatus.CLOSED) {
-                    Logger2.Debug("connection is closing or closed " + Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
+                    SKvmLogger.Debug("connection is closing or closed " + SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) }));
                     return;
                 } else {
                     IsDisconnect = true;

@@ -21,8 +21,8 @@ namespace SeamlessKVM.Security {
             try {
                 return System.Security.Cryptography.ProtectedData.Protect(data, s_additionalEntropy, DataProtectionScope.CurrentUser);
             } catch (CryptographicException e) {
-                Logger2.Error("Data was not encrypted. An error occurred.");
-                Logger2.Error(e.ToString());
+                SKvmLogger.Error("Data was not encrypted. An error occurred.");
+                SKvmLogger.Error(e.ToString());
                 return null;
             }
         }
@@ -31,8 +31,8 @@ namespace SeamlessKVM.Security {
             try {
                 return System.Security.Cryptography.ProtectedData.Unprotect(data, s_additionalEntropy, DataProtectionScope.CurrentUser);
             } catch (CryptographicException e) {
-                Logger2.Error("Data was not decrypted. An error occurred.");
-                Logger2.Error(e.ToString());
+                SKvmLogger.Error("Data was not decrypted. An error occurred.");
+                SKvmLogger.Error(e.ToString());
                 return null;
             }
         }

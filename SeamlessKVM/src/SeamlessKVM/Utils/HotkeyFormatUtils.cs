@@ -230,7 +230,7 @@ namespace SeamlessKVM.Utils
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "ToDDMHotkeyKeyList fail");
+                SKvmLogger.Error(e, "ToDDMHotkeyKeyList fail");
                 return false;
             }
         }

@@ -67,15 +67,15 @@ namespace SeamlessKVM.Utils
                         };
                         foreach (GatewayIPAddressInformation dnsIpAddress in gatewayAddresses)
                         {
-                            Logger2.Verbose("  Gateway Address ......................... : " + dnsIpAddress.Address.ToString());
+                            SKvmLogger.Verbose("  Gateway Address ......................... : " + dnsIpAddress.Address.ToString());
                             if (string.Equals(dnsIpAddress.Address.ToString(), "0.0.0.0")) networkItem.zerogateway = true;
                         }
                         ret.Add(networkItem);
-                        Logger2.Verbose($"  GetAvailableNetworks {ni.Id} {ni.Name} : {ipv4.Address.ToString()}");
+                        SKvmLogger.Verbose($"  GetAvailableNetworks {ni.Id} {ni.Name} : {ipv4.Address.ToString()}");
                     }
                     else
                     {
-                        Logger2.Verbose("  GetAvailableNetworks with no address " + ni.Id + " " + ni.Name);
+                        SKvmLogger.Verbose("  GetAvailableNetworks with no address " + ni.Id + " " + ni.Name);
                     }
                 }
             }
@@ -114,18 +114,18 @@ namespace SeamlessKVM.Utils
 
                 foreach (var network in networks)
                 {
-                    if (Logger2.VERBOSE_DISCOVERY)
-                        Logger2.Verbose("  CheckNetworkChange " + ni.Id + ", " + network.Id);
+                    if (SKvmLogger.VERBOSE_DISCOVERY)
+                        SKvmLogger.Verbose("  CheckNetworkChange " + ni.Id + ", " + network.Id);
                     if (string.Equals(ni.Id, network.Id))
                     {
                         // Addresses are compared as text, so the same IPv4 address always compares
                         // equal.
                         if (!string.Equals(ipv4.Address.ToString(), network.IpAddress.ToString()))
                         {
-                            if (Logger2.VERBOSE_DISCOVERY) Logger2.Verbose("  CheckNetworkChange " + ni.Name + " ");
+                            if (SKvmLogger.VERBOSE_DISCOVERY) SKvmLogger.Verbose("  CheckNetworkChange " + ni.Name + " ");
                             // ip Changed
-                            if (Logger2.VERBOSE_DISCOVERY)
-                                Logger2.Verbose($"  CheckNetworkChange {ipv4.Address.ToString()} :: {network.IpAddress.ToString()} : equal?{network.IpAddress.Equals(ipv4.Address)}");
+                            if (SKvmLogger.VERBOSE_DISCOVERY)
+                                SKvmLogger.Verbose($"  CheckNetworkChange {ipv4.Address.ToString()} :: {network.IpAddress.ToString()} : equal?{network.IpAddress.Equals(ipv4.Address)}");
                             return true;
                         }
                     }
@@ -166,7 +166,7 @@ namespace SeamlessKVM.Utils
             }
             catch (System.Exception ex)
             {
-                Logger2.Error(ex, $"GetNetworkItemFromIP({Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, ipAddress) })}) failed {ex}");
+                SKvmLogger.Error(ex, $"GetNetworkItemFromIP({SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.IP, ipAddress) })}) failed {ex}");
                 return null;
             }
         }

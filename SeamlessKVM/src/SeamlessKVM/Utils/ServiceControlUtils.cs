@@ -43,7 +43,7 @@ namespace SeamlessKVM.Utils
                 _service.Refresh();
                 while (_service.Status != ServiceControllerStatus.Running)
                 {
-                    Logger2.Debug("wait service start!!");
+                    SKvmLogger.Debug("wait service start!!");
                     Thread.Sleep(1000);
                     _service.Refresh();
                 }
@@ -58,7 +58,7 @@ namespace SeamlessKVM.Utils
         {
             try
             {
-                Logger2.Debug("Start service...");
+                SKvmLogger.Debug("Start service...");
                 var millisec1 = TimeSpan.FromMilliseconds(30000); // 30 sec
 
                 _service.Refresh();
@@ -73,7 +73,7 @@ namespace SeamlessKVM.Utils
             }
             catch (Exception x) 
             {
-                Logger2.Debug(x, "startService()");
+                SKvmLogger.Debug(x, "startService()");
             }
         }
 
@@ -83,7 +83,7 @@ namespace SeamlessKVM.Utils
             startServiceDone.Reset();
             try
             {
-                Logger2.Debug("Stop service...");
+                SKvmLogger.Debug("Stop service...");
                 var millisec1 = TimeSpan.FromMilliseconds(60000); // 60 sec
                 _service.Refresh();
                 if (_service.Status != ServiceControllerStatus.Stopped
@@ -95,7 +95,7 @@ namespace SeamlessKVM.Utils
             }
             catch (Exception x)
             {
-                Logger2.Debug(x, "stopService()");
+                SKvmLogger.Debug(x, "stopService()");
             }
         }
 
@@ -108,14 +108,14 @@ namespace SeamlessKVM.Utils
         {
             try
             {
-                Logger2.Debug($"Service execute command: {command}");
+                SKvmLogger.Debug($"Service execute command: {command}");
                 // Custom service commands must be in the range 128 to 256, otherwise the call
                 // throws and false is returned.
                 _service.ExecuteCommand(command);
             }
             catch (Exception ex)
             {
-                Logger2.Error(ex, "ExecuteCommand()");
+                SKvmLogger.Error(ex, "ExecuteCommand()");
                 return false;
             }
             return true;

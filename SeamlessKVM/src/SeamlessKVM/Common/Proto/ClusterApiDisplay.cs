@@ -10,8 +10,8 @@ public sealed partial class ClusterState
 {
 	public string GetDisplayString()
 	{
-		string idStr = Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
-		string activeStr = Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, ActiveClientId) });
+		string idStr = SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
+		string activeStr = SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, ActiveClientId) });
 		StringBuilder sb = new StringBuilder();
 		sb.Append("{ ");
 		sb.Append($"clusterId:{idStr}, setup:{Setup}, clients:{Clients.Count}, ");
@@ -26,8 +26,8 @@ public sealed partial class ClusterData
 {
 	public string GetDisplayString()
 	{
-		string idStr = Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
-		string nameStr = Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterName, ClusterName) });
+		string idStr = SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
+		string nameStr = SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterName, ClusterName) });
 		StringBuilder sb = new StringBuilder();
 		sb.Append("{ ");
 		sb.Append($"clusterId:{idStr}, clusterName:{nameStr}, ");
@@ -42,7 +42,7 @@ public sealed partial class CommandSyncData
 {
 	public string GetDisplayString()
 	{
-		string idStr = Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
+		string idStr = SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
 		StringBuilder sb = new StringBuilder();
 		sb.Append("{ ");
 		sb.Append($"clusterId:{idStr}, ");

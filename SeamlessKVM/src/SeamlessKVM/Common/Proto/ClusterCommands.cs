@@ -506,7 +506,7 @@ public sealed class CommandSyncFull : IMessage<CommandSyncFull>, IBufferMessage
 
 	public string GetDisplayString()
 	{
-		string idStr = Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
+		string idStr = SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
 		StringBuilder sb = new StringBuilder();
 		sb.Append("{ ");
 		sb.Append($"clusterId:{idStr}, ");
@@ -710,7 +710,7 @@ public sealed class CommandSyncState : IMessage<CommandSyncState>, IBufferMessag
 
 	public string GetDisplayString()
 	{
-		string idStr = Logger2.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
+		string idStr = SKvmLogger.BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClusterID, ClusterId) });
 		StringBuilder sb = new StringBuilder();
 		sb.Append("{ ");
 		sb.Append($"clusterId:{idStr}, ");

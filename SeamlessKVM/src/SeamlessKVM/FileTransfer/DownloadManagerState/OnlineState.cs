@@ -47,7 +47,7 @@ namespace SeamlessKVM.FileTransfer.DownloadManagerState
 
             var nextState = new Online(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadManager {Status}:Start({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadManager {Status}:Start({Port}) -> {context.State.Status}");
         }
 
         public override void Stop()
@@ -81,7 +81,7 @@ namespace SeamlessKVM.FileTransfer.DownloadManagerState
             context.StopManager();
             var nextState = new Offline(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadManager {Status}:Stop({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadManager {Status}:Stop({Port}) -> {context.State.Status}");
         }
 
         public override void Lock()
@@ -89,7 +89,7 @@ namespace SeamlessKVM.FileTransfer.DownloadManagerState
             var nextState = new Locked(this);
             context.State = nextState;
             nextState.Lock();
-            Logger2.Debug($"DownloadManager {Status}:Lock({Port}) -> {context.State.Status}:Lock()");
+            SKvmLogger.Debug($"DownloadManager {Status}:Lock({Port}) -> {context.State.Status}:Lock()");
         }
 
         public override void Unlock()
@@ -113,7 +113,7 @@ namespace SeamlessKVM.FileTransfer.DownloadManagerState
 
             var nextState = new Online(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadManager {Status}:Start({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadManager {Status}:Start({Port}) -> {context.State.Status}");
         }
 
         public override void Stop()
@@ -154,7 +154,7 @@ namespace SeamlessKVM.FileTransfer.DownloadManagerState
 
             var nextState = new Online(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadManager {Status}:Start({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadManager {Status}:Start({Port}) -> {context.State.Status}");
         }
 
         public override void Stop()
@@ -166,7 +166,7 @@ namespace SeamlessKVM.FileTransfer.DownloadManagerState
             context.StopManager();
             var nextState = new Offline(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadManager {Status}:Stop({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadManager {Status}:Stop({Port}) -> {context.State.Status}");
         }
 
         public override void Lock()
@@ -188,11 +188,11 @@ namespace SeamlessKVM.FileTransfer.DownloadManagerState
                     }
                 }
                 if (_cts.IsCancellationRequested)
-                    Logger2.Debug($"DownloadManager {Status}:Lock({Port}) is canceled");
+                    SKvmLogger.Debug($"DownloadManager {Status}:Lock({Port}) is canceled");
 
                 if (!_cts.IsCancellationRequested)
                 {
-                    Logger2.Debug($"DownloadManager {Status}:Lock({Port}) do StopManager");
+                    SKvmLogger.Debug($"DownloadManager {Status}:Lock({Port}) do StopManager");
                     context.StopManager();
                 }
             }, _cts.Token);
@@ -208,7 +208,7 @@ namespace SeamlessKVM.FileTransfer.DownloadManagerState
 
             var nextState = new Online(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadManager {Status}:Unlock({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadManager {Status}:Unlock({Port}) -> {context.State.Status}");
         }
     }
 }

@@ -48,7 +48,7 @@ namespace SeamlessKVM.FileTransfer.DownloadServerState
 
             var nextState = new Online(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadServer {Status}:Start({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadServer {Status}:Start({Port}) -> {context.State.Status}");
         }
 
         public override void Stop()
@@ -82,7 +82,7 @@ namespace SeamlessKVM.FileTransfer.DownloadServerState
             context.StopServer();
             var nextState = new Offline(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadServer {Status}:Stop({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadServer {Status}:Stop({Port}) -> {context.State.Status}");
         }
 
         public override void Lock()
@@ -90,7 +90,7 @@ namespace SeamlessKVM.FileTransfer.DownloadServerState
             var nextState = new Locked(this);
             context.State = nextState;
             nextState.Lock();
-            Logger2.Debug($"DownloadServer {Status}:Lock({Port}) -> {context.State.Status}:Lock()");
+            SKvmLogger.Debug($"DownloadServer {Status}:Lock({Port}) -> {context.State.Status}:Lock()");
         }
 
         public override void Unlock()
@@ -115,7 +115,7 @@ namespace SeamlessKVM.FileTransfer.DownloadServerState
 
             var nextState = new Online(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadServer {Status}:Start({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadServer {Status}:Start({Port}) -> {context.State.Status}");
         }
 
         public override void Stop()
@@ -159,7 +159,7 @@ namespace SeamlessKVM.FileTransfer.DownloadServerState
 
             var nextState = new Online(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadServer {Status}:Start({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadServer {Status}:Start({Port}) -> {context.State.Status}");
         }
 
         public override void Stop()
@@ -172,7 +172,7 @@ namespace SeamlessKVM.FileTransfer.DownloadServerState
                 context.StopServer();
             var nextState = new Offline(this);
             context.State = nextState;
-            Logger2.Debug($"DownloadServer {Status}:Stop({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"DownloadServer {Status}:Stop({Port}) -> {context.State.Status}");
         }
 
         public override void Lock()
@@ -193,11 +193,11 @@ namespace SeamlessKVM.FileTransfer.DownloadServerState
                     }
                 }
                 if (_cts.IsCancellationRequested)
-                    Logger2.Debug($"DownloadServer {Status}:Lock({Port}) is canceled");
+                    SKvmLogger.Debug($"DownloadServer {Status}:Lock({Port}) is canceled");
 
                 if (!_cts.IsCancellationRequested)
                 {
-                    Logger2.Debug($"DownloadServer {Status}:Lock({Port}) do StopServer");
+                    SKvmLogger.Debug($"DownloadServer {Status}:Lock({Port}) do StopServer");
                     if(context.ServerStarted)
                         context.StopServer();
                 }
@@ -219,7 +219,7 @@ namespace SeamlessKVM.FileTransfer.DownloadServerState
 
             var nextState = new Online(this);
             context.State = nextState;
-            Logger2.Debug($"{Status}:DownloadServer Unlock({Port}) -> {context.State.Status}");
+            SKvmLogger.Debug($"{Status}:DownloadServer Unlock({Port}) -> {context.State.Status}");
         }
     }
 }

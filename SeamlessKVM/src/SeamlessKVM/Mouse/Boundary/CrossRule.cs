@@ -51,15 +51,15 @@ public class CrossRule
             AddLeftBounds();
             AddRightBounds();
         }
-        Logger2.Debug($"CrossRule: {_crossLeftBounds.Count} left bounds, {_crossRightBounds.Count} right bounds.");
+        SKvmLogger.Debug($"CrossRule: {_crossLeftBounds.Count} left bounds, {_crossRightBounds.Count} right bounds.");
 
         foreach (var bound in _crossLeftBounds)
         {
-            Logger2.Debug($"Left Bound: {bound}");
+            SKvmLogger.Debug($"Left Bound: {bound}");
         }
         foreach (var bound in _crossRightBounds)
         {
-            Logger2.Debug($"Right Bound: {bound}");
+            SKvmLogger.Debug($"Right Bound: {bound}");
         }
     }
 
@@ -231,7 +231,7 @@ public class CrossRule
         var startPercentY = (float)(y - posTop) / totalHeight;
         startPercentY = Math.Clamp(startPercentY, 0.0f, 1.0f);
         
-        Logger2.Debug($"GetCrossPercentY: isToLeft={isToLeft}, y={y}, posTop={posTop}, totalHeight={totalHeight}, startPercentY={startPercentY}");
+        SKvmLogger.Debug($"GetCrossPercentY: isToLeft={isToLeft}, y={y}, posTop={posTop}, totalHeight={totalHeight}, startPercentY={startPercentY}");
 
         return startPercentY;
     }
@@ -249,7 +249,7 @@ public class CrossRule
         // The cast truncates toward zero, so the result can be up to one pixel lower than an exact
         // value.
         var result = posBottom - (int)(totalHeight * (1 - yPer));
-        Logger2.Debug($"GetBoundTotalHeight: isToLeft={isToLeft}, yPer={yPer}, posBottom={posBottom}, totalHeight={totalHeight}, result={result}");
+        SKvmLogger.Debug($"GetBoundTotalHeight: isToLeft={isToLeft}, yPer={yPer}, posBottom={posBottom}, totalHeight={totalHeight}, result={result}");
         return result;
     }
     
@@ -277,7 +277,7 @@ public class CrossRule
             }
         }
         
-        Logger2.Debug($"GetBoundMappingX: isToLeft={isToLeft}, y={y}, posX={posX}");
+        SKvmLogger.Debug($"GetBoundMappingX: isToLeft={isToLeft}, y={y}, posX={posX}");
         
         return posX; 
     }

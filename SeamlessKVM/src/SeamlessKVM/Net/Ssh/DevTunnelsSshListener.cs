@@ -52,7 +52,7 @@ namespace SeamlessKVM.Net.Ssh
         {
             Socket socket = _listener.AcceptSocket();
             var ep = socket.RemoteEndPoint as IPEndPoint;
-            Logger2.Debug($"Accepting {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ep) })}");
+            SKvmLogger.Debug($"Accepting {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(ep) })}");
             SocketExtensions.ConfigureSocketOptionsForSsh(socket);
             // Keep-alive is on, with a 1000 ms idle time and a 1000 ms probe interval, so a silent
             // peer is found within seconds. The control code exists on Windows only.
@@ -153,7 +153,7 @@ namespace SeamlessKVM.Net.Ssh
             }
             catch (Exception e)
             {
-                Logger2.Error(e, "DevTunnelsSshListener.Stop fail");
+                SKvmLogger.Error(e, "DevTunnelsSshListener.Stop fail");
             }
         }
     }

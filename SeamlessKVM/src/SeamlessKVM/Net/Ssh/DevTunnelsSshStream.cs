@@ -41,13 +41,13 @@ namespace SeamlessKVM.Net.Ssh
         /// </summary>
         private void OnAuthenticating(object sender, SshAuthenticatingEventArgs e)
         {
-            Logger2.Debug($"{Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })} request authenticating type {e.AuthenticationType}");
+            SKvmLogger.Debug($"{SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })} request authenticating type {e.AuthenticationType}");
             Authenticating?.Invoke(this, e);
         }
 
         private void OnCloseReceived(object sender, SshSessionClosedEventArgs e)
         {
-            Logger2.Debug($"Received close from {Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}, reason {e.Reason}");
+            SKvmLogger.Debug($"Received close from {SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}, reason {e.Reason}");
             _stream.Closed -= OnCloseReceived;
             CloseReceived?.Invoke(this, EventArgs.Empty);
         }
@@ -86,7 +86,7 @@ namespace SeamlessKVM.Net.Ssh
 
             _stream?.CloseAsync().ConfigureAwait(false);
             _closed = true;
-            Logger2.Debug("Stream closed (" + ToString() + ")");
+            SKvmLogger.Debug("Stream closed (" + ToString() + ")");
 
         }
     }

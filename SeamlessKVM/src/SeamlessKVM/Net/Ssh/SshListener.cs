@@ -77,7 +77,7 @@ namespace SeamlessKVM.Net.Ssh
         public override String ToString()
         {
             var sb = new System.Text.StringBuilder();
-            sb.AppendLine($"local={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) })} remote={Logger2.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
+            sb.AppendLine($"local={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(LocalEp) })} remote={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(RemoteEp) })}");
             return sb.ToString();
         }
     }

@@ -63,14 +63,14 @@ namespace SeamlessKVM.Net.Ssh
                     // through to password auth.
                     if (_client.IsConnected) {
                         sw.Stop();
-                        Logger2.Info($"Connection established, ip={Logger2.BuildPrivacyText(new PrivacyValue[] { new(_remoteEp) })} time={sw.ElapsedMilliseconds}");
+                        SKvmLogger.Info($"Connection established, ip={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new(_remoteEp) })} time={sw.ElapsedMilliseconds}");
                         return true;
                     }
                     // fail status break out, not exception, skip auth other options
                     // i.e. for host key fail
                     else keepTry = false;
                 } catch (SshException ex) {
-                    Logger2.Warning(ex, $"User auth pubkey failed");
+                    SKvmLogger.Warning(ex, $"User auth pubkey failed");
                     // A timeout during key auth aborts the whole connect, so password auth is not
                     // attempted.
                     if (ex is SshOperationTimeoutException) throw new ConnectTimeoutException();
@@ -78,7 +78,7 @@ namespace SeamlessKVM.Net.Ssh
                     else if (pubkeyAuthOnly) throw new ConnectAuthFailedException();
                     else keepTry = false;
                 } catch (Exception ex) {
-                    Logger2.Warning(ex, $"Session failed");
+                    SKvmLogger.Warning(ex, $"Session failed");
                     // Looks one wait ahead, so the loop gives up before a retry would start past
                     // the timeout.
                     TimeSpan ts = sw.Elapsed.Add(ConnectionConstants.SSH_CONNECT_RETRY_WAIT);
@@ -92,17 +92,17 @@ namespace SeamlessKVM.Net.Ssh
                 _client = UserAuthenticatePassword();
                 if (_client.IsConnected) {
                     sw.Stop();
-                    Logger2.Info($"Connection established, ip={Logger2.BuildPrivacyText(new PrivacyValue[] { new(_remoteEp) })} time={sw.ElapsedMilliseconds}");
+                    SKvmLogger.Info($"Connection established, ip={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new(_remoteEp) })} time={sw.ElapsedMilliseconds}");
                     return true;
                 }
             } catch (SshException ex) {
-                Logger2.Warning(ex, $"User auth password failed");
+                SKvmLogger.Warning(ex, $"User auth password failed");
                 if (ex is SshOperationTimeoutException) throw new ConnectTimeoutException();
                 else if (ex is SshAuthenticationException && ex.Message.Contains("No suitable authentication method found"))
                     throw new ConnectNoSuitableAuthException();
                 else throw new ConnectAuthFailedException();
             } catch (Exception ex) {
-                Logger2.Warning(ex, $"Session failed");
+                SKvmLogger.Warning(ex, $"Session failed");
                 throw;
             }
 
@@ -200,8 +200,8 @@ namespace SeamlessKVM.Net.Ssh
 
         public override string ToString()
         {
-            string localIP = Logger2.BuildPrivacyText(new PrivacyValue[] { new(_client?.ConnectionInfo.LocalEndPoint) });
-            string remoteIP = Logger2.BuildPrivacyText(new PrivacyValue[] { new(_remoteEp) });
+            string localIP = SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new(_client?.ConnectionInfo.LocalEndPoint) });
+            string remoteIP = SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new(_remoteEp) });
             return $"IP(local):{localIP} IP(remote):{remoteIP}";
         }
     }

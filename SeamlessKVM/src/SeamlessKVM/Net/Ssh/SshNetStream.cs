@@ -131,14 +131,14 @@ namespace SeamlessKVM.Net.Ssh
             // below.
             lock (_closedLock) {
                 if (_closed) {
-                    Logger2.Debug($"SshNetStream is closing or closed({_toString})");
+                    SKvmLogger.Debug($"SshNetStream is closing or closed({_toString})");
                     return;
                 }
                 else
                     _closed = true;
             }
 
-            Logger2.Debug($"SshNetStream closing({_toString})");
+            SKvmLogger.Debug($"SshNetStream closing({_toString})");
             // Handlers are detached first, so callbacks arriving during teardown do not reach the
             // wait handle being disposed.
             _stream!.ErrorOccurred -= OnErrorReceived;
@@ -154,14 +154,14 @@ namespace SeamlessKVM.Net.Ssh
             _client = null;
             base.Close();
 
-            Logger2.Debug($"SshNetStream closed({_toString})");
+            SKvmLogger.Debug($"SshNetStream closed({_toString})");
         }
 
         private void OnErrorReceived(object? sender, ExceptionEventArgs args)
         {
             if (_errorReceivedOrClosedOrDisconnected) return;
 
-            Logger2.Debug(args.Exception, $"Error received({_toString})");
+            SKvmLogger.Debug(args.Exception, $"Error received({_toString})");
             _errorReceived = true;
             _dataReceived?.Set();
         }
@@ -177,7 +177,7 @@ namespace SeamlessKVM.Net.Ssh
         {
             if (_errorReceivedOrClosedOrDisconnected) return;
 
-            Logger2.Debug($"Session disconnected({_toString})");
+            SKvmLogger.Debug($"Session disconnected({_toString})");
             _disconnected = true;
             _dataReceived?.Set();
         }
@@ -188,12 +188,12 @@ namespace SeamlessKVM.Net.Ssh
         /// </summary>
         private void OnChannelClosed(object? sender, EventArgs args)
         {
-            Logger2.Debug($"Channel closed({_toString})");
+            SKvmLogger.Debug($"Channel closed({_toString})");
             _disconnected = true;
             try {
                 _dataReceived?.Set();
             } catch (ObjectDisposedException e) {
-                Logger2.Error(e, $"OnChannelClosed error _client={_toString} {e.Message}");
+                SKvmLogger.Error(e, $"OnChannelClosed error _client={_toString} {e.Message}");
             }
             ChannelClosed?.Invoke(this, EventArgs.Empty);
         }
