@@ -34,7 +34,7 @@ namespace ShareMouseUtility
         public void StartLogon() => StartLogonAt(WTSGetActiveConsoleSessionId());
 
         /// <summary>Starts the logon helper again even when one runs, replacing it.</summary>
-        public void StartLogon2()
+        public void RestartLogon()
         {
             StopLogon();
             StartLogon();

@@ -151,7 +151,7 @@ namespace ShareMouseService
                     break;
                 case ServiceCommand.StartReceiveKMEventWinLogon:
                     Log.Debug("MouseService.OnCustomCommand: Start mouse and key event on System login");
-                    _keySimulatorProcess.StartLogon2();
+                    _keySimulatorProcess.RestartLogon();
                     break;
                 default:
                     break;
