@@ -7,7 +7,7 @@ using ShareMouseUtility.Pipe;
 namespace ShareMouse
 {
     /// <summary>
-    /// The service's input helper, which the service starts from 047's desktop folder on the user's
+    /// The service's input helper, which the service starts from Ipc's desktop folder on the user's
     /// desktop and which names itself by that folder: it serves the display manager's desktop link,
     /// injects the commands it gets and forwards this desktop's input while redirect is on. It keeps
     /// no keys (the logon helper renews them).

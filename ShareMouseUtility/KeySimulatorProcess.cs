@@ -12,7 +12,7 @@ namespace ShareMouseUtility
     /// </summary>
     public class KeySimulatorProcess
     {
-        /// <summary>The logon helper (037), by the name the display manager's pipe client looks it up by.</summary>
+        /// <summary>The logon helper (ReceiveKMEventWinLogon), by the name the display manager's pipe client looks it up by.</summary>
         public const string LogonHelper = "5B00B2D3-3273-4627-ACA2-315CD52896B3_SysWinLogon";
         public const string DesktopHelper = "ShareMouse";
         public const string DisplayManager = "DDM";
@@ -25,7 +25,7 @@ namespace ShareMouseUtility
         private Process _logon;
         private Process _desktop;
 
-        /// <summary>The input helper is started from desktopFolder, the folder that 047's pipe server checks it against.</summary>
+        /// <summary>The input helper is started from desktopFolder, the folder that Ipc's pipe server checks it against.</summary>
         public KeySimulatorProcess(string desktopFolder)
         {
             _desktopFolder = desktopFolder;

@@ -94,7 +94,7 @@ namespace ReceiveKMEventWinLogon
             Logger.LogLine(LogLevel.Trace, "Skvm(logon) on startup.");
             var userLoggedIn = CheckLogin();
             Logger.LogLine(LogLevel.Trace, $"Skvm(logon) checkLogin result {userLoggedIn}");
-            // The host's client library, where the display manager (071) loads it from.
+            // The host's client library, where the display manager (BRANOVIO.0.UX) loads it from.
             var commStream = new ClientCommunicationStream(new DynamicVCPSDKWrapper(FortifyUtils.BrokenAccess.Validator.SecurityPathFilter(@"C:\Program Files\Torritix\Torritix Display and Peripheral Manager\VCPSDK.dll")));
             var monitorInfoHelper = new MonitorInfoHelper(new MonitorUtilities(), new DDMUserSettingsService());
             var ddmAccess = new TorlatoDdmAccess(commStream, monitorInfoHelper, ProgramDataHandler.GetSystmService());

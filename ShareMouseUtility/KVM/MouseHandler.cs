@@ -11,7 +11,7 @@ using static ShareMouseUtility.KVM.NativeInput;
 namespace ShareMouseUtility.KVM
 {
     /// <summary>
-    /// A helper's end of the display manager's service link (the display manager's end is 049's
+    /// A helper's end of the display manager's service link (the display manager's end is SeamlessKVM's
     /// ServicePipeManager). The helper serves "{key}\{own pid}", which the display manager writes its
     /// id hash, its RSA public key and then its commands to; it writes to "{key}\{display manager
     /// pid}" its own binary hash, the session key wrapped with that RSA key and then its events. Both
@@ -47,7 +47,7 @@ namespace ShareMouseUtility.KVM
 
         /// <summary>
         /// Serves the link under the given key and hooks this desktop's input (call on a thread with a
-        /// message loop). The helper names itself by folder, the one that 047's pipe server checks it
+        /// message loop). The helper names itself by folder, the one that Ipc's pipe server checks it
         /// against for that link; by default its own.
         /// </summary>
         public void Start(string key, string folder = null)

@@ -145,7 +145,7 @@ namespace SeamlessKVM.Common
             InvalidParameter,
             Expired,
             ContentTransferDisabled,
-            // The UI's (071) names: a running download, and one whose cancel it has asked for.
+            // The UI's (BRANOVIO.0.UX) names: a running download, and one whose cancel it has asked for.
             DOWNLOADING = Running,
             CANCELLING = ContentTransferDisabled + 1,
         }

@@ -26,7 +26,7 @@ namespace SeamlessKVM.Common
         /// The name the PIN page joins a multi-display cluster under.
         /// </summary>
         Client = MultipleDisplays,
-        // The UI's (071) names for the same setups: its pages, its setup wizard and its add-PC page.
+        // The UI's (BRANOVIO.0.UX) names for the same setups: its pages, its setup wizard and its add-PC page.
         NONE = None, Single = SingleDisplay, Multiple = MultipleDisplays, MultipleDisplay = MultipleDisplays,
         S_1_PC_1_01 = SingleDisplay, S_2_PC_2_01 = MultipleDisplays,
         SameMonitor = SingleDisplay, DifferentMonitor = MultipleDisplays,

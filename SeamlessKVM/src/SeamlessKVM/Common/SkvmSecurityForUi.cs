@@ -26,7 +26,7 @@ namespace SeamlessKVM.Common
             KeyExpired = 13,
             // State transited to illegal 
             KeyIllegal = 14,
-            // The UI's (071) names.
+            // The UI's (BRANOVIO.0.UX) names.
             ShowPIN = ShowPinCode, HidePIN = HidePinCode, ForbidPIN = ForbidPinCode, WarningKeyExpired = KeyExpiredWarning,
         }
 
