@@ -723,13 +723,13 @@ namespace AuthHandlers
         /// </summary>
         private SeamlessKVM.Common.AutoConnectResult FinishResume()
         {
-            ((ResumeHelperBase)ResumeHelper.GetInstance()).Handle(new SeamlessKVM.Net.Input(Transition.Finish, null, null, new CancellationToken()));
+            ResumeHelper.GetInstance().Handle(new SeamlessKVM.Net.Input(Transition.Finish, null, null, new CancellationToken()));
             return new SeamlessKVM.Common.AutoConnectResult(false, 0, 0);
         }
 
         private SeamlessKVM.Common.AutoConnectResult SucResume(String clusterName)
         {
-            ((ResumeHelperBase)ResumeHelper.GetInstance()).Handle(new SeamlessKVM.Net.Input(Transition.Finish, null, null, new CancellationToken()));
+            ResumeHelper.GetInstance().Handle(new SeamlessKVM.Net.Input(Transition.Finish, null, null, new CancellationToken()));
             SeamlessKVM.Common.AutoConnectResult ret = new SeamlessKVM.Common.AutoConnectResult(true, 0, 0);
             ret.ClusterName = clusterName;
             return ret;

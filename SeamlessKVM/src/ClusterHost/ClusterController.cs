@@ -2479,7 +2479,7 @@ internal class ClusterController : IAppController
         // time.
         this.StopNetwork();
         ResumeHelper.UpdateDiscoveryManager(_discoveryManager);
-        var connetTask = ((ResumeHelperBase)ResumeHelper.GetInstance()).Handle(new Input(Transition.UserSelect, interfaceId, _cluster.Local.MonitorId, cancellationToken));
+        var connetTask = ResumeHelper.GetInstance().Handle(new Input(Transition.UserSelect, interfaceId, _cluster.Local.MonitorId, cancellationToken));
 
         return connetTask;
     }
@@ -2489,7 +2489,7 @@ internal class ClusterController : IAppController
         this.StopNetwork();
         ResumeHelper.UpdateDiscoveryManager(_discoveryManager);
 
-        var connetTask = ((ResumeHelperBase)ResumeHelper.GetInstance()).Handle(new Input(
+        var connetTask = ResumeHelper.GetInstance().Handle(new Input(
             type,
             interfaceId,
             _cluster.Local.MonitorId,
