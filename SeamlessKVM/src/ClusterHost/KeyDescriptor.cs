@@ -21,7 +21,7 @@ namespace ClusterHost
         /// <summary>
         /// The machine key store container of this key; opening it creates the key when it does not exist.
         /// </summary>
-        public CspParameters A()
+        public CspParameters GetCspParameters()
         {
             return new CspParameters
             {
@@ -43,7 +43,7 @@ namespace ClusterHost
         /// <summary>Opens the container, creating the key when it does not exist.</summary>
         public RSACryptoServiceProvider Open()
         {
-            if (FileFolder == null) return new RSACryptoServiceProvider(Bits, A());
+            if (FileFolder == null) return new RSACryptoServiceProvider(Bits, GetCspParameters());
 
             var rsa = new RSACryptoServiceProvider(Bits);
             if (File.Exists(ContainerFile))
@@ -70,7 +70,7 @@ namespace ClusterHost
 
             // With PersistKeyInCsp false, Clear() removes the container from the CSP instead of only
             // releasing the handle.
-            using (var rsa = new RSACryptoServiceProvider(Bits, A()) { PersistKeyInCsp = false })
+            using (var rsa = new RSACryptoServiceProvider(Bits, GetCspParameters()) { PersistKeyInCsp = false })
             {
                 rsa.Clear();
             }
