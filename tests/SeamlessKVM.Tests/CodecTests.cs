@@ -25,7 +25,7 @@ public class CodecTests
     [InlineData(true, 100)]  // shorter than the header
     public void BrokenDiscoveryPacketsDecodeToNull(bool keepMagic, int cut)
     {
-        var data = DiscoveryMessageCodec.Encode(DiscoveryCommandFactory.A("t", "c", "n", "k", "kn", true, false));
+        var data = DiscoveryMessageCodec.Encode(DiscoveryCommandFactory.GetPongDiscoveryCommand("t", "c", "n", "k", "kn", true, false));
         if (!keepMagic) data[0] ^= 0xFF;
         data = data.Take(Math.Max(0, data.Length - cut)).ToArray();
 

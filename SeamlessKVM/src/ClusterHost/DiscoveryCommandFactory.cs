@@ -22,7 +22,7 @@ namespace ClusterHost
         }
 
         /// <summary>The pong that answers the ping with the given tag.</summary>
-        public static BaseDiscoveryCommand A(string tag, string clientId, string clientName, string clusterId, string clusterName,
+        public static BaseDiscoveryCommand GetPongDiscoveryCommand(string tag, string clientId, string clientName, string clusterId, string clusterName,
             bool isOnline, bool isSameMonitor)
         {
             var pong = new CommandPong

@@ -155,7 +155,7 @@ internal class DiscoveryListener
 
             var cl = _core.GetLocalClient();
             var cluster = _core.GetCluster();
-            response = DiscoveryCommandFactory.A(tag, cl.ClientId, cl.ClientName, cluster.ClusterId, cluster.ClusterName,
+            response = DiscoveryCommandFactory.GetPongDiscoveryCommand(tag, cl.ClientId, cl.ClientName, cluster.ClusterId, cluster.ClusterName,
                 _core.IsRunning(), IsSameMonitor(ping));
         }
         // 全局锁外进行网络操作
