@@ -113,7 +113,7 @@ namespace ReceiveKMEventWinLogon
         {
             get
             {
-                return (int)0;
+                return 0;
             }
         }
 
