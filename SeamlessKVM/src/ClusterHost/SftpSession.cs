@@ -515,7 +515,7 @@ namespace ClusterHost
                     writer.Write((byte)SftpPacketType.SSH_FXP_DATA);
                     writer.Write(reqid);
                     long remaining = fs.Length - offset;
-                    long toRead = Math.Min(Math.Min((long)length, remaining), (long)Array.MaxLength);
+                    long toRead = Math.Min(Math.Min(length, remaining), Array.MaxLength);
                     byte[] data = new byte[toRead];
                     fs.Seek(offset, SeekOrigin.Begin);
                     fs.Read(data);

@@ -47,8 +47,8 @@ namespace App.Kvm
             _cluster = cluster;
             _remoteConnectionManager = remoteConnectionManager;
             _dragHandler = dragHandler;
-            _downloadManager = (SeamlessKVM.FileTransfer.IDownloadManager?)downloadManager;
-            _downloadServer = (SeamlessKVM.FileTransfer.IDownloadServer?)downloadServer;
+            _downloadManager = downloadManager;
+            _downloadServer = downloadServer;
             _securityManager = securityManager;
             _shareMouseServiceConnection = shareMouseServiceConnection;
             _systemManager = systemManager;

@@ -35,8 +35,8 @@ namespace SeamlessKVM.Common
         /// <summary>
         /// Both counts fall back to 1 when there is no system manager.
         /// </summary>
-        public uint SupportMoniterCount { get => (uint)(_systemManager?.SupportMoniterCount ?? 1); }
-        public uint MonitorAmount { get => (uint)(_systemManager?.MonitorCountAll ?? 1); } // use for monitor count info in cluster data.
+        public uint SupportMoniterCount { get => _systemManager?.SupportMoniterCount ?? 1; }
+        public uint MonitorAmount { get => _systemManager?.MonitorCountAll ?? 1; } // use for monitor count info in cluster data.
 
         /// <summary>
         /// The feature is on unless the setting is exactly "disabled", so a null or unknown value

@@ -57,7 +57,7 @@ public class DownloadRequestManager
         // An id with no request is put back in the queue. After a cancel or clear, such an id can
         // keep going round the queue and be taken again.
         if (!_requests.TryRemove(id, out var req))
-            _IDs.Add((uint)id);
+            _IDs.Add(id);
 
         return req;
     }

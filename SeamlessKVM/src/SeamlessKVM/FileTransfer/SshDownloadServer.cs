@@ -285,7 +285,7 @@ namespace SeamlessKVM.FileTransfer
 
             if (eee.RequestType == "subsystem")
             {
-                var request = (eee.Request as SshMessage).ConvertTo<CommandRequestMessage>();
+                var request = eee.Request.ConvertTo<CommandRequestMessage>();
 
                 string command = request.Command;
 

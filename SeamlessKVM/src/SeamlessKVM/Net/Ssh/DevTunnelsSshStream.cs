@@ -63,17 +63,17 @@ namespace SeamlessKVM.Net.Ssh
 
         public override void Flush()
         {
-            ((Stream)_stream).Flush();
+            _stream.Flush();
         }
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            return ((Stream)_stream).Read(buffer, offset, count);
+            return _stream.Read(buffer, offset, count);
         }
 
         public override void Write(byte[] buffer, int offset, int count)
         {
-            ((Stream)_stream).Write(buffer, offset, count);
+            _stream.Write(buffer, offset, count);
         }
 
         /// <summary>
