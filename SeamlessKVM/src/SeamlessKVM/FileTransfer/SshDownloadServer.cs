@@ -272,7 +272,7 @@ namespace SeamlessKVM.FileTransfer
             }
         }
 
-        private void OnServerChannelRequest(object? sender, SshRequestEventArgs<ChannelRequestMessage> eee)
+        private void OnServerChannelRequest(object? sender, SshRequestEventArgs<ChannelRequestMessage> args)
         {
             var channel = sender as SshChannel;
             if (channel == null) return;
@@ -283,13 +283,13 @@ namespace SeamlessKVM.FileTransfer
                 return;
             }
 
-            if (eee.RequestType == "subsystem")
+            if (args.RequestType == "subsystem")
             {
-                var request = eee.Request.ConvertTo<CommandRequestMessage>();
+                var request = args.Request.ConvertTo<CommandRequestMessage>();
 
                 string command = request.Command;
 
-                eee.IsAuthorized = eee.Principal != null;
+                args.IsAuthorized = args.Principal != null;
 
                 if(command == "sftp")
                 {
