@@ -347,9 +347,7 @@ namespace AuthHandlers
 
         FieldInfo? GetEventField(EventInfo eventInfo)
         {
-            var c =
-            GetType().GetField(eventInfo.Name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField);
-            return c;
+            return GetType().GetField(eventInfo.Name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField);
         }
     }
 }

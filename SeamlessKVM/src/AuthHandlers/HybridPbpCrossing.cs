@@ -65,9 +65,7 @@ internal class HybridPbpCrossing : IBoundary
     SetLastScreen(screenX, screenY);
     
     // Only vertical exits count; leaving sideways is never reported here.
-    var ret = CrossTop(screenY) || CrossBottom(screenY);
-    
-    return ret;
+    return CrossTop(screenY) || CrossBottom(screenY);
   }
   
   public CrossingResult GetCrossing(int screenX, int screenY)

@@ -396,9 +396,7 @@ namespace AuthHandlers
                         // is changed too.
                         param.transition = Transition.ResumeAll;
                         ResumeHelper.instance.SwitchState(newRState);
-                        Task<AutoConnectResult> ret = ResumeHelper.instance.Handle(param);
-
-                        return ret;
+                        return ResumeHelper.instance.Handle(param);
 
                     case Transition.UserSelect:
 

@@ -708,8 +708,7 @@ namespace AuthHandlers
 
         public BaseClusterCommand BuildClusterCommand(string id)
         {
-            BaseClusterCommand disconnectCmd = CommandFactory.CreateDisconnect(_cluster.ClusterId, id, CommandDisconnect.Types.DisconnectReason.UserRequest, _cluster.Local.ClientId);
-            return disconnectCmd;
+            return CommandFactory.CreateDisconnect(_cluster.ClusterId, id, CommandDisconnect.Types.DisconnectReason.UserRequest, _cluster.Local.ClientId);
         }
 
         public void RemoveClient(string id)

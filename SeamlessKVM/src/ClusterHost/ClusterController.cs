@@ -1674,11 +1674,10 @@ internal class ClusterController : IAppController
     /// <returns>Disconnect command.</returns>
     public BaseClusterCommand BuildClusterCommand(string clientId)
     {
-        var leaveClusterCmd = CommandFactory.CreateDisconnect(
+        return CommandFactory.CreateDisconnect(
             _cluster.ClusterId,
             clientId,
             SeamlessKVM.Common.Proto.CommandDisconnect.Types.DisconnectReason.UserRequest, _cluster.Local.ClientId);
-        return leaveClusterCmd;
     }
 
     /// <summary>
@@ -2479,9 +2478,7 @@ internal class ClusterController : IAppController
         // time.
         this.StopNetwork();
         ResumeHelper.UpdateDiscoveryManager(_discoveryManager);
-        var connetTask = ResumeHelper.GetInstance().Handle(new Input(Transition.UserSelect, interfaceId, _cluster.Local.MonitorId, cancellationToken));
-
-        return connetTask;
+        return ResumeHelper.GetInstance().Handle(new Input(Transition.UserSelect, interfaceId, _cluster.Local.MonitorId, cancellationToken));
     }
 
     public Task<AutoConnectResult> ConnectWithTransition(string interfaceId, CancellationToken cancellationToken, Transition type = Transition.SkvmOn)
@@ -2489,13 +2486,11 @@ internal class ClusterController : IAppController
         this.StopNetwork();
         ResumeHelper.UpdateDiscoveryManager(_discoveryManager);
 
-        var connetTask = ResumeHelper.GetInstance().Handle(new Input(
+        return ResumeHelper.GetInstance().Handle(new Input(
             type,
             interfaceId,
             _cluster.Local.MonitorId,
             cancellationToken));
-
-        return connetTask;
     }
 
     /// <summary>
@@ -3889,8 +3884,7 @@ internal class ClusterController : IAppController
 
     private string GetRemoteHostIp(string clientid)
     {
-        string ip = _remoteConnectionManager.getRemotehostip(clientid);
-        return ip;
+        return _remoteConnectionManager.getRemotehostip(clientid);
     }
 
     /// <summary>

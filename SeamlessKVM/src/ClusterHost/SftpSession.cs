@@ -985,8 +985,7 @@ namespace ClusterHost
         {
             if (initialSize < 512) initialSize = 512;
             var Buff = new Buffer(initialSize);
-            var Writer = new SshDataWriter(Buff);
-            return Writer;
+            return new SshDataWriter(Buff);
         }
 
         /// <summary>

@@ -850,8 +850,7 @@ namespace SeamlessKVM
 
         public bool RegisterLocalDDMHotkey(HotkeyInfo.Types.HotkeyFuncTable hotkeyfn, DDMHotkey hotkey)
         {
-            bool registered = _core.SetLocalHotkey(hotkeyfn, hotkey);
-            return registered;
+            return _core.SetLocalHotkey(hotkeyfn, hotkey);
         }
 
         public void UnregisterLocalDDMHHotkey(HotkeyInfo.Types.HotkeyFuncTable hotkeyfn)

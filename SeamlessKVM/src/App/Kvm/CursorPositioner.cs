@@ -294,8 +294,7 @@ namespace App.Kvm
         // 計算兩點距離
         private static double GetDistance(Point first, Point second)
         {
-            double anotherPointDistance = Math.Sqrt(Math.Pow(first.X - second.X, 2) + Math.Pow(first.Y - second.Y, 2));
-            return anotherPointDistance;
+            return Math.Sqrt(Math.Pow(first.X - second.X, 2) + Math.Pow(first.Y - second.Y, 2));
         }
 
         // 最近的可移動點
@@ -760,8 +759,7 @@ namespace App.Kvm
             int max
         )
         {
-            int result = Math.Max(min, Math.Min(value, max));
-            return result;
+            return Math.Max(min, Math.Min(value, max));
         }
 
     }

@@ -423,8 +423,7 @@ namespace App.Kvm
 
         private BaseClusterCommand HandleSshKeyScan(ulong id, CommandSshKeyScan cmd)
         {
-            var res = _securityManager.CreateSshKeyScanCommand(id, cmd);
-            return res;
+            return _securityManager.CreateSshKeyScanCommand(id, cmd);
         }
 
         private void HandleGetMonitorWindowResponse(CommandGetMonitorWindowResponse rsp)

@@ -1047,7 +1047,6 @@ public class Cluster
 
     private FieldInfo? GetEventFieldInfo(EventInfo eventInfo)
     {
-        var fieldInfo = this.GetType().GetField(eventInfo.Name, BindingFlags.Instance | BindingFlags.GetField | BindingFlags.NonPublic);
-        return fieldInfo;
+        return this.GetType().GetField(eventInfo.Name, BindingFlags.Instance | BindingFlags.GetField | BindingFlags.NonPublic);
     }
 }

@@ -521,7 +521,6 @@ public class SshDownloadManager: IDownloadManager, IContext
     private System.Reflection.FieldInfo? GetFieldInfo(System.Reflection.EventInfo eventInfo)
     {
         // Check the current type
-        var fieldInfo = this.GetType().GetField(eventInfo.Name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.GetField | System.Reflection.BindingFlags.Instance);
-        return fieldInfo;
+        return this.GetType().GetField(eventInfo.Name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.GetField | System.Reflection.BindingFlags.Instance);
     }
 }

@@ -229,8 +229,7 @@ public class PositionManager
         var mostLeft = _dpiInfos.Min(e => e.GetRealCoordinate().Left);
         var mostBottomFiltered = _dpiInfos.Where(e => e.GetRealCoordinate().Left == mostLeft);
         var mostBottom = mostBottomFiltered.Max(e => e.GetRealCoordinate().Bottom);
-        var bottomLeftOne = mostBottomFiltered.Where(e => e.GetRealCoordinate().Bottom == mostBottom).FirstOrDefault();
-        return bottomLeftOne;
+        return mostBottomFiltered.Where(e => e.GetRealCoordinate().Bottom == mostBottom).FirstOrDefault();
       }
       catch (Exception ex)
       {
@@ -253,8 +252,7 @@ public class PositionManager
         var mostRight = _dpiInfos.Max(e => e.GetRealCoordinate().Right);
         var mostBottomFiltered = _dpiInfos.Where(e => e.GetRealCoordinate().Right == mostRight);
         var mostBottom = mostBottomFiltered.Max(e => e.GetRealCoordinate().Bottom);
-        var bottomLeftOne = mostBottomFiltered.Where(e => e.GetRealCoordinate().Bottom == mostBottom).FirstOrDefault();
-        return bottomLeftOne;
+        return mostBottomFiltered.Where(e => e.GetRealCoordinate().Bottom == mostBottom).FirstOrDefault();
       }
       catch (Exception ex)
       {
@@ -350,8 +348,7 @@ public class PositionManager
     int desktopHorzRes = DeviceCapsNative.GetDeviceCaps(hdcScreen, 118);
     if (hdcScreen != nint.Zero) DeleteDC(hdcScreen);
     // A zero Bounds height gives infinity or NaN rather than an exception.
-    float dpi = (float)desktopVertRes / info.Bounds.Height;
-    return dpi;
+    return (float)desktopVertRes / info.Bounds.Height;
   }
 
   /**

@@ -100,8 +100,7 @@ namespace SeamlessKVM.Utils
                 else
                     errKeys++;
             }
-            bool retVal = (errKeys == 0);
-            return retVal;
+            return errKeys == 0;
         }
         
 

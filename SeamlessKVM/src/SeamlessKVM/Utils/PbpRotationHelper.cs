@@ -548,14 +548,12 @@ namespace SeamlessKVM.Utils
 
         RectangleF CreateRectangle_Left()
         {
-            RectangleF rect = new RectangleF(0, 0, GRID_SIZE, GRID_SIZE);
-            return rect;
+            return new RectangleF(0, 0, GRID_SIZE, GRID_SIZE);
         }
 
         RectangleF CreateRectangle_Right()
         {
-            RectangleF rect = new RectangleF(GRID_SIZE, 0, GRID_SIZE, GRID_SIZE);
-            return rect;
+            return new RectangleF(GRID_SIZE, 0, GRID_SIZE, GRID_SIZE);
         }
 
         /// <summary>
@@ -564,62 +562,52 @@ namespace SeamlessKVM.Utils
         /// </summary>
         RectangleF CreateRectangle_Top()
         {
-            RectangleF rect = new RectangleF(0, 0, GRID_SIZE, GRID_SIZE);
-            return rect;
+            return new RectangleF(0, 0, GRID_SIZE, GRID_SIZE);
         }
 
         RectangleF CreateRectangle_Bot()
         {
-            RectangleF rect = new RectangleF(0, GRID_SIZE, GRID_SIZE, GRID_SIZE);
-            return rect;
+            return new RectangleF(0, GRID_SIZE, GRID_SIZE, GRID_SIZE);
         }
 
         RectangleF CreateRectangle_Col_Left()
         {
-            RectangleF rect = new RectangleF(0, 0, GRID_SIZE, GRID_SIZE * 2);
-            return rect;
+            return new RectangleF(0, 0, GRID_SIZE, GRID_SIZE * 2);
         }
 
         RectangleF CreateRectangle_Col_Right()
         {
-            RectangleF rect = new RectangleF(GRID_SIZE, 0, GRID_SIZE, GRID_SIZE * 2);
-            return rect;
+            return new RectangleF(GRID_SIZE, 0, GRID_SIZE, GRID_SIZE * 2);
         }
 
         RectangleF CreateRectangle_Row_Top()
         {
-            RectangleF rect = new RectangleF(0, 0, GRID_SIZE * 2, GRID_SIZE);
-            return rect;
+            return new RectangleF(0, 0, GRID_SIZE * 2, GRID_SIZE);
         }
 
         RectangleF CreateRectangle_Row_Bot()
         {
-            RectangleF rect = new RectangleF(0, GRID_SIZE, GRID_SIZE * 2, GRID_SIZE);
-            return rect;
+            return new RectangleF(0, GRID_SIZE, GRID_SIZE * 2, GRID_SIZE);
         }
 
         RectangleF CreateRectangle_Top_Left()
         {
-            RectangleF rect = new RectangleF(0, 0, GRID_SIZE, GRID_SIZE);
-            return rect;
+            return new RectangleF(0, 0, GRID_SIZE, GRID_SIZE);
         }
 
         RectangleF CreateRectangle_Top_Right()
         {
-            RectangleF rect = new RectangleF(GRID_SIZE, 0, GRID_SIZE, GRID_SIZE);
-            return rect;
+            return new RectangleF(GRID_SIZE, 0, GRID_SIZE, GRID_SIZE);
         }
 
         RectangleF CreateRectangle_Bot_Left()
         {
-            RectangleF rect = new RectangleF(0, GRID_SIZE, GRID_SIZE, GRID_SIZE);
-            return rect;
+            return new RectangleF(0, GRID_SIZE, GRID_SIZE, GRID_SIZE);
         }
 
         RectangleF CreateRectangle_Bot_Right()
         {
-            RectangleF rect = new RectangleF(GRID_SIZE, GRID_SIZE, GRID_SIZE, GRID_SIZE);
-            return rect;
+            return new RectangleF(GRID_SIZE, GRID_SIZE, GRID_SIZE, GRID_SIZE);
         }
 
         /// <summary>
