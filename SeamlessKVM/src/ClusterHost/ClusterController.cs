@@ -963,7 +963,7 @@ internal class ClusterController : IAppController
         Exception result;
         try
         {
-            var exp = _remoteConnectionManager.EnqueueNewConnectTask(
+            var connectTask = _remoteConnectionManager.EnqueueNewConnectTask(
                 client.Ep,
                 setup,
                 clusterId,
@@ -978,7 +978,7 @@ internal class ClusterController : IAppController
             // WrongClientException means another machine answered at the stored address; one new
             // scan and one retry at the found address are made, otherwise a timeout error is
             // returned.
-            if (exp.Result is WrongClientException)
+            if (connectTask.Result is WrongClientException)
             {
                 // Scan again and retry with the newly found address
                 this.SetStatusText(scanNetworkInterfaceId);
@@ -990,7 +990,7 @@ internal class ClusterController : IAppController
                     if (found != null)
                     {
                         endpoint = new IPEndPoint(found.IpAddress, client.Ep.Port);
-                        var exp2 = _remoteConnectionManager.EnqueueNewConnectTask(
+                        var retryTask = _remoteConnectionManager.EnqueueNewConnectTask(
                             endpoint,
                             setup,
                             clusterId,
@@ -1001,7 +1001,7 @@ internal class ClusterController : IAppController
                             true,
                             true,
                             clientId);
-                        return exp2.Result;
+                        return retryTask.Result;
                     }
 
                     return new ConnectTimeoutException();
@@ -1010,7 +1010,7 @@ internal class ClusterController : IAppController
                 return new ConnectTimeoutException();
             }
 
-            result = exp.Result;
+            result = connectTask.Result;
         }
         catch (ClientNotExistException)
         {
