@@ -192,7 +192,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                 {
                     if (IsDisposed)
                     {
-                        _logs?.DebugMsg_1("GetDisplayPropertiesInfo IsDisposed");
+                        _logs?.DebugMsg("GetDisplayPropertiesInfo IsDisposed");
                         break;
                     }
                     result = GetVCPCapability(monitorInfos, 0xE2).Result;
@@ -375,7 +375,7 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     {
                         if (IsDisposed)
                         {
-                            _logs?.DebugMsg_1("GetDisplayPropertiesInfo IsDisposed");
+                            _logs?.DebugMsg("GetDisplayPropertiesInfo IsDisposed");
                             break;
                         }
                         result = GetVCPCapability(monitorInfos, 0xE2, Guid.Empty, 0, Priority.DDC_CI_LOW_PRORITY, reGet).Result;

@@ -23,10 +23,5 @@ namespace VcpCore.Common
         {
             _log?.Debug($"[{className}][{methodName}] {message}");
         }
-
-        public void DebugMsg_1(string message)
-        {
-            _log?.Debug(message);
-        }
     }
 }
