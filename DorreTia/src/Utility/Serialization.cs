@@ -21,9 +21,13 @@ namespace DorreTia.Utility
             return result;
         }
 
+        /// <summary>
+        /// Type names in the JSON ($type, as Serialize writes them) are not honoured: the JSON is
+        /// read into T and the types T declares, so outside JSON cannot name a type to create.
+        /// </summary>
         public static T Deserialize<T>(string jsonString)
         {
-            T deserializedObject = JsonConvert.DeserializeObject<T>(jsonString, settings);
+            T deserializedObject = JsonConvert.DeserializeObject<T>(jsonString);
 
             return deserializedObject;
         }
