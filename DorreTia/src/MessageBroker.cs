@@ -44,15 +44,14 @@ namespace DorreTia
 
         public static void Publish_RecieveRequest(CommunityDataStruct args, ref CommunityDataStruct response)
         {
-            // Throws NullReferenceException when there are no subscribers. Handlers fill the
-            // response by ref, and the last handler's assignment wins.
-            RecieveRequestEvent.Invoke(args, ref response);
+            // With no subscribers the response is left as given. Handlers fill the response by
+            // ref, and the last handler's assignment wins.
+            RecieveRequestEvent?.Invoke(args, ref response);
         }
 
         public static void Publish_EAGridEvent()
         {
-            // Throws if nothing has subscribed to EAGridEvent.
-            EAGridEvent.Invoke();
+            EAGridEvent?.Invoke();
         }
 
         private static void SendRequest(CommunityDataStruct args)

@@ -1,0 +1,20 @@
+using DorreTia.Communication;
+using Xunit;
+
+namespace DorreTia.Tests
+{
+    public class MessageBrokerTests
+    {
+        [Fact]
+        public void A_receive_request_or_grid_event_with_no_subscriber_returns_the_response_as_given()
+        {
+            var response = new CommunityDataStruct();
+            var given = response;
+
+            MessageBroker.Publish_RecieveRequest(new CommunityDataStruct(), ref response);
+            MessageBroker.Publish_EAGridEvent();
+
+            Assert.Same(given, response);
+        }
+    }
+}
