@@ -26,7 +26,7 @@ namespace DorreTia.Utility
 
         /// <summary>
         /// EAID is used directly as an index into the EAInfo lists when it is present and below
-        /// imageCt.
+        /// imageCt. An EAID that is not in the list gives an empty object.
         /// </summary>
         public static CustomDataObject SetEARecentlyUse(EAInfo EA, int EAID, int activeLayoutID)
         {
@@ -47,7 +47,7 @@ namespace DorreTia.Utility
                     Selected = ((EAID == activeLayoutID) ? true : false)
                 };
             }
-            else
+            else if (EA.EAID.Contains(EAID))
             {
                 //EAId not existed. get by LayoutID
                 int index = EA.EAID.IndexOf(EAID);
