@@ -112,14 +112,13 @@ namespace DorreTia.Utility
         }
 
         /**
-         * UnRegister all user hotkeys
+         * UnRegister the user hotkey registered with KeyID
          * If failed, return false
          */
         public bool UnRegisterHotkey(System.Windows.Forms.Form form, int KeyID, int param2)
         {
-            // Always 0, so only a hotkey registered with id 0 on this form is released. KeyID and
-            // param2 are not used.
-            int iTypeOld = 0;
+            // Only the hotkey registered with KeyID on this form is released. param2 is not used.
+            int iTypeOld = KeyID;
             bool success = false;
             form.Invoke(() =>
             {
