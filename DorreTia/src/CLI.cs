@@ -489,8 +489,9 @@ namespace DorreTia
             // than applied.
             if (indexValue < (ulong)modeInfoArray.Length)
             {
-                // The full path and mode arrays go back unchanged. Nothing in them is edited
-                // before the apply.
+                // The path's active flag (DISPLAYCONFIG_PATH_ACTIVE, 1) is cleared, so the apply
+                // takes the display off the desktop; the other paths go back unchanged.
+                pathInfoArray[displayNumber].flags &= ~1u;
                 result = NativeMethods.SetDisplayConfig(pathInfoArray.Length, pathInfoArray, modeInfoArray.Length, modeInfoArray, DisplayConfigStructure.SdcFlags.UseSuppliedDisplayConfig | DisplayConfigStructure.SdcFlags.Apply | DisplayConfigStructure.SdcFlags.AllowChanges);
                 if (result != DisplayConfigStructure.StatusCode.Success)
                 {
