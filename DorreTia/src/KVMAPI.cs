@@ -297,9 +297,9 @@ namespace DorreTia
                 // branch. There, sources[0] already equals Source, so nothing is sent.
                 if (Position == 0 && Source != sources[0])
                 {
-                    // The sub sources are passed as zero, so this call also writes WindowPos with
-                    // all sub windows cleared.
-                    SetPIPPBPSource(Source, 0, 0, 0);               
+                    // The sub sources read above are passed on, so WindowPos is written back with
+                    // the sub windows as they were.
+                    SetPIPPBPSource(Source, sources[1], sources[2], sources[3]);               
                 }
                 else
                 {

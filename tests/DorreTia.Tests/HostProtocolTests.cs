@@ -13,6 +13,7 @@ using MonitorInfo = DdmCommon.MonitorInfo;
 
 namespace DorreTia.Tests
 {
+    [Collection("Monitor controller")]
     public class HostProtocolTests
     {
         private static List<HostMonitor> Monitors() => new()
