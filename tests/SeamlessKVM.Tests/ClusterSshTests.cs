@@ -244,6 +244,7 @@ public class ClusterSshTests : IDisposable
         _manager = new SshDownloadManager();
         _manager.Callback.IsValidClient = _a.Connections.Exist;
         _manager.Callback.GetClientIp = _a.Connections.getRemotehostip;
+        _manager.Callback.SkvmSftpClientCallback.IsKnownHost = (host, keyType, key) => _a.Security.SendDataPacket(host, _port, keyType, key);
         _manager.Start(_contentPort);
 
         Assert.NotEqual(0u, _manager.Request(_b.ClientId, new List<string> { offered }, _a.UserFolder));

@@ -220,6 +220,8 @@ internal class ClusterController : IAppController
                 SkvmSftpClientCallback =
                 {
                     IsValidAddress = this.IsValidAddress,
+                    // The content server presents the host key the cluster links check at the network port.
+                    IsKnownHost = (host, keyType, key) => _securityManager.SendDataPacket(host, this.NetworkPort, keyType, key),
                 },
             };
         }

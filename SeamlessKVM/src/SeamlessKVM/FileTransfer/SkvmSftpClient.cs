@@ -43,6 +43,7 @@ namespace SeamlessKVM.FileTransfer
         public class SkvmCallback
         {
             public Func<string, bool> IsValidAddress;
+            public Func<string, string, byte[], bool> IsKnownHost;
 
             public SkvmCallback()
             {
@@ -50,6 +51,8 @@ namespace SeamlessKVM.FileTransfer
                 {
                     return true;
                 };
+                // No host key is trusted until the caller says which are known.
+                IsKnownHost = (host, keyType, key) => false;
             }
         }
         private bool _doRetry = false;
@@ -64,6 +67,8 @@ namespace SeamlessKVM.FileTransfer
             // The client signs in with the machine's stored RSA key; no password is used.
             _client = new SftpClient(host, port, username, new IPrivateKeySource[] { GetPrivateKey() });
             _client.ConnectionInfo.AcceptRsaHostKeysNamedBySignature();
+            // The server must present a host key known for this host; any other fails Connect.
+            _client.HostKeyReceived += (sender, e) => e.CanTrust = Callback.IsKnownHost(host, e.HostKeyName, e.HostKey);
             // A fresh identifier per client is sent with every report so the UI can tell this
             // client's reports apart.
             _keyId = Guid.NewGuid().ToString();
