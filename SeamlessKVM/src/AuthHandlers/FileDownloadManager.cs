@@ -116,6 +116,7 @@ namespace AuthHandlers
     {
         private readonly IAppController _remoteOp;
         private bool Enable = false;
+        private List<FileItem> _whiteListPaths = new List<FileItem>();
 
         public FileDownloadServer(IAppController remoteOp)
         {
@@ -145,6 +146,10 @@ namespace AuthHandlers
             try
             {
                 SKvmLogger.Debug($"Start get download response cId={cId} requestClientId={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, requestClientId) })} filePath={filePath}");
+                if (!IsInWhiteListPaths(filePath, out _))
+                {
+                    return CommandFactory.CreateError(cId, ErrorType.UnknownError);
+                }
                 var data = System.IO.File.ReadAllBytes(filePath);
                 SKvmLogger.Debug($"End get download response cId={cId} requestClientId={SKvmLogger.BuildPrivacyText(new PrivacyValue[] { new PrivacyValue(PrivacyType.ClientID, requestClientId) })} filePath={filePath}");
                 return CommandFactory.CreateDownloadResponse(cId, ByteString.CopyFrom(data));
@@ -159,12 +164,32 @@ namespace AuthHandlers
 
         public void SetWhiteListPaths(List<FileItem> paths)
         {
+            _whiteListPaths = paths ?? new List<FileItem>();
         }
 
+        // an offered file, or a path inside an offered folder
         public bool IsInWhiteListPaths(string path, out int reason)
         {
-            reason = 0;
-            return true;
+            reason = 2;
+            if (string.IsNullOrEmpty(path))
+            {
+                return false;
+            }
+            string fullPath = Path.GetFullPath(path);
+            foreach (var w in _whiteListPaths)
+            {
+                if (w?.Path == null)
+                {
+                    continue;
+                }
+                if (fullPath == w.Path || (w.isDirectory && fullPath.StartsWith(Path.TrimEndingDirectorySeparator(w.Path) + Path.DirectorySeparatorChar)))
+                {
+                    reason = 0;
+                    return true;
+                }
+            }
+            reason = 3;
+            return false;
         }
     }
 }
