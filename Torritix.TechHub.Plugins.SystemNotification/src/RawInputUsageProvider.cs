@@ -419,6 +419,9 @@ internal class RawInputUsageProvider : BaseEventNotificationProvider<RawInputUsa
             // The session-0 check comes before the event subscription, so in that session nothing
             // is ever subscribed or registered.
             if (_inSessionZero) return;
+            // Listening always starts a broadcast period, also when the provider resumes after a stop
+            // that came while idling.
+            _currentTimerConfig = _broadcastTimerConfig;
             Win32EventCore.Instance.OnWin32MessagesReceived += OnMessageReceived;
 
             Win32EventCore.Instance.RegisterRawInput(
@@ -426,8 +429,7 @@ internal class RawInputUsageProvider : BaseEventNotificationProvider<RawInputUsa
                         Win32EventCore.RawInputListenTypes.Mouse |
                         Win32EventCore.RawInputListenTypes.Touchpad |
                         Win32EventCore.RawInputListenTypes.Touchscreen);
-            // The timer's due time and period both equal the current interval: one minute when
-            // broadcasting, the registry value when idling.
+            // The timer's due time and period both equal the one-minute broadcast interval.
             _timer.Change(_currentTimerConfig.Interval, _currentTimerConfig.Interval);
 
         }
@@ -445,9 +447,9 @@ internal class RawInputUsageProvider : BaseEventNotificationProvider<RawInputUsa
                             Win32EventCore.RawInputListenTypes.Mouse |
                             Win32EventCore.RawInputListenTypes.Touchpad |
                             Win32EventCore.RawInputListenTypes.Touchscreen);
-            // The timer is rearmed instead of stopped, so an idle period can later wake the
-            // manager through Broadcast. Deactivate from the provider also leaves it running.
-            _timer.Change(_currentTimerConfig.Interval, _currentTimerConfig.Interval);
+            // The timer stops with the listening, and Activate starts it again; Broadcast rearms it
+            // itself for an idle period.
+            _timer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         public void Release()
@@ -489,11 +491,11 @@ internal class RawInputUsageProvider : BaseEventNotificationProvider<RawInputUsa
                     return;
                 }
 
-                // The config is switched before Deactivate, because Deactivate rearms the timer
-                // with the idle interval. Example: an idle time of 5 gives a 1-minute report, then
-                // 5 minutes of no listening.
+                // Deactivate stops the timer, so it is rearmed with the idle interval afterwards.
+                // Example: an idle time of 5 gives a 1-minute report, then 5 minutes of no listening.
                 _currentTimerConfig = _idleTimerConfig;
                 Deactivate();
+                _timer.Change(_currentTimerConfig.Interval, _currentTimerConfig.Interval);
                 Shared.Log.Trace("Raw Input Device Manager Timer at " + DateTime.Now.ToString() + " and start idling");
             }
             else if (_currentTimerConfig.Purpose == TimerConfig.TimerPurpose.Idle)
