@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.Diagnostics.Eventing.Reader;
+using System.Globalization;
 using Google.Protobuf.WellKnownTypes;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
-using Torritix.TechHub.Plugins.EventLog.Utilities;
 using Torritix.TechHub.Sdk.Common.Utilities.Helpers;
 using Torritix.TechHub.Datatypes;
 
@@ -73,8 +73,8 @@ namespace Torritix.TechHub.Plugins
                 _log.Error("Failure during the collection of Events from Windows Event Log.").Debug("ParseEvent: " + converterError);
             }
 
-            // Receives the parsed FILETIME from property 3; it stays 0 and StartTime stays null
-            // when the value is missing or not decimal.
+            // Receives the parsed FILETIME from property 3, which the event logs as hex digits; it
+            // stays 0 and StartTime stays null when the value is missing or not hex.
             var startTime = 0ul;
 
             var result = new ApplicationHangEvent
@@ -85,7 +85,7 @@ namespace Torritix.TechHub.Plugins
                 Name = eventRecord.Properties[0]?.Value?.ToString(),
                 AppVersion = eventRecord.Properties[1]?.Value?.ToString(),
                 ProcessId = eventRecord.Properties[2]?.Value?.ToString(),
-                StartTime = eventRecord.Properties[3]?.Value is { } t && Parser.TryParseDecimalToUlong(t.ToString(), out startTime)
+                StartTime = eventRecord.Properties[3]?.Value is { } t && ulong.TryParse(t.ToString(), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out startTime)
                     ? Timestamp.FromDateTime(DateTime.FromFileTimeUtc((long)startTime))
                     : null,
                 TerminationTime = eventRecord.Properties[4]?.Value?.ToString(),
