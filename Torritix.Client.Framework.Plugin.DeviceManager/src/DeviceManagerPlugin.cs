@@ -1004,6 +1004,12 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager
             // Get the context
             IDeviceManagerContext context = GetCustomDeviceManagerContext(server, resourcePaths, certPinList);
 
+            // No context?  We tried and failed already
+            if (context == null)
+            {
+                return Task.FromResult(string.Empty);
+            }
+
             return Task.FromResult(FindDeviceMangerContext(context).DeviceRegistration.AgentID.ToString());
         }
 
@@ -1028,6 +1034,12 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager
             // Get the context
             IDeviceManagerContext context = GetCustomDeviceManagerContext(server, resourcePaths, certPinList);
 
+            // No context?  We tried and failed already
+            if (context == null)
+            {
+                return Task.FromResult(Enumerable.Empty<string>());
+            }
+
             return Task.FromResult(FindDeviceMangerContext(context).DeviceRegistration.GetTenantCertificate());
         }
 
@@ -1036,6 +1048,12 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager
         {
             // Get the context
             IDeviceManagerContext context = GetCustomDeviceManagerContext(server, resourcePaths, certPinList);
+
+            // No context?  We tried and failed already
+            if (context == null)
+            {
+                return Task.FromResult(DeviceValidations.None);
+            }
 
             return Task.FromResult(FindDeviceMangerContext(context).DeviceRegistration.DeviceValidations);
         }
@@ -1047,6 +1065,12 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager
         {
             // Get the context
             IDeviceManagerContext context = GetMcsgDeviceManagerContext("https://devicesvcs-preprod.mcsgdevops.example");
+
+            // No context?  We tried and failed already
+            if (context == null)
+            {
+                return Task.FromResult<X509Certificate2>(null);
+            }
 
             return Task.FromResult((FindDeviceMangerContext(context).DeviceRegistration as IEnhancedDeviceRegistration).GetEkRsaCert());
         }

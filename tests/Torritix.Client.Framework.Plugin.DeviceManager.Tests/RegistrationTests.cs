@@ -112,4 +112,18 @@ public sealed class RegistrationTests : IDisposable
         Assert.Equal("Failed to retrieve the service tag", refusal?.Message);
         Assert.Equal(0, service.Registrations);
     }
+
+    [Fact]
+    public async Task WithoutAServiceTagTheRegistrationReadsAnswerEmpty()
+    {
+        await using Service service = await Service.StartAsync();
+        using var agent = new DeviceAgent(_dataFolder, [], SecureStorage);
+        using var plugin = new DeviceManagerPlugin(agent.Agent, new DefaultDeviceProperties(null) { ServiceTag = string.Empty }, new SmBiosReader(), new Certificates());
+        plugin.OnStartPlugin();
+        List<string> pins = [service.Pin];
+
+        Assert.Equal(string.Empty, await plugin.GetAgentId(service.Address, Paths, pins));
+        Assert.Empty(await plugin.GetTenantCertChain(service.Address, Paths, pins));
+        Assert.Equal(DeviceValidations.None, await plugin.GetDeviceValidationFlags(service.Address, Paths, pins));
+    }
 }
