@@ -427,107 +427,110 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
         private void InitializeAllALSInfo()
         {
             // The work runs in the background without being awaited, so AllALSConfig fills in
-            // after this method returns. Callers may see it empty or partial until then.
-            Task.Run(async () =>
+            // after this method returns. It holds _ALSVCPChangeLock throughout, so callers that
+            // take the lock wait for it; others may see the list empty or partial until then.
+            Task.Run(() =>
             {
-                // The list is cleared before the monitor enumeration is awaited, so a concurrent
-                // reader briefly sees no configs.
-                AllALSConfig.Clear();
-                _logs.DebugMsg("[DisplayMangerPlugin] InitializeAllALSInfo() AllALSConfig Clear ... in");
-
-                List<MonitorInfo> Monitors = await GetMonitors();
-                try
+                lock (_ALSVCPChangeLock)
                 {
-                    for (int i = 0; i < Monitors.Count; i++)
+                    // The list is cleared before the monitors are enumerated, so a reader that
+                    // does not take the lock briefly sees no configs.
+                    AllALSConfig.Clear();
+                    _logs.DebugMsg("[DisplayMangerPlugin] InitializeAllALSInfo() AllALSConfig Clear ... in");
+
+                    List<MonitorInfo> Monitors = GetMonitors().Result;
+                    try
                     {
-                        MonitorInfo moInfo = Monitors[i];
-                        ALSConfig tmpconfig = new ALSConfig();
-
-                        GetALSupport(moInfo, ref tmpconfig);
-
-                        if (tmpconfig.result && tmpconfig.isSupportALS != 0)
+                        for (int i = 0; i < Monitors.Count; i++)
                         {
-                            this.GetALSAll(moInfo, ref tmpconfig);
-                        }
-                        else
-                        {
-                            // If the monitor does not support ALS settings read EDID Info for PowerLed Setting
-                            ParseMonitorInfo(moInfo, ref tmpconfig);
-                        }
+                            MonitorInfo moInfo = Monitors[i];
+                            ALSConfig tmpconfig = new ALSConfig();
 
-                        AllALSConfig.Add(tmpconfig);
-                        // Indexing AllALSConfig by i assumes nothing else adds to the list during
-                        // this loop.
-                        _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() {i.ToString()} : AllALSConfig {AllALSConfig[i].Edid.ModelName} HASH:{CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].Edid.SerialNumber)} HASH:{CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].Edid.ServiceTag)}");
-                    }
+                            GetALSupport(moInfo, ref tmpconfig);
 
-                    if (AllALSConfig.Count > 0)
-                    {
-                        ALSConfig temppmconfig = AllALSConfig.FirstOrDefault(config => config.isPrimaryMonitorSync == true);
-                        if (temppmconfig != null)
-                        {
-                            // The value pushed to the other monitors is the primary's full setting
-                            // word with bit 5 cleared. For example, an AllValue of 0x2F becomes
-                            // 0x0F.
-                            uint tempSyncVal = SetBitValue(temppmconfig.AllValue, 5, 0);
-                            _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Primary Monitor ModelName = {temppmconfig.Edid.ModelName}, SerialNumber = HASH:{CommonFunctions.SensitiveDataStringHash(temppmconfig.Edid.SerialNumber)}, ServiceTag = HASH:{CommonFunctions.SensitiveDataStringHash(temppmconfig.Edid.ServiceTag)}, AllValue = {temppmconfig.AllValue}");
-                            for (int i = 0; i < AllALSConfig.Count; i++)
+                            if (tmpconfig.result && tmpconfig.isSupportALS != 0)
                             {
-                                // The primary itself is skipped, and every other monitor receives
-                                // the ALS word and then the primary's colour preset.
-                                if (!temppmconfig.MoInfo.Equals(AllALSConfig[i].MoInfo))
-                                {
-                                    _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Non Primary Monitor ModelName = {AllALSConfig[i].MoInfo.edid.ModelName}, SerialNumber = HASH:{CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].MoInfo.edid.SerialNumber)}, ServiceTag = HASH:{CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].MoInfo.edid.ServiceTag)}, AllValue = {AllALSConfig[i].AllValue} will change to {tempSyncVal.ToString()}");
-                                    if (SetVCPCapability(AllALSConfig[i].MoInfo, (byte)0x66, tempSyncVal).Result)
-                                    {
-                                        _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() SetVCPCapability 0x66 value {tempSyncVal.ToString()}, result = true ... ");
-                                    }
-                                    else
-                                    {
-                                        _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() SetVCPCapability 0x66 {tempSyncVal.ToString()}, result = false ... ");
-                                    }
-                                    _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Sync ALS Data Finish ... ");
+                                this.GetALSAll(moInfo, ref tmpconfig);
+                            }
+                            else
+                            {
+                                // If the monitor does not support ALS settings read EDID Info for PowerLed Setting
+                                ParseMonitorInfo(moInfo, ref tmpconfig);
+                            }
 
-                                    // The primary's colour preset is re-read once per secondary
-                                    // monitor rather than once overall.
-                                    ObjGetVCP objGetVCPAL = GetVCPCapability(temppmconfig.MoInfo, "colorpreset").Result;
-                                    if (objGetVCPAL.result)
+                            AllALSConfig.Add(tmpconfig);
+                            // Indexing AllALSConfig by i assumes nothing else adds to the list during
+                            // this loop.
+                            _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() {i.ToString()} : AllALSConfig {AllALSConfig[i].Edid.ModelName} HASH:{CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].Edid.SerialNumber)} HASH:{CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].Edid.ServiceTag)}");
+                        }
+
+                        if (AllALSConfig.Count > 0)
+                        {
+                            ALSConfig temppmconfig = AllALSConfig.FirstOrDefault(config => config.isPrimaryMonitorSync == true);
+                            if (temppmconfig != null)
+                            {
+                                // The value pushed to the other monitors is the primary's full setting
+                                // word with bit 5 cleared. For example, an AllValue of 0x2F becomes
+                                // 0x0F.
+                                uint tempSyncVal = SetBitValue(temppmconfig.AllValue, 5, 0);
+                                _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Primary Monitor ModelName = {temppmconfig.Edid.ModelName}, SerialNumber = HASH:{CommonFunctions.SensitiveDataStringHash(temppmconfig.Edid.SerialNumber)}, ServiceTag = HASH:{CommonFunctions.SensitiveDataStringHash(temppmconfig.Edid.ServiceTag)}, AllValue = {temppmconfig.AllValue}");
+                                for (int i = 0; i < AllALSConfig.Count; i++)
+                                {
+                                    // The primary itself is skipped, and every other monitor receives
+                                    // the ALS word and then the primary's colour preset.
+                                    if (!temppmconfig.MoInfo.Equals(AllALSConfig[i].MoInfo))
                                     {
-                                        //ColorPreset
-                                        if (SetVCPCapability(AllALSConfig[i].MoInfo, "colorpreset", objGetVCPAL.value.ToString()).Result)
+                                        _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Non Primary Monitor ModelName = {AllALSConfig[i].MoInfo.edid.ModelName}, SerialNumber = HASH:{CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].MoInfo.edid.SerialNumber)}, ServiceTag = HASH:{CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].MoInfo.edid.ServiceTag)}, AllValue = {AllALSConfig[i].AllValue} will change to {tempSyncVal.ToString()}");
+                                        if (SetVCPCapability(AllALSConfig[i].MoInfo, (byte)0x66, tempSyncVal).Result)
                                         {
-                                            _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() SetVCPCapability colorpreset = {objGetVCPAL.value.ToString()}, true  {AllALSConfig[i].MoInfo.modelName.ToString()} ... ");
+                                            _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() SetVCPCapability 0x66 value {tempSyncVal.ToString()}, result = true ... ");
                                         }
                                         else
                                         {
-                                            _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() SetVCPCapability colorpreset = {objGetVCPAL.value.ToString()}, fail  {AllALSConfig[i].MoInfo.modelName.ToString()} ... ");
+                                            _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() SetVCPCapability 0x66 {tempSyncVal.ToString()}, result = false ... ");
                                         }
+                                        _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Sync ALS Data Finish ... ");
+
+                                        // The primary's colour preset is re-read once per secondary
+                                        // monitor rather than once overall.
+                                        ObjGetVCP objGetVCPAL = GetVCPCapability(temppmconfig.MoInfo, "colorpreset").Result;
+                                        if (objGetVCPAL.result)
+                                        {
+                                            //ColorPreset
+                                            if (SetVCPCapability(AllALSConfig[i].MoInfo, "colorpreset", objGetVCPAL.value.ToString()).Result)
+                                            {
+                                                _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() SetVCPCapability colorpreset = {objGetVCPAL.value.ToString()}, true  {AllALSConfig[i].MoInfo.modelName.ToString()} ... ");
+                                            }
+                                            else
+                                            {
+                                                _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() SetVCPCapability colorpreset = {objGetVCPAL.value.ToString()}, fail  {AllALSConfig[i].MoInfo.modelName.ToString()} ... ");
+                                            }
+                                        }
+                                        else
+                                        {
+                                            _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() GetVCPCapability colorpreset = {objGetVCPAL.value?.ToString()}, fail  {AllALSConfig[i].MoInfo.modelName.ToString()} ... ");
+                                        }
+                                        _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Sync colorpreset Data Finish ... ");
                                     }
-                                    else
-                                    {
-                                        _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() GetVCPCapability colorpreset = {objGetVCPAL.value?.ToString()}, fail  {AllALSConfig[i].MoInfo.modelName.ToString()} ... ");
-                                    }
-                                    _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Sync colorpreset Data Finish ... ");
                                 }
                             }
+                            else
+                            {
+                                _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Non Find Primary Monitor ... ");
+                                // With no primary marked for sync, the method exits early and skips
+                                // the summary log below.
+                                return;
+                            }
                         }
-                        else
-                        {
-                            _logs.DebugMsg($"[DisplayMangerPlugin] InitializeAllALSInfo() Non Find Primary Monitor ... ");
-                            // With no primary marked for sync, the method exits early and skips
-                            // the summary log below.
-                            return;
-                        }
+                        _logs.DebugMsg("[DisplayMangerPlugin] InitializeAllALSInfo ... Monitor.Count = " + Monitors.Count.ToString() + " || AllALSConfig.Count = " + AllALSConfig.Count.ToString());
                     }
-                    _logs.DebugMsg("[DisplayMangerPlugin] InitializeAllALSInfo ... Monitor.Count = " + Monitors.Count.ToString() + " || AllALSConfig.Count = " + AllALSConfig.Count.ToString());
+                    catch (Exception e)
+                    {
+                        // Any exception stops the loop, leaving AllALSConfig holding only the monitors
+                        // processed so far.
+                        WriteLog("[DisplayMangerPlugin][InitializeAllALSInfo] Init ALSConfig got exception. " + e.Message, log_type.error);
+                    }
                 }
-                catch (Exception e)
-                {
-                    // Any exception stops the loop, leaving AllALSConfig holding only the monitors
-                    // processed so far.
-                    WriteLog("[DisplayMangerPlugin][InitializeAllALSInfo] Init ALSConfig got exception. " + e.Message, log_type.error);
-                }
-
             });
         }
 
@@ -549,29 +552,32 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
             }
             else
             {
-                // Configs are keyed by EDID equality. A monitor seen for the first time is read
-                // and appended, so later calls return the cached object.
-                tmpconfig = AllALSConfig.Find(x => x.Edid.Equals(monitorInfos.edid));
-                if (tmpconfig == null)
+                lock (_ALSVCPChangeLock)
                 {
-                    tmpconfig = new ALSConfig();
-
-                    GetALSupport(monitorInfos, ref tmpconfig);
-
-                    if (tmpconfig.result && tmpconfig.isSupportALS != 0)
+                    // Configs are keyed by EDID equality. A monitor seen for the first time is read
+                    // and appended, so later calls return the cached object.
+                    tmpconfig = AllALSConfig.Find(x => x.Edid.Equals(monitorInfos.edid));
+                    if (tmpconfig == null)
                     {
-                        this.GetALSAll(monitorInfos, ref tmpconfig);
+                        tmpconfig = new ALSConfig();
+
+                        GetALSupport(monitorInfos, ref tmpconfig);
+
+                        if (tmpconfig.result && tmpconfig.isSupportALS != 0)
+                        {
+                            this.GetALSAll(monitorInfos, ref tmpconfig);
+                        }
+
+                        // Unlike the initializer, EDID info is parsed here for supported monitors as
+                        // well.
+                        ParseMonitorInfo(monitorInfos, ref tmpconfig);
+
+                        AllALSConfig.Add(tmpconfig);
+                        _logs.DebugMsg("[DisplayMangerPlugin] GetALSFeatureValue ModelName = " + tmpconfig.ModelName + " , SerialNumber = HASH:" + CommonFunctions.SensitiveDataStringHash(tmpconfig.serialNumber));
                     }
-
-                    // Unlike the initializer, EDID info is parsed here for supported monitors as
-                    // well.
-                    ParseMonitorInfo(monitorInfos, ref tmpconfig);
-
-                    AllALSConfig.Add(tmpconfig);
-                    _logs.DebugMsg("[DisplayMangerPlugin] GetALSFeatureValue ModelName = " + tmpconfig.ModelName + " , SerialNumber = HASH:" + CommonFunctions.SensitiveDataStringHash(tmpconfig.serialNumber));
+                    _logs.DebugMsg("[DisplayMangerPlugin] GetALSFeatureValue ... out ");
+                    return Task.FromResult(tmpconfig);
                 }
-                _logs.DebugMsg("[DisplayMangerPlugin] GetALSFeatureValue ... out ");
-                return Task.FromResult(tmpconfig);
             }
         }
 
@@ -620,57 +626,60 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
                     return Task.FromResult(false);
             }
 
-            if (AllALSConfig != null)
+            lock (_ALSVCPChangeLock)
             {
-                _logs.DebugMsg($"[DisplayMangerPlugin] SetALSFeatureValue AllALSConfig.Count = {AllALSConfig.Count.ToString()} || Into monitorInfos = {monitorInfos.edid.ModelName.ToString()} ,{monitorInfos.edid.SerialNumber.ToString()} ");
-                for (int i = 0; i < AllALSConfig.Count; i++)
+                if (AllALSConfig != null)
                 {
-                    _logs.DebugMsg($"[DisplayMangerPlugin] SetALSFeatureValue AllALSConfig.ModelName = " + AllALSConfig[i].Edid.ModelName.ToString() + " ||  AllALSConfig.SerialNumber = HASH:" + CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].Edid.SerialNumber));
-                }
-            }
-            else
-            {
-                _logs.DebugMsg("[DisplayMangerPlugin] SetALSFeatureValue AllALSConfig is null. New a empty object");
-                AllALSConfig = new List<ALSConfig>();
-            }
-
-            int index = AllALSConfig.FindIndex(x => x.Edid.Equals(monitorInfos.edid));
-            _logs.DebugMsg("[DisplayMangerPlugin] SetALSFeatureValue idx = " + index);
-
-            if (index >= 0)
-            {
-                _ = AllALSConfig[index];
-                // The cached entry is replaced by the caller's object, so later edits to param
-                // through the caller's reference also change the cache.
-                AllALSConfig[index] = param;
-
-                if (AllALSConfig.Count > 1)
-                {
-                    // When bit 5 of the new setting word is set and more than one monitor is
-                    // known, every monitor whose isSupportALS equals 2 is marked busy and the rest
-                    // are cleared.
-                    if (GetBitValue(param.AllValue, 5) == 1)
+                    _logs.DebugMsg($"[DisplayMangerPlugin] SetALSFeatureValue AllALSConfig.Count = {AllALSConfig.Count.ToString()} || Into monitorInfos = {monitorInfos.edid.ModelName.ToString()} ,{monitorInfos.edid.SerialNumber.ToString()} ");
+                    for (int i = 0; i < AllALSConfig.Count; i++)
                     {
-                        for (int i = 0; i < AllALSConfig.Count; i++)
-                        {
-                            if (AllALSConfig[i].isSupportALS == 2)
-                            {
-                                AllALSConfig[i].isBusy = true;
-                            }
-                            else
-                            {
-                                AllALSConfig[i].isBusy = false;
-                            }
+                        _logs.DebugMsg($"[DisplayMangerPlugin] SetALSFeatureValue AllALSConfig.ModelName = " + AllALSConfig[i].Edid.ModelName.ToString() + " ||  AllALSConfig.SerialNumber = HASH:" + CommonFunctions.SensitiveDataStringHash(AllALSConfig[i].Edid.SerialNumber));
+                    }
+                }
+                else
+                {
+                    _logs.DebugMsg("[DisplayMangerPlugin] SetALSFeatureValue AllALSConfig is null. New a empty object");
+                    AllALSConfig = new List<ALSConfig>();
+                }
 
-                            _logs.DebugMsg("[DisplayMangerPlugin] SetALSFeatureValue ... " + AllALSConfig[i].Edid.ModelName.ToString() + " ... Busy ... ");                    
+                int index = AllALSConfig.FindIndex(x => x.Edid.Equals(monitorInfos.edid));
+                _logs.DebugMsg("[DisplayMangerPlugin] SetALSFeatureValue idx = " + index);
+
+                if (index >= 0)
+                {
+                    _ = AllALSConfig[index];
+                    // The cached entry is replaced by the caller's object, so later edits to param
+                    // through the caller's reference also change the cache.
+                    AllALSConfig[index] = param;
+
+                    if (AllALSConfig.Count > 1)
+                    {
+                        // When bit 5 of the new setting word is set and more than one monitor is
+                        // known, every monitor whose isSupportALS equals 2 is marked busy and the rest
+                        // are cleared.
+                        if (GetBitValue(param.AllValue, 5) == 1)
+                        {
+                            for (int i = 0; i < AllALSConfig.Count; i++)
+                            {
+                                if (AllALSConfig[i].isSupportALS == 2)
+                                {
+                                    AllALSConfig[i].isBusy = true;
+                                }
+                                else
+                                {
+                                    AllALSConfig[i].isBusy = false;
+                                }
+
+                                _logs.DebugMsg("[DisplayMangerPlugin] SetALSFeatureValue ... " + AllALSConfig[i].Edid.ModelName.ToString() + " ... Busy ... ");
+                            }
                         }
                     }
                 }
-            }
-            else
-            {
-                // A monitor not yet cached is appended with the caller's config.
-                AllALSConfig.Add(param);
+                else
+                {
+                    // A monitor not yet cached is appended with the caller's config.
+                    AllALSConfig.Add(param);
+                }
             }
 
             _logs.DebugMsg("[DisplayMangerPlugin] SetALSFeatureValue ... out ");

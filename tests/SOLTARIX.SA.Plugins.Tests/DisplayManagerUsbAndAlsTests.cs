@@ -2,6 +2,7 @@ using MonitorStandIn;
 using SOLTARIX.SA.Common;
 using SOLTARIX.SA.Plugins.User.DisplayManager;
 using VcpCore.Common;
+using VcpCore.Interfaces;
 using VcpCore.Plugins;
 using Xunit;
 
@@ -74,5 +75,61 @@ public class DisplayManagerUsbAndAlsTests : IDisposable
         Assert.Same(secondEdid, configs[1].Edid);
         Assert.True(configs[0].isPrimaryMonitorSync);
         Assert.False(configs[1].isPrimaryMonitorSync);
+    }
+
+    [Fact]
+    public void Als_settings_asked_while_the_background_reading_runs_are_kept_once()
+    {
+        var bus = new HeldAlsBus();
+        // The second monitor has no light sensor, so asking for its settings reads nothing from it.
+        bus.Monitors[1].Capabilities = bus.Monitors[1].Capabilities.Replace(" 66(00F2)", "");
+        var host = new PluginHost();
+        host.Start(agent => new VcpCorePlugin(agent) { Bus = bus }, agent => new DisplayMangerPlugin(agent));
+        var core = host.FindPlugin<VcpCorePlugin>();
+        var display = host.FindPlugin<IDisplayService>();
+        try
+        {
+            List<MonitorInfo> monitors = core.GetMonitors().Result;
+            Assert.True(bus.Reading.Wait(10000));
+            Task<ALSConfig> asked = Task.Run(() => display.GetALSFeatureValue(monitors[1], ALSFeatureQueryType.AutoBrightness, 0));
+            asked.Wait(500);
+            bus.Release.Set();
+            Assert.NotNull(asked.Result);
+
+            // Which monitor each config is of, in list order; the background reading adds the
+            // second monitor's config after the first's.
+            List<int> Order() => DisplayMangerPlugin.AllALSConfig.ToList().Select(c => monitors.FindIndex(m => ReferenceEquals(m, c?.MoInfo))).Where(i => i >= 0).ToList();
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                try { List<int> order = Order(); return order.Contains(0) && order.LastIndexOf(1) > order.IndexOf(0); }
+                catch (ArgumentException) { return false; }
+            }, 10000));
+            Assert.Single(Order(), i => i == 1);
+        }
+        finally
+        {
+            bus.Release.Set();
+            core.OnStopPlugin();
+            ((IDisposable)display).Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Holds the first read of the first monitor's light sensor settings (VCP 0x66) until released.
+    /// </summary>
+    private sealed class HeldAlsBus : MonitorBus, IDdcCiBus
+    {
+        public ManualResetEventSlim Reading { get; } = new();
+        public ManualResetEventSlim Release { get; } = new();
+
+        bool IDdcCiBus.GetVcpFeature(string displayName, byte code, out uint current, out uint maximum)
+        {
+            if (code == 0x66 && displayName == Monitors[0].DisplayName && !Reading.IsSet)
+            {
+                Reading.Set();
+                Release.Wait();
+            }
+            return GetVcpFeature(displayName, code, out current, out maximum);
+        }
     }
 }
