@@ -75,7 +75,11 @@ namespace BRANOVIO._0_UX.ViewPage
                     }
                 }
             }
-            HotkeySetting.IsEnabled = isHotkeyState;
+            // The control is set on the dispatcher because unfocusTB can run on the message thread.
+            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
+            {
+                HotkeySetting.IsEnabled = isHotkeyState;
+            }));
         }
 
         /// <summary>
