@@ -107,7 +107,7 @@ namespace BRANOVIO._0_UX.ViewPage
         private void initHotkeyText()
         {
             hkMainMenu.InitText(HotkeyFunTable.FuncNameShowMenu);
-            hkMenuLauncher.InitText(HotkeyFunTable.FuncNameShowMenu);
+            hkMenuLauncher.InitText(HotkeyFunTable.MenuLauncher);
         }
 
         /// <summary>
