@@ -56,6 +56,27 @@ public class BrokerTests(DeviceServiceFixture fixture)
     }
 
     [Fact]
+    public void A_removed_wired_audio_device_no_longer_follows_the_settings()
+    {
+        var physical = BrokerService.NewDevice((int)DeviceType.PhysicalWiredAudio, (int)DeviceInterfaceType.Audio, "Removed speaker receiver");
+        var logical = BrokerService.NewDevice((int)DeviceType.LogicalDeviceWiredAudio, (int)DeviceInterfaceType.Audio, "Removed speaker", "removed-speaker");
+        fixture.Service.AddPhysicalDevice(physical);
+        fixture.Service.AddLogicalDevice(physical, logical);
+        DeviceServiceFixture.WaitUntil(() => Find(fixture.Client, logical) != null);
+        var speaker = (ILogicalWiredAudio)Find(fixture.Client, logical);
+        fixture.Service.RemovePhysicalDevice(physical);
+        DeviceServiceFixture.WaitUntil(() => Find(fixture.Client, logical) == null);
+
+        string renamed = null;
+        speaker.NameChanged += name => renamed = name;
+        fixture.Service.Settings.setDevicePluginSetting("removed-speaker", "WiredAudioIMicNS", "True");
+        fixture.Service.Settings.setVolatileSetting(true, "GeoID_ForUltraSharpDeviceNames", "");
+
+        Assert.False(speaker.IsIMicNSEnabled);
+        Assert.Null(renamed);
+    }
+
+    [Fact]
     public void A_global_switch_is_stored_by_the_service_and_reported_back()
     {
         var settings = fixture.Client.SettingsManager;

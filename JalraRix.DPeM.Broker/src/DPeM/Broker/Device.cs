@@ -103,9 +103,11 @@ namespace JalraRix.DPeM.Broker
             // the COM object is released at most once.
             _disposed = true;
 
-            // The COM object is released only on an explicit Dispose, not from the finalizer.
+            // The settings manager's handler is detached and the COM object released only on an
+            // explicit Dispose, not from the finalizer.
             if (disposing)
             {
+                (_deviceManager.Client.SettingsManager as SettingsManager)!.VolatileSettingsChanged -= OnVolatileSettingsChanged;
                 if (Marshal.IsComObject(_comObject)) Marshal.ReleaseComObject(_comObject);
             }
        }

@@ -72,6 +72,27 @@ namespace JalraRix.DPeM.Broker
             Logger.LogDebug("~LogicalWiredAudio exit");
         }
 
+        /// <summary>
+        /// Detaches the handlers attached to the settings manager, the app profile and the device
+        /// profile, which outlive a removed device, so they no longer reach this object.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _settingsManager.DevicePluginSettingsChanged -= OnDevicePluginSettingsChanged;
+                if (_appProfile != null)
+                {
+                    _appProfile.DeviceProfileAdded -= OnDeviceProfileAdded;
+                }
+                if (DeviceProfile != null)
+                {
+                    ((DeviceProfileWiredAudio)DeviceProfile).IsDirtyChanged -= OnDeviceProfileIsDirtyChanged;
+                }
+            }
+            base.Dispose(disposing);
+        }
+
         public IDeviceProfileWiredAudio DeviceProfile { get; private set; }
 
         public event Action<IDeviceProfileWiredAudio> DeviceProfileAdded;
