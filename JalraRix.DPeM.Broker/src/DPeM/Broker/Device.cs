@@ -46,6 +46,9 @@ namespace JalraRix.DPeM.Broker
                 Type = (DeviceType)_comObject.type;
                 string deviceName = _comObject.name;
                 Name = deviceName;
+                // The model number is read before the name is built, as GetDeviceName picks the
+                // Japan name by it.
+                ModelNumber = _comObject.modelNumber;
 
                 // Only names containing "UltraSharp" consult the region setting. A missing setting
                 // becomes an empty string, which GetDeviceName treats as a non-Japan region.
@@ -61,7 +64,6 @@ namespace JalraRix.DPeM.Broker
                 FirmwareVersion = (uint)_comObject.firmwareVersion;
                 PluginId = _comObject.pluginId;
                 ODMId = _comObject.odmId;
-                ModelNumber = _comObject.modelNumber;
             }
             catch (COMException ex)
             {
