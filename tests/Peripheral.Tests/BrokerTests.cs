@@ -77,6 +77,24 @@ public class BrokerTests(DeviceServiceFixture fixture)
     }
 
     [Fact]
+    public void A_removed_mouse_no_longer_follows_its_collaboration_setting()
+    {
+        var receiver = BrokerService.NewDevice((int)DeviceType.Dongle, (int)DeviceInterfaceType.USB, "Removed mouse receiver");
+        var logical = BrokerService.NewDevice((int)DeviceType.Mouse, (int)DeviceInterfaceType.USB, "Removed mouse", "removed-mouse");
+        logical.Method("pluginId", _ => "removed-mouse");
+        fixture.Service.AddPhysicalDevice(receiver);
+        fixture.Service.AddLogicalDevice(receiver, logical);
+        DeviceServiceFixture.WaitUntil(() => Find(fixture.Client, logical) != null);
+        var mouse = Find(fixture.Client, logical);
+        fixture.Service.RemovePhysicalDevice(receiver);
+        DeviceServiceFixture.WaitUntil(() => Find(fixture.Client, logical) == null);
+
+        fixture.Service.Settings.setDevicePluginSetting("removed-mouse", "Collaboration", "False");
+
+        Assert.True(mouse.IsCollaborationKeyEnable);
+    }
+
+    [Fact]
     public void A_device_named_for_japan_takes_the_name_of_its_model()
     {
         fixture.Service.Settings.setVolatileSetting(true, "GeoID_ForUltraSharpDeviceNames", "122");

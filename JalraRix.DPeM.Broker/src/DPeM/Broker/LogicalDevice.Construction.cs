@@ -206,5 +206,18 @@ namespace JalraRix.DPeM.Broker
 
             Logger.LogDebug("Exit");
         }
+
+        /// <summary>
+        /// Detaches the handler attached to the settings manager, which outlives a removed device,
+        /// so it no longer reaches this object.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _settingsManager.DevicePluginSettingsChanged -= OnDevicePluginSettingsChanged;
+            }
+            base.Dispose(disposing);
+        }
     }
 }

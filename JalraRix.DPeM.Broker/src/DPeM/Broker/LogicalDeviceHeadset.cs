@@ -350,6 +350,19 @@ namespace JalraRix.DPeM.Broker
         }
 
         /// <summary>
+        /// Detaches the handler attached to the device manager, which outlives a removed device,
+        /// so it no longer reaches this object.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _deviceManager.WiredHeadsetConnectedCountChanged -= OnWiredHeadsetConnectedCountChanged;
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
         /// Like every handler below, this one updates the property and raises the event only when
         /// the value differs from the cached one. Repeated notifications with the same value are
         /// therefore dropped.

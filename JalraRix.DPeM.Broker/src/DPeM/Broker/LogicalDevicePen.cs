@@ -107,6 +107,19 @@ namespace JalraRix.DPeM.Broker
             Logger.LogDebug("Exit");
         }
 
+        /// <summary>
+        /// Detaches the handler attached to the settings manager, which outlives a removed device,
+        /// so it no longer reaches this object.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                (_deviceManager.Client.SettingsManager as SettingsManager)!.VolatileSettingsChanged -= OnVolatileSettingsChanged;
+            }
+            base.Dispose(disposing);
+        }
+
         private void OnVolatileSettingsChanged(bool isGlobal, string key, string value)
         {
             Logger.LogInformation($"Enter parameters: {isGlobal}, {key}, {value}");

@@ -446,6 +446,24 @@ namespace JalraRix.DPeM.Broker
 			LogModule.LogDebug("~LogicalDeviceWebcam exit");
 		}
 
+		/// <summary>
+		/// Detaches the handlers attached to the settings manager and the app profile, which
+		/// outlive a removed device, so they no longer reach this object.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				_settingsManager.DevicePluginSettingsChanged -= OnDevicePluginSettingsChanged;
+				_settingsManager.SupportedResolutionsAdded -= OnSupportedResolutionsAdded;
+				if (_appProfile != null)
+				{
+					_appProfile.DeviceProfileAdded -= OnDeviceProfileAdded;
+				}
+			}
+			base.Dispose(disposing);
+		}
+
 		void OnDeviceProfileAdded(string pluginId, object deviceProfile)
 		{
 			LogModule.LogDebug("OnDeviceProfileAdded enter");
