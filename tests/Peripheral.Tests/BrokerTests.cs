@@ -115,6 +115,28 @@ public class BrokerTests(DeviceServiceFixture fixture)
     }
 
     [Fact]
+    public void A_device_named_for_japan_keeps_its_name_when_the_region_is_set_again()
+    {
+        fixture.Service.Settings.setVolatileSetting(true, "GeoID_ForUltraSharpDeviceNames", "122");
+        try
+        {
+            var monitor = BrokerService.NewDevice((int)DeviceType.PhysicalWired, (int)DeviceInterfaceType.USB, "UltraSharp 27");
+            monitor["modelNumber"] = "U3223QZ";
+            fixture.Service.AddPhysicalDevice(monitor);
+            var id = Guid.Parse((string)monitor["id"]);
+            DeviceServiceFixture.WaitUntil(() => fixture.Client.DeviceManager.Devices.Any(d => d.Id == id));
+
+            fixture.Service.Settings.setVolatileSetting(true, "GeoID_ForUltraSharpDeviceNames", "122");
+
+            Assert.Equal("Digital Hi-End 27 for U3223QZ", fixture.Client.DeviceManager.Devices.First(d => d.Id == id).Name);
+        }
+        finally
+        {
+            fixture.Service.Settings.setVolatileSetting(true, "GeoID_ForUltraSharpDeviceNames", "");
+        }
+    }
+
+    [Fact]
     public void A_global_switch_is_stored_by_the_service_and_reported_back()
     {
         var settings = fixture.Client.SettingsManager;

@@ -27,6 +27,8 @@ namespace JalraRix.DPeM.Broker
         /// <seealso cref="FirmwareVersionChanged"/>
         public uint FirmwareVersion { get; private set; }
         public string Name { get; private set; } = string.Empty;
+        // The name as the device service gave it, from which GetDeviceName builds the Japan name.
+        private readonly string _deviceName = string.Empty;
         public int ODMId { get; }
         public string PluginId { get; } = string.Empty;
         public string ModelNumber { get; } = string.Empty;
@@ -44,8 +46,8 @@ namespace JalraRix.DPeM.Broker
                 (_deviceManager.Client.SettingsManager as SettingsManager)!.VolatileSettingsChanged += new Action<bool, string, string>(OnVolatileSettingsChanged);
                 InterfaceType = (DeviceInterfaceType)_comObject.interfaceType;
                 Type = (DeviceType)_comObject.type;
-                string deviceName = _comObject.name;
-                Name = deviceName;
+                _deviceName = _comObject.name;
+                Name = _deviceName;
                 // The model number is read before the name is built, as GetDeviceName picks the
                 // Japan name by it.
                 ModelNumber = _comObject.modelNumber;
@@ -117,8 +119,9 @@ namespace JalraRix.DPeM.Broker
        /// <summary>
        /// Only GeoID "122" renames (the log labels it Japan). For example, "UltraSharp 32" with
        /// model U3223QZ becomes "Digital Hi-End 32 for U3223QZ", U3224KB takes a "/KBA" suffix, and
-       /// any other model gets "Digital Hi-Resolution". NameChanged fires even when the name is
-       /// unchanged.
+       /// any other model gets "Digital Hi-Resolution". The name is built from the one the device
+       /// was read with, so setting "122" again gives the same name. NameChanged fires even when
+       /// the name is unchanged.
        /// </summary>
        private void GetDeviceName(string geoId)
        {
@@ -126,9 +129,9 @@ namespace JalraRix.DPeM.Broker
             {
                 this.Name = this.ModelNumber switch
                 {
-                    "U3223QZ" => $"{this.Name.Replace("UltraSharp", "Digital Hi-End")} for U3223QZ",
-                    "U3224KB" => $"{this.Name.Replace("UltraSharp", "Digital Hi-End")}/KBA",
-                    _ => this.Name.Replace("UltraSharp", "Digital Hi-Resolution")
+                    "U3223QZ" => $"{_deviceName.Replace("UltraSharp", "Digital Hi-End")} for U3223QZ",
+                    "U3224KB" => $"{_deviceName.Replace("UltraSharp", "Digital Hi-End")}/KBA",
+                    _ => _deviceName.Replace("UltraSharp", "Digital Hi-Resolution")
                 };
             }
             else
