@@ -22,9 +22,9 @@ namespace DDMextension.SeamlessKVM
         private double _totalWidth;
 
         /// <summary>
-        /// These twelve fixed window shapes are built once, in the constructor, from the total
-        /// size. Setup only adds arrows to them and picks which ones go into the list. They are not
-        /// rebuilt when Setup runs.
+        /// These twelve fixed window shapes are built from the total size, in the constructor and
+        /// again at each Setup, so arrows from an earlier layout do not carry over. Setup adds
+        /// arrows to them and picks which ones go into the list.
         /// </summary>
         private PxPWindowInfo _topB;
         private PxPWindowInfo _botB;
@@ -75,6 +75,7 @@ namespace DDMextension.SeamlessKVM
             // Otherwise the old and new windows would mix, and the position indices would point at
             // the wrong windows.
             _borders.Clear();
+            InitComponents();
             switch (pbpMode)
             {
                 // All two-window modes with a left and right split share one layout, whatever
