@@ -539,7 +539,7 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
                 Debug("skipcmd:" + cmd.ToString());
                 continue;
             }
-            flag = flag && connection.Send(cmd);
+            flag = connection.Send(cmd) && flag;
         }
 
         return flag;
