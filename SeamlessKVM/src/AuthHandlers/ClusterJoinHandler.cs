@@ -310,8 +310,9 @@ internal class ClusterJoinHandler : JoinHandler
     {
         if (core != null)
         {
-            // Besides registering hotkeys, this stops the client and clears recent clusters, each
-            // time it runs.
+            // Besides registering hotkeys, this sends the cluster state and then the cluster
+            // hotkeys to the peers, each time it runs: StopClient and ClearRecentClusters only
+            // send, and neither stops the client nor clears the recent clusters.
             core.RegisterHotkeys(hotkeyInfos);
             core.StopClient();
             core.ClearRecentClusters();
