@@ -115,6 +115,8 @@ namespace SeamlessKVM.FileTransfer
             }
             else
             {
+                // The paths of the latest offer replace those of the previous one.
+                _whiteListPaths.Clear();
                 _whiteListPaths.AddRange(paths);
             }
         }
