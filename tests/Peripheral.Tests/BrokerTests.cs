@@ -95,7 +95,7 @@ public class BrokerTests(DeviceServiceFixture fixture)
     }
 
     [Fact]
-    public void A_device_named_for_japan_takes_the_name_of_its_model()
+    public void A_device_named_for_japan_takes_the_name_of_its_model_once()
     {
         fixture.Service.Settings.setVolatileSetting(true, "GeoID_ForUltraSharpDeviceNames", "122");
         try
@@ -107,28 +107,11 @@ public class BrokerTests(DeviceServiceFixture fixture)
             DeviceServiceFixture.WaitUntil(() => fixture.Client.DeviceManager.Devices.Any(d => d.Id == id));
 
             Assert.Equal("Digital Hi-End 32 for U3223QZ", fixture.Client.DeviceManager.Devices.First(d => d.Id == id).Name);
-        }
-        finally
-        {
-            fixture.Service.Settings.setVolatileSetting(true, "GeoID_ForUltraSharpDeviceNames", "");
-        }
-    }
 
-    [Fact]
-    public void A_device_named_for_japan_keeps_its_name_when_the_region_is_set_again()
-    {
-        fixture.Service.Settings.setVolatileSetting(true, "GeoID_ForUltraSharpDeviceNames", "122");
-        try
-        {
-            var monitor = BrokerService.NewDevice((int)DeviceType.PhysicalWired, (int)DeviceInterfaceType.USB, "UltraSharp 27");
-            monitor["modelNumber"] = "U3223QZ";
-            fixture.Service.AddPhysicalDevice(monitor);
-            var id = Guid.Parse((string)monitor["id"]);
-            DeviceServiceFixture.WaitUntil(() => fixture.Client.DeviceManager.Devices.Any(d => d.Id == id));
-
+            // Setting the region again gives the same name, not a second model suffix.
             fixture.Service.Settings.setVolatileSetting(true, "GeoID_ForUltraSharpDeviceNames", "122");
 
-            Assert.Equal("Digital Hi-End 27 for U3223QZ", fixture.Client.DeviceManager.Devices.First(d => d.Id == id).Name);
+            Assert.Equal("Digital Hi-End 32 for U3223QZ", fixture.Client.DeviceManager.Devices.First(d => d.Id == id).Name);
         }
         finally
         {
