@@ -634,7 +634,7 @@ namespace DDMextension.SeamlessKVM
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 2 });
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 0 });
                     _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down1, SwappedPosition = 1 });
-                    _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down3, SwappedPosition = 2 });
+                    _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down3, SwappedPosition = 0 });
                     _borders.Add(_botRightB);
                     _borders.Add(_botLeftB);
                     _borders.Add(_rowTopB);
