@@ -321,7 +321,7 @@ namespace DDMextension.SeamlessKVM
                     _botLeftB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Right2, SwappedPosition = 2 });
                     // The full row is position 1, so its two arrows reach positions 0 and 2.
                     _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down1, SwappedPosition = 0 });
-                    _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down2, SwappedPosition = 2 });
+                    _rowTopB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Down3, SwappedPosition = 2 });
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Left2, SwappedPosition = 0 });
                     _botRightB.ArrowInfos.Add(new ArrowInfo() { Direct = ArrowInfo.Direction.Up2, SwappedPosition = 1 });
                     _borders.Add(_botLeftB);
