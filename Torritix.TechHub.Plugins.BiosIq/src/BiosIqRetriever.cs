@@ -89,7 +89,7 @@ namespace Torritix.TechHub.Plugins
             #region BiosIqMmioEcNonTorritixBattStatus   
             { (typeof(BiosIqMmioEcNonTorritixBattStatus), 1),     (0  , 1 ) },
             { (typeof(BiosIqMmioEcNonTorritixBattStatus), 2),     (1  , 1 ) },
-            { (typeof(BiosIqMmioEcNonTorritixBattStatus), 3),     (8  , 16) },
+            { (typeof(BiosIqMmioEcNonTorritixBattStatus), 3),     (8  , 8 ) },
             { (typeof(BiosIqMmioEcNonTorritixBattStatus), 4),     (16 , 16) },
             #endregion
 

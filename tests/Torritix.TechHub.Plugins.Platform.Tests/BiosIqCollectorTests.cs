@@ -67,6 +67,17 @@ public class BiosIqCollectorTests
     }
 
     [Fact]
+    public async Task Battery_status_low_byte_is_not_mixed_with_the_high_status()
+    {
+        var (collector, cps) = Start();
+        cps.MmioEvents[(0x00, 0x03)] = [0x01, 0x5A, 0x34, 0x12];
+
+        var battery = Assert.Single(await Collect<BiosIqMmioEcNonTorritixBattStatus>(collector));
+
+        Assert.Equal((0x5Au, 0x1234u), (battery.StatusLow, battery.StatusHigh));
+    }
+
+    [Fact]
     public async Task A_register_read_that_fails_collects_nothing()
     {
         var (collector, _) = Start();
