@@ -661,9 +661,9 @@ namespace SOLTARIX.SA.Plugins.User.DisplayManager
 							}
 							input_num++;
 						}
-						// Position 0, the first entry in "Input Select", is never written by this
-						// method, and false is returned for it.
-						if (input_num != 0)
+						// An input not listed in "Input Select" ends at the list length and is
+						// not written; false is returned for it.
+						if (input_num < inputobject.Count)
 						{
 							string strUpstream = Convert.ToString((long)(uint)getUSB.value, 2).PadLeft(16, '0');
 							string strsetUpstream = string.Empty;

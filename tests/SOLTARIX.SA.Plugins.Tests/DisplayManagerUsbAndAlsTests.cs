@@ -65,6 +65,16 @@ public class DisplayManagerUsbAndAlsTests : IDisposable
     }
 
     [Fact]
+    public void Usb_upstream_is_set_for_the_input_listed_first()
+    {
+        MonitorInfo monitor = _display.GetMonitors().Result[0];
+
+        // DP1 is the first entry of the monitor's Input Select list; USB-B1 has port code 11.
+        Assert.True(_display.SetUSBUpstream(monitor, "DP1", "USB-B1").Result);
+        Assert.Equal(0xC000u, _bus.Monitors[0].Features[0xE7].Value);
+    }
+
+    [Fact]
     public void Als_sync_keeps_each_monitors_own_edid()
     {
         List<ALSConfig> configs = AlsConfigs();
