@@ -425,9 +425,10 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager
             IDeviceProperties devProperties;
             IDeviceRegistration deviceRegistration;
 
-            // Validation, property gathering and registering the new context all happen under one
-            // lock. This means two callers for the same server and tenant cannot both add an entry
-            // to DeviceManagers.
+            // Validation, property gathering, registering the new context and building its
+            // registration all happen under one lock. This means two callers for the same server
+            // and tenant cannot both add an entry to DeviceManagers, and neither gets the context
+            // before its registration is set.
             lock (_PluginSyncObject)
             {
                 // Validate context and upfront stuff
@@ -446,19 +447,17 @@ namespace Torritix.Client.Framework.Plugin.DeviceManager
 
                 DeviceContextManager contextManager = new DeviceContextManager();
                 // The context is added before its registration is built below. A concurrent caller
-                // for the same server and tenant will find it in DeviceManagers and return it.
+                // for the same server and tenant finds it only after this lock is left.
                 DeviceManagers.Add(context, contextManager);
+
+                SetDeviceProperties(context, devProperties);
+                deviceRegistration = builder.Build(ServiceTag, IsTorritixManufactured, _secureStorage, _certificateStore, GetDeviceProperties(context), communicationProvider, _Agent, _Log);
+
+                // Events from each registration are forwarded through this plugin's
+                // RegistrationResponse, so subscribers only need to listen here.
+                deviceRegistration.RegistrationResponse += (sender, args) => RegistrationResponse?.Invoke(sender, args);
+                SetDeviceRegistration(context, deviceRegistration);
             }
-
-            SetDeviceProperties(context, devProperties);
-            // The registration is built outside the lock, so building it does not block other
-            // callers.
-            deviceRegistration = builder.Build(ServiceTag, IsTorritixManufactured, _secureStorage, _certificateStore, GetDeviceProperties(context), communicationProvider, _Agent, _Log);
-
-            // Events from each registration are forwarded through this plugin's
-            // RegistrationResponse, so subscribers only need to listen here.
-            deviceRegistration.RegistrationResponse += (sender, args) => RegistrationResponse?.Invoke(sender, args);
-            SetDeviceRegistration(context, deviceRegistration);
             // A registration kept from an earlier run is read back when its context is first used.
             (deviceRegistration as IEnhancedDeviceRegistration)?.TryRestore(tenantInfo);
 

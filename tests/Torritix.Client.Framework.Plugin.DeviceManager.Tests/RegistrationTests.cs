@@ -5,6 +5,7 @@ using System.Text.Json.Nodes;
 using Torritix.Client.Framework.Plugin.DeviceManager.Common;
 using Torritix.Client.Framework.Plugin.DeviceManager.Common.Discovery;
 using Torritix.Client.Framework.Plugin.DeviceManager.Common.Discovery.Interfaces;
+using Torritix.Client.Framework.Plugin.DeviceManager.Helpers;
 using Torritix.Client.Framework.Plugin.DeviceManager.Interfaces;
 using Torritix.Client.Framework.Security.Interfaces;
 using Xunit;
@@ -45,6 +46,30 @@ public sealed class RegistrationTests : IDisposable
 
         public void Dispose()
         {
+        }
+    }
+
+    /// <summary>
+    /// Holds the first registration build until released.
+    /// </summary>
+    private sealed class HeldBuilders : IDeviceRegistrationBuilderFactory, IDeviceRegistrationBuilder
+    {
+        private readonly DeviceRegistrationBuilderFactory _factory = new();
+        private IDeviceRegistrationBuilder _builder;
+        public ManualResetEventSlim Building { get; } = new();
+        public ManualResetEventSlim Release { get; } = new();
+
+        public IDeviceRegistrationBuilder Create(string server, EnhancedRegistrationResourcePaths resourcePaths, Tpm2Lib.Tpm2Device tpm2Device)
+        {
+            _builder = _factory.Create(server, resourcePaths, tpm2Device);
+            return this;
+        }
+
+        public IDeviceRegistration Build(string serviceTag, bool? isTorritixManufactured, Torritix.Client.Framework.Plugin.SecureStorage.Interfaces.ISecureDataStorageAsync secureStorage, ICertificateStore certificateStore, IDeviceProperties deviceProperties, Torritix.Client.Framework.Plugin.Communication.Interfaces.ICommunicationProvider communicationProvider, Torritix.Client.Framework.Interfaces.IAgent agent, Torritix.Client.Framework.Common.ILog log)
+        {
+            Building.Set();
+            Release.Wait();
+            return _builder.Build(serviceTag, isTorritixManufactured, secureStorage, certificateStore, deviceProperties, communicationProvider, agent, log);
         }
     }
 
@@ -125,5 +150,23 @@ public sealed class RegistrationTests : IDisposable
         Assert.Equal(string.Empty, await plugin.GetAgentId(service.Address, Paths, pins));
         Assert.Empty(await plugin.GetTenantCertChain(service.Address, Paths, pins));
         Assert.Equal(DeviceValidations.None, await plugin.GetDeviceValidationFlags(service.Address, Paths, pins));
+    }
+
+    [Fact]
+    public async Task ASecondCallerForTheSameServerWaitsForTheFirstCallersRegistration()
+    {
+        using var agent = new DeviceAgent(_dataFolder, [], SecureStorage);
+        var builders = new HeldBuilders();
+        using var plugin = new DeviceManagerPlugin(agent.Agent, new DefaultDeviceProperties(null) { ServiceTag = "TST0003" }, new SmBiosReader(), new Certificates(), deviceRegistrationBuilderFactory: builders);
+        plugin.OnStartPlugin();
+        const string server = "https://127.0.0.1:1/";
+
+        Task<string> first = Task.Run(() => plugin.GetAgentId(server, Paths, null));
+        Assert.True(builders.Building.Wait(TimeSpan.FromSeconds(30)));
+        Task<string> second = Task.Run(() => plugin.GetAgentId(server, Paths, null));
+        second.ContinueWith(_ => { }).Wait(500);
+        builders.Release.Set();
+
+        Assert.Equal(await first, await second);
     }
 }
