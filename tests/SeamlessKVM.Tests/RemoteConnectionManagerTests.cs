@@ -35,4 +35,13 @@ public class RemoteConnectionManagerTests
 
         manager.RemoveAll();
     }
+
+    [Fact]
+    public void StopProcessing_returns_when_the_worker_is_waiting_for_a_task()
+    {
+        var manager = new RemoteConnectionManager(Fake.Create<IAppController>(), new RemoteConnectionManager.SshStreamConnector(), new ClusterJoinHandler());
+        Thread.Sleep(100);
+
+        manager.StopProcessing();
+    }
 }

@@ -678,7 +678,15 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
         while (!_cancellationTokenSource.Token.IsCancellationRequested)
         {
             // 新しいタスク通知まで待機
-            await _taskAvailable.WaitAsync(_cancellationTokenSource.Token);
+            try
+            {
+                await _taskAvailable.WaitAsync(_cancellationTokenSource.Token);
+            }
+            catch (OperationCanceledException)
+            {
+                // StopProcessing cancelled the wait: the loop ends normally, so its Wait does not throw.
+                break;
+            }
 
             // タスクをキューから取り出し
             while (_taskQueue.TryDequeue(out var Task))
