@@ -44,4 +44,23 @@ public class RemoteConnectionManagerTests
 
         manager.StopProcessing();
     }
+
+    [Fact]
+    public void SendAll_can_run_while_another_thread_registers_a_link()
+    {
+        var local = new LocalClient("client-A", Fake.Create<ISKvmSystemManager>(), Fake.Create<ISKvmSettings>(), "client-A");
+        var core = Fake.Create<IAppController>(a => a["GetLocalClient"] = _ => local);
+        var manager = new RemoteConnectionManager(core, new RemoteConnectionManager.SshStreamConnector(), new ClusterJoinHandler());
+        manager.SetConnection("client-B", new RemoteConnection(new IPEndPoint(IPAddress.Loopback, 1), new QuietStream(), new MemoryStream(), true));
+
+        var register = Task.Run(() =>
+        {
+            for (int i = 0; i < 2000; i++)
+                manager.SetConnection("client-C", new RemoteConnection(new IPEndPoint(IPAddress.Loopback, 2), new QuietStream(), new MemoryStream(), true));
+        });
+        while (!register.IsCompleted) manager.SendAll(CommandFactory.CreateAlive());
+        register.Wait();
+
+        manager.RemoveAll();
+    }
 }

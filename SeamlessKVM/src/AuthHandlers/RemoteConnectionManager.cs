@@ -34,7 +34,8 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
     private Task? _taskProcessor;
 
     // 通信中のノード
-    private Dictionary<string, RemoteConnection> _connections = new ();
+    // Registered from the listener and worker threads while others send, retry or remove, so the map is concurrent.
+    private ConcurrentDictionary<string, RemoteConnection> _connections = new ();
 
     /// <summary>
     /// Links accepted but not yet identified, keyed by string.
@@ -449,7 +450,7 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
         if (conn == null) throw new NullReferenceException();
 
         // 古い接続を除去
-        if (_connections.Remove(clientId, out var remove)) remove.Close();
+        if (_connections.TryRemove(clientId, out var remove)) remove.Close();
 
         conn.ClientId = clientId;
         conn.LocalClientId = _core.GetLocalClient().ClientId;
@@ -458,7 +459,7 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
         _core.StopNetwork();
 
         // リストアップ
-        _connections.Add(clientId, conn);
+        _connections[clientId] = conn;
 
         // 接続スレッド開始
         conn.Start();
@@ -563,7 +564,7 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
             }
 
             // The entry is removed even when the link was already disconnected.
-            _connections.Remove(clientId);
+            _connections.TryRemove(clientId, out _);
             Debug("Remove connection clientid=" + BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, clientId) }) + " DONE");
         }
     }
@@ -574,7 +575,7 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
     public void RemoveWithoutClose(string clientId) {
         if (_connections.TryGetValue(clientId, out var connection)) {
             Debug("Remove connection without close clientid=" + BuildPrivacyText(new[] { new PrivacyValue(PrivacyType.ClientID, clientId) }));
-            _connections.Remove(clientId);
+            _connections.TryRemove(clientId, out _);
         }
     }
     
@@ -583,13 +584,12 @@ internal class RemoteConnectionManager : IRemoteConnectionManager {
     {
             try
             {
-                // Removing inside foreach is allowed here only because break leaves the loop at
-                // once.
+                // The concurrent map allows removing inside foreach; break stops at the first match.
                 foreach (var conn in _connections)
                 {
                     if (conn.Value.Equals(connection))
                     {
-                        _connections.Remove(conn.Key);
+                        _connections.TryRemove(conn.Key, out _);
                         break;
                     }
                 }
