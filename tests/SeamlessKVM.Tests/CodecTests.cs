@@ -96,4 +96,23 @@ public class CodecTests
 
         Assert.Throws<InvalidDataException>(() => MessageFramer.ReadCommand(stream));
     }
+
+    [Fact]
+    public void TrimmedMovePendingOnOneLinkDoesNotChangeHowAnotherLinkIsRead()
+    {
+        var trimmed = new MemoryStream();
+        MessageFramer.WriteCommandWithMouseOption(trimmed, CommandFactory.CreateMouse("c", CommandMouse.Types.SubType.Move, -5, 7, 0), true);
+        var plain = new MemoryStream();
+        MessageFramer.WriteCommandWithMouseOption(plain, CommandFactory.CreateMouse("c", CommandMouse.Types.SubType.Move, 3, -1, 0), false);
+        plain.Position = 0;
+        var received = new List<BaseClusterCommand>();
+        List<byte> bufferA = new(), bufferB = new();
+        int pendingA = -1, pendingB = -1;
+
+        MessageFramer.ReadAndDispatch(new MemoryStream(trimmed.ToArray()[..5]), received.Add, ref bufferA, ref pendingA, true);
+        MessageFramer.ReadAndDispatch(plain, received.Add, ref bufferB, ref pendingB, true);
+        MessageFramer.ReadAndDispatch(new MemoryStream(trimmed.ToArray()[5..]), received.Add, ref bufferA, ref pendingA, true);
+
+        Assert.Equal(new[] { (3, -1), (-5, 7) }, received.Select(c => (c.Mouse.Dx, c.Mouse.Dy)));
+    }
 }

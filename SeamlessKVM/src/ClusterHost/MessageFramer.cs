@@ -8,6 +8,7 @@ using System.Text;
 using System.Linq;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
 namespace ClusterHost {
@@ -23,10 +24,11 @@ namespace ClusterHost {
         /// </summary>
         private const int MaxMessageBytes = 26214400;
         /// <summary>
-        /// Set by ParseCommands when a header carries the trimmed-move flag and cleared once that
-        /// payload is consumed; it is shared by every caller of the class.
+        /// Holds a link's buffer from when ParseCommands reads a header with the trimmed-move flag
+        /// until that payload is consumed. Each receive loop keeps its own buffer, so the state is
+        /// per link.
         /// </summary>
-        private static bool isTrimMouseCommand = false;
+        private static readonly ConditionalWeakTable<List<byte>, object> trimMouseCommandBuffers = new();
 
         private MessageFramer() { }
 
@@ -131,7 +133,7 @@ namespace ClusterHost {
                         // The flag byte is cleared before decoding so that the length reads as the
                         // real ASCII byte count.
                         buffer[3] = 0;
-                        isTrimMouseCommand = true;
+                        trimMouseCommandBuffers.AddOrUpdate(buffer, buffer);
                     }
                     pendingLength = BitConverter.ToInt32(buffer.GetRange(0, 4).ToArray(), 0);
                     if (pendingLength < 0 || pendingLength > MaxMessageBytes) {
@@ -143,7 +145,7 @@ namespace ClusterHost {
                 if (pendingLength >= 0) {
                     if (buffer.Count >= pendingLength) {
                         BaseClusterCommand cmd = null;
-                        if (isTrimMouseCommand) {
+                        if (trimMouseCommandBuffers.TryGetValue(buffer, out _)) {
                             string csv = System.Text.Encoding.ASCII.GetString(buffer.GetRange(0, pendingLength).ToArray());
                             string[] arrMouse = csv.Split(',');
                             if (arrMouse.Length >= 2) {
@@ -159,7 +161,7 @@ namespace ClusterHost {
 
                         buffer.RemoveRange(0, pendingLength);
                         pendingLength = -1;
-                        isTrimMouseCommand = false;
+                        trimMouseCommandBuffers.Remove(buffer);
 
                     }
                 }
