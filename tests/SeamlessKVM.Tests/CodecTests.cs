@@ -115,4 +115,13 @@ public class CodecTests
 
         Assert.Equal(new[] { (3, -1), (-5, 7) }, received.Select(c => (c.Mouse.Dx, c.Mouse.Dy)));
     }
+
+    [Fact]
+    public void EndOfStreamInTheDispatchLoopThrows()
+    {
+        var buffer = new List<byte>();
+        int pending = -1;
+
+        Assert.Throws<EndOfStreamException>(() => MessageFramer.ReadAndDispatch(new MemoryStream(), _ => { }, ref buffer, ref pending, true));
+    }
 }

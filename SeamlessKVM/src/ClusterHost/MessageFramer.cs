@@ -93,9 +93,9 @@ namespace ClusterHost {
         public static void ReadAndDispatch(Stream stream, CommandHandler handler, ref List<byte> buffer, ref int pendingLength, bool trimMouseMove) {
             var buf = new byte[4096];
             var cnt = stream.Read(buf);
-            // A zero-byte read means end of stream; nothing is parsed, and the caller's loop
-            // decides whether to go on.
-            if (cnt == 0) return;
+            // A zero-byte read means end of stream; it throws, so the caller's receive loop closes
+            // the link instead of reading again.
+            if (cnt == 0) throw new EndOfStreamException("Read stream error(stream ended)");
 
             buffer.AddRange(buf.ToList().GetRange(0, cnt));
 
