@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Security.Cryptography;
 using App.Kvm;
 using AuthHandlers;
@@ -82,5 +83,17 @@ public class TrustTests : IDisposable
         var restarted = Handler((core, system, settings) => new SshKeyAuthHandler(core, system, settings));
 
         Assert.True(restarted.IsKeyAuthorized("SKvm_Multiple", "ssh-rsa", key));
+    }
+
+    [Fact]
+    public void SecurityLockBeyondTheTimerCapOutlastsTheTimerFiringAtTheCap()
+    {
+        var handler = Handler((core, system, settings) => new SshKeyAuthHandler(core, system, settings));
+        handler.OnSecurityLockChanged(this, DateTime.Now.AddDays(30));
+
+        typeof(ClusterHost.SecurityControllerBase).GetMethod("TimeIsUpPleaseUnlock", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(handler, new object[] { null, null });
+
+        Assert.True(handler.IsSecurityLocked());
+        handler.ClearSecurityLock();
     }
 }

@@ -115,8 +115,9 @@ namespace ClusterHost {
 
         private void TimeIsUpPleaseUnlock(object? sender, ElapsedEventArgs e) {
             SKvmLogger.Debug("Security lock elapsed, unlock it");
-            // Passing default routes through the normal path and clears the lock.
-            OnSecurityLockChanged(this, default);
+            // The stored time goes through the normal path: a passed one clears the lock, and one
+            // still ahead (the timer fired at the capped interval) re-arms the timer.
+            OnSecurityLockChanged(this, _skvmSettings.SecurityLockFeatureTime);
         }
 
         public virtual bool IsSessionLocked() {
