@@ -341,11 +341,10 @@ namespace DorreTia.UISetting
             // back to 0 unless stored elsewhere.
             hkInputSwitchAuto.win32ID = Convert.ToInt32(GetValueWithDefault(monitorID, prefix + "win32ID", 0));
 
-            // Every slot is reset to input 0 with an empty hotkey; no stored per-input values are
-            // read here.
+            // Each slot gets the input ID that SavePreferenceInputInput stored and an empty hotkey.
             for (int i = 0; i < inputIDHotkey.Length; i++)
             {
-                int inputId = 0;
+                int inputId = DDMMonitorSettings.getSwitchInputHotkeyInfo(dsp.model, dsp.serviceTag, i);
                 HotkeyWinform hk;
                 hk = new HotkeyWinform();
                 hk.setKeyExclusiveSpecial();

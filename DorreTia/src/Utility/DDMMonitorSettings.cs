@@ -156,6 +156,7 @@ namespace DorreTia.Utility
         public static string getInputFrendlyName(string model, string serviceTag, int inputId) => Get(model, serviceTag, e => e.InputFriendlyNames.TryGetValue(inputId, out var n) ? n : "", "");
         public static bool setInputFrendlyName(string model, string serviceTag, int inputId, string name) => Set(model, serviceTag, e => e.InputFriendlyNames[inputId] = name);
         public static bool setSwitchInputHotkeyInfo(string model, string serviceTag, int index, int inputId) => Set(model, serviceTag, e => e.SwitchInputHotkeys[index] = inputId);
+        public static int getSwitchInputHotkeyInfo(string model, string serviceTag, int index) => Get(model, serviceTag, e => e.SwitchInputHotkeys.TryGetValue(index, out var v) ? v : 0, 0);
         public static int getFavoriteHotkeyInput(string model, string serviceTag) => Get(model, serviceTag, e => e.SwitchInputHotkeys.TryGetValue(0, out var v) ? v : 0, 0);
         public static List<int> getToogle2InputHotkeysInfo(string model, string serviceTag) => Get(model, serviceTag, e => e.Toggle2InputHotkeys.ToList(), new List<int>());
         public static bool setToogle2InputHotkeysInfo(string model, string serviceTag, int input1, int input2) => Set(model, serviceTag, e => e.Toggle2InputHotkeys = new List<int> { input1, input2 });
