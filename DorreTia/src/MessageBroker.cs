@@ -39,7 +39,7 @@ namespace DorreTia
 
         public static void Publish_SendRequest(CommunityDataStruct args)
         {
-            SendRequestEvent.Invoke(args);
+            SendRequestEvent?.Invoke(args);
         }
 
         public static void Publish_RecieveRequest(CommunityDataStruct args, ref CommunityDataStruct response)

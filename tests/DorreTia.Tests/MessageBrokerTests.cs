@@ -16,5 +16,11 @@ namespace DorreTia.Tests
 
             Assert.Same(given, response);
         }
+
+        [Fact]
+        public void A_send_request_with_no_subscriber_is_dropped_without_an_exception()
+        {
+            Assert.Null(Record.Exception(() => MessageBroker.Publish_SendRequest(new CommunityDataStruct())));
+        }
     }
 }
