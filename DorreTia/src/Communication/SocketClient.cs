@@ -74,18 +74,19 @@ namespace DorreTia.Communication
             NetworkStream client_stream = m_client.GetStream();
 
             String txtData = "";
-            // Loop to receive all the data sent by the client.
+            // The decoder keeps a multi-byte character split across reads until its last bytes come.
+            Decoder decoder = System.Text.Encoding.Default.GetDecoder();
+            Char[] chars = new Char[System.Text.Encoding.Default.GetMaxCharCount(bytes.Length)];
+            // Loop to receive all the data sent by the server, which closes the stream after it.
             if (client_stream.CanRead)
             {
                 do
                 {
                     i = client_stream.Read(bytes, 0, m_client.ReceiveBufferSize);
-                    // A multi-byte character split across reads can decode wrongly, because each
-                    // chunk is decoded on its own.
-                    strData = System.Text.Encoding.Default.GetString(bytes, 0, i);
+                    strData = new String(chars, 0, decoder.GetChars(bytes, 0, i, chars, 0, i == 0));
                     txtData += strData;
                 }
-                while (client_stream.DataAvailable);
+                while (i > 0);
 
                 RecieveEvent.Invoke(txtData);
             }
