@@ -11,6 +11,7 @@ namespace DalroVan
         private NamedPipeClientStream? _client;
         private System.Threading.Timer? _connectionCheckTimer;
         private string _pipeName;
+        private readonly Decoder _decoder = Encoding.UTF8.GetDecoder();
 
         public RalrivoClientCommunicationStream(string pipeName)
         {
@@ -83,11 +84,13 @@ namespace DalroVan
         protected override async Task<string> ReadMessageAsyncImpl(CancellationToken cancellationToken)
         {
             // A single read returns at most 2048 bytes; a longer message arrives over several
-            // reads, and a UTF-8 character split at that boundary decodes wrongly.
+            // reads, and the decoder keeps a UTF-8 character split at that boundary for the next.
             var dataBytes = new byte[2048];
             var byteRead =  await _client!.ReadAsync(dataBytes, 0, dataBytes.Length, cancellationToken).ConfigureAwait(false);
-            // A zero-byte read, as when the server closes the pipe, yields an empty string.
-            var message = Encoding.UTF8.GetString(dataBytes, 0, byteRead);
+            // A zero-byte read, as when the server closes the pipe, yields an empty string (or a
+            // replacement character for a character the server left incomplete).
+            var chars = new char[Encoding.UTF8.GetMaxCharCount(dataBytes.Length)];
+            var message = new string(chars, 0, _decoder.GetChars(dataBytes, 0, byteRead, chars, 0, byteRead == 0));
 
             return message;
         }
