@@ -20,7 +20,10 @@ namespace DorreTia.Tests
         [Fact]
         public void A_send_request_with_no_subscriber_is_dropped_without_an_exception()
         {
-            Assert.Null(Record.Exception(() => MessageBroker.Publish_SendRequest(new CommunityDataStruct())));
+            var data = new CommunityDataStruct();
+            data.AddVal("Job", (byte)TargetJob.UIShow);
+
+            Assert.Null(Record.Exception(() => MessageBroker.Publish_SendRequest(data)));
         }
     }
 }
