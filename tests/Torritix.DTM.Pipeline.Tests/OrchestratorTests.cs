@@ -70,7 +70,7 @@ public class OrchestratorTests
     {
         using var agent = new PipelineAgent(Pipeline);
 
-        var days = await agent.Plugin<IOrchestrator>().RunEmergencyDataRetrievalAsync(2, CancellationToken.None);
+        var days = await RunEmergencyRetrievalOnceRegisteredAsync(agent);
 
         // Today's bundle is built from the embedded partial-day workflow; no transmission manager runs here, so its upload fails.
         var today = Assert.Single(days, d => d.LocalDate.Date == DateTime.Today);
@@ -88,10 +88,20 @@ public class OrchestratorTests
             GuidIdentifier<BundleId>.New(), BundleType.CollectionsAndAnalysesResults, new DateTimeOffset(DateTime.Today),
             (int)TransmissionExecutor.SchemaId.DTMStandardBundleId, NonTransmissionReasonKind.Failed), CancellationToken.None);
 
-        var days = await agent.Plugin<IOrchestrator>().RunEmergencyDataRetrievalAsync(2, CancellationToken.None);
+        var days = await RunEmergencyRetrievalOnceRegisteredAsync(agent);
 
         Assert.Single(days, d => d.LocalDate.Date == DateTime.Today);
         Assert.Equal(2, days.Count(d => d.LocalDate.Date < DateTime.Today));
+    }
+
+    // The orchestrator registers with instrumentation only once its scheduling is set up, after the plugins start.
+    private static async Task<IReadOnlyList<Torritix.TechHub.Sdk.Common.PluginInterfaces.Orchestrator.DailyBundleTransmissions>> RunEmergencyRetrievalOnceRegisteredAsync(PipelineAgent agent)
+    {
+        for (var deadline = DateTime.UtcNow.AddSeconds(30); ; await Task.Delay(100))
+        {
+            try { return await agent.Plugin<IOrchestrator>().RunEmergencyDataRetrievalAsync(2, CancellationToken.None); }
+            catch (Torritix.TechHub.Sdk.Exceptions.DtpException e) when (e.Message.Contains("is not registered") && DateTime.UtcNow < deadline) { }
+        }
     }
 
     [Fact]
