@@ -10,6 +10,8 @@ using Torritix.TechHub.Sdk.Common;
 using Torritix.TechHub.Sdk.Common.DataManager;
 using Torritix.TechHub.Sdk.Common.Identifiers;
 using Torritix.TechHub.Sdk.Common.PluginInterfaces.DataManager;
+using Torritix.TechHub.Sdk.Common.PluginInterfaces.Orchestrator;
+using Torritix.TechHub.Sdk.Exceptions;
 using Xunit;
 
 namespace Torritix.DTM.Pipeline.Tests;
@@ -95,12 +97,12 @@ public class OrchestratorTests
     }
 
     // The orchestrator registers with instrumentation only once its scheduling is set up, after the plugins start.
-    private static async Task<IReadOnlyList<Torritix.TechHub.Sdk.Common.PluginInterfaces.Orchestrator.DailyBundleTransmissions>> RunEmergencyRetrievalOnceRegisteredAsync(PipelineAgent agent)
+    private static async Task<IReadOnlyList<DailyBundleTransmissions>> RunEmergencyRetrievalOnceRegisteredAsync(PipelineAgent agent)
     {
         for (var deadline = DateTime.UtcNow.AddSeconds(30); ; await Task.Delay(100))
         {
             try { return await agent.Plugin<IOrchestrator>().RunEmergencyDataRetrievalAsync(2, CancellationToken.None); }
-            catch (Torritix.TechHub.Sdk.Exceptions.DtpException e) when (e.Message.Contains("is not registered") && DateTime.UtcNow < deadline) { }
+            catch (DtpException e) when (e.Message.Contains("is not registered") && DateTime.UtcNow < deadline) { }
         }
     }
 
